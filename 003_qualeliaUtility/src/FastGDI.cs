@@ -1,0 +1,21 @@
+using System;
+
+namespace qualelia.Utility
+{
+	/// <summary>
+	/// Thin wrappers that pass caller-pinned arrays straight to native drawing; the memory must
+	/// stay pinned for the whole call.
+	/// </summary>
+	public class FastGDI
+	{
+		public static unsafe void Rectangles(IntPtr hdc, IntPtr rectsPinned, int rCount)
+		{
+			Module1.ej((HDC__*)(void*)hdc, (tagRECT*)(void*)rectsPinned, rCount);
+		}
+
+		public static unsafe void Polyline(IntPtr hdc, IntPtr pointsPinned, int iStart, int pCount)
+		{
+			Module1.ek((HDC__*)(void*)hdc, (tagPOINT*)(void*)pointsPinned, iStart, pCount);
+		}
+	}
+}

@@ -1,0 +1,307 @@
+using System;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace qualelia.Utility
+{
+	/// <summary>
+	/// A layered, color-keyed top-level window placed over part of the manager's area; bounds are
+	/// in the parent's client coordinates.
+	/// </summary>
+	public class OverlayWindow : NativeWindow, IComparable<OverlayWindow>, IDisposable
+	{
+		public static Color TransparentColor;
+
+		protected OverlayWindowManager manager;
+
+		protected Rectangle bounds;
+
+		protected Rectangle windowRect;
+
+		protected PaintEventHandler paintHandler;
+
+		protected bool bVisible;
+
+		protected bool bInitialized;
+
+		protected int zLevel;
+
+		protected int alpha;
+
+		protected unsafe HBRUSH__* hBackBrush;
+
+		protected static unsafe HBRUSH__* hClassBackBrush;
+
+		public unsafe OverlayWindow(OverlayWindowManager manager, Rectangle bounds, PaintEventHandler paintHandler, int zLevel)
+		{
+			this.manager = manager;
+			this.bounds = bounds;
+			this.paintHandler = paintHandler;
+			this.zLevel = zLevel;
+			alpha = 255;
+			bVisible = false;
+			bInitialized = false;
+			hBackBrush = null;
+		}
+
+		private void DisposeManaged()
+		{
+			paintHandler = null;
+		}
+
+		public Rectangle Bounds
+		{
+			get
+			{
+				return bounds;
+			}
+			set
+			{
+				if (!(value == bounds))
+				{
+					// Only a size change forces a repaint; a pure move just repositions.
+					bool flag = bounds.Width != value.Width || bounds.Height != value.Height;
+					bounds = value;
+					if (bInitialized)
+					{
+						UpdatePosition(flag);
+					}
+				}
+			}
+		}
+
+		public bool Visible
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return bVisible;
+			}
+			[param: MarshalAs(UnmanagedType.U1)]
+			set
+			{
+				if (bVisible != value)
+				{
+					bVisible = value;
+					if (bInitialized)
+					{
+						UpdatePosition(true);
+						if (bVisible)
+						{
+							Update();
+						}
+					}
+				}
+			}
+		}
+
+		public bool Initialized
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return bInitialized;
+			}
+		}
+
+		public unsafe int Alpha
+		{
+			get
+			{
+				return alpha;
+			}
+			set
+			{
+				// Clamped to 0..255, so 300 becomes 255 and -5 becomes 0.
+				value = Math.Max(0, Math.Min(255, value));
+				if (value != alpha)
+				{
+					alpha = value;
+					// Uses Handle even when not yet initialized.
+					UpdateLayeredWindowAttributes((HWND__*)(void*)Handle);
+					GC.KeepAlive(this);
+				}
+			}
+		}
+
+		public unsafe void Invalidate()
+		{
+			if (!bInitialized)
+			{
+				return;
+			}
+			if (Module1.IsWindow((HWND__*)(void*)Handle) == 0)
+			{
+				GC.KeepAlive(this);
+			}
+			else
+			{
+				Module1.InvalidateRect((HWND__*)(void*)Handle, null, 1);
+				GC.KeepAlive(this);
+			}
+		}
+
+		public unsafe void Update()
+		{
+			if (bInitialized)
+			{
+				Module1.UpdateWindow((HWND__*)(void*)Handle);
+				GC.KeepAlive(this);
+			}
+		}
+
+		public virtual int CompareTo(OverlayWindow other)
+		{
+			if (other == null)
+			{
+				return 1;
+			}
+			int num = zLevel;
+			int num2 = other.zLevel;
+			// Subtraction gives an ascending zLevel order; values far apart, such as int.MaxValue
+			// and -1, overflow and reverse the order.
+			return num - num2;
+		}
+
+		internal unsafe void Close([MarshalAs(UnmanagedType.U1)] bool bRemoveFromManager)
+		{
+			if (bInitialized)
+			{
+				bInitialized = false;
+				Module1.ShowWindow((HWND__*)(void*)Handle, 0);
+				Module1.DeleteObject(hBackBrush);
+				DestroyHandle();
+			}
+			if (bRemoveFromManager)
+			{
+				manager.RemoveWindow(this);
+			}
+			Dispose();
+			GC.KeepAlive(this);
+		}
+
+		public void Close()
+		{
+			Close(true);
+		}
+
+		internal unsafe void Initialize(void* owner)
+		{
+			// Packs the key color as 0x00BBGGRR, the byte order GDI expects.
+			uint num = (uint)((int)TransparentColor.B << 8);
+			uint num2 = ((uint)TransparentColor.G | num) << 8;
+			uint num3 = (uint)TransparentColor.R | num2;
+			hBackBrush = Module1.CreateSolidBrush(num3);
+			CreateParams createParams = new CreateParams();
+			Point location = manager.ScreenLocation;
+			createParams.X = bounds.X + location.X;
+			Point location2 = manager.ScreenLocation;
+			createParams.Y = bounds.Y + location2.Y;
+			createParams.Width = bounds.Width;
+			createParams.Height = bounds.Height;
+			IntPtr parent = new IntPtr(owner);
+			createParams.Parent = parent;
+			createParams.Style = int.MinValue;
+			createParams.ExStyle = 134742048;
+			CreateHandle(createParams);
+			HWND__* value = (HWND__*)(void*)Handle;
+			// The class brush is created only once per process, by the first window initialized,
+			// and shared afterwards.
+			if ((nint)hClassBackBrush == -1)
+			{
+				hClassBackBrush = Module1.CreateSolidBrush(num3);
+				Module1.SetClassLongW(value, -10, hClassBackBrush);
+			}
+			UpdateLayeredWindowAttributes(value);
+			// The mask clears bits 22 and 23 of the style.
+			int num4 = Module1.GetWindowLongW(value, -16) & -12582913;
+			Module1.SetWindowLongW(value, -16, num4);
+			Module1.SetWindowPos(value, null, 0, 0, 0, 0, 567u);
+			// Must be set before UpdatePosition, which does nothing while uninitialized.
+			bInitialized = true;
+			UpdatePosition(true);
+		}
+
+		internal unsafe void UpdatePosition([MarshalAs(UnmanagedType.U1)] bool bRepaint)
+		{
+			if (bInitialized)
+			{
+				// Window area is the overlay bounds clipped to the parent's visible client area;
+				// an empty intersection hides the window.
+				windowRect = bounds;
+				Rectangle visibleRect = manager.VisibleRect;
+				windowRect.Intersect(visibleRect);
+				bool show = manager.Visible && bVisible && !windowRect.IsEmpty;
+				if (show)
+				{
+					Point location = manager.ScreenLocation;
+					Point location2 = manager.ScreenLocation;
+					int num = location.Y + windowRect.Y;
+					int num2 = location2.X + windowRect.X;
+					Module1.SetWindowPos((HWND__*)(void*)Handle, null, num2, num, windowRect.Width, windowRect.Height, 540u);
+					Point location3 = manager.ScreenLocation;
+					Point location4 = manager.ScreenLocation;
+					int num3 = location3.Y + windowRect.Y;
+					int num4 = location4.X + windowRect.X;
+					// The second call passes handle 1 as the insert-after window.
+					Module1.SetWindowPos((HWND__*)(void*)Handle, (HWND__*)1, num4, num3, windowRect.Width, windowRect.Height, 596u);
+					if (bRepaint)
+					{
+						Invalidate();
+					}
+				}
+				else
+				{
+					IntPtr obj = Handle;
+					Module1.ShowWindow((HWND__*)(void*)obj, 0);
+				}
+				GC.KeepAlive(this);
+			}
+		}
+
+		internal unsafe void BringWindowToTop()
+		{
+			IntPtr obj = Handle;
+			Module1.SetWindowPos((HWND__*)(void*)obj, null, 0, 0, 0, 0, 19u);
+			GC.KeepAlive(this);
+		}
+
+		protected unsafe void UpdateLayeredWindowAttributes(HWND__* hwnd)
+		{
+			uint num = (uint)((int)TransparentColor.B << 8);
+			uint num2 = ((uint)TransparentColor.G | num) << 8;
+			uint colorKey = (uint)TransparentColor.R | num2;
+			uint num3 = 1u;
+			int num4 = alpha;
+			// Flag 1 alone applies only the color key; at any alpha below 255, value 3 adds
+			// constant opacity.
+			uint num5 = ((num4 != 255) ? 3u : num3);
+			Module1.SetLayeredWindowAttributes(hwnd, colorKey, (byte)num4, num5);
+			GC.KeepAlive(this);
+		}
+
+		static unsafe OverlayWindow()
+		{
+			// The key color is Lavender with blue lowered by 3; pixels painted in it are
+			// see-through.
+			TransparentColor = Color.FromArgb(Color.Lavender.R, Color.Lavender.G, Color.Lavender.B - 3);
+			hClassBackBrush = (HBRUSH__*)(-1);
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				DisposeManaged();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+			GC.KeepAlive(this);
+		}
+	}
+}

@@ -1,0 +1,4424 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using qualelia.FFT.Managed;
+using qualelia.Logging;
+using qualelia.View.FFT.Properties;
+using qualelia.View.Utility;
+using cytaRio.Shared.Inspectra;
+using cytaRio.Shared.Inspectra.CurveData;
+
+namespace qualelia.View.FFT;
+
+public class SpectrumSlaveChart : SlaveChart
+{
+	public enum BandPar
+	{
+		Peak,
+		PeakFreq,
+		RMS,
+		Lower,
+		Upper,
+		PeakAlert,
+		RMSAlert,
+		PeakAlarm,
+		RMSAlarm,
+		None
+	}
+
+	public enum TriangleKind
+	{
+		Band,
+		Marker
+	}
+
+	public class ChartBandMetadata
+	{
+		public ViewBandMetadata bandMetadata;
+
+		public bool HighlightCross;
+
+		public bool HighlightPeakFreq;
+
+		public bool HighlightPeak;
+
+		public bool HighlightRMS;
+
+		public bool HighlightLower;
+
+		public bool HighlightUpper;
+
+		public bool HighlightPeakAlert;
+
+		public bool HighlightPeakAlarm;
+
+		public bool HighlightRMSAlert;
+
+		public bool HighlightRMSAlarm;
+
+		public bool HighlightBand;
+
+		public bool VisualizeBandBetter;
+
+		public bool HighlightAnything => HighlightCross || HighlightPeakFreq || HighlightPeak || HighlightRMS || HighlightLower || HighlightUpper || HighlightPeakAlert || HighlightPeakAlarm || HighlightRMSAlert || HighlightRMSAlarm || HighlightBand;
+
+		public Rectangle MouseRectangleCross = Rectangle.Empty;
+
+		public Rectangle MouseRectanglePeakFreq = Rectangle.Empty;
+
+		public Rectangle MouseRectanglePeak = Rectangle.Empty;
+
+		public Rectangle MouseRectangleRMS = Rectangle.Empty;
+
+		public Rectangle MouseRectangleLower = Rectangle.Empty;
+
+		public Rectangle MouseRectangleUpper = Rectangle.Empty;
+
+		public Rectangle MouseRectanglePeakAlert = Rectangle.Empty;
+
+		public Rectangle MouseRectanglePeakAlarm = Rectangle.Empty;
+
+		public Rectangle MouseRectangleRMSAlert = Rectangle.Empty;
+
+		public Rectangle MouseRectangleRMSAlarm = Rectangle.Empty;
+
+		public Rectangle MouseRectangleBand = Rectangle.Empty;
+
+		public Rectangle MouseRectangleTriangle = Rectangle.Empty;
+	}
+
+	private class LabelLine
+	{
+		public Point StartPoint;
+
+		public Point EndPoint;
+	}
+
+	private class BandLabel
+	{
+		public Rectangle Rect;
+
+		public LabelLine Line;
+
+		public List<BandPar> BandParameters;
+
+		public List<string> Texts;
+
+		public bool Highlight;
+
+		public List<int> BandNumbers;
+
+		public Guid CurveId;
+
+		public int CurveColorIndex;
+
+		public readonly Point DiamondLocation = Point.Empty;
+
+		public double X = double.MaxValue;
+
+		public double Y = double.MaxValue;
+
+		public List<ClipperLib.IntPoint> PolygonOfLabelLine;
+
+		public Color BandColor;
+
+		public bool UseLabelStartCircle;
+	}
+
+	private class BandAndCurve
+	{
+		public ChartBandMetadata ChartBandMetadata;
+
+		public readonly BandInformation BandInformation;
+
+		public SpectrumSlaveCurve Curve;
+
+		public BandAndCurve(ChartBandMetadata chartBandMetadata, BandInformation bandInformation, SpectrumSlaveCurve curve)
+		{
+			ChartBandMetadata = chartBandMetadata;
+			BandInformation = bandInformation;
+			Curve = curve;
+		}
+
+		/// <summary>
+		/// Orders bands with equal bounds by peak. An active peak sorts before an inactive one. The
+		/// first comparison uses first.Lower against first.Upper, not against the second band.
+		/// </summary>
+		public static int CompareBandAndCurve(BandAndCurve first, BandAndCurve second)
+		{
+			double lower = first.BandInformation.Result.Lower;
+			double upper = first.BandInformation.Result.Upper;
+			int num = lower.CompareTo(upper);
+			if (num == 0)
+			{
+				if (first.BandInformation.Result.PeakActive && second.BandInformation.Result.PeakActive)
+				{
+					return first.BandInformation.Result.Peak.CompareTo(second.BandInformation.Result.Peak);
+				}
+				if (!first.BandInformation.Result.PeakActive && second.BandInformation.Result.PeakActive)
+				{
+					return 1;
+				}
+				if (first.BandInformation.Result.PeakActive && !second.BandInformation.Result.PeakActive)
+				{
+					return -1;
+				}
+				return 0;
+			}
+			return num;
+		}
+	}
+
+	private class SpecificBand
+	{
+		public readonly ChartBandMetadata ChartBandMetadata;
+
+		public readonly BandInformation BandInformation;
+
+		public SpectrumSlaveCurve Curve;
+
+		public SpecificBand(ChartBandMetadata chartBandMetadata, BandInformation bandInformation, SpectrumSlaveCurve curve)
+		{
+			ChartBandMetadata = chartBandMetadata;
+			BandInformation = bandInformation;
+			Curve = curve;
+		}
+	}
+
+	private class BandRectangle
+	{
+		public readonly List<SpecificBand> SpecificBands;
+
+		private Rectangle pixelRect;
+
+		private Point center;
+
+		public Rectangle PixelRect
+		{
+			get
+			{
+				return pixelRect;
+			}
+			set
+			{
+				pixelRect = value;
+				center = new Point((pixelRect.Left + pixelRect.Right) / 2, (pixelRect.Bottom + pixelRect.Top) / 2);
+			}
+		}
+
+		public Point Center => center;
+
+		protected BandRectangle(List<SpecificBand> specificBands)
+		{
+			SpecificBands = specificBands;
+			PixelRect = Rectangle.Empty;
+		}
+
+		private BandRectangle(ChartBandMetadata chartBandMetadata, BandInformation bandInformation, SpectrumSlaveCurve curve)
+		{
+			SpecificBands = new List<SpecificBand>();
+			SpecificBands.Add(new SpecificBand(chartBandMetadata, bandInformation, curve));
+			PixelRect = Rectangle.Empty;
+		}
+
+		public BandRectangle(ChartBandMetadata chartBandMetadata, BandInformation bandInformation, SpectrumSlaveCurve curve, ScaleDouble baseScale, ScaleDouble valueScale, BandEndsAt endsAt, bool collapsedBandsEnabled, Size offset)
+			: this(chartBandMetadata, bandInformation, curve)
+		{
+			bool showCollapsed = chartBandMetadata.bandMetadata.ShowCollapsed;
+			// Top value of the band: the peak or the RMS when the band ends there and that value
+			// is active, 0 for collapsed bands, and the scale maximum otherwise. A band that ends
+			// at Peak but has no active peak ends at 0.0.
+			double value = (double)((endsAt == BandEndsAt.Peak && bandInformation.Result.PeakActive && !showCollapsed) ? bandInformation.Result.Peak : ((endsAt == BandEndsAt.RMS && bandInformation.Result.RMSActive && !showCollapsed) ? bandInformation.Result.RMS : ((endsAt != 0 || showCollapsed) ? 0.0 : valueScale.Max)));
+			int num = valueScale.TransformToPixel(value) + offset.Height;
+			// The bottom is the scale minimum when bands start at the bottom, otherwise the pixel
+			// of value 0.
+			int num2 = offset.Height + (collapsedBandsEnabled ? valueScale.TransformToPixel(valueScale.Min) : valueScale.TransformToPixel(0.0));
+			int num3 = baseScale.TransformToPixel(bandInformation.Result.Lower) + offset.Width;
+			int num4 = baseScale.TransformToPixel(bandInformation.Result.Upper) + offset.Width - num3;
+			int num5 = num2 - num;
+			PixelRect = RectangleExt.Create(num3, num, num4, num5);
+		}
+
+		public int GetManhatDistanceTo(Point location)
+		{
+			return Math.Abs(center.X - location.X) + Math.Abs(center.Y - location.Y);
+		}
+
+		public static int CompareWithPixels(BandRectangle first, BandRectangle second)
+		{
+			int num = first.PixelRect.Left.CompareTo(second.PixelRect.Left);
+			if (num == 0)
+			{
+				num = first.PixelRect.Top.CompareTo(second.PixelRect.Top);
+			}
+			return num;
+		}
+
+		public static int CompareWithPixelsHeightOnly(BandRectangle first, BandRectangle second)
+		{
+			return first.PixelRect.Top.CompareTo(second.PixelRect.Top);
+		}
+
+		public BandRectangle Clone(int newLeft, int newRight)
+		{
+			BandRectangle bandRectangle = new BandRectangle(new List<SpecificBand>(SpecificBands));
+			Rectangle pixelRect = PixelRect;
+			pixelRect.Location = new Point(newLeft, pixelRect.Top);
+			pixelRect.Width = newRight - newLeft;
+			bandRectangle.PixelRect = pixelRect;
+			return bandRectangle;
+		}
+	}
+
+	private class BandMiniRectangle : BandRectangle
+	{
+		public BandMiniRectangle(List<SpecificBand> specificBands, Rectangle pixelRect)
+			: base(specificBands)
+		{
+			PixelRect = pixelRect;
+		}
+	}
+
+	private class StartOrEndBandRectangle
+	{
+		public readonly bool StartTrueEndFalse;
+
+		public readonly BandRectangle BandRectangle;
+
+		public StartOrEndBandRectangle(bool startTrueEndFalse, BandRectangle bandRectangle)
+		{
+			StartTrueEndFalse = startTrueEndFalse;
+			BandRectangle = bandRectangle;
+		}
+
+		public static int CompareWithPixelsHeightOnlyInverse(StartOrEndBandRectangle first, StartOrEndBandRectangle second)
+		{
+			return first.BandRectangle.PixelRect.Top.CompareTo(second.BandRectangle.PixelRect.Top);
+		}
+	}
+
+	private class BandMiniRectangleSorter
+	{
+		public Point Point;
+
+		public int CompareWithDistanceToPointAndNbSpecificBands(BandMiniRectangle first, BandMiniRectangle second)
+		{
+			int num = first.SpecificBands.Count.CompareTo(second.SpecificBands.Count);
+			if (num != 0)
+			{
+				return num;
+			}
+			return first.GetManhatDistanceTo(Point).CompareTo(second.GetManhatDistanceTo(Point));
+		}
+	}
+
+	/// <summary>
+	/// A class to sort find the nearest rectangle later on, which also delivers the distance
+	/// </summary>
+	public class RectWithMetadata : IComparable
+	{
+		public Rectangle Rect;
+
+		public double Distance;
+
+		public int CompareTo(object obj)
+		{
+			return Distance.CompareTo((obj as RectWithMetadata).Distance);
+		}
+	}
+
+	public class BandAndGuid
+	{
+		public Guid Guid;
+
+		public int BandNumber;
+
+		public BandAndGuid(Guid guid, int bandNumber)
+		{
+			Guid = guid;
+			BandNumber = bandNumber;
+		}
+	}
+
+	protected const int diamondSize = 4;
+
+	protected GraphicsPath diamond;
+
+	public Dictionary<Guid, List<ChartBandMetadata>> BandMetadata { get; } = new Dictionary<Guid, List<ChartBandMetadata>>();
+
+	public static Color AlertColor = Color.FromArgb(byte.MaxValue, 255, 188, 0);
+
+	public static Color AlarmColor = Color.FromArgb(byte.MaxValue, 255, 0, 0);
+
+	public static Color LowerColor = Color.Green;
+
+	public static Color UpperColor = Color.Blue;
+
+	private Guid tooltipChartBandMetadataCurveGuid = Guid.Empty;
+
+	private Point HoverPoint = Point.Empty;
+
+	private Rectangle MousePointerRectangleWhenHover = Rectangle.Empty;
+
+	protected SlaveMarker movingMarker;
+
+	private ToolTip tooltip = new ToolTip();
+
+	private ToolTip tooltipForSidebandMarker = new ToolTip();
+
+	private string tooltipForSidebandMarkerText;
+
+	private Point tooltipForSidebandMarkerLocation = Point.Empty;
+
+	private readonly List<BandLabel> labels = new List<BandLabel>();
+
+	private readonly List<LabelLine> labelLines = new List<LabelLine>();
+
+	private readonly List<Rectangle> forbiddenRectangles = new List<Rectangle>();
+
+	public bool CallOnMouseMoveAfterPaint;
+
+	private readonly Random r = new Random();
+
+	public static int peakFreqRoundingNumber;
+
+	public static int testcounter;
+
+	public static int maxNumberOfTickOfPaintBands;
+
+	private SortedDictionary<int, List<StartOrEndBandRectangle>> indexedRectangles;
+
+	private SortedDictionary<double, List<SpecificBand>> indexedBandsByLeftBound;
+
+	public static double wideBandsCollapsedVisualFraction;
+
+	private const float maxBrightnessOfLabels = 220f;
+
+	public static Placeholder[] Placeholders;
+
+	public static int TrianglePizelSize;
+
+	public static int TrianglePixelHeight;
+
+	private static readonly GraphicsPath triangleGraphicsPathUp;
+
+	private const int triangleTranslationPixel = 0;
+
+	private const string notAvailableString = "?";
+
+	private const int AlertOrAlarmStatusStringStatusNotDefined = 0;
+
+	private const int AlertOrAlarmStatusStringStatusOk = 1;
+
+	private const int AlertOrAlarmStatusStringStatusNotOkPeak = 2;
+
+	private const int AlertOrAlarmStatusStringStatusNotOkRMS = 3;
+
+	private const int AlertOrAlarmStatusStringStatusNotOkBoth = 4;
+
+	private Matrix oldTransform;
+
+	private const int nbAttempts = 5;
+
+	private const int labelLineProximDelta = 4;
+
+	private const int areaRelatedMaxAllowed = 2;
+
+	public SlaveMarker TooltipMarker { get; private set; }
+
+	public ChartBandMetadata TooltipChartBandMetadata { get; private set; }
+
+	public Guid TooltipChartBandMetadataCurveGuid => tooltipChartBandMetadataCurveGuid;
+
+	public List<Rectangle> ReallyForbiddenRectanglesExternally
+	{
+		get
+		{
+			List<Rectangle> list = new List<Rectangle>();
+			foreach (BandLabel label in labels)
+			{
+				list.Add(label.Rect);
+			}
+			return list;
+		}
+	}
+
+	public SpectrumSlaveChart(SlaveGraphManager slaveManager)
+		: base(slaveManager)
+	{
+		Point point = new Point(0, 0);
+		Point[] points = new Point[5]
+		{
+			new Point(point.X - 4, point.Y),
+			new Point(point.X, point.Y + 4),
+			new Point(point.X + 4, point.Y),
+			new Point(point.X, point.Y - 4),
+			new Point(point.X - 4, point.Y)
+		};
+		diamond = new GraphicsPath();
+		diamond.AddLines(points);
+		markersUpdateTimer.Tick += markersUpdateTimer_Tick2;
+	}
+
+	protected override void Dispose(bool disposing)
+	{
+		if (disposing)
+		{
+			if (tooltip != null)
+			{
+				tooltip.Dispose();
+				tooltip = null;
+			}
+			if (tooltipForSidebandMarker != null)
+			{
+				tooltipForSidebandMarker.Dispose();
+				tooltipForSidebandMarker = null;
+			}
+		}
+		base.Dispose(disposing);
+	}
+
+	protected override void AddOtherToContextMenuStrip()
+	{
+		base.AddOtherToContextMenuStrip();
+		if (slaveManager.View.CanDoMarkersInSidebands())
+		{
+			ToolStripMenuItem val = new ToolStripMenuItem(Resources.MarkersInSidebands, Icons.Gui.All.Images.Parallel(16), DoMarkersInSidebands);
+			menu.Items.Add(val);
+			menu.Items.Add(new ToolStripSeparator());
+		}
+	}
+
+	private void DoMarkersInSidebands(object sender, EventArgs e)
+	{
+		slaveManager.View.DoMarkersInSidebands();
+	}
+
+	public void AddOrRemoveCurve(object sender, EventArgs args)
+	{
+		ToolStripMenuItem val = sender as ToolStripMenuItem;
+		if (val != null)
+		{
+			CurveMetadata curveMetadata = val.Tag as CurveMetadata;
+			if (curveMetadata != null)
+			{
+				if (slaveManager.AcManager.HasCurveWithCurveId(curveMetadata.CurveId))
+				{
+					slaveManager.AcManager.Remove(slaveManager.AcManager.GetCurveWithId(curveMetadata.CurveId));
+					slaveManager.AfterCurveRemovedOrAdded();
+				}
+				else
+				{
+					slaveManager.AddCurve(curveMetadata.CurveId);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Polls the cursor while a marker is dragged. The timer is stopped during the work so ticks
+	/// cannot overlap.
+	/// </summary>
+	private void markersUpdateTimer_Tick2(object sender, EventArgs e)
+	{
+		markersUpdateTimer.Stop();
+		if (leftMouseMode == MouseOperation.DragNonInteractiveMarker)
+		{
+			Point updatedMarkerLocation = ((Control)this).PointToClient(Cursor.Position);
+			if (movingMarker != null)
+			{
+				if ((slaveManager.MarkerManager as SpectrumSlaveMarkerManager).MoveNonInteractiveMarker(updatedMarkerLocation, ref movingMarker, out var frequency) && !double.IsNaN(frequency))
+				{
+					int selectedRecord = slaveManager.View.GetSelectedRecord();
+					if (movingMarker.IsSideBand)
+					{
+						slaveManager.View.MarkerSidebandOffsetChanged(movingMarker.Id, selectedRecord, frequency);
+					}
+					else
+					{
+						slaveManager.View.FrequencyMarkerMoved(movingMarker.Id, selectedRecord, frequency);
+					}
+				}
+				UpdateSidebandTooltip(updatedMarkerLocation);
+			}
+		}
+		markersUpdateTimer.Start();
+	}
+
+	public bool DisableFirstHighlightedMarker()
+	{
+		if (!slaveManager.MarkerManager.EnableCollapsedMarkers)
+		{
+			return false;
+		}
+		List<Guid> highlightedMarkers = slaveManager.View.GetHighlightedMarkers();
+		if (highlightedMarkers.Count == 0)
+		{
+			return false;
+		}
+		Guid markerGuuid = highlightedMarkers[highlightedMarkers.Count - 1];
+		slaveManager.View.ChangeMarkerEnabledState(markerGuuid, enabled: false);
+		return true;
+	}
+
+	/// <summary>
+	/// Walks painted bands from last to first and toggles visibility of the first one that is
+	/// highlighted.
+	/// </summary>
+	public bool DeleteFirstHighlightedBand()
+	{
+		List<ChartBandMetadata> candidateChartBandMetadata = new List<ChartBandMetadata>();
+		List<Guid> candidateChartBandMetadataCurveGuid = new List<Guid>();
+		List<SpecificBand> currentSpecificBands = new List<SpecificBand>();
+		DeterminedOrderedHighlightedBands(ref candidateChartBandMetadata, ref candidateChartBandMetadataCurveGuid, ref currentSpecificBands, allowEnableCollapsedToBeDisabled: true);
+		for (int num = currentSpecificBands.Count - 1; num >= 0; num--)
+		{
+			SpecificBand specificBand = currentSpecificBands[num];
+			int num2 = candidateChartBandMetadata.IndexOf(specificBand.ChartBandMetadata);
+			if (num2 < 0)
+			{
+				continue;
+			}
+			Guid guid = candidateChartBandMetadataCurveGuid[num2];
+			int bandNumber = specificBand.ChartBandMetadata.bandMetadata.BandNumber;
+			if (!(slaveManager.AcManager.GetCurveWithId(guid) is SpectrumSlaveCurve))
+			{
+				continue;
+			}
+			bool visible = slaveManager.View.BandIsVisible(guid, bandNumber);
+			slaveManager.View.VisualizeBand(guid, !visible, bandNumber);
+			CallOnMouseMoveAfterPaint = true;
+			return true;
+		}
+		return false;
+	}
+
+	public void HighlightBand(Guid curveGuid, int bandNumber, bool highlightBand, BandPar highlightBandPar)
+	{
+		foreach (Guid key in BandMetadata.Keys)
+		{
+			if (!(key != curveGuid))
+			{
+				ChartBandMetadata chartBandMetadata = BandMetadata[key].Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == bandNumber);
+				if (chartBandMetadata != null)
+				{
+					chartBandMetadata.HighlightBand = highlightBand;
+					if (highlightBandPar != BandPar.None)
+					{
+						if (highlightBandPar == BandPar.Lower)
+						{
+							chartBandMetadata.HighlightLower = highlightBand;
+						}
+						else if (highlightBandPar == BandPar.Upper)
+						{
+							chartBandMetadata.HighlightUpper = highlightBand;
+						}
+						else if (highlightBandPar == BandPar.Peak)
+						{
+							chartBandMetadata.HighlightPeak = highlightBand;
+						}
+						else if (highlightBandPar == BandPar.RMS)
+						{
+							chartBandMetadata.HighlightRMS = highlightBand;
+						}
+						else if (highlightBandPar == BandPar.PeakFreq)
+						{
+							chartBandMetadata.HighlightPeakFreq = highlightBand;
+						}
+						else if (highlightBandPar == BandPar.PeakAlarm)
+						{
+							chartBandMetadata.HighlightPeakAlarm = highlightBand;
+						}
+						else if (highlightBandPar == BandPar.PeakAlert)
+						{
+							chartBandMetadata.HighlightPeakAlert = highlightBand;
+						}
+						else if (highlightBandPar == BandPar.RMSAlarm)
+						{
+							chartBandMetadata.HighlightRMSAlarm = highlightBand;
+						}
+						else if (highlightBandPar == BandPar.RMSAlert)
+						{
+							chartBandMetadata.HighlightRMSAlert = highlightBand;
+						}
+					}
+					((Control)this).Invalidate();
+					break;
+				}
+			}
+		}
+	}
+
+	protected void ClearBandHighlighting()
+	{
+		foreach (Guid key in BandMetadata.Keys)
+		{
+			if (!(slaveManager.AcManager.GetCurveWithId(key) is SpectrumSlaveCurve))
+			{
+				continue;
+			}
+			foreach (ChartBandMetadata item in BandMetadata[key])
+			{
+				bool highlightCross = item.HighlightCross;
+				bool highlightPeak = item.HighlightPeak;
+				bool highlightPeakFreq = item.HighlightPeakFreq;
+				bool highlightRMS = item.HighlightRMS;
+				bool highlightLower = item.HighlightLower;
+				bool highlightUpper = item.HighlightUpper;
+				bool highlightPeakAlert = item.HighlightPeakAlert;
+				bool highlightPeakAlarm = item.HighlightPeakAlarm;
+				bool highlightRMSAlarm = item.HighlightRMSAlarm;
+				bool highlightRMSAlert = item.HighlightRMSAlert;
+				bool highlightBand = item.HighlightBand;
+				item.HighlightCross = false;
+				item.HighlightPeak = false;
+				item.HighlightPeakFreq = false;
+				item.HighlightRMS = false;
+				item.HighlightLower = false;
+				item.HighlightUpper = false;
+				item.HighlightPeakAlarm = false;
+				item.HighlightPeakAlert = false;
+				item.HighlightRMSAlarm = false;
+				item.HighlightRMSAlert = false;
+				item.HighlightBand = false;
+				if (highlightCross != item.HighlightCross || highlightPeak != item.HighlightPeak || highlightPeakFreq != item.HighlightPeakFreq || highlightRMS != item.HighlightRMS || highlightLower != item.HighlightLower || highlightUpper != item.HighlightUpper || highlightPeakAlert != item.HighlightPeakAlert || highlightPeakAlarm != item.HighlightPeakAlarm || highlightRMSAlarm != item.HighlightRMSAlarm || highlightRMSAlert != item.HighlightRMSAlert || highlightBand != item.HighlightBand)
+				{
+					((Control)this).Invalidate();
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Order matters. Legend, base handling and drag lines come first. Then come movable
+	/// non-interactive markers, then collapsed-marker highlighting, then an active marker drag.
+	/// Only after these are band hit rectangles tested, and each one returns early.
+	/// </summary>
+	protected override void OnMouseMove(MouseEventArgs e, ref Cursor newCursor)
+	{
+		bool settingChanged = slaveManager.Legend.MouseMove(e);
+		Point point = ((Control)this).PointToClient(Control.MousePosition);
+		// Tooltips are shown half a cursor height below the pointer, so they do not cover it.
+		Point point2 = new Point(point.X, (int)((double)point.Y + 0.5 * (double)((Control)this).Cursor.Size.Height));
+		base.OnMouseMove(e, ref newCursor);
+		if (slaveManager.View.IsDraggingDragLine())
+		{
+			return;
+		}
+		bool flag = newCursor == Cursors.SizeWE || newCursor == Cursors.SizeNS || newCursor == Cursors.VSplit || newCursor == Cursors.HSplit || settingChanged;
+		if (e.Button == MouseButtons.None && newCursor != Cursors.SizeWE && newCursor != Cursors.SizeNS && (slaveManager.MarkerManager as SpectrumSlaveMarkerManager).MouseOverNonInteractiveMovableMarker(e, out movingMarker))
+		{
+			Marker currentMarkerWithId = slaveManager.AllSlavesManager.View.Manager.MarkerManager.GetCurrentMarkerWithId(movingMarker.Id);
+			if (currentMarkerWithId != null && currentMarkerWithId.MarkerType != MarkerType.TrackingMainMarker && currentMarkerWithId.MarkerType != MarkerType.TrackingFundamentalMarker)
+			{
+				newCursor = (movingMarker.IsSideBand ? Cursors.VSplit : Cursors.SizeWE);
+				UpdateSidebandTooltip(e.Location);
+				return;
+			}
+		}
+		if (e.Button == MouseButtons.None && slaveManager.MarkerManager.EnableCollapsedMarkers)
+		{
+			if (slaveManager.MarkerManager.UpdateHighlightedMarkers(e, out var _, out var _))
+			{
+				newCursor = Cursors.Arrow;
+				ClearBandHighlighting();
+				SlaveMarker slaveMarker = null;
+				List<Guid> highlightedMarkers = slaveManager.View.GetHighlightedMarkers();
+				if (highlightedMarkers.Count > 0)
+				{
+					slaveMarker = slaveManager.MarkerManager.GetCurrentMarkerWithId(highlightedMarkers[0]);
+				}
+				if (slaveMarker != null && TooltipMarker != slaveMarker)
+				{
+					tooltip.Show(slaveManager.View.GetMarkerTooltip(slaveMarker.Id), this, point2);
+				}
+				TooltipMarker = slaveMarker;
+				return;
+			}
+			TooltipMarker = null;
+		}
+		if (leftMouseMode == MouseOperation.DragNonInteractiveMarker && e.Button == MouseButtons.Left)
+		{
+			if (!markersUpdateTimer.Enabled)
+			{
+				UpdateMarkerUpdateTimerInterval(-1);
+				markersUpdateTimer.Start();
+				markersUpdateTimer_Tick2(null, null);
+			}
+			return;
+		}
+		bool flag2 = false;
+		bool flag3 = false;
+		bool hasHighlight = false;
+		ChartBandMetadata tooltipChartBandMetadata = TooltipChartBandMetadata;
+		TooltipChartBandMetadata = null;
+		BandsAndEventsSettings bandsAndEventsSettings = slaveManager.View.GetBandsAndEventsSettings();
+		foreach (Guid key in BandMetadata.Keys)
+		{
+			if (!(slaveManager.AcManager.GetCurveWithId(key) is SpectrumSlaveCurve spectrumSlaveCurve))
+			{
+				continue;
+			}
+			bool collapsedBandSupported = spectrumSlaveCurve.CollapsedBandSupported;
+			foreach (ChartBandMetadata item in BandMetadata[key])
+			{
+				bool highlightBandOnHover = bandsAndEventsSettings.HighlightBandOnHover;
+				bool highlightFeatureOnHover = bandsAndEventsSettings.HighlightFeatureOnHover;
+				bool highlightCross = item.HighlightCross;
+				bool highlightPeak = item.HighlightPeak;
+				bool highlightPeakFreq = item.HighlightPeakFreq;
+				bool highlightRMS = item.HighlightRMS;
+				bool highlightLower = item.HighlightLower;
+				bool highlightUpper = item.HighlightUpper;
+				bool highlightPeakAlert = item.HighlightPeakAlert;
+				bool highlightPeakAlarm = item.HighlightPeakAlarm;
+				bool highlightRMSAlarm = item.HighlightRMSAlarm;
+				bool highlightRMSAlert = item.HighlightRMSAlert;
+				bool highlightBand = item.HighlightBand;
+				// All flags are cleared and then set again from the hit rectangles. A repaint is
+				// requested only if some flag actually changed.
+				item.HighlightCross = false;
+				item.HighlightPeak = false;
+				item.HighlightPeakFreq = false;
+				item.HighlightRMS = false;
+				item.HighlightLower = false;
+				item.HighlightUpper = false;
+				item.HighlightPeakAlarm = false;
+				item.HighlightPeakAlert = false;
+				item.HighlightRMSAlarm = false;
+				item.HighlightRMSAlert = false;
+				item.HighlightBand = false;
+				if (spectrumSlaveCurve.ShowBands)
+				{
+					if (item.MouseRectanglePeak.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightPeak = true;
+						flag3 |= highlightFeatureOnHover;
+					}
+					if (item.MouseRectanglePeakFreq.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightPeakFreq = true;
+						flag3 |= highlightFeatureOnHover;
+					}
+					if (item.MouseRectangleRMS.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightRMS = true;
+						flag3 |= highlightFeatureOnHover;
+					}
+					if (item.MouseRectangleLower.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightLower = true;
+						flag3 |= highlightFeatureOnHover;
+					}
+					if (item.MouseRectangleUpper.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightUpper = true;
+						flag3 |= highlightFeatureOnHover;
+					}
+					if (item.MouseRectangleRMSAlarm.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightRMSAlarm = true;
+						if (item.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == 3) != null)
+						{
+							flag3 = flag3 || bandsAndEventsSettings.HighlightEventOnHover;
+						}
+					}
+					if (item.MouseRectangleRMSAlert.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightRMSAlert = true;
+						if (item.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == 2) != null)
+						{
+							flag3 = flag3 || bandsAndEventsSettings.HighlightEventOnHover;
+						}
+					}
+					if (item.MouseRectanglePeakAlert.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightPeakAlert = true;
+						if (item.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == 0) != null)
+						{
+							flag3 = flag3 || bandsAndEventsSettings.HighlightEventOnHover;
+						}
+					}
+					if (item.MouseRectanglePeakAlarm.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightPeakAlarm = true;
+						if (item.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == 1) != null)
+						{
+							flag3 = flag3 || bandsAndEventsSettings.HighlightEventOnHover;
+						}
+					}
+					if (item.MouseRectangleBand.Contains(e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightBand = true;
+						flag3 |= highlightBandOnHover;
+					}
+					// The rectangle check is cheap and comes first. Only the band triangle sets
+					// the band-name tooltip.
+					if (collapsedBandSupported && item.MouseRectangleTriangle.Contains(e.Location) && PointIsInTriangle(item, e.Location))
+					{
+						hasHighlight = true;
+						item.HighlightBand = true;
+						flag3 |= highlightBandOnHover;
+						TooltipChartBandMetadata = item;
+						tooltipChartBandMetadataCurveGuid = key;
+					}
+				}
+				if (highlightCross != item.HighlightCross || highlightPeak != item.HighlightPeak || highlightPeakFreq != item.HighlightPeakFreq || highlightRMS != item.HighlightRMS || highlightLower != item.HighlightLower || highlightUpper != item.HighlightUpper || highlightPeakAlert != item.HighlightPeakAlert || highlightPeakAlarm != item.HighlightPeakAlarm || highlightRMSAlarm != item.HighlightRMSAlarm || highlightRMSAlert != item.HighlightRMSAlert || highlightBand != item.HighlightBand)
+				{
+					flag2 = true;
+				}
+			}
+		}
+		if (flag2)
+		{
+			((Control)this).Invalidate();
+		}
+		if (TooltipChartBandMetadata != null && tooltipChartBandMetadata != TooltipChartBandMetadata)
+		{
+			tooltip.Show(TooltipChartBandMetadata.bandMetadata.Name, this, point2);
+		}
+		SpectrumBandTableManager bandTableManager = (slaveManager as SpectrumManager).BandTableManager;
+		if (flag2 && bandTableManager != null)
+		{
+			bandTableManager.EnableBandHighlighting(enable: true);
+		}
+		if (hasHighlight)
+		{
+			if (flag3)
+			{
+				if (!flag)
+				{
+					newCursor = Cursors.Arrow;
+				}
+				// Point.Empty means "no hover" everywhere else, so a real (0,0) location is not
+				// stored.
+				if (e.Location != Point.Empty)
+				{
+					HoverPoint = e.Location;
+					MousePointerRectangleWhenHover = new Rectangle(e.Location, ((Control)this).Cursor.Size);
+				}
+			}
+		}
+		else
+		{
+			HoverPoint = Point.Empty;
+		}
+		if (TooltipMarker == null && TooltipChartBandMetadata == null)
+		{
+			tooltip.Hide(this);
+		}
+		if (movingMarker == null)
+		{
+			tooltipForSidebandMarker.Hide(this);
+		}
+	}
+
+	private void UpdateSidebandTooltip(Point location)
+	{
+		if (movingMarker == null)
+		{
+			return;
+		}
+		if (!movingMarker.IsSideBand)
+		{
+			tooltipForSidebandMarker.Hide(this);
+			return;
+		}
+		Point point = new Point(location.X, (int)((double)location.Y + 0.5 * (double)((Control)this).Cursor.Size.Height));
+		string sidebandTooltip = (slaveManager.MarkerManager as SpectrumSlaveMarkerManager).GetSidebandTooltip(movingMarker, movingMarker.SidebandMultiplier);
+		if (!(tooltipForSidebandMarkerLocation != point) && !(sidebandTooltip != tooltipForSidebandMarkerText))
+		{
+			return;
+		}
+		tooltipForSidebandMarker.Hide(this);
+		tooltipForSidebandMarker.Show(sidebandTooltip, this, point);
+		tooltipForSidebandMarkerLocation = point;
+		tooltipForSidebandMarkerText = sidebandTooltip;
+	}
+
+	protected override void OnMouseLeave(EventArgs e)
+	{
+		base.OnMouseLeave(e);
+		slaveManager.MarkerManager.ClearMarkersToHighlight();
+		tooltip.Hide(this);
+		TooltipChartBandMetadata = null;
+		TooltipMarker = null;
+		tooltipForSidebandMarker.Hide(this);
+		movingMarker = null;
+		bool flag = false;
+		foreach (Guid key in BandMetadata.Keys)
+		{
+			foreach (ChartBandMetadata item in BandMetadata[key])
+			{
+				bool highlightCross = item.HighlightCross;
+				bool highlightPeak = item.HighlightPeak;
+				bool highlightPeakFreq = item.HighlightPeakFreq;
+				bool highlightRMS = item.HighlightRMS;
+				bool highlightLower = item.HighlightLower;
+				bool highlightUpper = item.HighlightUpper;
+				bool highlightPeakAlert = item.HighlightPeakAlert;
+				bool highlightPeakAlarm = item.HighlightPeakAlarm;
+				bool highlightRMSAlarm = item.HighlightRMSAlarm;
+				bool highlightRMSAlert = item.HighlightRMSAlert;
+				bool highlightBand = item.HighlightBand;
+				item.HighlightCross = false;
+				item.HighlightPeak = false;
+				item.HighlightPeakFreq = false;
+				item.HighlightRMS = false;
+				item.HighlightLower = false;
+				item.HighlightUpper = false;
+				item.HighlightPeakAlarm = false;
+				item.HighlightPeakAlert = false;
+				item.HighlightRMSAlarm = false;
+				item.HighlightRMSAlert = false;
+				item.HighlightBand = false;
+				if (highlightCross != item.HighlightCross || highlightPeak != item.HighlightPeak || highlightPeakFreq != item.HighlightPeakFreq || highlightRMS != item.HighlightRMS || highlightLower != item.HighlightLower || highlightUpper != item.HighlightUpper || highlightPeakAlert != item.HighlightPeakAlert || highlightPeakAlarm != item.HighlightPeakAlarm || highlightRMSAlarm != item.HighlightRMSAlarm || highlightRMSAlert != item.HighlightRMSAlert || highlightBand != item.HighlightBand)
+				{
+					flag = true;
+				}
+			}
+		}
+		if (flag)
+		{
+			((Control)this).Invalidate();
+		}
+		HoverPoint = Point.Empty;
+		(slaveManager as SpectrumManager).BandTableManager?.EnableBandHighlighting(enable: false);
+		leftMouseMode = MouseOperation.None;
+	}
+
+	/// <summary>
+	/// Decides the drag from the cursor set by OnMouseMove: resize cursors mean a band or
+	/// exact-marker drag, split cursors a non-interactive marker drag.
+	/// </summary>
+	protected override void OnMouseDown(MouseEventArgs e)
+	{
+		base.OnMouseDown(e);
+		if (((Control)this).Cursor == Cursors.SizeNS || ((Control)this).Cursor == Cursors.SizeWE)
+		{
+			leftMouseMode = ((movingMarker != null) ? MouseOperation.DragMarkerExact : MouseOperation.DragBand);
+		}
+		if (((Control)this).Cursor == Cursors.HSplit || ((Control)this).Cursor == Cursors.VSplit)
+		{
+			leftMouseMode = MouseOperation.DragNonInteractiveMarker;
+		}
+	}
+
+	protected override void OnMouseUp(MouseEventArgs e)
+	{
+		if (leftMouseMode == MouseOperation.DragNonInteractiveMarker && e.Button == MouseButtons.Left)
+		{
+			markersUpdateTimer.Stop();
+			if (movingMarker != null)
+			{
+				if ((slaveManager.MarkerManager as SpectrumSlaveMarkerManager).MoveNonInteractiveMarker(e.Location, ref movingMarker, out var frequency) && !double.IsNaN(frequency))
+				{
+					int selectedRecord = slaveManager.View.GetSelectedRecord();
+					if (movingMarker.IsSideBand)
+					{
+						slaveManager.View.MarkerSidebandOffsetChanged(movingMarker.Id, selectedRecord, frequency);
+					}
+					else
+					{
+						slaveManager.View.FrequencyMarkerMoved(movingMarker.Id, selectedRecord, frequency);
+					}
+				}
+				UpdateSidebandTooltip(e.Location);
+			}
+		}
+		else if (leftMouseMode == MouseOperation.Zooming && pMouseDown == e.Location)
+		{
+			bool flag = false;
+			if (slaveManager.MarkerManager.EnableCollapsedMarkers)
+			{
+				List<Guid> list = new List<Guid>();
+				slaveManager.MarkerManager.GetHoveredMarkers(e.Location, list, markerExactIsSelectable: true, sidebandsNonInteractiveMarkerCanMove: true);
+				if (list.Count > 0)
+				{
+					slaveManager.View.ChangeMarkerCollapsedState(list[list.Count - 1]);
+					flag = true;
+				}
+			}
+			if (!flag)
+			{
+				List<ChartBandMetadata> candidateChartBandMetadata = new List<ChartBandMetadata>();
+				List<Guid> candidateChartBandMetadataCurveGuid = new List<Guid>();
+				List<SpecificBand> currentSpecificBands = new List<SpecificBand>();
+				DeterminedOrderedHighlightedBands(ref candidateChartBandMetadata, ref candidateChartBandMetadataCurveGuid, ref currentSpecificBands, allowEnableCollapsedToBeDisabled: false);
+				for (int num = currentSpecificBands.Count - 1; num >= 0; num--)
+				{
+					SpecificBand specificBand = currentSpecificBands[num];
+					int num2 = candidateChartBandMetadata.IndexOf(specificBand.ChartBandMetadata);
+					if (num2 >= 0 && PointIsInTriangle(candidateChartBandMetadata[num2], e.Location))
+					{
+						Guid guid = candidateChartBandMetadataCurveGuid[num2];
+						int bandNumber = specificBand.ChartBandMetadata.bandMetadata.BandNumber;
+						bool collapsed = slaveManager.View.BandIsCollapsed(guid, bandNumber);
+						slaveManager.View.CollapseBand(guid, !collapsed, bandNumber);
+						CallOnMouseMoveAfterPaint = true;
+						break;
+					}
+				}
+			}
+		}
+		base.OnMouseUp(e);
+	}
+
+	/// <summary>
+	/// Collects highlighted bands that can be toggled, along with their curve ids, in matching
+	/// order. It then lists all painted bands by left bound, so callers can walk them from top to
+	/// bottom.
+	/// </summary>
+	private void DeterminedOrderedHighlightedBands(ref List<ChartBandMetadata> candidateChartBandMetadata, ref List<Guid> candidateChartBandMetadataCurveGuid, ref List<SpecificBand> currentSpecificBands, bool allowEnableCollapsedToBeDisabled)
+	{
+		foreach (KeyValuePair<Guid, List<ChartBandMetadata>> item in BandMetadata)
+		{
+			if (!(slaveManager.AcManager.GetCurveWithId(item.Key) is SpectrumSlaveCurve spectrumSlaveCurve) || (!allowEnableCollapsedToBeDisabled && !spectrumSlaveCurve.CollapsedBandSupported))
+			{
+				continue;
+			}
+			bool highlightBandOnHover = spectrumSlaveCurve.HighlightBandOnHover;
+			bool highlightFeatureOnHover = spectrumSlaveCurve.HighlightFeatureOnHover;
+			if (!highlightBandOnHover && !highlightFeatureOnHover)
+			{
+				continue;
+			}
+			foreach (ChartBandMetadata item2 in item.Value)
+			{
+				if ((highlightBandOnHover && item2.HighlightBand) || (highlightFeatureOnHover && (item2.HighlightLower || item2.HighlightUpper || item2.HighlightPeak)))
+				{
+					candidateChartBandMetadata.Add(item2);
+					candidateChartBandMetadataCurveGuid.Add(item.Key);
+				}
+			}
+		}
+		if (indexedBandsByLeftBound != null)
+		{
+			foreach (KeyValuePair<double, List<SpecificBand>> item3 in indexedBandsByLeftBound)
+			{
+				currentSpecificBands.AddRange(item3.Value);
+			}
+		}
+	}
+
+	public override void DoPaint(Graphics gfx)
+	{
+		try
+		{
+			base.DoPaint(gfx);
+			GraphicsState gfxState = gfx.Save();
+			gfx.SmoothingMode = SmoothingMode.None;
+			gfx.CompositingQuality = CompositingQuality.HighSpeed;
+			if (slaveManager.Active)
+			{
+				try
+				{
+					SlaveMarkerManager markerManager = slaveManager.MarkerManager;
+					if (paintData)
+					{
+						if (slaveManager.View.GetBandsAndEventsSettings().DisplayLimitCurves)
+						{
+							PaintLimitCurves(gfx);
+						}
+						PaintFinishedBands(gfx);
+					}
+					if (markerManager.Enabled && !markerManager.UseOverlay)
+					{
+						// Markers are clipped to the front plane, and the previous clip is
+						// restored afterwards.
+						Region clip = gfx.Clip.Clone();
+						gfx.SetClip(slaveManager.LayoutManager.FrontPlaneBounds, CombineMode.Intersect);
+						markerManager.PaintMarkers(gfx);
+						gfx.Clip = clip;
+					}
+				}
+				catch (OverflowException ex)
+				{
+					garroVik.Log(Level.Debug, "FFTView: Chart.DoPaint -> OverflowException");
+					garroVik.Log(Level.Debug, ex.StackTrace);
+				}
+			}
+			gfx.Restore(gfxState);
+		}
+		catch (Exception ex2)
+		{
+			// Any paint error is logged and rethrown with the stack text. An overflow while
+			// painting bands or markers is only logged.
+			garroVik.DebugFormat("Exception in paint of this spectrum chart " + ex2.Message + "  Stack trace = " + Environment.StackTrace);
+			throw new Exception("Exception in paint of this spectrum chart " + ex2.Message + "  Stack trace = " + Environment.StackTrace);
+		}
+	}
+
+	/// <summary>
+	/// Keeps BandMetadata in step with the curves and their settings. Existing entries keep their
+	/// highlight state and only take the new band metadata. Bands and curves that are gone are
+	/// removed.
+	/// </summary>
+	protected void UpdateBandMetadata()
+	{
+		List<Guid> list = new List<Guid>();
+		foreach (Guid key in BandMetadata.Keys)
+		{
+			if (!slaveManager.AcManager.HasCurveWithCurveId(key))
+			{
+				list.Add(key);
+			}
+		}
+		foreach (Guid item in list)
+		{
+			BandMetadata.Remove(item);
+		}
+		foreach (SlaveCurve curve in slaveManager.AcManager.Curves)
+		{
+			List<ChartBandMetadata> value;
+			if (!BandMetadata.ContainsKey(curve.GetCurveId()))
+			{
+				value = new List<ChartBandMetadata>();
+				BandMetadata.Add(curve.GetCurveId(), value);
+			}
+			else
+			{
+				value = BandMetadata[curve.GetCurveId()];
+			}
+			Dictionary<int, ChartBandMetadata> dictionary = new Dictionary<int, ChartBandMetadata>();
+			foreach (ChartBandMetadata item2 in value)
+			{
+				dictionary[item2.bandMetadata.BandNumber] = item2;
+			}
+			CurveSettings curveSettings = slaveManager.View.GetCurveSettings(curve.GetCurveId());
+			if (curveSettings == null)
+			{
+				continue;
+			}
+			List<int> list2 = new List<int>();
+			foreach (ViewBandMetadata bandMetadatum in curveSettings.BandMetadata)
+			{
+				if (dictionary.TryGetValue(bandMetadatum.BandNumber, out var value2))
+				{
+					value2.bandMetadata = bandMetadatum;
+				}
+				else
+				{
+					ChartBandMetadata chartBandMetadata = new ChartBandMetadata();
+					chartBandMetadata.bandMetadata = bandMetadatum;
+					value.Add(chartBandMetadata);
+				}
+				list2.Add(bandMetadatum.BandNumber);
+			}
+			List<ChartBandMetadata> list3 = new List<ChartBandMetadata>();
+			foreach (ChartBandMetadata item3 in value)
+			{
+				if (!list2.Contains(item3.bandMetadata.BandNumber))
+				{
+					list3.Add(item3);
+				}
+			}
+			foreach (ChartBandMetadata item4 in list3)
+			{
+				value.Remove(item4);
+			}
+		}
+	}
+
+	public ChartBandMetadata GetChartBandMetadata(Guid curveGuid, int bandNumber)
+	{
+		BandMetadata.TryGetValue(curveGuid, out var value);
+		return value?.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == bandNumber);
+	}
+
+	protected ChartBandMetadata GetChartBandMetadataWithBandNumber(int bandNumber, List<ChartBandMetadata> bandMetadataList)
+	{
+		foreach (ChartBandMetadata bandMetadatum in bandMetadataList)
+		{
+			if (bandMetadatum.bandMetadata.BandNumber == bandNumber)
+			{
+				return bandMetadatum;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// The weight is clamped to 0..1. The blended color is then darkened by 35 %.
+	/// </summary>
+	public Color AverageColors(Color c1, Color c2, double weightFirstColor)
+	{
+		if (weightFirstColor < 0.0)
+		{
+			weightFirstColor = 0.0;
+		}
+		if (weightFirstColor > 1.0)
+		{
+			weightFirstColor = 1.0;
+		}
+		int num = (int)((double)(int)c1.R * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.R);
+		int num2 = (int)((double)(int)c1.G * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.G);
+		int num3 = (int)((double)(int)c1.B * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.B);
+		return ControlPaint.Dark(Color.FromArgb((int)((double)(int)c1.A * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.A), num, num2, num3), 0.35f);
+	}
+
+	/// <summary>
+	/// Indexes each band rectangle by its left pixel (start) and its right pixel (end). Rectangles
+	/// of zero width are skipped, because they would add a start and an end at the same key.
+	/// </summary>
+	private static SortedDictionary<int, List<StartOrEndBandRectangle>> GetIndexedBandRectangles(List<BandRectangle> bandRectangleList)
+	{
+		SortedDictionary<int, List<StartOrEndBandRectangle>> sortedDictionary = new SortedDictionary<int, List<StartOrEndBandRectangle>>();
+		foreach (BandRectangle bandRectangle in bandRectangleList)
+		{
+			int left = bandRectangle.PixelRect.Left;
+			int right = bandRectangle.PixelRect.Right;
+			if (left == right)
+			{
+				continue;
+			}
+			if (sortedDictionary.TryGetValue(left, out var value))
+			{
+				value.Add(new StartOrEndBandRectangle(startTrueEndFalse: true, bandRectangle));
+			}
+			else
+			{
+				List<StartOrEndBandRectangle> list = new List<StartOrEndBandRectangle>();
+				list.Add(new StartOrEndBandRectangle(startTrueEndFalse: true, bandRectangle));
+				sortedDictionary.Add(left, list);
+			}
+			if (sortedDictionary.TryGetValue(right, out var value2))
+			{
+				value2.Add(new StartOrEndBandRectangle(startTrueEndFalse: false, bandRectangle));
+				continue;
+			}
+			List<StartOrEndBandRectangle> list2 = new List<StartOrEndBandRectangle>();
+			list2.Add(new StartOrEndBandRectangle(startTrueEndFalse: false, bandRectangle));
+			sortedDictionary.Add(right, list2);
+		}
+		return sortedDictionary;
+	}
+
+	/// <summary>
+	/// Sweep line over the sorted left and right pixel edges. Between two adjacent edge keys, each
+	/// band that is active there yields a mini rectangle. It reaches from that band's top down to
+	/// the top of the next lower-topped band, or to its own bottom for the last band. So every mini
+	/// rectangle records the set of bands stacked above and including it. The list of active bands
+	/// is sorted by Top after each key.
+	/// </summary>
+	private void FillBandMiniRectangles(List<BandMiniRectangle> bandMiniRectangleList, SortedDictionary<int, List<StartOrEndBandRectangle>> indexedBandRectangles)
+	{
+		if (indexedBandRectangles.Count == 0)
+		{
+			return;
+		}
+		List<StartOrEndBandRectangle> list = new List<StartOrEndBandRectangle>();
+		int num = -1;
+		foreach (KeyValuePair<int, List<StartOrEndBandRectangle>> indexedBandRectangle in indexedBandRectangles)
+		{
+			List<SpecificBand> list2 = new List<SpecificBand>();
+			for (int i = 0; i < list.Count; i++)
+			{
+				StartOrEndBandRectangle startOrEndBandRectangle = list[i];
+				Rectangle pixelRect = startOrEndBandRectangle.BandRectangle.PixelRect;
+				// list2 grows as i goes down the stack, so each mini rectangle lists every band
+				// from the top down to this one.
+				list2.Add(startOrEndBandRectangle.BandRectangle.SpecificBands[0]);
+				Rectangle rectangle = new Rectangle(new Point(num, startOrEndBandRectangle.BandRectangle.PixelRect.Top), new Size(indexedBandRectangle.Key - num, ((i < list.Count - 1) ? list[i + 1].BandRectangle.PixelRect.Top : pixelRect.Bottom) - pixelRect.Top));
+				rectangle.Intersect(ClientRectangle);
+				if (rectangle.Width > 0)
+				{
+					BandMiniRectangle item = new BandMiniRectangle(new List<SpecificBand>(list2), rectangle);
+					bandMiniRectangleList.Add(item);
+				}
+			}
+			// Bands whose right edge lies at or before this key have ended and are removed. This
+			// happens before the bands starting here are added, so a band never overlaps itself at
+			// its own edge.
+			for (int num2 = list.Count - 1; num2 >= 0; num2--)
+			{
+				if (list[num2].BandRectangle.PixelRect.Right <= indexedBandRectangle.Key)
+				{
+					list.RemoveAt(num2);
+				}
+			}
+			foreach (StartOrEndBandRectangle item2 in indexedBandRectangle.Value)
+			{
+				if (item2.StartTrueEndFalse)
+				{
+					list.Add(item2);
+				}
+			}
+			list.Sort(StartOrEndBandRectangle.CompareWithPixelsHeightOnlyInverse);
+			num = indexedBandRectangle.Key;
+		}
+	}
+
+	/// <summary>
+	/// Tries to place one band label. First choice: a line across the top of a mini rectangle owned
+	/// by this band, when the band is top-limited or collapsed. Second choice: a visible left or
+	/// right edge of one of its mini rectangles. Otherwise it looks for a free point inside the
+	/// band. It returns false if nothing is found, or if onlyPeak is set and no top line exists.
+	/// </summary>
+	private bool ShowBandLabelSomewhere(List<BandMiniRectangle> bandMiniRectangleList, ChartBandMetadata chartBandMetadata, BandInformation bandInfo, string labelText, Point labelPointLocationProposal, bool notBehindMouseCursor, bool thisTakesTooLong, bool highlight, Guid curveId, Graphics gfx, Font fontLabel, bool topLimited, int lowFreqPixelX, int upperFreqPixelX, Rectangle improvedClientRectangle, bool onlyPeak = false, bool onlyCenter = false, int centerXPixel = 0, int centerBottom = 0, int centerTop = 0)
+	{
+		SizeF textSize2 = (Printing ? gfx.MeasureString(labelText, fontLabel) : ((SizeF)TextRenderer.MeasureText(labelText, fontLabel)));
+		bool flag = false;
+		Point point = Point.Empty;
+		Point point2 = Point.Empty;
+		double value = 96.0 / (double)gfx.DpiX;
+		int val = Math.Max(2, (int)Math.Round(value * 5.0));
+		// Center mode is used for line-mode bands. The vertical line must be longer than the
+		// DPI-scaled minimum (at least 2 px, 5 px at 96 dpi), otherwise no label is placed.
+		if (onlyCenter)
+		{
+			if (centerBottom - centerTop > val)
+			{
+				point = new Point(centerXPixel, centerTop);
+				point2 = new Point(centerXPixel, centerBottom);
+				flag = true;
+			}
+			else
+			{
+				return false;
+			}
+		}
+		List<BandMiniRectangle> list = new List<BandMiniRectangle>();
+		if (!flag)
+		{
+			BandMiniRectangleSorter bandMiniRectangleSorter = new BandMiniRectangleSorter();
+			bandMiniRectangleSorter.Point = labelPointLocationProposal;
+			list = new List<BandMiniRectangle>(bandMiniRectangleList);
+			list.RemoveAll((BandMiniRectangle x) => x.SpecificBands.Find((SpecificBand y) => y.BandInformation == bandInfo) == null);
+			// Candidates are sorted by how many bands they stack (fewest first), then by Manhattan
+			// distance to the proposed point.
+			list.Sort(bandMiniRectangleSorter.CompareWithDistanceToPointAndNbSpecificBands);
+			if (topLimited || chartBandMetadata.bandMetadata.ShowCollapsed)
+			{
+				foreach (BandMiniRectangle item in list)
+				{
+					Rectangle pixelRect = item.PixelRect;
+					if (pixelRect.Top <= improvedClientRectangle.Top || pixelRect.Top >= improvedClientRectangle.Bottom)
+					{
+						continue;
+					}
+					SpecificBand specificBand = item.SpecificBands.Find((SpecificBand x) => x.BandInformation == bandInfo);
+					// A top line shared with other bands is only accepted if no higher mini
+					// rectangle at the same X already belongs to this band. The remaining other
+					// bands must also fully contain this band's frequency range, so the line
+					// cannot be mistaken for theirs.
+					if (item.SpecificBands.Count > 1)
+					{
+						List<SpecificBand> list2 = item.SpecificBands.FindAll((SpecificBand x) => x.BandInformation != bandInfo);
+						bool flag2 = true;
+						foreach (BandMiniRectangle bandMiniRectangle2 in bandMiniRectangleList)
+						{
+							if (bandMiniRectangle2 != item && bandMiniRectangle2.PixelRect.X == pixelRect.X)
+							{
+								int top = bandMiniRectangle2.PixelRect.Top;
+								if (top < pixelRect.Top && bandMiniRectangle2.SpecificBands.Contains(specificBand))
+								{
+									flag2 = false;
+									break;
+								}
+								if (top < pixelRect.Top)
+								{
+									list2.RemoveAll((SpecificBand x) => bandMiniRectangle2.SpecificBands.Contains(x));
+								}
+							}
+						}
+						if (!flag2)
+						{
+							continue;
+						}
+						foreach (SpecificBand item2 in list2)
+						{
+							if (item2.BandInformation.Result.Lower > specificBand.BandInformation.Result.Lower || item2.BandInformation.Result.Upper < specificBand.BandInformation.Result.Upper)
+							{
+								flag2 = false;
+								break;
+							}
+						}
+						if (!flag2)
+						{
+							continue;
+						}
+					}
+					point = pixelRect.Location;
+					point2 = new Point(pixelRect.Right, pixelRect.Top);
+					flag = true;
+					break;
+				}
+			}
+			if (onlyPeak && !flag)
+			{
+				return false;
+			}
+			if (!flag)
+			{
+				foreach (BandMiniRectangle item3 in list)
+				{
+					Rectangle pixelRect2 = item3.PixelRect;
+					if (pixelRect2.Height == 0)
+					{
+						continue;
+					}
+					int val2 = item3.PixelRect.Bottom;
+					int val3 = item3.PixelRect.Bottom;
+					SpecificBand specificBand2 = item3.SpecificBands.Find((SpecificBand x) => x.BandInformation == bandInfo);
+					bool flag3 = true;
+					if (pixelRect2.Left > improvedClientRectangle.Left && pixelRect2.Left < improvedClientRectangle.Right)
+					{
+						foreach (BandMiniRectangle bandMiniRectangle3 in bandMiniRectangleList)
+						{
+							// An edge is only used if it is a real band edge, that is, no
+							// neighbouring mini rectangle of the same band continues on the other
+							// side.
+							if (pixelRect2.Left == bandMiniRectangle3.PixelRect.Right && bandMiniRectangle3.SpecificBands.Contains(specificBand2))
+							{
+								flag3 = false;
+								break;
+							}
+						}
+						if (flag3)
+						{
+							point = pixelRect2.Location;
+							point2 = new Point(pixelRect2.Left, val2);
+							flag = true;
+							break;
+						}
+					}
+					if (pixelRect2.Right >= improvedClientRectangle.Right || pixelRect2.Right <= improvedClientRectangle.Left)
+					{
+						continue;
+					}
+					flag3 = true;
+					foreach (BandMiniRectangle bandMiniRectangle4 in bandMiniRectangleList)
+					{
+						if (pixelRect2.Right == bandMiniRectangle4.PixelRect.Left && bandMiniRectangle4.SpecificBands.Contains(specificBand2))
+						{
+							flag3 = false;
+							break;
+						}
+					}
+					if (flag3)
+					{
+						point = new Point(pixelRect2.Right, pixelRect2.Top);
+						point2 = new Point(pixelRect2.Right, val3);
+						flag = true;
+						break;
+					}
+				}
+			}
+		}
+		Rectangle empty = Rectangle.Empty;
+		Point point3 = labelPointLocationProposal;
+		bool flag4 = false;
+		int stupidMode = (highlight ? 1 : 0);
+		bool found;
+		Point correctLabelConnectionPoint;
+		if (flag)
+		{
+			Point point4 = point;
+			// Shrinks the found segment by 20 % at each end, so the label connects away from the
+			// corners. Example: from x=0 to x=100, the segment becomes x=20 to x=80.
+			point = new Point((int)(0.8 * (double)point.X + 0.2 * (double)point2.X), (int)(0.8 * (double)point.Y + 0.2 * (double)point2.Y));
+			point2 = new Point((int)(0.8 * (double)point2.X + 0.2 * (double)point4.X), (int)(0.8 * (double)point2.Y + 0.2 * (double)point4.Y));
+			point3 = GetNearestPointOnLine(point3, point, point2);
+			FindFreeRectangle(ref empty, point3, ClientRectangle, Size.Ceiling(textSize2), out found, gfx, point, point2, out correctLabelConnectionPoint, out point3, notBehindMouseCursor, !thisTakesTooLong, stupidMode, -1);
+		}
+		else
+		{
+			point3 = FindFreeLabelLocation(gfx, list, chartBandMetadata, bandInfo, labelPointLocationProposal, !thisTakesTooLong, notBehindMouseCursor);
+			if (point3 != Point.Empty)
+			{
+				// A free point inside the band gets a minimum label-line distance of 20 px and a
+				// start dot, so the label does not sit right on its anchor.
+				FindFreeRectangle(ref empty, point3, ClientRectangle, Size.Ceiling(textSize2), out found, gfx, Point.Empty, Point.Empty, out correctLabelConnectionPoint, out point3, notBehindMouseCursor, !thisTakesTooLong, stupidMode, 20);
+				flag4 = true;
+			}
+			else
+			{
+				correctLabelConnectionPoint = Point.Empty;
+				found = false;
+			}
+		}
+		if (!found)
+		{
+			return false;
+		}
+		LabelLine labelLine = new LabelLine();
+		labelLine.StartPoint = point3;
+		labelLine.EndPoint = correctLabelConnectionPoint;
+		BandLabel bandLabel = new BandLabel();
+		bandLabel.Line = labelLine;
+		bandLabel.BandNumbers = new List<int>();
+		bandLabel.BandNumbers.Add(bandInfo.Result.BandNumber);
+		bandLabel.BandParameters = new List<BandPar>();
+		bandLabel.CurveId = curveId;
+		bandLabel.Rect = empty;
+		bandLabel.Texts = new List<string>();
+		bandLabel.Texts.Add(labelText);
+		bandLabel.Highlight = highlight;
+		bandLabel.BandColor = chartBandMetadata.bandMetadata.Color;
+		bandLabel.UseLabelStartCircle = flag4;
+		labels.Add(bandLabel);
+		return true;
+	}
+
+	/// <summary>
+	/// Grid search around the point of each mini rectangle nearest the proposal. The mini rectangle
+	/// is shrunk by a seventh on each side, so points stay away from its borders. A point is
+	/// rejected if it lies in a label, in the start dot of a label, near a label line, in a
+	/// forbidden area, or under the hovered mouse cursor. Returns Point.Empty when no point is
+	/// found.
+	/// </summary>
+	private Point FindFreeLabelLocation(Graphics gfx, List<BandMiniRectangle> bandMiniRectangleList, ChartBandMetadata chartBandMetadata, BandInformation bandInfo, Point labelPointLocationProposal, bool doNotLimitTime, bool notBehindMouseCursor)
+	{
+		if (Printing)
+		{
+			doNotLimitTime = true;
+		}
+		double value = 96.0 / (double)gfx.DpiX;
+		int num = Math.Max(2, (int)Math.Round(value * 6.0));
+		int num2 = Math.Max(2, (int)Math.Round(value * 3.0));
+		Size size = new Size(num, num);
+		for (int i = 0; i < bandMiniRectangleList.Count; i++)
+		{
+			Rectangle pixelRect = bandMiniRectangleList[i].PixelRect;
+			pixelRect = Rectangle.Intersect(ClientRectangle, pixelRect);
+			pixelRect.Inflate(-pixelRect.Width / 7, -pixelRect.Height / 7);
+			Point nearestPointOnRectangle = GetNearestPointOnRectangle(pixelRect, labelPointLocationProposal);
+			int num3 = (int)Math.Sqrt(Math.Pow(Math.Max(Math.Abs(nearestPointOnRectangle.X - pixelRect.Left), Math.Abs(nearestPointOnRectangle.X - pixelRect.Right)), 2.0) + Math.Pow(Math.Max(Math.Abs(nearestPointOnRectangle.Y - pixelRect.Top), Math.Abs(nearestPointOnRectangle.Y - pixelRect.Bottom)), 2.0));
+			int num4 = (Printing ? 3 : 15);
+			int num5 = (Printing ? 3 : 15);
+			int num6 = (doNotLimitTime ? (Printing ? 3 : 10) : ((!Printing) ? 30 : 3));
+			// The ring count solves step·n² + base·n ≈ reach, because the step grows by num6 on
+			// each ring. Rings are capped at 7.
+			int num7 = (int)Math.Ceiling(((double)(-num4) + Math.Sqrt(num4 * num4 + 4 * num6 * num3)) / (double)(2 * num6));
+			for (int j = 1; j < Math.Min(num7, 7); j++)
+			{
+				int num8 = (int)Math.Round(value * (double)Math.Max(2, 16 - j));
+				num4 += num6;
+				num5 += num6;
+				for (int k = -j; k <= j; k++)
+				{
+					if (nearestPointOnRectangle.Y + num5 * k < pixelRect.Y)
+					{
+						continue;
+					}
+					// This tests the anchor, not the candidate row. If the anchor is below the
+					// rectangle, no row is tried.
+					if (nearestPointOnRectangle.Y > pixelRect.Bottom)
+					{
+						break;
+					}
+					for (int l = -j; l <= j; l++)
+					{
+						Point point = new Point(nearestPointOnRectangle.X + num4 * l, nearestPointOnRectangle.Y + num5 * k);
+						if (!pixelRect.Contains(point))
+						{
+							continue;
+						}
+						bool flag = false;
+						foreach (BandLabel label in labels)
+						{
+							if (label.Rect.Contains(point))
+							{
+								flag = true;
+								break;
+							}
+							Point startPoint = label.Line.StartPoint;
+							startPoint.Offset(-num2, -num2);
+							if (new Rectangle(startPoint, size).Contains(point))
+							{
+								flag = true;
+								break;
+							}
+							Point nearestPointOnLine = GetNearestPointOnLine(point, label.Line.StartPoint, label.Line.EndPoint);
+							if (Math.Abs(nearestPointOnLine.X - point.X) + Math.Abs(nearestPointOnLine.Y - point.Y) < num8)
+							{
+								flag = true;
+								break;
+							}
+						}
+						if (!flag)
+						{
+							foreach (Rectangle forbiddenRectangle in forbiddenRectangles)
+							{
+								if (forbiddenRectangle.Contains(point))
+								{
+									flag = true;
+									break;
+								}
+							}
+						}
+						if (!flag && notBehindMouseCursor && !MousePointerRectangleWhenHover.IsEmpty && !HoverPoint.IsEmpty && MousePointerRectangleWhenHover.Contains(point))
+						{
+							flag = true;
+						}
+						if (!flag)
+						{
+							return point;
+						}
+					}
+				}
+			}
+		}
+		return Point.Empty;
+	}
+
+	public void PaintFinishedBands(Graphics gfx)
+	{
+		Stopwatch stopwatch = new Stopwatch();
+		stopwatch.Start();
+		double num = 96.0 / (double)gfx.DpiX;
+		int num2 = Math.Max(1, (int)Math.Round(3.0 * num));
+		int num3 = 2 * num2;
+		int factor = Math.Max(3, (int)Math.Round(5.0 * num));
+		// Labels, label lines and forbidden areas are rebuilt from scratch on every paint. The
+		// legend is always forbidden for labels.
+		labels.Clear();
+		labelLines.Clear();
+		forbiddenRectangles.Clear();
+		forbiddenRectangles.Add(slaveManager.Legend.Bounds);
+		DateTime now = DateTime.Now;
+		long ticks = now.Ticks;
+		bool taskExecutionTimeOver = false;
+		UpdateBandMetadata();
+		Brush background = slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.chartColor, unmanageObject: false);
+		Font fontLabel = slaveManager.ResourceSettings.scaledFontLabel.ActualFont;
+		List<SpectrumSlaveCurve> list = new List<SpectrumSlaveCurve>();
+		foreach (SlaveCurve curf in slaveManager.AcManager.Curves)
+		{
+			list.Add(curf as SpectrumSlaveCurve);
+		}
+		// Holding Ctrl shows hover labels even when their settings are off. This never applies
+		// when printing.
+		bool flag = !Printing && (Control.ModifierKeys & Keys.Control) == Keys.Control;
+		bool flag2 = false;
+		bool flag3 = slaveManager.AbManager.TickAxis.Layout.Position == Position.TopLeft;
+		List<BandRectangle> list2 = new List<BandRectangle>();
+		List<BandMiniRectangle> list3 = new List<BandMiniRectangle>();
+		indexedBandsByLeftBound = new SortedDictionary<double, List<SpecificBand>>();
+		List<BandInformation> list4 = new List<BandInformation>();
+		BandTriangleStackLayer bandStackLayer = (slaveManager.AcManager as SpectrumSlaveAcManager).BandStackLayer;
+		ScaleDouble currentScale = slaveManager.AbManager.BaseAxis.CurrentScale;
+		ScaleDouble currentScale2 = slaveManager.AcManager.GetFirstValueAxis().CurrentScale;
+		int left = ClientRectangle.Left;
+		int top = ClientRectangle.Top;
+		Size offset = new Size(left, top);
+		BandsAndEventsSettings bandsAndEventsSettings = slaveManager.View.GetBandsAndEventsSettings();
+		// Three passes over all curves and bands. Pass 0 resets hit rectangles, fills band
+		// shading, collects band rectangles and forbidden rectangles, and records finished bands.
+		// Pass 1 draws the lines and places the permanent labels. Pass 2 handles only highlighted
+		// bands and places the hover labels. Later passes rely on the data gathered by earlier
+		// ones, so the order must stay.
+		for (int i = 0; i < 3; i++)
+		{
+			// The mini rectangles are built once, after pass 0 has collected every band rectangle
+			// and before pass 1 places labels inside them.
+			if (i == 1)
+			{
+				list2.Sort(BandRectangle.CompareWithPixels);
+				indexedRectangles = GetIndexedBandRectangles(list2);
+				FillBandMiniRectangles(list3, indexedRectangles);
+			}
+			foreach (SpectrumSlaveCurve item in list)
+			{
+				if (!item.ShowBands || !(item.PaintData is SpectrumSlaveCurveData spectrumSlaveCurveData))
+				{
+					continue;
+				}
+				List<BandInformation> bandsInformations = spectrumSlaveCurveData.GetBandsInformations();
+				if (bandsInformations == null || bandsInformations.Count == 0)
+				{
+					continue;
+				}
+				if (i == 0)
+				{
+					bandsInformations.Sort();
+				}
+				Color color = slaveManager.ResourceSettings.colorPool[item.ColorIndex];
+				slaveManager.ResourceManager.ManagedSpecialPen(color, 2, unmanageObject: false);
+				string text = ((slaveManager.AllSlavesManager.View.GetInputMode() != 0) ? Resources.Order : ((!(slaveManager.AllSlavesManager.View.GetCurveSettings(item.GetCurveId()) is FFTCurveSettings fFTCurveSettings) || !fFTCurveSettings.FrequencyUnitInCPM) ? Resources.Hz : "CPM"));
+				int max = currentScale2.TransformToPixel(currentScale2.Max) + top;
+				int min = currentScale2.TransformToPixel(currentScale2.Min) + top;
+				int val2 = (int)((double)min - wideBandsCollapsedVisualFraction * (double)(min - max));
+				int val3 = currentScale2.TransformToPixel(0.0) + top;
+				if (currentScale2.Max < 0.0)
+				{
+					val3 = currentScale2.TransformToPixel(currentScale2.Max) + top;
+				}
+				else if (currentScale2.Min > 0.0)
+				{
+					val3 = currentScale2.TransformToPixel(currentScale2.Min) + top;
+				}
+				FFTCurveSettings fFTSettings = item.FFTSettings;
+				if (fFTSettings != null && fFTSettings.CalculationSettings.Component == FFTComponent.PolarMagnitude)
+				{
+					val3 = currentScale2.TransformToPixel(currentScale2.Min) + top;
+				}
+				int num4 = Math.Max(0, currentScale.TransformToPixel(currentScale.Min) + left);
+				int num5 = currentScale.TransformToPixel(Math.Min(currentScale.Max, item.GetRealMaxBase())) + left;
+				int val4 = currentScale2.TransformToPixel(currentScale2.Min) + top;
+				int num6 = Math.Max(0, currentScale2.TransformToPixel(currentScale2.Max)) + top;
+				Rectangle val5 = RectangleExt.Create(num4, num6, num5 - num4, val4 - num6);
+				bool lineBandMode = item.LineBandMode;
+				bool hideBands = item.HideBands;
+				bool collapsedBandSupported = item.CollapsedBandSupported;
+				List<ChartBandMetadata> list5 = BandMetadata[item.GetCurveId()];
+				Dictionary<int, ChartBandMetadata> dictionary = new Dictionary<int, ChartBandMetadata>();
+				foreach (ChartBandMetadata item2 in list5)
+				{
+					dictionary[item2.bandMetadata.BandNumber] = item2;
+				}
+				foreach (BandInformation item3 in bandsInformations)
+				{
+					// list4 holds bands that pass 0 found to have nothing visible (see the end of
+					// the loop). They are skipped in passes 1 and 2.
+					if (item3.NoResultAndNotHoldingValues || list4.Contains(item3))
+					{
+						continue;
+					}
+					bool flag4 = false;
+					bool flag5 = false;
+					bool flag6 = false;
+					bool flag7 = false;
+					if (!dictionary.TryGetValue(item3.Result.BandNumber, out var value))
+					{
+						continue;
+					}
+					if (i == 2 && !value.HighlightAnything)
+					{
+						continue;
+					}
+					if (i == 0)
+					{
+						value.MouseRectanglePeak = Rectangle.Empty;
+						value.MouseRectanglePeakFreq = Rectangle.Empty;
+						value.MouseRectangleRMS = Rectangle.Empty;
+						value.MouseRectangleCross = Rectangle.Empty;
+						value.MouseRectangleLower = Rectangle.Empty;
+						value.MouseRectangleUpper = Rectangle.Empty;
+						value.MouseRectangleBand = Rectangle.Empty;
+						value.MouseRectangleTriangle = Rectangle.Empty;
+					}
+					ViewBandMetadata bandMetadata = value.bandMetadata;
+					if (bandMetadata == null || !bandMetadata.ShowBand)
+					{
+						continue;
+					}
+					bool visualizeBandBetter = value.VisualizeBandBetter;
+					bool flag8 = lineBandMode && (!collapsedBandSupported || !visualizeBandBetter);
+					if (i == 0)
+					{
+						if (!flag8)
+						{
+							BandRectangle bandRectangle = new BandRectangle(value, item3, item, currentScale, currentScale2, bandsAndEventsSettings.BandEndsAt, bandsAndEventsSettings.BandStartsAtBottom, offset);
+							if (ClientRectangle.IntersectsWith(bandRectangle.PixelRect))
+							{
+								list2.Add(bandRectangle);
+							}
+						}
+						// Line-mode bands are indexed by center, the others by lower bound.
+						double key = (flag8 ? item3.Result.Center : item3.Result.Lower);
+						if (!indexedBandsByLeftBound.TryGetValue(key, out var value3))
+						{
+							value3 = new List<SpecificBand>();
+							indexedBandsByLeftBound.Add(key, value3);
+						}
+						value3.Add(new SpecificBand(value, item3, item));
+					}
+					Color color2 = value.bandMetadata.Color;
+					double center = item3.Result.Center;
+					bool flag9 = value.bandMetadata.ShowCollapsed && collapsedBandSupported;
+					if (flag8)
+					{
+						if (center > currentScale.Max || center < currentScale.Min)
+						{
+							continue;
+						}
+					}
+					else if (item3.Result.Lower > currentScale.Max || item3.Result.Upper < currentScale.Min)
+					{
+						continue;
+					}
+					int num7 = currentScale.TransformToPixel(item3.Result.Lower) + left;
+					int num8 = currentScale.TransformToPixel(item3.Result.Upper) + left;
+					int num9 = currentScale.TransformToPixel(item3.Result.Center) + left;
+					int num10 = currentScale2.TransformToPixel(item3.Result.Peak) + top;
+					int num11 = currentScale2.TransformToPixel(item3.Result.RMS) + top;
+					int num12 = currentScale.TransformToPixel(item3.Result.PeakPosition) + top;
+					slaveManager.ResourceManager.ManagedBrush(color2, unmanageObject: true);
+					Pen val6 = slaveManager.ResourceManager.ManagedSpecialPen(color2, 1, unmanageObject: false);
+					Pen val7 = slaveManager.ResourceManager.ManagedSpecialPen(color2, 2, unmanageObject: false);
+					int num13 = -1;
+					int num14 = -1;
+					if (!flag8)
+					{
+						Rectangle val8 = Rectangle.Empty;
+						if (flag9)
+						{
+							if (visualizeBandBetter)
+							{
+								num13 = val2;
+								num14 = min - val2;
+								val8 = RectangleExt.Create(num7, num13, num8 - num7, num14);
+							}
+						}
+						else
+						{
+							int num15 = (bandsAndEventsSettings.BandStartsAtBottom ? min : val3);
+							if (item3.Result.PeakActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak)
+							{
+								num13 = num10;
+								num14 = num15 - num10;
+								val8 = RectangleExt.Create(num7, num13, num8 - num7, num14);
+							}
+							else if (item3.Result.RMSActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS)
+							{
+								num13 = num11;
+								num14 = num15 - num11;
+								val8 = RectangleExt.Create(num7, num13, num8 - num7, num14);
+							}
+							else
+							{
+								num13 = max;
+								num14 = num15 - max;
+								val8 = RectangleExt.Create(num7, num13, num8 - num7, num14);
+							}
+						}
+						if (i == 0)
+						{
+							if (val8 != Rectangle.Empty && val8.IntersectsWith(val5))
+							{
+								flag5 = true;
+							}
+							// Counts as visible if either edge lies inside the scale. Used to
+							// decide whether the band is kept for later passes.
+							if (!flag9 && ((item3.Result.Lower >= currentScale.Min && item3.Result.Lower < currentScale.Max) || (item3.Result.Upper >= currentScale.Min && item3.Result.Upper < currentScale.Max)))
+							{
+								flag6 = true;
+							}
+							if (bandsAndEventsSettings.ShowBandShading && (!flag9 || visualizeBandBetter))
+							{
+								Color color3 = (value.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover) ? GetHighlightedColor(color2) : color2;
+								Brush val9 = slaveManager.ResourceManager.ManagedBrush(color3, unmanageObject: true);
+								slaveManager.ResourceManager.ManagedBrush(color3, unmanageObject: false);
+								if (val8.Width < 0)
+								{
+									int num16 = val8.Left + val8.Width;
+									int num17 = -val8.Width;
+									val8 = RectangleExt.Create(num16, val8.Top, num17, val8.Height);
+								}
+								gfx.FillRectangle(val9, val8);
+							}
+						}
+					}
+					else
+					{
+						if (!flag9)
+						{
+							int num18 = (bandsAndEventsSettings.BandStartsAtBottom ? min : val3);
+							if (item3.Result.PeakActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak)
+							{
+								num13 = num10;
+								num14 = num18 - num10;
+							}
+							else if (item3.Result.RMSActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS)
+							{
+								num13 = num11;
+								num14 = num18 - num11;
+							}
+							else
+							{
+								num13 = max;
+								num14 = num18 - max;
+							}
+						}
+						if (i == 0)
+						{
+							flag5 = num13 < val5.Bottom && num13 + num14 >= val5.Top;
+							Pen val10 = ((!value.HighlightBand || !bandsAndEventsSettings.HighlightBandOnHover) ? val6 : val7);
+							if (!flag9)
+							{
+								Point start = new Point(num9, num13);
+								Point end = new Point(num9, num13 + num14);
+								// The stack layer may adjust the line ends of stacked line bands.
+								bandStackLayer.GetLineBandsPoints(item3.Result.BandNumber, item, ref end, ref start);
+								gfx.DrawLine(val10, end, start);
+							}
+						}
+					}
+					// When the band ends at an active peak or RMS, dashed lines continue up to the
+					// top of the scale. Their hit area (num19/num20) covers that extension too.
+					bool flag10 = ((bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak && item3.Result.PeakActive) || (bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS && item3.Result.RMSActive)) && !flag9;
+					int num19 = (flag10 ? max : num13);
+					int num20 = num14 + ((flag10 && num13 - max > 0) ? (num13 - max) : 0);
+					if (i == 0)
+					{
+						if (flag8)
+						{
+							forbiddenRectangles.Add(new Rectangle(num9 - num2, num13 - num2, num3, num14 + num3));
+						}
+						else
+						{
+							forbiddenRectangles.Add(new Rectangle(num7 - num2, num13 - num2, num3, num14 + num3));
+							forbiddenRectangles.Add(new Rectangle(num8 - num2, num13 - num2, num3, num14 + num3));
+						}
+					}
+					else if (i == 1 && !flag8 && !hideBands)
+					{
+						Point point = new Point(num7, num13);
+						Point point2 = new Point(num8, num13);
+						Point point3 = new Point(num7, num13 + num14);
+						Point point4 = new Point(num8, num13 + num14);
+						Pen val12 = ((!value.HighlightLower || !bandsAndEventsSettings.HighlightFeatureOnHover) ? val6 : val7);
+						Pen val14 = ((!value.HighlightUpper || !bandsAndEventsSettings.HighlightFeatureOnHover) ? val6 : val7);
+						gfx.DrawLine(val12, point, point3);
+						gfx.DrawLine(val14, point2, point4);
+						if (flag10)
+						{
+							Point point5 = new Point(num7, max);
+							Point point6 = new Point(num8, max);
+							DashStyle dashStyle = val12.DashStyle;
+							DashStyle dashStyle2 = val14.DashStyle;
+							val12.DashStyle = DashStyle.Dash;
+							val14.DashStyle = DashStyle.Dash;
+							gfx.DrawLine(val12, point, point5);
+							gfx.DrawLine(val14, point2, point6);
+							val12.DashStyle = dashStyle;
+							val14.DashStyle = dashStyle2;
+						}
+						value.MouseRectangleLower = new Rectangle(num7 - 2, num19 - 1, 4, num20 + 2);
+						value.MouseRectangleUpper = new Rectangle(num8 - 2, num19 - 1, 4, num20 + 2);
+					}
+					if (!flag8 && !flag9 && item3.Result.RMSActive && bandsAndEventsSettings.ShowRMS)
+					{
+						if (i == 0)
+						{
+							forbiddenRectangles.Add(RectangleExt.CreateWithInflate(num7, num11, num8 - num7, 0, num2, num2));
+							value.MouseRectangleRMS = RectangleExt.CreateWithInflate(num7, num11, num8 - num7, 0, 1, 2);
+							flag4 = num11 >= 0 && num11 < min;
+						}
+						else if (i == 1)
+						{
+							Point point7 = new Point(num7, num11);
+							Point point8 = new Point(num8, num11);
+							Pen val15 = ((!value.HighlightRMS || !bandsAndEventsSettings.HighlightFeatureOnHover) ? val6 : val7);
+							DashStyle dashStyle3 = val15.DashStyle;
+							val15.DashStyle = DashStyle.Dash;
+							gfx.DrawLine(val15, point7, point8);
+							val15.DashStyle = dashStyle3;
+						}
+					}
+					if (i == 1)
+					{
+						if (!flag8)
+						{
+							value.MouseRectangleBand = RectangleExt.CreateWithInflate(num7, num13, num8 - num7, num14, 1, 2);
+						}
+						else if (!flag9)
+						{
+							value.MouseRectangleBand = new Rectangle(num9 - 2, num13 - 1, 4, num14 + 2);
+						}
+						if (collapsedBandSupported)
+						{
+							value.MouseRectangleTriangle = bandStackLayer.GetMouseRectangleTriangle(item3.Result.BandNumber, item, min, max);
+						}
+					}
+					if (i == 0 && collapsedBandSupported)
+					{
+						if (flag3)
+						{
+							forbiddenRectangles.Add(new Rectangle(num9 - TrianglePizelSize / 2, max, TrianglePizelSize, TrianglePixelHeight));
+						}
+						else
+						{
+							forbiddenRectangles.Add(new Rectangle(num9 - TrianglePizelSize / 2, min - TrianglePixelHeight, TrianglePizelSize, TrianglePixelHeight));
+						}
+					}
+					bool flag11 = item3.Result.PeakActive && bandsAndEventsSettings.ShowPeak && !flag9;
+					bool flag12 = item3.Result.RMSActive && bandsAndEventsSettings.ShowRMS && !flag9;
+					if (!flag9 && (i == 1 || i == 2) && (bandsAndEventsSettings.ShowBandLabels || (value.HighlightPeak && flag11) || (value.HighlightRMS && flag12) || value.HighlightLower || value.HighlightUpper || value.HighlightBand || value.HighlightPeakFreq))
+					{
+						string text2 = string.Empty;
+						SizeF val16 = (Printing ? gfx.MeasureString(text2, fontLabel) : ((SizeF)TextRenderer.MeasureText(text2, fontLabel)));
+						Point centerOfBandLabelPointLocationProposal;
+						if (HoverPoint == Point.Empty)
+						{
+							centerOfBandLabelPointLocationProposal = GetCenterOfBandLabelPointLocationProposal(value, item3.Result.PeakActive, num10, max, num14 + num13, num8, num7);
+						}
+						else
+						{
+							centerOfBandLabelPointLocationProposal = HoverPoint;
+						}
+						Point lowFreqPixelDotScale = Point.Empty;
+						Point upperFreqPixelDotScale = Point.Empty;
+						bool flag13 = false;
+						// Feature label priority: lower, upper, peak, peak frequency, RMS. Only
+						// the first highlighted feature gets a label.
+						if (bandsAndEventsSettings.HighlightFeatureOnHover && (bandsAndEventsSettings.ShowFeatureLabels | flag) && i == 2 && (value.HighlightLower || value.HighlightUpper || value.HighlightPeakFreq || (value.HighlightPeak && flag11) || (value.HighlightRMS && flag12)))
+						{
+							BandPar f = BandPar.Lower;
+							bool flag14 = false;
+							if (value.HighlightLower)
+							{
+								f = BandPar.Lower;
+								lowFreqPixelDotScale = new Point(num7, num19 + num20);
+								upperFreqPixelDotScale = new Point(num7, num19);
+							}
+							else if (value.HighlightUpper)
+							{
+								f = BandPar.Upper;
+								lowFreqPixelDotScale = new Point(num8, num19 + num20);
+								upperFreqPixelDotScale = new Point(num8, num19);
+							}
+							else if (value.HighlightPeak && flag11 && !flag9)
+							{
+								f = BandPar.Peak;
+								lowFreqPixelDotScale = new Point(num7, num10);
+								upperFreqPixelDotScale = new Point(num8, num10);
+							}
+							else if (value.HighlightPeakFreq && !flag9)
+							{
+								f = BandPar.PeakFreq;
+								lowFreqPixelDotScale = new Point(num12, num13 + num14);
+								upperFreqPixelDotScale = new Point(num12, num13);
+							}
+							else if (value.HighlightRMS && flag12 && !flag9)
+							{
+								f = BandPar.RMS;
+								lowFreqPixelDotScale = new Point(num7, num11);
+								upperFreqPixelDotScale = new Point(num8, num11);
+							}
+							else
+							{
+								flag14 = true;
+							}
+							if (!flag14)
+							{
+								if (bandsAndEventsSettings.FeatureLabelIsBandLabel)
+								{
+									text2 = GetBandLabel(value, item3);
+									flag13 = true;
+								}
+								else
+								{
+									text2 = GetFeatureLabel(value, item3, f, text);
+									flag2 = true;
+								}
+								if (!string.IsNullOrEmpty(text2))
+								{
+									val16 = (Printing ? gfx.MeasureString(text2, fontLabel) : ((SizeF)TextRenderer.MeasureText(text2, fontLabel)));
+									bool flag15 = false;
+									bool flag16 = value.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover;
+									if (f == BandPar.Peak)
+									{
+										bool topLimited = flag11 && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak;
+										flag15 = ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, flag16, item.GetCurveId(), gfx, fontLabel, topLimited, num7, num8, val5, onlyPeak: true);
+									}
+									else if (f == BandPar.RMS)
+									{
+										bool topLimited = flag12 && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS;
+										flag15 = ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, flag16, item.GetCurveId(), gfx, fontLabel, topLimited, num7, num8, val5, onlyPeak: true);
+									}
+									if (!flag15)
+									{
+										CalculateAndAddLabel(centerOfBandLabelPointLocationProposal, val16, gfx, lowFreqPixelDotScale, upperFreqPixelDotScale, taskExecutionTimeOver, item3, item, text2, value, f, flag16);
+									}
+								}
+							}
+						}
+						if (!flag13)
+						{
+							bool flag17 = value.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover;
+							// Band label on hover in pass 2. Either labels appear only on hover,
+							// or Ctrl is held with no feature label placed and the band is
+							// collapsed or labels are off.
+							if (i == 2 && value.HighlightBand && ((bandsAndEventsSettings.ShowBandLabelsOnHover && !bandsAndEventsSettings.ShowBandLabels) || (flag && !flag2 && (flag9 || !bandsAndEventsSettings.ShowBandLabels))))
+							{
+								text2 = GetBandLabel(value, item3);
+								if (!string.IsNullOrEmpty(text2))
+								{
+									bool topLimited = (flag11 && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak) || (flag12 && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS);
+									if (!flag8)
+									{
+										ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, flag17, item.GetCurveId(), gfx, fontLabel, topLimited, num7, num8, val5);
+									}
+									else
+									{
+										int centerPixel = currentScale.TransformToPixel(center) + left;
+										int val17 = num13;
+										int bottom2 = num13 + num14;
+										ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, flag17, item.GetCurveId(), gfx, fontLabel, topLimited, num7, num8, val5, false, true, centerPixel, bottom2, val17);
+									}
+								}
+							}
+							else if (i == 1 && bandsAndEventsSettings.ShowBandLabels && !flag9)
+							{
+								if (HoverPoint != Point.Empty)
+								{
+									centerOfBandLabelPointLocationProposal = GetCenterOfBandLabelPointLocationProposal(value, item3.Result.PeakActive, num10, max, num14 + num13, num8, num7);
+								}
+								text2 = GetBandLabel(value, item3);
+								if (!string.IsNullOrEmpty(text2))
+								{
+									if (!flag8)
+									{
+										if (!hideBands)
+										{
+											ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, false, taskExecutionTimeOver, flag17, item.GetCurveId(), gfx, fontLabel, flag11, num7, num8, val5);
+										}
+									}
+									else
+									{
+										int centerPixel2 = currentScale.TransformToPixel(center) + left;
+										int val18 = num13;
+										int bottom3 = num13 + num14;
+										ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, false, taskExecutionTimeOver, flag17, item.GetCurveId(), gfx, fontLabel, flag11, num7, num8, val5, false, true, centerPixel2, bottom3, val18);
+									}
+								}
+							}
+						}
+					}
+					if (!flag8 && !flag9 && (item3.Result.PeakPositionActive || item3.Result.PeakActive))
+					{
+						if (item3.Result.PeakActive && bandsAndEventsSettings.ShowPeak)
+						{
+							if (i == 0)
+							{
+								value.MouseRectanglePeak = RectangleExt.CreateWithInflate(num7, num10, num8 - num7, 0, 1, 2);
+								forbiddenRectangles.Add(RectangleExt.CreateWithInflate(num7, num10, num8 - num7, 0, num2, num2));
+							}
+							else if (i == 1)
+							{
+								Point point9 = new Point(num7, num10);
+								Point point10 = new Point(num8, num10);
+								Pen val19 = ((!value.HighlightPeak || !bandsAndEventsSettings.HighlightFeatureOnHover) ? val6 : val7);
+								gfx.DrawLine(val19, point9, point10);
+							}
+						}
+						if (item3.Result.PeakPositionActive && bandsAndEventsSettings.ShowPeakFreq)
+						{
+							if (i == 0)
+							{
+								if (item3.Result.PeakActive && bandsAndEventsSettings.ShowPeak)
+								{
+									// The peak-frequency hit area runs from the peak down to the
+									// band base, or from the top of the scale if no peak is shown.
+									value.MouseRectanglePeakFreq = new Rectangle(num12 - 2, num10 - 1, 4, val3 - num10 + 2);
+									forbiddenRectangles.Add(new Rectangle(num12 - num2, num10 - num2, num3, val3 - num10 + num3));
+								}
+								else
+								{
+									value.MouseRectanglePeakFreq = new Rectangle(num12 - 2, max, 4, val3 - max + 1);
+									forbiddenRectangles.Add(new Rectangle(num12 - num2, max, num3, val3 - max + num2));
+								}
+							}
+							else if (i == 1)
+							{
+								Point point11 = new Point(num12, item3.Result.PeakActive ? num10 : max);
+								Point point12 = new Point(num12, val3);
+								Pen val21 = ((!value.HighlightPeakFreq || !bandsAndEventsSettings.HighlightFeatureOnHover) ? ((Pen)val6.Clone()) : ((Pen)val7.Clone()));
+								val21.DashStyle = DashStyle.Dot;
+								// The arrow head is only drawn when the line is longer than 25 px
+								// at 96 dpi. On shorter lines it would cover the line.
+								if ((double)(val3 - num10) > 25.0 * num && item3.Result.PeakActive)
+								{
+									val21.CustomEndCap = new AdjustableArrowCap((float)factor, (float)factor);
+								}
+								gfx.DrawLine(val21, point12, point11);
+								val21.Dispose();
+							}
+						}
+					}
+					if (!flag8 && !flag9 && i <= 2)
+					{
+						foreach (EventResult eventResult in item3.Result.EventResults)
+						{
+							int eventNumber = eventResult.EventNumber;
+							ViewBandEventMetadata viewBandEventMetadata = null;
+							foreach (ViewBandEventMetadata bandEventMetadatum in value.bandMetadata.BandEventMetadata)
+							{
+								if (bandEventMetadatum.EventNumber == eventNumber)
+								{
+									viewBandEventMetadata = bandEventMetadatum;
+								}
+							}
+							if (viewBandEventMetadata == null || ((viewBandEventMetadata.Type == BandEventType.Alert || viewBandEventMetadata.Type == BandEventType.Lower) && !bandsAndEventsSettings.ShowAlertsOrLower) || ((viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper) && !bandsAndEventsSettings.ShowAlarmsOrUpper))
+							{
+								continue;
+							}
+							double limit = eventResult.Limit;
+							int num21 = currentScale2.TransformToPixel(limit) + top;
+							// Negative limits and limits outside the scale are not drawn.
+							if (limit < 0.0 || limit > currentScale2.Max || limit < currentScale2.Min)
+							{
+								continue;
+							}
+							flag7 = true;
+							Point point13 = new Point(num7, num21);
+							Point point14 = new Point(num8, num21);
+							if (i == 0)
+							{
+								forbiddenRectangles.Add(RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, num2, num2));
+							}
+							bool flag18;
+							bool flag23;
+							BandPar bandPar;
+							if (viewBandEventMetadata.ToMonitor == InspectraToMonitor.Max)
+							{
+								if (viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper)
+								{
+									flag18 = value.HighlightPeakAlarm && bandsAndEventsSettings.HighlightEventOnHover;
+									flag23 = bandsAndEventsSettings.ShowAlarmsOrUpperLabels || (value.HighlightPeakAlarm && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlarmsOrUpperOnHover | flag));
+									bandPar = BandPar.PeakAlarm;
+									if (i == 1)
+									{
+										value.MouseRectanglePeakAlarm = RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, 2, 2);
+									}
+								}
+								else
+								{
+									flag18 = value.HighlightPeakAlert && bandsAndEventsSettings.HighlightEventOnHover;
+									flag23 = bandsAndEventsSettings.ShowAlertsOrLowerLabels || (value.HighlightPeakAlert && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlertsOrLowerOnHover | flag));
+									bandPar = BandPar.PeakAlert;
+									if (i == 1)
+									{
+										value.MouseRectanglePeakAlert = RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, 2, 2);
+									}
+								}
+							}
+							else if (viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper)
+							{
+								flag18 = value.HighlightRMSAlarm && bandsAndEventsSettings.HighlightEventOnHover;
+								flag23 = bandsAndEventsSettings.ShowAlarmsOrUpperLabels || (value.HighlightRMSAlarm && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlarmsOrUpperOnHover | flag));
+								bandPar = BandPar.RMSAlarm;
+								if (i == 1)
+								{
+									value.MouseRectangleRMSAlarm = RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, 2, 2);
+								}
+							}
+							else
+							{
+								flag18 = value.HighlightRMSAlert && bandsAndEventsSettings.HighlightEventOnHover;
+								flag23 = bandsAndEventsSettings.ShowAlertsOrLowerLabels || (value.HighlightRMSAlert && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlertsOrLowerOnHover | flag));
+								bandPar = BandPar.RMSAlert;
+								if (i == 1)
+								{
+									value.MouseRectangleRMSAlert = RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, 2, 2);
+								}
+							}
+							if (flag18 && flag && flag23)
+							{
+								flag2 = true;
+							}
+							if (i == 1)
+							{
+								Pen val22 = slaveManager.ResourceManager.ManagedSpecialPen(GetColor(viewBandEventMetadata.Type), flag18 ? 3 : 2, unmanageObject: false);
+								gfx.DrawLine(val22, point13, point14);
+							}
+							bool flag19 = ((viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper) ? bandsAndEventsSettings.ShowAlarmsOrUpperLabels : bandsAndEventsSettings.ShowAlertsOrLowerLabels);
+							// Permanent event labels are placed in pass 1. Hover-only labels are
+							// placed in pass 2, and only if they are not already shown
+							// permanently.
+							bool flag20 = i == 1 && flag19;
+							bool flag21 = i == 2 && flag23 && !flag19;
+							if (!flag20 && !flag21)
+							{
+								continue;
+							}
+							string text3 = GetEventLabel(value, item3, eventNumber);
+							if (string.IsNullOrEmpty(text3))
+							{
+								continue;
+							}
+							SizeF textSize = (Printing ? gfx.MeasureString(text3, fontLabel) : ((SizeF)TextRenderer.MeasureText(text3, fontLabel)));
+							Point lineConnectionPoint;
+							if (HoverPoint != Point.Empty && !flag20)
+							{
+								lineConnectionPoint = GetNearestPointOnLine(HoverPoint, point13, point14);
+							}
+							else
+							{
+								lineConnectionPoint = new Point(num9, num21);
+							}
+							int stupidMode = (flag18 ? 1 : 0);
+							Rectangle empty = Rectangle.Empty;
+							FindFreeRectangle(ref empty, lineConnectionPoint, ClientRectangle, Size.Ceiling(textSize), out var found, gfx, point13, point14, out var correctLabelConnectionPoint, out var correctLabelPoint, flag21, !taskExecutionTimeOver, stupidMode);
+							if (found)
+							{
+								LabelLine labelLine = new LabelLine();
+								labelLine.StartPoint = correctLabelPoint;
+								labelLine.EndPoint = correctLabelConnectionPoint;
+								BandLabel bandLabel = new BandLabel();
+								bandLabel.Line = labelLine;
+								bandLabel.BandNumbers = new List<int>();
+								bandLabel.BandNumbers.Add(item3.Result.BandNumber);
+								bandLabel.BandParameters = new List<BandPar>();
+								bandLabel.CurveId = item.GetCurveId();
+								bandLabel.Rect = empty;
+								bandLabel.Texts = new List<string>();
+								bandLabel.Texts.Add(text3);
+								bandLabel.BandParameters.Add(bandPar);
+								bandLabel.Highlight = flag18;
+								bandLabel.Y = eventResult.Limit;
+								bandLabel.BandColor = value.bandMetadata.Color;
+								labels.Add(bandLabel);
+							}
+						}
+					}
+					// Once the time budget in ticks is used up (750000 ticks = 75 ms), the
+					// remaining label searches drop the polygon-overlap checks and use fewer,
+					// coarser steps.
+					if (!Printing)
+					{
+						now = DateTime.Now;
+						if (now.Ticks - ticks > (long)maxNumberOfTickOfPaintBands)
+						{
+							taskExecutionTimeOver = true;
+						}
+					}
+					if (i != 0)
+					{
+						continue;
+					}
+					bool flag22;
+					// A band is left out of later passes when it is unfinished, or when it is
+					// finished but has no shading, RMS line, visible edge or limit line in view.
+					if (item3.Result.Finished)
+					{
+						flag22 = !flag5 && !flag4 && !flag6 && !flag7 && !flag8 && !flag9;
+					}
+					else
+					{
+						flag22 = true;
+					}
+					if (flag22)
+					{
+						list4.Add(item3);
+					}
+				}
+			}
+		}
+		// Lines are drawn before any label box, so the boxes painted afterwards cover line ends
+		// inside them. Lines starting at (0,0) count as unplaced.
+		foreach (BandLabel label in labels)
+		{
+			if (label.Line.StartPoint.X != 0 || label.Line.StartPoint.Y != 0)
+			{
+				Color val23 = label.BandColor;
+				MakeColorDarkEnough(ref val23);
+				Pen val24 = slaveManager.ResourceManager.ManagedSpecialPen(val23, 1, unmanageObject: false);
+				DashStyle dashStyle4 = val24.DashStyle;
+				val24.DashStyle = DashStyle.Solid;
+				gfx.DrawLine(val24, label.Line.StartPoint, label.Line.EndPoint);
+				if (label.UseLabelStartCircle)
+				{
+					Brush val25 = slaveManager.ResourceManager.ManagedBrush(val23, unmanageObject: false);
+					Rectangle val26 = new Rectangle(label.Line.StartPoint.X - 3, label.Line.StartPoint.Y - 3, 6, 6);
+					gfx.FillEllipse(val25, val26);
+				}
+				val24.DashStyle = dashStyle4;
+			}
+		}
+		StringFormat val27 = null;
+		if (Printing)
+		{
+			val27 = new StringFormat();
+			val27.LineAlignment = StringAlignment.Center;
+			val27.Alignment = StringAlignment.Center;
+		}
+		foreach (BandLabel label2 in labels)
+		{
+			// The box is filled with the chart background so that curves behind it do not show
+			// through the text.
+			gfx.FillRectangle(background, label2.Rect);
+			Color val28 = (label2.Highlight ? GetHighlightedColor(label2.BandColor) : label2.BandColor);
+			MakeColorDarkEnough(ref val28);
+			slaveManager.ResourceManager.ManagedBrush(val28, unmanageObject: false);
+			Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(val28, 1, unmanageObject: false);
+			string text4 = "";
+			for (int j = 0; j < label2.Texts.Count; j++)
+			{
+				if (j != 0)
+				{
+					text4 += "\n";
+				}
+				text4 += label2.Texts[j];
+			}
+			if (!Printing)
+			{
+				TextRenderer.DrawText(gfx, text4, fontLabel, label2.Rect, val28, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+			}
+			else
+			{
+				gfx.DrawString(text4, fontLabel, slaveManager.ResourceManager.ManagedBrush(val28, unmanageObject: false), (RectangleF)label2.Rect, val27);
+			}
+			gfx.DrawRectangle(actPen, label2.Rect);
+			if (label2.DiamondLocation != Point.Empty)
+			{
+				MoveDiamondTo(label2.DiamondLocation);
+				gfx.FillPath(slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.colorPool[label2.CurveColorIndex], unmanageObject: false), diamond);
+				gfx.DrawPath(actPen, diamond);
+			}
+		}
+		// A collapse, delete or visibility change asked for a fresh hover evaluation. It runs
+		// after painting, because the hit rectangles are only valid then.
+		if (!Printing && CallOnMouseMoveAfterPaint)
+		{
+			CallOnMouseMoveAfterPaint = false;
+			Point point15 = ((Control)this).PointToClient(Cursor.Position);
+			if (ClientRectangle.Contains(point15))
+			{
+				MouseEventArgs e = new MouseEventArgs(Control.MouseButtons, 0, point15.X, point15.Y, 0);
+				ForceOnMouseMove(e);
+			}
+		}
+		if (!Printing && stopwatch.ElapsedMilliseconds > 100)
+		{
+			long elapsedMilliseconds = stopwatch.ElapsedMilliseconds;
+			garroVik.Log(Level.Warning, "Painting bands in fft view spectrum graph took a lot of ms = " + elapsedMilliseconds);
+		}
+	}
+
+	/// <summary>
+	/// Integer arithmetic: the weighted sum is truncated by /1000 before it becomes a double. Range
+	/// 0..255.
+	/// </summary>
+	private static double GetW3CBrightness(Color color)
+	{
+		return (299 * color.R + 587 * color.G + color.B * 114) / 1000;
+	}
+
+	/// <summary>
+	/// Colors brighter than 220 are scaled down proportionally to stay readable on the background.
+	/// Example: brightness 255 gives a factor of about 1.16, so white (255) becomes about 219.
+	/// Alpha is forced to opaque.
+	/// </summary>
+	private void MakeColorDarkEnough(ref Color color)
+	{
+		double w3CBrightness = GetW3CBrightness(color);
+		if (w3CBrightness > 220.0)
+		{
+			double num = w3CBrightness / 220.0;
+			color = Color.FromArgb(byte.MaxValue, (int)((double)(int)color.R / num), (int)((double)(int)color.G / num), (int)((double)(int)color.B / num));
+		}
+	}
+
+	/// <summary>
+	/// Draws one polyline per candidate event across the bands in view, ordered by center. In
+	/// band-spectrum mode the X is the band index. With difference mode on, the limit is taken
+	/// relative to its paired event or to the teach reference.
+	/// </summary>
+	private void PaintLimitCurves(Graphics gfx)
+	{
+		try
+		{
+			bool bandSpectrum = (slaveManager as SpectrumManager).BandSpectrum;
+			ScaleDouble currentScale = slaveManager.AbManager.BaseAxis.CurrentScale;
+			ScaleDouble currentScale2 = slaveManager.AcManager.GetFirstValueAxis().CurrentScale;
+			int left = ClientRectangle.Left;
+			int top = ClientRectangle.Top;
+			foreach (SpectrumSlaveCurve curve in slaveManager.AcManager.Curves)
+			{
+				DifferenceConfig bandFunctionDifferenceConfig = curve.BandFunctionDifferenceConfig;
+				bool cycle = curve.CycleSettings != null;
+				if (!(curve.PaintData is SpectrumSlaveCurveData spectrumSlaveCurveData))
+				{
+					continue;
+				}
+				List<BandInformation> bandsInformations = spectrumSlaveCurveData.GetBandsInformations();
+				if (bandsInformations == null || bandsInformations.Count == 0)
+				{
+					continue;
+				}
+				bandsInformations.Sort(BandInformation.CompareByCenter);
+				int num = -1;
+				int num2 = -1;
+				for (int i = 0; i < bandsInformations.Count; i++)
+				{
+					double num3 = (bandSpectrum ? ((double)i) : bandsInformations[i].Result.Center);
+					if (num < 0 && num3 >= currentScale.Min)
+					{
+						num = i;
+					}
+					if (num3 <= currentScale.Max)
+					{
+						num2 = i;
+					}
+				}
+				// One band before the first visible one is included, so the line enters from the
+				// left edge. If there are fewer than two points in range, nothing is drawn.
+				num = Math.Max(0, num - 1);
+				if (num >= num2)
+				{
+					continue;
+				}
+				List<int> candidateEventNumbersForShowingLimits = slaveManager.View.GetCandidateEventNumbersForShowingLimits(curve.GetCurveId(), curve.RealBandCurveFunction);
+				int lowerUpperEventNumberOffset = TeachEventNumbers.GetLowerUpperEventNumberOffset(cycle);
+				foreach (int item in candidateEventNumbersForShowingLimits)
+				{
+					if (bandSpectrum)
+					{
+						// In difference mode, lower/upper events and alarm events in pair mode
+						// have no own curve. Alarms are the reference of their alert.
+						bool flag = item >= lowerUpperEventNumberOffset;
+						if (bandFunctionDifferenceConfig.Enable && (flag || (bandFunctionDifferenceConfig.Reference == DifferenceReference.AlertAlarmPairs && TeachEventNumbers.GetEventType(cycle, item) == BandEventType.Alarm)))
+						{
+							continue;
+						}
+					}
+					List<Point> list = new List<Point>();
+					for (int j = num; j <= num2; j++)
+					{
+						BandInformation bandInformation = bandsInformations[j];
+						if (bandInformation.NoResultAndNotHoldingValues)
+						{
+							continue;
+						}
+						EventResult eventResult = bandInformation.Result.GetEventResult(item);
+						if (eventResult == null)
+						{
+							continue;
+						}
+						double num4 = eventResult.Limit;
+						if (bandSpectrum && bandFunctionDifferenceConfig.Enable)
+						{
+							if (bandFunctionDifferenceConfig.Reference == DifferenceReference.AlertAlarmPairs)
+							{
+								// The paired event is the next number (alert n, alarm n+1). Bands
+								// without it are left out of the line.
+								EventResult eventResult2 = bandInformation.Result.GetEventResult(item + 1);
+								if (eventResult2 == null)
+								{
+									continue;
+								}
+								num4 -= eventResult2.Limit;
+							}
+							else if (bandFunctionDifferenceConfig.Reference == DifferenceReference.First)
+							{
+								ITeachCalculationInformation teachCalculationInformation = curve.TeachCalculationInformation;
+								if (teachCalculationInformation != null)
+								{
+									ITeachBandresult teachBandresult = bandInformation.Result as ITeachBandresult;
+									if (teachCalculationInformation.ReferenceForLimits == InspectraTeachReferenceForLimits.Peak)
+									{
+										if (teachBandresult != null && teachBandresult.ReferenceMaxActive)
+										{
+											num4 -= teachBandresult.ReferenceMax;
+										}
+									}
+									else if (teachCalculationInformation.ReferenceForLimits == InspectraTeachReferenceForLimits.RMS && teachBandresult != null && teachBandresult.ReferenceAvgActive)
+									{
+										num4 -= teachBandresult.ReferenceAvg;
+									}
+								}
+							}
+						}
+						double num5 = (bandSpectrum ? ((double)j) : bandInformation.Result.Center);
+						list.Add(new Point(currentScale.TransformToPixel(num5) + left, currentScale2.TransformToPixel(num4) + top));
+					}
+					if (list.Count <= 1)
+					{
+						continue;
+					}
+					Color eventNumberColor = GetEventNumberColor(item);
+					Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(eventNumberColor, 3, unmanageObject: false);
+					gfx.DrawLines(actPen, list.ToArray());
+				}
+			}
+		}
+		catch (Exception ex)
+		{
+			garroVik.Log(ex);
+		}
+	}
+
+	/// <summary>
+	/// Below the offset, even event numbers are alerts and odd ones alarms. From the offset on,
+	/// even is lower and odd is upper.
+	/// </summary>
+	private Color GetEventNumberColor(int eventNumber)
+	{
+		int lowerUpperEventNumberOffset = TeachEventNumbers.GetLowerUpperEventNumberOffset(slaveManager.View.Mode == FFTView.ViewMode.Cycle);
+		if (eventNumber < lowerUpperEventNumberOffset)
+		{
+			if (eventNumber % 2 == 0)
+			{
+				return AlertColor;
+			}
+			return AlarmColor;
+		}
+		if (eventNumber % 2 == 0)
+		{
+			return LowerColor;
+		}
+		return UpperColor;
+	}
+
+	private static Color GetColor(BandEventType t)
+	{
+		if (t == BandEventType.Alarm)
+		{
+			return AlarmColor;
+		}
+		if (t == BandEventType.Alert)
+		{
+			return AlertColor;
+		}
+		if (t == BandEventType.Lower)
+		{
+			return LowerColor;
+		}
+		return UpperColor;
+	}
+
+	/// <summary>
+	/// Tests whether a point lies in the bounding box of a triangle with its base at
+	/// triangleLocation. The point is first rotated into "up" orientation by direction in 90° steps
+	/// (0 up, 2 down). Only the box is tested, not the slanted edges.
+	/// </summary>
+	public static bool PointIsInTriangle(Point mouseLocation, Point triangleLocation, int direction)
+	{
+		Point point = new Point(mouseLocation.X - triangleLocation.X, mouseLocation.Y - triangleLocation.Y);
+		Point point2 = point;
+		switch (direction)
+		{
+		case 1:
+			point2.Y = point.X;
+			point2.X = -point.Y;
+			break;
+		case 2:
+			point2.Y = -point.Y;
+			break;
+		case 3:
+			point2.Y = -point.X;
+			point2.X = point.Y;
+			break;
+		}
+		if (point2.Y < -TrianglePixelHeight || point2.Y > 0)
+		{
+			return false;
+		}
+		if (point2.X < -TrianglePizelSize / 2 || point2.X > TrianglePizelSize / 2)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The tip reference follows the tick axis. At the top, the base is the rectangle top plus the
+	/// height and the triangle points up. Otherwise the base is the bottom minus the height and it
+	/// points down.
+	/// </summary>
+	public bool PointIsInTriangle(ChartBandMetadata cbm, Point mouseLocation)
+	{
+		bool flag = slaveManager.AbManager.TickAxis.Layout.Position == Position.TopLeft;
+		int num = (flag ? 0 : 2);
+		int num2 = (flag ? cbm.MouseRectangleTriangle.Top : cbm.MouseRectangleTriangle.Bottom);
+		int num3 = ((num == 0) ? TrianglePixelHeight : (-TrianglePixelHeight));
+		Point triangleLocation = new Point(cbm.MouseRectangleTriangle.X + cbm.MouseRectangleTriangle.Width / 2, num2 + num3);
+		return PointIsInTriangle(mouseLocation, triangleLocation, num);
+	}
+
+	public static void PaintMarkerTriangle(Graphics gfx, int trianglePixelSize, Color color, ResourceManager resourceManager, bool flipVertical, bool horizontalOrientation, bool tickaxisOnOtherSide, bool showPlanes, Point markerPoint1, Point markerPoint2, int heightLevel)
+	{
+		MarkerManager.GetMarkerTriangleDirection(ref markerPoint1, ref markerPoint2, flipVertical, horizontalOrientation, tickaxisOnOtherSide, showPlanes, heightLevel * TrianglePixelHeight, out var direction, out var triangleLocation, false);
+		PaintTriangle(gfx, color, resourceManager, triangleLocation, direction, addOffset: false);
+	}
+
+	public static void PaintBandTriangle(Graphics gfx, int centerPixelFreq, SlaveChart slaveChart, Color color, ResourceManager resourceManager, bool tickaxisOnOtherSide, int heightOffset)
+	{
+		Point triangleLocation = new Point(centerPixelFreq, tickaxisOnOtherSide ? (((CustomPrintControlBase)slaveChart).ClientRectangle.Top + heightOffset) : (((CustomPrintControlBase)slaveChart).ClientRectangle.Bottom - heightOffset));
+		PaintTriangle(gfx, color, resourceManager, triangleLocation, tickaxisOnOtherSide ? 0 : 2, addOffset: true);
+	}
+
+	/// <summary>
+	/// The shared up-triangle path is rotated by direction·90° around its base. With addOffset the
+	/// base shifts by one height, so the triangle lies inside the chart edge.
+	/// </summary>
+	public static void PaintTriangle(Graphics gfx, Color color, ResourceManager resourceManager, Point triangleLocation, int direction, bool addOffset = false)
+	{
+		Brush background = resourceManager.ManagedBrush(color, unmanageObject: false);
+		GraphicsState val = gfx.Save();
+		int num = direction * 90;
+		gfx.TranslateTransform((float)triangleLocation.X, (float)triangleLocation.Y);
+		if (addOffset)
+		{
+			if (direction == 0)
+			{
+				gfx.TranslateTransform(0f, (float)TrianglePixelHeight);
+			}
+			else if (direction == 2)
+			{
+				gfx.TranslateTransform(0f, 0f - (float)TrianglePixelHeight);
+			}
+		}
+		if (num > 0)
+		{
+			gfx.RotateTransform((float)(-num));
+		}
+		gfx.FillPath(background, triangleGraphicsPathUp);
+		gfx.Restore(val);
+	}
+
+	/// <summary>
+	/// Proposal point = center of the visible part of the band, from the peak (or the top of the
+	/// scale) down to the band bottom. Only one vertical clamp runs: the bottom is not clamped when
+	/// the top already was.
+	/// </summary>
+	private Point GetCenterOfBandLabelPointLocationProposal(ChartBandMetadata chartBandMetadata, bool bPeakActive, int peakPixelValue, int valuePixelMax, int valuePixelZeroAdapted, int upperFreqPixelX, int lowFreqPixelX)
+	{
+		int num = (bPeakActive ? peakPixelValue : valuePixelMax);
+		int num2 = valuePixelZeroAdapted;
+		int num3 = upperFreqPixelX;
+		int num4 = lowFreqPixelX;
+		if (num4 < ClientRectangle.Left)
+		{
+			num4 = ClientRectangle.Left;
+		}
+		if (num3 > ClientRectangle.Right)
+		{
+			num3 = ClientRectangle.Right;
+		}
+		if (num < ClientRectangle.Top)
+		{
+			num = ClientRectangle.Top;
+		}
+		else if (num2 > ClientRectangle.Bottom)
+		{
+			num2 = ClientRectangle.Bottom;
+		}
+		return new Point((num4 + num3) / 2, (num + num2) / 2);
+	}
+
+	/// <summary>
+	/// Placeholder indexes must equal the case numbers in GetSomeLabelHelp. Reordering this table
+	/// changes which value each token gives.
+	/// </summary>
+	static SpectrumSlaveChart()
+	{
+		peakFreqRoundingNumber = 7;
+		testcounter = 0;
+		maxNumberOfTickOfPaintBands = 750000;
+		wideBandsCollapsedVisualFraction = 0.05;
+		TrianglePizelSize = 10;
+		triangleGraphicsPathUp = new GraphicsPath();
+		Placeholders = new Placeholder[47];
+		Placeholders[0] = new Placeholder(0, "n", Resources.BandNameComment);
+		Placeholders[1] = new Placeholder(1, "nb", Resources.BandNumberComment);
+		Placeholders[2] = new Placeholder(2, "r", Resources.RMSComment);
+		Placeholders[3] = new Placeholder(3, "p", Resources.PeakComment);
+		Placeholders[4] = new Placeholder(4, "pf", Resources.PeakFreqComment);
+		Placeholders[5] = new Placeholder(5, "c", Resources.CenterFrequencyComment);
+		Placeholders[6] = new Placeholder(6, "d", Resources.DeltaFrequencyComment);
+		Placeholders[7] = new Placeholder(7, "l", Resources.LowerFrequencyComment);
+		Placeholders[8] = new Placeholder(8, "u", Resources.UpperFrequencyComment);
+		Placeholders[9] = new Placeholder(9, "ats", Resources.AlertStatusStringComment);
+		Placeholders[10] = new Placeholder(10, "ams", Resources.AlarmStatusStringComment);
+		Placeholders[11] = new Placeholder(11, "events", Resources.AlertAndAlarmStatusStringComment);
+		Placeholders[12] = new Placeholder(12, "atrmsl", Resources.LimitRMSAlertComment);
+		Placeholders[13] = new Placeholder(13, "atpeakl", Resources.LimitPeakAlertComment);
+		Placeholders[14] = new Placeholder(14, "amrmsl", Resources.LimitRMSAlarmComment);
+		Placeholders[15] = new Placeholder(15, "ampeakl", Resources.LimitPeakAlarmComment);
+		Placeholders[16] = new Placeholder(16, "atrmspc", Resources.PercentageRMSAlertComment);
+		Placeholders[17] = new Placeholder(17, "atpeakpc", Resources.PercentagePeakAlertComment);
+		Placeholders[18] = new Placeholder(18, "amrmspc", Resources.PercentageRMSAlarmComment);
+		Placeholders[19] = new Placeholder(19, "ampeakpc", Resources.PercentagePeakAlarmComment);
+		Placeholders[20] = new Placeholder(20, "v", Resources.MonitoredValueComment);
+		Placeholders[21] = new Placeholder(21, "mtype", Resources.MonitoredTypeComment);
+		Placeholders[22] = new Placeholder(22, "etype", Resources.EventTypeComment);
+		Placeholders[23] = new Placeholder(23, "s", Resources.EventStatusComment);
+		Placeholders[24] = new Placeholder(24, "lim", Resources.EventLimitComment);
+		Placeholders[25] = new Placeholder(25, "pc", Resources.PercentageLimitComment);
+		Placeholders[26] = new Placeholder(26, "sn", Resources.SignalNameComment);
+		Placeholders[27] = new Placeholder(27, "iu", Resources.InputUnitComment);
+		Placeholders[28] = new Placeholder(28, "su", Resources.SpectrumUnitComment);
+		Placeholders[29] = new Placeholder(29, "c1", Resources.FirstComment);
+		Placeholders[30] = new Placeholder(30, "c2", Resources.SecondComment);
+		Placeholders[31] = new Placeholder(31, "sp", Resources.SamplingPeriodComment);
+		Placeholders[32] = new Placeholder(32, "x", Resources.XInteractiveMarkerComment);
+		Placeholders[33] = new Placeholder(33, "y", Resources.YInteractiveMarkerComment);
+		Placeholders[34] = new Placeholder(34, "min", Resources.MinimumComment);
+		Placeholders[35] = new Placeholder(35, "max", Resources.MaximumComment);
+		Placeholders[36] = new Placeholder(36, "avg", Resources.AverageComment);
+		Placeholders[37] = new Placeholder(37, "rms", Resources.RMSTimeComment);
+		Placeholders[38] = new Placeholder(38, "crest", Resources.CrestComment);
+		Placeholders[39] = new Placeholder(39, "imn", Resources.InSpectraModuleNameComment);
+		Placeholders[40] = new Placeholder(40, "xmouse", Resources.XMouseComment);
+		Placeholders[41] = new Placeholder(41, "ymouse", Resources.YMouseComment);
+		Placeholders[42] = new Placeholder(42, "tmouse", Resources.TMouseComment);
+		Placeholders[43] = new Placeholder(43, "xmv", Resources.XMarkerValueComment);
+		Placeholders[44] = new Placeholder(44, "ymv", Resources.YMarkerValueComment);
+		Placeholders[45] = new Placeholder(45, "tmv", Resources.TMarkerValueComment);
+		Placeholders[46] = new Placeholder(46, "nmv", Resources.NMarkerValueComment);
+		// The triangle is square: height equals width (10 px). Its base runs from -5 to +5 on y=0
+		// and its tip is at y=-10.
+		TrianglePixelHeight = TrianglePizelSize;
+		Point point = new Point(-(TrianglePizelSize / 2), 0);
+		Point point2 = new Point(TrianglePizelSize / 2, 0);
+		Point point3 = new Point(0, -TrianglePixelHeight);
+		triangleGraphicsPathUp.AddLine(point, point2);
+		triangleGraphicsPathUp.AddLine(point2, point3);
+		triangleGraphicsPathUp.AddLine(point3, point);
+	}
+
+	private string GetBandLabel(ChartBandMetadata chartBandMetadata, BandInformation bandInformation)
+	{
+		string bandLabel = slaveManager.View.GetBandsAndEventsSettings().BandLabel;
+		List<PlaceholderInstance> placeholderInstances = PlaceholderInstance.ParseStringWithPlaceholders(bandLabel, Placeholders, '%', null);
+		return GetSomeLabelHelp(chartBandMetadata, bandInformation, -1, slaveManager, bandLabel, placeholderInstances, false);
+	}
+
+	public string GetSomeLabelHelp(string label, IGraphManager manager, List<PlaceholderInstance> placeholderInstances)
+	{
+		return GetSomeLabelHelp(null, null, -1, manager, label, placeholderInstances, true);
+	}
+
+	/// <summary>
+	/// Placeholders are replaced from last to first, so the StartIndex of earlier ones stays valid
+	/// while text changes length. A missing value gives "?" when useNotAvailableString is set,
+	/// otherwise an empty string. FFT view placeholders get their own curve, band and event.
+	/// Without a curve they are left as typed.
+	/// </summary>
+	public string GetSomeLabelHelp(ChartBandMetadata chartBandMetadata, BandInformation bandInformation, int eventNumber, IGraphManager manager, string label, List<PlaceholderInstance> placeholderInstances, bool useNotAvailableString)
+	{
+		string text = label;
+		for (int num = placeholderInstances.Count - 1; num >= 0; num--)
+		{
+			PlaceholderInstance placeholderInstance = placeholderInstances[num];
+			ICurve curve = null;
+			if (placeholderInstance is qualelia.View.FFT.Placeholders.FFTViewPlaceholderInstance fFTViewPlaceholderInstance)
+			{
+				fFTViewPlaceholderInstance.GetAdditionalInformation(manager, out curve, out bandInformation, out chartBandMetadata, out eventNumber);
+				if (curve == null)
+				{
+					continue;
+				}
+			}
+			text = text.Remove(placeholderInstance.StartIndex, placeholderInstance.Length);
+			string text2 = (useNotAvailableString ? "?" : null);
+			cytaRio.Shared.Inspectra.Placeholder placeholder = placeholderInstance.Placeholder;
+			int precision = placeholderInstance.Precision;
+			int width = placeholderInstance.Width;
+			switch (placeholder.Index)
+			{
+			case 0:
+				if (chartBandMetadata != null)
+				{
+					text2 = chartBandMetadata.bandMetadata.Name;
+				}
+				break;
+			case 1:
+				if (chartBandMetadata != null)
+				{
+					text2 = chartBandMetadata.bandMetadata.BandNumber.ToString();
+				}
+				break;
+			case 2:
+				if (bandInformation != null)
+				{
+					text2 = (bandInformation.Result.RMSActive ? FormatDouble(bandInformation.Result.RMS, width, precision) : null);
+				}
+				break;
+			case 3:
+				if (bandInformation != null)
+				{
+					text2 = (bandInformation.Result.PeakActive ? FormatDouble(bandInformation.Result.Peak, width, precision) : null);
+				}
+				break;
+			case 4:
+				if (bandInformation != null)
+				{
+					text2 = (bandInformation.Result.PeakPositionActive ? FormatDouble(bandInformation.Result.PeakPosition, width, precision) : null);
+				}
+				break;
+			case 5:
+				if (bandInformation != null)
+				{
+					text2 = FormatDouble(bandInformation.Result.Center, width, precision);
+				}
+				break;
+			case 6:
+				if (bandInformation != null)
+				{
+					text2 = FormatDouble(bandInformation.Result.Delta, width, precision);
+				}
+				break;
+			case 7:
+				if (bandInformation != null)
+				{
+					text2 = FormatDouble(bandInformation.Result.Lower, width, precision);
+				}
+				break;
+			case 8:
+				if (bandInformation != null)
+				{
+					text2 = FormatDouble(bandInformation.Result.Upper, width, precision);
+				}
+				break;
+			case 9:
+				// Status placeholders only apply to event numbers 0-3: 0 peak alert, 1 peak alarm,
+				// 2 RMS alert, 3 RMS alarm.
+				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
+				{
+					text2 = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, "?", out var _);
+				}
+				break;
+			case 10:
+				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
+				{
+					text2 = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, "?", out var _);
+				}
+				break;
+			case 11:
+				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
+				{
+					text2 = GetAlertAndAlarmStatusString(bandInformation, "?");
+				}
+				break;
+			case 12:
+				if (bandInformation != null)
+				{
+					EventResult eventResult9 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 2);
+					text2 = ((eventResult9 != null) ? FormatDouble(eventResult9.Limit, width, precision) : null);
+				}
+				break;
+			case 13:
+				if (bandInformation != null)
+				{
+					EventResult eventResult8 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
+					text2 = ((eventResult8 != null) ? FormatDouble(eventResult8.Limit, width, precision) : null);
+				}
+				break;
+			case 14:
+				if (bandInformation != null)
+				{
+					EventResult eventResult5 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 3);
+					text2 = ((eventResult5 != null) ? FormatDouble(eventResult5.Limit, width, precision) : null);
+				}
+				break;
+			case 15:
+				if (bandInformation != null)
+				{
+					EventResult eventResult2 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 1);
+					text2 = ((eventResult2 != null) ? FormatDouble(eventResult2.Limit, width, precision) : null);
+				}
+				break;
+			case 16:
+				if (bandInformation != null)
+				{
+					EventResult eventResult4 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 2);
+					text2 = ((bandInformation.Result.RMSActive && eventResult4 != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult4.Limit, width, precision) : null);
+				}
+				break;
+			case 17:
+				if (bandInformation != null)
+				{
+					EventResult eventResult6 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
+					text2 = ((bandInformation.Result.PeakActive && eventResult6 != null) ? FormatDouble(100.0 * bandInformation.Result.Peak / eventResult6.Limit, width, precision) : null);
+				}
+				break;
+			case 18:
+				if (bandInformation != null)
+				{
+					EventResult eventResult3 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 3);
+					text2 = ((bandInformation.Result.RMSActive && eventResult3 != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult3.Limit, width, precision) : null);
+				}
+				break;
+			case 19:
+				if (bandInformation != null)
+				{
+					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 1);
+					text2 = ((bandInformation.Result.PeakActive && eventResult != null) ? FormatDouble(100.0 * bandInformation.Result.Peak / eventResult.Limit, width, precision) : null);
+				}
+				break;
+			case 20:
+				if (bandInformation != null && chartBandMetadata != null && chartBandMetadata.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == eventNumber) != null)
+				{
+					if (eventNumber < 2 && eventNumber >= 0)
+					{
+						text2 = FormatDouble(bandInformation.Result.Peak, width, precision);
+					}
+					else if (eventNumber >= 0)
+					{
+						text2 = FormatDouble(bandInformation.Result.RMS, width, precision);
+					}
+				}
+				break;
+			case 21:
+				if (eventNumber >= 0 && eventNumber < 2)
+				{
+					text2 = Resources.Peak;
+				}
+				else if (eventNumber >= 0 && eventNumber < 4)
+				{
+					text2 = Resources.RMS;
+				}
+				break;
+			case 22:
+			{
+				int lowerUpperEventNumberOffset = TeachEventNumbers.GetLowerUpperEventNumberOffset(slaveManager.View.Mode == FFTView.ViewMode.Cycle);
+				if (eventNumber >= lowerUpperEventNumberOffset)
+				{
+					if (eventNumber % 2 == 0)
+					{
+						text2 = Resources.Lower;
+					}
+					else
+					{
+						text2 = Resources.Upper;
+					}
+				}
+				else if (eventNumber % 2 == 0)
+				{
+					text2 = Resources.Alert;
+				}
+				else
+				{
+					text2 = Resources.Alarm;
+				}
+				break;
+			}
+			case 23:
+				if (eventNumber >= 0 && eventNumber < 4 && bandInformation != null)
+				{
+					bool alertTrueAlarmFalse = eventNumber % 2 == 0;
+					bool peakTrueRMSFalse = eventNumber < 2;
+					text2 = GetSpecificEventStatusString(bandInformation, alertTrueAlarmFalse, peakTrueRMSFalse, "?", precision, width, out var _);
+				}
+				break;
+			case 24:
+			{
+				if (eventNumber < 0 || bandInformation == null)
+				{
+					break;
+				}
+				EventResult eventResult10 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == eventNumber);
+				if (eventResult10 != null)
+				{
+					text2 = FormatDouble(eventResult10.Limit, width, precision);
+				}
+				else
+				{
+					text2 = null;
+				}
+				break;
+			}
+			case 25:
+			{
+				if (eventNumber < 0 || bandInformation == null)
+				{
+					break;
+				}
+				EventResult eventResult7 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == eventNumber);
+				if (eventResult7 != null)
+				{
+					double num2 = ((eventNumber < 2) ? bandInformation.Result.Peak : bandInformation.Result.RMS);
+					// Percentage of limit. Events below 2 use the peak, others the RMS. Example:
+					// peak 3, limit 4 gives 75.
+					text2 = FormatDouble(num2 / eventResult7.Limit * 100.0, width, precision);
+				}
+				else
+				{
+					text2 = null;
+				}
+				break;
+			}
+			case 26:
+			{
+				List<CurveMetadata> curvesMetadata5 = slaveManager.View.GetCurvesMetadata();
+				if (curvesMetadata5 != null && curve != null)
+				{
+					CurveMetadata curveMetadata5 = curvesMetadata5.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
+					if (curveMetadata5 != null)
+					{
+						text2 = curveMetadata5.SignalName;
+					}
+				}
+				break;
+			}
+			case 27:
+			{
+				List<CurveMetadata> curvesMetadata4 = slaveManager.View.GetCurvesMetadata();
+				if (curvesMetadata4 != null && curve != null)
+				{
+					CurveMetadata curveMetadata4 = curvesMetadata4.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
+					if (curveMetadata4 != null)
+					{
+						text2 = curveMetadata4.InputUnit;
+					}
+				}
+				break;
+			}
+			case 28:
+			{
+				List<CurveMetadata> curvesMetadata3 = slaveManager.View.GetCurvesMetadata();
+				if (curve != null)
+				{
+					text2 = curvesMetadata3.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).SpectrumUnit;
+				}
+				break;
+			}
+			case 29:
+			{
+				List<CurveMetadata> curvesMetadata2 = slaveManager.View.GetCurvesMetadata();
+				if (curve != null)
+				{
+					text2 = curvesMetadata2.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).Comment1;
+				}
+				break;
+			}
+			case 30:
+			{
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
+				if (curve != null)
+				{
+					text2 = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).Comment2;
+				}
+				break;
+			}
+			case 31:
+			{
+				List<CurveMetadata> curvesMetadata6 = slaveManager.View.GetCurvesMetadata();
+				if (curve != null)
+				{
+					// TimeBaseData is divided by 1e7, that is, read as 100 ns ticks turned into
+					// seconds.
+					text2 = (curvesMetadata6.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).TimeBaseData / 1E+07).ToString() + " " + Resources.SecondsAbbreviation;
+				}
+				break;
+			}
+			case 32:
+			{
+				List<CurveMetadata> curvesMetadata7 = slaveManager.View.GetCurvesMetadata();
+				if (curve != null)
+				{
+					curvesMetadata7.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
+					if (manager.GetInteractiveMarkerX(out var x))
+					{
+						text2 = FormatDouble(x, width, precision);
+					}
+				}
+				break;
+			}
+			case 33:
+			{
+				List<CurveMetadata> curvesMetadata16 = slaveManager.View.GetCurvesMetadata();
+				if (curve != null)
+				{
+					curvesMetadata16.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
+					if (manager.GetInteractiveMarkerY(curve.GetCurveId(), out var y))
+					{
+						text2 = FormatDouble(y, width, precision);
+					}
+				}
+				break;
+			}
+			case 34:
+			{
+				int selectedRecord2 = slaveManager.View.GetSelectedRecord();
+				if (curve != null)
+				{
+					ResultInformation fFTInformation = slaveManager.View.GetFFTInformation(selectedRecord2, curve.GetCurveId(), curve.BandCurveFunction);
+					if (fFTInformation != null && fFTInformation.TimeInformations.Count > 0)
+					{
+						// Takes the last time information of the selected record.
+						TimeInformation item = fFTInformation.TimeInformations[fFTInformation.TimeInformations.Count - 1];
+						if (item != null && item.minActive)
+						{
+							text2 = FormatDouble(item.min, width, precision);
+						}
+					}
+				}
+				break;
+			}
+			case 35:
+			{
+				int selectedRecord7 = slaveManager.View.GetSelectedRecord();
+				if (curve != null)
+				{
+					ResultInformation fFTInformation6 = slaveManager.View.GetFFTInformation(selectedRecord7, curve.GetCurveId(), curve.BandCurveFunction);
+					if (fFTInformation6 != null && fFTInformation6.TimeInformations.Count > 0)
+					{
+						TimeInformation item3 = fFTInformation6.TimeInformations[fFTInformation6.TimeInformations.Count - 1];
+						if (item3 != null && item3.maxActive)
+						{
+							text2 = FormatDouble(item3.max, width, precision);
+						}
+					}
+				}
+				break;
+			}
+			case 36:
+			{
+				int selectedRecord6 = slaveManager.View.GetSelectedRecord();
+				if (curve != null)
+				{
+					ResultInformation fFTInformation5 = slaveManager.View.GetFFTInformation(selectedRecord6, curve.GetCurveId(), curve.BandCurveFunction);
+					if (fFTInformation5 != null && fFTInformation5.TimeInformations.Count > 0)
+					{
+						TimeInformation item2 = fFTInformation5.TimeInformations[fFTInformation5.TimeInformations.Count - 1];
+						if (item2 != null && item2.averageActive)
+						{
+							text2 = FormatDouble(item2.average, width, precision);
+						}
+					}
+				}
+				break;
+			}
+			case 37:
+			{
+				int selectedRecord8 = slaveManager.View.GetSelectedRecord();
+				if (curve != null)
+				{
+					ResultInformation fFTInformation7 = slaveManager.View.GetFFTInformation(selectedRecord8, curve.GetCurveId(), curve.BandCurveFunction);
+					if (fFTInformation7 != null && fFTInformation7.TimeInformations.Count > 0)
+					{
+						TimeInformation item4 = fFTInformation7.TimeInformations[fFTInformation7.TimeInformations.Count - 1];
+						if (item4 != null && item4.rmsActive)
+						{
+							text2 = FormatDouble(item4.rms, width, precision);
+						}
+					}
+				}
+				break;
+			}
+			case 38:
+			{
+				int selectedRecord5 = slaveManager.View.GetSelectedRecord();
+				if (curve != null)
+				{
+					ResultInformation fFTInformation3 = slaveManager.View.GetFFTInformation(selectedRecord5, curve.GetCurveId(), curve.BandCurveFunction);
+					if (fFTInformation3 != null && fFTInformation3.TimeInformations.Count > 0)
+					{
+						TimeInformation item = fFTInformation3.TimeInformations[fFTInformation3.TimeInformations.Count - 1];
+						if (item != null && item.crestActive)
+						{
+							text2 = FormatDouble(item.crest, width, precision);
+						}
+					}
+				}
+				break;
+			}
+			case 39:
+			{
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
+				if (curve != null)
+				{
+					text2 = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).InSpectraModuleName;
+				}
+				break;
+			}
+			case 40:
+			{
+				double xMouse = manager.GetXMouse();
+				if (!DoubleEx.IsNaNOrInfinity(xMouse))
+				{
+					text2 = FormatDouble(xMouse, width, precision);
+				}
+				break;
+			}
+			case 41:
+			{
+				double yMouse = manager.GetYMouse();
+				if (!DoubleEx.IsNaNOrInfinity(yMouse))
+				{
+					text2 = FormatDouble(yMouse, width, precision);
+				}
+				break;
+			}
+			case 42:
+			{
+				long tMouse = manager.GetTMouse();
+				if (tMouse != long.MinValue)
+				{
+					text2 = WaterfallAxisManager.ConvertToTime(((qualelia.Client.View.IViewHost)manager.GetView().ViewHost3).TimeSynchronizer, tMouse);
+				}
+				break;
+			}
+			case 43:
+			{
+				double xMarkerValue = manager.GetXMarkerValue();
+				if (!DoubleEx.IsNaNOrInfinity(xMarkerValue))
+				{
+					text2 = FormatDouble(xMarkerValue, width, precision);
+				}
+				break;
+			}
+			case 44:
+			{
+				double yMarkerValue = manager.GetYMarkerValue();
+				if (!DoubleEx.IsNaNOrInfinity(yMarkerValue))
+				{
+					text2 = FormatDouble(yMarkerValue, width, precision);
+				}
+				break;
+			}
+			case 45:
+			{
+				long tMarkerValue = manager.GetTMarkerValue();
+				if (tMarkerValue != long.MinValue)
+				{
+					text2 = WaterfallAxisManager.ConvertToTime(((qualelia.Client.View.IViewHost)manager.GetView().ViewHost3).TimeSynchronizer, tMarkerValue);
+				}
+				break;
+			}
+			case 46:
+			{
+				string markerDescriptionOfMarkerValue = manager.GetMarkerDescriptionOfMarkerValue();
+				if (!string.IsNullOrEmpty(markerDescriptionOfMarkerValue))
+				{
+					text2 = markerDescriptionOfMarkerValue;
+				}
+				break;
+			}
+			}
+			if (useNotAvailableString && text2 == null)
+			{
+				text2 = "?";
+			}
+			else if (text2 == null)
+			{
+				text2 = string.Empty;
+			}
+			text = text.Insert(placeholderInstance.StartIndex, text2);
+		}
+		return text;
+	}
+
+	/// <summary>
+	/// status: 0 if neither event exists, 1 if none is triggered, 2 for peak only, 3 for RMS only,
+	/// 4 for both. Peak text comes first, then RMS.
+	/// </summary>
+	private string GetAlertOrAlarmStatusString(BandInformation bandInformation, bool alertTrueAlarmFalse, string notAvailableString, out int status)
+	{
+		string text = string.Empty;
+		status = -1;
+		int peakEventNumber = (alertTrueAlarmFalse ? 0 : 1);
+		int rmsNumber = (alertTrueAlarmFalse ? 2 : 3);
+		EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == peakEventNumber);
+		EventResult eventResult2 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == rmsNumber);
+		if (eventResult == null && eventResult2 == null)
+		{
+			text = notAvailableString;
+			status = 0;
+			return text;
+		}
+		if ((eventResult == null || !eventResult.Value) && (eventResult2 == null || !eventResult2.Value))
+		{
+			text = (alertTrueAlarmFalse ? Resources.AlertsOk : Resources.AlarmsOk);
+			status = 1;
+			return text;
+		}
+		if (eventResult != null && eventResult.Value)
+		{
+			text = (alertTrueAlarmFalse ? Resources.PeakAlert : Resources.PeakAlarm) + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false) + " > " + FormatDouble(eventResult.Limit, highPrecision: false);
+			status = 2;
+		}
+		if (eventResult2 != null && eventResult2.Value)
+		{
+			if (!string.IsNullOrEmpty(text))
+			{
+				text += ", ";
+			}
+			text = text + (alertTrueAlarmFalse ? Resources.RMSAlert : Resources.RMSAlarm) + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(eventResult2.Limit, highPrecision: false);
+			if (status == 2)
+			{
+				status = 4;
+			}
+			else
+			{
+				status = 3;
+			}
+		}
+		return text;
+	}
+
+	/// <summary>
+	/// Builds a combined text. For peak and for RMS it reports the alarm if that is triggered, else
+	/// the alert.
+	/// </summary>
+	private string GetAlertAndAlarmStatusString(BandInformation bandInformation, string notAvailableString)
+	{
+		string text = string.Empty;
+		GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, notAvailableString, out var status);
+		GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, notAvailableString, out var status2);
+		if (status == 0 && status2 == 0)
+		{
+			return notAvailableString;
+		}
+		if (status <= 1 && status2 <= 1)
+		{
+			return Resources.AlertsAndAlarmsOk;
+		}
+		if (status == 2 || status == 4)
+		{
+			if (status2 == 2 || status2 == 4)
+			{
+				if (!string.IsNullOrEmpty(text))
+				{
+					text += ", ";
+				}
+				EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 1);
+				if (eventResult != null)
+				{
+					text = text + Resources.PeakAlarm + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false) + " > " + FormatDouble(eventResult.Limit, highPrecision: false);
+				}
+			}
+			else
+			{
+				if (!string.IsNullOrEmpty(text))
+				{
+					text += ", ";
+				}
+				EventResult eventResult2 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
+				if (eventResult2 != null)
+				{
+					text = text + Resources.PeakAlert + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false) + " > " + FormatDouble(eventResult2.Limit, highPrecision: false);
+				}
+			}
+		}
+		if (status == 3 || status == 4)
+		{
+			if (status2 == 3 || status2 == 4)
+			{
+				if (!string.IsNullOrEmpty(text))
+				{
+					text += ", ";
+				}
+				EventResult eventResult3 = bandInformation.Result.GetEventResult(3);
+				text = text + Resources.RMSAlarm + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(eventResult3.Limit, highPrecision: false);
+			}
+			else
+			{
+				if (!string.IsNullOrEmpty(text))
+				{
+					text += ", ";
+				}
+				EventResult eventResult4 = bandInformation.Result.GetEventResult(2);
+				text = text + Resources.RMSAlert + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(eventResult4.Limit, highPrecision: false);
+			}
+		}
+		return text;
+	}
+
+	private static string GetFeatureLabel(ChartBandMetadata chartBandMetadata, BandInformation bandInformation, BandPar feature, string frequencyUnit)
+	{
+		if (feature == BandPar.Lower)
+		{
+			return Resources.LowerAbbrev + ": " + FormatDouble(bandInformation.Result.Lower, highPrecision: false) + " " + frequencyUnit;
+		}
+		if (feature == BandPar.Upper)
+		{
+			return Resources.UpperAbbrev + ": " + FormatDouble(bandInformation.Result.Upper, highPrecision: false) + " " + frequencyUnit;
+		}
+		if (feature == BandPar.Peak)
+		{
+			return Resources.PeakAbbrev + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false);
+		}
+		if (feature == BandPar.RMS)
+		{
+			return Resources.RMS + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false);
+		}
+		if (feature == BandPar.PeakFreq)
+		{
+			return Resources.PeakFreq + ": " + FormatDouble(bandInformation.Result.PeakPosition, highPrecision: false) + " " + frequencyUnit;
+		}
+		return string.Empty;
+	}
+
+	private string GetEventLabel(ChartBandMetadata chartBandMetadata, BandInformation bandInformation, int eventNumber)
+	{
+		string eventLabel = slaveManager.View.GetBandsAndEventsSettings().EventLabel;
+		List<PlaceholderInstance> placeholderInstances = PlaceholderInstance.ParseStringWithPlaceholders(eventLabel, Placeholders, '%', null);
+		return GetSomeLabelHelp(chartBandMetadata, bandInformation, eventNumber, slaveManager, eventLabel, placeholderInstances, false);
+	}
+
+	/// <summary>
+	/// Event number from the two flags: peak alert 0, peak alarm 1, RMS alert 2, RMS alarm 3.
+	/// </summary>
+	private static string GetSpecificEventStatusString(BandInformation bandInformation, bool alertTrueAlarmFalse, bool peakTrueRMSFalse, string notAvailableString, int precision, int width, out int status)
+	{
+		string result = string.Empty;
+		int eventNumber = (peakTrueRMSFalse ? (alertTrueAlarmFalse ? 0 : 1) : (alertTrueAlarmFalse ? 2 : 3));
+		EventResult eventResult = bandInformation.Result.GetEventResult(eventNumber);
+		if (eventResult == null)
+		{
+			result = notAvailableString;
+			status = 0;
+		}
+		else if (!eventResult.Value)
+		{
+			result = (alertTrueAlarmFalse ? (peakTrueRMSFalse ? Resources.PeakAlertOk : Resources.RMSAlertOk) : (peakTrueRMSFalse ? Resources.PeakAlarmOk : Resources.RMSAlarmOk));
+			status = 1;
+		}
+		else
+		{
+			string text;
+			double value;
+			if (peakTrueRMSFalse)
+			{
+				text = (alertTrueAlarmFalse ? Resources.PeakAlert : Resources.PeakAlarm);
+				value = bandInformation.Result.Peak;
+				status = 2;
+			}
+			else
+			{
+				text = (alertTrueAlarmFalse ? Resources.RMSAlert : Resources.RMSAlarm);
+				value = bandInformation.Result.RMS;
+				status = 3;
+			}
+			result = text + ": " + FormatDouble(value, highPrecision: false) + " > " + FormatDouble(eventResult.Limit, highPrecision: false);
+		}
+		return result;
+	}
+
+	private void CalculateAndAddLabel(Point labelPointLocationProposal, SizeF textSize, Graphics gfx, Point mainRight1, Point mainRight2, bool thisTakesTooLong, BandInformation bandInfo, SpectrumSlaveCurve c, string labelBand, ChartBandMetadata chartBandMetadata, BandPar feature, bool highlightBand)
+	{
+		int stupidMode = (highlightBand ? 1 : 0);
+		Rectangle empty = Rectangle.Empty;
+		FindFreeRectangle(ref empty, labelPointLocationProposal, ClientRectangle, Size.Ceiling(textSize), out var found, gfx, mainRight1, mainRight2, out var correctLabelConnectionPoint, out var correctLabelPoint, true, true, stupidMode, -1);
+		if (found)
+		{
+			LabelLine labelLine = new LabelLine();
+			labelLine.StartPoint = correctLabelPoint;
+			labelLine.EndPoint = correctLabelConnectionPoint;
+			BandLabel bandLabel = new BandLabel();
+			bandLabel.Line = labelLine;
+			bandLabel.BandNumbers = new List<int>();
+			bandLabel.BandNumbers.Add(bandInfo.Result.BandNumber);
+			bandLabel.BandParameters = new List<BandPar>();
+			bandLabel.CurveId = c.GetCurveId();
+			bandLabel.Rect = empty;
+			bandLabel.Texts = new List<string>();
+			bandLabel.Texts.Add(labelBand);
+			bandLabel.BandParameters.Add(feature);
+			bandLabel.Highlight = true;
+			bandLabel.CurveColorIndex = c.ColorIndex;
+			bandLabel.BandColor = chartBandMetadata.bandMetadata.Color;
+			labels.Add(bandLabel);
+		}
+	}
+
+	/// <summary>
+	/// Largest shown limit over all curves, bands and candidate events. In difference mode only
+	/// alert/alarm events count, each relative to its odd partner. An odd event is subtracted from
+	/// itself, which gives 0. With no events the result is double.MinValue.
+	/// </summary>
+	public double GetMaximumEventValue()
+	{
+		UpdateBandMetadata();
+		double num = double.MinValue;
+		foreach (SpectrumSlaveCurve curve in slaveManager.AcManager.Curves)
+		{
+			DifferenceConfig bandFunctionDifferenceConfig = curve.BandFunctionDifferenceConfig;
+			if (!(curve.PaintData is SpectrumSlaveCurveData spectrumSlaveCurveData))
+			{
+				continue;
+			}
+			List<BandInformation> bandsInformations = spectrumSlaveCurveData.GetBandsInformations();
+			if (bandsInformations == null || bandsInformations.Count == 0)
+			{
+				continue;
+			}
+			int lowerUpperEventNumberOffset = TeachEventNumbers.GetLowerUpperEventNumberOffset(curve.CycleSettings != null);
+			List<int> candidateEventNumbersForShowingLimits = slaveManager.View.GetCandidateEventNumbersForShowingLimits(curve.GetCurveId(), curve.RealBandCurveFunction);
+			List<ChartBandMetadata> list = BandMetadata[curve.GetCurveId()];
+			foreach (BandInformation item in bandsInformations)
+			{
+				if (item.NoResultAndNotHoldingValues)
+				{
+					continue;
+				}
+				ChartBandMetadata chartBandMetadata = list.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == item.Result.BandNumber);
+				if (chartBandMetadata == null)
+				{
+					continue;
+				}
+				foreach (EventResult evInfo in item.Result.EventResults)
+				{
+					if (candidateEventNumbersForShowingLimits.Contains(evInfo.EventNumber) && (!bandFunctionDifferenceConfig.Enable || evInfo.EventNumber < lowerUpperEventNumberOffset) && chartBandMetadata.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == evInfo.EventNumber) != null)
+					{
+						double num2 = evInfo.Limit;
+						if (bandFunctionDifferenceConfig.Enable)
+						{
+							EventResult evInfo2 = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
+							if (evInfo2 == null)
+							{
+								continue;
+							}
+							num2 -= evInfo2.Limit;
+						}
+						if (num2 > num)
+						{
+							num = num2;
+						}
+					}
+				}
+			}
+		}
+		return num;
+	}
+
+	/// <summary>
+	/// Mirror of GetMaximumEventValue. With no events the result is double.MaxValue.
+	/// </summary>
+	public double GetMinimumEventValue()
+	{
+		UpdateBandMetadata();
+		double num = double.MaxValue;
+		foreach (SpectrumSlaveCurve curve in slaveManager.AcManager.Curves)
+		{
+			DifferenceConfig bandFunctionDifferenceConfig = curve.BandFunctionDifferenceConfig;
+			if (!(curve.PaintData is SpectrumSlaveCurveData spectrumSlaveCurveData))
+			{
+				continue;
+			}
+			List<BandInformation> bandsInformations = spectrumSlaveCurveData.GetBandsInformations();
+			if (bandsInformations == null || bandsInformations.Count == 0)
+			{
+				continue;
+			}
+			int lowerUpperEventNumberOffset = TeachEventNumbers.GetLowerUpperEventNumberOffset(curve.CycleSettings != null);
+			List<int> candidateEventNumbersForShowingLimits = slaveManager.View.GetCandidateEventNumbersForShowingLimits(curve.GetCurveId(), curve.RealBandCurveFunction);
+			List<ChartBandMetadata> list = BandMetadata[curve.GetCurveId()];
+			foreach (BandInformation item in bandsInformations)
+			{
+				if (item.NoResultAndNotHoldingValues)
+				{
+					continue;
+				}
+				ChartBandMetadata chartBandMetadata = list.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == item.Result.BandNumber);
+				if (chartBandMetadata == null)
+				{
+					continue;
+				}
+				foreach (EventResult evInfo in item.Result.EventResults)
+				{
+					if (candidateEventNumbersForShowingLimits.Contains(evInfo.EventNumber) && (!bandFunctionDifferenceConfig.Enable || evInfo.EventNumber < lowerUpperEventNumberOffset) && chartBandMetadata.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == evInfo.EventNumber) != null)
+					{
+						double num2 = evInfo.Limit;
+						if (bandFunctionDifferenceConfig.Enable)
+						{
+							EventResult evInfo2 = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
+							if (evInfo2 == null)
+							{
+								continue;
+							}
+							num2 -= evInfo2.Limit;
+						}
+						if (num2 < num)
+						{
+							num = num2;
+						}
+					}
+				}
+			}
+		}
+		return num;
+	}
+
+	private static Point GetNearestPointOnRectangle(Rectangle rectangle, Point point)
+	{
+		int x = point.X;
+		int y = point.Y;
+		if (point.X > rectangle.Right)
+		{
+			x = rectangle.Right;
+		}
+		else if (point.X < rectangle.Left)
+		{
+			x = rectangle.Left;
+		}
+		if (point.Y > rectangle.Bottom)
+		{
+			y = rectangle.Bottom;
+		}
+		else if (point.Y < rectangle.Top)
+		{
+			y = rectangle.Top;
+		}
+		return new Point(x, y);
+	}
+
+	/// <summary>
+	/// Takes the middle of the label side that faces the segment and projects it onto the segment.
+	/// Only axis-aligned segments are handled, anything else gives Point.Empty.
+	/// </summary>
+	private Point GetNearestPointOnLine(Rectangle labelRectangle, Point linePoint1, Point linePoint2)
+	{
+		if (linePoint1.X == linePoint2.X)
+		{
+			if (labelRectangle.Right < linePoint1.X)
+			{
+				return GetNearestPointOnLine(new Point(labelRectangle.Right, labelRectangle.Top + labelRectangle.Height / 2), linePoint1, linePoint2);
+			}
+			return GetNearestPointOnLine(new Point(labelRectangle.Left, labelRectangle.Top + labelRectangle.Height / 2), linePoint1, linePoint2);
+		}
+		if (linePoint1.Y == linePoint2.Y)
+		{
+			if (labelRectangle.Bottom < linePoint1.Y)
+			{
+				return GetNearestPointOnLine(new Point(labelRectangle.Left + labelRectangle.Width / 2, labelRectangle.Bottom), linePoint1, linePoint2);
+			}
+			return GetNearestPointOnLine(new Point(labelRectangle.Left + labelRectangle.Width / 2, labelRectangle.Top), linePoint1, linePoint2);
+		}
+		return Point.Empty;
+	}
+
+	/// <summary>
+	/// Only vertical or horizontal segments are supported. The point is clamped onto the segment.
+	/// For any other segment the result is Point.Empty.
+	/// </summary>
+	private static Point GetNearestPointOnLine(Point somePoint, Point linePoint1, Point linePoint2)
+	{
+		if (linePoint1.X == linePoint2.X)
+		{
+			int y = somePoint.Y;
+			if (linePoint1.Y < linePoint2.Y)
+			{
+				if (y < linePoint1.Y)
+				{
+					y = linePoint1.Y;
+				}
+				else if (y > linePoint2.Y)
+				{
+					y = linePoint2.Y;
+				}
+			}
+			else if (y < linePoint2.Y)
+			{
+				y = linePoint2.Y;
+			}
+			else if (y > linePoint1.Y)
+			{
+				y = linePoint1.Y;
+			}
+			return new Point(linePoint1.X, y);
+		}
+		if (linePoint1.Y == linePoint2.Y)
+		{
+			int x = somePoint.X;
+			if (linePoint1.X < linePoint2.X)
+			{
+				if (x < linePoint1.X)
+				{
+					x = linePoint1.X;
+				}
+				else if (x > linePoint2.X)
+				{
+					x = linePoint2.X;
+				}
+			}
+			else if (x < linePoint2.X)
+			{
+				x = linePoint2.X;
+			}
+			else if (x > linePoint1.X)
+			{
+				x = linePoint1.X;
+			}
+			return new Point(x, linePoint1.Y);
+		}
+		return Point.Empty;
+	}
+
+	/// <summary>
+	/// For attemptNumber &gt; 0 the nearest point is scaled by a random factor 0..(attempt+1)/5 and
+	/// added to one end chosen at random. This gives a perturbed point, not a true projection.
+	/// </summary>
+	private Point GetNearestPointOnLine(Point somePoint, Point linePoint1, Point linePoint2, int attemptNumber)
+	{
+		Point nearestPointOnLine = GetNearestPointOnLine(somePoint, linePoint1, linePoint2);
+		if (attemptNumber > 0)
+		{
+			double num = (double)r.Next(0, 100) * (double)(attemptNumber + 1) / 500.0;
+			if (r.Next(0, 2) == 1)
+			{
+				nearestPointOnLine = new Point((int)(num * (double)nearestPointOnLine.X + (double)linePoint1.X), (int)(num * (double)nearestPointOnLine.Y + (double)linePoint1.Y));
+			}
+			else
+			{
+				nearestPointOnLine = new Point((int)(num * (double)nearestPointOnLine.X + (double)linePoint2.X), (int)(num * (double)nearestPointOnLine.Y + (double)linePoint2.Y));
+			}
+		}
+		return nearestPointOnLine;
+	}
+
+	/// <summary>
+	/// Picks where the connection line leaves the label, depending on the quadrant of the target
+	/// relative to the label center. The slope is measured from the side midpoint. Below 2/3 the
+	/// side midpoint is used. Up to 1.5 the corner is used. Otherwise, or for a negative slope, the
+	/// top or bottom middle is used. Equal X gives slope 1000, which means top or bottom middle.
+	/// </summary>
+	private static Point GetBestPlaceForConnectionLine(Rectangle r, Point otherPoint)
+	{
+		if (r.Left + r.Width / 2 >= otherPoint.X && r.Top + r.Height / 2 <= otherPoint.Y)
+		{
+			Point val = new Point(r.Left, r.Top + r.Height / 2);
+			double num = 1000.0;
+			if (val.X - otherPoint.X != 0)
+			{
+				num = (double)(otherPoint.Y - val.Y) / (double)(val.X - otherPoint.X);
+			}
+			if (num < 0.0 || num > 1.5)
+			{
+				return new Point(r.X + r.Width / 2, r.Bottom);
+			}
+			if (num < 2.0 / 3.0)
+			{
+				return val;
+			}
+			return new Point(r.Left, r.Bottom);
+		}
+		if (r.Left + r.Width / 2 >= otherPoint.X && r.Top + r.Height / 2 > otherPoint.Y)
+		{
+			Point val2 = new Point(r.Left, r.Top + r.Height / 2);
+			double num2 = 1000.0;
+			if (val2.X - otherPoint.X != 0)
+			{
+				num2 = (double)(val2.Y - otherPoint.Y) / (double)(val2.X - otherPoint.X);
+			}
+			if (num2 < 0.0 || num2 > 1.5)
+			{
+				return new Point(r.X + r.Width / 2, r.Top);
+			}
+			if (num2 < 2.0 / 3.0)
+			{
+				return val2;
+			}
+			return new Point(r.Left, r.Top);
+		}
+		if (r.Left + r.Width / 2 < otherPoint.X && r.Top + r.Height / 2 >= otherPoint.Y)
+		{
+			Point val3 = new Point(r.Right, r.Top + r.Height / 2);
+			double num3 = 1000.0;
+			if (otherPoint.X - val3.X != 0)
+			{
+				num3 = (double)(val3.Y - otherPoint.Y) / (double)(otherPoint.X - val3.X);
+			}
+			if (num3 < 0.0 || num3 > 1.5)
+			{
+				return new Point(r.X + r.Width / 2, r.Top);
+			}
+			if (num3 < 2.0 / 3.0)
+			{
+				return val3;
+			}
+			return new Point(r.Right, r.Top);
+		}
+		Point val4 = new Point(r.Right, r.Top + r.Height / 2);
+		double num4 = 1000.0;
+		if (otherPoint.X - val4.X != 0)
+		{
+			num4 = (double)(otherPoint.Y - val4.Y) / (double)(otherPoint.X - val4.X);
+		}
+		if (num4 < 0.0 || num4 > 1.5)
+		{
+			return new Point(r.X + r.Width / 2, r.Bottom);
+		}
+		if (num4 < 2.0 / 3.0)
+		{
+			return val4;
+		}
+		return new Point(r.Right, r.Bottom);
+	}
+
+	/// <summary>
+	/// Spiral grid search for a label rectangle of textSize plus padding inside containingRect.
+	/// Candidates are sorted by distance, and the first one whose connection line is far enough
+	/// from other label lines wins. If that check is done, Clipper intersects the line polygons,
+	/// and the overlap area may not exceed a limit that grows with the ring and the line length.
+	/// stupidMode 1 retries once in mode 2 without padding. Mode 2 ignores existing labels and
+	/// forbidden areas, so a highlighted label is still placed.
+	/// </summary>
+	protected void FindFreeRectangle(ref Rectangle result, Point labelPointLocation, Rectangle containingRect, Size textSize, out bool found, Graphics gfx, Point linePoint1, Point linePoint2, out Point correctLabelConnectionPoint, out Point correctLabelPoint, bool notBehindMouseCursor, bool doNotLimitTime, int stupidMode, int minimumLabelLineDistance = -1)
+	{
+		found = false;
+		bool flag = stupidMode == 2;
+		if (flag)
+		{
+			doNotLimitTime = false;
+		}
+		if (Printing)
+		{
+			doNotLimitTime = true;
+		}
+		double value = 96.0 / (double)gfx.DpiX;
+		int num = Math.Max(2, (int)Math.Round(value * 3.0));
+		int num2 = num * 2;
+		int num3 = Math.Max(2, (int)Math.Round(value * 4.0));
+		correctLabelConnectionPoint = Point.Empty;
+		correctLabelPoint = Point.Empty;
+		int num4 = 2 * num3;
+		// Padding of 2·num3 on each axis (8 px at 96 dpi) reserves a margin. It is taken off again
+		// once a rectangle is chosen.
+		textSize.Height += num4;
+		textSize.Width += num4;
+		Point point = new Point(labelPointLocation.X - textSize.Width / 2, labelPointLocation.Y - textSize.Height / 2);
+		List<List<ClipperLib.IntPoint>> list = new List<List<ClipperLib.IntPoint>>();
+		if (doNotLimitTime)
+		{
+			foreach (BandLabel label in labels)
+			{
+				if (label.PolygonOfLabelLine == null)
+				{
+					List<ClipperLib.IntPoint> polygonOfLabelLine = GetPolygonOfLabelLine(label.Line.StartPoint, label.Line.EndPoint);
+					label.PolygonOfLabelLine = polygonOfLabelLine;
+				}
+				list.Add(label.PolygonOfLabelLine);
+			}
+		}
+		int val = (Printing ? 1 : ((int)((double)textSize.Width / 2.5)));
+		int val2 = (Printing ? 1 : ((int)((double)textSize.Height / 2.5)));
+		int num5 = ((!doNotLimitTime) ? (Printing ? 1 : 6) : (Printing ? 1 : 2));
+		int num6 = (int)Math.Sqrt(Math.Pow(Math.Max(Math.Abs(point.X - ClientRectangle.Left), Math.Abs(point.X - ClientRectangle.Right)), 2.0) + Math.Pow(Math.Max(Math.Abs(point.Y - ClientRectangle.Top), Math.Abs(point.Y - ClientRectangle.Bottom)), 2.0));
+		// The ring count solves step·n² + base·n ≈ distance to the far client corner, because the
+		// step widens by num5 per ring. It is capped at 10 rings, or 40 when printing.
+		int num7 = (int)Math.Ceiling(((double)(-val) + Math.Sqrt(val * val + 4 * num5 * num6)) / (double)(2 * num5));
+		int num8 = (Printing ? 40 : 10);
+		Size val3 = new Size(num2, num2);
+		for (int i = 1; i < Math.Min(num7, num8); i++)
+		{
+			int val4 = (int)Math.Max(2.0, value * (double)Math.Max(2, num8 + 6 - i));
+			val += num5;
+			val2 += num5;
+			List<RectWithMetadata> list2 = new List<RectWithMetadata>();
+			for (int j = -i; j <= i; j++)
+			{
+				if (point.Y + val2 * j < containingRect.Y)
+				{
+					continue;
+				}
+				if (point.Y + val2 * j + textSize.Height > containingRect.Bottom)
+				{
+					break;
+				}
+				for (int k = -i; k <= i; k++)
+				{
+					Point point2 = new Point(point.X + val * k, point.Y + val2 * j);
+					Rectangle val5 = new Rectangle(point2, new Size(textSize.Width, textSize.Height));
+					if (!containingRect.Contains(val5))
+					{
+						continue;
+					}
+					if (minimumLabelLineDistance >= 0)
+					{
+						Point nearestPointOnRectangle = GetNearestPointOnRectangle(val5, labelPointLocation);
+						if (minimumLabelLineDistance > Math.Abs(nearestPointOnRectangle.X - labelPointLocation.X) + Math.Abs(nearestPointOnRectangle.Y - labelPointLocation.Y))
+						{
+							continue;
+						}
+					}
+					bool flag2 = false;
+					if (!flag)
+					{
+						foreach (BandLabel label2 in labels)
+						{
+							if (label2.Rect.IntersectsWith(val5))
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						if (flag2)
+						{
+							continue;
+						}
+						foreach (Rectangle forbiddenRectangle in forbiddenRectangles)
+						{
+							if (forbiddenRectangle.IntersectsWith(val5))
+							{
+								flag2 = true;
+								break;
+							}
+						}
+						if (flag2)
+						{
+							continue;
+						}
+					}
+					if (notBehindMouseCursor && !MousePointerRectangleWhenHover.IsEmpty && !HoverPoint.IsEmpty && MousePointerRectangleWhenHover.IntersectsWith(val5))
+					{
+						continue;
+					}
+					if (!flag)
+					{
+						foreach (BandLabel label3 in labels)
+						{
+							Point startPoint = label3.Line.StartPoint;
+							startPoint.Offset(-num, -num);
+							if (val5.IntersectsWith(new Rectangle(startPoint, val3)))
+							{
+								flag2 = true;
+							}
+						}
+					}
+					if (!flag2)
+					{
+						RectWithMetadata rectWithMetadata = new RectWithMetadata();
+						rectWithMetadata.Distance = Math.Pow(val5.X - point.X, 2.0) + Math.Pow(val5.Y - point.Y, 2.0);
+						rectWithMetadata.Rect = val5;
+						list2.Add(rectWithMetadata);
+					}
+				}
+			}
+			if (list2.Count <= 0)
+			{
+				continue;
+			}
+			list2.Sort();
+			for (int l = 0; l < list2.Count; l++)
+			{
+				Rectangle rect = list2[l].Rect;
+				rect.Offset(num3, num3);
+				rect.Width -= num3 * 2;
+				rect.Height -= num3 * 2;
+				Point nearestPointOnLine;
+				if (!linePoint1.IsEmpty && !linePoint2.IsEmpty)
+				{
+					nearestPointOnLine = GetNearestPointOnLine(rect, linePoint1, linePoint2);
+				}
+				else
+				{
+					nearestPointOnLine = labelPointLocation;
+				}
+				Point point3 = GetBestPlaceForConnectionLine(rect, nearestPointOnLine);
+				double num11 = Math.Sqrt(Math.Pow(nearestPointOnLine.X - point3.X, 2.0) + Math.Pow(nearestPointOnLine.Y - point3.Y, 2.0));
+				Rectangle clientRectangle = ClientRectangle;
+				// One extra pixel of height lets connection points lie on the bottom edge.
+				// Contains() excludes the bottom edge.
+				clientRectangle.Height = clientRectangle.Height + 1;
+				if (!clientRectangle.Contains(nearestPointOnLine) || !clientRectangle.Contains(point3))
+				{
+					continue;
+				}
+				bool closeEnoughToLabel = true;
+				if (doNotLimitTime)
+				{
+					int k2 = 0;
+					bool flag3 = true;
+					// Up to 5 tries. Each try after the first moves the comparison point along the
+					// other label line by a random amount, so a near miss is not always judged the
+					// same way.
+					while (k2 < 5 && flag3)
+					{
+						closeEnoughToLabel = true;
+						foreach (BandLabel label4 in labels)
+						{
+							LabelLine line = label4.Line;
+							Point nearestPointOnLine2 = GetNearestPointOnLine(nearestPointOnLine, line.StartPoint, line.EndPoint, k2);
+							if (Math.Abs(nearestPointOnLine2.X - nearestPointOnLine.X) + Math.Abs(nearestPointOnLine2.Y - nearestPointOnLine.Y) < val4)
+							{
+								closeEnoughToLabel = false;
+								break;
+							}
+						}
+						k2++;
+						flag3 = !closeEnoughToLabel;
+					}
+					if (closeEnoughToLabel)
+					{
+						List<ClipperLib.IntPoint> polygonOfLabelLine2 = GetPolygonOfLabelLine(nearestPointOnLine, point3);
+						List<List<ClipperLib.IntPoint>> list3 = new List<List<ClipperLib.IntPoint>>();
+						list3.Add(polygonOfLabelLine2);
+						ClipperLib.Clipper clipper = new ClipperLib.Clipper();
+						clipper.AddPolygons(list, ClipperLib.PolyType.ptSubject);
+						clipper.AddPolygons(list3, ClipperLib.PolyType.ptClip);
+						List<List<ClipperLib.IntPoint>> list4 = new List<List<ClipperLib.IntPoint>>();
+						clipper.Execute(ClipperLib.ClipType.ctIntersection, list4);
+						// Allowed overlap area grows with DPI², the ring number and the square
+						// root of the line length. Short lines (< 10 px) use the fixed factor 3.5.
+						double num12 = 2.0 * Math.Pow(value, 2.0) * (double)i * ((num11 < 10.0) ? 3.5 : Math.Sqrt(num11));
+						foreach (List<ClipperLib.IntPoint> item in list4)
+						{
+							if (ClipperLib.Clipper.Area(item) > num12)
+							{
+								closeEnoughToLabel = false;
+								testcounter++;
+								break;
+							}
+						}
+					}
+				}
+				if (!closeEnoughToLabel)
+				{
+					continue;
+				}
+				found = true;
+				result = rect;
+				correctLabelConnectionPoint = point3;
+				correctLabelPoint = nearestPointOnLine;
+				break;
+			}
+			if (found)
+			{
+				break;
+			}
+		}
+		// Only highlighted labels fall back to the overlap-ignoring mode, so they always appear if
+		// space remains in the client area.
+		if (!found && stupidMode == 1)
+		{
+			textSize.Height -= num4;
+			textSize.Width -= num4;
+			FindFreeRectangle(ref result, labelPointLocation, containingRect, textSize, out found, gfx, linePoint1, linePoint2, out correctLabelConnectionPoint, out correctLabelPoint, notBehindMouseCursor, doNotLimitTime: false, 2, minimumLabelLineDistance);
+		}
+	}
+
+	/// <summary>
+	/// Widens the segment by 4 units into a polygon, so Clipper can measure how much two label
+	/// lines overlap.
+	/// </summary>
+	private static List<ClipperLib.IntPoint> GetPolygonOfLabelLine(Point p1, Point p2)
+	{
+		List<ClipperLib.IntPoint> list = new List<ClipperLib.IntPoint>();
+		list.Add(new ClipperLib.IntPoint((long)p1.X, (long)p1.Y));
+		list.Add(new ClipperLib.IntPoint((long)p2.X, (long)p2.Y));
+		List<List<ClipperLib.IntPoint>> list2 = ClipperLib.Clipper.OffsetPolygons(new List<List<ClipperLib.IntPoint>>
+		{
+			list
+		}, 4.0);
+		return list2[0];
+	}
+
+	public Color GetHighlightedColor(Color color)
+	{
+		// Highlight lightens a color halfway towards white in HSL lightness, and keeps hue,
+		// saturation and alpha. Example: L 0.4 becomes 0.7.
+		double num = (1f + color.GetBrightness()) / 2f;
+		return FromHSLA(color.GetHue() / 360f, color.GetSaturation(), num, color.A / 255.0);
+	}
+
+	/// <summary>
+	/// H runs 0..1 and is split into six 60° sectors. With saturation 0 the result is grey at L. An
+	/// H of exactly 1 gives sector 6, which no case handles.
+	/// </summary>
+	public static Color FromHSLA(double H, double S, double L, double A)
+	{
+		if (A > 1.0)
+		{
+			A = 1.0;
+		}
+		double num = L;
+		double g = L;
+		double b = L;
+		double num2 = ((L <= 0.5) ? (L * (1.0 + S)) : (L + S - L * S));
+		if (num2 > 0.0)
+		{
+			double value = L + L - num2;
+			double value2 = (num2 - value) / num2;
+			H *= 6.0;
+			int num3 = (int)H;
+			double num4 = H - (double)num3;
+			double value3 = num2 * value2 * num4;
+			double num5 = value + value3;
+			double value4 = num2 - value3;
+			switch (num3)
+			{
+			case 0:
+				num = num2;
+				g = num5;
+				b = value;
+				break;
+			case 1:
+				num = value4;
+				g = num2;
+				b = value;
+				break;
+			case 2:
+				num = value;
+				g = num2;
+				b = num5;
+				break;
+			case 3:
+				num = value;
+				g = value4;
+				b = num2;
+				break;
+			case 4:
+				num = num5;
+				g = value;
+				b = num2;
+				break;
+			case 5:
+				num = num2;
+				g = value;
+				b = value4;
+				break;
+			}
+		}
+		return Color.FromArgb((int)(A * 255.0), (int)(num * 255.0), (int)(g * 255.0), (int)(b * 255.0));
+	}
+
+	public Color GetColorVariation(Color color, double percentageLighter)
+	{
+		return slaveManager.ResourceManager.GetColorVariation(color, percentageLighter);
+	}
+
+	/// <summary>
+	/// A negative precision falls back to the automatic format. The text is left-padded with spaces
+	/// up to minWidth.
+	/// </summary>
+	public static string FormatDouble(double d, int minWidth, int precision)
+	{
+		string text;
+		if (precision >= 0)
+		{
+			text = d.ToString("f" + precision);
+		}
+		else
+		{
+			text = FormatDouble(d);
+		}
+		if (text.Length < minWidth)
+		{
+			int num = minWidth - text.Length;
+			text = new string(' ', num) + text;
+		}
+		return text;
+	}
+
+	/// <summary>
+	/// Gives about 4 significant digits (6 with highPrecision). Numbers below 0.01 (0.0001) or at
+	/// least 1000 are written in scientific form. Example: 12.345 gives digits = ceil(log10 12.345)
+	/// = 2, so 2 decimals.
+	/// </summary>
+	public static string FormatDouble(double d, bool highPrecision = false)
+	{
+		if (d == 0.0)
+		{
+			return "0";
+		}
+		int val;
+		if (!highPrecision)
+		{
+			if (Math.Abs(d) < 0.01)
+			{
+				return ScaleDouble.FormatScientific(d, 2);
+			}
+			if (Math.Abs(d) >= 1000.0)
+			{
+				return ScaleDouble.FormatScientific(d, 2);
+			}
+			val = Math.Max(0, (int)Math.Ceiling(Math.Log10(Math.Abs(d))));
+			return ScaleDouble.FormatStandard(d, 4 - val);
+		}
+		if (Math.Abs(d) < 0.0001)
+		{
+			return ScaleDouble.FormatScientific(d, 4);
+		}
+		if (Math.Abs(d) >= 1000.0)
+		{
+			return ScaleDouble.FormatScientific(d, 4);
+		}
+		val = Math.Max(0, (int)Math.Ceiling(Math.Log10(Math.Abs(d))));
+		return ScaleDouble.FormatStandard(d, 6 - val);
+	}
+
+	/// <summary>
+	/// The diamond path itself is moved. The previous translation is undone first, so repeated
+	/// calls do not add up.
+	/// </summary>
+	protected void MoveDiamondTo(Point p)
+	{
+		if (oldTransform != null)
+		{
+			oldTransform.Invert();
+			diamond.Transform(oldTransform);
+		}
+		Matrix val = new Matrix();
+		val.Translate((float)p.X, (float)p.Y);
+		oldTransform = val;
+		diamond.Transform(val);
+	}
+
+	public List<BandAndGuid> GetHighlightedBands()
+	{
+		List<BandAndGuid> list = new List<BandAndGuid>();
+		foreach (KeyValuePair<Guid, List<ChartBandMetadata>> item in BandMetadata)
+		{
+			foreach (ChartBandMetadata item2 in item.Value)
+			{
+				if (item2.HighlightAnything)
+				{
+					list.Add(new BandAndGuid(item.Key, item2.bandMetadata.BandNumber));
+				}
+			}
+		}
+		return list;
+	}
+
+	public void ResetVisualizingBandsBetter()
+	{
+		bool flag = false;
+		foreach (Guid key in BandMetadata.Keys)
+		{
+			if (!(slaveManager.AcManager.GetCurveWithId(key) is SpectrumSlaveCurve))
+			{
+				continue;
+			}
+			foreach (ChartBandMetadata item in BandMetadata[key])
+			{
+				if (item.VisualizeBandBetter)
+				{
+					item.VisualizeBandBetter = false;
+					flag = true;
+				}
+			}
+		}
+		if (flag)
+		{
+			((Control)this).Invalidate();
+		}
+	}
+
+	public void VisualizeBandsBetter(Guid curveGuid)
+	{
+		foreach (Guid key in BandMetadata.Keys)
+		{
+			if (!(key != curveGuid) && slaveManager.AcManager.GetCurveWithId(key) is SpectrumSlaveCurve)
+			{
+				foreach (ChartBandMetadata item in BandMetadata[key])
+				{
+					item.VisualizeBandBetter = true;
+				}
+				break;
+			}
+		}
+		((Control)this).Invalidate();
+	}
+
+	public void VisualizeBandBetter(Guid curveGuid, int bandNumber)
+	{
+		foreach (Guid key in BandMetadata.Keys)
+		{
+			if (!(key != curveGuid) && slaveManager.AcManager.GetCurveWithId(key) is SpectrumSlaveCurve)
+			{
+				foreach (ChartBandMetadata item in BandMetadata[key])
+				{
+					if (item.bandMetadata.BandNumber == bandNumber)
+					{
+						item.VisualizeBandBetter = true;
+						break;
+					}
+				}
+				break;
+			}
+		}
+		((Control)this).Invalidate();
+	}
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using std;
+
+namespace qualelia.qualeliaFilesLiteDotNet
+{
+  internal partial class ModuleKeyEnumerator : IEnumerator<int>
+  {
+    /// <summary>
+    /// Native iterator. It stays null until enumeration starts and is freed in Dispose.
+    /// </summary>
+    private unsafe dg* pIt;
+    private QualeliaFileReader m_reader;
+
+    internal unsafe ModuleKeyEnumerator(QualeliaFileReader reader)
+    {
+      this.pIt = (dg*) 0;
+      this.m_reader = reader;
+    }
+
+    /// <summary>
+    /// Frees the native iterator, if one was created. A finalizer does not free it.
+    /// </summary>
+    protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+      if (disposing)
+      {
+        dg* pIt = this.pIt;
+        if (pIt != null)
+          Module1.delete((void*) pIt, 4U);
+        GC.KeepAlive((object) this);
+      }
+    }
+
+    public void Dispose()
+    {
+      this.Dispose(true);
+      GC.SuppressFinalize((object) this);
+      GC.KeepAlive((object) this);
+    }
+  }
+}

@@ -1,0 +1,14 @@
+using System.Reflection;
+using b;
+using vc.cppcli.attributes.h;
+
+namespace S7_writer
+{
+	[Obfuscation]
+	public enum S7ConnMode
+	{
+		TCP,
+		PCCP,
+		TCP_TIA
+	}
+}

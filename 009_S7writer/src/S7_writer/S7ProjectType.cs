@@ -1,0 +1,14 @@
+using System.Reflection;
+using b;
+using vc.cppcli.attributes.i;
+
+namespace S7_writer
+{
+	[Obfuscation]
+	public enum S7ProjectType
+	{
+		All = 3,
+		Step7 = 1,
+		Tia
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace vc.cppcli.attributes.i
+{
+	[AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+	internal class CppInlineNamespaceAttribute : Attribute
+	{
+		/// <summary>
+		/// AllowMultiple lets the assembly carry several of these; the argument is not stored.
+		/// </summary>
+		public CppInlineNamespaceAttribute(string A_0)
+		{
+		}
+	}
+}

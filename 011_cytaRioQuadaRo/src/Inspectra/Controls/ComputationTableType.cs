@@ -1,0 +1,12 @@
+namespace cytaRio.QuadaRo.Inspectra.Controls
+{
+	/// <summary>
+	/// The kind of data a computation table holds.
+	/// </summary>
+	public enum ComputationTableType
+	{
+		Analog,
+		Digital,
+		AnalogIndicators,
+	}
+}

@@ -1,0 +1,11 @@
+namespace cytaRio.QuadaRo.Inspectra.PropertyGrid
+{
+	/// <summary>
+	/// Selects whether the property grid shows signals or calculations.
+	/// </summary>
+	public enum PropertyGridOrbitMode
+	{
+		Signals,
+		Calculations,
+	}
+}

@@ -1,0 +1,13 @@
+namespace cytaRio.Shared.Common.Profiles
+{
+    public enum MappingSignalType
+    {
+        /// <summary>
+        /// Zero is the default for a new MappingSignal, so an unset type reads as Invalid.
+        /// </summary>
+        Invalid = 0,
+        Numeric = 1,
+        Digital = 2,
+        Text = 3,
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.ComponentModel;
+
+namespace cytaRio.Shared.Inspectra
+{
+    /// <summary>
+    /// Type of band configuration
+    /// </summary>
+    public enum IncycleBandConfigurationType
+    {
+        /// <summary>
+        /// None is 0, so no bands exist until a type is chosen.
+        /// </summary>
+        [Description("None")]
+        None = 0,
+
+        [Description("Equidistant")]
+        Equidistant,
+
+        /// <summary>
+        /// Band widths grow logarithmically along the axis; Custom takes the user-defined bands.
+        /// </summary>
+        [Description("LogarithmicWidths")]
+        LogarithmicWidths,
+
+        [Description("Custom")]
+        Custom
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+
+namespace cytaRio.Shared.Inspectra
+{
+    /// <summary>
+    /// Enumeration of configuration properties.
+    /// </summary>
+    [Serializable]
+    public enum InspectraConfigProperty
+    {
+        /// <summary>
+        /// Spectrum profile properties start at 100 and analog signal profile properties at 1000,
+        /// so each group can grow without overlapping the other.
+        /// </summary>
+        None = 0,
+        
+        #region Spectrum Profile properties
+
+        /// <summary>
+        /// Members are numbered implicitly from 100; add new ones only at the end of the group to
+        /// keep stored numbers unchanged.
+        /// </summary>
+        SensorType = 100,
+        SensorUnit,
+        SpectrumType,
+        MultiplicationFactor,
+        SpeedType,
+        SpectrumUnit,
+        SpeedSignalUnit,
+        OrderEnable,
+        OrderMode,
+        OrderResolution,        
+        OrderSamplesPerRevolution,
+        OrderPulsesPerRevolution,        
+        NrSamples,
+        NrLines,
+        Overlap,
+        SuppressDC,
+        RemoveLinearTrend,
+        WindowType,
+        Normalized,
+        SpectrumMethod,        
+        AveragingType,
+        NumberOfAverages,
+        FrequencyUnitInCPM,
+
+        #endregion
+
+        #region Analog Signal Profile properties
+
+        /// <summary>
+        /// Numbered 1000 upward; the same rule applies.
+        /// </summary>
+        PreprocessingProfile = 1000,
+        DeltaFrequency,
+        MaxFrequency,
+        UpdateRate
+
+        #endregion
+    }
+    
+}

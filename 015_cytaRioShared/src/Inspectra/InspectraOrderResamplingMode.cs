@@ -1,0 +1,21 @@
+using System;
+using System.ComponentModel;
+
+namespace cytaRio.Shared.Inspectra
+{
+    [Serializable]
+    public enum InspectraOrderResamplingMode
+    {
+        /// <summary>
+        /// None is the default value 0 and means no resampling.
+        /// </summary>
+        [Description("None")]
+        None,
+
+        [Description("Standard")]
+        Standard,
+
+        [Description("Dynamic")]
+        Dynamic
+    }
+}

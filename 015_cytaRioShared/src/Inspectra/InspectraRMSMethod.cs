@@ -1,0 +1,21 @@
+using System;
+using System.ComponentModel;
+
+namespace cytaRio.Shared.Inspectra
+{
+    [Serializable]
+    public enum InspectraRMSMethod
+    {
+        /// <summary>
+        /// Values are explicit and persisted, so keep them fixed.
+        /// </summary>
+        [Description("Mathematical")]
+        Mathematical = 0,
+
+        [Description("TrueRMS")]
+        TrueRMS = 1,
+
+        [Description("DominantRMS")]
+        DominantRMS = 2
+    }
+}

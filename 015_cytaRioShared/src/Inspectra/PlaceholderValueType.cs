@@ -1,0 +1,28 @@
+using System.ComponentModel;
+
+namespace cytaRio.Shared.Inspectra;
+
+// existing values persist in config
+public enum PlaceholderValueType
+{
+    /// <summary>
+    /// The Any_ members follow the three plain types so that Numeric, Digital and Text keep their
+    /// stored numbers 0 to 2.
+    /// </summary>
+    [Description("Numeric")]
+    Numeric,
+    [Description("Digital")]
+    Digital,
+    [Description("Text")]
+    Text,
+    /// <summary>
+    /// The Description reads Double while the member reads Numeric; the Description is what the
+    /// user sees.
+    /// </summary>
+    [Description("AnyDefaultValueDouble")]
+    Any_DefaultValueNumeric,
+    [Description("AnyDefaultValueDigital")]
+    Any_DefaultValueDigital,
+    [Description("AnyDefaultValueText")]
+    Any_DefaultValueText,
+}

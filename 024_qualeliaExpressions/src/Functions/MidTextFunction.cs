@@ -1,0 +1,67 @@
+using qualelia.Expressions.Data;
+using System;
+
+namespace qualelia.Expressions.Functions
+{
+    internal class MidTextFunction : BaseTextFunction
+    {
+        public MidTextFunction(FunctionInfo info) : base(info) { }
+
+        private string prevText;
+        protected override void OnInitialize(long xBegin, IChannelDataInserter inserter, IChannelDataIterator[] arguments)
+        {
+            textIters = new ITextChannelDataIterator[arguments.Length];
+
+            textIters[0] = arguments[0] as ITextChannelDataIterator;
+            if (textIters[0] == null)
+                throw new ExpressionArgumentException(Info.type, 0);
+
+            for (int i = 1; i < textIters.Length; i++)
+            {
+                textIters[i] = FloatToTextDataIterator.CreateIterator(arguments[i]);
+            }
+        }
+
+        protected override void OnSample(long x)
+        {
+            string text = textIters[0].CurrentString;
+            if (text == null)
+            {
+                // Resetting prevText makes the next valid text always be output.
+                prevText = null;
+                return;
+            }
+
+            string result;
+            // A negative start becomes 0; a start past the end gives an empty result.
+            int startIdx = Math.Max(0, (int)args[1].CurrentDouble);
+            if (startIdx >= text.Length)
+            {
+                result = "";
+            }
+            else if (args.Length > 2)
+            {
+                int len = (int)args[2].CurrentDouble;
+                // A length of zero or less gives empty; a length past the end keeps the rest.
+                if (len <= 0)
+                    result = "";
+                else if (len >= text.Length - startIdx)
+                    result = text.Substring(startIdx);
+                else
+                    result = text.Substring(startIdx, len);
+            }
+            else
+                result = text.Substring(startIdx);
+
+
+            // Outputs on every change of the source text, and otherwise only when a changed start
+            // or length alters the result.
+            if (x == textIters[0].CurrentStringX)
+                ins.Add(result, x);
+            else if (prevText != result)
+                ins.Add(result, x);
+
+            prevText = result;
+        }
+    }
+}

@@ -1,0 +1,1801 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Globalization;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Text;
+using qualelia.Logging;
+using qualelia.HD.Common;
+using qualelia.HD.Core;
+using qualelia.HD.Client;
+using qualelia.HD.Client.Interfaces;
+using qualelia.HD.Client.Files.Properties;
+using qualelia.qualeliaFilesLiteDotNet;
+
+namespace qualelia.HD.Client.Files
+{
+  public class DatFileWriter : IDisposable
+  {
+    private readonly   HdWriterOrigin             m_origin;
+    private            UncPath                    m_uncPath;        // currently open UNC share
+    private            DatFileWriterOptions       m_options;        // options
+    private            int                        m_headerVersion;
+    private            long                       m_fileLength;     // length of currently open .dat$ file
+    private            int                        m_fileVersion;    // file version
+    private            string                     m_fileName;       // current file name
+    private            DatDataFormat              m_fileFormat;     // general format
+    private            QualeliaFileReader              m_reader;         // open file handler
+    private readonly   byte[]                     m_readBuffer;
+    private            FileStream                 m_stream;
+    private            HdStoreId                  m_storeId;
+    private            string                     m_username;
+    private            string                     m_password;
+    private            HdWriterSummary            m_summary;        // needed for end-result summary
+    private            HdStoreConfig              m_storeConfig;
+    private readonly   List<ChannelItem>          m_channels;       // needed during online phase
+    private            bool                       m_abort;
+    private            long                       m_queueSize;
+    private            Exception                  m_exception;
+    private readonly   BlobPool                   m_pool;
+    private            TimeDataFactory            m_timeFactory;
+    private            LengthDataFactory          m_lengthFactory;
+    private readonly   RLEncoder<RunBool,  bool>  m_boolEncoder;
+    private readonly   RLEncoder<RunFloat, float> m_floatEncoder;
+    private            StoreWriter                m_writer;
+    private            long                       m_writeBytes;
+    private            int                        m_bufferPct;      // buffer pct
+    private            WriterBucket               m_bucket;
+    private            bool                       m_remainOpen;
+    private            bool                       m_reuseConfig;
+    private            bool                       m_flushing;
+    private            bool                       m_waitFlush;
+    private            Thread                     m_readThread;
+    private            Thread                     m_writeThread;
+    private            long                       m_startTicks;
+    private readonly   List<ChannelItem>          m_infoChannels = new List<ChannelItem>();
+    private readonly   object                     m_lock         = new object();
+    private readonly   Queue<DataBlock>           m_queue        = new Queue<DataBlock>();
+    private readonly   ManualResetEvent           m_readReady    = new ManualResetEvent(false);
+    private readonly   ManualResetEvent           m_writeReady   = new ManualResetEvent(false);
+
+    public int InfoFieldModuleNr  = 8190;
+    public int ExpressionModuleNr = 8191;
+
+    public  static readonly int BlobSize                = 16 * 1024;
+    public  static readonly int BlobPoolSize            = 64 * 1024 * 1024;
+    public  static readonly int MaxQueueSize            = 32 * 1024 * 1024;
+
+    private static readonly List<DataTypeY> s_types1 = new List<DataTypeY>()
+    {
+      DataTypeY.Bool, DataTypeY.Int16, DataTypeY.RunFloat, DataTypeY.Int32, DataTypeY.Int64,
+      DataTypeY.Float, DataTypeY.Double, DataTypeY.RunBool, DataTypeY.RunBool, DataTypeY.RunInt16,
+      DataTypeY.RunFloat, DataTypeY.RunInt32, DataTypeY.RunInt64, DataTypeY.RunFloat, DataTypeY.RunDouble,
+      DataTypeY.String, DataTypeY.String, DataTypeY.RunBool, DataTypeY.RunInt16, DataTypeY.RunFloat,
+      DataTypeY.RunInt32, DataTypeY.RunFloat, DataTypeY.RunDouble
+    };
+
+    private static readonly List<DataTypeY> s_types2 = new List<DataTypeY>()
+    {
+      DataTypeY.Rle3Bool, DataTypeY.Rle3Int16, DataTypeY.Rle3Float, DataTypeY.Rle3Int32, DataTypeY.Rle3Int64,
+      DataTypeY.Rle3Float, DataTypeY.Rle3Double, DataTypeY.Rle3Bool, DataTypeY.Rle3Bool, DataTypeY.Rle3Int16,
+      DataTypeY.Rle3Float, DataTypeY.Rle3Int32, DataTypeY.Rle3Int64, DataTypeY.Rle3Float, DataTypeY.Rle3Double,
+      DataTypeY.String, DataTypeY.String, DataTypeY.Rle3Bool, DataTypeY.Rle3Int16, DataTypeY.Rle3Float,
+      DataTypeY.Rle3Int32, DataTypeY.Rle3Float, DataTypeY.Rle3Double
+    };
+
+    private class GroupInfo
+    {
+      public int Nr;
+      public string Name;
+      public int Image;
+      public int FieldCount;
+
+      public GroupInfo(int nr, string name, int image)
+      {
+        Name = name;
+        Nr = nr;
+        Image = image;
+        FieldCount = 0;
+      }
+    }
+
+    public DatFileWriter(HdWriterOrigin hdOrigin)
+    {
+      m_origin = hdOrigin;
+      m_uncPath = null;
+      m_fileName = string.Empty;
+      m_fileLength = -1;
+      m_headerVersion = -1;
+      m_fileVersion = -1;
+      m_reader = null;
+      m_fileFormat = DatDataFormat.Undefined;
+      m_stream = null;
+      m_readBuffer = new byte[256 * 1024];
+      m_summary = null;
+      m_storeId = null;
+      m_storeConfig = null;
+      m_channels = new List<ChannelItem>();
+      m_queueSize = 0;
+      m_abort = false;
+      m_exception = null;
+      m_writer = null;
+      m_writeBytes = 0;
+      m_bufferPct = 0;
+      m_bucket = new WriterBucket();
+      m_remainOpen = false;
+      m_reuseConfig = false;
+      m_waitFlush = false;
+      m_flushing = false;
+      m_timeFactory = null;
+      m_lengthFactory = null;
+      m_pool = new BlobPool("DatFileWriterPool", BlobPoolSize, false);
+      m_boolEncoder = RLEncoder<RunBool, bool>.Create(RLEncoderOptions.Reusable);
+      m_floatEncoder = RLEncoder<RunFloat, float>.Create(RLEncoderOptions.Reusable);
+      m_readThread = null;
+      m_writeThread = null;
+    }
+
+    public void Close()
+    {
+      if (m_bucket == null)
+        return;
+      if (IsWriting())
+        AbortWrite();
+      CloseFile(true);
+      ClearState(true);
+      return;
+    }
+
+    public void Dispose()
+    {
+      Close();
+      m_bucket = null;
+      return;
+    }
+
+    private void OpenFile(UncPath path, string name, string password, bool connect)
+    {
+      if (connect)
+      {
+        string error;
+        if (HdClient.Instance.Connect(path, out error))
+          m_uncPath = new UncPath(path);
+        else
+        {
+          garroVik.DebugFormat("Cannot connect to UNC share {0}: {1}", path.Dir, error);
+          m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error, 
+                                    string.Format(Resources.UncShareConnectFailed, path.Dir, error)));
+        }
+      }
+      try
+      {
+        if (m_reader == null)
+          m_reader = new QualeliaFileReader();
+        m_fileName = Path.Combine(path.Dir, name);
+        m_reader.Open(m_fileName, password);
+        m_headerVersion = -1; // initialize
+        m_fileFormat = DatFileHelper.GetFileFormat(m_reader);
+        m_fileLength = new FileInfo(m_fileName).Length;
+        m_fileVersion = DatFileHelper.GetFileVersion(m_reader);
+        m_stream = new FileStream(m_fileName, FileMode.Open, FileAccess.Read);
+      }
+      catch (Exception ex)
+      {
+        garroVik.DebugFormat("Cannot open file '{0}': {1}", Path.Combine(path.Dir, name), ex.Message);
+        m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error,
+                                  string.Format(Resources.FileOpenFailed, Path.Combine(path.Dir, name), ex.Message)));
+      }
+    }
+
+    private void CloseFile(bool bIncludeReader = true)
+    {
+      lock (m_lock)
+      {
+        if (m_reader != null)
+        {
+          try { m_reader.Close(); if (bIncludeReader) { m_reader.Dispose(); m_reader = null; } } catch { }
+        }
+        if (m_stream != null)
+        {
+          try { m_stream.Close(); m_stream.Dispose(); } catch { }
+          m_stream = null;
+        }
+        m_fileLength = -1;
+        m_headerVersion = -1;
+        m_fileVersion = -1;
+        if (m_uncPath != null)
+        {
+          HdClient.Instance.Disconnect(m_uncPath);
+          m_uncPath = null;
+        }
+      }
+    }
+    
+    private void ClearState(bool bIncludeConfig = true)
+    {
+      lock (m_lock)
+      {
+        m_summary = null;
+        m_storeId = null;
+        m_storeConfig = null;
+        m_channels.Clear();
+        m_infoChannels.Clear();
+        // Queued blobs go back to the pool before the queue is cleared, so the 64 MiB pool is not
+        // drained.
+        foreach (DataBlock block in m_queue)
+          m_pool.Release(block.Blob);
+        m_queue.Clear();
+        m_queueSize = 0;
+        if (bIncludeConfig)
+        {
+          m_writer = null;
+          m_reuseConfig = false;
+          m_bucket.Dispose();
+        }
+      }
+    }
+
+//------------------------------------------------------------------------------
+// functions for reading the .dat$ file into HD channels
+
+    private static DataTypeY GetDataTypeY(DatDataFormat format, int mode)
+    {
+      if (format == DatDataFormat.FileDefault || format == DatDataFormat.Undefined)
+        return null;
+      int i = (int)format;
+      // Modes below 3 use the run-length table, and mode 3 uses the Rle3 table. Both tables are
+      // indexed by the numeric value of the format.
+      if (mode < 3)
+      {
+        if (i < s_types1.Count)
+          return s_types1[i];
+      }
+      else if (i < s_types2.Count)
+        return s_types2[i];
+      return null;
+    }
+
+    private int GetModuleNumber(ChannelID id)
+    {
+      if (!id.Valid)
+        return -1;
+      if (id.IsExpression)
+        return ExpressionModuleNr;
+      return id.ModuleNumber + (m_options == null ? 0 : m_options.ModuleOffset);
+    }
+
+    private string GetModuleName(ChannelID id)
+    {
+      if (!id.Valid)
+        return null;
+      if (id.IsExpression)
+        return Resources.ExpressionModuleName;
+      QualeliaModuleReader module;
+      string s;
+      if (m_reader.Modules.TryGetValue(id.ModuleNumber, out module))
+      if (module.InfoFields.TryGetValue("name", out s))
+        return s;
+      return DatFileHelper.GetInfoField(m_reader, "Module_name_" + id.ModuleNumber.ToString());
+    }
+
+    private string GetModuleImage(ChannelID id)
+    {
+      if (!id.Valid)
+        return null;
+      if (id.IsExpression)
+        return "33";
+      QualeliaModuleReader module;
+      string s;
+      if (m_reader.Modules.TryGetValue(id.ModuleNumber, out module))
+      if (module.InfoFields.TryGetValue("imageIndex", out s))
+        return s;
+      return null;
+    }
+
+    private string GetChannelId(ChannelID id)
+    {
+      if (!id.Valid)
+        return null;
+      if (id.IsExpression)
+        return new ChannelID(ExpressionModuleNr, id.ExpressionNumber, id.Digital).ToString();
+      int off = (m_options == null ? 0 : m_options.ModuleOffset);
+      // The offset is applied to the caller's ChannelID temporarily to format it. It is undone
+      // after formatting, so that id leaves this method unchanged.
+      id.ModuleNumber += off;
+      string s = id.ToString();
+      id.ModuleNumber -= off;
+      return s;
+    }
+
+    private ChannelItem CreateChannelItem(QualeliaFileChannelReader ch)
+    {
+      DataTypeX txi = null;
+      LogicalType hlt = null;
+      if (m_storeConfig.Type == HdStoreType.Time)
+      {
+        if (ch.HasXBaseType(XBaseType.Time))
+        {
+          if (ch.Digital)
+            hlt = LogicalType.TimeDigital;
+          else if (ch.Analog)
+            hlt = LogicalType.TimeAnalog;
+          else if (ch.Text)
+            hlt = LogicalType.TimeText;
+          if (ch.Text || ch.NonEquidistant)
+            txi = DataTypeX.NequiTime;
+          else
+            txi = DataTypeX.EquiTime;
+        }
+      }
+      else if (m_storeConfig.Type == HdStoreType.Length && ch.HasXBaseType(XBaseType.Length))
+      {
+        if (ch.Digital)
+          hlt = LogicalType.LengthDigital;
+        else if (ch.Analog)
+          hlt = LogicalType.LengthAnalog;
+        else if (ch.Text)
+          hlt = LogicalType.LengthText;
+        if (ch.NonEquidistant)
+          txi = DataTypeX.NequiLength;
+        else
+          txi = DataTypeX.EquiLength;
+      }
+      if (hlt == null || txi == null)
+        return null;
+      // Length channels are mapped and then skipped, so only time channels get this far.
+      if (txi.IsLength())
+        return null; // channel is length ==> skip
+
+      ChannelItem h = new ChannelItem(ch);
+      ChannelID chId = ch.GetID();
+      string s = GetChannelId(chId);
+      h.Format = DatFileHelper.GetChannelFormat(ch, m_fileVersion);
+      if (h.Format == DatDataFormat.FileDefault)
+        h.Format = m_fileFormat;
+      if (DatFileHelper.HasChannelInfo(ch, "$PDA_Camera"))
+      {
+        // Camera channels are accepted only when they would otherwise be time-analog.
+        if (hlt != LogicalType.TimeAnalog)
+          return null;
+        hlt = LogicalType.TimeCamera;
+      }
+      DataTypeY typy = GetDataTypeY(h.Format, (txi.IsEquidistant ? 1 : 3));
+      if (typy == null)
+        return null;
+      double xb = Math.Round(ch.GetXBase(txi.IsLength() ? XBaseType.Length : XBaseType.Time) * TimeSpan.TicksPerSecond);
+      // The x base in ticks must fit in an int. An over-large base on a non-equidistant channel
+      // falls back to 100000 ticks (10 ms), while on an equidistant channel it aborts that
+      // channel.
+      if (xb > Int32.MaxValue)
+      {
+        if (ch.NonEquidistant)
+          xb = Math.Round(100000d);
+        else // this is a strange one... let's not allow it
+          throw new Exception(Resources.InvalidXBase);
+      }
+      int xbase = (int)xb;
+      HdSegmentText hst = DatFileHelper.GetSegmentText(ch, h.GetName());
+      if (m_storeConfig.Type == HdStoreType.Time)
+        h.Signal = new TimeWriterSignal(s, HdWriterProfile.AutoProfile.Id, hlt, new DataType(txi, typy),
+                                        (txi == DataTypeX.NequiTime) ? 1250000 : xbase, hst);
+      else if (m_storeConfig.Type == HdStoreType.Length)
+        h.Signal = new LengthWriterSignal(s, hlt, new DataType(txi, typy), xbase, hst);
+      double pMin, pMax;
+      string sCamera;
+      if (DatFileHelper.TryGetGainOffset(ch, h.Format, out pMin, out pMax))
+      {
+        h.Signal.Gain   = pMin;
+        h.Signal.Offset = pMax;
+      }
+      else
+      {
+        double pMinNe, pMaxNe;
+        if (DatFileHelper.TryGetScaling(ch, h.Format, out pMin, out pMax, out pMinNe, out pMaxNe))
+          h.Scaling = new ChannelItem.ScalingRange(pMin, pMax, pMinNe, pMaxNe);
+      }
+
+      if (DatFileHelper.TryGetVisibleRange(ch, out pMin, out pMax))
+      {
+        h.Signal.AddInfoField("VISMIN", pMin.ToString(CultureInfo.InvariantCulture));
+        h.Signal.AddInfoField("VISMAX", pMax.ToString(CultureInfo.InvariantCulture));
+      }
+      if (DatFileHelper.TryGetChannelInfo(ch, "$PDA_Camera", out sCamera))
+      {
+        h.Signal.AddInfoField("Camera", sCamera);
+        // Videoserver is a module info field, so we can only guess...
+        string sVS = null;
+        QualeliaModuleReader modr;
+        if (m_reader.Modules.TryGetValue(chId.ModuleNumber, out modr))
+          modr.InfoFields.TryGetValue("Capture.Videoserver", out sVS);
+        if (string.IsNullOrEmpty(sVS))
+          sVS = DatFileHelper.GetInfoField(m_reader, string.Format("Module_{0}.CaptureCAM.Videoserver", chId.ModuleNumber));
+        h.Signal.AddInfoField("VideoServer", sVS);
+      }
+      return h;
+    }
+
+    private TSignal[] CreateSignals<TSignal>()
+      where TSignal : BaseWriterSignal
+    {
+      ushort nr = 0;
+      TSignal[] signals = new TSignal[m_channels.Count];
+      foreach (ChannelItem h in m_channels)
+      {
+        h.Index = nr;
+        signals[nr++] = (TSignal)h.Signal;
+      }
+      return signals;
+    }
+    
+    private void AddModuleInfoFields(HdWriterConfig conf)
+    {
+      if (conf == null)
+        return;
+      string imagi = null;
+      var allMods = new HashSet<int>();
+      foreach (ChannelItem c in m_channels)
+      {
+        ChannelID chId = c.Channel.GetID();
+        int fi = GetModuleNumber(chId);
+        if (allMods.Add(fi))
+        {
+          string mn = GetModuleName(chId); // module name
+          conf.AddInfoField("MOD", fi, mn);
+          imagi = GetModuleImage(chId);
+        }
+        c.Signal.AddLinkedField("MOD", fi);
+        if (imagi != null)
+          c.Signal.AddInfoField("MOD_T", imagi);
+        if (chId.IsSubChannel)
+        {
+          string subName = DatFileHelper.GetChannelInfo(c.Channel, "connectorname");
+          string fld = string.Format("{0}.{1} {2}", fi, chId.NumberInModule, subName);
+          c.Signal.AddInfoField("SUBMOD", fld);
+          c.Signal.AddInfoField("SUBMOD_T", "50");
+        }
+      }
+      return;
+    }
+
+    private void AddGroupInfoFields(HdWriterConfig conf)
+    {
+      if (conf == null)
+        return;
+      var map = new Dictionary<int, GroupInfo>();
+      var mapn = new Dictionary<string, GroupInfo>();
+      foreach (ChannelItem c in m_channels)
+        foreach (var kvp in c.Channel.InfoFields)
+        {
+          bool isGroup = string.Compare(kvp.Key, "group", true) == 0;
+          bool isVector = !isGroup && string.Compare(kvp.Key, "vector", true) == 0;
+          if (isGroup || isVector)
+          {
+            string fld       = isGroup ? "GRP"         : "2D";
+            string fldPos    = isGroup ? "GRPOS"       : "2DPOS";
+            string fldName   = isGroup ? "group_name_" : "vector_name_";
+            string fldImage  = "Group_imageIndex_";
+            GroupInfo ax;
+            int gr = -1, gp = -1;
+            string[] arr = kvp.Value.Split(new char[] { '.' });
+            // A value of the form "group.position" uses the file's own group number and position.
+            // The group's name and image are looked up once per number.
+            if (arr.Length == 2 && int.TryParse(arr[0], out gr) && int.TryParse(arr[1], out gp))
+            {
+              if (!map.TryGetValue(gr, out ax))
+              {
+                string gn = DatFileHelper.GetInfoField(m_reader, fldName + gr.ToString());
+                conf.AddInfoField(fld, gr, gn);
+                int iImage = -1;
+                string sImage = DatFileHelper.GetInfoField(m_reader, fldImage + gr.ToString());
+                if (!string.IsNullOrEmpty(sImage))
+                  int.TryParse(sImage, out iImage);
+                ax = new GroupInfo(gr, gn, iImage);
+                map[gr] = ax;
+                mapn[gn] = ax;
+              }
+            }
+            else
+            {
+              string gn = kvp.Value;
+              if (!mapn.TryGetValue(gn, out ax))
+              {
+                // Groups named only by text get numbers in order of first appearance, and their
+                // fields are numbered by how many members came before.
+                gr = mapn.Count;
+                gp = 0;
+                conf.AddInfoField(fld, gr, gn);
+                ax = new GroupInfo(gr, gn, -1);
+                map[gr] = ax;
+                mapn[gn] = ax;
+              }
+              else
+              {
+                gr = ax.Nr;
+                gp = ax.FieldCount;
+              }
+            }
+            c.Signal.AddLinkedField(fld, gr);
+            c.Signal.AddInfoField(fldPos, gp.ToString());
+            c.Signal.AddInfoField("GRP_T", ax.Image.ToString());
+            ax.FieldCount++;
+          }
+        }
+      return;
+    }
+
+    private void AddFileInfoFieldSignals(HdWriterConfig conf)
+    {
+      if (m_options == null || !m_options.ImportFields || 
+          m_options.Fields == null || m_options.Fields.Count <= 0)
+        return;
+      if (m_storeConfig.Type != HdStoreType.Time)
+        return;
+      TimeWriterConfig wst = conf as TimeWriterConfig;
+      if (wst == null)
+        return;
+
+      try
+      {
+        wst.AddInfoField("MOD", m_options.FieldsModuleNumber, m_options.FieldsModuleName);
+      }
+      catch
+      {
+        m_summary.Errors.Add(new HdValidationMessage(HdValidationType.Error, Resources.FieldsModuleFailed));
+      }
+
+      List<TimeWriterSignal> wsl = new List<TimeWriterSignal>(wst.Signals);
+      foreach (DatFileInfoField thd in m_options.Fields)
+      {
+        HdSegmentText dgn = new HdSegmentText(thd.ChannelName, string.Empty, string.Empty, string.Empty);
+        string hfn = string.Format("[{0}:{1}]", m_options.FieldsModuleNumber, thd.ChannelNumber);
+        // A field signal whose id is already present is reported as an error, so ids stay unique.
+        if (wsl.Exists(dus => dus.Id == hfn)) // matches custom field name
+        {
+          m_summary.Errors.Add(new HdValidationMessage(HdValidationType.Error, 
+                                    string.Format(Resources.DuplicateFieldSignal, hfn, thd.ChannelName)));
+        }
+        else
+        {
+          TimeWriterSignal wsg = new TimeWriterSignal(hfn, HdWriterProfile.AutoProfile.Id, LogicalType.TimeText, 
+                                  new DataType(DataTypeX.NequiTime, DataTypeY.String),
+                                  (int)TimeSpan.FromMilliseconds(125d).Ticks, dgn);
+          wsg.AddLinkedField("MOD", m_options.FieldsModuleNumber);
+          wsl.Add(wsg);
+          ChannelItem ach = new ChannelItem(null);
+          ach.Signal = wsg;
+          ach.InfoField = thd;
+          ach.Format = DatDataFormat.Text;
+          // Info-field channels are indexed after the file's own signals, matching their position
+          // in the signal array.
+          ach.Index = (ushort)(wsl.Count - 1);
+          m_infoChannels.Add(ach);
+        }
+      }
+      wst.Signals = wsl.ToArray();
+    }
+
+    private TimeRangeUtc GetTimeRange()
+    {
+      TimeRangeUtc result = TimeRangeUtc.Invalid;
+      try
+      {
+        // Start and end are read in separate steps, and any failure leaves the range invalid.
+        result = new TimeRangeUtc(DatFileHelper.GetStartTime(m_reader).Ticks, result.StopTicks, true);
+        result = new TimeRangeUtc(result.StartTicks, DatFileHelper.GetEndTime(m_reader).Ticks, true);
+      }
+      catch
+      { /* ignore error... */ }
+      return result;
+    }
+
+    private HdWriterConfig CreateConfig()
+    {
+      m_headerVersion = DatFileHelper.GetHeaderVersion(m_reader);
+
+      foreach (QualeliaChannelReader ic in m_reader.Channels)
+      {
+        QualeliaFileChannelReader icr = (QualeliaFileChannelReader)ic;
+        try
+        {
+          ChannelItem h = CreateChannelItem(icr);
+          if (h != null)
+            m_channels.Add(h);
+        }
+        catch (Exception ex)
+        {
+          string cid = "?";
+          try 
+          { 
+            cid = icr.GetID().ToString(); 
+          }
+          catch
+          {
+            // ignore
+          }
+          m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error, 
+                                    string.Format(Resources.ChannelReadFailed, cid, ex.Message)));
+        }
+      }
+      HdWriterConfig conf = null;
+      if (m_storeConfig.Type == HdStoreType.Time)
+        conf = new TimeWriterConfig(m_origin, m_storeId, CreateSignals<TimeWriterSignal>(),
+                          new HdWriterProfile[0], m_reader.StartTime.Ticks, true);
+      else if (m_storeConfig.Type == HdStoreType.Length)
+        conf = new LengthWriterConfig(m_origin, m_storeId, CreateSignals<LengthWriterSignal>(),
+                          m_reader.StartTime.Ticks, true);
+                  
+      if (conf == null)
+        m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error, Resources.UnsupportedStoreType));
+      else
+      { 
+        AddModuleInfoFields(conf);
+        AddGroupInfoFields(conf);
+      }
+      AddFileInfoFieldSignals(conf);
+
+      if (m_summary.Errors.Count > 0)
+        conf = null;
+      if (conf != null)
+      {
+        conf.Username = m_username;
+        conf.Password = m_password;
+      }
+
+      return conf;
+    }
+    
+//------------------------------------------------------------------------------
+
+    public static TimeRangeUtc ReadTimeRangeFromHeader(UncPath datPath, string datName)
+    {
+      TimeRangeUtc result = TimeRangeUtc.Invalid;
+      try
+      {
+        QualeliaShortFileInfo info = QualeliaFileReader.ReadShortFileInfo(Path.Combine(datPath.Dir, datName));
+        if (info != null && !info.FileIsBusy)
+        {
+          long utcOffset = info.UtcOffset;
+          // Without a stored UTC offset, the local machine's offset at the start time is used.
+          if (!info.UtcOffsetValid)
+            utcOffset = (long)(info.StartTime.ToUniversalTime() - info.StartTime).TotalMinutes;
+          long offsetTicks = utcOffset * TimeSpan.TicksPerMinute;
+          return new TimeRangeUtc(info.StartTime.Ticks - offsetTicks, info.EndTime.Ticks - offsetTicks, true);
+        }
+      }
+      catch (Exception ex)
+      {
+        garroVik.DebugFormat("DatFileWriter.ReadHeader failed: {0}", ex);
+      }
+      return result;
+    }
+
+    public void BeginRead(UncPath datPath, string datName, string datPwd,
+                          HdStoreId storeId, HdStoreType storeType, bool connectUncShare = true)
+    {
+      if (m_bucket == null)
+        throw new ObjectDisposedException("DatFileWriter");
+      if (IsWriting())
+        throw new InvalidOperationException("Write in progress");
+
+      CloseFile(false);
+      ClearState(false);
+      
+      m_storeId = storeId;
+      m_summary = new HdWriterSummary(m_origin, storeId);
+      m_storeConfig = new HdStoreConfig(storeId.StoreName, storeType);
+      OpenFile(datPath, datName, datPwd, connectUncShare);
+    }
+
+    /// <summary>
+    /// Reads the Info Fields out of the freshly opened .dat$ file.
+    /// Does not close the file afterwards.
+    /// </summary>
+    /// <returns>Info Field collection.</returns>
+    public Dictionary<string, string> ReadInfoFields()
+    {
+      var result = new Dictionary<string, string>();
+      try
+      {
+        foreach (KeyValuePair<string, string> kvp in m_reader.InfoFields)
+        {
+          if (!result.ContainsKey(kvp.Key))
+            result.Add(kvp.Key, kvp.Value);
+        }
+      }
+      catch
+      {
+        // #5624 fail silently
+      }
+      return result;
+    }
+
+    // Die Konfigurationskomponente ruft diese Methode zur Erstellung
+    // des Speicher-Konfigurationsobjektes auf.
+    public HdWriterConfig ReadConfig(DatFileWriterOptions options = null)
+    {
+      m_options = options;
+      try
+      {
+        return CreateConfig();
+      }
+      catch
+      {
+        // #5624 fail silently
+      }
+      return null;
+    }
+
+    public void EndRead()
+    {
+      CloseFile(false);
+      ClearState(false);
+    }
+
+    public HdWriterReport Init(UncPath datPath, string datName, string datPwd,
+                                HdStoreId storeId, string username, string password,
+                                DatFileWriterOptions options,
+                                bool remainOpen = false, bool waitFlush = false,
+                                bool connectUncShare = true,
+                                HdValidatorMulti validator = null)
+    {
+      if (m_bucket == null)
+        throw new ObjectDisposedException("DatFileWriter");
+      if (IsWriting())
+        throw new InvalidOperationException("Write in progress");
+
+      m_abort = false;
+      m_writeBytes = 0;
+      m_bufferPct = 0;
+      m_exception = null;
+      CloseFile(false);
+      // A kept writer's config is compared below. It is only reused if the new config equals it.
+      ClearState(!m_reuseConfig); // only clear config if we cannot reuse it
+
+      m_storeId = storeId;
+      m_username = username;
+      m_password = password;
+      m_options = options;
+      m_flushing = false;
+      m_remainOpen = remainOpen;
+      m_waitFlush = waitFlush;
+      m_summary = new HdWriterSummary(m_origin, storeId);
+
+      try
+      {
+        OpenFile(datPath, datName, datPwd, connectUncShare);
+      }
+      catch (Exception ex)
+      {
+        garroVik.DebugFormat("Unexpected error: {0}", ex);
+        m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error,
+                                  string.Format(Resources.UnexpectedError, ex.Message)));
+      }
+      if (m_summary.Errors.Count == 0)
+      {
+        var range = GetTimeRange();
+        if (!range.IsValid())
+        {
+          garroVik.DebugFormat("Invalid data range: {0}", range);
+          m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error, Resources.InvalidTimeRange));
+        }
+      }
+
+      if (m_summary.Errors.Count == 0)
+      {
+        using (var c = new HdServerConnection(storeId.ServerHost, storeId.ServerPort, true))
+        {
+          var stores = c.GetStoreConfigs();
+          if (stores == null)
+          {
+            garroVik.DebugFormat("Cannot retrieve store configuration");
+            m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error, Resources.StoreConfigUnavailable));
+          }
+          else
+          {
+            m_storeConfig = Array.Find<HdStoreConfig>(stores, delegate(HdStoreConfig item) { return item.Name == storeId.StoreName; });
+            if (m_storeConfig == null)
+            {
+              garroVik.DebugFormat(string.Format("Unkown destination store: {0}", storeId));
+              m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error, string.Format(Resources.UnknownStore, storeId)));
+            }
+          }
+        }
+      }
+
+      if (m_summary.Errors.Count == 0)
+      {
+        m_reuseConfig &= m_writer != null;
+
+        var config = CreateConfig();
+        // A config that differs from the kept writer's config makes Init drop the writer and
+        // configure from scratch.
+        if (m_reuseConfig && config != null && !m_writer.Config.Equals(config, true))
+        {
+          m_reuseConfig = false;
+          m_bucket.Dispose();
+          m_writer = null;
+        }
+
+        if (m_reuseConfig)
+        {
+          m_summary.Activatable = (config != null); 
+        }
+        else
+        {
+          if (config == null)
+            config = CreateConfig();
+          if (config != null)
+          {
+            m_bucket.StartConfig();
+            if (validator == null)
+              validator = new HdValidatorMulti(HdValidationMessage.Ignore);
+            m_summary = m_bucket.SetConfig(config, m_summary, validator) as HdWriterSummary;
+
+            int qq = 0;
+            // Conflicts are settled by accepting every suggestion and validating again. The loop
+            // ends when the result is clean, or when no conflicts are left after more than 4
+            // passes.
+            while (m_summary.Result == WriterConfigResult.Conflict ||
+                    (m_summary.Result == WriterConfigResult.Warning && m_summary.HasInfoConflicts()))
+            {
+              foreach (HdWriterConflict xg in m_summary.Conflicts)
+                xg.Solution = HdWriterSolution.AcceptSuggestion;
+              m_summary = m_bucket.SetConfig(config, m_summary, validator) as HdWriterSummary;
+              qq++;
+              if (m_summary.Conflicts.Count == 0 && qq > 4)
+                break;
+            }
+            m_bucket.EndConfig();
+          }
+        }
+      }
+
+      HdWriterReport hdr = m_summary.CreateReport();
+      if (m_summary.Result != WriterConfigResult.Successful)
+      {
+        // A failed Init releases the file and the config, so Write refuses to run until Init
+        // succeeds again.
+        CloseFile(true);
+        ClearState(true);
+      }
+      return hdr;
+    }
+
+    public bool IsWriting()
+    {
+      return ((m_readThread != null && m_readThread.IsAlive) || (m_writeThread != null && m_writeThread.IsAlive));
+    }
+
+    public long WriteBytes { get { return m_writeBytes; } }
+    public int WriteBufferPct { get { return m_bufferPct; } }
+    public bool IsFlushing() { return m_flushing; }
+    public Bitrate WriteThroughput 
+    { 
+      get 
+      { 
+        if (m_writer != null) 
+          return m_writer.Throughput; 
+        return Bitrate.Zero; 
+      } 
+    }
+
+    public Exception Exception
+    {
+      get { return m_exception; }
+      // Only the first error is kept, so a later abort or follow-up failure cannot hide the
+      // original cause.
+      private set { if (m_exception == null) m_exception = value; }
+    }
+
+    public void Write()
+    {
+      if (m_bucket == null)
+        throw new ObjectDisposedException("DatFileWriter");
+      if (m_reader == null)
+        throw new InvalidOperationException("Not initialized");
+      if (IsWriting())
+        throw new InvalidOperationException("Write already in progress");
+      WriteAsync();
+      while (IsWriting())
+        Thread.Sleep(50);
+      if (m_exception != null)
+        throw m_exception;
+    }
+
+    public void WriteAsync()
+    {
+      if (m_bucket == null)
+        throw new ObjectDisposedException("DatFileWriter");
+      if (m_reader == null)
+        throw new InvalidOperationException("Not initialized");
+      if (IsWriting())
+        throw new InvalidOperationException("Write already in progress");
+      try
+      {
+        m_readThread = new Thread(ReadThread);
+        m_readThread.Name = "DatFileWriter.Read";
+        m_writeThread = new Thread(WriteThread);
+        m_writeThread.Name = "DatFileWriter.Write";
+        m_readReady.Reset();
+        m_writeReady.Reset();
+        m_readThread.Start();
+        m_writeThread.Start();
+      }
+      catch (Exception ex)
+      {
+        // If a thread fails to start, both events are set so that the thread which did start is
+        // not left waiting.
+        m_abort = true;
+        m_readReady.Set();
+        m_writeReady.Set();
+        Exception = ex;
+        CloseFile(true);
+        ClearState(true);
+      }
+    }
+
+    public void AbortWrite()
+    {
+      if (m_bucket == null)
+        throw new ObjectDisposedException("DatFileWriter");
+      if (!IsWriting())
+        throw new InvalidOperationException("Cannot abort because write is not in progress");
+      m_abort = true;
+      m_readReady.Set();
+      m_writeReady.Set();
+      Exception = new Exception("Operation aborted");
+      while (IsWriting())
+        Thread.Sleep(50);
+    }
+
+//------------------------------------------------------------------------------
+// these are the reading and writing worker functions (run in dedicated threads)
+
+    private unsafe Blob CreateDummyBlob(DataType type, Blob blc)
+    {
+      // A negative count marks a dummy blob whose size is the negated count. It is refilled with
+      // repeated NaN, false or 0 so that the gap still holds that many bytes.
+      blc.Count = -blc.Count;
+      if (blc.Count > blc.Bytes.Length)
+      {
+        m_pool.Release(blc);
+        // Growing the blob needs a fresh buffer from the pool. The old one is released first so
+        // that the pool does not leak it.
+        blc = m_pool.Acquire(blc.Count, false);
+      }
+      byte[] dummy = null;
+      if (type.Y == DataTypeY.Float)
+        dummy = BitConverter.GetBytes(float.NaN);
+      else if (type.Y == DataTypeY.Double)
+        dummy = BitConverter.GetBytes(double.NaN);
+      else if (type.Y == DataTypeY.Bool)
+        dummy = BitConverter.GetBytes(false);
+      else if (type.Y == DataTypeY.Int16)
+        dummy = BitConverter.GetBytes((short)0);
+      else if (type.Y == DataTypeY.Int32)
+        dummy = BitConverter.GetBytes(0);
+      else if (type.Y == DataTypeY.Int64)
+        dummy = BitConverter.GetBytes((long)0);
+      // This assumes type.Y is one of the six listed types. For any other type dummy stays null,
+      // and the copy loop below cannot advance.
+      fixed (byte* udu = dummy)
+      {
+        fixed (byte* pud = blc.Bytes)
+        {
+          byte* udc = pud;
+          byte* end = udc + blc.Count;
+          while (udc < end)
+            for (int ta = 0; ta < dummy.Length && udc < end; ++ta)
+              *udc++ = udu[ta];
+        }
+      }
+      return blc;
+    }
+
+    private void ReadEquiBlock(ChannelItem item)
+    {
+      long offset = 0;
+      if (!item.Reader.IsNonEquidistant())
+        offset = m_startTicks + item.Reader.Offset;
+      EquiTime et = new EquiTime(offset, item.Reader.Period);
+      Blob bl = item.Reader.ReadBlob(m_pool);
+      if (bl.Count == 0)
+      {
+        m_pool.Release(bl);
+        return; // should not happen...
+      }
+      if (bl.Count < 0) // this is a dummy blob ==> fill with NaN's etc
+        bl = CreateDummyBlob(item.Signal.TypeData, bl);
+      lock (m_lock)
+      {
+        m_queueSize += bl.Bytes.Length;
+        m_queue.Enqueue(new EquiDataBlock(item, et, bl));
+      }
+    }
+
+    private void ReadNequiBlock(ChannelItem item)
+    {
+      Blob bl = item.Reader.ReadBlob(m_pool);
+      if (bl.Count == 0)
+      {
+        m_pool.Release(bl);
+        return; // should not happen...
+      }
+      long nqo = m_startTicks + item.Reader.TimeOffset;
+      lock (m_lock)
+      {
+        m_queueSize += bl.Bytes.Length;
+        m_queue.Enqueue(new NequiDataBlock(item, nqo, bl));
+      }
+    }
+
+    private unsafe void FlushText(ChannelItem item, bool final)
+    {
+      if (item.Text == null)
+        return;
+      bool flush = false;
+      NequiTime times = item.Text.Times;
+      RLEncoder<RunString, string> values = item.Text.Values;
+      // Text is sent in blocks of about half a BlobSize, 8 KiB. The final flush sends any
+      // non-empty rest.
+      if (final)
+        flush = times.ByteSize + values.ByteSize > 0;
+      else
+        flush = times.ByteSize + values.ByteSize > BlobSize / 2;
+      if (flush)
+      {
+        Blob bl = m_pool.Acquire(values.ByteSize, false);
+        bool overflow = false;
+        fixed (byte* pb = bl.Bytes)
+        {
+          byte* qb = pb;
+          values.Serialize(ref qb, ref overflow);
+        }
+        lock (m_lock)
+        {
+          m_queueSize += bl.Bytes.Length;
+          m_queue.Enqueue(new NequiDataBlock(item, times, bl));
+        }
+        item.Text = null;
+      }
+    }
+
+    private unsafe void ReadTextBlock(ChannelItem item)
+    {
+      Blob bl = item.Reader.ReadBlob(m_pool);
+      if (bl.Count > 0)
+      {
+        string text = string.Empty;
+        long time = m_startTicks + item.Reader.TimeOffset;
+        // A trailing NUL terminator is dropped before decoding. Non-UTF8 text is decoded with the
+        // default ANSI code page.
+        if (bl.Bytes[bl.Count - 1] == 0)
+          bl.Count--;
+        fixed (byte* pb = bl.Bytes)
+        {
+          if (item.Format == DatDataFormat.TextUtf8)
+            text = new string((sbyte*)pb, 0, bl.Count, Encoding.UTF8);
+          else
+            text = new string((sbyte*)pb, 0, bl.Count);
+        }
+        if (item.Reader.HasData() || !string.IsNullOrEmpty(text))
+        {
+          if (item.Text == null)
+          {
+            item.Text = new ChannelItem.TextBuffer(time);
+            item.Text.Values.Add(text);
+          }
+          else
+          {
+            long delta = time - item.Text.LastTime;
+            // A sample whose time lies before the last buffered one is dropped, so time offsets
+            // never go negative.
+            if (delta >= 0)
+            {
+              item.Text.Times.Offsets.Add(delta);
+              item.Text.Values.Add(text);
+              item.Text.LastTime = time;
+            }
+          }
+          FlushText(item, false);
+        }
+      }
+      m_pool.Release(bl);
+      if (!item.Reader.HasData())
+        FlushText(item, true);
+    }
+
+    private void ReadInfoFieldValue(ChannelItem item)
+    {
+      string value;
+      if (!m_reader.InfoFields.TryGetValue(item.InfoField.Key, out value))
+        return;
+      long time = m_startTicks;
+      item.Text = new ChannelItem.TextBuffer(time);
+      item.Text.Values.Add(value);
+      FlushText(item, true);
+    }
+
+    private void ReadThread()
+    {
+      try
+      {
+        // The two threads signal each other so that neither starts its loop before the other is
+        // running. Abort sets both events to release any waiter.
+        m_readReady.Set();
+        m_writeReady.WaitOne();
+
+        // Pending channels are kept sorted so that the smallest one, by the order ChannelItem
+        // defines, is always read next. A channel is re-added after each block while it still has
+        // data.
+        SortedSet<ChannelItem> pending = new SortedSet<ChannelItem>();
+        foreach (ChannelItem ipr in m_channels)
+        {
+          ipr.Reader = new ChannelDataReader(ipr.Channel);
+          ipr.Reader.Init(ipr.Signal.TypeData.X);
+          if (ipr.Reader.HasData())
+            pending.Add(ipr);
+        }
+        m_startTicks = DatFileHelper.GetStartTime(m_reader).Ticks;
+        long bufferEnd = 0;
+        ChannelItem cto = pending.Count == 0 ? null : pending.Min;
+        // This relies on m_stream being open, which means OpenFile must have succeeded.
+        long fileLength = m_stream.Length;
+        long bufferLength = m_readBuffer.Length;
+
+        while (cto != null && !m_abort)
+        {
+          // Back-pressure: reading pauses while the queued blob bytes reach MaxQueueSize, which is
+          // 32 MiB, until the writer drains them.
+          if (m_queueSize < MaxQueueSize)
+          {
+            pending.Remove(pending.Min);
+            long position = (long)cto.Reader.FilePosition;
+            // The whole read buffer is reloaded only when the next block would run past the part
+            // already buffered and a full buffer still fits before the end of the file. This
+            // appears to prime the OS cache for the channel readers, because the bytes themselves
+            // are not used here.
+            if (position + BlobSize > bufferEnd && fileLength >= position + bufferLength)
+            {
+              m_stream.Seek(position, SeekOrigin.Begin);
+              m_stream.Read(m_readBuffer, 0, m_readBuffer.Length);
+              bufferEnd = m_stream.Position;
+            }
+            if (cto.Signal.TypeData.X == DataTypeX.EquiTime)
+              ReadEquiBlock(cto);
+            else if (cto.Signal.TypeData.X == DataTypeX.NequiTime)
+            {
+              if (cto.Signal.TypeData.Y.IsString())
+                ReadTextBlock(cto);
+              else
+                ReadNequiBlock(cto);
+            }
+            if (cto.Reader.HasData())
+              pending.Add(cto);
+            else
+              cto.Reader.Close();
+            cto = pending.Count == 0 ? null : pending.Min;
+          }
+          else
+            Thread.Sleep(5);
+        }
+        if (m_infoChannels.Count > 0 && !m_abort)
+        {
+          foreach (ChannelItem ifc in m_infoChannels)
+            ReadInfoFieldValue(ifc);
+        }
+      }
+      catch (COMException)
+      {
+        // COM failures from the file reader are reported with a general read-failure message.
+        m_abort = true;
+        Exception = new Exception(Resources.FileReadFailed);
+      }
+      catch (Exception ex)
+      {
+        m_abort = true;
+        Exception = ex;
+      }
+      finally
+      {
+        // The reader thread owns closing the file once it finishes, whether it succeeded or
+        // failed.
+        CloseFile(true);
+      }
+    }
+
+    private unsafe void DecodeDigitalRuns(DataBlock lop)
+    {
+      m_boolEncoder.Clear();
+      int lim;
+      bool bSign;
+      Blob bl;
+      fixed (byte* pb = lop.Blob.Bytes)
+      {
+        ushort* pu = (ushort*)(pb + lop.Blob.Offset);
+        ushort* ends = pu + lop.Blob.Count / 2;
+        for (; pu < ends; pu++)
+        {
+          // The low 14 bits hold the run length and the top two bits select the state. Runs longer
+          // than RunBool.MaxRunCount are split, because one RunBool count cannot hold more.
+          lim = *pu & 0x3FFF;
+          bSign = (*pu & 0xC000) == 0xC000;
+          for (; lim > RunBool.MaxRunCount; lim -= RunBool.MaxRunCount)
+            m_boolEncoder.Add(new RunBool(RunBool.MaxRunCount, bSign));
+          if (lim > 0)
+            m_boolEncoder.Add(new RunBool((byte)lim, bSign));
+        }
+      }
+      bl = m_pool.Acquire(m_boolEncoder.ByteSize, false);
+      bool overflow = false;
+      fixed (byte* qb = bl.Bytes)
+      {
+        byte* pq = qb + bl.Offset;
+        m_boolEncoder.Serialize(ref pq, ref overflow);
+      }
+      m_pool.Release(lop.Blob);
+      lop.Blob = bl;
+    }
+
+    private unsafe void DecodeAnalog16(DataBlock lop)
+    {
+      int qu;
+      float fa;
+      byte bke = 1;
+      DatDataFormat thz = lop.Item.Format;
+      ChannelItem.ScalingRange hip = lop.Item.Scaling;
+      // The 16-bit codes map the 0..65535 range onto [Min, Max] in equal steps. An odd code
+      // selects the second range [OddMin, OddMax]. For example, with Min 0 and Max 65535 the step
+      // is 1, and code -32768 + 0x8000 = 0 gives 0.
+      double px = (hip.Max - hip.Min) / 65535d;
+      double qx = (hip.OddMax - hip.OddMin) / 65535d;
+      m_floatEncoder.Clear();
+      Blob bl;
+      fixed (byte* pb = lop.Blob.Bytes)
+      {
+        byte* pu = pb + lop.Blob.Offset;
+        byte* ends = pu + lop.Blob.Count;
+        // Analog16 samples are 2 bytes. The counted form adds a leading repeat byte, which makes
+        // each sample 3 bytes, and that repeat byte becomes the run count. A trailing partial
+        // sample is dropped.
+        while (ends - pu >= ((thz == DatDataFormat.Analog16) ? 2 : 3))
+        {
+          if (thz == DatDataFormat.Analog16)
+            qu = *((short*)pu);
+          else
+          {
+            bke = *pu;
+            qu = *((short*)(pu + 1));
+          }
+
+          if ((qu & 0x0001) != 0)
+          {
+            // The low bit only marks which range applies. It is cleared before the value is
+            // scaled.
+            qu ^= 0x0001;
+            fa = (float)(hip.OddMin + (qu + 0x00008000) * qx);
+          }
+          else
+            fa = (float)(hip.Min + (qu + 0x00008000) * px);
+          m_floatEncoder.Add(new RunFloat(bke, fa));
+          pu += ((thz == DatDataFormat.Analog16) ? 2 : 3);
+        }
+      }
+      bl = m_pool.Acquire(m_floatEncoder.ByteSize, false);
+      bool overflow = false;
+      fixed (byte* qb = bl.Bytes)
+      {
+        byte* pq = qb + bl.Offset;
+        m_floatEncoder.Serialize(ref pq, ref overflow);
+      }
+      m_pool.Release(lop.Blob);
+      lop.Blob = bl;
+    }
+
+    private unsafe void ClearRunFlags(DataBlock lop)
+    {
+      fixed (byte* pb = lop.Blob.Bytes)
+      {
+        byte* pu = pb + lop.Blob.Offset;
+        // Each RunInt32 record is 5 bytes with the flag in the top bit of the first byte. Only
+        // that bit is cleared, so the count stays in the low 7 bits.
+        for (byte* ends = pu + lop.Blob.Count; pu < ends; pu += 5)
+          *pu = (byte)(*pu & 0x7F);
+      }
+    }
+
+    /// <summary>
+    /// Rewrites a packed run block into plain runs of one count byte plus one value of the given
+    /// size. Records with the high bit set carry (head &amp; 0x7F) values with an implied count of
+    /// 1 each, so 3 such values of size 2 grow from 7 bytes to 9.
+    /// </summary>
+    private unsafe void UnpackRuns(DataBlock lop, int size)
+    {
+      int length = 0;
+      bool packed = false;
+      fixed (byte* pb = lop.Blob.Bytes)
+      {
+        byte* pu = pb + lop.Blob.Offset;
+        byte* ends = pu + lop.Blob.Count;
+        while (pu < ends)
+        {
+          byte head = *pu;
+          if ((head & 0x80) != 0)
+          {
+            int n = head & 0x7F;
+            // A record cut off at the end of the blob stops the scan, and the second pass then
+            // only copies up to the last complete record.
+            if (ends - pu < 1 + (long)n * size)
+              break;
+            packed = true;
+            length += n * (size + 1);
+            pu += 1 + n * size;
+          }
+          else if (head == 0x7F)
+          {
+            // A head of 0x7F is one value followed by a 16-bit repeat count, which is split into
+            // runs of at most 255. For example a count of 600 becomes runs of 255, 255 and 90, so
+            // (600 + 254) / 255 = 3 output records.
+            if (ends - pu < size + 3)
+              break;
+            packed = true;
+            // The repeat count sits after the single value, so it is read at offset 1 + size. Here
+            // src is not yet advanced past the head, which is why the second pass moves src
+            // forward only after reading the count.
+            int n = *((ushort*)(pu + 1 + size));
+            length += (n + 254) / 255 * (size + 1);
+            pu += size + 3;
+          }
+          else
+          {
+            if (ends - pu < size + 1)
+              break;
+            length += size + 1;
+            pu += size + 1;
+          }
+        }
+        // The output pass must stop at the same point where the size pass stopped, or it would
+        // write past the buffer sized from length.
+        ends = pu;
+        // A blob without packed records is already in plain run layout and is passed on unchanged.
+        if (!packed)
+          return;
+
+        Blob bl = m_pool.Acquire(length, false);
+        fixed (byte* qb = bl.Bytes)
+        {
+          byte* dst = qb + bl.Offset;
+          byte* src = pb + lop.Blob.Offset;
+          while (src < ends)
+          {
+            byte head = *src;
+            if ((head & 0x80) != 0)
+            {
+              int n = head & 0x7F;
+              src++;
+              for (int i = 0; i < n; i++, dst += size, src += size)
+              {
+                *dst++ = 1;
+                switch (size)
+                {
+                case 2: *((short*)dst) = *((short*)src); break;
+                case 4: *((int*)dst)   = *((int*)src);   break;
+                case 8: *((long*)dst)  = *((long*)src);  break;
+                }
+              }
+            }
+            else if (head == 0x7F)
+            {
+              int n = *((ushort*)(src + 1 + size));
+              src++;
+              for (; n >= 255; dst += size, n -= 255)
+              {
+                *dst++ = 255;
+                switch (size)
+                {
+                case 2: *((short*)dst) = *((short*)src); break;
+                case 4: *((int*)dst)   = *((int*)src);   break;
+                case 8: *((long*)dst)  = *((long*)src);  break;
+                }
+              }
+              if (n > 0)
+              {
+                *dst++ = (byte)n;
+                switch (size)
+                {
+                case 2: *((short*)dst) = *((short*)src); break;
+                case 4: *((int*)dst)   = *((int*)src);   break;
+                case 8: *((long*)dst)  = *((long*)src);  break;
+                }
+                dst += size;
+              }
+              // This steps past the value and the two count bytes. The head byte was already
+              // consumed above.
+              src += size + 2;
+            }
+            else
+            {
+              *dst++ = *src++;
+              switch (size)
+              {
+              case 2: *((short*)dst) = *((short*)src); break;
+              case 4: *((int*)dst)   = *((int*)src);   break;
+              case 8: *((long*)dst)  = *((long*)src);  break;
+              }
+              dst += size;
+              src += size;
+            }
+          }
+        }
+        m_pool.Release(lop.Blob);
+        lop.Blob = bl;
+      }
+    }
+
+    private unsafe void DecodeDigitalVectors(DataBlock lop)
+    {
+      m_boolEncoder.Clear();
+      int lim;
+      bool lasso;
+      Blob bl;
+      ushort js;
+      RunBool kp;
+      fixed (byte* pb = lop.Blob.Bytes)
+      {
+        ushort* pu = (ushort*)(pb + lop.Blob.Offset);
+        ushort* ends = pu + lop.Blob.Count / 2;
+        for (; pu < ends; pu++)
+        {
+          // If both top bits are set, the word is a vector: bits 10..13 give the number of valid
+          // low bits. Those bits are read from the highest one down and joined into runs of equal
+          // value.
+          if (((*pu >> 14) & 3) == 3)
+          { // vector
+            lim = (*pu >> 10) & 15;
+            // This assumes lim is at least 1. With lim 0 the shift count is -1, which C# masks to
+            // 31, and truncating to ushort then gives 0, so the loop below adds nothing past the
+            // first bit.
+            js = (ushort)(1 << (lim - 1));
+            kp = new RunBool(1, (*pu & js) != 0);
+            js >>= 1;
+            for (; js != 0; js >>= 1)
+            {
+              lasso = (*pu & js) != 0;
+              if (lasso == kp.Value)
+                kp.Count++;
+              else
+              {
+                m_boolEncoder.Add(kp);
+                kp = new RunBool(1, lasso);
+              }
+            }
+            m_boolEncoder.Add(kp);
+          }
+          else
+          {
+            lim = *pu & 0x3FFF;
+            // A non-vector word counts as true only when its top bits are 01. Compare
+            // DecodeDigitalRuns, where only 11 means true.
+            lasso = (*pu & 0xC000) == 0x4000;
+            for (; lim > RunBool.MaxRunCount; lim -= RunBool.MaxRunCount)
+              m_boolEncoder.Add(new RunBool(RunBool.MaxRunCount, lasso));
+            if (lim > 0)
+              m_boolEncoder.Add(new RunBool((byte)lim, lasso));
+          }
+        }
+      }
+      bl = m_pool.Acquire(m_boolEncoder.ByteSize, false);
+      bool overflow = false;
+      fixed (byte* qb = bl.Bytes)
+      {
+        byte* pq = qb + bl.Offset;
+        m_boolEncoder.Serialize(ref pq, ref overflow);
+      }
+      m_pool.Release(lop.Blob);
+      lop.Blob = bl;
+    }
+
+    private static uint MicrosecondsToTicks(uint value)
+    {
+      // This works in uint, so deltas above about 429 s (uint.MaxValue / 10 microseconds) wrap
+      // around.
+      return value * 10u;
+    }
+
+    private unsafe void EncodeRle3(NequiDataBlock lop)
+    {
+      IRLEncoder encoder = null;
+      uint last = 0;
+      uint delta;
+      Blob bl;
+      bool overflow;
+      int written;
+      fixed (byte* pb = lop.Blob.Bytes)
+      {
+        DataTypeY typy = lop.Item.Signal.TypeData.Y;
+        if (typy.IsFloat())
+        {
+          NeFloat* pu = (NeFloat*)pb;
+          Rle3Encoder_float rle = new Rle3Encoder_float(lop.Blob.Bytes.Length / sizeof(NeFloat));
+          encoder = rle;
+          // Records are read only while a whole struct still fits within Count. Their microsecond
+          // offsets turn into tick deltas, where one microsecond is 10 ticks, and a zero delta
+          // adds no time entry.
+          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          {
+            delta = pu->Offset - last;
+            if (delta > 0)
+              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+            last = pu->Offset;
+            rle.Add(pu->Value);
+          }
+          // Changing the signal's type to its Rle3 form here means the factory call afterwards
+          // uses the type that matches the re-encoded blob.
+          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Float);
+        }
+        else if (typy.IsDouble())
+        {
+          NeDouble* pu = (NeDouble*)pb;
+          Rle3Encoder_double rle = new Rle3Encoder_double(lop.Blob.Bytes.Length / sizeof(NeDouble));
+          encoder = rle;
+          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          {
+            delta = pu->Offset - last;
+            if (delta > 0)
+              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+            last = pu->Offset;
+            rle.Add(pu->Value);
+          }
+          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Double);
+        }
+        else if (typy.IsInt16())
+        {
+          NeInt16* pu = (NeInt16*)pb;
+          Rle3Encoder_short rle = new Rle3Encoder_short(lop.Blob.Bytes.Length / sizeof(NeInt16));
+          encoder = rle;
+          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          {
+            delta = pu->Offset - last;
+            if (delta > 0)
+              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+            last = pu->Offset;
+            rle.Add(pu->Value);
+          }
+          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Int16);
+        }
+        else if (typy.IsInt32())
+        {
+          NeInt32* pu = (NeInt32*)pb;
+          Rle3Encoder_int rle = new Rle3Encoder_int(lop.Blob.Bytes.Length / sizeof(NeInt32));
+          encoder = rle;
+          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          {
+            delta = pu->Offset - last;
+            if (delta > 0)
+              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+            last = pu->Offset;
+            rle.Add(pu->Value);
+          }
+          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Int32);
+        }
+        else if (typy.IsBool())
+        {
+          NeBool* pu = (NeBool*)pb;
+          Rle3Encoder_bool rle = new Rle3Encoder_bool(lop.Blob.Bytes.Length / sizeof(NeBool));
+          encoder = rle;
+          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          {
+            delta = pu->Offset - last;
+            if (delta > 0)
+              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+            last = pu->Offset;
+            rle.Add(pu->Value);
+          }
+          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Bool);
+        }
+      }
+      if (encoder == null)
+        return;
+      bl = m_pool.Acquire(encoder.ByteSize, false);
+      encoder.Serialize(bl.Bytes, bl.Offset, out overflow, out written);
+      m_pool.Release(lop.Blob);
+      lop.Blob = bl;
+    }
+
+    private void WriteThread()
+    {
+      try
+      {
+        m_writeReady.Set();
+        m_readReady.WaitOne();
+        if (!m_abort)
+        {
+          // The writer is only created when there is data to process. With m_reuseConfig the
+          // writer from the previous import is kept.
+          if (m_readThread.IsAlive || m_queue.Count > 0)
+          {
+            if (!m_reuseConfig)
+            {
+              m_bucket.StartCreate();
+              m_writer = m_bucket.CreateWriter(m_summary, true, new HdValidatorMulti(HdValidationMessage.Ignore)) as StoreWriter;
+              m_bucket.EndCreate();
+            }
+          }
+        }
+        if (m_writer == null || m_writer.Status != HdWriterStatus.Running)
+          throw new Exception("Failed to activate writer configuration");
+        m_writer.AddMessage(new HdValidationMessage(HdValidationType.Information, string.Format("start import '{0}'", m_fileName)));
+        bool gt;
+        DataTypeX fr;
+        DatDataFormat thz;
+        DataBlock lor = null;
+
+        if (m_storeConfig.Type == HdStoreType.Time)
+        {
+          if (m_timeFactory == null)
+          {
+            m_timeFactory = new TimeDataFactory(m_pool);
+            m_timeFactory.EquiMode = TimeDataFactory.EquiAddMode.Merge;
+            m_timeFactory.Version = m_writer.WriteVersion;
+          }
+        }
+        else if (m_storeConfig.Type == HdStoreType.Length)
+        {
+          if (m_lengthFactory == null)
+          {
+            m_lengthFactory = new LengthDataFactory(m_pool);
+            m_lengthFactory.Version = m_writer.WriteVersion;
+          }
+        }
+        else
+          throw new Exception("Failed to create data factory");
+
+        // The loop keeps draining after the reader ends, until the queue is empty, unless the
+        // import is aborted.
+        while (!m_abort && (m_readThread.IsAlive || m_queue.Count > 0))
+        {
+          gt = false;
+          lock (m_lock)
+            if (m_queue.Count > 0)
+            {
+              gt = true;
+              lor = m_queue.Dequeue();
+              // The queue size is counted in buffer lengths, not data counts, to match the enqueue
+              // side.
+              m_queueSize -= lor.Blob.Bytes.Length;
+            }
+          if (gt)
+          {
+            try
+            {
+              ChannelItem wmt = lor.Item;
+              thz = wmt.Format;
+              fr = wmt.Signal.TypeData.X;
+
+              // Progress is counted in raw file bytes before decoding.
+              m_writeBytes += lor.Blob.Count;
+              switch (thz)
+              {
+              case DatDataFormat.DigitalRuns: DecodeDigitalRuns(lor); break;
+              case DatDataFormat.Analog16:
+              case DatDataFormat.Analog16Counted: DecodeAnalog16(lor); break;
+              case DatDataFormat.RunInt32: ClearRunFlags(lor); break;
+              case DatDataFormat.DigitalVector: DecodeDigitalVectors(lor); break;
+              case DatDataFormat.PackedInt16: UnpackRuns(lor, 2); break;
+              case DatDataFormat.PackedInt32:
+              case DatDataFormat.PackedFloat: UnpackRuns(lor, 4); break;
+              case DatDataFormat.PackedDouble: UnpackRuns(lor, 8); break;
+              case DatDataFormat.PackedAnalog16: UnpackRuns(lor, 2); DecodeAnalog16(lor); break;
+              }
+              ArraySegment<byte> segment = new ArraySegment<byte>(lor.Blob.Bytes, lor.Blob.Offset, lor.Blob.Count);
+              if (fr == DataTypeX.EquiTime)
+                m_timeFactory.Add(wmt.Signal.TypeData, wmt.Index, (lor as EquiDataBlock).Time, segment);
+              else if (fr == DataTypeX.NequiTime)
+              {
+                if (!wmt.Signal.TypeData.Y.IsString())
+                {
+                  NequiDataBlock pbc = lor as NequiDataBlock;
+                  EncodeRle3(pbc);
+                  segment = new ArraySegment<byte>(lor.Blob.Bytes, lor.Blob.Offset, lor.Blob.Count);
+                }
+                m_timeFactory.Add(wmt.Signal.TypeData, wmt.Index, (lor as NequiDataBlock).Times, segment);
+              }
+              if (fr.IsTime())
+              {
+                // Data goes to the store in chunks once more than 64 KiB has built up. The
+                // remainder is flushed after the loop with final set to true.
+                if (m_timeFactory.CurDataSize() > 65536)
+                {
+                  TimeWriterData bb = m_timeFactory.GetData(false);
+                  try
+                  {
+                    if (m_options != null && m_options.DataCap.Bps > Bitrate.Zero.Bps)
+                    {
+                      // When a data cap is set, writing waits until the measured throughput drops
+                      // to the cap or below.
+                      while (m_writer.Throughput.Bps > m_options.DataCap.Bps)
+                        Thread.Sleep(50);
+                    }
+                    m_bufferPct = m_writer.Write(bb);
+                    if (m_writer.Status == HdWriterStatus.Error)
+                      throw new Exception(m_writer.ErrorStatusMessage);
+                    // When the writer's buffer is more than half full, writing backs off with
+                    // growing sleeps until the buffer drops to 25% or below or 200 tries pass.
+                    if (m_bufferPct > 50)
+                    {
+                      int tik = 50;
+                      Thread.Sleep(10);
+                      m_bufferPct = m_writer.BufferPct;
+                      while (m_bufferPct > 25 && m_writer.Status == HdWriterStatus.Running && tik < 250)
+                      {
+                        Thread.Sleep(tik++);
+                        m_bufferPct = m_writer.BufferPct;
+                      }
+                    }
+                  }
+                  finally
+                  {
+                    m_timeFactory.Release(bb);
+                  }
+                }
+              }
+            }
+            finally
+            {
+              // Every dequeued blob is released, including ones replaced during decoding, once it
+              // has been handed to the factory.
+              m_pool.Release(lor.Blob);
+            }
+            continue;
+          }
+          Thread.Sleep(5);
+        }
+        if (!m_abort)
+        {
+          if ((m_timeFactory != null) && m_timeFactory.HasData())
+          { 
+            TimeWriterData hfl = m_timeFactory.GetData(true);
+            try
+            {
+              m_bufferPct = m_writer.Write(hfl);
+            }
+            finally
+            {
+              m_timeFactory.Release(hfl);
+            }
+          }
+          if (m_waitFlush)
+          {
+            m_flushing = true;
+            m_bufferPct = m_writer.BufferPct;
+            while (m_bufferPct > 0 && m_writer.Status == HdWriterStatus.Running)
+            {
+              Thread.Sleep(200);
+              m_bufferPct = m_writer.BufferPct;
+            }
+          }
+        }
+      }
+      catch (Exception ex)
+      {
+        m_abort = true;
+        Exception = ex;
+      }
+      if (m_writer != null)
+        m_writer.AddMessage(new HdValidationMessage(HdValidationType.Information, 
+                    string.Format("import '{0}' {1}", m_fileName, (Exception == null ? "succeeded" : "failed (" + Exception.Message + ")"))));
+      m_flushing = false;
+      if (m_timeFactory != null)
+        m_timeFactory.Clear();
+      if (m_lengthFactory != null)
+        m_lengthFactory.Clear();
+
+      // With remainOpen the writer and config survive for the next Init, but only if this run had
+      // no exception.
+      m_reuseConfig = m_remainOpen;
+      ClearState(Exception != null || !m_remainOpen);
+      return;
+    }
+  }
+}
