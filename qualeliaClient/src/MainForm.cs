@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using qualelia.Client.View;
+
+namespace qualelia.ClientHost
+{
+    /// <summary>
+    /// The client's main window: each view's MainControl in its own window inside it, menus to
+    /// create views, save and open a layout, edit the plugins' preferences and a view's properties.
+    /// </summary>
+    public class MainForm : Form
+    {
+        private readonly PluginCatalog catalog;
+        private readonly Timer advanceTimer = new Timer { Interval = 50 };
+        private readonly Dictionary<IView, DateTime> lastAdvance = new Dictionary<IView, DateTime>();
+
+        public ViewHost Host { get; } = new ViewHost();
+
+        public List<ContainedView> Views { get; } = new List<ContainedView>();
+
+        public MenuStrip MainMenu { get; } = new MenuStrip();
+
+        public MainForm(PluginCatalog catalog)
+        {
+            this.catalog = catalog;
+            Text = "qualelia Client";
+            IsMdiContainer = true;
+            Size = new Size(1100, 750);
+            foreach (IViewPlugin plugin in catalog.Plugins)
+                plugin.SetHost(Host);
+
+            var file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&Open layout...", null, (s, e) => AskOpenLayout());
+            file.DropDownItems.Add("&Save layout...", null, (s, e) => AskSaveLayout());
+            file.DropDownItems.Add(new ToolStripSeparator());
+            file.DropDownItems.Add("E&xit", null, (s, e) => Close());
+            var view = new ToolStripMenuItem("&View");
+            var newView = new ToolStripMenuItem("&New");
+            foreach (var (plugin, info) in catalog.Views)
+            {
+                var p = plugin;
+                string type = info.Type;
+                newView.DropDownItems.Add(info.DisplayName, info.SmallImage, (s, e) => AddView(p, type));
+            }
+            newView.Enabled = newView.DropDownItems.Count > 0;
+            view.DropDownItems.Add(newView);
+            view.DropDownItems.Add("&Properties...", null, (s, e) => ShowViewProperties());
+            var tools = new ToolStripMenuItem("&Tools");
+            tools.DropDownItems.Add("&Preferences...", null, (s, e) => ShowPreferences());
+            var window = new ToolStripMenuItem("&Window");
+            MainMenu.Items.AddRange(new ToolStripItem[] { file, view, tools, window });
+            MainMenu.MdiWindowListItem = window;
+            MainMenuStrip = MainMenu;
+            Controls.Add(MainMenu);
+
+            advanceTimer.Tick += (s, e) => AdvanceViews();
+            advanceTimer.Start();
+        }
+
+        public IView AddView(IViewPlugin plugin, string viewType, string name = null)
+        {
+            IView view = PluginCatalog.CreateView(plugin, viewType, Host);
+            view.ViewName = name ?? catalog.Views.First(v => v.Info.Type == viewType).Info.DisplayName + " " + (Views.Count + 1);
+            var contained = new ContainedView(view, Guid.NewGuid());
+            var child = new Form { Text = view.ViewName, MdiParent = this, Size = new Size(640, 420), Tag = contained };
+            view.MainControl.Dock = DockStyle.Fill;
+            child.Controls.Add(view.MainControl);
+            child.FormClosing += (s, e) => e.Cancel = view is IView2 view2 && !view2.CanClose;
+            child.FormClosed += (s, e) =>
+            {
+                Views.Remove(contained);
+                lastAdvance.Remove(view);
+                view.Dispose();
+            };
+            Views.Add(contained);
+            child.Show();
+            return view;
+        }
+
+        private IView ActiveView => (ActiveMdiChild?.Tag as ContainedView)?.View;
+
+        private void ShowViewProperties()
+        {
+            if (ActiveView is IViewWithProperties withProperties)
+                withProperties.ShowProperties(this);
+            else
+                MessageBox.Show(this, "The active view has no properties.", Text);
+        }
+
+        /// <summary>
+        /// Realtime views get AdvanceTime about every UpdateTime, with the time in system ticks.
+        /// </summary>
+        private void AdvanceViews()
+        {
+            DateTime now = DateTime.Now;
+            foreach (IView view in Views.Select(v => v.View).Where(v => v.Realtime).ToList())
+            {
+                if (lastAdvance.TryGetValue(view, out DateTime last) && now - last < view.UpdateTime)
+                    continue;
+                view.AdvanceTime(now.Ticks, !lastAdvance.ContainsKey(view));
+                lastAdvance[view] = now;
+            }
+        }
+
+        public void SaveLayout(string fileName)
+        {
+            using (var writer = XmlWriter.Create(fileName, new XmlWriterSettings { Indent = true }))
+            {
+                writer.WriteStartElement("Layout");
+                foreach (Form child in MdiChildren)
+                {
+                    if (!(child.Tag is ContainedView contained)) continue;
+                    writer.WriteStartElement("View");
+                    writer.WriteAttributeString("Type", contained.View.ViewType);
+                    writer.WriteAttributeString("Name", contained.View.ViewName);
+                    writer.WriteAttributeString("Bounds", new RectangleConverter().ConvertToInvariantString(child.Bounds));
+                    contained.View.SaveToXml(writer);
+                    writer.WriteEndElement();
+                }
+                writer.WriteEndElement();
+            }
+        }
+
+        public void OpenLayout(string fileName)
+        {
+            var doc = new XmlDocument();
+            doc.Load(fileName);
+            foreach (Form child in MdiChildren)
+                child.Close();
+            foreach (XmlElement node in doc.DocumentElement.SelectNodes("View"))
+            {
+                IViewPlugin plugin = catalog.FindPlugin(node.GetAttribute("Type"));
+                if (plugin == null) continue;
+                IView view = AddView(plugin, node.GetAttribute("Type"), node.GetAttribute("Name"));
+                view.LoadFromXml(node);
+                var bounds = (Rectangle)new RectangleConverter().ConvertFromInvariantString(node.GetAttribute("Bounds"));
+                view.MainControl.FindForm().Bounds = bounds;
+            }
+        }
+
+        private void AskSaveLayout()
+        {
+            using (var dialog = new SaveFileDialog { Filter = "Layout (*.xml)|*.xml|All files|*.*" })
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    SaveLayout(dialog.FileName);
+        }
+
+        private void AskOpenLayout()
+        {
+            using (var dialog = new OpenFileDialog { Filter = "Layout (*.xml)|*.xml|All files|*.*" })
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    OpenLayout(dialog.FileName);
+        }
+
+        private void ShowPreferences()
+        {
+            var preferences = catalog.Plugins.Select(p => p is IViewPlugin2 p2 ? p2.GetPreferences(Host) : p.GetPreferences())
+                .Where(p => p != null).ToList();
+            using (var form = new PreferencesForm(preferences))
+                form.ShowDialog(this);
+        }
+    }
+}
