@@ -54,14 +54,14 @@ namespace qualelia.FFT.Managed
         }
 
         /// <summary>
-        /// Crest is peak over RMS. Example: {3, -4} has max 3 and RMS about 3.54, crest about 0.85.
-        /// An all-zero input gives 0.
+        /// Crest is peak over RMS, the peak being the largest magnitude. Example: {3, -4} has peak 4
+        /// and RMS about 3.54, crest about 1.13. An all-zero input gives 0.
         /// </summary>
         static public double GetCrest(double[] array)
         {
             if (array.Length == 0) return double.PositiveInfinity;
 
-            double max = GetMaximum(array);
+            double max = Math.Max(GetMaximum(array), -GetMinimum(array));
             double rms = GetRMS(array);
             if (rms == 0) return 0;
             return max / rms;

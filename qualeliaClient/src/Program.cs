@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using qualelia.Logging;
 using System.Windows.Forms;
 
 namespace qualelia.ClientHost
@@ -8,6 +10,11 @@ namespace qualelia.ClientHost
         [STAThread]
         private static void Main(string[] args)
         {
+            // The parts log through garroVik: into the client's log file, warnings and worse.
+            string logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "qualelia");
+            Directory.CreateDirectory(logFolder);
+            garroVik.Logger = Logger.CreateFileLogger(Path.Combine(logFolder, "client.log"), "{ts} [{ln}] {msg}");
+            garroVik.Logger.Level = Level.Warning;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             var form = new MainForm(PluginCatalog.Load(AppDomain.CurrentDomain.BaseDirectory));

@@ -14,6 +14,7 @@ namespace S7_writer
 		S5 = 8,
 		S7_TIA = 16,
 		SINAMICS = 32,
-		SIMOTION = 64
+		SIMOTION = 64,
+		Any = 127
 	}
 }

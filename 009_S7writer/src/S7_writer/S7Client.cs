@@ -47,9 +47,9 @@ namespace S7_writer
             address = new int[2];
             string text = GetInternalName(symbolName);
             name = ParseName(text);
-            // ParseName sets operandType. When no operand was found (-1), or it is entry 0, data
-            // type index 4 is used.
-            int num = ((operandType > 0) ? S7.OperandTypes[operandType].defaultDataType : 4);
+            // ParseName sets operandType. When no operand was found (-1), data type index 4 is
+            // used.
+            int num = ((operandType >= 0) ? S7.OperandTypes[operandType].defaultDataType : 4);
             SetDataType(num);
         }
 
@@ -107,7 +107,7 @@ namespace S7_writer
             address = new int[2];
             string text = GetInternalName(symbolName);
             name = ParseName(text);
-            int num = ((operandType > 0) ? S7.OperandTypes[operandType].defaultDataType : 4);
+            int num = ((operandType >= 0) ? S7.OperandTypes[operandType].defaultDataType : 4);
             SetDataType(num);
         }
 
