@@ -1,8 +1,8 @@
 namespace qualelia
 {
-    public static partial class Icons
+    namespace Icons
     {
-        public static partial class SystemTray
+        namespace SystemTray
         {
             public static partial class Images
             {

@@ -4,13 +4,13 @@ using System.Drawing;
 
 namespace qualelia
 {
-    public static partial class Icons
+    namespace Icons
     {
-        public static partial class Gui 
+        namespace Gui 
         {
-            public static partial class All
+            namespace All
             {
-                public static partial class Images
+                public partial class Images
                 {
 
                     /// <summary>

@@ -213,8 +213,8 @@ namespace qualelia.View.EventTable
                     // A trigger filter value of 1 shows the Import icon, and any other value shows
                     // Export. The image is centred and clipped to the cell.
                     Image image = ((int)e.Column.FilterInfo.Value == 1) ?
-                        qualelia.View.Icons.Gui.Standard.Images.Import(16) :
-                        qualelia.View.Icons.Gui.Standard.Images.Export(16);
+                        qualelia.Icons.Gui.Standard.Images.Import(16) :
+                        qualelia.Icons.Gui.Standard.Images.Export(16);
 
                     e.Appearance.DrawBackground(e.Cache, e.Bounds);
                     e.Graphics.DrawImageUnscaledAndClipped(image, 

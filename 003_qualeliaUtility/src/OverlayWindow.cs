@@ -9,7 +9,7 @@ namespace qualelia.Utility
 	/// A layered, color-keyed top-level window placed over part of the manager's area; bounds are
 	/// in the parent's client coordinates.
 	/// </summary>
-	public class OverlayWindow : NativeWindow, IComparable<OverlayWindow>, IDisposable
+	public partial class OverlayWindow : NativeWindow, IComparable<OverlayWindow>, IDisposable
 	{
 		public static Color TransparentColor;
 
@@ -62,7 +62,9 @@ namespace qualelia.Utility
 				{
 					// Only a size change forces a repaint; a pure move just repositions.
 					bool flag = bounds.Width != value.Width || bounds.Height != value.Height;
+					manager.InvalidateOverlay(bounds);
 					bounds = value;
+					manager.InvalidateOverlay(bounds);
 					if (bInitialized)
 					{
 						UpdatePosition(flag);
@@ -84,6 +86,7 @@ namespace qualelia.Utility
 				if (bVisible != value)
 				{
 					bVisible = value;
+					manager.InvalidateOverlay(bounds);
 					if (bInitialized)
 					{
 						UpdatePosition(true);
@@ -127,6 +130,7 @@ namespace qualelia.Utility
 
 		public unsafe void Invalidate()
 		{
+			manager.InvalidateOverlay(bounds);
 			if (!bInitialized)
 			{
 				return;
@@ -144,6 +148,7 @@ namespace qualelia.Utility
 
 		public unsafe void Update()
 		{
+			manager.UpdateOverlay();
 			if (bInitialized)
 			{
 				Module1.UpdateWindow((HWND__*)(void*)Handle);
@@ -166,6 +171,7 @@ namespace qualelia.Utility
 
 		internal unsafe void Close([MarshalAs(UnmanagedType.U1)] bool bRemoveFromManager)
 		{
+			manager.InvalidateOverlay(bounds);
 			if (bInitialized)
 			{
 				bInitialized = false;

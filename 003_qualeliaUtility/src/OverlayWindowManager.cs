@@ -31,6 +31,7 @@ namespace qualelia.Utility
 		public unsafe OverlayWindowManager(Control parent)
 		{
 			this.parent = parent;
+			HookParent();
 			windows = new List<OverlayWindow>();
 			bVisible = true;
 			bParentVisible = Module1.IsWindowVisible((HWND__*)(void*)parent.Handle) != 0;
@@ -121,6 +122,7 @@ namespace qualelia.Utility
 					return;
 				}
 				bVisible = value;
+				InvalidateOverlay(parent.ClientRectangle);
 				// If the root ancestor changed while hidden, resetting topWnd makes the tick
 				// rebuild every handle under the new owner.
 				if (value && (nint)Module1.GetAncestor((HWND__*)(void*)parent.Handle, 2u) != (nint)topWnd)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Drawing;
-using Icons = qualelia.Utility.Icons;
+using Icons = qualelia.Icons;
 
 namespace qualelia.View.GraphMan
 {

@@ -7,7 +7,7 @@ using qualelia.View.Utility;
 using Crownwood.DotNetMagic.Controls;
 using qualelia.Client.View;
 using qualelia.HD.View.HdSignalTree;
-using Icons;
+using Gui = Icons.Gui;
 using System.Xml.Linq;
 using System.Drawing;
 using qualelia.HD.Client.Interfaces;

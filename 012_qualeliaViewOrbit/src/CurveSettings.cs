@@ -4,7 +4,7 @@ using System.Xml;
 using qualelia.View.Orbit.Dialogs;
 using qualelia.View.Utility;
 using qualelia.View.Utility.Properties;
-using Icons.Gui;
+using Standard = Icons.Gui.Standard;
 using cytaRio.Shared;
 using cytaRio.Shared.Inspectra;
 

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using qualelia.Utility;
-using Icons.Gui;
+using Standard = Icons.Gui.Standard;
 using qualelia.View.Orbit.Properties;
 using qualelia.View.Utility;
 

@@ -13,7 +13,7 @@ using qualelia.View.Orbit.Properties;
 using qualelia.Client.Data;
 using cytaRio.Shared.Inspectra;
 
-using Icons = qualelia.View.Icons;
+using Icons = qualelia.Icons;
 
 namespace qualelia.View.Orbit
 {

@@ -8,8 +8,8 @@ using qualelia.Utility;
 using qualelia.View.Orbit.Dialogs;
 using qualelia.View.Orbit.Properties;
 using qualelia.View.Utility;
-using Icons.Gui.All;
-using Icons.Gui.Standard;
+using All = Icons.Gui.All;
+using Standard = Icons.Gui.Standard;
 using cytaRio.Shared;
 
 namespace qualelia.View.Orbit

@@ -153,8 +153,8 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
         {
             InitializeComponent();
 
-            this.repositoryItemButtonEditFavorite.Buttons[0].ImageOptions.Image = qualelia.Icons.Gui.All.Images.StarOrange(12, QualeliaIconsScalingModes.Dpi);
-            this.repositoryItemButtonEditNotFavorite.Buttons[0].ImageOptions.Image = qualelia.Icons.Gui.All.Images.Symbol(12, QualeliaIconsScalingModes.Dpi);
+            this.repositoryItemButtonEditFavorite.Buttons[0].ImageOptions.Image = qualelia.Icons.Gui.All.Images.StarOrange(12, MiraToScalingModes.Dpi);
+            this.repositoryItemButtonEditNotFavorite.Buttons[0].ImageOptions.Image = qualelia.Icons.Gui.All.Images.Symbol(12, MiraToScalingModes.Dpi);
 
             //---- LastConnection time edit config
             DateTimeFormatInfo dfi = CultureInfo.CurrentCulture.DateTimeFormat;

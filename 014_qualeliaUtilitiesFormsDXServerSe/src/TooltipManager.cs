@@ -42,9 +42,9 @@ internal class TooltipManager
         toolTipRow = -1;
         toolTipData = new List<KeyValuePair<int, string>>();
         infoImage = Images.Info(16);
-        errorImageSmall = Images.Error(tooltipImageSize, QualeliaIconsScalingModes.Dpi);
-        checkmarkImageSmall = AllImages.CheckmarkGreen(tooltipImageSize, QualeliaIconsScalingModes.Dpi);
-        warningImageSmall = Images.Warning(tooltipImageSize, QualeliaIconsScalingModes.Dpi);
+        errorImageSmall = Images.Error(tooltipImageSize, MiraToScalingModes.Dpi);
+        checkmarkImageSmall = AllImages.CheckmarkGreen(tooltipImageSize, MiraToScalingModes.Dpi);
+        warningImageSmall = Images.Warning(tooltipImageSize, MiraToScalingModes.Dpi);
 
         toolTip = new ToolTip();
         // With AutoPopDelay 0 the tooltip stays until the mouse leaves the icon or the grid.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Icons = qualeliaIcons.Icons;
+using Icons = qualelia.Icons;
 using qualelia.Utility;
 using qualelia.HD.DatCo.Properties;
 using qualelia.HD.Client.Forms.StoreSelection;

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using qualelia.DatCoordinator.Plugin;
 using qualelia.DatCoordinator.Plugin.Services;
-using Icons = qualeliaIcons.Icons;
+using Icons = qualelia.Icons;
 using qualelia.HD.Common;
 using System.IO;
 using System.Security;

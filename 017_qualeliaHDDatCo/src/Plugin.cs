@@ -5,7 +5,7 @@ using qualelia.DatCoordinator.Plugin.Models;
 using qualelia.DatCoordinator.Plugin.Services;
 using qualelia.Utility;
 using qualelia.HD.DatCo.Properties;
-using Icons = qualeliaIcons.Icons;
+using Icons = qualelia.Icons;
 using System.IO;
 using qualelia.Logging;
 using qualelia.Logging.Loggers;

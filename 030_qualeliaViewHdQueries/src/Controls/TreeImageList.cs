@@ -1,5 +1,6 @@
 using System.Windows.Forms;
-using Icons.Gui;
+using All = Icons.Gui.All;
+using Standard = Icons.Gui.Standard;
 
 namespace qualelia.View.HdQueries.Controls
 {
