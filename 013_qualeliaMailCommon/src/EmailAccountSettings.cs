@@ -10,6 +10,7 @@ namespace qualelia.Mail.Common
     {
         Other = 0,
         MicrosoftExchangeOnline = 1,
+        MicrosoftOffice365 = MicrosoftExchangeOnline,
     }
 
     [Serializable]
@@ -19,6 +20,9 @@ namespace qualelia.Mail.Common
         None = 0,
         STARTTLS = 1,
         TLS = 2,
+        No = None,
+        Starttls = STARTTLS,
+        Tls = TLS,
     }
 
     [Serializable]
@@ -28,6 +32,7 @@ namespace qualelia.Mail.Common
         None = 0,
         Auto = 1,
         Required = 2,
+        Optional = Auto,
     }
 
     [Serializable]

@@ -13,6 +13,15 @@ namespace qualelia.Mail.Common
         Attachment,
         To,
         HtmlBody,
+        SUBJECT = Subject,
+        BODY = Body,
+        CC = Cc,
+        BCC = Bcc,
+        ATTACHMENT = Attachment,
+        TO = To,
+        CcField = Cc,
+        BccField = Bcc,
+        ToField = To,
     }
 
     [Serializable]

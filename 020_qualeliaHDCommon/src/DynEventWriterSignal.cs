@@ -538,7 +538,7 @@ namespace qualelia.HD.Common
         {
             get
             {
-                return TryGetInfoField("uArg", 0, out var uriArg)
+                return TryGetInfoField("uArg", 0, out string uriArg)
                    ? uriArg : string.Empty;
             }
             set

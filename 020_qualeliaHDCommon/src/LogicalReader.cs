@@ -1,4 +1,5 @@
 using qualelia.HD.ProtoBuf;
+using ProtoBuf;
 using System;
 using System.Text;
 using System.Collections.Generic;

@@ -11,6 +11,7 @@ namespace qualelia.HD.Common
         /// Values 2 and 3 are both disabled, differing only by cause.
         /// </summary>
         DisabledLicense = 2,
-        DisabledInvalid = 3
+        DisabledInvalid = 3,
+        TempDisabled = 4
     }
 }

@@ -39,7 +39,7 @@ namespace qualelia.HD.Common
     public enum HdWriterSchemaAction { ExistsOrAdd, AddOrUpdate, Delete }
     public enum HdWriterSolution { Append, Clear, Overwrite }
     public enum HdSortOrder { None, Ascending, Descending }
-    public enum HdAggregationMode { Automatic, Custom }
+    public enum HdAggregationMode { Automatic, Custom, Avgerage }
     public enum HdWriteFault {
         Unknown = -100,
         NoConfig = -101,

@@ -22,7 +22,8 @@ namespace qualelia
         Debug,
         Info,
         Warning,
-        Error
+        Error,
+        Unknown
     }
 
     [Flags]
@@ -108,6 +109,22 @@ namespace qualelia
 
         HdAnnotation                = 1 << 20,
         HdAnnotationConfig          = 1 << 21,
+
+        // The codes of the auto-close (bits 10-12) and auto-disconnect (bits 17-19) fields.
+        AutoClose5Min               = 1 << 10,
+        AutoClose10Min              = 2 << 10,
+        AutoClose30Min              = 3 << 10,
+        AutoClose60Min              = 4 << 10,
+        AutoClose240Min             = 5 << 10,
+        AutoClose480Min             = 6 << 10,
+        AutoClose1440Min            = 7 << 10,
+        AutoDisconnect5Min          = 1 << 17,
+        AutoDisconnect10Min         = 2 << 17,
+        AutoDisconnect30Min         = 3 << 17,
+        AutoDisconnect60Min         = 4 << 17,
+        AutoDisconnect240Min        = 5 << 17,
+        AutoDisconnect480Min        = 6 << 17,
+        AutoDisconnect1440Min       = 7 << 17,
     }
 
     [Flags]

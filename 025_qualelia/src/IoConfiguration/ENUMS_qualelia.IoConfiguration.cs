@@ -102,7 +102,8 @@ namespace qualelia.IoConfiguration
     {
         ShowSpace,
         ShowPlus,
-        DoNotShow
+        DoNotShow,
+        Minus
     }
 
     public enum TechnostringInterfaceType

@@ -30,7 +30,7 @@ namespace qualelia.IoConfiguration
 		/// A null or empty channel is replaced by the invalid channel placeholder.
 		/// </summary>
 		public PdaEmailFieldConfig(string name, string channel, string format, bool active)
-			: base(name, string.IsNullOrEmpty(channel) ? InvalidChannelId : channel)
+			: base(name, string.IsNullOrEmpty(channel) ? InvalidChannelId : channel, format, active)
 		{
 			this.Format = new EventFloatFormat(format);
 		}

@@ -16,55 +16,55 @@ namespace qualelia.Utility
     #region XmlHelper
     public static class XmlHelper
     {
-        public static XmlNode AddElement(XmlNode pParent, String name, bool val)
+        public static XmlNode AddElement(this XmlNode pParent, String name, bool val)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-        public static XmlNode AddElement(XmlNode pParent, String name, int val)
+        public static XmlNode AddElement(this XmlNode pParent, String name, int val)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-        public static XmlNode AddElement(XmlNode pParent, String name, uint val)
+        public static XmlNode AddElement(this XmlNode pParent, String name, uint val)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-        public static XmlNode AddElement(XmlNode pParent, String name, double val)
+        public static XmlNode AddElement(this XmlNode pParent, String name, double val)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-        public static XmlNode AddElement(XmlNode pParent, string name, long val)
+        public static XmlNode AddElement(this XmlNode pParent, string name, long val)
         {
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-		public static XmlNode AddElement(XmlNode pParent, string name, ulong val)
+		public static XmlNode AddElement(this XmlNode pParent, string name, ulong val)
 		{
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
 		}
-		public static XmlNode AddElement(XmlNode pParent, string name, short val)
+		public static XmlNode AddElement(this XmlNode pParent, string name, short val)
 		{
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
 		}
-		public static XmlNode AddElement(XmlNode pParent, string name, ushort val)
+		public static XmlNode AddElement(this XmlNode pParent, string name, ushort val)
 		{
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
 		}
-		public static XmlNode AddElement(XmlNode pParent, String name, Color val)
+		public static XmlNode AddElement(this XmlNode pParent, String name, Color val)
         {
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-        public static XmlNode AddElement(XmlNode pParent, String name, List<String> val)
+        public static XmlNode AddElement(this XmlNode pParent, String name, List<String> val)
         {
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
 		}
-		public static XmlNode AddElement(XmlNode pParent, String name, List<String> val, char separator)
+		public static XmlNode AddElement(this XmlNode pParent, String name, List<String> val, char separator)
 		{
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val, separator);
 		}
-		public static XmlNode AddElement(XmlNode pParent, String name, List<int> val)
+		public static XmlNode AddElement(this XmlNode pParent, String name, List<int> val)
         {
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
 		}
-		public static XmlNode AddElement(XmlNode pParent, String name, List<double> val)
+		public static XmlNode AddElement(this XmlNode pParent, String name, List<double> val)
         {
 			return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
 		}
@@ -72,7 +72,7 @@ namespace qualelia.Utility
         /// Writes ids joined by ';' with no trailing separator. An empty list writes an empty
         /// element. LoadElementSignalIdList reads this format back.
         /// </summary>
-        public static XmlNode AddElement(XmlNode pParent, String name, List<SignalId> val)
+        public static XmlNode AddElement(this XmlNode pParent, String name, List<SignalId> val)
         {
             StringBuilder str = new StringBuilder();
             if (val.Count > 0)
@@ -85,41 +85,41 @@ namespace qualelia.Utility
             }
             return AddElement(pParent, name, str.ToString());
         }
-        public static XmlNode AddElement(XmlNode pParent, String name, Rectangle val)
+        public static XmlNode AddElement(this XmlNode pParent, String name, Rectangle val)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-        public static XmlNode AddElement(XmlNode pParent, string name, byte[] val)
+        public static XmlNode AddElement(this XmlNode pParent, string name, byte[] val)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-		public static XmlNode AddElement(XmlNode pParent, string name, SignalId val)
+		public static XmlNode AddElement(this XmlNode pParent, string name, SignalId val)
         {
             return AddElement(pParent, name, val.ToString());
         }
-        public static XmlNode AddElement(XmlNode pParent, string name, IPAddress ipAddress)
+        public static XmlNode AddElement(this XmlNode pParent, string name, IPAddress ipAddress)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, ipAddress);
         }
-        public static XmlNode AddElement(XmlNode pParent, string name, PhysicalAddress physAddress)
+        public static XmlNode AddElement(this XmlNode pParent, string name, PhysicalAddress physAddress)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, physAddress);
         }
-        public static XmlNode AddElement(XmlNode pParent, string name, Guid val)
+        public static XmlNode AddElement(this XmlNode pParent, string name, Guid val)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
-        public static void AddElementEnum<T>(XmlNode pParent, string name, T val) where T : Enum
+        public static void AddElementEnum<T>(this XmlNode pParent, string name, T val) where T : Enum
         {
             Utilities.XmlHelperWithoutSignalId.AddElementEnum(pParent, name, val);
         }
 
-        public static XmlNode AddElement(XmlNode pParent, string name, string val)
+        public static XmlNode AddElement(this XmlNode pParent, string name, string val)
         {
             return Utilities.XmlHelperWithoutSignalId.AddElement(pParent, name, val);
         }
 
-        public static XmlNode AddElementCrypted(XmlNode pParent, string name, string val)
+        public static XmlNode AddElementCrypted(this XmlNode pParent, string name, string val)
         {
             string crypted = Utilities.StaticCrypt.Instance().Encrypt(val);
             // An empty encryption result for a non-empty input is only logged. The empty string is
@@ -131,7 +131,7 @@ namespace qualelia.Utility
             return AddElement(pParent, name, crypted);
         }
 
-        public static XmlNode AddElementCryptedUser(XmlNode pParent, string name, string val)
+        public static XmlNode AddElementCryptedUser(this XmlNode pParent, string name, string val)
         {
             // In backwards-compatible mode the value is written unencrypted under the given name.
             // Otherwise it is encrypted and written under name + "C", which
@@ -142,42 +142,42 @@ namespace qualelia.Utility
             return AddElementCrypted(pParent, name + "C", val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, string name, bool val)
+        public static void AddElement(this XmlWriter xmlOut, string name, bool val)
         {
             Utilities.XmlHelperWithoutSignalId.AddElement(xmlOut, name, val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, string name, int val)
+        public static void AddElement(this XmlWriter xmlOut, string name, int val)
         {
             Utilities.XmlHelperWithoutSignalId.AddElement(xmlOut, name, val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, string name, double val)
+        public static void AddElement(this XmlWriter xmlOut, string name, double val)
         {
             Utilities.XmlHelperWithoutSignalId.AddElement(xmlOut, name, val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, string name, string val)
+        public static void AddElement(this XmlWriter xmlOut, string name, string val)
         {
             Utilities.XmlHelperWithoutSignalId.AddElement(xmlOut, name, val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, string name, TimeSpan val)
+        public static void AddElement(this XmlWriter xmlOut, string name, TimeSpan val)
         {
             Utilities.XmlHelperWithoutSignalId.AddElement(xmlOut, name, val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, string name, Color val)
+        public static void AddElement(this XmlWriter xmlOut, string name, Color val)
         {
             Utilities.XmlHelperWithoutSignalId.AddElement(xmlOut, name, val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, string name, SignalId val)
+        public static void AddElement(this XmlWriter xmlOut, string name, SignalId val)
         {
             xmlOut.WriteElementString(name, val.ToString());
         }
 
-        public static void AddElementCrypted(XmlWriter xmlOut, string name, string val)
+        public static void AddElementCrypted(this XmlWriter xmlOut, string name, string val)
         {
             string crypted = Utilities.StaticCrypt.Instance().Encrypt(val);
             if (!string.IsNullOrEmpty(val) && string.IsNullOrEmpty(crypted))
@@ -187,7 +187,7 @@ namespace qualelia.Utility
             Utilities.XmlHelperWithoutSignalId.AddElement(xmlOut, name, crypted);
         }
 
-        public static void AddElementCryptedUser(XmlWriter xmlOut, string name, string val)
+        public static void AddElementCryptedUser(this XmlWriter xmlOut, string name, string val)
         {
             if (Utilities.Cryptography.Crypt.UseBackwardsCompatible.Value)
                 AddElement(xmlOut, name, val);
@@ -195,17 +195,17 @@ namespace qualelia.Utility
                 AddElementCrypted(xmlOut, name + "C", val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, string name, Guid val)
+        public static void AddElement(this XmlWriter xmlOut, string name, Guid val)
         {
             xmlOut.WriteElementString(name, val.ToString());
         }
 
-        public static void AddElementEnum<T>(XmlWriter xmlOut, string name, T val) where T : Enum
+        public static void AddElementEnum<T>(this XmlWriter xmlOut, string name, T val) where T : Enum
         {
             Utilities.XmlHelperWithoutSignalId.AddElementEnum(xmlOut, name, val);
         }
 
-        public static void AddElement(XmlWriter xmlOut, String name, List<SignalId> val)
+        public static void AddElement(this XmlWriter xmlOut, String name, List<SignalId> val)
         {
             StringBuilder str = new StringBuilder();
             if (val.Count > 0)
@@ -219,82 +219,82 @@ namespace qualelia.Utility
             xmlOut.WriteElementString(name, str.ToString());
         }
 
-		public static bool LoadElementBool(XmlNode pParent, String name)
+		public static bool LoadElementBool(this XmlNode pParent, String name)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementBool(pParent, name);
 		}
 
-		public static bool LoadElementBool(XmlNode pParent, String name, bool defaultValue)
+		public static bool LoadElementBool(this XmlNode pParent, String name, bool defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementBool(pParent, name, defaultValue);
 		}
 
-		public static int LoadElementInt(XmlNode pParent, String name)
+		public static int LoadElementInt(this XmlNode pParent, String name)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementInt(pParent, name);
 		}
 
-		public static int LoadElementInt(XmlNode pParent, String name, int defaultValue)
+		public static int LoadElementInt(this XmlNode pParent, String name, int defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementInt(pParent, name, defaultValue);
 		}
 
-		public static T LoadElementEnum<T>(XmlNode pParent, String name, T defaultValue) where T : Enum
+		public static T LoadElementEnum<T>(this XmlNode pParent, String name, T defaultValue) where T : Enum
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementEnum(pParent, name, defaultValue);
 		}
 
-		public static uint LoadElementUInt32(XmlNode pParent, String name, uint defaultValue)
+		public static uint LoadElementUInt32(this XmlNode pParent, String name, uint defaultValue)
         {
 			return Utilities.XmlHelperWithoutSignalId.LoadElementUInt32(pParent, name, defaultValue);
 		}
 
-		public static int LoadElementHexInt(XmlNode pParent, String name)
+		public static int LoadElementHexInt(this XmlNode pParent, String name)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementHexInt(pParent, name);
 		}
 
-		public static int LoadElementHexInt(XmlNode pParent, String name, int defaultValue)
+		public static int LoadElementHexInt(this XmlNode pParent, String name, int defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementHexInt(pParent, name, defaultValue);
 		}
 
-		public static double LoadElementDouble(XmlNode pParent, String name)
+		public static double LoadElementDouble(this XmlNode pParent, String name)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementDouble(pParent, name);
 		}
 
-		public static double LoadElementDouble(XmlNode pParent, String name, double defaultValue)
+		public static double LoadElementDouble(this XmlNode pParent, String name, double defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementDouble(pParent, name, defaultValue);
 		}
 
-		public static short LoadElementInt16(XmlNode pParent, String name, short defaultValue)
+		public static short LoadElementInt16(this XmlNode pParent, String name, short defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementInt16(pParent, name, defaultValue);
 		}
 
-		public static ushort LoadElementUInt16(XmlNode pParent, String name, ushort defaultValue)
+		public static ushort LoadElementUInt16(this XmlNode pParent, String name, ushort defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementUInt16(pParent, name, defaultValue);
 		}
 
-		public static long LoadElementInt64(XmlNode pParent, String name, long defaultValue)
+		public static long LoadElementInt64(this XmlNode pParent, String name, long defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementInt64(pParent, name, defaultValue);
 		}
 
-		public static ulong LoadElementUInt64(XmlNode pParent, String name, ulong defaultValue)
+		public static ulong LoadElementUInt64(this XmlNode pParent, String name, ulong defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementUInt64(pParent, name, defaultValue);
 		}
 
-		public static Color LoadElementColor(XmlNode pParent, String name, Color defColor)
+		public static Color LoadElementColor(this XmlNode pParent, String name, Color defColor)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementColor(pParent, name, defColor);
 		}
 
-		public static SignalId LoadElementSignalId(XmlNode pParent, String name, SignalId defaultValue)
+		public static SignalId LoadElementSignalId(this XmlNode pParent, String name, SignalId defaultValue)
 		{
 			// A missing element or text that SignalId.Parse rejects both yield defaultValue.
 			XmlNode node = pParent[name];
@@ -311,17 +311,17 @@ namespace qualelia.Utility
 				return defaultValue;
 		}
 
-		public static String LoadElementString(XmlNode pParent, String name)
+		public static String LoadElementString(this XmlNode pParent, String name)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementString(pParent, name);
 		}
 
-		public static String LoadElementString(XmlNode pParent, String name, String defaultValue)
+		public static String LoadElementString(this XmlNode pParent, String name, String defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementString(pParent, name, defaultValue);
 		}
 
-		public static String LoadElementStringCrypted(XmlNode pParent, String name, String defaultValue)
+		public static String LoadElementStringCrypted(this XmlNode pParent, String name, String defaultValue)
 		{
 			// The default is encrypted first, so a missing element decrypts back to defaultValue
 			// through the same path.
@@ -336,7 +336,7 @@ namespace qualelia.Utility
 			return decrypt;
 		}
 
-		public static String LoadElementStringCryptedUser(XmlNode pParent, String name, String defaultValue)
+		public static String LoadElementStringCryptedUser(this XmlNode pParent, String name, String defaultValue)
 		{
 			// A plain element, if present, is always read as-is, even when encryption is enabled.
 			// Only when it is absent is the encrypted element, named with a trailing "C",
@@ -347,20 +347,20 @@ namespace qualelia.Utility
 			return LoadElementStringCrypted(pParent, name + "C", defaultValue);
 		}
 
-		public static List<String> LoadElementStringList(XmlNode pParent, String name)
+		public static List<String> LoadElementStringList(this XmlNode pParent, String name)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementStringList(pParent, name);
 		}
-		public static List<String> LoadElementStringList(XmlNode pParent, String name, char separator)
+		public static List<String> LoadElementStringList(this XmlNode pParent, String name, char separator)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementStringList(pParent, name, separator);
 		}
 
-		public static List<int> LoadElementIntList(XmlNode pParent, String name)
+		public static List<int> LoadElementIntList(this XmlNode pParent, String name)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementIntList(pParent, name);
 		}
-		public static List<double> LoadElementDoubleList(XmlNode pParent, String name)
+		public static List<double> LoadElementDoubleList(this XmlNode pParent, String name)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementDoubleList(pParent, name);
 		}
@@ -368,7 +368,7 @@ namespace qualelia.Utility
 		/// Ids are ';'-separated. Empty parts and parts that fail to parse are skipped, so the list
 		/// may be shorter than the stored text. A missing element gives an empty list.
 		/// </summary>
-		public static List<SignalId> LoadElementSignalIdList(XmlNode pParent, String name)
+		public static List<SignalId> LoadElementSignalIdList(this XmlNode pParent, String name)
 		{
 			List<SignalId> texts = new List<SignalId>();
 			string str = "";
@@ -394,41 +394,41 @@ namespace qualelia.Utility
 			return texts;
 		}
 
-		public static Rectangle LoadElementRectangle(XmlNode pParent, string name, Rectangle defaultVal)
+		public static Rectangle LoadElementRectangle(this XmlNode pParent, string name, Rectangle defaultVal)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementRectangle(pParent, name, defaultVal);
 		}
-		public static TimeSpan LoadElementTimeSpan(XmlNode pParent, String name, TimeSpan defaultValue)
+		public static TimeSpan LoadElementTimeSpan(this XmlNode pParent, String name, TimeSpan defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementTimeSpan(pParent, name, defaultValue);
 		}
 
-		public static byte[] LoadElementByteArray(XmlNode pParent, String name, byte[] defaultValue)
+		public static byte[] LoadElementByteArray(this XmlNode pParent, String name, byte[] defaultValue)
 		{
 			return Utilities.XmlHelperWithoutSignalId.LoadElementByteArray(pParent, name, defaultValue);
 		}
 
-        public static IPAddress LoadElementIPAddress(XmlNode pParent, String name, IPAddress defaultValue)
+        public static IPAddress LoadElementIPAddress(this XmlNode pParent, String name, IPAddress defaultValue)
         {
 			return Utilities.XmlHelperWithoutSignalId.LoadElementIPAddress(pParent, name, defaultValue);
 		}
 
-        public static PhysicalAddress LoadElementPhysicalAddress(XmlNode pParent, String name, PhysicalAddress defaultValue)
+        public static PhysicalAddress LoadElementPhysicalAddress(this XmlNode pParent, String name, PhysicalAddress defaultValue)
         {
 			return Utilities.XmlHelperWithoutSignalId.LoadElementPhysicalAddress(pParent, name, defaultValue);
 		}
 
-		public static Guid LoadElementGuid(XmlNode pParent, String name)
+		public static Guid LoadElementGuid(this XmlNode pParent, String name)
         {
             return LoadElementGuid(pParent, name, Guid.Empty);
         }
 
-        public static Guid LoadElementGuid(XmlNode pParent, String name, Guid defaultValue)
+        public static Guid LoadElementGuid(this XmlNode pParent, String name, Guid defaultValue)
         {
 			return Utilities.XmlHelperWithoutSignalId.LoadElementGuid(pParent, name, defaultValue);
 		}
 
-		public static Size LoadElementSize(XmlNode pParent, string name, Size defaultValue)
+		public static Size LoadElementSize(this XmlNode pParent, string name, Size defaultValue)
 		{
 			Size result = defaultValue;
 			// An empty name reads the parent's own text instead of a child element.
@@ -450,7 +450,7 @@ namespace qualelia.Utility
 			return result;
 		}
 
-		public static SizeF LoadElementSizeF(XmlNode pParent, string name, SizeF defaultValue)
+		public static SizeF LoadElementSizeF(this XmlNode pParent, string name, SizeF defaultValue)
 		{
 			SizeF result = defaultValue;
 			// An empty name reads the parent's own text. Parse failures keep the default.
@@ -469,37 +469,37 @@ namespace qualelia.Utility
 			return result;
 		}
 
-		public static void WriteAttribute(XmlNode pParent, string name, string value)
+		public static void WriteAttribute(this XmlNode pParent, string name, string value)
 		{
 			Utilities.XmlHelperWithoutSignalId.WriteAttribute(pParent, name, value);
 		}
 
-		public static void WriteAttribute(XmlNode pParent, string name, int value)
+		public static void WriteAttribute(this XmlNode pParent, string name, int value)
 		{
 			Utilities.XmlHelperWithoutSignalId.WriteAttribute(pParent, name, value);
 		}
 
-        public static void WriteAttribute(XmlNode pParent, string name, SignalId value)
+        public static void WriteAttribute(this XmlNode pParent, string name, SignalId value)
         {
             WriteAttribute(pParent, name, value.ToString());
         }
 
-		public static void WriteAttribute(XmlNode pParent, string name, bool value)
+		public static void WriteAttribute(this XmlNode pParent, string name, bool value)
 		{
 			Utilities.XmlHelperWithoutSignalId.WriteAttribute(pParent, name, value);
 		}
 
-		public static void WriteAttribute(XmlNode pParent, string name, double value)
+		public static void WriteAttribute(this XmlNode pParent, string name, double value)
 		{
 			Utilities.XmlHelperWithoutSignalId.WriteAttribute(pParent, name, value);
 		}
 
-		public static void WriteAttribute(XmlNode pParent, string name, Guid value)
+		public static void WriteAttribute(this XmlNode pParent, string name, Guid value)
 		{
 			Utilities.XmlHelperWithoutSignalId.WriteAttribute(pParent, name, value);
 		}
 
-		public static void WriteAttribute(XmlNode pParent, string name, Color value)
+		public static void WriteAttribute(this XmlNode pParent, string name, Color value)
 		{
 			// Colours are stored as signed ARGB integers, which LoadAttributeColor restores with
 			// Color.FromArgb.
@@ -507,7 +507,7 @@ namespace qualelia.Utility
 			WriteAttribute(pParent, name, val.ToString());
 		}
 
-        public static void WriteAttributeEnum<T>(XmlNode pParent, string name, T value)
+        public static void WriteAttributeEnum<T>(this XmlNode pParent, string name, T value)
         {
             // The enum is stored as the integer from GetHashCode rather than its name.
             // LoadAttributeEnum reads it back the same way.
@@ -519,78 +519,78 @@ namespace qualelia.Utility
         /// <summary>
         /// Writes the integers joined by ';', the format read by LoadAttributeIntList.
         /// </summary>
-        public static void WriteAttribute(XmlNode pParent, string name, IEnumerable<int> val)
+        public static void WriteAttribute(this XmlNode pParent, string name, IEnumerable<int> val)
         {
             WriteAttribute(pParent, name, String.Join(';'.ToString(), val));
         }
 
 
-		public static void WriteAttribute(XmlWriter xmlOut, string name, string value)
+		public static void WriteAttribute(this XmlWriter xmlOut, string name, string value)
         {
             xmlOut.WriteAttributeString(name, value);
         }
 
-        public static void WriteAttribute(XmlWriter xmlOut, string name, int value)
+        public static void WriteAttribute(this XmlWriter xmlOut, string name, int value)
         {
             xmlOut.WriteAttributeString(name, value.ToString());
         }
 
-        public static void WriteAttributeSignalId(XmlWriter xmlOut, string name, SignalId value)
+        public static void WriteAttributeSignalId(this XmlWriter xmlOut, string name, SignalId value)
         {
             xmlOut.WriteAttributeString(name, value.ToString());
         }
 
-        public static void WriteAttribute(XmlWriter xmlOut, string name, bool value)
+        public static void WriteAttribute(this XmlWriter xmlOut, string name, bool value)
         {
             // Booleans are stored as "1" or "0".
             xmlOut.WriteAttributeString(name, value ? "1" : "0");
         }
 
-        public static void WriteAttribute(XmlWriter xmlOut, string name, double value)
+        public static void WriteAttribute(this XmlWriter xmlOut, string name, double value)
         {
             // G17 keeps enough digits to round-trip a double. The invariant "." separator makes
             // the text independent of the machine's culture.
             xmlOut.WriteAttributeString(name, value.ToString("G17", numberFormat));
         }
 
-        public static void WriteAttribute(XmlWriter xmlOut, string name, Guid value)
+        public static void WriteAttribute(this XmlWriter xmlOut, string name, Guid value)
         {
             xmlOut.WriteAttributeString(name, value.ToString());
         }
 
-        public static void WriteAttribute(XmlWriter xmlOut, string name, Color val)
+        public static void WriteAttribute(this XmlWriter xmlOut, string name, Color val)
         {
             int val2 = val.ToArgb();
             xmlOut.WriteAttributeString(name, val2.ToString());
         }
 
-        public static void WriteAttributeEnum<T>(XmlWriter xmlOut, string name, T val) where T : Enum
+        public static void WriteAttributeEnum<T>(this XmlWriter xmlOut, string name, T val) where T : Enum
         {
             int val2 = val.GetHashCode();
             xmlOut.WriteAttributeString(name, val2.ToString());
 		}
 
-        public static string LoadAttributeString(XmlNode pParent, string name, string defaultValue)
+        public static string LoadAttributeString(this XmlNode pParent, string name, string defaultValue)
         {
             return Utilities.XmlHelperWithoutSignalId.LoadAttributeString(pParent, name, defaultValue);
         }
 
-        public static bool LoadAttributeBool(XmlNode pParent, string name, bool defaultValue)
+        public static bool LoadAttributeBool(this XmlNode pParent, string name, bool defaultValue)
         {
             return Utilities.XmlHelperWithoutSignalId.LoadAttributeBool(pParent, name, defaultValue);
         }
 
-        public static int LoadAttributeInt(XmlNode pParent, string name, int defaultValue)
+        public static int LoadAttributeInt(this XmlNode pParent, string name, int defaultValue)
         {
             return Utilities.XmlHelperWithoutSignalId.LoadAttributeInt(pParent, name, defaultValue);
         }
 
-        public static uint LoadAttributeUInt32(XmlNode pParent, string name, uint defaultValue)
+        public static uint LoadAttributeUInt32(this XmlNode pParent, string name, uint defaultValue)
         {
             return Utilities.XmlHelperWithoutSignalId.LoadAttributeUInt32(pParent, name, defaultValue);
         }
 
-        public static SignalId LoadAttributeSignalId(XmlNode pParent, string name, SignalId defaultValue)
+        public static SignalId LoadAttributeSignalId(this XmlNode pParent, string name, SignalId defaultValue)
         {
             if (pParent.Attributes != null)
             {
@@ -606,12 +606,12 @@ namespace qualelia.Utility
             return defaultValue;
         }
 
-        public static double LoadAttributeDouble(XmlNode pParent, string name, double defaultValue)
+        public static double LoadAttributeDouble(this XmlNode pParent, string name, double defaultValue)
         {
             return Utilities.XmlHelperWithoutSignalId.LoadAttributeDouble(pParent, name, defaultValue);
         }
 
-        public static Guid LoadAttributeGuid(XmlNode pParent, string name, Guid defaultValue)
+        public static Guid LoadAttributeGuid(this XmlNode pParent, string name, Guid defaultValue)
         {
             return Utilities.XmlHelperWithoutSignalId.LoadAttributeGuid(pParent, name, defaultValue);
         }
@@ -621,7 +621,7 @@ namespace qualelia.Utility
         /// falls back to defaultValue. The value is converted from GetHashCode, which matches what
         /// WriteAttributeEnum writes.
         /// </summary>
-        public static T LoadAttributeEnum<T>(XmlNode pParent, string name, T defaultValue) where T : Enum
+        public static T LoadAttributeEnum<T>(this XmlNode pParent, string name, T defaultValue) where T : Enum
         {
             Int32 val = defaultValue.GetHashCode();
             if (pParent.Attributes != null)
@@ -639,7 +639,7 @@ namespace qualelia.Utility
         }
 
 
-        public static Color LoadAttributeColor(XmlNode pParent, string name, Color defaultValue)
+        public static Color LoadAttributeColor(this XmlNode pParent, string name, Color defaultValue)
         {
             Color result = defaultValue;
             if (pParent.Attributes != null)
@@ -657,7 +657,7 @@ namespace qualelia.Utility
             return result;
         }
 
-        public static List<int> LoadAttributeIntList(XmlNode pParent, string name)
+        public static List<int> LoadAttributeIntList(this XmlNode pParent, string name)
         {
             List<int> texts = new List<int>();
             string str = string.Empty;

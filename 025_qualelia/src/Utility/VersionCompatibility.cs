@@ -11,7 +11,7 @@ namespace qualelia.Utility
             return major * 1000000 + minor * 1000 + revision;
         }
 
-        public static int UpdateNumber(int verNr, int major, int minor, int revision)
+        public static int UpdateNumber(int verNr, int major, int minor, int revision = 0)
         {
             // Keeps verNr unless the given version is higher.
             return Math.Max(verNr, major * 1000000 + minor * 1000 + revision);

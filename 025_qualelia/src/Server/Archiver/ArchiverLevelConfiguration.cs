@@ -635,7 +635,7 @@ namespace qualelia.Server.Archiver
 			set { name = value; }
 		}
 
-		public qualelia.IoConfiguration.DataStoreType StoreType => DataStoreType.Normal;
+		public qualelia.Server.Archiver.DataStoreType StoreType => DataStoreType.Normal;
 
 		/// <summary>
 		/// Signals in the Pdv3Level

@@ -18,7 +18,8 @@ namespace qualelia.Server.Archiver
         Ignore,
         Overlapped,
         Extend,
-        StartNew
+        StartNew,
+        DiscardTrigger
     }
 
     public enum TriggerType
@@ -32,7 +33,8 @@ namespace qualelia.Server.Archiver
     public enum PassNumberingMode
     {
         RelativeToLast,
-        RelativeToFirst
+        RelativeToFirst,
+        None
     }
 
     public enum TimingMode
@@ -70,7 +72,8 @@ namespace qualelia.Server.Archiver
     {
         Quota,
         MinFreeSpace,
-        MaxNrFiles
+        MaxNrFiles,
+        Freespace = MinFreeSpace
     }
 
     public enum AcquireValueMode
@@ -129,6 +132,11 @@ namespace qualelia.Server.Archiver
         HdDynEvent = 0x200,
         InfluxTime = 0x400,
         SparkplugB = 0x800,
+        // Names the level loader compares with: the same numbers as the types the levels save.
+        Ibd = Normal,
+        Db = DbTime,
+        Kafka = KafkaTime,
+        Influx = InfluxTime,
         /// <summary>
         /// Unknown is 0 and adds nothing to the union; new store types must be appended here as
         /// well.
@@ -189,6 +197,8 @@ namespace qualelia.Server.Archiver
         InspectionLineCoiler
     }
 
+    // DBIdColumnValue and DBValueColumnName are declared with their stored numbers in DBTimeProfile.cs.
+#if DUPLICATE_DB_ENUMS
     public enum DBIdColumnValue
     {
         None,
@@ -207,6 +217,7 @@ namespace qualelia.Server.Archiver
         SignalComment1,
         SignalComment2
     }
+#endif
     public enum DBType
     {
         /// <summary>

@@ -1,7 +1,7 @@
 using qualelia.Utility;
 using System;
 using System.Xml;
-using IoSignalId = qualelia.IoConfiguration.SignalId;
+using IoSignalId = qualelia.SignalId;
 using qualelia.IoConfiguration;
 using qualelia.Utilities.FileBuffer;
 using qualelia.HD.Client;
@@ -14,7 +14,7 @@ namespace qualelia.Server.Archiver
     /// local buffer configuration.
     /// </summary>
     [Serializable]
-    public abstract class HDArchiverLevelConfiguration : IArchiverLevelBufferConfiguration
+    public abstract class HDArchiverLevelConfiguration : IArchiverLevelBufferConfiguration, IArchiverLevelConfiguration
     {
         public int DefaultTimeout;
 

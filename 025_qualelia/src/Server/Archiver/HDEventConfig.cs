@@ -10,6 +10,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
+using XmlHelper = qualelia.Utility.XmlHelper;
 
 namespace qualelia.Server.Archiver
 {

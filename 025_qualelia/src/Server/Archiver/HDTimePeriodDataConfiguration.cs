@@ -7,6 +7,7 @@ using qualelia.Logging;
 using qualelia.SqlDialect;
 using System.Xml;
 using qualelia.HD.Common;
+using XmlHelper = qualelia.Utility.XmlHelper;
 
 namespace qualelia.Server.Archiver
 {

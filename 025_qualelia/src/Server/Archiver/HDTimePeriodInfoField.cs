@@ -4,6 +4,7 @@ using qualelia.SqlDialect;
 using qualelia.Utility;
 using qualelia.Logging;
 using qualelia.HD.Common;
+using XmlHelper = qualelia.Utility.XmlHelper;
 
 namespace qualelia.Server.Archiver
 {
@@ -54,8 +55,8 @@ namespace qualelia.Server.Archiver
         {
             // DbTypePda is the string form of DbType; setting it converts back and drops the
             // converter's extra output.
-            get => DataTypeExt.ConvertToString(DbType);
-            set => DbType = DataTypeExt.ConvertFromString(value, out _);
+            get => DataTypeExt.ConvertToString((DataType)DbType);
+            set => DbType = (DbDataType)DataTypeExt.ConvertFromString(value, out _);
         }
         public HdWriterSchemaAction SchemaAction { get; set; }
         /// <summary>

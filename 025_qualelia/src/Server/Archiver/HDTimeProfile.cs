@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using qualelia.Utility;
+using XmlHelper = qualelia.Utility.XmlHelper;
 
 namespace qualelia.Server.Archiver
 {

@@ -4,6 +4,7 @@ using qualelia.Utility;
 using qualelia.Utility.Interfaces;
 using System;
 using System.Xml;
+using XmlHelper = qualelia.Utility.XmlHelper;
 
 namespace qualelia.Server.Archiver
 {

@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Xml;
+using qualelia.HD.Common;
+using qualelia.HD.Common.Query;
+using Xunit;
+
+namespace qualelia.Tests.HdCommon
+{
+    public class HdCommonTests
+    {
+        private static string Write(Action<XmlWriter> save)
+        {
+            var sb = new StringBuilder();
+            using (var w = XmlWriter.Create(sb))
+            {
+                w.WriteStartElement("Root");
+                save(w);
+                w.WriteEndElement();
+            }
+            return sb.ToString();
+        }
+
+        private static XmlElement Read(string xml)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.DocumentElement;
+        }
+
+        [Fact]
+        public void QueryWithVariablesSavesLoadsAndResolves()
+        {
+            var limit = new VariableExpression("Limit", FieldType.Float);
+            var group = new GroupExpression { Type = GroupType.Or };
+            group.Expressions.Add(new BinaryExpression { Left = FieldExpression.FieldPriority, Operator = new BinaryOperator(OperatorType.Equals), Right = new ValueExpression("High") });
+            group.Expressions.Add(new BinaryExpression { Left = new FieldExpression(FieldType.Float, "Temp"), Operator = new BinaryOperator(OperatorType.Greater), Right = limit });
+            var multi = new MultiHdQuery("Hot", "Line1", HdQueryType.Event);
+            multi.Queries.Add(new HdQuery { Expression = group });
+
+            var back = MultiHdQuery.LoadFromXml(Read(Write(w => multi.SaveToXml(w, true))), true);
+            Assert.True(multi.Equals(back));
+            Assert.IsType<GroupExpression>(back.Queries[0].Expression);
+            Assert.True(back.ContainsVariables());
+
+            var variable = Assert.Single(back.GetVariables());
+            Assert.Equal("Limit", variable.Name);
+            variable.Value = new ValueExpression(80);
+            back.ResolveVariables();
+            Assert.False(back.ContainsVariables());
+            var resolved = (BinaryExpression)((GroupExpression)back.Queries[0].Expression).Expressions[1];
+            Assert.Equal(80f, ((ValueExpression)resolved.Right).Float);
+            Assert.False(multi.Equals(back));
+        }
+
+        [Fact]
+        public void StoreWriterAndEventConfigurationsSaveAndLoad()
+        {
+            var store = new HdStoreConfig("Line1", HdStoreType.Time);
+            store.Storage.UncPath = new UncPath(@"\\srv\hd", "user", qualelia.HD.Core.ObfuscateHelper.Obfuscate("pass"));
+            string file = Path.GetTempFileName();
+            HdStoreConfig.SaveToFile(file, new[] { store });
+            Assert.DoesNotContain(">pass<", File.ReadAllText(file));
+            var stores = HdStoreConfig.LoadFromFile(file);
+            File.Delete(file);
+            Assert.True(store.Equals(Assert.Single(stores)));
+            Assert.Equal("pass", qualelia.HD.Core.ObfuscateHelper.Deobfuscate(stores[0].Storage.UncPath.Pass));
+
+            var signal = new TimeWriterSignal("[1:2]", 0, LogicalType.TimeAnalog, new DataType(DataTypeX.EquiTime, DataTypeY.Float), 10000, new HdSegmentText("Speed", "", "", "m/s"));
+            var writer = new TimeWriterConfig(new HdWriterOrigin(Guid.NewGuid(), "test"), new HdStoreId("localhost", 9180, "Line1"),
+                new[] { signal }, new HdWriterProfile[0], DateTime.UtcNow.Ticks) { Password = "pw" };
+            var ser = new DataContractSerializer(typeof(HdWriterConfig));
+            var ms = new MemoryStream();
+            ser.WriteObject(ms, writer);
+            ms.Position = 0;
+            var writerBack = (HdWriterConfig)ser.ReadObject(ms);
+            Assert.True(writer.Equals(writerBack));
+            Assert.Equal("pw", writerBack.Password);
+
+            var events = new EventConfig("Events");
+            events.Signals.Add(new EventWriterSignal("Ev1", new HdSegmentText("Overheat", "", "", ""), "1", ""));
+            var eventsBack = EventConfig.LoadFromXml(Read(Write(w => events.SaveToXml(w))));
+            Assert.Equal("Overheat", Assert.Single(eventsBack.Signals).Text.Name);
+            Assert.True(eventsBack.Equals(EventConfig.LoadFromXml(Read(Write(w => eventsBack.SaveToXml(w))))));
+            var json = EventConfig.DeserializeJson(EventConfig.SerializeJson(eventsBack)).Signals[0];
+            Assert.True(json.Text.Equals(eventsBack.Signals[0].Text));
+            Assert.Equal("1", json.Priority);
+        }
+    }
+}
