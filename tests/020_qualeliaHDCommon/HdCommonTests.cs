@@ -68,7 +68,7 @@ namespace qualelia.Tests.HdCommon
             Assert.True(store.Equals(Assert.Single(stores)));
             Assert.Equal("pass", qualelia.HD.Core.ObfuscateHelper.Deobfuscate(stores[0].Storage.UncPath.Pass));
 
-            var signal = new TimeWriterSignal("[1:2]", 0, LogicalType.TimeAnalog, new DataType(DataTypeX.EquiTime, DataTypeY.Float), 10000, new HdSegmentText("Speed", "", "", "m/s"));
+            var signal = new TimeWriterSignal("[1:2]", 0, LogicalType.TimeAnalog, new qualelia.HD.Common.DataType(DataTypeX.EquiTime, DataTypeY.Float), 10000, new HdSegmentText("Speed", "", "", "m/s"));
             var writer = new TimeWriterConfig(new HdWriterOrigin(Guid.NewGuid(), "test"), new HdStoreId("localhost", 9180, "Line1"),
                 new[] { signal }, new HdWriterProfile[0], DateTime.UtcNow.Ticks) { Password = "pw" };
             var ser = new DataContractSerializer(typeof(HdWriterConfig));
