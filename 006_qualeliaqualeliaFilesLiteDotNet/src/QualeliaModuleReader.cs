@@ -9,7 +9,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
   /// Managed view of one module. Name, icon and module number are plain values. Info fields and
   /// channels come from the file.
   /// </summary>
-  public class QualeliaModuleReader
+  public partial class QualeliaModuleReader
   {
     internal unsafe CQualeliaFile* m_file;
     internal int m_module;

@@ -19,7 +19,15 @@ namespace qualelia.qualeliaFilesLiteDotNet
         LENGTH,
         FREQUENCY,
         INVLENGTH,
-        DEFAULT
+        DEFAULT,
+        // Names of the newer file API (026): aliases of the bases above, and the sample index.
+        Time = TIME,
+        Length = LENGTH,
+        EquiTime = TIME,
+        EquiLength = LENGTH,
+        XT_Time = TIME,
+        XT_Float = LENGTH,
+        EquiIndex = DEFAULT + 1
     };
 
     /// <summary>

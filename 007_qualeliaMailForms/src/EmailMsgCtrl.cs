@@ -46,6 +46,7 @@ namespace qualelia.Mail.Forms
         private const uint WM_SETREDRAW = 0xB;
         private const uint EM_GETSCROLLPOS = 0x04DD;
         private const uint EM_SETSCROLLPOS = 0x04DE;
+        private static readonly bool IsWindows = Environment.OSVersion.Platform == PlatformID.Win32NT; // user32 only there
 
         [System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
         private static extern IntPtr SendMessage(IntPtr hWnd, UInt32 Msg, IntPtr wParam, IntPtr lParam);
@@ -401,13 +402,13 @@ namespace qualelia.Mail.Forms
             if (itf == null || rtb==null) return;
 
             //turn off redrawing
-            SendMessage(rtb.Handle, WM_SETREDRAW, new IntPtr(0), new IntPtr(0));
+            if (IsWindows) SendMessage(rtb.Handle, WM_SETREDRAW, new IntPtr(0), new IntPtr(0));
 
             //Get scrollbar position
             System.Drawing.Point p = System.Drawing.Point.Empty;
             // The scroll position is kept because selecting the whole text would otherwise scroll
             // the view away.
-            SendMessage(rtb.Handle, EM_GETSCROLLPOS, new IntPtr(0), ref p);
+            if (IsWindows) SendMessage(rtb.Handle, EM_GETSCROLLPOS, new IntPtr(0), ref p);
 
             // Select below moves the caret, so it is saved here and restored after highlighting.
             int cursorPosition = rtb.SelectionStart;
@@ -435,10 +436,10 @@ namespace qualelia.Mail.Forms
             rtb.Select(cursorPosition, 0);
 
             //Restore scroll
-            SendMessage(rtb.Handle, EM_SETSCROLLPOS, new IntPtr(0), ref p);
+            if (IsWindows) SendMessage(rtb.Handle, EM_SETSCROLLPOS, new IntPtr(0), ref p);
 
             //turn on redrawing
-            SendMessage(rtb.Handle, WM_SETREDRAW, new IntPtr(1), new IntPtr(0));
+            if (IsWindows) SendMessage(rtb.Handle, WM_SETREDRAW, new IntPtr(1), new IntPtr(0));
             // Redraw was switched off while formatting, so the box must be repainted explicitly
             // once it is back on.
             rtb.Invalidate();

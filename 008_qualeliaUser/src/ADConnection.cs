@@ -253,6 +253,7 @@ namespace qualelia.User
             {
                 using (DirectoryEntry entry = new DirectoryEntry("LDAP://" + domain + "RootDSE", user, pass, AuthenticationTypes.Secure))
                 {
+                    ADHelper.LoadRootDse(entry);
                     // The global catalog is rooted at the forest root naming context, plain LDAP
                     // at the domain's default one.
                     if (config.UseGlobalCatalog)

@@ -29,6 +29,7 @@ namespace qualelia.User
                                                              config.Password,
                                                              AuthenticationTypes.Secure))
                 {
+                    LoadRootDse(entry);
                     // Returns null when the attribute is absent or any bind error occurs.
                     return entry.Properties["dnsHostName"].Value?.ToString();
                 }
@@ -37,6 +38,16 @@ namespace qualelia.User
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Mono's DirectoryEntry reads the RootDSE only once its Name was asked; before that its
+        /// Properties search "RootDSE" as a DN, which fails.
+        /// </summary>
+        internal static void LoadRootDse(DirectoryEntry entry)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                entry.Name.ToString();
         }
 
         public static bool IsLoggedIntoDomain()

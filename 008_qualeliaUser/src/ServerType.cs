@@ -7,6 +7,10 @@ namespace qualelia.User
     {
         None = 0,
         cytaRio = 1,
-        qualeliaHD = 2
+        qualeliaHD = 2,
+        // Unspecified is None; Server and Client split the user providers for logging out.
+        Unspecified = None,
+        Server = 3,
+        Client = 4
     }
 }

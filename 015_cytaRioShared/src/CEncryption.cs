@@ -8,7 +8,7 @@ namespace cytaRio.Shared
     /// Routes each request through Execution.Execute as an object array. The first slot holds the
     /// encryption type as an int, and any result is read back from the second slot.
     /// </summary>
-    internal class CEncryption
+    internal partial class CEncryption
     {
         #region Methods
         /// <summary>

@@ -18,6 +18,11 @@ namespace cytaRio.Shared
 
         /// <summary> value given by a signal in the data file </summary>
         Signal = 3,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Channel = Signal,
+        Constant = Static,
+
     };
 
     public enum VariableFunction
@@ -44,7 +49,11 @@ namespace cytaRio.Shared
         [Description("Snapshotwise")]
         Snapshot = 0,
         [Description("Sectionwise")]
-        Section = 1
+        Section = 1,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        ReplacePreviousSnapshot = 2,
+
     }
 
     internal enum EncryptionType
@@ -322,7 +331,14 @@ namespace cytaRio.Shared
         /// <summary>
         /// Not an option
         /// </summary>
-        None = 100
+        None = 100,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        AddAsCopy = 101,
+        AddAsNew = AddWithNewNumber,
+        NotSet = None,
+        Overwrite = Replace,
+
     }
 
     /// <summary>
@@ -413,6 +429,43 @@ namespace cytaRio.Shared
         /// <summary>Signal mapper</summary>
         [Description("SignalMapper")]
         SignalMapper,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        BendPress = 18,
+        BendPressSimple = 19,
+        Cepstrum = 20,
+        Circle = 21,
+        Computations = 22,
+        ConfigurationProfile = 23,
+        CursorData = 24,
+        CycleDataExpert = 25,
+        CycleDataTeach = 26,
+        IndentationBand = 27,
+        Inspectra = 28,
+        InspectraExpert = 29,
+        InspectraExpertOffline = 30,
+        InspectraXStatic = 31,
+        Line = 32,
+        MonitoringCycle = 33,
+        MonitoringFft = 34,
+        OPP_Loc_Spectrum = 35,
+        Online = 36,
+        OpenEnd = 37,
+        OrbitPlot = 38,
+        OrbitTeach = 39,
+        Pda = 40,
+        PdaProfile = 41,
+        PropertyNodeProfile = 42,
+        SafetyBand = 43,
+        StationaryLength = 44,
+        Teach = 45,
+        TeachCycle = 46,
+        TeachFft = 47,
+        Unknown = 48,
+        WeldBand = 49,
+        WeldSpot = 50,
+        XBand = 51,
+
     }
 
     #region password protection
@@ -495,15 +548,38 @@ namespace cytaRio.Shared
         _InspectraCycleCalculationConfiguration_ = 10,
 
         [Description("Preprocessor")]
-        _Preprocessor = 25
+        _Preprocessor = 25,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        BaseProfile = 26,
+        ClassificationTable = 27,
+        DiagnosticProfile = 28,
+        DiagnosticSpectrum = 29,
+        Inspectra3 = 30,
+        Inspectra3Preprocessor = 31,
+        LegacyTable = 32,
+        Mapping7Profile = 33,
+        None = _None_,
+        Preprocessor = _Preprocessor,
+        PrtMapProfile = 34,
+        SpectrumColorscheme = 35,
+        StrProfileSymbol = 36,
+        Symbol = 37,
+        TwoDProfile = 38,
+        TwoDTable = 39,
+
     }
 
     public enum ProtectionHashType
     {
         /// <summary>
-        /// The only hash type; stored values assume 0.
+        /// Stored values without a hash type read as 0.
         /// </summary>
         Default = 0,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        SHA256 = 1,
+
     }
 
     public enum ProtectionProblem
@@ -515,6 +591,12 @@ namespace cytaRio.Shared
         ProtectionNotAvailable = 1,
         PasswordIncorrect = 2,
         PasswordNotUsable = 3,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        IncorrectPassword = PasswordIncorrect,
+        NoPassword = 4,
+        OK = NoProblem,
+
     }
 
     public interface IProtectionManager

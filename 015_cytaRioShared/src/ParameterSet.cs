@@ -71,7 +71,7 @@ namespace cytaRio.Shared
         {
             unit = "";
             // New analog signals start as Int64 until a data type is loaded or set.
-            type = DataType.Int64;
+            type = DataType.dtInt64;
         }
 
         public override string Unit { get => unit; set => unit = value ?? ""; }

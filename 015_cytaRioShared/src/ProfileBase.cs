@@ -531,7 +531,7 @@ namespace cytaRio.Shared
 
 			if (bCheckVersionCompatibility)
 			{
-				var iVersionCompat = XmlHelper.LoadAttributeInt(profileNode, "PdaVersionCompat");
+				var iVersionCompat = XmlHelper.LoadAttributeInt(profileNode, "PdaVersionCompat", 0);
 				// A file that needs a newer compatibility number than this loader supports marks
 				// the profile incompatible, but loading still goes on.
 				if (iVersionCompat > GetPDAVersionCompatibilityNumber(true))

@@ -268,7 +268,7 @@ namespace qualelia.Mail
                         }
                         catch (Exception ex)
                         {
-                            this.LogErr($"Unable to retrieve OAuth token for client=[{accSettings.Username}], authority=[{tenantAuthority}]: {ex.Message}");
+                            LogErr($"Unable to retrieve OAuth token for client=[{accSettings.Username}], authority=[{tenantAuthority}]: {ex.Message}");
                             return false;
                         }
 
@@ -354,7 +354,7 @@ namespace qualelia.Mail
                                 {
                                     if (authRequired)
                                     {
-                                        emailLogger.LogError(cb, Resources.EmailInvalidUserNameOrPasswordQuit, accSettings.AccountName);
+                                        emailLogger.LogError(cb, Resources.EmailInvalidUserNameOrPasswordQuit, accSettings.AccountName, authexc.Message);
                                         LogErr("Authentication is required, but has failed.");
                                     }
                                     else
@@ -795,7 +795,7 @@ namespace qualelia.Mail
                     builder.TextBody = msgSettings.Body;
                     message.Body = builder.ToMessageBody();
 
-                    this.emailLogger.Log(cb, false, Resources.EmailTestFormattedMessage);
+                    this.emailLogger.Log(cb, false, Resources.EmailTestFormattedMessage, message.From, message.To, message.Cc, message.Bcc, message.Subject, msgSettings.Body, msgSettings.Attachment);
 
                     //Send
                     try

@@ -42,6 +42,9 @@ namespace qualelia
         SignalId Id { get; }
         string Name { get; }
         string Unit { get; }
+        bool Digital { get; }
+        bool IsText { get; }
+        int Timebase { get; }
     }
 
     public enum FlexMirrorMode

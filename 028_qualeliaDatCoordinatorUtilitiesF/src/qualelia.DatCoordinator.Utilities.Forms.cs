@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace qualelia.DatCoordinator.Utilities.Forms
 {
-    public class AutoCompleteTextBox : TextBox
+    public partial class AutoCompleteTextBox : TextBox
     {
         [DefaultValue(false)]
         public bool SuggestDirectories { get; set; }
@@ -36,6 +36,7 @@ namespace qualelia.DatCoordinator.Utilities.Forms
         /// </summary>
         public void EnableAutoComplete()
         {
+            if (!OnWindows) { SetManagedAutoComplete(true); return; }
             SHAutoCompleteFlags t = GetFlagType();
             t |= SHAutoCompleteFlags.SHACF_AUTOSUGGEST_FORCE_ON;
             // Each call sets both suggest and append together, and the return value is ignored, so
@@ -45,6 +46,7 @@ namespace qualelia.DatCoordinator.Utilities.Forms
 
         public void DisableAutoComplete()
         {
+            if (!OnWindows) { SetManagedAutoComplete(false); return; }
             SHAutoCompleteFlags t = GetFlagType();
             t |= SHAutoCompleteFlags.SHACF_AUTOSUGGEST_FORCE_OFF;
             WindowsAPI.SHAutoComplete(Handle, t | SHAutoCompleteFlags.SHACF_AUTOAPPEND_FORCE_OFF);

@@ -5,6 +5,8 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Client.View;
+using qualelia.HD.Client.Interfaces;
+using qualelia.User.Forms;
 
 namespace qualelia.ClientHost
 {
@@ -30,10 +32,12 @@ namespace qualelia.ClientHost
             Text = "qualelia Client";
             IsMdiContainer = true;
             Size = new Size(1100, 750);
+            HdConnect.AddHostServices(this);
             foreach (IViewPlugin plugin in catalog.Plugins)
                 plugin.SetHost(Host);
 
             var file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&Connect...", null, (s, e) => HdConnect.AskConnect(this));
             file.DropDownItems.Add("&Open layout...", null, (s, e) => AskOpenLayout());
             file.DropDownItems.Add("&Save layout...", null, (s, e) => AskSaveLayout());
             file.DropDownItems.Add(new ToolStripSeparator());
@@ -51,6 +55,13 @@ namespace qualelia.ClientHost
             view.DropDownItems.Add("&Properties...", null, (s, e) => ShowViewProperties());
             var tools = new ToolStripMenuItem("&Tools");
             tools.DropDownItems.Add("&Preferences...", null, (s, e) => ShowPreferences());
+            tools.DropDownItems.Add("&Users...", null, (s, e) =>
+            {
+                if (Host.GetService(typeof(IHdReader)) is IHdReader hd && hd.IsConnected())
+                    HdUserProvider.ShowUserManagement(this, new IUserProvider[] { new HdUserProvider(hd.UserManager, hd.ServerHost) });
+                else
+                    MessageBox.Show(this, "Connect to an HD server first.", Text);
+            });
             var window = new ToolStripMenuItem("&Window");
             MainMenu.Items.AddRange(new ToolStripItem[] { file, view, tools, window });
             MainMenu.MdiWindowListItem = window;

@@ -15,6 +15,10 @@ namespace qualelia.ClientHost
             Directory.CreateDirectory(logFolder);
             garroVik.Logger = Logger.CreateFileLogger(Path.Combine(logFolder, "client.log"), "{ts} [{ln}] {msg}");
             garroVik.Logger.Level = Level.Warning;
+            // Expression-function plugins (IPlugin) from the assemblies of the client's folder.
+            var expressionPlugins = new qualelia.Expressions.Plugin.FolderPluginManager();
+            qualelia.Expressions.Functions.FunctionTable.UpdatePluginFunctions(expressionPlugins.Load(AppDomain.CurrentDomain.BaseDirectory));
+            qualelia.Expressions.Functions.FunctionTable.PluginManager = expressionPlugins;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             var form = new MainForm(PluginCatalog.Load(AppDomain.CurrentDomain.BaseDirectory));

@@ -6,6 +6,8 @@ using qualelia.Client.View;
 
 namespace qualelia.ClientHost
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
+
     /// <summary>
     /// The host handed to every plugin. GetService hands out the services registered with
     /// AddService and null for the rest.

@@ -9,6 +9,9 @@ namespace qualelia.User.Forms
         None = 0,
         LocalUser = 1,
         ADUser = 1 << 1,
-        Provider = 3
+        Provider = 3,
+        // Unspecified is None (no tree node data); Root is a provider's root node.
+        Unspecified = None,
+        Root = 1 << 2
     }
 }

@@ -648,7 +648,7 @@ namespace cytaRio.Shared.Inspectra
 
     public void AddValues(double x, double y)
     {
-      bool spaceAvailable = this.GetNrRawValues() < this.MaxSamples;
+      bool spaceAvailable = this.GetNrRawValues() < RawCycle.MaxSamples;
       // Without decimation every sample is kept until the buffer reaches MaxSamples.
       if (this.numberToSkip == 0 && spaceAvailable)
       {

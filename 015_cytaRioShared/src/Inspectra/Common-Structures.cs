@@ -28,6 +28,16 @@ namespace cytaRio.Shared.Inspectra
 
         /// <summary> One of the Limits is exceeded, positive flank</summary>
         ActiveHigh = 2,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        ACTIVE = 3,
+        BreachedLimit = 4,
+        DETECTED = 5,
+        NOTACTIVE = 6,
+        Nothing = 7,
+        Passive = 8,
+        WithinLimits = 9,
+
     };
 
     [Serializable]
@@ -48,6 +58,22 @@ namespace cytaRio.Shared.Inspectra
         /// <summary> UPPER</summary>
         [Description("Inspectra.Upp")]
         UPP = 3,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Alarm = ALARM,
+        Alert = ALERT,
+        AlertWarningLower = 4,
+        Lower = LOW,
+        Max = 5,
+        Min = 6,
+        RAW_HighEvent = 7,
+        RAW_HighOccurence = 8,
+        RAW_LowEvent = 9,
+        RAW_LowOccurence = 10,
+        RMSDevMax = 11,
+        RMSDevMin = 12,
+        Upper = UPP,
+
     };
 
     [Serializable]
@@ -66,6 +92,10 @@ namespace cytaRio.Shared.Inspectra
     {
         [Description("ConfigureFromOutside")]
         ConfigureFromOutside = 0,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        COFO = 1,
+
     };
 
     [System.Reflection.Obfuscation]

@@ -345,7 +345,7 @@ namespace cytaRio.Shared.Inspectra
         private void CalculateVector(long firstX, long endX)
         {
             // if we use standard averaging (not sampling) there is some data required *before* the first trigger to fill the time window
-            bNoDataBeforeFirstTrigger = CycleProfile.SamplingMethodForVectors != InspectraSamplingMethod.Averaging;
+            bNoDataBeforeFirstTrigger = CycleProfile.SamplingMethodForVectors != InCycleSamplingMethod.Average;
 
             long timebaseTriggerInTicks;
             if (CycleProfile.TriggerMode == InspectraTriggerMode.Periodic)
@@ -445,7 +445,7 @@ namespace cytaRio.Shared.Inspectra
 
             // In Averaging mode a new raw cycle opens at every step where none is open, so data
             // accumulates continuously before triggers.
-            if (CycleProfile.SamplingMethodForVectors != InspectraSamplingMethod.Averaging && bNoDataBeforeFirstTrigger == false &&
+            if (CycleProfile.SamplingMethodForVectors != InCycleSamplingMethod.Average && bNoDataBeforeFirstTrigger == false &&
                 (currentCalculation?.CurrentRawCycle == null || currentCalculation.CurrentRawCycle.IsFinished == true))
             {
                 if (currentCalculation == null)

@@ -47,7 +47,7 @@ namespace cytaRio.Shared.Inspectra
             // Builds a function list per used band. MaxBandNumber is inclusive. Custom bands use
             // the profile band count, vector mode can use the vector length, and otherwise a fixed
             // count is used. A count of 0 gives -1 and an empty dictionary.
-            if (Profile.CalculationProperties.BandConfigurationType != InspectraBandConfigurationType.NoBands)
+            if (Profile.CalculationProperties.BandConfigurationType != IncycleBandConfigurationType.None)
             {
                 List<InspectraAnalogSignalFunction> chosenFunctions = GetBandFunctions(Profile);
 

@@ -128,7 +128,7 @@ namespace cytaRio.Shared.Inspectra
         {
           // The sum is averaged over the bands done so far when live, or over every configured
           // band when finished. For example, a sum of 6.0 over 3 bands gives 2.0.
-          if (CycleTeachSettings.DeltaCalculationType == TeachPdaDeltaCalculationType.AbsoluteDeltaAverage)
+          if (CycleTeachSettings.DeltaCalculationType == InspectraTeachDeltaCalculationType.Average)
             return AbsoluteDeltaSum / (bGetFromProgress ? bandProgressIndex : CycleSettings.Dict.Count);
 
           return AbsoluteDeltaSum;
@@ -137,7 +137,7 @@ namespace cytaRio.Shared.Inspectra
         {
           // The fraction is scaled to percent. For example, a RelativeDeltaSum of 0.12 over 4
           // bands gives 3.0.
-          if (CycleTeachSettings.DeltaCalculationType == TeachPdaDeltaCalculationType.AbsoluteDeltaAverage)
+          if (CycleTeachSettings.DeltaCalculationType == InspectraTeachDeltaCalculationType.Average)
             return 100.0 * RelativeDeltaSum / (bGetFromProgress ? bandProgressIndex : CycleSettings.Dict.Count);
 
           return 100.0 * RelativeDeltaSum;

@@ -106,7 +106,7 @@ namespace cytaRio.Shared.Inspectra
             currentX += xBase;
         }
 
-        public DataType NativeDataType => DataType.REAL64;
+        public qualelia.Expressions.DataType NativeDataType => qualelia.Expressions.DataType.Float;
 
         public bool IsEob() { return false; }
     }

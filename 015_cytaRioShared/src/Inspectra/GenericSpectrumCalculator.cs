@@ -1749,7 +1749,7 @@ namespace cytaRio.Shared.Inspectra
         #region Calculations special exports
         public double GetCalculationsSpecialIntegral(RetrievedIdsAndValues idValues)
         {
-            if (calculationsEnabledProperties.CalculationsEnabled == EnabledOrDisabled.Disabled)
+            if (calculationsEnabledProperties.CalculationsEnabled == CalculationsEnabled.ALWAYS)
             {
                 return 0;
             }

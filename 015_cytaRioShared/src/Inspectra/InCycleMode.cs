@@ -11,7 +11,13 @@ namespace cytaRio.Shared.Inspectra
         TimeSynchronousAveraging = 0,
 
         [Description("Vector")]
-        Vector
+        Vector,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Cycle = 2,
+        Timestamp = TimeSynchronousAveraging,
+        TSA = TimeSynchronousAveraging,
+
         
     }
 }

@@ -11,6 +11,11 @@ namespace cytaRio.Shared.Inspectra
         SampledValues = 0,
 
         [Description("BandValues")]
-        BandValues = 1
+        BandValues = 1,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Bitmap = 2,
+        ShapeAreaResults = 3,
+
     }
 }

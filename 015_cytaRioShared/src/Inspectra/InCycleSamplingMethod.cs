@@ -17,7 +17,11 @@ namespace cytaRio.Shared.Inspectra
         PeakHold = 2,
 
         [Description("MinimumHold")]
-        MinimumHold = 3
+        MinimumHold = 3,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Fastest = 4,
+
     }
 
 }

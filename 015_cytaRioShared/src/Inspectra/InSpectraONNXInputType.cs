@@ -11,6 +11,11 @@ namespace cytaRio.Shared.Inspectra
         FFTValues = 0,
 
         [Description("BandAndCharacteristicValues")]
-        BandValuesAndCharacteristicValues = 1
+        BandValuesAndCharacteristicValues = 1,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        CustomSignalBased = 2,
+        RawSignalBased = 3,
+
     }
 }

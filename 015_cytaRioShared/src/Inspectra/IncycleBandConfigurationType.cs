@@ -24,6 +24,18 @@ namespace cytaRio.Shared.Inspectra
         LogarithmicWidths,
 
         [Description("Custom")]
-        Custom
+        Custom,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        CustomStart = 4,
+        DefaultBands = 5,
+        Fixed = 6,
+        MultipleMaster = 7,
+        Off = None,
+        OneBandOneSample = 8,
+        SingleMaster = 9,
+        Slave = 10,
+        StaticSlaveTrigger = 11,
+
     }
 }

@@ -24,6 +24,23 @@ namespace cytaRio.Shared.Inspectra
         PercentageOfSignal = 3,
 
         [Description("PercentageOfBandPeak")]
-        PercentageOfBandPeak = 4
+        PercentageOfBandPeak = 4,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        CONSTANT_PERCENTAGE = 5,
+        DFFT = 6,
+        Decibel = 7,
+        Linear = 8,
+        Logarithmic = 9,
+        Peak = 10,
+        Percentage = 11,
+        Percentage100 = 12,
+        Percentage200 = 13,
+        PercentageRelToBandPeak = 14,
+        Psd = 15,
+        SINE = 16,
+        UPPER_PART_MAX_CYCLE = 17,
+        Undefined = 18,
+
     }
 }

@@ -19,6 +19,23 @@ namespace cytaRio.Shared.Inspectra
         [Description("InspectraPeakHold")]
         Peak,
         [Description("InspectraMinimumHold")]
-        Minimum
+        Minimum,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        ArithmicAverage = 5,
+        Average = 6,
+        Averaging = 7,
+        Custom = 8,
+        Fixed = 9,
+        Mean = 10,
+        Median = 11,
+        NoAveraging = None,
+        NoCorrection = 12,
+        Off = None,
+        OrderExponential = 13,
+        TimeBase = 14,
+        TimeExponential = 15,
+        Trimmed = 16,
+
     }
 }

@@ -72,7 +72,7 @@ namespace cytaRio.Shared.Inspectra
                     {
                         // Placeholders for other computations or snapshots and special
                         // placeholders are left out, so only external inputs are reported.
-                        if (!ComputationPlaceholderDefinition.IsComputationPlaceholder(placeholderString, profileType) && !IsSpecialPlaceholder(placeholderString))//no computation/snapshot placeholders
+                        if (!ComputationPlaceholderDefinition.IsComputationPlaceholder(placeholderString, profileType, this) && !IsSpecialPlaceholder(placeholderString))//no computation/snapshot placeholders
                         {
                             if (!result.Contains(placeholderString))
                                 result.Add(placeholderString);
@@ -87,7 +87,7 @@ namespace cytaRio.Shared.Inspectra
                 {
                     foreach (string placeholderString in computation.GetPresentPlaceholderStrings(compiler))
                     {
-                        if (!ComputationPlaceholderDefinition.IsComputationPlaceholder(placeholderString, profileType) && !IsSpecialPlaceholder(placeholderString)) //no computation/snapshot placeholders
+                        if (!ComputationPlaceholderDefinition.IsComputationPlaceholder(placeholderString, profileType, this) && !IsSpecialPlaceholder(placeholderString)) //no computation/snapshot placeholders
                         {
                             if (!result.Contains(placeholderString))
                                 result.Add(placeholderString);

@@ -54,9 +54,21 @@ namespace cytaRio.Shared.Inspectra
         PreprocessingProfile = 1000,
         DeltaFrequency,
         MaxFrequency,
-        UpdateRate
+        UpdateRate,
 
         #endregion
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        AcquisitionRateIntervalFactor = 1004,
+        FrequencyResolution = 1005,
+        General = 1006,
+        MaxFrequencyAxis = 1007,
+        NumberOfLines = NrLines,
+        NumberOfSamples = NrSamples,
+        OverlapPercentage = Overlap,
+        Unknown = 1008,
+        VisualUpdateRate = 1009,
+
     }
     
 }

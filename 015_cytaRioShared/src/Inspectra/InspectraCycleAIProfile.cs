@@ -68,7 +68,7 @@ namespace cytaRio.Shared.Inspectra
                     return NrSamplesPerSubCycle;
                 if (BandConfigurationType == IncycleBandConfigurationType.None)
                     return 0;
-                if (CycleMode == CycleCalculationMode.EveryMeasurement // shock analysis
+                if (CycleMode == InCycleMode.Cycle // shock analysis
                     || !UseVectorSizeForNumberOfBands || 
                     BandConfigurationType == IncycleBandConfigurationType.Custom)
                     return GetNumberOfBands(0) * CalculationProperties.BandFunctions.ValidChosenFunctions.Count;
@@ -101,7 +101,7 @@ namespace cytaRio.Shared.Inspectra
             var bandIndex = index / funs.Count;
             // These are the same conditions under which NumberOfAvailableInputs gives a finite
             // count.
-            if (this.CycleMode == CycleCalculationMode.EveryMeasurement ||
+            if (this.CycleMode == InCycleMode.Cycle ||
                 !this.UseVectorSizeForNumberOfBands ||
                 this.BandConfigurationType == IncycleBandConfigurationType.Custom)
             {

@@ -16,6 +16,14 @@ namespace cytaRio.Shared.Inspectra
         SampledOnceAtEnd = 1,
         [Description("SampledOnceAtStart")]
         SampledOnceAtStart = 2,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        AveragedEverySample = 3,
+        ConfigurationAverage = 4,
+        LogAverage = 5,
+        None = 6,
+        Rms = 7,
+
     }
 
 }

@@ -19,6 +19,11 @@ namespace cytaRio.Shared.Inspectra
         /// Empty means no unit is shown.
         /// </summary>
         [Description("None")]
-        Empty
+        Empty,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Quefrency = 5,
+        Samples = 6,
+
     }
 }

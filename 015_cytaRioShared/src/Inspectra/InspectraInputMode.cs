@@ -19,6 +19,13 @@ namespace cytaRio.Shared.Inspectra
         Speed,
 
         [Description("InputLength")]
-        Length
+        Length,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Block = 3,
+        None = 4,
+        OrderTracking = 5,
+        TimeSignal = 6,
+
     }
 }

@@ -13,6 +13,19 @@ namespace cytaRio.Shared.Inspectra
         Speed,
 
         [Description("Length")]
-        Length
+        Length,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        FFT = 2,
+        FixedLength = 3,
+        FixedSamples = 4,
+        Order = 5,
+        Position = 6,
+        RPM = 7,
+        Revolution = 8,
+        Samples = 9,
+        SpeedChannel = 10,
+        Time = 11,
+
     }
 }

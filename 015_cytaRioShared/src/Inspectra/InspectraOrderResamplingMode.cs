@@ -16,6 +16,12 @@ namespace cytaRio.Shared.Inspectra
         Standard,
 
         [Description("Dynamic")]
-        Dynamic
+        Dynamic,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        No = None,
+        Speed = 3,
+        Time = 4,
+
     }
 }

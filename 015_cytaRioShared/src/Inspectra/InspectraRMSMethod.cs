@@ -16,6 +16,12 @@ namespace cytaRio.Shared.Inspectra
         TrueRMS = 1,
 
         [Description("DominantRMS")]
-        DominantRMS = 2
+        DominantRMS = 2,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Calc = 3,
+        One_Sided = 4,
+        Two_Sided = 5,
+
     }
 }

@@ -25,6 +25,12 @@ namespace cytaRio.Shared.Inspectra
         Acceleration = 3,
 
         [Description("Other")]
-        Other = 4
+        Other = 4,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        BalancedMicrophone = 5,
+        KulITeST = 6,
+        Off = NotSpecified,
+
     }
 }

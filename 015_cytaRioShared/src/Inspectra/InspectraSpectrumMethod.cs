@@ -19,6 +19,19 @@ namespace cytaRio.Shared.Inspectra
         Cepstrum = 2,
 
         [Description("InspectraPowerCepstrum")]
-        PowerCepstrum = 3
+        PowerCepstrum = 3,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        AmplitudeSpectrum = 4,
+        CrossPowerSpectrumDensity = 5,
+        EnergySpectrum = 6,
+        FFT_Based = 7,
+        MaximumValue = 8,
+        MinimumValue = 9,
+        PowerSpectrumWithEstimator = 10,
+        Spectrum = 11,
+        SpectrumWithEstimator = 12,
+        ZeroCrossing = 13,
+
     }
 }

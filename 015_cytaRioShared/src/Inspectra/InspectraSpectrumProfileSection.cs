@@ -8,6 +8,14 @@ namespace cytaRio.Shared.Inspectra
         Bands,
         Markers,
         Combinations,
-        Events
+        Events,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        AlertReportEvent = 4,
+        CombinationsTab = 5,
+        Event = 6,
+        Nothing = 7,
+        Spectrum = 8,
+
     }
 }

@@ -39,6 +39,22 @@ namespace cytaRio.Shared.Inspectra
         SingleIntegration,
 
         [Description("DoubleIntegration")]
-        DoubleIntegration
+        DoubleIntegration,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        AbsoluteSpectrum = 8,
+        Acceleration2 = 9,
+        Custom = 10,
+        Displacement2 = 11,
+        Off = 12,
+        PowerSpectralDensity = 13,
+        RMS = 14,
+        RMSValueSpectrum = 15,
+        RoughnessGradient = 16,
+        RoughnessSection = 17,
+        RoughnessSpectrum = 18,
+        Spectrum = 19,
+        Velocity2 = 20,
+
     }
 }

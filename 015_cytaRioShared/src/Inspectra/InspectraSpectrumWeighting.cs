@@ -37,6 +37,11 @@ namespace cytaRio.Shared.Inspectra
         BodyHorizontal,
 
         [Description("HandArmWeighting")]
-        HandArm
+        HandArm,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        NoSpectrumWeighting = None,
+        Unweighted = None,
+
     }
 }

@@ -16,5 +16,12 @@ namespace cytaRio.Shared.Inspectra
         SpeedPulseCounter = 1,
         [Description("SpeedTypeSpeedPulseTrain")]
         SpeedPulseTrain = 2,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        ConstantSpeed = 3,
+        NoInput = 4,
+        SpeedEstimator = 5,
+        SpeedSignal = 6,
+
     }
 }

@@ -38,7 +38,19 @@ namespace cytaRio.Shared.Inspectra
         MinMaxRange,
 
         [Description("IncycleChange")]
-        Change
+        Change,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Filter = 9,
+        FilterReference = 10,
+        FilterUnit2 = 11,
+        MaxLimit = 12,
+        MaxOfMinAndMaxLimits = 13,
+        MinLimit = 14,
+        Peak = PeakOrMaximum,
+        Raw = 15,
+        RmsDeviationFromBandReference = 16,
+
     }
 
 }

@@ -17,6 +17,15 @@ namespace cytaRio.Shared.Inspectra
         Average,
 
         [Description("MinMaxReference_LowerUpper")]
-        MinMax
+        MinMax,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Avg = 2,
+        Default = 3,
+        Go = 4,
+        Max = 5,
+        Peak = 6,
+        RMS = 7,
+
     }
 }

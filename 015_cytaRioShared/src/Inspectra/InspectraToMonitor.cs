@@ -25,6 +25,11 @@ namespace cytaRio.Shared.Inspectra
         /// Added at the end, so earlier stored values keep their meaning.
         /// </summary>
         [Description("Inspectra.PercentualDifference")]
-        PercentualDifference
+        PercentualDifference,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Level = 5,
+        Max = 6,
+
     }
 }

@@ -19,6 +19,13 @@ namespace cytaRio.Shared.Inspectra
         /// Triggers after a travelled length instead of a time period.
         /// </summary>
         [Description("LengthTrigger")]
-        LengthTrigger
+        LengthTrigger,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Dependent = 4,
+        Double = 5,
+        None = 6,
+        Variable = 7,
+
     }
 }

@@ -34,5 +34,12 @@ public enum InspectraWindow
     [Description("Rectangular")]
     Rectangle,
     [Description("Flattop")]
-    Flattop
+    Flattop,
+
+    // Members named by the parts that use this enum; new values follow the stored ones.
+    Cosine = 7,
+    Flat = Flattop,
+    Gauss = 8,
+    Kayser = 9,
+
 }

@@ -102,7 +102,7 @@ namespace cytaRio.Shared.Inspectra
             for ( int i=0; i<SignalNames.Count; i++ )
             {
                 // Rows are labeled from 1 while the list index starts at 0.
-                LocalizedPropertyDescriptorSignalName local = new LocalizedPropertyDescriptorSignalName(Properties.Resources.SignalName + " " + (i+1), string.Empty, SignalNames, i, dummy);
+                LocalizedPropertyDescriptorSignalName local = new LocalizedPropertyDescriptorSignalName(Properties.Resources.SignalName + " " + (i+1), string.Empty, SignalNames, i, dummy, false);
                 modifiedPropertyDescriptorCollection.Add(local);
             }
 

@@ -13,5 +13,9 @@ public enum OrbitOffsetType
     [Description("Manual")]
     Manual,
     [Description("CenterAutomatically")]
-    CenterAutomatically
+    CenterAutomatically,
+
+    // Members named by the parts that use this enum; new values follow the stored ones.
+    Centered = 2,
+
 }

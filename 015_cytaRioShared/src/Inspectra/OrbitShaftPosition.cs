@@ -16,5 +16,9 @@ public enum OrbitShaftPosition
     [Description("Top")]
     Top,
     [Description("Bottom")]
-    Bottom
+    Bottom,
+
+    // Members named by the parts that use this enum; new values follow the stored ones.
+    KeyPhasorPosition = 3,
+
 }

@@ -467,9 +467,9 @@ namespace cytaRio.Shared.Inspectra
     {
       return this.data.IsEob();
     }
-    public DataType NativeDataType { get { return sourceRawData.NativeDataType; } }
+    public qualelia.Expressions.DataType NativeDataType { get { return sourceRawData.NativeDataType; } }
     public SignalId Id { get; }
-    public bool Digital { get { return NativeDataType == DataType.Digital; } }
+    public bool Digital { get { return NativeDataType == qualelia.Expressions.DataType.Bit; } }
 
     private readonly DelayLine del;
     private readonly MovingAverager avg;

@@ -25,4 +25,19 @@ public enum PlaceholderValueType
     Any_DefaultValueDigital,
     [Description("AnyDefaultValueText")]
     Any_DefaultValueText,
+
+    // Members named by the parts that use this enum; new values follow the stored ones.
+    BIT = 6,
+    BYT38 = 7,
+    BYTE = 8,
+    Boolean = Digital,
+    DWORD = 9,
+    Double = Numeric,
+    FLOAT = 10,
+    Integer = 11,
+    Password = 12,
+    SecuredString = 13,
+    String = Text,
+    WORD = 14,
+
 }

@@ -18,5 +18,10 @@ public enum RepetitiveResultType
     Null,
     Hold,
     Invalid,
-    Progress
+    Progress,
+
+    // Members named by the parts that use this enum; new values follow the stored ones.
+    Start = 5,
+    Stop = 6,
+
 }

@@ -36,6 +36,11 @@ namespace cytaRio.Shared.Inspectra
             get { return indicators; }
         }
 
+        protected override ProfileBase CreateNewProfile()
+        {
+            return new SnapshotComputationProfile();
+        }
+
         /// <summary>
         /// Adds placeholders from the indicators to those of the base, skipping computation
         /// placeholders, the snapshot duration placeholder and duplicates.

@@ -18,5 +18,17 @@ public enum SpecialPlaceholderType
     AnalogSignal,       // PQU new
     DigitalSignal,      // PQU new
     PeakPhase,          // PQU new
-    Crest               // PQU new
+    Crest,              // PQU new
+
+    // Members named by the parts that use this enum; new values follow the stored ones.
+    BandCenterFreqCount = 9,
+    BandCenterFreqLast = 10,
+    BandExprPlaceholder = 11,
+    BandLastExprPlaceholder = 12,
+    BandMedianExprPlaceholder = 13,
+    BandMedianMinusExprPlaceholder = 14,
+    BandMedianPlusExprPlaceholder = 15,
+    CenterFreq = Center,
+    Value = 16,
+
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Extensions.Logging;
-using garroVik;
 using cytaRio.Shared.Settings;
 
 namespace cytaRio.Shared.Inspectra

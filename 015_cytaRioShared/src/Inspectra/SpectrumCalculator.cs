@@ -471,7 +471,7 @@ namespace cytaRio.Shared.Inspectra
         /// <param name="startX"></param>
         /// <param name="endX"></param>
         public OrderSpeedIterator(IChannelDataIterator sourceIterator, int delayNrSamples, int avgWindowSamples, long startX, long endX)
-            : base(new SignalId(0, 0, sourceIterator.NativeDataType == DataType.DIGITAL), sourceIterator, delayNrSamples, 
+            : base(new SignalId(0, 0, sourceIterator.NativeDataType == qualelia.Expressions.DataType.Bit), sourceIterator, delayNrSamples, 
                 avgWindowSamples, new RangeProvider(startX, endX))
         {
         }

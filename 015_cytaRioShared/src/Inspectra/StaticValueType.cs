@@ -13,5 +13,11 @@ public enum StaticValueType
     [Description("Digital")]
     Digital,
     [Description("Text")]
-    Text
+    Text,
+
+    // Members named by the parts that use this enum; new values follow the stored ones.
+    Boolean = Digital,
+    Decimal = 3,
+    Double = Numeric,
+
 }

@@ -47,7 +47,7 @@ namespace cytaRio.Shared.Inspectra
 
             PropertyDescriptor cat;
 
-            if (this.Mode == InspectraTeachingMode.Simple)
+            if (this.Mode == TeachLimitMode.Simple)
             {
                 if (UseFixedOffsetForSimpleMode)
                 {

@@ -13,6 +13,10 @@ namespace cytaRio.Shared.PQU
 		[Description("IEC61000_2_4_Class1")] IEC61000_2_4_Class1 = 1,
 		[Description("IEC61000_2_4_Class2")] IEC61000_2_4_Class2 = 2,
 		[Description("IEC61000_2_4_Class3")] IEC61000_2_4_Class3 = 3,
+
+		// Members named by the parts that use this enum; new values follow the stored ones.
+		EN50160EN2006 = EN50160,
+
 	}
 
 	[System.Serializable]
@@ -229,6 +233,10 @@ namespace cytaRio.Shared.PQU
 		[Description("PQUPhase")] Phase,
 		[Description("PQUPositive")] Positive,
 		[Description("PQUNegative")] Negative,
-		[Description("PQUZero")] Zero
+		[Description("PQUZero")] Zero,
+
+		// Members named by the parts that use this enum; new values follow the stored ones.
+		Phases = Phase,
+
 	}
 }

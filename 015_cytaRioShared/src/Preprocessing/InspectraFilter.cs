@@ -153,7 +153,7 @@ namespace cytaRio.Shared.Preprocessing
         {
             int inputLength = Step.InputSamplesPerPreprocessPeriod;
             int filterLength = coefficients.Length;
-            firFloat(buffer, coefficients, input, Output, inputLength, filterLength);
+            NativeFilterFunctions.firFloat(buffer, coefficients, input, Output, inputLength, filterLength);
         }
     }
 

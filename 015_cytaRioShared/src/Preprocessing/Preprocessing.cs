@@ -39,6 +39,18 @@ namespace cytaRio.Shared.Preprocessing
 		[Description("BandPass")] BandPass = 4,
 		[Description("BandStop")] BandStop = 5,
 		[Description("DownSample")] DownSample = 6,
+
+		// Members named by the parts that use this enum; new values follow the stored ones.
+		Bandpass = BandPass,
+		Bandstop = BandStop,
+		Downsample = DownSample,
+		Filtering = 7,
+		Highpass = HighPass,
+		Lowpass = LowPass,
+		NoDefined = 8,
+		RawData = 9,
+		Unknown = 10,
+
 	}
 
 	[Serializable]
@@ -86,7 +98,13 @@ namespace cytaRio.Shared.Preprocessing
 	public enum PreprocessConfigurationType
 	{
 		[Description("Simple")] Simple = 0,
-		[Description("Advanced")] Advanced = 1
+		[Description("Advanced")] Advanced = 1,
+
+		// Members named by the parts that use this enum; new values follow the stored ones.
+		Public = 2,
+		Standard = 3,
+		UserDefined = 4,
+
 	}
 
 	/// <summary>

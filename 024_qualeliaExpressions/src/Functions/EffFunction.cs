@@ -2,7 +2,7 @@ using System;
 using qualelia.Expressions.Util;
 using qualelia.Expressions.Data;
 using qualelia.Utility;
-using qualelia.Expressions.Data.ConstantAnalogDataBuffer;
+using static qualelia.Expressions.Data.ConstantAnalogDataBuffer;
 
 
 namespace qualelia.Expressions.Functions

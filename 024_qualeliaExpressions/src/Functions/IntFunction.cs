@@ -1,4 +1,4 @@
-using qualelia.Expressions.Data.ConstantAnalogDataBuffer;
+using static qualelia.Expressions.Data.ConstantAnalogDataBuffer;
 using qualelia.Expressions.Plugin;
 using qualelia.Expressions.Util;
 using qualelia.Utility;

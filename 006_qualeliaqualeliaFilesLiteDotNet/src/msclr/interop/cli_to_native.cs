@@ -13,7 +13,7 @@ namespace msclr.interop
     public static bool _Needs_Context = true;
   }
 
-  internal class AnsiStringContextNode : context_node_base, IDisposable
+  internal partial class AnsiStringContextNode : context_node_base, IDisposable
   {
     private unsafe sbyte* _ptr;
 
@@ -102,7 +102,7 @@ namespace msclr.interop
   /// Owns the unmanaged buffers created while marshalling strings. Disposing the context frees all
   /// of them at once, so pointers it handed out must not be used afterwards.
   /// </summary>
-  internal class marshal_context : IDisposable
+  internal partial class marshal_context : IDisposable
   {
     internal readonly LinkedList<object> _clean_up_list = new LinkedList<object>();
 

@@ -9,5 +9,9 @@ namespace cytaRio.Shared.Common.Profiles
         Numeric = 1,
         Digital = 2,
         Text = 3,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Analog = 4,
+
     }
 }

@@ -15,5 +15,12 @@ namespace cytaRio.Shared.Common.Profiles
         /// automatically.
         /// </summary>
         All = 0xFFFFFFFF,
+
+        // Members named by the parts that use this enum; new values follow the stored ones.
+        Comm1Flag = Comment1,
+        Comm2Flag = Comment2,
+        NameFlag = Name,
+        UnitFlag = Unit,
+
     }
 }

@@ -63,7 +63,7 @@ namespace cytaRio.Shared.Preprocessing.ParksMcClellan
 
             // The return code of remez is ignored, so a run that hits MaxIterations still returns
             // whatever coefficients it produced.
-            remez(h, tapnum, numBand, bands, des, weight, remez_filter_type.REMEZ_FILTER_BANDPASS, GridSizeDensity, MaxIterations);
+            NativeFilterFunctions.remez(h, tapnum, numBand, bands, des, weight, (int)remez_filter_type.REMEZ_FILTER_BANDPASS, GridSizeDensity, MaxIterations);
 
             return h;
         }
@@ -118,7 +118,7 @@ namespace cytaRio.Shared.Preprocessing.ParksMcClellan
             // The Hilbert type uses the same band layout but asks remez for a 90 degree phase
             // shift.
             var type = bHilbert ? remez_filter_type.REMEZ_FILTER_HILBERT : remez_filter_type.REMEZ_FILTER_BANDPASS;
-            remez(h, numTaps, numBand, bands, des, weight, type, GridSizeDensity, MaxIterations);
+            NativeFilterFunctions.remez(h, numTaps, numBand, bands, des, weight, (int)type, GridSizeDensity, MaxIterations);
 
             return h;
         }

@@ -54,7 +54,13 @@ namespace qualelia.Expressions.Plugin
         CanOptimize = 1,
         Hidden = 2,
         IsRetentive = 4,
-        OnlyEvaluateWhenInputsChanged = 8
+        OnlyEvaluateWhenInputsChanged = 8,
+        /// <summary>
+        /// The engine's names: a function with IsBase gives a constant result for constant inputs, so
+        /// it can be folded (CanOptimize).
+        /// </summary>
+        IsBase = CanOptimize,
+        CHANGE_ONLY = OnlyEvaluateWhenInputsChanged
     }
 
     [Serializable]
@@ -159,6 +165,25 @@ namespace qualelia.Expressions.Plugin
         /// Text is pinned to 10 so values 8 and 9 stay free; inserting a member before it would not
         /// shift Text.
         /// </summary>
-        Text = 10
+        Text = 10,
+        /// <summary>
+        /// The engine's names for the values above. InvariantN: the result has the type of argument
+        /// N (1-based); InvariantNM: text if argument N or M is text, else analog unless both are
+        /// digital. Logical | Retransmit | Both gives Invariant23 (If: the types of its two values).
+        /// </summary>
+        Any = Analog,
+        None = Analog,
+        ANALOG = Analog,
+        Logical = Digital,
+        DIGITAL = Digital,
+        TEXT = Text,
+        Retransmit = Invariant,
+        Both = Invariant3,
+        TEXT_ARGUMENT1 = Invariant,
+        TEXT_ARGUMENT2 = Invariant2,
+        TEXT_ARGUMENT3 = Invariant3,
+        TEXT_ARGUMENT_NUMBERED = Invariant12,
+        TEXT_ARGUMENT_NUMBERED_IF = Invariant13,
+        TEXT_ARGUMENT_NUMBERED_ELIF = Invariant23
     }
 }

@@ -28,7 +28,7 @@ namespace qualelia.User.Forms.Controls.ObjectPicker
         bool bInitialized;
 
         // Dialog defined in IDsObjectPicker.h
-        NativeDSObjectPicker dsObjectPicker;
+        IDsObjectPicker dsObjectPicker;
 
         // All selected user objects
         ADObject[] selectedObjects;
@@ -335,7 +335,7 @@ namespace qualelia.User.Forms.Controls.ObjectPicker
             }
 
             // 2. Instantiate the DsObjectPicker 
-            dsObjectPicker = (NativeDSObjectPicker)new DSObjectPickerRCW();
+            dsObjectPicker = (IDsObjectPicker)new DSObjectPickerRCW();
             // Credentials must be set before Initialize; without a user name the picker runs as
             // the current logon.
             if (!string.IsNullOrEmpty(UserName))

@@ -1,0 +1,10 @@
+namespace qualelia.Utility
+{
+	internal static class DoubleExtensions
+	{
+		public static bool IsNaNOrInfinity(this double d)
+		{
+			return DoubleEx.IsNaNOrInfinity(d);
+		}
+	}
+}

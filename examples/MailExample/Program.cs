@@ -1,0 +1,70 @@
+// Example: the two mail controls edit an SMTP account and a message template; "Send" queues the
+// message with its [TIME] field filled in and the mail manager sends it. Run under Mono:
+//   mono bin/MailExample.exe   (set the account to your SMTP server, e.g. 127.0.0.1 port 2525)
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using qualelia.Mail;
+using qualelia.Mail.Common;
+using qualelia.Mail.Forms;
+
+namespace MailExample
+{
+    class DataSource : IMailDataSource
+    {
+        public List<EmailAccountSettings> AccountList { get; } = new List<EmailAccountSettings>();
+        public Guid DefaultAccount { get; set; }
+        public EmailAccountSettings GetAccountSettings(Guid guid) => AccountList.Find(a => a.GUID == guid);
+        public List<EmailFieldConfig> Fields { get; } = new List<EmailFieldConfig> { new EmailFieldConfig("Time", null, null, true) };
+        public string SenderApplicationName => "example";
+    }
+
+    class Sender : EmailManager
+    {
+        public Sender() : base(null) { }
+        public override string TranslateField(string field, EmailProperty property, long time, object data) => DateTime.Now.ToString();
+    }
+
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            var data = new DataSource();
+            var account = new EmailAccountSettings("Local server") { Hostname = "127.0.0.1", Port = 2525, EmailAddress = "example@localhost" };
+            data.AccountList.Add(account);
+            data.DefaultAccount = account.GUID;
+            var message = new EmailMessageSettings { AccountID = account.GUID, ToField = "ops@localhost", Subject = "Report [Time]", Body = "Sent at [Time]." };
+
+            var accounts = new EmailAccountsCtrl { Dock = DockStyle.Fill };
+            var editor = new EmailMsgCtrl { Dock = DockStyle.Fill };
+
+            accounts.LoadDataSource(data);
+            editor.LoadData(data, message);
+
+            var tester = new Sender();
+            accounts.TestSmtpServerCredentials += (s, e) => Task.Run(() => tester.TestSmtpServerCredentials(accounts.GetConfigFromForm(), accounts));
+            accounts.CancelTestSmtpServerCredentials += (s, e) => tester.CancelTestSmtpServerCredentials();
+            editor.SendTestEmail = cb => { accounts.SaveDataSource(); Task.Run(() => tester.SendTestMail(data.GetAccountSettings(message.AccountID), message, cb)); };
+
+            var send = new Button { Text = "Send", Dock = DockStyle.Bottom };
+            send.Click += (s, e) =>
+            {
+                accounts.SaveDataSource();
+                editor.SaveData();
+                var sender = new Sender();
+                var mail = new EmailMessage("Example", message, data.GetAccountSettings(message.AccountID), data.Fields, null);
+                mail.EmailSent += (m, t) => send.BeginInvoke((Action)(() => send.Text = "Sent at " + t));
+                mail.Enqueue(sender, DateTime.Now, 0);
+                sender.Initialize(data.AccountList, new List<EmailMessage> { mail });
+            };
+
+            var tabs = new TabControl { Dock = DockStyle.Fill };
+            tabs.TabPages.Add(new TabPage("Accounts") { Controls = { accounts } });
+            tabs.TabPages.Add(new TabPage("Message") { Controls = { editor } });
+            var form = new Form { Text = "Mail example", Width = 760, Height = 580, Controls = { tabs, send } };
+            Application.Run(form);
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Windows.Forms;
+using qualelia.Client.Data;
+using qualelia.Client.View;
+using qualelia.HD.Client.Forms.Reader;
+using qualelia.HD.Client.Interfaces;
+using qualelia.HdServer.Stub;
+using qualelia.LiveData.Stub;
+
+namespace qualelia.ClientHost
+{
+    /// <summary>
+    /// File > Connect: opens an HD data file (the HD server stand-in) and a live data file (the
+    /// acquisition server stand-in) and hands the views their services.
+    /// </summary>
+    public static class HdConnect
+    {
+        public static void AddHostServices(MainForm form)
+        {
+            form.Host.AddService(typeof(IViewCommander), new ViewCommander(form.Views));
+            form.Host.AddService(typeof(IMarkerSynchronization), new MarkerSynchronization());
+            form.Host.AddService(typeof(IHelpService), new HelpService());
+            form.Host.AddService(typeof(IUnitSystemManager), new UnitSystemManager());
+        }
+
+        public static void Connect(MainForm form, string hdDataFile, string liveDataFile)
+        {
+            if (hdDataFile != null)
+            {
+                (form.Host.GetService(typeof(IHdReader)) as IHdReader)?.Dispose();
+                var reader = new HdReader(HdDataFile.Load(hdDataFile));
+                reader.Connect(reader.Server.Host, reader.Server.Port, null);
+                form.Host.AddService(typeof(IHdReaderWF), reader);
+                form.Host.AddService(typeof(IHdReader), reader);
+                form.Host.AddService(typeof(IUserInfoProvider), new HdUserInfoProvider(reader));
+            }
+            if (liveDataFile != null)
+            {
+                var live = LiveDataProvider.Load(liveDataFile);
+                form.Host.DataProvider = live;
+                var parser = new LiveChannelIdParser(live);
+                form.Host.AddService(typeof(IChannelIdParser), parser);
+                form.Host.AddService(typeof(IChannelPropertiesProvider), parser);
+            }
+        }
+
+        public static void AskConnect(MainForm form)
+        {
+            string hd = Ask(form, "Open HD data file", "HD data (*.hd.xml;*.xml)|*.hd.xml;*.xml|All files|*.*");
+            string live = Ask(form, "Open live data file", "Live data (*.xml)|*.xml|All files|*.*");
+            try
+            {
+                Connect(form, hd, live);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(form, ex.Message, "Connect");
+            }
+        }
+
+        private static string Ask(IWin32Window owner, string title, string filter)
+        {
+            using (var dialog = new OpenFileDialog { Title = title, Filter = filter })
+                return dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileName : null;
+        }
+    }
+}

@@ -1,0 +1,580 @@
+// Stands in for the drawing and input handling of DevExpress.XtraGrid.GridControl (DevExpress WinForms): a virtual-mode
+// DataGridView that shows a ColumnView's rows and hands clicks, keys, focus, selection and painting back to the view's events.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.Utils.Drawing;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Drawing;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraGrid.Views.Grid.ViewInfo;
+
+namespace DevExpress.XtraGrid
+{
+    internal class GridDisplay : DataGridView
+    {
+        readonly GridControl grid;
+        ColumnView view;
+        bool syncing;
+        BaseEdit editor;
+
+        public GridDisplay(GridControl grid)
+        {
+            this.grid = grid;
+            VirtualMode = true;
+            AllowUserToAddRows = false;
+            AllowUserToDeleteRows = false;
+            AllowUserToResizeRows = false;
+            ReadOnly = true;
+            AutoGenerateColumns = false;
+            SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            MultiSelect = false;
+            BackgroundColor = SystemColors.Window;
+            BorderStyle = BorderStyle.None;
+            RowHeadersWidth = 24;
+            StandardTab = true;
+            EditMode = DataGridViewEditMode.EditProgrammatically;
+            DoubleBuffered = true;
+        }
+
+        GridView GridView => view as GridView;
+
+        internal void SetView(ColumnView v) { view = v; SyncColumns(); }
+
+        internal int TopRow
+        {
+            get => FirstDisplayedScrollingRowIndex < 0 ? 0 : FirstDisplayedScrollingRowIndex;
+            set { if (value >= 0 && value < RowCount) try { FirstDisplayedScrollingRowIndex = value; } catch (InvalidOperationException) { } }
+        }
+
+        GridColumn ColumnAt(int index) => index >= 0 && index < Columns.Count ? Columns[index].Tag as GridColumn : null;
+        int IndexOf(GridColumn c) { for (int i = 0; i < Columns.Count; i++) if (Columns[i].Tag == c) return i; return -1; }
+
+        /// <summary>Rebuilds the display columns from the view's visible columns and options.</summary>
+        internal void SyncColumns()
+        {
+            if (syncing) return;
+            syncing = true;
+            try
+            {
+                RemoveEditor(editor);
+                Columns.Clear();
+                if (view == null || view.lockUpdate > 0) { RowCount = 0; return; }
+                var gv = GridView;
+                RowHeadersVisible = view.OptionsView.ShowIndicator;
+                if (gv != null && gv.IndicatorWidth > 0) RowHeadersWidth = Math.Max(4, gv.IndicatorWidth);
+                ColumnHeadersVisible = view.OptionsView.ShowColumnHeaders;
+                MultiSelect = view.OptionsSelection.MultiSelect;
+                SelectionMode = gv != null && gv.OptionsSelection.MultiSelectMode == GridMultiSelectMode.CellSelect ? DataGridViewSelectionMode.CellSelect : DataGridViewSelectionMode.FullRowSelect;
+                if (gv != null)
+                {
+                    ScrollBars = (gv.HorzScrollVisibility == ScrollVisibility.Never || view.OptionsView.ColumnAutoWidth ? 0 : ScrollBars.Horizontal) | (gv.VertScrollVisibility == ScrollVisibility.Never ? 0 : ScrollBars.Vertical);
+                    if (gv.Appearance.Empty.Options.UseBackColor) BackgroundColor = gv.Appearance.Empty.BackColor;
+                    if (gv.RowHeight > 0) RowTemplate.Height = gv.RowHeight;
+                }
+                AutoSizeColumnsMode = view.OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
+                foreach (var c in view.VisibleColumns)
+                {
+                    DataGridViewColumn dc = c.ColumnEdit is RepositoryItemCheckEdit ? new DataGridViewCheckBoxColumn { ThreeState = false } : (DataGridViewColumn)new DataGridViewTextBoxColumn();
+                    dc.Tag = c;
+                    dc.Name = c.Name;
+                    dc.HeaderText = c.OptionsColumn.ShowCaption ? c.Caption : "";
+                    dc.Width = Math.Max(c.Width, 5);
+                    dc.MinimumWidth = Math.Max(2, Math.Min(c.MinWidth, c.Width));
+                    dc.FillWeight = Math.Max(1, c.Width);
+                    if (c.OptionsColumn.FixedWidth || c.MaxWidth > 0) dc.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
+                    if (c.MaxWidth > 0) dc.Width = Math.Min(dc.Width, c.MaxWidth);
+                    dc.SortMode = DataGridViewColumnSortMode.Programmatic;
+                    dc.HeaderCell.SortGlyphDirection = c.SortOrder == DevExpress.Data.ColumnSortOrder.Ascending ? SortOrder.Ascending : c.SortOrder == DevExpress.Data.ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.None;
+                    dc.ToolTipText = c.ToolTip ?? "";
+                    if (c.AppearanceHeader.Options.UseFont) dc.HeaderCell.Style.Font = c.AppearanceHeader.Font;
+                    dc.HeaderCell.Style.Alignment = Align(c.AppearanceHeader.TextOptions.HAlignment);
+                    Columns.Add(dc);
+                }
+                var bv = view as DevExpress.XtraGrid.Views.BandedGrid.BandedGridView;
+                bandRow = bv != null && bv.Bands.Count > 0 && bv.OptionsView.ShowBands != DefaultBoolean.False && ColumnHeadersVisible ? Font.Height + 8 : 0;
+                ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
+                ColumnHeadersHeight = Font.Height + 9 + bandRow;
+                RowCount = 0;
+                RowCount = view.RowCount;
+            }
+            finally { syncing = false; }
+            SyncFocus();
+        }
+        int bandRow;
+        internal int BandRowHeight => bandRow;
+
+        /// <summary>Draws the part of a band caption that lies over one column header (banded views).</summary>
+        void PaintBandPart(DataGridViewCellPaintingEventArgs e, GridColumn c)
+        {
+            var band = (c as DevExpress.XtraGrid.Views.BandedGrid.BandedGridColumn)?.OwnerBand;
+            var top = new Rectangle(e.CellBounds.X, e.CellBounds.Y, e.CellBounds.Width, bandRow);
+            var span = top;
+            for (int i = 0; i < Columns.Count; i++)
+                if ((ColumnAt(i) as DevExpress.XtraGrid.Views.BandedGrid.BandedGridColumn)?.OwnerBand == band)
+                {
+                    var r = GetColumnDisplayRectangle(i, false);
+                    if (r.Width > 0) span = Rectangle.Union(span, new Rectangle(r.X, top.Y, r.Width, bandRow));
+                }
+            e.Graphics.SetClip(top);
+            e.Graphics.FillRectangle(SystemBrushes.Control, span);
+            ControlPaint.DrawBorder3D(e.Graphics, span, Border3DStyle.Etched, Border3DSide.Right | Border3DSide.Bottom);
+            TextRenderer.DrawText(e.Graphics, band?.Caption ?? "", band != null && band.AppearanceHeader.Options.UseFont ? band.AppearanceHeader.Font : Font, span, SystemColors.ControlText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+            e.Graphics.ResetClip();
+        }
+
+        static DataGridViewContentAlignment Align(HorzAlignment a) =>
+            a == HorzAlignment.Center ? DataGridViewContentAlignment.MiddleCenter : a == HorzAlignment.Far ? DataGridViewContentAlignment.MiddleRight : DataGridViewContentAlignment.MiddleLeft;
+
+        internal void SyncRows()
+        {
+            if (syncing || view == null) return;
+            syncing = true;
+            try
+            {
+                if (Columns.Count == 0 && view.VisibleColumns.Count > 0) { syncing = false; SyncColumns(); return; }
+                if (RowCount != view.RowCount) { RowCount = 0; RowCount = view.RowCount; }
+                Invalidate();
+            }
+            finally { syncing = false; }
+        }
+
+        /// <summary>Puts the view's focused row and selection into the display.</summary>
+        internal void SyncFocus()
+        {
+            if (syncing || view == null || view.lockUpdate > 0) return;
+            syncing = true;
+            try
+            {
+                int h = view.FocusedRowHandle;
+                if (h >= 0 && h < RowCount && Columns.Count > 0 && IsHandleCreated && ClientSize.Height > ColumnHeadersHeight + RowTemplate.Height)
+                {
+                    int ci = Math.Max(0, IndexOf(view.FocusedColumn));
+                    int top = FirstDisplayedScrollingRowIndex, shown = DisplayedRowCount(false);
+                    if (CurrentCell == null || CurrentCell.RowIndex != h || CurrentCell.ColumnIndex != ci)
+                        try { CurrentCell = this[ci, h]; } catch (InvalidOperationException) { }
+                    if (top >= 0 && h >= top && h < top + shown && FirstDisplayedScrollingRowIndex != top) TopRow = top;
+                }
+                ClearSelection();
+                foreach (int r in view.GetSelectedRows())
+                    if (r >= 0 && r < RowCount) Rows[r].Selected = true;
+                Invalidate();
+            }
+            finally { syncing = false; }
+        }
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            // keep the rows from staying scrolled away when the grid grows (it may have scrolled while it was tiny)
+            if (RowCount > 0 && VerticalScrollingOffset > 0 && DisplayedRowCount(false) >= RowCount)
+                try { FirstDisplayedScrollingRowIndex = 0; } catch (InvalidOperationException) { }
+            SyncFocus();
+        }
+        protected override void OnHandleCreated(EventArgs e) { base.OnHandleCreated(e); SyncFocus(); }
+
+        internal ScrollBar GetScrollBar(bool horz) => horz ? HorizontalScrollBar : (ScrollBar)VerticalScrollBar;
+        internal void InvalidateRow(int h) { if (h >= 0 && h < RowCount) base.InvalidateRow(h); }
+        internal void MakeRowVisible(int h)
+        {
+            if (h < 0 || h >= RowCount) return;
+            int shown = DisplayedRowCount(false);
+            if (h < TopRow || h >= TopRow + shown) TopRow = Math.Max(0, h - shown / 2);
+        }
+
+        #region values and painting
+        protected override void OnCellValueNeeded(DataGridViewCellValueEventArgs e)
+        {
+            base.OnCellValueNeeded(e);
+            var c = ColumnAt(e.ColumnIndex);
+            if (view == null || c == null || e.RowIndex >= view.RowCount) return;
+            if (Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn)
+            {
+                object v = view.GetRowCellValue(e.RowIndex, c);
+                e.Value = c.ColumnEdit is RepositoryItemCheckEdit ce ? ce.IsChecked(v) : v is bool b && b;
+            }
+            else e.Value = view.GetRowCellDisplayText(e.RowIndex, c);
+        }
+
+        protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
+        {
+            base.OnCellFormatting(e);
+            var c = ColumnAt(e.ColumnIndex);
+            if (GridView == null || c == null || e.RowIndex < 0 || e.RowIndex >= view.RowCount) return;
+            var a = GridView.GetCellAppearance(e.RowIndex, c, view.IsRowSelected(e.RowIndex), e.RowIndex == view.FocusedRowHandle);
+            Apply(a, e.CellStyle);
+        }
+
+        static void Apply(AppearanceObject a, DataGridViewCellStyle style)
+        {
+            if (a.Options.UseBackColor && !a.BackColor.IsEmpty) { style.BackColor = a.BackColor; style.SelectionBackColor = a.BackColor; }
+            if (a.Options.UseForeColor && !a.ForeColor.IsEmpty) { style.ForeColor = a.ForeColor; style.SelectionForeColor = a.ForeColor; }
+            if (a.Options.UseFont) style.Font = a.Font;
+            if (a.TextOptions.HAlignment != HorzAlignment.Default) style.Alignment = Align(a.TextOptions.HAlignment);
+            if (a.TextOptions.WordWrap == WordWrap.Wrap) style.WrapMode = DataGridViewTriState.True;
+        }
+
+        protected override void OnCellPainting(DataGridViewCellPaintingEventArgs e)
+        {
+            base.OnCellPainting(e);
+            var gv = GridView;
+            if (gv == null || e.Handled) return;
+            if (bandRow > 0 && e.RowIndex < 0 && e.ColumnIndex >= 0 && !gv.HasCustomDrawColumnHeader)
+            {
+                var lower = new Rectangle(e.CellBounds.X, e.CellBounds.Y + bandRow, e.CellBounds.Width, e.CellBounds.Height - bandRow);
+                e.Graphics.SetClip(lower);
+                e.PaintBackground(e.CellBounds, false);
+                TextRenderer.DrawText(e.Graphics, Columns[e.ColumnIndex].HeaderText, e.CellStyle.Font ?? Font, lower, SystemColors.ControlText, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.LeftAndRightPadding);
+                e.Graphics.ResetClip();
+                PaintBandPart(e, ColumnAt(e.ColumnIndex));
+                e.Handled = true;
+                return;
+            }
+            using (var cache = new GraphicsCache(e.Graphics))
+            {
+                if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && gv.HasCustomDrawCell && e.RowIndex < view.RowCount)
+                {
+                    var c = ColumnAt(e.ColumnIndex);
+                    bool sel = (e.State & DataGridViewElementStates.Selected) != 0;
+                    var a = gv.GetCellAppearance(e.RowIndex, c, sel, e.RowIndex == view.FocusedRowHandle);
+                    if (sel && !a.Options.UseBackColor) { a.BackColor = e.CellStyle.SelectionBackColor; a.ForeColor = e.CellStyle.SelectionForeColor; }
+                    if (!a.Options.UseBackColor) a.BackColor = e.CellStyle.BackColor;
+                    if (!a.Options.UseForeColor) a.ForeColor = e.CellStyle.ForeColor;
+                    if (a.TextOptions.HAlignment == HorzAlignment.Default) a.TextOptions.HAlignment = e.CellStyle.Alignment == DataGridViewContentAlignment.MiddleRight ? HorzAlignment.Far : e.CellStyle.Alignment == DataGridViewContentAlignment.MiddleCenter ? HorzAlignment.Center : HorzAlignment.Near;
+                    string text = view.GetRowCellDisplayText(e.RowIndex, c);
+                    var args = new RowCellCustomDrawEventArgs(cache, e.CellBounds, a, e.RowIndex, c, view.GetRowCellValue(e.RowIndex, c), text);
+                    var rowRect = new Rectangle(0, e.CellBounds.Y, ClientSize.Width, e.CellBounds.Height);
+                    var info = new GridCellInfo(c, e.RowIndex, e.CellBounds) { CellValue = args.CellValue, DisplayText = text, Appearance = a,
+                        RowInfo = new GridDataRowInfo { RowHandle = e.RowIndex, VisibleIndex = e.RowIndex, Bounds = rowRect, DataBounds = rowRect, Cache = cache } };
+                    args.Cell = info;
+                    bool drawn = false;
+                    args.defaultDraw = () => { e.Paint(e.ClipBounds, DataGridViewPaintParts.All); drawn = true; };
+                    gv.RaiseCustomDrawCell(args);
+                    if (args.Handled) { e.Handled = true; return; }
+                    if (drawn) { e.Handled = true; return; }
+                    if (args.DisplayText != text || a.Options.UseBackColor || a.Options.UseForeColor)
+                    {
+                        using (var b = new SolidBrush(a.GetBackColor())) e.Graphics.FillRectangle(b, e.CellBounds);
+                        e.Paint(e.ClipBounds, DataGridViewPaintParts.Border | DataGridViewPaintParts.Focus);
+                        if (Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn) e.Paint(e.ClipBounds, DataGridViewPaintParts.ContentForeground);
+                        else a.DrawString(cache, args.DisplayText, Rectangle.Inflate(e.CellBounds, -2, 0));
+                        e.Handled = true;
+                    }
+                }
+                else if (e.RowIndex >= 0 && e.ColumnIndex < 0 && gv.HasCustomDrawRowIndicator)
+                {
+                    var info = new IndicatorObjectInfoArgs(e.CellBounds, new AppearanceObject()) { Cache = cache, Kind = IndicatorKind.Row, ImageIndex = e.RowIndex == view.FocusedRowHandle ? 0 : -1 };
+                    var args = new RowIndicatorCustomDrawEventArgs(cache, e.RowIndex, new IndicatorObjectPainter(), info);
+                    gv.RaiseCustomDrawRowIndicator(args);
+                    if (args.Handled) { e.Handled = true; return; }
+                    if (!string.IsNullOrEmpty(info.DisplayText)) { args.Painter.DrawObject(info); e.Handled = true; }
+                }
+                else if (e.RowIndex < 0 && e.ColumnIndex >= 0 && gv.HasCustomDrawColumnHeader)
+                {
+                    var c = ColumnAt(e.ColumnIndex);
+                    var info = new GridColumnInfoArgs(cache, c) { Bounds = e.CellBounds };
+                    info.SetAppearance(new AppearanceObject(c.AppearanceHeader));
+                    var args = new ColumnHeaderCustomDrawEventArgs(cache, new HeaderObjectPainter(), info);
+                    gv.RaiseCustomDrawColumnHeader(args);
+                    if (args.Handled) e.Handled = true;
+                }
+            }
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (view != null && RowCount == 0)
+                using (var cache = new GraphicsCache(e.Graphics))
+                {
+                    var r = ClientRectangle;
+                    if (ColumnHeadersVisible) r = new Rectangle(r.X, r.Y + ColumnHeadersHeight, r.Width, Math.Max(0, r.Height - ColumnHeadersHeight));
+                    view.RaiseCustomDrawEmptyForeground(new CustomDrawEventArgs(cache, r, new AppearanceObject()));
+                }
+        }
+
+        protected override void OnRowPrePaint(DataGridViewRowPrePaintEventArgs e)
+        {
+            base.OnRowPrePaint(e);
+            if (view?.OptionsSelection.EnableAppearanceFocusedCell == true) return;
+            e.PaintParts &= ~DataGridViewPaintParts.Focus;
+        }
+        #endregion
+
+        #region focus, selection, sorting, sizes
+        protected override void OnCurrentCellChanged(EventArgs e)
+        {
+            base.OnCurrentCellChanged(e);
+            if (syncing || view == null || CurrentCell == null) return;
+            syncing = true;
+            try
+            {
+                view.SetFocusedColumnFromDisplay(ColumnAt(CurrentCell.ColumnIndex));
+                if (view.FocusedRowHandle != CurrentCell.RowIndex) view.SetFocusedRowHandleCore(CurrentCell.RowIndex, false);
+            }
+            finally { syncing = false; }
+        }
+
+        protected override void OnSelectionChanged(EventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            if (syncing || view == null || !view.OptionsSelection.MultiSelect) return;
+            var handles = SelectionMode == DataGridViewSelectionMode.FullRowSelect
+                ? SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index)
+                : SelectedCells.Cast<DataGridViewCell>().Select(c => c.RowIndex).Distinct();
+            view.SetSelectionFromDisplay(handles.ToList());
+        }
+
+        protected override void OnColumnHeaderMouseClick(DataGridViewCellMouseEventArgs e)
+        {
+            base.OnColumnHeaderMouseClick(e);
+            var c = ColumnAt(e.ColumnIndex);
+            if (e.Button != MouseButtons.Left || c == null || c.OptionsColumn.AllowSort == DefaultBoolean.False) return;
+            if (GridView != null && !GridView.OptionsCustomization.AllowSort) return;
+            var order = c.SortOrder == DevExpress.Data.ColumnSortOrder.Ascending ? DevExpress.Data.ColumnSortOrder.Descending : DevExpress.Data.ColumnSortOrder.Ascending;
+            if ((ModifierKeys & Keys.Control) != 0) order = DevExpress.Data.ColumnSortOrder.None;
+            if ((ModifierKeys & Keys.Shift) == 0)
+                foreach (GridColumn o in view.Columns) if (o != c && o.GroupIndex < 0) o.SetSortQuiet(DevExpress.Data.ColumnSortOrder.None, -1);
+            c.SortOrder = order;
+            view.OnSortChanged();
+            SyncColumns();
+        }
+
+        protected override void OnColumnWidthChanged(DataGridViewColumnEventArgs e)
+        {
+            base.OnColumnWidthChanged(e);
+            var c = e.Column.Tag as GridColumn;
+            if (syncing || c == null || AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill) return;
+            syncing = true;
+            try { c.Width = e.Column.Width; GridView?.RaiseColumnWidthChanged(c); } finally { syncing = false; }
+        }
+
+        internal void BestFit(GridColumn c)
+        {
+            int i = IndexOf(c);
+            if (i < 0) return;
+            c.Width = BestWidth(c);
+        }
+        internal int BestWidth(GridColumn c)
+        {
+            int i = IndexOf(c);
+            return i < 0 ? c.Width : Columns[i].GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true);
+        }
+
+        protected override void OnScroll(ScrollEventArgs e)
+        {
+            base.OnScroll(e);
+            if (e.ScrollOrientation == ScrollOrientation.VerticalScroll) view?.RaiseTopRowChanged();
+            if (editor != null) view?.CloseEditor();
+        }
+        #endregion
+
+        #region mouse and keys
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            if (editor != null && !editor.Bounds.Contains(e.Location)) view?.CloseEditor();
+            base.OnMouseDown(e);
+            view?.RaiseMouseDown(new DXMouseEventArgs(e));
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (view == null) return;
+            var dx = new DXMouseEventArgs(e);
+            view.RaiseMouseUp(dx);
+            var gv = GridView;
+            if (gv == null) return;
+            var hit = CalcHitInfo(gv, e.Location);
+            if (e.Button == MouseButtons.Left && hit.InRow)
+            {
+                gv.RaiseRowClick(new RowClickEventArgs(dx, hit.RowHandle, hit));
+                if (hit.InRowCell) gv.RaiseRowCellClick(new RowCellClickEventArgs(e, hit.RowHandle, hit.Column, view.GetRowCellValue(hit.RowHandle, hit.Column)));
+            }
+            if (e.Button == MouseButtons.Right && !dx.Handled) gv.ShowPopupMenu(hit);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e) { base.OnMouseMove(e); view?.RaiseMouseMove(new DXMouseEventArgs(e)); }
+        protected override void OnMouseWheel(MouseEventArgs e) { base.OnMouseWheel(e); view?.RaiseMouseWheel(new DXMouseEventArgs(e)); }
+        protected override void OnMouseEnter(EventArgs e) { base.OnMouseEnter(e); view?.RaiseMouseEnter(e); }
+        protected override void OnMouseLeave(EventArgs e) { base.OnMouseLeave(e); view?.RaiseMouseLeave(e); }
+        protected override void OnClick(EventArgs e) { base.OnClick(e); view?.RaiseClick(DXMouseEventArgs.GetMouseArgs(this, e)); }
+        protected override void OnDoubleClick(EventArgs e) { base.OnDoubleClick(e); view?.RaiseDoubleClick(DXMouseEventArgs.GetMouseArgs(this, e)); }
+        protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); view?.RaiseGotFocus(e); }
+        protected override void OnLostFocus(EventArgs e) { base.OnLostFocus(e); view?.RaiseLostFocus(e); }
+
+        protected override void OnCellMouseClick(DataGridViewCellMouseEventArgs e)
+        {
+            base.OnCellMouseClick(e);
+            if (view == null || e.Button != MouseButtons.Left || e.RowIndex < 0 || e.ColumnIndex < 0) return;
+            var c = ColumnAt(e.ColumnIndex);
+            if (!view.CanEditCell(e.RowIndex, c)) return;
+            if (c.ColumnEdit is RepositoryItemCheckEdit ce)
+            {
+                if (ce.ReadOnly) return;
+                object v = view.GetRowCellValue(e.RowIndex, c);
+                view.SetRowCellValue(e.RowIndex, c, ce.GetNextValue(v));
+                return;
+            }
+            var mode = view.OptionsBehavior.EditorShowMode;
+            if (mode == EditorShowMode.MouseDown || mode == EditorShowMode.MouseUp || mode == EditorShowMode.Click || (mode == EditorShowMode.Default || mode == EditorShowMode.MouseDownFocused) && e.Clicks == 1 && view.FocusedRowHandle == e.RowIndex && !view.OptionsSelection.MultiSelect)
+                view.ShowEditor();
+        }
+
+        protected override void OnCellMouseDoubleClick(DataGridViewCellMouseEventArgs e)
+        {
+            base.OnCellMouseDoubleClick(e);
+            if (view != null && e.RowIndex >= 0 && e.ColumnIndex >= 0 && !(ColumnAt(e.ColumnIndex)?.ColumnEdit is RepositoryItemCheckEdit)) view.ShowEditor();
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            view?.RaiseKeyDown(e);
+            if (e.Handled || grid.RaiseProcessGridKey(e)) return;
+            if (view != null && e.KeyCode == Keys.F2) { view.ShowEditor(); e.Handled = true; return; }
+            if (e.Control && e.KeyCode == Keys.C) { CopyToClipboard(); e.Handled = true; return; }
+            base.OnKeyDown(e);
+        }
+        protected override void OnKeyUp(KeyEventArgs e) { view?.RaiseKeyUp(e); if (!e.Handled) base.OnKeyUp(e); }
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            view?.RaiseKeyPress(e);
+            if (e.Handled) return;
+            base.OnKeyPress(e);
+            if (view != null && editor == null && !char.IsControl(e.KeyChar) && view.CanEditCell(view.FocusedRowHandle, view.FocusedColumn) && !(view.FocusedColumn.ColumnEdit is RepositoryItemCheckEdit))
+            {
+                view.ShowEditor();
+                if (editor is TextEdit te) { te.Text = e.KeyChar.ToString(); te.SelectionStart = 1; te.IsModified = true; }
+                e.Handled = true;
+            }
+        }
+        #endregion
+
+        #region editor
+        internal void PlaceEditor(BaseEdit ed, int row, GridColumn column)
+        {
+            int ci = IndexOf(column);
+            if (ci < 0 || row < 0 || row >= RowCount) return;
+            MakeRowVisible(row);
+            editor = ed;
+            var r = GetCellDisplayRectangle(ci, row, false);
+            ed.Bounds = r;
+            ed.InGrid = true;
+            Controls.Add(ed);
+            ed.KeyDown += EditorKeyDown;
+            ed.Leave += EditorLeave;
+            ed.Focus();
+            ed.SelectAllOnFocus();
+        }
+
+        void EditorKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter && !(sender is BaseEdit b && b.IsPopupOpen)) { e.Handled = true; if (view.CloseEditor()) Focus(); }
+            else if (e.KeyCode == Keys.Escape) { e.Handled = true; view.HideEditor(); Focus(); }
+        }
+        void EditorLeave(object sender, EventArgs e) { if (sender == editor && !((BaseEdit)sender).IsPopupOpen) BeginInvoke((Action)(() => { if (sender == editor) view?.CloseEditor(); })); }
+
+        internal void RemoveEditor(BaseEdit ed)
+        {
+            if (ed == null) return;
+            ed.KeyDown -= EditorKeyDown;
+            ed.Leave -= EditorLeave;
+            if (editor == ed) editor = null;
+            Controls.Remove(ed);
+            Invalidate();
+        }
+        #endregion
+
+        #region hit info, view info, clipboard
+        internal GridHitInfo CalcHitInfo(GridView gv, Point pt)
+        {
+            var hi = new GridHitInfo { HitPoint = pt, View = gv };
+            var ht = HitTest(pt.X, pt.Y);
+            switch (ht.Type)
+            {
+                case DataGridViewHitTestType.Cell:
+                    hi.HitTest = GridHitTest.RowCell; hi.RowHandle = ht.RowIndex; hi.Column = ColumnAt(ht.ColumnIndex); break;
+                case DataGridViewHitTestType.RowHeader:
+                    hi.HitTest = GridHitTest.RowIndicator; hi.RowHandle = ht.RowIndex; break;
+                case DataGridViewHitTestType.ColumnHeader:
+                    hi.HitTest = GridHitTest.Column; hi.Column = ColumnAt(ht.ColumnIndex); break;
+                case DataGridViewHitTestType.TopLeftHeader:
+                    hi.HitTest = GridHitTest.ColumnButton; break;
+                case DataGridViewHitTestType.HorizontalScrollBar:
+                    hi.HitTest = GridHitTest.HScrollBar; break;
+                case DataGridViewHitTestType.VerticalScrollBar:
+                    hi.HitTest = GridHitTest.VScrollBar; break;
+                default:
+                    if (ColumnHeadersVisible && pt.Y < ColumnHeadersHeight) hi.HitTest = GridHitTest.ColumnPanel;
+                    else if (ClientRectangle.Contains(pt)) hi.HitTest = GridHitTest.EmptyRow;
+                    break;
+            }
+            return hi;
+        }
+
+        internal void FillViewInfo(GridViewInfo vi)
+        {
+            vi.ViewRects.Bounds = ClientRectangle;
+            vi.ViewRects.Client = ClientRectangle;
+            int top = ColumnHeadersVisible ? ColumnHeadersHeight : 0;
+            vi.ViewRects.ColumnPanel = new Rectangle(0, 0, ClientSize.Width, top);
+            vi.ViewRects.Rows = new Rectangle(0, top, ClientSize.Width, Math.Max(0, ClientSize.Height - top));
+            vi.ViewRects.IndicatorBounds = RowHeadersVisible ? new Rectangle(0, top, RowHeadersWidth, Math.Max(0, ClientSize.Height - top)) : Rectangle.Empty;
+            vi.ColumnRowHeight = top;
+            vi.MinRowHeight = RowTemplate.Height;
+            for (int i = 0; i < Columns.Count; i++)
+            {
+                var c = ColumnAt(i);
+                var ci = new GridColumnInfoArgs(c) { Bounds = GetCellDisplayRectangle(i, -1, false) };
+                ci.SetAppearance(c.AppearanceHeader);
+                vi.ColumnsInfo.Add(ci);
+            }
+            if (view == null || RowCount == 0) return;
+            int first = TopRow, count = DisplayedRowCount(true);
+            for (int r = first; r < Math.Min(RowCount, first + count); r++)
+            {
+                var rowRect = GetRowDisplayRectangle(r, false);
+                var ri = new GridDataRowInfo { RowHandle = r, VisibleIndex = r, Bounds = rowRect, DataBounds = rowRect };
+                if (RowHeadersVisible) ri.IndicatorRect = new Rectangle(rowRect.X, rowRect.Y, RowHeadersWidth, rowRect.Height);
+                for (int i = 0; i < Columns.Count; i++)
+                {
+                    var c = ColumnAt(i);
+                    var cell = new GridCellInfo(c, r, GetCellDisplayRectangle(i, r, false)) { RowInfo = ri, CellValue = view.GetRowCellValue(r, c), DisplayText = view.GetRowCellDisplayText(r, c) };
+                    ri.Cells.Add(cell);
+                }
+                vi.RowsInfo.Add(ri);
+            }
+        }
+
+        /// <summary>Copies the selected rows as tab-separated text (ClipboardRowCopying may change the values).</summary>
+        internal void CopyToClipboard()
+        {
+            if (view == null) return;
+            var cols = view.VisibleColumns;
+            var sb = new StringBuilder();
+            if (view.OptionsBehavior.CopyToClipboardWithColumnHeaders) sb.AppendLine(string.Join("\t", cols.Select(c => c.Caption)));
+            foreach (int h in view.GetSelectedRows())
+            {
+                var texts = cols.Select(c => view.GetRowCellDisplayText(h, c)).ToList();
+                if (GridView != null)
+                {
+                    var e = new ClipboardRowCopyingEventArgs(h, DevExpress.XtraExport.Helpers.ClipboardInfoType.Row);
+                    for (int i = 0; i < cols.Count; i++) e.Values.Add(new DevExpress.XtraExport.Helpers.ClipboardValueInfo { Column = cols[i], Value = texts[i], DisplayText = texts[i] });
+                    GridView.RaiseClipboardRowCopying(e);
+                    if (e.Cancel) continue;
+                    for (int i = 0; i < cols.Count; i++) texts[i] = Convert.ToString(e.Values[i].Value);
+                }
+                sb.AppendLine(string.Join("\t", texts));
+            }
+            if (sb.Length > 0) try { Clipboard.SetText(sb.ToString()); } catch (Exception) { }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the acquisition client's channel id parser and channel properties (IChannelIdParser4,
+// IChannelPropertiesProvider2) over the live channels of the LiveData stand-in.
+using System.Drawing;
+using qualelia.Client.Data;
+
+namespace qualelia.LiveData.Stub
+{
+    public class LiveChannelIdParser : IChannelIdParser4, IChannelPropertiesProvider2
+    {
+        private readonly LiveDataProvider provider;
+
+        public LiveChannelIdParser(LiveDataProvider provider)
+        {
+            this.provider = provider;
+        }
+
+        public ChannelType GetChannelType(string id)
+        {
+            var channel = provider.GetChannel(id);
+            return channel == null ? ChannelType.InvalidId : channel.Digital ? ChannelType.Digital : ChannelType.Analog;
+        }
+
+        public string GetDisplayName(string id) => provider.GetChannel(id)?.Name ?? id;
+
+        public int GetChannelDimension(string id) => provider.GetChannel(id) == null ? 0 : 1;
+
+        public Image GetImage(string id) => null;
+
+        public int GetProviderId(string id) => ProviderIds.PDALive;
+
+        public string GetModuleName(string id) => "";
+
+        public bool UpdateIdBasedOnActualChannelType(ref string id) => false;
+
+        public IChannel GetChannel(string id) => provider.GetChannel(id);
+
+        public IChannel GetFirstChannelOfVector(string vectorId) => provider.GetChannel(vectorId);
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using cytaRio.Shared;
+using cytaRio.Shared.Inspectra;
+using cytaRio.Shared.Preprocessing;
+using qualelia.Expressions.Data;
+using Xunit;
+
+namespace qualelia.Tests.CytaRioShared
+{
+    public class CalculationTests
+    {
+        // 10 kHz sampling: one sample every 1000 ticks of 100 ns.
+        private const int Tb = 1000;
+        private const double Fs = 1e7 / Tb;
+
+        /// <summary>The acquisition side: channels by id, made from sample functions.</summary>
+        private class Channels : ISignalSearcher2
+        {
+            private readonly Dictionary<string, AnalogDataBuffer> buffers = new Dictionary<string, AnalogDataBuffer>();
+
+            public Channels Add(string id, int n, Func<double, double> f)
+            {
+                var b = new AnalogDataBuffer(id, Tb);
+                b.Initialize(new TimeRange(0, (long)n * Tb));
+                for (int i = 0; i < n; i++)
+                    b.Add(f(i / Fs));
+                buffers[id] = b;
+                return this;
+            }
+
+            public IChannelDataIterator Search(string id)
+            {
+                return id != null && buffers.TryGetValue(id, out var b) ? b.CreateIterator(b.AvailableTime) : null;
+            }
+
+            public string GetUnit(string id) { return ""; }
+
+            public List<VectorSignal> SearchVector(string vectorId) { return new List<VectorSignal>(); }
+        }
+
+        [Fact]
+        public void SpectrumOfASineHasItsPeakAtTheSineFrequency()
+        {
+            var profile = (InspectraSpectrumProfile)ProfileBase.CreateProfile(true, ProfileBaseType.Spectrum);
+            profile.Name = "s";
+            var profiles = new ProfileManagerBase(null);
+            profiles.AddProfile(profile);
+            int n = profile.CalculationProperties.NumberOfSamples * 4;
+            var channels = new Channels().Add("1:1", n, t => 2 * Math.Sin(2 * Math.PI * 1000 * t));
+
+            var calc = new SpectrumCalculator(channels, profiles, new PreprocessManager(null));
+            var ips = new InputSettingsSpectrum { MainId = "1:1", EnableCalculations = SpecialSignalValues.AlwaysId.ToString() };
+            Assert.True(calc.ApplyConfiguration(ips, new ProfileDefinitions(), "s").Valid);
+            calc.Calculate(0, (long)n * Tb, null);
+
+            var result = calc.GetResults().OfType<InspectraNormalSpectrumResult>().First();
+            double[] spectrum = result.ResultArray;
+            int peak = Array.IndexOf(spectrum, spectrum.Max());
+            double lineWidth = Fs / profile.CalculationProperties.NumberOfSamples;
+            Assert.Equal(1000 / lineWidth, peak, 0);
+        }
+    
+        private static ProfileManagerBase Profiles(ProfileBaseType type, out ProfileBase profile)
+        {
+            profile = ProfileBase.CreateProfile(true, type);
+            profile.Name = "p";
+            var profiles = new ProfileManagerBase(null);
+            profiles.AddProfile(profile);
+            return profiles;
+        }
+
+        [Fact]
+        public void OrbitOfTwoSinesIsTheirEllipse()
+        {
+            // 50 revolutions per second, x = 3 cos, y = sin, key phasor pulse at each revolution start
+            var profiles = Profiles(ProfileBaseType.Orbit, out ProfileBase p);
+            var profile = (InspectraOrbitProfile)p;
+            profile.ShaftHomePosition = OrbitShaftPosition.Center;
+            profile.AngleX = profile.AngleY = profile.OffsetX = profile.OffsetY = new EnumOrDouble<ConfigureFromOutsideEnum>(0.0);
+            var channels = new Channels().Add("x", 20000, t => 3 * Math.Cos(2 * Math.PI * 50 * t))
+                .Add("y", 20000, t => Math.Sin(2 * Math.PI * 50 * t))
+                .Add("k", 20000, t => (t * 50) % 1 < 0.02 ? 1 : 0);
+            var calc = new OrbitCalculator(channels, profiles);
+            var ips = new InputSettingsOrbit { MainId = "x", X = "x", Y = "y", KeyPhasor = "k", EnableCalculations = SpecialSignalValues.AlwaysId.ToString() };
+            var v = calc.ApplyConfiguration(ips, new ProfileDefinitions(), "p");
+            Assert.True(v.Valid, v.GetAllMessages(true));
+            calc.Calculate(0, 20000L * Tb);
+
+            InspectraOrbitResult orbit = calc.GetResults().First();
+            Assert.Equal(6, orbit.PeakToPeak, 1);
+            Assert.Equal(0, orbit.CenterX, 1);
+            Assert.Equal(0, orbit.CenterY, 1);
+            Assert.Equal(3, orbit.XResampledValues.Max(), 1);
+            Assert.Equal(1, orbit.YResampledValues.Max(), 1);
+        }
+
+        [Fact]
+        public void CycleResultsHoldTheSignalOfEachCycle()
+        {
+            // a cycle starts every 0.1 s; within it the signal is a 50 Hz sine of amplitude 2
+            var profiles = Profiles(ProfileBaseType.Cycle, out _);
+            var channels = new Channels().Add("s", 20000, t => 2 * Math.Sin(2 * Math.PI * 50 * t))
+                .Add("t", 20000, t => (t * 10) % 1 < 0.01 ? 1 : 0);
+            var calc = new CycleCalculator(channels, profiles);
+            var ips = new InputSettingsCycle { MainId = "s", TriggerStart = "t", EnableCalculations = SpecialSignalValues.AlwaysId.ToString() };
+            var v = calc.ApplyConfiguration(ips, new ProfileDefinitions(), "p");
+            Assert.True(v.Valid, v.GetAllMessages(true));
+            calc.Calculate(0, 20000L * Tb);
+
+            InspectraCycleResult cycle = calc.GetResults().First();
+            Assert.Equal(2, cycle.Maximum, 1);
+            Assert.Equal(-2, cycle.Minimum, 1);
+            Assert.Equal(Math.Sqrt(2), cycle.RMS, 1);
+        }
+
+        [Fact]
+        public void OrderSpectrumHasItsPeakAtTheOrderOfTheSine()
+        {
+            // shaft at 1500 rpm, vibration at 75 Hz: order 3
+            var profiles = Profiles(ProfileBaseType.Spectrum, out ProfileBase p);
+            var profile = (InspectraSpectrumProfile)p;
+            profile.OrderEnable = true;
+            profile.CalculationProperties.SpeedSignalUnit = InspectraUnit.rpm;
+            profile.OrderMaximumSpeedAntiAliasing = 3000;
+            int n = 100000;
+            var channels = new Channels().Add("v", n, t => Math.Sin(2 * Math.PI * 75 * t)).Add("rpm", n, t => 1500);
+            var calc = new SpectrumCalculator(channels, profiles, new PreprocessManager(null));
+            var ips = new InputSettingsSpectrum { MainId = "v", Speed = "rpm", EnableCalculations = SpecialSignalValues.AlwaysId.ToString() };
+            var v = calc.ApplyConfiguration(ips, new ProfileDefinitions(), "p");
+            Assert.True(v.Valid, v.GetAllMessages(true));
+            calc.Calculate(0, (long)n * Tb, null);
+
+            double[] spectrum = calc.GetResults().OfType<InspectraNormalSpectrumResult>().First().ResultArray;
+            int peak = Array.IndexOf(spectrum, spectrum.Max());
+            // one sample every OrderResolution revolutions: a line is 1 / (N * resolution) orders wide
+            Assert.Equal(3 * profile.CalculationProperties.NumberOfSamples * profile.OrderResolution, peak, 0);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Xml;
+using cytaRio.Shared;
+using Xunit;
+
+namespace qualelia.Tests.CytaRioShared
+{
+    public class ProfileTests
+    {
+        [Fact]
+        public void EachProfileTypeIsCreatedSavedLoadedAndCloned()
+        {
+            foreach (ProfileBaseType type in new[] {
+                ProfileBaseType.Spectrum, ProfileBaseType.Orbit, ProfileBaseType.SpectrumTeach, ProfileBaseType.ProcessCondition,
+                ProfileBaseType.Cycle, ProfileBaseType.CycleTeach, ProfileBaseType.ParameterSet, ProfileBaseType.Maps,
+                ProfileBaseType.LookupTable, ProfileBaseType.Computation, ProfileBaseType.CycleAI, ProfileBaseType.Snapshot,
+                ProfileBaseType.SnapshotSpectrum, ProfileBaseType.SnapshotComputation, ProfileBaseType.MultiDecoder,
+                ProfileBaseType.SpectrumAI, ProfileBaseType.SignalMapper })
+            {
+                ProfileBase profile = ProfileBase.CreateProfile(true, type);
+                profile.Name = "p" + type;
+                XmlElement saved = profile.SaveToXml(new XmlDocument());
+
+                ProfileBase loaded = ProfileBase.LoadFromXmlStatic(saved);
+                Assert.Equal(type, loaded.ProfileType);
+                Assert.Equal("p" + type, loaded.Name);
+                Assert.True(loaded.EqualsNotOverride(profile), type + " round trip");
+
+                ProfileBase clone = profile.Clone();
+                Assert.NotSame(profile, clone);
+                Assert.True(clone.EqualsNotOverride(profile), type + " clone");
+                Assert.Equal(profile.GetHashValue(), clone.GetHashValue());
+            }
+        }
+    }
+}
