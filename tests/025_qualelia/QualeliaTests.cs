@@ -9,6 +9,7 @@ using Xunit;
 
 namespace qualelia.Tests.Qualelia
 {
+    using CModule = qualelia.IoConfiguration.CModule;
     public class QualeliaTests
     {
         [Fact]

@@ -15,6 +15,7 @@ using Xunit;
 
 namespace qualelia.Tests.StandIns
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     public class HdServerStandInTests
     {
         private long now = new DateTime(2024, 3, 1, 12, 0, 0, DateTimeKind.Utc).Ticks;
