@@ -17,5 +17,12 @@ namespace cytaRio.Shared
 
         public static readonly string UnassignedIdString = UnassignedId.IdString;
         public static readonly string DefaultValueIdString = DefaultValueId.IdString;
+
+        /// <summary>True for the id string of one of the reserved ids above.</summary>
+        public static bool IsSpecialSignalId(string id)
+        {
+            return id == UnassignedIdString || id == AlwaysId.IdString || id == DefaultValueIdString
+                || id == PlaceholderValueId.IdString || id == StaticValueId.IdString;
+        }
     }
 }

@@ -138,7 +138,35 @@ namespace qualelia.HD.Client.Interfaces
 
         Diagnostic = 1 << 4,
 
-        AllNonDiagnostic = Time | Length | Event | DynEvent
+        AllNonDiagnostic = Time | Length | Event | DynEvent,
+
+        Sampled = 1 << 5,
+
+        PerformanceData = 1 << 6,
+
+        LogicalGroupsOnly = 1 << 7,
+
+        FilterTime = Time,
+
+        FilterLength = Length,
+
+        ArchiveWithTime = Time,
+
+        SignalStores = Time | Length,
+
+        InputDigital = Time,
+
+        Measurement = Time | Event,
+
+        InputMeasurement = Time,
+
+        VisibleStores = 1 << 8,
+
+        AllowedStores = 1 << 9,
+
+        Single = 1 << 10,
+
+        Channel = 1 << 11
 
     }
 
@@ -180,7 +208,59 @@ namespace qualelia.HD.Client.Interfaces
 
         TimePeriod = 0x400,
 
-        All = 0xFFF
+        All = 0xFFF,
+
+        MessageLike = 0x1000,
+
+        Reference = 0x2000,
+
+        CommandStatus = 0x4000,
+
+        Image = 0x8000,
+
+        Video = 0x10000,
+
+        Time = 0x20000,
+
+        EventsGeneric = 0x40000,
+
+        EventsEnum = 0x80000,
+
+        Mixed = 0x100000,
+
+        StoreId = 0x200000,
+
+        TimePeriodsOnly = 0x400000,
+
+        TimePeriodsInfoFieldsOnly = 0x800000,
+
+        EventFieldSignals = 0x1000000,
+
+        IsOnlyAggregate = 0x2000000,
+
+        OnlyGroupHierarchy = 0x4000000,
+
+        ReaderSigned = 0x8000000,
+
+        DynamicSampleRateSigned = 0x10000000,
+
+        CalculatedSignals = 0x20000000,
+
+        EventCategorySigned = 0x40000000,
+
+        User = All,
+
+        System = All,
+
+        External = All,
+
+        InternalPersistent = All,
+
+        Dynamic = DynEvent,
+
+        EventTable = Event | DynEvent,
+
+        EventPropGeneric = EventFieldSignals
     }
 
     [Flags]
@@ -194,7 +274,22 @@ namespace qualelia.HD.Client.Interfaces
         ItemSignalFilterMode = 0x20,
         ItemExpandCollapse = 0x40,
         Allow = ItemDisplayMode | ItemSignalFilterMode | ItemExpandCollapse,
-        Default = 0xFF
+        Default = 0xFF,
+        SignalInformation = 0x100,
+        AllowAdd = 0x200,
+        AllowRemove = 0x400,
+        AllowRemoveAll = 0x800,
+        CopySignal = 0x1000,
+        FilterStoreSignals = 0x2000,
+        Time = 0x4000,
+        Signals = 0x8000,
+        ForcedSampleRate = 0x10000,
+        ForcedTime = 0x20000,
+        OnlyOwnContext = 0x40000,
+        EventPropGeneric = 0x80000,
+        EventTable = 0x100000,
+        Edit = 0x200000,
+        AllFlags = 0x3FFFFF
     }
 
     public enum HdTreeAggregateOptions
@@ -207,7 +302,13 @@ namespace qualelia.HD.Client.Interfaces
 
         Compound = 3,
 
-        All = 4
+        All = 4,
+
+        Single = 5,
+
+        Count = 6,
+
+        EventPropGeneric = 7
     }
 
     public enum HdSignalNameMode
@@ -271,7 +372,15 @@ namespace qualelia.HD.Client.Interfaces
 
         Center,
 
-        Stop
+        Stop,
+
+        Left = Start,
+
+        Right = Stop,
+
+        Front = Start,
+
+        Back = Stop
     }
 
     public enum HdSignalTreeTab

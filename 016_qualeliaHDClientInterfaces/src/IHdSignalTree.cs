@@ -80,7 +80,7 @@ namespace qualelia.HD.Client.Interfaces
 
         void UpdateInfoFieldFilter(IList<InfoFieldFilter> values);
 
-        void CheckSignalIds(IEnumerable<string> ids, bool reset);
+        void CheckSignalIds(IEnumerable<string> ids, bool reset = true);
 
         void SetComparer(IComparer<HdReaderSignal> comparer);
 

@@ -19,5 +19,23 @@ namespace qualelia.Utilities.Forms
 				value = Maximum;
 			Value = value;
 		}
+
+		/// <summary>
+		/// Sets Value from a double, clamped the same way; NaN leaves Value as it is.
+		/// </summary>
+		public void SetValue(double value)
+		{
+			if (double.IsNaN(value))
+				return;
+			SetValue(value >= (double)Maximum ? Maximum : value <= (double)Minimum ? Minimum : (decimal)value);
+		}
+
+		/// <summary>
+		/// Sets Value from an int (without it, an int argument fits both overloads above).
+		/// </summary>
+		public void SetValue(int value)
+		{
+			SetValue((decimal)value);
+		}
 	}
 }

@@ -251,7 +251,7 @@ namespace qualelia.Utilities.Forms
 		/// and Point(int) unpacks it the same way; reading Handle creates the window if it does not
 		/// exist yet.
 		/// </summary>
-		public static Point PosFromChar(TextBox txt, int charIndex)
+		public static Point PosFromChar(this TextBox txt, int charIndex)
 		{
 			return new Point(SendMessageInt(txt.Handle, EM_POSFROMCHAR, charIndex, 0));
 		}

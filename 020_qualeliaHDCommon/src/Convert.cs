@@ -5,6 +5,7 @@ namespace qualelia.HD.Common
         Modules = 0,
         Groups = 1,
         Signals = 2,
+        Select = 3,
     }
 
     public enum DynEventType

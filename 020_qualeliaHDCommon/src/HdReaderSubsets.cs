@@ -324,6 +324,11 @@ namespace qualelia.HD.Common
         [DataMember]
         bool excludeAttached;   // to select only not attached signals when true
 
+        public TimePeriodQueryRequest(int requestId, RequestMode mode, MultiHdQuery query, int maxResults)
+            : this(requestId, mode, query, maxResults, null, HdSortOrder.None)
+        {
+        }
+
         public TimePeriodQueryRequest(int requestId, RequestMode mode, MultiHdQuery query, int maxResults, List<string> infoFieldsFilter, HdSortOrder sortOrder) 
             : this(requestId, mode, query, maxResults, infoFieldsFilter, sortOrder, false)
         {

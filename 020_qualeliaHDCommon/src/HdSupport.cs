@@ -66,7 +66,7 @@ namespace qualelia.HD.Common
     {
         /// <summary>Represents the unit for measuring a range
         /// The "Minutes, ..., Months" Enum values are used to calculate a fixed time span</summary>
-        public enum RangeUnit { Minutes, Hours, Days, Weeks, Months };
+        public enum RangeUnit { Minutes, Hours, Days, Weeks, Months, Samples, Week = Weeks, Records = Samples };
         /// <summary> Represents the unit for measuring a range
         /// The "Minutes, ..., Months" Enum values are used to calculate a fixed time span</summary>
         [DataMember]

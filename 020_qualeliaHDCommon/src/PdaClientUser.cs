@@ -76,6 +76,8 @@ namespace qualelia.HD.Common
             EditHdQueries               = 32,
             ServerAccessConfiguration   = 64,
             HdServerConfiguration       = 128,
+            TrendEditServerQueries      = EditHdQueries,
+            SetEventQueries             = EditHdQueries,
         }
 
         [Flags]

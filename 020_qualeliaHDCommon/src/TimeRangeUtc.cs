@@ -97,5 +97,10 @@ namespace qualelia.HD.Common
         }
 
         public bool IsValid() => From <= To;
+
+        /// <summary>From and To as whole lengths.</summary>
+        public long Start { get => (long)From; set => From = value; }
+
+        public long Stop { get => (long)To; set => To = value; }
     }
 }

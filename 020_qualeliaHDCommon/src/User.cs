@@ -29,12 +29,54 @@ namespace qualelia.HD.Common
         /// </summary>
         EventField = EventNumericField | EventTextField,
         TimePeriodStore = 0x00001000,
+        // Names the trend view (010) uses for the kinds above: its PDA names pick the channel class of an HD id.
+        Analog = TimeAnalog,
+        Digital = TimeDigital,
+        Text = TimeText,
+        Time = TimeVector,
+        Length = LengthVector,
+        HdDouble = TimeAnalog,
+        HdDigital = TimeDigital,
+        HdText = TimeText,
+        HdEvent = Event,
+        HdTimedTachoChannel = LengthAnalog,
+        HdTachoReference = LengthDigital,
+        HdTimeCamera = TimeCamera,
+        HdRefCamera = LengthCamera,
+        HdTimedArray = TimeVector,
+        HdArrayReference = LengthVector,
+        DI = TimeAnalog,
+        NDI = TimeDigital,
+        EXIST = LengthAnalog,
+        FB = LengthDigital,
+        ARRAY = TimeCamera,
+        HISTOGRAM = LengthCamera,
+        SCALARARRAY = EventNumericField,
+        MATRIX = Event,
+        FFT = EventTextField,
+        VECTORARRAY = TimeVector,
+        POLARARRAY = LengthVector,
+        SCALARVECTORARRAY = TimeText,
+        FLOAT = TimeAnalog,
+        INT = TimeDigital,
+        STRING = TimeText,
+        hdDIGITAL = LengthDigital,
+        hdMATH_FTEXT = 0x00002000,
+        HdStateEvent = 0x00004000,
+        LoopAnalog = 0x00008000,
+        LoopDigital = 0x00010000,
+        LoopText = 0x00020000,
+        Recorder = 0x00040000,
+        Performance = 0x00080000,
+        // The event table's name for the kind of the event signals it takes.
+        SignalId = Event,
+        Calc = 0x00100000,
     };
 
     public enum HdValidationType { Debug = 0, Info = 1, Warning = 2, Error = 3, None = 4 };
     public delegate void HdValidatorSingle(HdValidationMessage message);
     public delegate void HdValidatorMulti(HdValidationMessage[] messages);
-    public enum HdQueryType { TimePeriod, Event }
+    public enum HdQueryType { TimePeriod, Event, TimePeriodsTable = TimePeriod }
     public enum HdWriterFormat { Standard, ProtoBuf }
     public enum HdWriterSchemaAction { ExistsOrAdd, AddOrUpdate, Delete }
     public enum HdWriterSolution { Append, Clear, Overwrite }
@@ -55,7 +97,9 @@ namespace qualelia.HD.Common
         Minimum = 1,
         Maximum = 2,
         Compound = 3,
-        EdgeCount = 4
+        EdgeCount = 4,
+        HdAggregateRange = Compound,
+        Interpolate = 5
     };
 
     [Flags]

@@ -6,7 +6,7 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Registrator;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
-using cytaRio.Shared.Gui.Common.Controls.Grid;
+using cytaRio.QuadaRo.Common.Controls.Grid;
 using qualelia.Utility.Win32;
 
 namespace qualelia.View.HdQueries

@@ -26,8 +26,8 @@ namespace qualelia.View.HdQueries
                 case QueryType.Event:
                     return new MultiEventQuery(name, group);
                 case QueryType.TimePeriod:
-                    // Time-period multi queries are always created as Interval.
-                    return new MultiHdQuery(name, group, HdQueryType.Interval);
+                    // Time-period multi queries are created as TimePeriod queries.
+                    return new MultiHdQuery(name, group, HdQueryType.TimePeriod);
             }
             return null;
         }

@@ -40,6 +40,17 @@ namespace qualelia.View.Utility
                 Positions.Add(Colors.Count == 1 ? 0 : 100.0 * i / (Colors.Count - 1));
         }
 
+        /// <summary>The value range the positions are given in.</summary>
+        public double Min => min;
+
+        public double Max => max;
+
+        public void SetRange(double min, double max)
+        {
+            this.min = min;
+            this.max = max;
+        }
+
         public static string GetName(CLDefaultType type)
         {
             switch (type)
@@ -131,6 +142,14 @@ namespace qualelia.View.Utility
 
         public event EventHandler ValueChanged;
 
+        public bool ReadOnly { get; set; }
+
+        public void SetRange(double min, double max)
+        {
+            list?.SetRange(min, max);
+            Invalidate();
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
@@ -144,7 +163,7 @@ namespace qualelia.View.Utility
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
-            if (list == null || list.Colors.Count == 0)
+            if (list == null || list.Colors.Count == 0 || ReadOnly)
                 return;
             int i = Math.Min(list.Colors.Count - 1, (int)(e.X / (double)Width * list.Colors.Count));
             using (var dlg = new ColorDialog { Color = list.Colors[i] })
@@ -162,6 +181,11 @@ namespace qualelia.View.Utility
         /// <summary>
         /// The colour of hue (0..360), saturation and brightness (0..1).
         /// </summary>
+        public static Color FromHsb(int alpha, double hue, double saturation, double brightness)
+        {
+            return Color.FromArgb(alpha, FromHsb(hue, saturation, brightness));
+        }
+
         public static Color FromHsb(double hue, double saturation, double brightness)
         {
             hue = ((hue % 360) + 360) % 360;

@@ -68,7 +68,7 @@ namespace qualelia.View.Utility
         private Action<int> handler;
         private int staticStep;
         private int count;
-        private int stepsToNormal = 10;
+        private int stepsToNormal = int.MaxValue;
 
         public AdvancedRatchetStep()
         {
@@ -80,7 +80,10 @@ namespace qualelia.View.Utility
 
         public bool SimpleOperation { get; set; }
 
-        private int StepSize => staticStep > 0 ? staticStep : 1 + count / 5;
+        /// <summary>The largest step the growth reaches.</summary>
+        public int MaxStep { get; set; } = int.MaxValue;
+
+        private int StepSize => staticStep > 0 && count < stepsToNormal ? staticStep : Math.Min(MaxStep, 1 + count / 5);
 
         private void Step()
         {
@@ -89,11 +92,12 @@ namespace qualelia.View.Utility
             handler?.Invoke(StepSize);
         }
 
-        public void ResetAndAddHandler(Action<int> handler, int staticStep)
+        public void ResetAndAddHandler(Action<int> handler, int staticStep = 0)
         {
             Reset();
             this.handler = handler;
             this.staticStep = staticStep;
+            stepsToNormal = int.MaxValue;
             if (!SimpleOperation)
             {
                 handler?.Invoke(StepSize);
@@ -107,12 +111,12 @@ namespace qualelia.View.Utility
         }
 
         /// <summary>
-        /// Uses a fixed step from now on; after numberOfSteps steps the growth starts again.
+        /// Uses a fixed step for the next numberOfSteps steps; then the growth starts again.
         /// </summary>
         public void ChangeStaticStepSize(int step, int numberOfSteps)
         {
             staticStep = step;
-            stepsToNormal = numberOfSteps;
+            stepsToNormal = count + numberOfSteps;
         }
 
         public void Increase()
@@ -134,11 +138,49 @@ namespace qualelia.View.Utility
     }
 
     /// <summary>
-    /// A table shown under a view.
+    /// Marks the table controls shown under a view.
     /// </summary>
     public interface ITableControl
     {
-        Control Control { get; }
+    }
+
+    /// <summary>
+    /// Icon sizes of the toolbars and trees.
+    /// </summary>
+    public static class Consts
+    {
+        public const int Icon16 = 16;
+        public const int Icon24 = 24;
+    }
+
+    public static class StringFormatHelper
+    {
+        /// <summary>
+        /// The string format that places text at the given corner or edge.
+        /// </summary>
+        public static StringFormat ContentAlignToStringFormat(this ContentAlignment alignment, bool noWrap)
+        {
+            var f = new StringFormat();
+            if (noWrap)
+                f.FormatFlags |= StringFormatFlags.NoWrap;
+            string name = alignment.ToString();
+            f.LineAlignment = name.StartsWith("Top") ? StringAlignment.Near : name.StartsWith("Bottom") ? StringAlignment.Far : StringAlignment.Center;
+            f.Alignment = name.EndsWith("Left") ? StringAlignment.Near : name.EndsWith("Right") ? StringAlignment.Far : StringAlignment.Center;
+            return f;
+        }
+    }
+
+    public static class GraphicsExtension
+    {
+        public enum PenStyleType
+        {
+            PS_SOLID = 0,
+            PS_DASH = 1,
+            PS_DOT = 2,
+            PS_DASHDOT = 3,
+            PS_DASHDOTDOT = 4,
+            PS_NULL = 5
+        }
     }
 
     /// <summary>
@@ -148,7 +190,8 @@ namespace qualelia.View.Utility
     {
         public int NrBeforePoint;
         public int NrAfterPoint = 2;
-        public bool PositiveSign;
+        /// <summary>Put before positive numbers (e.g. "+" or a blank that lines them up with negative ones).</summary>
+        public string PositiveSign = "";
 
         public NumberFormatter()
         {
@@ -166,7 +209,7 @@ namespace qualelia.View.Utility
         public string Format(double value)
         {
             string text = value.ToString(new string('0', Math.Max(1, NrBeforePoint)) + (NrAfterPoint > 0 ? "." + new string('0', NrAfterPoint) : ""), CultureInfo.CurrentCulture);
-            return PositiveSign && value > 0 ? "+" + text : text;
+            return value > 0 ? PositiveSign + text : text;
         }
     }
 
@@ -187,13 +230,13 @@ namespace qualelia.View.Utility
 
         public NumberFormatter Formatter
         {
-            get => new NumberFormatter { NrBeforePoint = (int)before.Value, NrAfterPoint = (int)after.Value, PositiveSign = sign.Checked };
+            get => new NumberFormatter { NrBeforePoint = (int)before.Value, NrAfterPoint = (int)after.Value, PositiveSign = sign.Checked ? "+" : "" };
             set
             {
                 var f = value ?? new NumberFormatter();
                 before.Value = f.NrBeforePoint;
                 after.Value = f.NrAfterPoint;
-                sign.Checked = f.PositiveSign;
+                sign.Checked = f.PositiveSign == "+";
             }
         }
     }
@@ -213,6 +256,11 @@ namespace qualelia.View.Utility
         }
 
         public int Length => Count;
+
+        public void Add(params PointF[] points)
+        {
+            AddRange(points);
+        }
 
         public void AddLast(PointF p) => Add(p);
     }
@@ -342,6 +390,15 @@ namespace qualelia.View.Utility
     /// </summary>
     public class CheckedToolStripSplitButton : ToolStripSplitButton
     {
+        public CheckedToolStripSplitButton()
+        {
+        }
+
+        public CheckedToolStripSplitButton(string text, Image image, EventHandler onButtonClick)
+            : base(text, image, onButtonClick)
+        {
+        }
+
         public bool Checked { get; set; }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -388,6 +445,17 @@ namespace qualelia.View.Utility
 
     public static class ImageHelper
     {
+        public static Bitmap ScaleImage(Image image, Size size)
+        {
+            var bmp = new Bitmap(size.Width, size.Height);
+            using (var g = Graphics.FromImage(bmp))
+            {
+                g.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                g.DrawImage(image, 0, 0, size.Width, size.Height);
+            }
+            return bmp;
+        }
+
         public static Bitmap ScaleImage(Image image, int size)
         {
             var bmp = new Bitmap(size, size);

@@ -14,10 +14,12 @@ namespace qualelia.View.Utility
         private readonly Form window;
         private readonly Timer follow;
         private Point hotspot;
+        private static DragImage current;
 
         public DragImage(Bitmap image, Color transparentColor, Point hotspot)
         {
             this.hotspot = hotspot;
+            current = this;
             window = new Form
             {
                 FormBorderStyle = FormBorderStyle.None,
@@ -46,6 +48,19 @@ namespace qualelia.View.Utility
                 window.Size = image.Size;
         }
 
+        public void SetNewImage(Bitmap image, int hotspotX, int hotspotY)
+        {
+            hotspot = new Point(hotspotX, hotspotY);
+            SetNewImage(image);
+        }
+
+        /// <summary>Shows or hides the drag image in use, if any.</summary>
+        public static void ShowImage(bool show)
+        {
+            if (current != null)
+                current.window.Visible = show;
+        }
+
         private void Move()
         {
             var p = Cursor.Position;
@@ -54,6 +69,8 @@ namespace qualelia.View.Utility
 
         public void Dispose()
         {
+            if (current == this)
+                current = null;
             follow.Dispose();
             window.Dispose();
         }

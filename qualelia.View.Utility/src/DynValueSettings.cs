@@ -61,6 +61,17 @@ namespace qualelia.View.Utility
             return IsStatic() ? DefaultValue.ToString(CultureInfo.InvariantCulture) : ChannelId;
         }
 
+        /// <summary>
+        /// Reads what ToStringForCopy wrote: a number gives a constant, other text a channel id.
+        /// </summary>
+        public static DynValueSettings TryParseForPaste(string text)
+        {
+            text = (text ?? "").Trim();
+            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double v))
+                return new DynValueSettings(v);
+            return new DynValueSettings(0) { ChannelId = text };
+        }
+
         public override string ToString()
         {
             return IsStatic() ? DefaultValue.ToString(CultureInfo.CurrentCulture) : ChannelId;

@@ -31,11 +31,21 @@ namespace qualelia.View.Utility
             placeholder.Dispose();
             return control;
         }
+
+        /// <summary>
+        /// Puts a user string editor where the placeholder control is.
+        /// </summary>
+        public static IUserStringControl ReplaceToUserStringControl(this Control placeholder, qualelia.Client.View.IViewHost host, bool online)
+        {
+            return ReplaceControl(placeholder, new UserStringCombobox(host as qualelia.Client.View.IViewHost3));
+        }
     }
 
     public static class DoubleEx
     {
-        public static bool IsNaNOrInfinity(double d) => double.IsNaN(d) || double.IsInfinity(d);
+        public static bool IsNaNOrInfinity(this double d) => double.IsNaN(d) || double.IsInfinity(d);
+
+        public static bool IsNaNOrInfinity(this float f) => float.IsNaN(f) || float.IsInfinity(f);
     }
 
     public static class SingleEx
@@ -75,6 +85,11 @@ namespace qualelia.View.Utility
             if (sinceTickCount != 0 && sinceTickCount - last > 0)
                 last = sinceTickCount;
             return unchecked(Environment.TickCount - last) / 1000.0;
+        }
+
+        public static double GetIdleSeconds(uint sinceTickCount)
+        {
+            return GetIdleSeconds(unchecked((int)sinceTickCount));
         }
 
         private static int LastInput()

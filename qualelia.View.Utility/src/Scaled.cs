@@ -53,6 +53,14 @@ namespace qualelia.View.Utility
             Factor = 1f;
         }
 
+        /// <summary>
+        /// Same font and scale factor.
+        /// </summary>
+        public bool IsSame(ScaledFont other)
+        {
+            return other != null && factor == other.factor && Equals(internalFont, other.internalFont);
+        }
+
         public ScaledFont Clone()
         {
             return new ScaledFont(internalFont) { factor = factor };
@@ -99,9 +107,12 @@ namespace qualelia.View.Utility
             set { if (value > 0) factor = value; }
         }
 
+        /// <summary>The smallest ActualValue handed out (0: no limit).</summary>
+        public int MinimumActualValue { get; set; }
+
         public int ActualValue
         {
-            get => (int)Math.Round(InternalValue * factor);
+            get => Math.Max(MinimumActualValue, (int)Math.Round(InternalValue * factor));
             set => InternalValue = (int)Math.Round(value / factor);
         }
 

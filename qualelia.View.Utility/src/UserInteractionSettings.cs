@@ -21,6 +21,7 @@ namespace qualelia.View.Utility
         /// </summary>
         public UserInteractionSettings(IProfiler profiler)
         {
+            this.profiler = profiler;
             if (profiler != null)
                 LoadFromRegistry(profiler);
         }
@@ -33,6 +34,21 @@ namespace qualelia.View.Utility
         public bool IsSame(UserInteractionSettings other)
         {
             return other != null && other.AllowChangeSignals == AllowChangeSignals;
+        }
+
+        private readonly IProfiler profiler;
+
+        /// <summary>Loads from the profile given to the constructor (none: nothing changes).</summary>
+        public void LoadFromRegistry()
+        {
+            if (profiler != null)
+                LoadFromRegistry(profiler);
+        }
+
+        public void SaveToRegistry()
+        {
+            if (profiler != null)
+                SaveToRegistry(profiler);
         }
 
         public void LoadFromRegistry(IProfiler profiler)
@@ -57,6 +73,17 @@ namespace qualelia.View.Utility
             xmlOut.WriteStartElement("UserInteraction");
             XmlHelper.AddElement(xmlOut, "AllowChangeSignals", AllowChangeSignals);
             xmlOut.WriteEndElement();
+        }
+    }
+
+    /// <summary>
+    /// Tree node of the user interaction page.
+    /// </summary>
+    public class UserInteractionPropertiesNode : DynamicViewPropertiesNode
+    {
+        public UserInteractionPropertiesNode(UserInteractionSettings settings)
+            : base(Properties.Resources.UserInteraction, Properties.Resources.settings_16, () => new UserInteractionControl(settings))
+        {
         }
     }
 

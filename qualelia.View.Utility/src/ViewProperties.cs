@@ -43,6 +43,12 @@ namespace qualelia.View.Utility
             Nodes = new List<IViewPreferencesNode>();
         }
 
+        public DynamicViewPropertiesNode(string name, Image image, Func<Control> factory, bool onChildSelectedHideMe)
+            : this(name, image, factory)
+        {
+            OnChildSelectedHideMe = onChildSelectedHideMe;
+        }
+
         public string NodeName { get; set; }
 
         public Image NodeImage { get; }
@@ -103,6 +109,10 @@ namespace qualelia.View.Utility
         public bool OnChildSelectedHideMe { get; set; }
 
         public bool IsControlCreated => ctrl != null;
+
+        public virtual void LoadDatasource(object datasource, bool bPreferences) { dataSource = datasource; }
+
+        public virtual void SaveDatasource(bool bApplyToPreferences) { }
 
         public virtual Control PreferencesControl
         {

@@ -58,6 +58,7 @@ namespace qualelia.View.Utility
         public static int LoadElementInt(this XmlNode pParent, string name) { return Base.LoadElementInt(pParent, name); }
         public static int LoadElementInt(this XmlNode pParent, string name, int defaultValue) { return Base.LoadElementInt(pParent, name, defaultValue); }
         public static long LoadElementInt64(this XmlNode pParent, string name, long defaultValue) { return Base.LoadElementInt64(pParent, name, defaultValue); }
+        public static long LoadElementInt64(this XmlNode pParent, string name) { return Base.LoadElementInt64(pParent, name, 0); }
         public static double LoadElementDouble(this XmlNode pParent, string name) { return Base.LoadElementDouble(pParent, name); }
         public static double LoadElementDouble(this XmlNode pParent, string name, double defaultValue) { return Base.LoadElementDouble(pParent, name, defaultValue); }
         public static string LoadElementString(this XmlNode pParent, string name) { return Base.LoadElementString(pParent, name); }

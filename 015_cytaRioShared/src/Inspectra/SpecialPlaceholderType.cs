@@ -30,5 +30,15 @@ public enum SpecialPlaceholderType
     BandMedianPlusExprPlaceholder = 15,
     CenterFreq = Center,
     Value = 16,
+    // The names 011's expression editor gives the same kinds (in the same order).
+    Artile = Center,
+    Avg = Delta,
+    Result = Peak,
+    ResultPress = RMS,
+    ResultMPress = PeakFrequency,
+    Min = PeakPhase,
+    Max = Crest,
+    AnalogComputation = AnalogSignal,
+    DigitalComputation = DigitalSignal,
 
 }

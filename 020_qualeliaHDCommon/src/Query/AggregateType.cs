@@ -28,6 +28,9 @@ namespace qualelia.HD.Common.Query
         Max,
 
         /// Signals value type is calculated as count about defined time range. Meaningfull only for TEXT__ signals.
-        Count
+        Count,
+
+        /// The value of a sub-query over the events of another signal.
+        Sub
     }
 }

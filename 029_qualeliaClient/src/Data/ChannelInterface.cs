@@ -45,6 +45,20 @@ namespace qualelia.Client.Data
         [System.Obsolete]
         HdCamera = 15,
         Wago = 16,
+        IN = 17,
+        PA = 18,
+        PV = 19,
+        ZoneMeasurement = 20,
+        // The orbit and circle channels the orbit view (012) takes are inSpectra channels.
+        OrbitSignal = Inspectra,
+        Circle = Inspectra,
+        ANALOG = Analog,
+        DIGITAL = Digital,
+        TEXT = Text,
+        VECTOR = Vector,
+        Unknown = InvalidId,
+        VectorRef = 21,
+        StaticDouble = 22,
     }
 
     /// <summary>

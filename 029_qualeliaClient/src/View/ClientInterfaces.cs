@@ -197,6 +197,12 @@ namespace qualelia.Client.View
     None = 0,
     cytaRio_Live = 1,
     qualeliaHD_Live = 2,
+    HD = 4,
+    LocalFile = 8,
+    Archive = LocalFile,
+    Online = cytaRio_Live,
+    RealtimeService = 16,
+    Undefined = None,
   }
 
   /// <summary>
@@ -234,6 +240,50 @@ namespace qualelia.Client.View
     /// filter.
     /// </summary>
     Default = 3, //default for backwards compatibility
+    AnalogDigital = Analog | Digital,
+    AnalogNumeric = Analog,
+    FormulaOrAnalog = Analog,
+    FFT = 1 << 22,
+    Mode_CycleCalc = 1 << 23,
+    NoInSpectraSpectra = 1 << 24,
+    StatusTool = 1 << 25,
+    BinaryFile = 1 << 26,
+    Text = Technostring,
+    Image = Camera,
+    Video = 1 << 18,
+    Reference = 1 << 19,
+    CommandStatus = 1 << 30,
+    Other = 1 << 31,
+    Pi = 1 << 27,
+    Plr = Pi,
+    Log = 1 << 28,
+    Mean = 1 << 29,
+    Minimum = Mean,
+    Maximum = Mean,
+    AnalogChannels = Analog,
+    AnalogAndDigitalChannels = Analog | Digital,
+    BoolAnalogAndDigitalChannels = Analog | Digital,
+    AnaTimeBase = Analog,
+    AllYAxis = Analog | Digital,
+    YAxis = Analog,
+    GraphToolYAxis = Analog,
+    GraphToolPreferences = Analog,
+    Preferences = Analog,
+    Trend = Analog | Digital,
+    Signal = Analog | Digital | Technostring,
+    Numerical = Analog,
+    Discrete = Digital,
+    CalculationSignals = Analog,
+    // Names the orbit view (012) filters by.
+    Visible = Analog | Digital,
+    Numeric = Analog,
+    All = Analog | Digital | Technostring,
+    OrbitSignals = Orbit,
+    IOChannels = Analog | Digital,
+    Circle = Inspectra,
+    BinarySignals = Digital,
+    BinarySystemSignals = Digital,
+    Axis = Analog,
 	}
 
   [Flags]
@@ -839,6 +889,10 @@ namespace qualelia.Client.View
     SaveLayoutsOnServer = 18,
     ChangeUnitSystem = 19,
     SwitchUser = 20,
+    LockView = 21,
+    UnlockView = 22,
+    PreferencesDialogOpened = 21,
+    PreferencesDialogClosed = 22,
   }
 
   /// <summary>

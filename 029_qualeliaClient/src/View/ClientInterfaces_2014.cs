@@ -42,6 +42,16 @@ namespace qualelia.Client.View
     OriginalLayout = 0x10,
     QPanelDesign = 0x20,
     TimePeriodRow = 0x40,
+    TableGroup = 0x80,
+    Focus = 0x100,
+    Selection = 0x200,
+    HdJump = TimeStamp | TimeRange,
+    NewChannelRequest = EventRow,
+    HdTimeAxisCommand = HDTimeAxis,
+    MasterChange = 0x400,
+    // The views the tables send row commands to: trends (time stamp, range) and tables (rows).
+    TrendTable = TimeStamp | TimeRange | EventRow | TimePeriodRow,
+    Command = EventRow | TimePeriodRow,
   }
 
   public delegate void UpdateTimeChangedHandler(int ms);
@@ -66,7 +76,18 @@ namespace qualelia.Client.View
     HideMarkerGrid,
     AutoZoomXY,
     ShowEmptySpaceOne,
-    ShowEmptySpaceTwo
+    ShowEmptySpaceTwo,
+    ZoomExpand = 15,
+    ResetManualScale = 16,
+    FitToMeasurementRange = AutoZoomXY,
+    ZoomOutAll = Reset,
+    MoveLeft = PanLeft,
+    MoveRight = PanRight,
+    PageLeft = PanLeftFast,
+    PageRight = PanRightFast,
+    PauseUpdating = Pause,
+    ShowGridPermanent = ShowMarkerGrid,
+    HideGridPermanent = HideMarkerGrid,
   }
 
   public interface IPrintViewPrefNode : IViewPreferencesNode

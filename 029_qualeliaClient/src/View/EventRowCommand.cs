@@ -68,5 +68,23 @@ namespace qualelia.Client.View
         public List<TrendSignal> TrendSignals = null;
 
         public ViewCommandType Type => ViewCommandType.EventRow;
+
+        /// <summary>Which trend signals a view takes: scalar or vector signals, all or none.</summary>
+        public enum ChannelRootType { All, None, Vector, Scalar }
+
+        public bool OnlyAvaliableLocallyToServer = false;
+        public ChannelRootType AllowedRootType = ChannelRootType.All;
+
+        /// <summary>A window is given when PreSpanX or PostSpanX is set.</summary>
+        public bool ApplyTimeRange => PreSpanX != TimeSpan.Zero || PostSpanX != TimeSpan.Zero;
+
+        /// <summary>From PreSpanX before Stamp to PostSpanX after it, in .NET ticks of Stamp's kind.</summary>
+        public EventTimeRange TimeRange => new EventTimeRange { BeginNetTicks = (Stamp - PreSpanX).Ticks, EndNetTicks = (Stamp + PostSpanX).Ticks };
+
+        public struct EventTimeRange
+        {
+            public long BeginNetTicks;
+            public long EndNetTicks;
+        }
     }
 }

@@ -10,4 +10,9 @@ namespace qualelia.Client.View
     /// </summary>
     void AdvanceTime(AdvanceInfo[] infos);
   }
+
+  /// <summary>A view that takes AdvanceInfo lists from several data sources.</summary>
+  public interface IMultiSourceView2 : IMultiSourceView
+  {
+  }
 }

@@ -19,6 +19,8 @@ namespace qualelia.Client.View
     /// </summary>
     HdAnnotation = 0x100000,
     HdAnnotationConfig = 0x200000,
+    EventOverview = HdAnnotation,
+    BasicHdEvents = HdAnnotationConfig,
   }
 
   public interface IUserInfoProvider

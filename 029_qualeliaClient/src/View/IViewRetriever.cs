@@ -17,6 +17,12 @@ namespace qualelia.Client.View
     Chart,
     Grid,
     Axis,
-    Custom
+    Custom,
+    ViewBackColor = Background,
+    ViewForeColor = Foreground,
+    TrendChartBackColor = Chart,
+    TrendChartGridColor = Grid,
+    Fill = Chart,
+    Marker = 6,
   }
 }

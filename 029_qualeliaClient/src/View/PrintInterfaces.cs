@@ -35,7 +35,14 @@ namespace qualelia.Client.View
   {
     Full,
     MainWindow,
-    Slave
+    Slave,
+    PrintMeAndChildren = Full,
+    PrintMeOnly = MainWindow,
+    PrintChild = Slave,
+    Undefined,
+    NormalDraw,
+    PrintOnly = PrintMeOnly,
+    Default = Full,
   }
 
   public interface IPrinter

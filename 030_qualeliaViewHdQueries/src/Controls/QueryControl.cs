@@ -37,7 +37,7 @@ namespace qualelia.View.HdQueries.Controls
 			List<string> storeNameList = null;
 			if (null != storeNames && storeNames.Count > 0)
 				storeNameList = new List<string>(storeNames);
-			HdTreeTypeFilter treeTypeFilter = queryType == QueryType.Events ? HdTreeTypeFilter.EventConfiguration : HdTreeTypeFilter.Analog;
+			HdTreeTypeFilter treeTypeFilter = queryType == QueryType.Events ? HdTreeTypeFilter.Event : HdTreeTypeFilter.Time;
 			tree = reader.CreateSignalTree(true, treeTypeFilter, storeNameList, false);
 			// The tree settings are batched between BeginStateChange and EndStateChange.
 			tree.BeginStateChange();
@@ -50,7 +50,7 @@ namespace qualelia.View.HdQueries.Controls
 			}
 			else if (queryType == QueryType.TimePeriod)
 			{
-				tree.LogicalFilter = HdTreeLogicalFilter.TimePeriods;
+				tree.LogicalFilter = HdTreeLogicalFilter.TimePeriod;
 				tree.ShowAsterisks = false;
 			}
 			else
@@ -200,29 +200,29 @@ namespace qualelia.View.HdQueries.Controls
 		{
 			switch (op)
 			{
-				case OperatorType.Equal:
+				case OperatorType.Equals:
 					return Gui.All.Images.Equal(16);
-				case OperatorType.NotEqual:
+				case OperatorType.NotEquals:
 					return Gui.All.Images.NotEqual(16);
 				case OperatorType.Greater:
 					return Gui.All.Images.GreaterThan(16);
-				case OperatorType.GreaterEqual:
+				case OperatorType.GreaterOrEqual:
 					return Gui.All.Images.GreaterThanOrEqual(16);
 				case OperatorType.Less:
 					return Gui.All.Images.LessThan(16);
-				case OperatorType.LessEqual:
+				case OperatorType.LessOrEqual:
 					return Gui.All.Images.LessThanOrEqual(16);
 				case OperatorType.Contains:
 					return Gui.All.Images.TextContains(16);
 				case OperatorType.NotContains:
 					return Gui.All.Images.TextNotContains(16);
-				case OperatorType.Begins:
+				case OperatorType.BeginsWith:
 					return Gui.All.Images.TextBeginsWith(16);
-				case OperatorType.NotBegins:
+				case OperatorType.NotBeginsWith:
 					return Gui.All.Images.TextNotBeginsWith(16);
-				case OperatorType.Ends:
+				case OperatorType.EndsWith:
 					return Gui.All.Images.TextEndsWith(16);
-				case OperatorType.NotEnds:
+				case OperatorType.NotEndsWith:
 					return Gui.All.Images.TextNotEndsWith(16);
 			}
 			return null;
@@ -232,29 +232,29 @@ namespace qualelia.View.HdQueries.Controls
 		{
 			switch (op)
 			{
-				case OperatorType.Equal:
+				case OperatorType.Equals:
 					return Resources.QueryEqual;
-				case OperatorType.NotEqual:
+				case OperatorType.NotEquals:
 					return Resources.QueryNotEqual;
 				case OperatorType.Greater:
 					return Resources.QueryGreater;
-				case OperatorType.GreaterEqual:
+				case OperatorType.GreaterOrEqual:
 					return Resources.QueryGreaterEqual;
 				case OperatorType.Less:
 					return Resources.QueryLess;
-				case OperatorType.LessEqual:
+				case OperatorType.LessOrEqual:
 					return Resources.QueryLessEqual;
 				case OperatorType.Contains:
 					return Resources.QueryContains;
 				case OperatorType.NotContains:
 					return Resources.QueryNotContains;
-				case OperatorType.Begins:
+				case OperatorType.BeginsWith:
 					return Resources.QueryBegins;
-				case OperatorType.NotBegins:
+				case OperatorType.NotBeginsWith:
 					return Resources.QueryNotBegins;
-				case OperatorType.Ends:
+				case OperatorType.EndsWith:
 					return Resources.QueryEnds;
-				case OperatorType.NotEnds:
+				case OperatorType.NotEndsWith:
 					return Resources.QueryNotEnds;
 			}
 			return null;
@@ -300,7 +300,7 @@ namespace qualelia.View.HdQueries.Controls
 			if (expr.Id == "[*]")
 				return expr.StoreName + @"\✱";
 			var hdId = expr.GetHdId(reader.ServerHost, QueryType);
-			return reader.GetDisplayName(hdId, HdSignalNamePermissions.Source, HdSignalNamePermissions.Id, true);
+			return reader.GetDisplayName(hdId, HdSignalNamePermissions.Allowed, HdSignalNamePermissions.Allowed, true);
 		}
 
 		private string GetText(MultiExpression expr)
@@ -321,7 +321,7 @@ namespace qualelia.View.HdQueries.Controls
 				if (sigId.EndsWith(@"[*]"))
 					display.Append(HdId.GetStoreName(sigId) + @"\✱");
 				else
-					display.Append(reader.GetDisplayName(sigId, HdSignalNamePermissions.Source, HdSignalNamePermissions.Id, true));
+					display.Append(reader.GetDisplayName(sigId, HdSignalNamePermissions.Allowed, HdSignalNamePermissions.Allowed, true));
 			}
 			return display.ToString();
 		}
@@ -780,7 +780,7 @@ namespace qualelia.View.HdQueries.Controls
 		}
 
 		/// <summary>
-		/// Walks up to the nearest query row or SubRow. Under a SubRow the result is null.
+		/// Walks up to the nearest query row or SubRow and returns the signals it selects.
 		/// </summary>
 		private List<string> GetAncestorHdIds(Row row)
 		{
@@ -789,7 +789,7 @@ namespace qualelia.View.HdQueries.Controls
 			var qry = row as QueryRow;
 			if (null != qry)
 				return qry.GetSelectedHdIds(reader.ServerHost);
-			return null;
+			return ((SubRow)row).GetSelectedHdIds(reader.ServerHost);
 		}
 
 		/// <summary>
@@ -1466,7 +1466,7 @@ namespace qualelia.View.HdQueries.Controls
 				else if (null != RightVariable)
 					be.Right = RightVariable;
 				else if (null != RightAggregate)
-					be.Right = RightAggregate;
+					be.Right = new AggregateExpression { Type = RightAggregate.Type, Expression = childRight.CreateQuery() };
 				return be;
 			}
 
@@ -1517,7 +1517,7 @@ namespace qualelia.View.HdQueries.Controls
 						if (!IsOperatorValid(value.Type, opInfo.Item2))
 						{
 							// We need to use the default operator for the new type
-							Operator = new BinaryOperator(OperatorType.Equal);
+							Operator = new BinaryOperator(OperatorType.Equals);
 						}
 						if (null != RightValue)
 						{

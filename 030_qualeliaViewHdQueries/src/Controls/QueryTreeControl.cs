@@ -7,6 +7,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
+using LabelEditEventArgs = Crownwood.DotNetMagic.Controls.LabelEditEventArgs;
 
 namespace qualelia.View.HdQueries.Controls
 {

@@ -80,7 +80,7 @@ namespace qualelia.View.HdQueries.Dialogs
 			// user that is not a PdaClientUser gets no right.
 			HasHdEditRight = !reader.UserManager.IsActive()
 					|| (!reader.CheckReaderFeature(ReaderFeature.HdQueryUM))
-					|| (user != null && user.HasRight(PdaClientUser.ServerFlags.EditHdQueries7_6then7_10));
+					|| (user != null && user.HasRight(PdaClientUser.ServerFlags.EditHdQueries));
 
 			this.limitedRange = limitedRange;
 
@@ -233,21 +233,21 @@ namespace qualelia.View.HdQueries.Dialogs
 			double spanUnit = 14;
 			switch (qRange.Unit)
 			{
-				case QueryRange.RangeUnit.Minute:
+				case QueryRange.RangeUnit.Minutes:
 					spanUnit = qRange.Span.TotalMinutes;
 					break;
-				case QueryRange.RangeUnit.Hour:
+				case QueryRange.RangeUnit.Hours:
 					spanUnit = qRange.Span.TotalHours;
 					break;
-				case QueryRange.RangeUnit.Day:
+				case QueryRange.RangeUnit.Days:
 					spanUnit = qRange.Span.TotalDays;
 					break;
-				case QueryRange.RangeUnit.Week:
+				case QueryRange.RangeUnit.Weeks:
 					// Worked example: a 21-day span in weeks gives 3. A 61-day span in months
 					// gives 61 / 30.5 = 2.
 					spanUnit = qRange.Span.TotalDays / 7;
 					break;
-				case QueryRange.RangeUnit.Month:
+				case QueryRange.RangeUnit.Months:
 					spanUnit = qRange.Span.TotalDays / 30.5;
 					break;
 			}
@@ -287,19 +287,19 @@ namespace qualelia.View.HdQueries.Dialogs
 			double valLast = decimal.ToDouble(udLast.Value);
 			switch (qRange.Unit)
 			{
-				case QueryRange.RangeUnit.Minute:
+				case QueryRange.RangeUnit.Minutes:
 					span = TimeSpan.FromMinutes(valLast);
 					break;
-				case QueryRange.RangeUnit.Hour:
+				case QueryRange.RangeUnit.Hours:
 					span = TimeSpan.FromHours(valLast);
 					break;
-				case QueryRange.RangeUnit.Day:
+				case QueryRange.RangeUnit.Days:
 					span = TimeSpan.FromDays(valLast);
 					break;
-				case QueryRange.RangeUnit.Week:
+				case QueryRange.RangeUnit.Weeks:
 					span = TimeSpan.FromDays(valLast * 7);
 					break;
-				case QueryRange.RangeUnit.Month:
+				case QueryRange.RangeUnit.Months:
 					span = TimeSpan.FromDays(valLast * 30.5);
 					break;
 			}
@@ -360,7 +360,7 @@ namespace qualelia.View.HdQueries.Dialogs
 
 				QueryRange qRange = new QueryRange(false, true, 
 					new TimeRangeUtc(DateTime.UtcNow.Ticks - TimeSpan.FromDays(14).Ticks, DateTime.UtcNow.Ticks, true),
-					QueryRange.RangeUnit.Day);
+					QueryRange.RangeUnit.Days);
 				SetRange(qRange);
 			}
 			else

@@ -118,3 +118,12 @@ namespace qualelia.HD.Client
         }
     }
 }
+
+namespace qualelia.HD.Client
+{
+    public static class HdViewUtilities
+    {
+        /// <summary>Provider id of a channel no data provider knows (the live providers are 0 and 1).</summary>
+        public const int InvalidProviderId = -1;
+    }
+}

@@ -10,7 +10,7 @@ namespace qualelia.Utilities.Interfaces
     {
         string ReadProfileString(string section, string key, string defaultValue);
         int ReadProfileInt(string section, string key, int defaultValue);
-        bool ReadProfileBool(string section, string key, bool defaultValue);
+        bool ReadProfileBool(string section, string key, bool defaultValue = false);
         double ReadProfileDouble(string section, string key, double defaultValue);
         Color ReadProfileColor(string section, string key, Color defaultValue);
         Font ReadProfileFont(string section, string key, Font defaultValue);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -17,6 +18,8 @@ namespace qualelia.View.Utility
         protected readonly IChannelIdParser parser;
         protected string channelId = "";
         protected string treeId;
+        private readonly Dictionary<string, string> specialIds = new Dictionary<string, string>();
+        private readonly Dictionary<string, KeyValuePair<string, Image>> specialNodes = new Dictionary<string, KeyValuePair<string, Image>>();
 
         public ChannelTreeCombobox(IViewHost2 host)
         {
@@ -62,6 +65,16 @@ namespace qualelia.View.Utility
             return tree?.AddSpecialNode(text, image);
         }
 
+        /// <summary>
+        /// Adds a tree node that stands for the id given (not a channel), shown with text and image.
+        /// </summary>
+        public void AddSpecialNode(string id, string text, Image image)
+        {
+            string node = tree?.AddSpecialNode(text, image) ?? id;
+            specialIds[node] = id;
+            specialNodes[id] = new KeyValuePair<string, Image>(text, image);
+        }
+
         /// <summary>The picked channel, "" for none.</summary>
         public string ChannelId
         {
@@ -84,6 +97,11 @@ namespace qualelia.View.Utility
                 displayImage = null;
                 Value = "";
             }
+            else if (specialNodes.TryGetValue(id, out var special))
+            {
+                displayImage = special.Value;
+                Value = special.Key;
+            }
             else
             {
                 displayImage = parser?.GetImage(id);
@@ -97,7 +115,7 @@ namespace qualelia.View.Utility
         protected virtual void tree_AfterSelect(IChannelTree sender, string id)
         {
             string old = channelId;
-            channelId = id ?? "";
+            channelId = id != null && specialIds.TryGetValue(id, out var special) ? special : id ?? "";
             UpdateDisplay(channelId);
             if (old != channelId)
                 OnValueChanged(old, channelId);

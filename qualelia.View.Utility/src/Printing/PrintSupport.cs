@@ -21,6 +21,17 @@ namespace qualelia.View.Utility
 
         /// <summary>Whether the view can print with a transparent background.</summary>
         public virtual bool SupportTransparency => false;
+
+        /// <summary>Keeps the colours as the defaults of new views.</summary>
+        public virtual void SaveToRegistry() { }
+
+        /// <summary>Copies these settings into target (each colour a copy of its own).</summary>
+        protected void CloneHelp(PrintColorSettings target)
+        {
+            target.printColors = printColors.ConvertAll(c => new PrintColor(c.Description, c.Purpose, c.Color));
+            target.defaults = defaults;
+            target.AllowTransparent = AllowTransparent;
+        }
     }
 
     /// <summary>
@@ -60,6 +71,9 @@ namespace qualelia.View.Utility
             for (int i = 0; i < buttons.Count; i++)
                 settings.printColors[i].Color = buttons[i].SelectedColor;
             settings.AllowTransparent = transparent.Checked;
+            // Profile values edited in the preferences are stored back as the defaults.
+            if (settings.defaults)
+                settings.SaveToRegistry();
         }
 
         public void CancelProperties() { }

@@ -23,7 +23,7 @@ namespace qualelia.View.Utility.Properties
         public static Bitmap arrow_long_vertical_24 => Blank(24, 24);
         public static Bitmap arrow_long_vertical_outline_24 => Blank(24, 24);
         public static Bitmap autoscale_16 => Blank(16, 16);
-        public static Bitmap bands_16 => Blank(16, 16);
+        public static Icon bands_16 => new Icon(new MemoryStream(BlankIconFile(1)));
         public static Bitmap braces_16 => Blank(16, 16);
         public static Bitmap close_7x5 => Blank(7, 5);
         public static Bitmap cursor_16 => Blank(16, 16);

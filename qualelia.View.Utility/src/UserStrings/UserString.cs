@@ -23,6 +23,11 @@ namespace qualelia.View.Utility.UserStrings.UI
             UseDictionary = useDictionary;
         }
 
+        public UserString(UserString other)
+            : this(other?.Content, other != null && other.UseDictionary)
+        {
+        }
+
         public string Content { get; set; }
 
         public bool UseDictionary { get; set; }
@@ -55,6 +60,12 @@ namespace qualelia.View.Utility.UserStrings.UI
             return UseDictionary ? "{" + Content + "}" : Content;
         }
 
+        /// <summary>The text to show in the view (see Resolve).</summary>
+        public string GetDisplayString(IViewHost host)
+        {
+            return Resolve(host);
+        }
+
         public static UserString FromDisplayString(string text)
         {
             text = text ?? "";
@@ -82,17 +93,6 @@ namespace qualelia.View.Utility.UserStrings.UI
                 return;
             Content = XmlHelper.LoadElementString(node, "Content", Content);
             UseDictionary = XmlHelper.LoadElementBool(node, "UseDictionary", UseDictionary);
-        }
-    }
-
-    public static class UserStringControlExtensions
-    {
-        /// <summary>
-        /// Puts a user string editor where the placeholder control is.
-        /// </summary>
-        public static IUserStringControl ReplaceToUserStringControl(this Control placeholder, IViewHost host, bool online)
-        {
-            return ReplaceUtil.ReplaceControl(placeholder, new UserStringCombobox(host as IViewHost3));
         }
     }
 }

@@ -27,10 +27,19 @@ namespace qualelia.View.Utility
         public int Width => right - left;
         public int Height => bottom - top;
 
+        public static RECT[] CopyFrom(RECT[] source)
+        {
+            return (RECT[])source?.Clone();
+        }
+
         public Rectangle ToRectangle()
         {
             return Rectangle.FromLTRB(left, top, right, bottom);
         }
+
+        public static implicit operator RECT(Rectangle r) => new RECT(r.Left, r.Top, r.Right, r.Bottom);
+
+        public static implicit operator Rectangle(RECT r) => r.ToRectangle();
     }
 
     [StructLayout(LayoutKind.Sequential)]
@@ -44,6 +53,13 @@ namespace qualelia.View.Utility
             this.x = x;
             this.y = y;
         }
+
+        public static POINT[] CopyFrom(POINT[] source)
+        {
+            return (POINT[])source?.Clone();
+        }
+
+        public static explicit operator POINT(PointF p) => new POINT((int)p.X, (int)p.Y);
     }
 
     public static class Win32Cons
@@ -89,6 +105,11 @@ namespace qualelia.View.Utility
 
         [DllImport("gdi32.dll")]
         public static extern IntPtr CreatePen(int fnPenStyle, int nWidth, int crColor);
+
+        public static IntPtr CreatePen(GraphicsExtension.PenStyleType style, int nWidth, int crColor)
+        {
+            return CreatePen((int)style, nWidth, crColor);
+        }
 
         [DllImport("gdi32.dll")]
         public static extern IntPtr CreateSolidBrush(int crColor);

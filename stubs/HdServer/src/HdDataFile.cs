@@ -14,9 +14,9 @@
 //       </TimePeriods>
 //     </Store>
 //     <Store name="Alarms" type="Event">
-//       <Signal id="[1:1]" name="Motor overload" comment1="" priority="High" alarm="true" module="Drive"
+//       <Signal id="[1:1]" name="Motor overload" comment1="" priority="High" alarm="true" module="Drive" sound="alarm.wav"
 //               textFields="Operator" floatFields="Current"/>
-//       <Event signal="[1:1]" t="-30" message="Overload"><Text name="Operator" value="Bob"/><Float name="Current" value="12.3"/></Event>
+//       <Event signal="[1:1]" t="-30" message="Overload" out="false"><Text name="Operator" value="Bob"/><Float name="Current" value="12.3"/></Event>
 //     </Store>
 //     <EventQueries><MultiQuery>...</MultiQuery></EventQueries>         (MultiEventQuery XML)
 //     <HdQueries><MultiHdQuery>...</MultiHdQuery></HdQueries>           (MultiHdQuery XML, time period queries)
@@ -94,6 +94,8 @@ namespace qualelia.HdServer.Stub
                     {
                         Message = e.GetAttribute("message"),
                         Signal = signal,
+                        TriggerIn = Attr(e, "out", "false") != "true",
+                        TriggerOut = Attr(e, "out", "false") == "true",
                     };
                     foreach (XmlElement f in e.SelectNodes("Text"))
                         ev.TextValues[f.GetAttribute("name")] = f.GetAttribute("value");
@@ -163,6 +165,8 @@ namespace qualelia.HdServer.Stub
         {
             if (node.HasAttribute("module"))
                 signal.AddInfo("MOD", node.GetAttribute("module"));
+            if (node.HasAttribute("sound"))
+                signal.AddInfo("Sound", node.GetAttribute("sound"));
         }
 
         private static HdSegmentText Text(XmlElement s) =>

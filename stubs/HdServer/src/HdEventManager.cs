@@ -218,6 +218,7 @@ namespace qualelia.HdServer.Stub
             {
                 Duration = e.Duration, Message = e.Message, Ack = e.Ack, AckState = e.AckState, AckUtcTicks = e.AckUtcTicks,
                 AckUser = e.AckUser, AckComment = e.AckComment, Signal = e.Signal,
+                UserHd = e.UserHd, UserOs = e.UserOs, UserClient = e.UserClient, TriggerIn = e.TriggerIn, TriggerOut = e.TriggerOut,
                 TextValues = new Dictionary<string, string>(e.TextValues), FloatValues = new Dictionary<string, double>(e.FloatValues),
             };
 

@@ -98,15 +98,16 @@ namespace qualelia.HdServer.Stub
                         foreach (var e in store.Events.Where(e => e.Id == item.EventId && e.UtcTicks == item.Stamp && !e.Ack))
                         {
                             e.Ack = true;
-                            e.AckState = 2;
+                            e.AckState = EventState.Acknowledged;
                             e.AckUtcTicks = request.AckStamp;
                             e.AckUser = user;
+                            e.UserHd = request.UserHd; e.UserOs = request.UserOs; e.UserClient = request.UserClient;
                             e.AckComment = request.RawComment;
                             done.Add(item);
                         }
                     }
                     if (done.Count > 0)
-                        result.Add(new EventAckResponse(request.RequestId, storeName, done, request.AckStamp, user, request.RawComment));
+                        result.Add(new EventAckResponse(request.RequestId, storeName, done, request.AckStamp, user, request.RawComment) { UserHd = request.UserHd, UserOs = request.UserOs, UserClient = request.UserClient });
                 }
             }
             return result;

@@ -150,6 +150,7 @@ namespace DevExpress.XtraEditors
         protected override void OnKeyUp(KeyEventArgs e) { base.OnKeyUp(e); Properties.RaiseKeyUp(this, e); }
         protected override void OnKeyPress(KeyPressEventArgs e) { base.OnKeyPress(e); Properties.RaiseKeyPress(this, e); }
         protected override void OnMouseDown(MouseEventArgs e) { base.OnMouseDown(e); Properties.RaiseMouseDown(this, e); }
+        protected override void OnMouseWheel(MouseEventArgs e) { base.OnMouseWheel(e); Properties.RaiseMouseWheel(this, e); }
         protected override void OnMouseUp(MouseEventArgs e) { base.OnMouseUp(e); Properties.RaiseMouseUp(this, e); }
         protected override void OnValidating(CancelEventArgs e) { base.OnValidating(e); if (!e.Cancel) e.Cancel = !DoValidate(); }
 
@@ -218,6 +219,7 @@ namespace DevExpress.XtraEditors
         public void Cut() => maskBox.Cut();
         public void DeselectAll() => maskBox.DeselectAll();
         public override void SelectAll() => maskBox.SelectAll();
+        public void Select(int start, int length) => maskBox.Select(start, length);
         public void ScrollToCaret() => maskBox.ScrollToCaret();
         internal override void SelectAllOnFocus() { maskBox.Focus(); maskBox.SelectAll(); }
         public override bool Focused => base.Focused || maskBox.Focused;

@@ -239,6 +239,8 @@ namespace DevExpress.XtraEditors
 namespace DevExpress.Utils.Win
 {
     public enum PopupToolWindowAnchor { Top, Bottom, Left, Right, Center, TopLeft, TopRight, BottomLeft, BottomRight, Manual }
+    /// <summary>While SuppressClosePopupForm is set, a popup form stays open when it loses the focus.</summary>
+    public static class PopupHelper { public static bool SuppressClosePopupForm { get; set; } }
 }
 
 namespace DevExpress.XtraEditors.Popup
@@ -301,7 +303,7 @@ namespace DevExpress.XtraEditors.Popup
         protected override void OnDeactivate(EventArgs e)
         {
             base.OnDeactivate(e);
-            if (!closing && Visible && (Properties == null || Properties.CloseOnOuterMouseClick)) BeginInvoke((Action)(() => { if (Visible) ClosePopup(PopupCloseMode.Normal); }));
+            if (!closing && Visible && !DevExpress.Utils.Win.PopupHelper.SuppressClosePopupForm && (Properties == null || Properties.CloseOnOuterMouseClick)) BeginInvoke((Action)(() => { if (Visible) ClosePopup(PopupCloseMode.Normal); }));
         }
 
         protected override void OnKeyDown(KeyEventArgs e)

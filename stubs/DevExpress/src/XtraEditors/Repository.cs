@@ -61,6 +61,17 @@ namespace DevExpress.XtraEditors.Repository
         public event MouseEventHandler MouseDown;
         public event MouseEventHandler MouseUp;
         public event EventHandler PropertiesChanged;
+        public event MouseEventHandler MouseWheel;
+        internal void RaiseMouseWheel(object s, MouseEventArgs e) => MouseWheel?.Invoke(s, e);
+        /// <summary>The painter of this item's editor kind.</summary>
+        public DevExpress.XtraEditors.Drawing.BaseEditPainter Painter => EditorClassInfo?.Painter;
+        /// <summary>Drops every handler of the item's events.</summary>
+        public void ResetEvents()
+        {
+            EditValueChanged = null; EditValueChanging = null; CustomDisplayText = null; ParseEditValue = null; FormatEditValue = null;
+            Validating = null; Enter = null; Leave = null; Click = null; DoubleClick = null; KeyDown = null; KeyUp = null; KeyPress = null;
+            MouseDown = null; MouseUp = null; MouseWheel = null; PropertiesChanged = null;
+        }
 
         internal void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);
         internal bool RaiseEditValueChanging(object sender, ChangingEventArgs e) { EditValueChanging?.Invoke(sender, e); return !e.Cancel; }
@@ -164,6 +175,7 @@ namespace DevExpress.XtraEditors.Repository
     {
         public override string EditorTypeName => "TextEdit";
         public MaskProperties Mask { get; } = new MaskProperties();
+        public MaskSettings MaskSettings => new MaskSettings(Mask);
         public int MaxLength { get; set; }
         public CharacterCasing CharacterCasing { get; set; }
         public char PasswordChar { get; set; }
@@ -174,7 +186,7 @@ namespace DevExpress.XtraEditors.Repository
         public bool HideSelection { get; set; } = true;
         public HorzAlignment ContextImageAlignment { get; set; }
         public Image ContextImage { get; set; }
-        public object ContextImageOptions { get; set; }
+        public ContextImageOptions ContextImageOptions { get; } = new ContextImageOptions();
         internal override BaseEdit CreateDefaultEditor() => new TextEdit();
         public override void Assign(RepositoryItem item)
         {
@@ -202,6 +214,7 @@ namespace DevExpress.XtraEditors.Repository
         public EditorButtonCollection Buttons { get; } = new EditorButtonCollection();
         public virtual TextEditStyles TextEditStyle { get; set; }
         public BorderStyles ButtonsStyle { get; set; }
+        public int ActionButtonIndex { get; set; }
         public event ButtonPressedEventHandler ButtonClick;
         public event ButtonPressedEventHandler ButtonPressed;
         internal void RaiseButtonClick(object sender, ButtonPressedEventArgs e) => ButtonClick?.Invoke(sender, e);
@@ -258,6 +271,8 @@ namespace DevExpress.XtraEditors.Repository
         }
     }
     public enum ShowDropDown { Never, SingleClick, DoubleClick }
+    /// <summary>The image a text editor shows beside its text.</summary>
+    public class ContextImageOptions { public Image Image { get; set; } public ContextImageAlignment Alignment { get; set; } }
 
     public class RepositoryItemPopupContainerEdit : RepositoryItemPopupBase
     {
@@ -435,7 +450,8 @@ namespace DevExpress.XtraEditors.Repository
         public bool HighlightHolidays { get; set; } = true;
         public object NullDate { get; set; }
         public string EditMask { get => Mask.EditMask; set => Mask.EditMask = value; }
-        public object CalendarTimeProperties { get; } = new RepositoryItemTextEdit();
+        private RepositoryItemDateEdit calendarTimeProperties;
+        public RepositoryItemDateEdit CalendarTimeProperties => calendarTimeProperties ??= new RepositoryItemDateEdit();
         internal override BaseEdit CreateDefaultEditor() => new DateEdit();
         public override void Assign(RepositoryItem item)
         {
@@ -499,5 +515,13 @@ namespace DevExpress.XtraEditors.Mask
         public bool UseMaskAsDisplayFormat { get; set; }
         public AutoCompleteType AutoComplete { get; set; }
         public CultureInfo Culture { get; set; }
+    }
+
+    /// <summary>The newer mask settings API over the same mask: Set("mask", text) sets the edit mask.</summary>
+    public class MaskSettings
+    {
+        readonly MaskProperties mask;
+        public MaskSettings(MaskProperties mask) { this.mask = mask; }
+        public void Set(string name, object value) { if (name == "mask") mask.EditMask = value as string ?? ""; }
     }
 }

@@ -140,6 +140,9 @@ namespace DevExpress.XtraGrid.Views.Base
         public bool Editable => IsEditableView;
         internal virtual bool IsEditableView => true;
         public virtual bool IsEditing => false;
+        public virtual DevExpress.XtraEditors.BaseEdit ActiveEditor => null;
+        public virtual void ShowEditor() { }
+        public virtual bool CloseEditor() => true;
         public bool Printable => true;
         public BorderStyles BorderStyle { get; set; }
         public bool Visible => IsVisible;

@@ -207,8 +207,9 @@ namespace DevExpress.XtraGrid.Views.Base
 
         PropertyDescriptor FindProperty(GridColumn column)
         {
-            if (column == null || props == null || column.UnboundType != UnboundColumnType.Bound || string.IsNullOrEmpty(column.FieldName)) return null;
-            return props.Find(column.FieldName, false) ?? props.Find(column.FieldName, true);
+            // An unbound column whose FieldName names a field of the data source shows and edits that field.
+            if (column == null || props == null || string.IsNullOrEmpty(column.FieldName)) return null;
+            return props.Find(column.FieldName, false) ?? (column.UnboundType == UnboundColumnType.Bound ? props.Find(column.FieldName, true) : null);
         }
 
         object GetListValue(int listIndex, string fieldName)
@@ -551,7 +552,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
         #region editing
         internal override bool IsEditableView => OptionsBehavior.Editable && !OptionsBehavior.ReadOnly;
-        public BaseEdit ActiveEditor => activeEditor;
+        public override BaseEdit ActiveEditor => activeEditor;
         public override bool IsEditing => activeEditor != null;
 
         internal virtual bool CanEditCellCore(int rowHandle, GridColumn column) => true;
@@ -561,7 +562,7 @@ namespace DevExpress.XtraGrid.Views.Base
         internal virtual RepositoryItem GetRowCellRepositoryItem(int rowHandle, GridColumn column, bool forEditing) => column.ColumnEdit;
 
         /// <summary>Opens the column's repository editor over the focused cell.</summary>
-        public virtual void ShowEditor()
+        public override void ShowEditor()
         {
             int row = FocusedRowHandle;
             var column = FocusedColumn;
@@ -603,7 +604,7 @@ namespace DevExpress.XtraGrid.Views.Base
             return true;
         }
 
-        public virtual bool CloseEditor() { if (!PostEditor()) return false; HideEditor(); return true; }
+        public override bool CloseEditor() { if (!PostEditor()) return false; HideEditor(); return true; }
 
         public virtual void HideEditor()
         {

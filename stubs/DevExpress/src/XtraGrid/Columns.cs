@@ -303,6 +303,23 @@ namespace DevExpress.XtraGrid
         public GridColumnSummaryItem Add(SummaryItemType type) { var i = new GridColumnSummaryItem(type); Add(i); return i; }
     }
 
-    public class GridGroupSummaryItem : GridSummaryItem { }
-    public class GridGroupSummaryItemCollection : List<GridGroupSummaryItem> { }
+    public class GridGroupSummaryItem : GridSummaryItem { public Columns.GridColumn ShowInGroupColumnFooter { get; set; } }
+    public class GridGroupSummaryItemCollection : List<GridGroupSummaryItem>
+    {
+        public GridGroupSummaryItem Add(SummaryItemType type, string fieldName, Columns.GridColumn showInColumn, string displayFormat)
+        { var i = new GridGroupSummaryItem { SummaryType = type, FieldName = fieldName, DisplayFormat = displayFormat, ShowInGroupColumnFooter = showInColumn }; Add(i); return i; }
+    }
+    /// <summary>Sorts groups by a group summary value.</summary>
+    public class GroupSummarySortInfo
+    {
+        public GroupSummarySortInfo(GridSummaryItem item, ColumnSortOrder order, Columns.GridColumn groupColumn) { SummaryItem = item; SortOrder = order; GroupColumn = groupColumn; }
+        public GridSummaryItem SummaryItem { get; }
+        public ColumnSortOrder SortOrder { get; }
+        public Columns.GridColumn GroupColumn { get; }
+    }
+    public class GroupSummarySortInfoCollection : List<object>
+    {
+        public GroupSummarySortInfo Add(GridSummaryItem item, ColumnSortOrder order, Columns.GridColumn groupColumn)
+        { var i = new GroupSummarySortInfo(item, order, groupColumn); Add(i); return i; }
+    }
 }

@@ -118,7 +118,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridOptionsNavigation OptionsNavigation { get; } = new GridOptionsNavigation();
         public GridOptionsClipboard OptionsClipboard { get; } = new GridOptionsClipboard();
         public DevExpress.XtraGrid.GridGroupSummaryItemCollection GroupSummary { get; } = new DevExpress.XtraGrid.GridGroupSummaryItemCollection();
-        public List<object> GroupSummarySortInfo { get; } = new List<object>();
+        public DevExpress.XtraGrid.GroupSummarySortInfoCollection GroupSummarySortInfo { get; } = new DevExpress.XtraGrid.GroupSummarySortInfoCollection();
         public DrawFocusRectStyle FocusRectStyle { get; set; } = DrawFocusRectStyle.CellFocus;
         public ScrollStyleFlags ScrollStyle { get; set; } = ScrollStyleFlags.Default;
         public ScrollVisibility HorzScrollVisibility { get => horz; set { horz = value; OnOptionsChanged(); } }
