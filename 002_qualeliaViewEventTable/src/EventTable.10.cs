@@ -39,7 +39,6 @@ using qualelia.Plugins;
 using qualelia.Properties.Address;
 using qualelia.Utility;
 using qualelia.View.HdQueries;
-using QueryUtility = qualelia.Plugins.QueryUtility;
 using WinForms = System.Windows.Forms;
 using System.Drawing.Imaging;
 using Image = System.Drawing.Image;
@@ -427,7 +426,7 @@ namespace qualelia.View.EventTable
             this.gridView.OptionsView.ShowGroupPanel = false;
             this.gridView.OptionsView.ShowIndicator = false;
             this.gridView.ClipboardRowCopying += new DevExpress.XtraGrid.Views.Grid.ClipboardRowCopyingEventHandler(this.gridView_ClipboardRowCopying);
-            this.gridView.BeforePrintRow += new DevExpress.XtraGrid.Views.Base.BeforePrintRowEventHandler(this.gridView_BeforePrintRow);
+            this.gridView.BeforePrintRow += new DevExpress.XtraGrid.Views.Printing.CancelPrintRowEventHandler(this.gridView_BeforePrintRow);
             this.gridView.DragObjectDrop += new DevExpress.XtraGrid.Views.Base.DragObjectDropEventHandler(this.gridView_DragObjectDrop);
             this.gridView.CustomDrawRowIndicator += new DevExpress.XtraGrid.Views.Grid.RowIndicatorCustomDrawEventHandler(this.gridView_CustomDrawRowIndicator);
             this.gridView.CustomDrawCell += new DevExpress.XtraGrid.Views.Base.RowCellCustomDrawEventHandler(this.gridView_CustomDrawCell);

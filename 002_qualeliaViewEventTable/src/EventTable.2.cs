@@ -105,7 +105,7 @@ namespace qualelia.View.EventTable
 
         private List<IMultiHdQuery> GetServerQueries()
         {
-            return hdReader.EventManager.GetQueries().ToList();
+            return hdReader.EventManager.GetQueries().ToList<IMultiHdQuery>();
         }
 
         /// <summary>

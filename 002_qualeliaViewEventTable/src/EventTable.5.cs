@@ -6,7 +6,6 @@ using System.Xml.XPath;
 using System.Linq;
 using System.Globalization;
 
-using garroVik;
 
 using qualelia.Client.View;
 using qualelia.Controls;

@@ -23,6 +23,7 @@ using qualelia.View.EventTable.Dialogs;
 using qualelia.View.HdQueries;
 using qualelia.View.SignalPicker;
 using qualelia.View.Utility;
+using qualelia.View.Utility.Enums;
 using qualelia.Utility;
 using System;
 using System.Collections;
@@ -862,7 +863,7 @@ namespace qualelia.View.EventTable
 
 		private void RefreshAlarms()
 		{
-			if (MarshalAction())
+			if (MarshalAction(RefreshAlarms))
 				return;
 			EventDataSource<EventReaderData> alarmDataList;
 			lock (dataLock)

@@ -1,5 +1,6 @@
 using DevExpress.Data.Filtering;
 using DevExpress.XtraGrid;
+using qualelia.Client.View;
 using qualelia.HD.Client.Forms.Reader;
 using qualelia.HD.Client.Interfaces;
 using qualelia.HD.Common;
@@ -240,7 +241,7 @@ namespace qualelia.View.EventTable
                                                 // returns false for a sound that is already queued,
                                                 // so play is true only when something new was
                                                 // queued.
-                                                play |= alarmSounds.Add(info.GetInfoStrings("Sound")[0]);
+                                                play |= alarmSounds.Add(info.GetInfoStrings("Sound")?.FirstOrDefault());
                                             }
                                         }
                                     }

@@ -260,7 +260,7 @@ namespace qualelia.View.EventTable
         public event qualelia.Client.View.DynamicPropertiesEventHandler PropertiesShown;
         public event qualelia.Client.View.DynamicPropertiesEventHandler PropertiesApplied;
 
-        protected virtual void ShowSignalTree(bool show, bool reload)
+        protected virtual void ShowSignalTree(bool show, bool reload = false)
         {
             void DoNotAllowDropRecursive(System.Windows.Forms.Control c)
             {

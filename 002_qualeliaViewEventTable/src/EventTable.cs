@@ -269,7 +269,7 @@ namespace qualelia.View.EventTable
             // Off the UI thread the action is posted to the context captured in the static
             // constructor and the caller returns at once; the action runs later, in order with
             // other posted work, never synchronously.
-            if (SynchronizationContext.Current != _uiContext)
+            if (SynchronizationContext.Current != _uiContext && this.InvokeRequired) // Mono runs posted work under another context object
             {
                 if (action != null)
                     _uiContext.Post(delegate { action(); }, null);

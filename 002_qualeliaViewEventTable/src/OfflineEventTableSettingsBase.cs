@@ -1,5 +1,4 @@
 using System.Xml;
-using qualelia.DevExpress.Charts;
 using qualelia.HD.Common;
 using qualelia.HD.Common.Loading;
 using qualelia.View.EventTable.Properties;

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using qualelia.HD.Common;
 using qualelia.View.Utility;
+using qualelia.View.Utility.Enums;
 
 namespace qualelia.View.EventTable
 {

@@ -6,14 +6,11 @@ using System.Xml;
 using System.Windows.Forms;
 
 using qualelia.Client.View;
-using qualelia.Client.Persistence.Generated;
-using qualelia.Client.View.UI.Generated;
 using qualelia.FFT.Managed;
 using qualelia.Utility;
 using qualelia.View.FFT.Properties;
 using qualelia.View.Utility;
-using DoubleTick=qualelia.View.FFT.DoubleTickList.DoubleTick;
-using ProcessInterface;
+using DoubleTick=qualelia.View.FFT.DoubleTick;
 
 namespace qualelia.View.FFT
 {
@@ -526,7 +523,7 @@ namespace qualelia.View.FFT
             //now the extremes
             if (UpdateBaseExtremes())
             {
-                manager.ZoomClear(refreshImmediately: false);
+                manager.ZoomClear(false);
                 changed = true;
             }
 

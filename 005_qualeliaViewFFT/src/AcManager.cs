@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Xml;
-using qualelia.Data;
 using System.Windows.Forms;
-using qualelia.Display;
 using qualelia.FFT.Managed;
 using qualelia.View.FFT.Properties;
 using qualelia.View.Utility;
@@ -16,6 +14,8 @@ using qualelia.Client.Data;
 using qualelia.Client.View;
 using cytaRio.Shared;
 using cytaRio.Shared.Inspectra;
+using FFTCalcType = qualelia.FFT.Managed.FFTComponent;
+using ValuePosition = qualelia.View.FFT.Position;
 
 namespace qualelia.View.FFT
 {
@@ -323,7 +323,7 @@ namespace qualelia.View.FFT
         {
             int colorIndex = UnusedColorIndex();
             CurveSettings defaultCurveSettings;
-            if (manager.View.Mode == View.FFT)
+            if (manager.View.Mode == FFTView.ViewMode.FFT)
                 defaultCurveSettings = FFTCurveSettings.LoadFromRegistry(manager.MainInputMode, colorIndex, dataId, advanceId, false, Guid.NewGuid());
             else
                 defaultCurveSettings = CycleCurveSettings.LoadFromRegistry(colorIndex, dataId, false, Guid.NewGuid());
@@ -331,7 +331,7 @@ namespace qualelia.View.FFT
             CurveSettings settings;
             if (string.IsNullOrEmpty(inspectraId))
                 settings = defaultCurveSettings;
-            else if (manager.View.Mode == View.FFT)
+            else if (manager.View.Mode == FFTView.ViewMode.FFT)
             {
                 // The registry defaults are loaded first so the server load can reuse their style,
                 // colour and curve id.
@@ -395,12 +395,12 @@ namespace qualelia.View.FFT
             CurveSettings settings;
             if (string.IsNullOrEmpty(inspectraId))
             {
-                if (manager.View.Mode == View.FFT)
+                if (manager.View.Mode == FFTView.ViewMode.FFT)
                     settings = FFTCurveSettings.LoadFromRegistry(manager.MainInputMode, UnusedColorIndex(), dataId, advanceId, hidden, Guid.NewGuid());
                 else
                     settings = CycleCurveSettings.LoadFromRegistry(UnusedColorIndex(), dataId, hidden, Guid.NewGuid());
             }
-            else if (manager.View.Mode == View.FFT)
+            else if (manager.View.Mode == FFTView.ViewMode.FFT)
             {
                 settings = FFTCurveSettings.LoadFromServer(manager.View.ViewHost3, manager.ZoneManager.GetColorOfBand, dataId, inspectraId,
                         InspectraAnalogSignalFunction.Spectrum, UnusedColorIndex(),
@@ -1011,7 +1011,7 @@ namespace qualelia.View.FFT
                 if (checkPlanecount)
                 {
                     int nrOfResolutionLines = 0;
-                    if (manager.View.Mode == View.FFT)
+                    if (manager.View.Mode == FFTView.ViewMode.FFT)
                     {
                         // Every curve setting is cast to the type of the current mode. A setting
                         // of the other type throws here and ends up in the catch below.
@@ -1363,7 +1363,7 @@ namespace qualelia.View.FFT
                     c.InitInformationFromServer();
                     bool improveVisibilityOfCurvesIfNoFill = c.GetImproveVisibilityOfCurvesIfNoFill();
                     CurveSettings settings;
-                    if (manager.View.Mode == View.FFT)
+                    if (manager.View.Mode == FFTView.ViewMode.FFT)
                     {
                         settings = FFTCurveSettings.LoadFromServer(host, manager.ZoneManager.GetColorOfBand, c.InspectraId, c.BandCurveFunction, c.ColorIndex,
                             c.CurveStyle, c.FillStyle, improveVisibilityOfCurvesIfNoFill, c.Hidden, c.GetCurveId(), c.ViewBandMetadata, c.BandFunctionDifferenceConfig);
@@ -1487,7 +1487,7 @@ namespace qualelia.View.FFT
         /// <summary>
         /// Changes the collapsed state of a record, which must be updated for all records and graphmanagers.
         /// </summary>
-        public void ChangeSelectedRecord(int selectedRecord, SlaveGraphManager sourceSlaveManager)
+        public void ChangeSelectedRecord(int selectedRecord, SlaveGraphManager sourceSlaveManager = null)
         {
             // The last plane can always be selected. Other planes need data in some visible curve.
             if (selectedRecord != manager.LayoutManager.PlaneCountSetting - 1 && !SomeNotHiddenCurveHasRecordData(selectedRecord)) // the index record specified does not belong to a non-empty collapsed record.

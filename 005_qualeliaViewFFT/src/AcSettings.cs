@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using qualelia.ViewUtils;
 using qualelia.View;
 using qualelia.FFT.Managed;
 

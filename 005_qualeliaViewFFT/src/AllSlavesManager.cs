@@ -6,16 +6,14 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Client.View;
-using qualelia.Data;
 using qualelia.Logging;
-using qualelia.Plugins;
-using qualelia.Shared.Time;
 using qualelia.Utility;
 using qualelia.View.FFT.LayoutControls;
 using qualelia.View.FFT.Properties;
-using qualelia.View.Interfaces;
 using qualelia.View.Utility;
 using Size = System.Drawing.Size;
+using XmlHelper = qualelia.View.Utility.XmlHelper;
+using ViewMode = qualelia.View.FFT.FFTView.ViewMode;
 
 namespace qualelia.View.FFT
 {
@@ -2472,7 +2470,7 @@ namespace qualelia.View.FFT
                 // The axis is returned only when the point lies within the vertical range of a
                 // left-docked axis control and at or to the left of its left edge. Otherwise the
                 // whole graph is returned.
-                if (axis != null && axis.Layout.Position == DockingStyle.Left &&
+                if (axis != null && axis.Layout.Position == Position.TopLeft &&
                     mousePosition.Y >= axis.Control.Top && // y coordinate within scope of the axis
                     mousePosition.Y <= axis.Control.Bottom &&
                     mousePosition.X <= axis.Control.Left) // x coordinate is left of the axis control

@@ -5,6 +5,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
+using Align = System.Windows.Forms.Orientation;
 
 namespace qualelia.View.FFT
 {

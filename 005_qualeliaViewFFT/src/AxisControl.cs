@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using qualelia.View.Utility;
 using qualelia.View.FFT.Properties;
-using qualelia.View.Utility.Controls;
-using qualelia.View.Utility.Controls.Base;
 using Icons.Gui.Standard;
 
 namespace qualelia.View.FFT
@@ -160,7 +158,7 @@ namespace qualelia.View.FFT
 		{
 			get 
 			{
-				CachedScale s = Parent.CurrentScale;
+				var s = Parent.CurrentScale;
 				return s.TransformToPixel(0);
 			}
 		}

@@ -4,9 +4,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml;
 using qualelia.Client.View;
-using qualelia.Client.View.Cursors;
-using qualelia.View.FFT.Filtering;
-using qualelia.Client.View.Controls;
 
 namespace qualelia.View.FFT
 {

@@ -8,15 +8,10 @@ using System.Linq;
 using qualelia.Utility;
 using qualelia.View.Utility;
 using System.Diagnostics;
-using qualelia.Client.ViewUtilities;
 using cytaRio.Shared.Inspectra;
-using qualelia.HandlerQUALELIA;
 using qualelia.Logging;
 using qualelia.Client;
-using qualelia.Client.ViewInterfaces;
 using cytaRio.Shared;
-using cytaRioServerInterface;
-using qualelia.View.MeasurementTasks.DynVal;
 
 namespace qualelia.View.FFT
 {
@@ -129,7 +124,7 @@ namespace qualelia.View.FFT
 
 		public void ApplySettingsOnConstruction(AxisValueSettings s)
 		{
-			this.ApplySettings(s, new SettingsActions(false, false), bForceScaleUpdate: false, bBlockRescaling: true);
+			this.ApplySettings(s, new SettingsActions(false, false), false, true);
 		}
 
 		public void ApplySettings(AxisValueSettings s, SettingsActions actions, bool forceScaleUpdate = false)
@@ -600,7 +595,7 @@ namespace qualelia.View.FFT
 		{
 			// Negative values are hidden only for FFT-mode spectrum curves. Time views and
 			// cepstrum curves keep them.
-			if (manager.GetView().Mode !=  Client.ViewInterfaces.QualeliaAnalyzerMode.FFT_Mode)
+			if (manager.GetView().Mode != FFTView.ViewMode.FFT)
 				return false;
 			if (manager is TimeManager)
 				return false;
@@ -610,7 +605,7 @@ namespace qualelia.View.FFT
 				Curve faCurve = manager.GetView().Manager.AcManager.GetCurveWithCurveId(curve.GetCurveId());
 				if (faCurve != null)
 				{
-					CalculationProperties props = faCurve.SpectrumCalculationInfo?.CalculationProperties;
+					var props = faCurve.SpectrumCalculationInfo?.CalculationProperties;
 					if (props != null && props.IsCep)
 						return false; //cep values can be negative!
 				}
@@ -1017,7 +1012,7 @@ namespace qualelia.View.FFT
 				if (ColorMode != (layout is AxisColorLayout))
 				{
 					CreateAxisValueLayout(layout.ColorIndex);
-					var parent = control.Parent;
+					var parent = ((Control)control).Parent;
 					if (parent != null)
 						parent.Controls.Remove(control);
 					control.Dispose();
@@ -1087,18 +1082,18 @@ namespace qualelia.View.FFT
 				double delta = CurrentScale.Max - CurrentScale.Min;
 				for (int i = 0; i < colorRange.Length; i++)
 				{
-					colorRange[i] = cl.GetColor((double)i / (double)nrColors * delta + range);
+					colorRange[i] = cl.GetColor((double)i / (double)nrColors * delta + range).ToArgb();
 				}
 				for (int i = 0; i < cl.Positions.Count; i++)
 				{
 					int idx = (int)(((double)cl.Positions[i] - range) / delta * (double)colorRange.Length);
 					if (idx >= 0 && idx < colorRange.Length)
 					{
-						colorRange[idx] = cl.Colors[i];
+						colorRange[idx] = cl.Colors[i].ToArgb();
 					}
 					else if (idx == colorRange.Length)
 					{
-						colorRange[colorRange.Length - 1] = cl.Colors[i];
+						colorRange[colorRange.Length - 1] = cl.Colors[i].ToArgb();
 					}
 				}
 			}
@@ -1108,7 +1103,7 @@ namespace qualelia.View.FFT
 				{
 					// In automatic modes the color list is indexed by the fraction 0..1 instead of
 					// by value.
-					colorRange[i] = cl.GetColor((double)i / (double)nrColors);
+					colorRange[i] = cl.GetColor((double)i / (double)nrColors).ToArgb();
 				}
 			}
 		}

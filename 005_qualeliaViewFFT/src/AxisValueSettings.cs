@@ -1,8 +1,8 @@
 using System;
 using cytaRio.Shared.Inspectra;
 using qualelia.View.Utility;
-using qualelia.Processing;
 using System.Xml;
+using DisplayScaleType = qualelia.View.FFT.ScaleType;
 
 namespace qualelia.View.FFT
 {

@@ -23,7 +23,7 @@ namespace qualelia.View.FFT
             float dif = (1 - brightnessUsed) * fraction;
             // Caps brightness at 1 when fraction exceeds 1.
             brightnessUsed = Math.Min(1, brightnessUsed + dif);
-            return Utility.HsbColor.FromHsb(c.A, hueUsed, saturationUsed, brightnessUsed);
+            return Color.FromArgb(c.A, Utility.HsbColor.FromHsb(hueUsed, saturationUsed, brightnessUsed));
         }
     }
 }

@@ -103,7 +103,7 @@ namespace qualelia.View.FFT
             for (int i = 0; i < colorRange.Length; i++)
             {
                 // Entry i samples the list at i / ncolors, so the last entry samples just below 1.
-                colorRange[i] = list.GetColor((double)i / ncolors);
+                colorRange[i] = list.GetColor((double)i / ncolors).ToArgb();
             }
         }
 

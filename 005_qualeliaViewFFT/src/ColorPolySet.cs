@@ -84,7 +84,7 @@ namespace qualelia.View.FFT
 					plusPolys[i] = new System.Drawing.Point[gdiPolys[i].Length][];
 					for (int j = 0; j < gdiPolys[i].Length; j++)
 					{
-						plusPolys[i][j] = POINT.CopyFrom(gdiPolys[i][j]);
+						plusPolys[i][j] = Array.ConvertAll(gdiPolys[i][j], p => new System.Drawing.Point(p.x, p.y));
 					}
 				}
 				else

@@ -103,7 +103,7 @@ namespace qualelia.View.FFT
 				// GDI+ rectangles are built only when they will be drawn, to save the copy.
 				if (transparant || printing)
 				{
-					plusRects[i] = RECT.CopyFrom(gdiRects[i]);
+					plusRects[i] = Array.ConvertAll(gdiRects[i], r => r.ToRectangle());
 				}
 				else
 				{

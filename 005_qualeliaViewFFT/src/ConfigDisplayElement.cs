@@ -1,7 +1,7 @@
 using qualelia.View.Utility;
-using cytaRio.Shared.Gui.Inspectra.PropertyGrid;
 using cytaRio.Shared.Inspectra;
 using System.Xml;
+using cytaRio.QuadaRo.Inspectra.PropertyGrid;
 
 namespace qualelia.View.FFT
 {

@@ -5,12 +5,12 @@ using qualelia.View.Utility;
 using qualelia.View.FFT.Properties;
 using qualelia.Client.View;
 using cytaRio.Shared.Inspectra;
-using alviTro;
 using qualelia.Utilities.Interfaces;
 using qualelia.View.FFT.Tables;
 using qualelia.FFT.Managed;
 using System.Runtime.CompilerServices;
 using DevExpress.XtraGrid.Columns;
+using XmlHelper = qualelia.View.Utility.XmlHelper;
 
 namespace qualelia.View.FFT
 {

@@ -7,7 +7,6 @@ using qualelia.Utility;
 using qualelia.View.FFT.Tracking;
 using qualelia.View.FFT.Forms;
 using qualelia.View.FFT.Properties;
-using qualelia.View.Interfaces;
 
 namespace qualelia.View.FFT
 {

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using ValueAxis = qualelia.View.FFT.AxisValue;
 
 namespace qualelia.View.FFT
 {

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Xml;
 using System.Runtime.InteropServices;
 using qualelia.FFT.Managed;
+using ViewMode = qualelia.View.FFT.FFTView.ViewMode;
 
 namespace qualelia.View.FFT
 {
@@ -973,7 +974,7 @@ namespace qualelia.View.FFT
                 // released before the new one is requested.
                 if (info.Id == id)
                     return;
-                prov.RemoveReferences(info.Id);
+                prov.RemoveReferences(new[] { info.Id });
                 info = null;
             }
 
@@ -1035,7 +1036,7 @@ namespace qualelia.View.FFT
                     // A different object releases the old reference. The new one is taken over
                     // without adding a reference.
                     if (iOld != iNew)
-                        manager.View.Provider.RemoveReferences(iOld.Id);
+                        manager.View.Provider.RemoveReferences(new[] { iOld.Id });
                 }
                 iOld = iNew;
             }
@@ -1833,20 +1834,20 @@ namespace qualelia.View.FFT
                     bandResult = new List<BandResult>(bandResult);
                     for(int i = 0; i < bandResult.Count; i++)
                     {
-                        BandResult result = bandResult[i];
-                        result = result.Clone();
-                        bandResult[i] = result;
-                        double resultFunctionValue = result.GetValue(bandFunction);
-                        result.SetValue(bandFunction, resultFunctionValue * scalingFactor);
+                        BandResult bandRes = bandResult[i];
+                        bandRes = bandRes.Clone();
+                        bandResult[i] = bandRes;
+                        double resultFunctionValue = bandRes.GetValue(bandFunction);
+                        bandRes.SetValue(bandFunction, resultFunctionValue * scalingFactor);
                         // The event limits are scaled with the same factor as the band value, so
                         // they stay comparable.
-                        for(int j = 0; j < result.EventResults.Count; j++)
+                        for(int j = 0; j < bandRes.EventResults.Count; j++)
                         {
-                            EventResult eventRes = result.EventResults[j].Clone();
+                            EventResult eventRes = bandRes.EventResults[j].Clone();
                             eventRes.Limit = eventRes.Limit*scalingFactor;
 
-                            //re-add changed event result
-                            result.EventResults[j] = eventRes;
+                            //re-add changed event bandRes
+                            bandRes.EventResults[j] = eventRes;
                         }
                     }
                 }
@@ -1857,10 +1858,10 @@ namespace qualelia.View.FFT
                     markerResult = new List<MarkerResult>(markerResult);
                     for(int i = 0; i < markerResult.Count; i++)
                     {
-                        MarkerResult result = markerResult[i];
-                        result = result.Clone();
-                        result.Value = result.Value*scalingFactor;
-                        markerResult[i] = result;
+                        MarkerResult markerRes = markerResult[i];
+                        markerRes = markerRes.Clone();
+                        markerRes.Value = markerRes.Value*scalingFactor;
+                        markerResult[i] = markerRes;
                     }
                 }
 
@@ -1875,10 +1876,10 @@ namespace qualelia.View.FFT
                         Dictionary<int, MarkerResult> innerDict = pair.Value;
                         foreach(KeyValuePair<int, MarkerResult> innerPair in new Dictionary<int, MarkerResult>(innerDict))
                         {
-                            MarkerResult result = innerPair.Value;
-                            result = result.Clone();
-                            result.Value = result.Value* scalingFactor;
-                            innerDict[innerPair.Key] = result;
+                            MarkerResult markerRes = innerPair.Value;
+                            markerRes = markerRes.Clone();
+                            markerRes.Value = markerRes.Value* scalingFactor;
+                            innerDict[innerPair.Key] = markerRes;
                         }
                     }
                 }
@@ -2647,12 +2648,12 @@ namespace qualelia.View.FFT
             {
                 // A recognised sensor unit is converted by factor and integration count. Unknown
                 // strings are passed through the string conversion.
-                if(SpectrumCalculationProperties.TryParseUnit(unit, false, ref sensorUnit))
+                if(SpectrumCalculationProperties.TryParseUnit(unit, false, out sensorUnit))
                 {
                     if(SpectrumCalculationProperties.GetUnitWithFactorBetweenUnitEqualTo(sensorUnit,
                         FFTSettings.Factor,
                         FFTSettings.NbDifferentiateOrIntegrate,
-                        ref sensorUnit))
+                        out sensorUnit))
                     {
                         sensorUnit = SpectrumCalculationProperties.Convert(sensorUnit, power, cross);
                         unit = EnumUtilityShared.GetStringByEnum(sensorUnit);
@@ -2757,7 +2758,7 @@ namespace qualelia.View.FFT
 
                 InspectraInputMode mode = FFTCurveSettings.ConvertToInspectraInputMode(inputMode);
                 // Convert the unit to an inspectraUnit.
-                if (SpectrumCalculationProperties.ParseAdvanceSignalUnit(advanceUnitString, mode, ref inspectraUnit))
+                if (SpectrumCalculationProperties.ParseAdvanceSignalUnit(advanceUnitString, mode, out inspectraUnit))
                     advanceUnit = inspectraUnit;
             }
             // A cpm advance unit is turned into per-second values. Any other unit, including an

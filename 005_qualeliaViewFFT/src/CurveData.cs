@@ -1,4 +1,3 @@
-using qualelia.alviTro;
 using qualelia.FFT.Managed;
 using cytaRio.Shared.Inspectra;
 using cytaRio.Shared.Inspectra.CurveData;

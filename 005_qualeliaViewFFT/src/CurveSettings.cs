@@ -32,9 +32,9 @@ namespace qualelia.View.FFT {
 			set => bandCurveFunction = value;
 		}
 
-		protected CurveData.DifferenceConfig bandFunctionDifferenceConfig = new CurveData.DifferenceConfig();
+		protected cytaRio.Shared.Inspectra.CurveData.DifferenceConfig bandFunctionDifferenceConfig = new cytaRio.Shared.Inspectra.CurveData.DifferenceConfig();
 
-		public CurveData.DifferenceConfig BandFunctionDifferenceConfig
+		public cytaRio.Shared.Inspectra.CurveData.DifferenceConfig BandFunctionDifferenceConfig
 		{
 			get => bandFunctionDifferenceConfig;
 			set => bandFunctionDifferenceConfig = value;

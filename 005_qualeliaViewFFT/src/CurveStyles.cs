@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Shapes;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
 using System.Diagnostics;
 using System.Security.Permissions;
 
-using qualelia.Plots;
 using qualelia.Utility;
 using qualelia.Logging;
 using qualelia.View.Utility;

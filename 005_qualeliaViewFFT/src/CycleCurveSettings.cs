@@ -9,11 +9,10 @@ using qualelia.Utility;
 using qualelia.Utilities.Interfaces;
 using qualelia.View.Utility;
 using cytaRio.Shared.Inspectra;
-using qualelia.Data;
 using qualelia.Client;
 using cytaRio.Shared;
-using qualelia.Client.Common;
 using qualelia.Logging;
+using XmlHelper = qualelia.View.Utility.XmlHelper;
 
 namespace qualelia.View.FFT
 {
@@ -295,7 +294,7 @@ namespace qualelia.View.FFT
 		#region sync to server
 		public static CycleCurveSettings LoadFromServer(IViewHost3 host, GetColorOfBand colorGetter, string dataId, string inspectraId,
 			InspectraAnalogSignalFunction bandCurveFunction, int colorIndex, CurveStyle curveStyle, FillStyle fillStyle, bool improveVisibilityOfCurvesIfNoFill,
-			bool hidden, Guid id, List<ViewBandMetadata> l, CurveData.DifferenceConfig dc)
+			bool hidden, Guid id, List<ViewBandMetadata> l, cytaRio.Shared.Inspectra.CurveData.DifferenceConfig dc)
 		{
 			var result = new CycleCurveSettings(id);
 			result.bandMetadata = l;
@@ -380,11 +379,11 @@ namespace qualelia.View.FFT
 			CurveStyle style = (CurveStyle)XmlHelper.LoadElementInt(node, "style");
 			FillStyle fill = (FillStyle)XmlHelper.LoadElementInt(node, "fill");
 			bool improveVisibilityOfCurvesIfNoFill = XmlHelper.LoadElementBool(node, "improveVisibilityOfCurvesIfNoFill", false);
-			CurveData.DifferenceConfig bandFunctionDifferenceConfig = new CurveData.DifferenceConfig();
+			cytaRio.Shared.Inspectra.CurveData.DifferenceConfig bandFunctionDifferenceConfig = new cytaRio.Shared.Inspectra.CurveData.DifferenceConfig();
 			bandFunctionDifferenceConfig.Enable = XmlHelper.LoadElementBool(node, "EnableBandDifference", false);
 			bandFunctionDifferenceConfig.EnablePercentage = XmlHelper.LoadElementBool(node, "EnableBandDifferencePercentage", false);
 			bandFunctionDifferenceConfig.EnableAbsoluteValues = XmlHelper.LoadElementBool(node, "EnableBandDifferenceAbsoluteValues", false);
-			bandFunctionDifferenceConfig.Reference = (CurveData.DifferenceReference)XmlHelper.LoadElementInt(node, "BandDifferenceReference", 0);
+			bandFunctionDifferenceConfig.Reference = (cytaRio.Shared.Inspectra.CurveData.DifferenceReference)XmlHelper.LoadElementInt(node, "BandDifferenceReference", 0);
 			bandFunctionDifferenceConfig.OnlyExceededLimits = XmlHelper.LoadElementBool(node, "OnlyExceededLimits", false);
 			bool hidden = XmlHelper.LoadElementBool(node, "hidden", false);
 			Guid id;
@@ -400,7 +399,7 @@ namespace qualelia.View.FFT
 
 		public static CycleCurveSettings LoadFromServer(IViewHost3 host, GetColorOfBand colorGetter, string inspectraId,
 			InspectraAnalogSignalFunction bandCurveFunction, int colorIndex, CurveStyle curveStyle, FillStyle fillStyle, bool improveVisibilityOfCurvesIfNoFill,
-			bool hidden, Guid id, List<ViewBandMetadata> l, CurveData.DifferenceConfig dc)
+			bool hidden, Guid id, List<ViewBandMetadata> l, cytaRio.Shared.Inspectra.CurveData.DifferenceConfig dc)
 		{
 			var result = new CycleCurveSettings(id);
 			result.bandMetadata = l;

@@ -16,10 +16,10 @@ using qualelia.View.FFT.Properties;
 using qualelia.FFT.Managed;
 using qualelia.Client.Data;
 using qualelia.Utilities;
-using qualelia.Utilities.ExtensionMethods;
-using IPluginSharedGui;
 using cytaRio.Shared;
 using System.Linq;
+using XmlHelper = qualelia.View.Utility.XmlHelper;
+using ValueAxis = qualelia.View.FFT.AxisValue;
 
 namespace qualelia.View.FFT
 {
@@ -34,7 +34,7 @@ namespace qualelia.View.FFT
         public enum ViewMode
         {
             FFT,
-            Cycle
+            Cycle, Spectrum = FFT, Standard = FFT, fft = FFT, SpectrumMode = FFT, Order = FFT, CyclicProcess = Cycle, OneShot, Offline, EFor
         }
 
         private System.Windows.Forms.Timer addSlaveTimer;
@@ -282,8 +282,14 @@ namespace qualelia.View.FFT
         /// <summary>
         /// The toolbar items and the split container are disposed after the base control.
         /// </summary>
+        // The split container that holds this view disposes its children again (so under Mono).
+        private bool disposeStarted;
+
         protected override void Dispose(bool disposing)
         {
+            if (disposeStarted)
+                return;
+            disposeStarted = true;
             CustomDispose(disposing);
             base.Dispose(disposing);
             DisposeAllToolbarItems();
@@ -1084,7 +1090,7 @@ namespace qualelia.View.FFT
             }
             else
             {
-                allSlavesManager.ShowSliceSlave(sliceManager, false, false, cancelable: true);
+                allSlavesManager.ShowSliceSlave(sliceManager, false, false, true);
                 SetSelectedGraph(sliceManager);
             }
         }
@@ -1103,7 +1109,7 @@ namespace qualelia.View.FFT
             }
             else
             {
-                allSlavesManager.ShowScatterSlave(scatterManager, false, false, cancelable: true);
+                allSlavesManager.ShowScatterSlave(scatterManager, false, false, true);
                 SetSelectedGraph(scatterManager);
             }
         }
@@ -2486,7 +2492,7 @@ namespace qualelia.View.FFT
         {
             get
             {
-                return manager.MainInputMode;
+                return (InputMode)manager.MainInputMode;
             }
         }
 
@@ -3314,7 +3320,7 @@ namespace qualelia.View.FFT
         public FFTInputMode GetInputMode()
         {
 #pragma warning disable CS0618 // Type or member is obsolete
-            return InputMode;
+            return (FFTInputMode)InputMode;
 #pragma warning restore CS0618 // Type or member is obsolete
         }
 

@@ -7,16 +7,12 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using cytaRio.Shared.Inspectra;
-using UtilityInterface;
-using UtilityInterface.Configuration;
-using UtilityInterface.Generic;
-using View.Utility;
 
 namespace qualelia.View.FFT
 {
     public enum Position
     {
-        TopLeft, BottomRight
+        TopLeft, BottomRight, Far, TopRight, Top, Bottom, Left
     }
 
     public enum Side
@@ -41,31 +37,31 @@ namespace qualelia.View.FFT
 
     public enum Notation
     {
-        Auto, Standard, Scientific
+        Auto, Standard, Scientific, Normal = Standard, TWO
     }
     public enum LayoutMode
     {
-        SingleSpectrum, Waterfall, Contour
+        SingleSpectrum, Waterfall, Contour, SinglePlane = SingleSpectrum, landscape, Standard = SingleSpectrum, FFT = SingleSpectrum
     }
     // Analog base type
     public enum AxisBaseType
     {
-        Main, Custom, Percentage, Angular360, Angular720
+        Main, Custom, Percentage, Angular360, Angular720, Secondary
     }
     // Analog time axis type
     public enum AxisTimeType
     {
-        TimePlanes, TimeStamps, SortSignal
+        TimePlanes, TimeStamps, SortSignal, PlaneNumbers = TimePlanes, RecordNumber = TimePlanes, RecordNumbers = TimePlanes, IndexBased = TimePlanes, Time = TimeStamps, Timestamps = TimeStamps
     };
     // curve style types
     public enum CurveStyle
     {
-        Bars, Dots, Lines, Curve, MainWindow, Contour
+        Bars, Dots, Lines, Curve, MainWindow, Contour, Bar = Bars, Line = Lines, Surface
     };
     // curve fill types
     public enum FillStyle
     {
-        None, Opaque, Trans, MainWindow
+        None, Opaque, Trans, MainWindow, NoFill = None, DataOnly
     };
 
     public enum BandEndsAt
@@ -76,12 +72,12 @@ namespace qualelia.View.FFT
     // scaling modes
     public enum ScalingMode
     {
-        Manual, DynAuto, DynAutoInc, BasedOnMainWindow
+        Manual, DynAuto, DynAutoInc, BasedOnMainWindow, ModeManual = Manual, ManualFull
     }
     // scaling types
     public enum ScaleType
     {
-        Linear, Logarithmic, DecibelAmpl, LinearInverted, LogarithmicInverted
+        Linear, Logarithmic, DecibelAmpl, LinearInverted, LogarithmicInverted, Normal = Linear, Log = Logarithmic, AmplLin = Linear, Frequency
     }
 
     /// <summary>
@@ -151,7 +147,7 @@ namespace qualelia.View.FFT
     {
         Both,
         Odd,
-        Even
+        Even, Normal, NonHarmonic
     }
 
     public enum OrderUnit
@@ -187,7 +183,7 @@ namespace qualelia.View.FFT
         Single,
         First,
         Center,
-        Last
+        Last, None
     }
 
     public enum InspectraDynValueFeature
@@ -539,7 +535,8 @@ namespace qualelia.View.FFT
         Zooming,
         Legend,
         DragInteractiveMarker,
-        DragNonInteractiveMarker
+        DragNonInteractiveMarker,
+        DragSidebandMarker, DragMarkerExact, DragBand
     }
 
     public interface IMarker

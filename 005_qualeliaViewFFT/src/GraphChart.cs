@@ -5,12 +5,11 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using qualelia.Utility;
 using qualelia.View.Utility;
-using qualelia.View.Utility.DrawingEffects;
 using qualelia.Client;
 using qualelia.Logging;
 using qualelia.View.FFT.Properties;
-using TickList = qualelia.View.Utility.DoubleTickList;
-using Tick = qualelia.View.Utility.DoubleTick;
+using TickList = qualelia.View.FFT.DoubleTickList;
+using Tick = qualelia.View.FFT.DoubleTick;
 using System.Diagnostics;
 
 namespace qualelia.View.FFT
@@ -362,6 +361,7 @@ namespace qualelia.View.FFT
 						// Do the same with GDI
 						gfx.Transform = unitDrawingMatrix;
 
+						if (Painter.GdiPlusOnly) continue;
 						hDC = gfx.GetHdc();
 						// SaveDC/RestoreDC bracket the world transform and clip changes. They must
 						// stay paired, and ReleaseHdc must come after RestoreDC, before gfx is
@@ -404,6 +404,7 @@ namespace qualelia.View.FFT
 						// Do the same with GDI
 						gfx.Transform = unitDrawingMatrix;
 
+						if (Painter.GdiPlusOnly) continue;
 						hDC = gfx.GetHdc();
 						int winId = Gdi32.SaveDC(hDC);
 						Gdi32.SetGraphicsMode(hDC, Gdi32.GM_ADVANCED);

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Shapes;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Linq;
 
-using qualelia.Plots;
 using System.Drawing.Drawing2D;
 
 namespace qualelia.View.FFT

@@ -4,10 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Drawing;
-using qualelia.Data;
-using qualelia.Processing;
 using qualelia.Utility;
-using qualelia.Utility.Definitions;
 
 namespace qualelia.View.FFT
 {

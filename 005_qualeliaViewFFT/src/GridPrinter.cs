@@ -9,7 +9,6 @@ using DevExpress.XtraGrid.Views.BandedGrid.ViewInfo;
 using DevExpress.XtraGrid.Drawing;
 using qualelia.Logging;
 using DevExpress.XtraGrid.Columns;
-using qualelia.Dictionaries;
 using DevExpress.Utils;
 
 namespace qualelia.View.FFT

@@ -8,8 +8,6 @@ using qualelia.Utility;
 using qualelia.View.Utility;
 using System.Windows.Forms;
 using System.Linq;
-using qualelia.Data;
-using qualelia.View.Contour;
 
 namespace qualelia.View.FFT
 {

@@ -344,7 +344,7 @@ namespace qualelia.View.FFT
                     entries.Add(le);
 
                     //check max width
-                    Size lSize = Utility.MeasureText(gfx, le.text, manager.Res.scaledFontLegend.ActualFont);
+                    Size lSize = TextUtility.MeasureText(gfx, le.text, manager.Res.scaledFontLegend.ActualFont);
                     int w = (int) Math.Ceiling(Math.Max(lSize.Width + 4, lSize.Width * 1.1));
                     lSize = new Size(w, lSize.Height);
                     maxSize.Height = Math.Max(maxSize.Height, lSize.Height);

@@ -7,15 +7,14 @@ namespace qualelia.View.FFT
 	using System.Xml;
 
 	using qualelia.Logging;
-	using qualelia.Data;
 	using qualelia.Utility;
 	using qualelia.View;
 	using qualelia.View.Utility;
 	using qualelia.Utilities;
 	using qualelia.Client;
-	using qualelia.Client.Controls;
 	using qualelia.View.FFT.Dialogs;
 	using cytaRio.Shared.Inspectra;
+	using XmlHelper = qualelia.View.Utility.XmlHelper;
 
 	public class Manager: IDisposable, IGraphManager, IManager, IMouseWheelHandler, IManagerWithMarkers, IPaintMetadataRetriever
 	{
@@ -126,7 +125,7 @@ namespace qualelia.View.FFT
 			tAdvance.Start();
 			// Created after the advance timer has started; tAdvance_Tick checks Paused, which is
 			// kept on this class.
-			PauseManager = new PauseManager(view.Provider, this);
+			PauseManager = new PauseManager(view.Provider.DataProvider as qualelia.Client.Data.IDataProvider2, this);
 			keyStep = new AdvancedRatchetStep();
 			keyStepMouseWheel = new AdvancedRatchetStep();
 			// The wheel stepper runs in simple mode, while keyStep keeps the accelerating
@@ -1192,7 +1191,7 @@ namespace qualelia.View.FFT
 		/// layout suspended on the view and its children, so the many updates cause one layout.
 		/// Paused is cleared in every case that reaches the end.
 		/// </summary>
-		public void UnPause(bool doReqCalc)
+		public void UnPause(bool doReqCalc = true)
 		{
 			if (View.DisposedOrDisposing())
 			{
@@ -1380,7 +1379,7 @@ namespace qualelia.View.FFT
 							// Observers receive the marker data of the newest plane, at index
 							// PlaneCountSetting - 1.
 							MarkerManager.FillObserverData(item, c.GetCurveData(LayoutManager.PlaneCountSetting - 1));
-							item.inputMode = c.InputMode;
+							item.inputMode = (InputMode)c.InputMode;
 							var s = AcManager.GetValueAxis(c).Scale;
 							item.yMin = s.Min;
 							item.yMax = s.Max;
@@ -1565,7 +1564,7 @@ namespace qualelia.View.FFT
 		/// Adds the dragged ids as new curves, or with bReplace retargets the existing curves in
 		/// order. Replacing falls back to adding once the ids outnumber the curves.
 		/// </summary>
-		public List<ICurve> DropCurve(Axis axis, int index, bool bSameAxisIfAxisIsNull, bool bReplace)
+		public List<ICurve> DropCurve(Axis axis, int index, bool bSameAxisIfAxisIsNull = false, bool bReplace = false)
 		{
 			AxisValue vAxis = axis as AxisValue;
 			List<ICurve> curves = new List<ICurve>();
@@ -2493,7 +2492,7 @@ namespace qualelia.View.FFT
 
 		public bool GetPrinting()
 		{
-			return Printing;
+			return Printing || Painter.GdiPlusOnly;
 		}
 
 		public ResourceSettings GetResourceSettings()

@@ -1,4 +1,3 @@
-using qualelia.Data;
 using qualelia.FFT.Managed;
 using qualelia.View.Utility;
 using qualelia.Utility;

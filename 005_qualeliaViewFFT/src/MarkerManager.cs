@@ -1,12 +1,8 @@
 using qualelia.Client.Data;
 using qualelia.Client.View;
 using qualelia.FFT.Managed;
-using qualelia.Rendering.Intermediate;
 using qualelia.Utility;
-using qualelia.Utility.Interfaces;
-using qualelia.Utility.Legends;
 using qualelia.View.FFT.Forms;
-using qualelia.View.FFT.Layers;
 using qualelia.View.FFT.Tracking;
 using qualelia.View.Utility;
 using cytaRio.Shared.Inspectra;
@@ -17,6 +13,7 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
+using DoubleEx = qualelia.View.Utility.DoubleEx;
 
 namespace qualelia.View.FFT
 {
@@ -193,9 +190,9 @@ namespace qualelia.View.FFT
 
             // The markers overlay is painted under the popup overlay, which has the higher
             // priority.
-            this.olwMarkers = manager.OlwManager.CreateOverlayWindow(Rectangle.Empty, this.OnPaintMarkers, OverlayPriority.Medium);
+            this.olwMarkers = manager.OlwManager.CreateOverlayWindow(Rectangle.Empty, this.OnPaintMarkers, (int)OverlayPriority.Medium);
             this.olwMarkers.Visible = false;
-            this.olwPopup = manager.OlwManager.CreateOverlayWindow(Rectangle.Empty, this.OnPaintPopup, OverlayPriority.High);
+            this.olwPopup = manager.OlwManager.CreateOverlayWindow(Rectangle.Empty, this.OnPaintPopup, (int)OverlayPriority.High);
             this.olwPopup.Visible = false;
 
             this.currentMarkers = new List<Marker>();
@@ -2154,7 +2151,7 @@ namespace qualelia.View.FFT
                     m.text = GetSidebandTooltip(markerDefinition, m.SidebandMultiplier);
                 }
 
-                stringLength = Utility.MeasureText(gfx, m.text, font);
+                stringLength = TextUtility.MeasureText(gfx, m.text, font);
                 // The label goes to the right of the line if it fits within the tick axis.
                 // Otherwise it ends HGAP pixels to the left of the line.
                 if (x + stringLength.Width + HGAP < tickAxis.Control.PixelRange)
@@ -2340,7 +2337,7 @@ namespace qualelia.View.FFT
                         valuePopup.text += "\n y = " + (20 * Math.Log10(valuePopup.y)).ToString("g" + yPrecision.ToString());
 
                     Point positionPopup = valuePopup.Location;
-                    Size lengthPopup = Utility.MeasureText(gfx, valuePopup.text, this.Manager.Res.scaledFontLabel.ActualFont);
+                    Size lengthPopup = TextUtility.MeasureText(gfx, valuePopup.text, this.Manager.Res.scaledFontLabel.ActualFont);
                     // The popup goes 10 px right of the point, or to the left if it would leave
                     // the front plane. It goes above the point by its height plus 7, or 7 px below
                     // if it would leave the top.
@@ -3909,7 +3906,7 @@ namespace qualelia.View.FFT
                 {
                     IChannel orderChannel = propertiesProvider.GetChannel(channel);
                     InspectraUnit unit = InspectraUnit.Unknown;
-                    if (orderChannel != null && SpectrumCalculationProperties.GetUnit(orderChannel.Unit, true, ref unit) && unit == InspectraUnit.Angular)
+                    if (orderChannel != null && SpectrumCalculationProperties.GetUnit(orderChannel.Unit, true, out unit) && unit == InspectraUnit.Angular)
                     {
                         isAngular = true;
                     }

@@ -6,8 +6,8 @@ using System.Drawing;
 using System.Xml;
 using qualelia.Logging;
 using qualelia.Utility;
-using qualelia.Controls;
 using System.Drawing.Drawing2D;
+using XmlHelper = qualelia.View.Utility.XmlHelper;
 
 namespace qualelia.View.FFT
 {

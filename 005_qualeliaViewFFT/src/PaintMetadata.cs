@@ -1,4 +1,3 @@
-using qualelia.View.FFT.SlaveChart;
 
 namespace qualelia.View.FFT
 {

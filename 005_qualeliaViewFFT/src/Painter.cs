@@ -9,6 +9,9 @@ namespace qualelia.View.FFT
 	/// </summary>
 	public abstract class Painter
 	{
+		// Raw GDI through an HDC exists only on Windows; elsewhere the GDI+ (print) path paints the screen too.
+		public static readonly bool GdiPlusOnly = Environment.OSVersion.Platform != PlatformID.Win32NT;
+
 		protected ICurve curve;
 		protected IGraphManager manager;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using qualelia.Data;
 
 namespace qualelia.View.FFT
 {

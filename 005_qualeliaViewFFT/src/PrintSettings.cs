@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Drawing;
 
-using qualelia.Pdo.Common;
-using qualelia.Plugins;
 using qualelia.Utility;
 using qualelia.View.Utility;
-using qualelia.Utilities.Reporting;
 using qualelia.Utilities.Interfaces;
 using qualelia.Utilities.Forms;
-using qualelia.Plugins.Client.TimeTrendView;
 using qualelia.Client.View;
 using qualelia.Logging;
 
@@ -126,7 +122,7 @@ namespace qualelia.View.FFT
             // clone carries this instance's colours and flags instead.
             PrintSettings newSettings = new PrintSettings(mode);
             newSettings.defaults = this.defaults;
-            newSettings.allowTransparent = this.allowTransparent;
+            newSettings.AllowTransparent = this.AllowTransparent;
             newSettings.printColors.Clear();
             foreach (PrintColor col in printColors)
             {

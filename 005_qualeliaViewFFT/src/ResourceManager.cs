@@ -273,7 +273,7 @@ namespace qualelia.View.FFT
             return resource.ManagedSpecialPen(width, transparent);
         }
 
-        public Brush ManagedBrush(Color color, bool transparant)
+        public Brush ManagedBrush(Color color, bool transparant = false)
         {
             if (color.A != 255)
                 color = Color.FromArgb(255, color);

@@ -4,12 +4,10 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Utility;
-using qualelia.Utility.Helpers;
 using qualelia.View.Utility;
-using belneRaNet;
 using Icons.Gui.Standard;
 using Icons.Gui.All;
-using qualeliaViewUtilities;
+using XmlHelper = qualelia.View.Utility.XmlHelper;
 
 namespace qualelia.View.FFT
 {

@@ -6,7 +6,6 @@ using System.Xml;
 
 using qualelia.Client.View;
 using qualelia.Utility;
-using qualelia.Utility.Gdi;
 using qualelia.View.Utility;
 using qualelia.View.FFT.Dialogs;
 

@@ -1,4 +1,3 @@
-using alviTro;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

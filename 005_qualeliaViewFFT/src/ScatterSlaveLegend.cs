@@ -95,7 +95,7 @@ namespace qualelia.View.FFT
                         Size szTmp;
                         try
                         {
-                            szTmp = Utility.MeasureText(gfx, e.text, slaveManager.ResourceSettings.scaledFontLegend.ActualFont);
+                            szTmp = TextUtility.MeasureText(gfx, e.text, slaveManager.ResourceSettings.scaledFontLegend.ActualFont);
                         }
                         catch (Exception)
                         {

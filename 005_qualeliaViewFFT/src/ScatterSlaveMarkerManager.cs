@@ -184,7 +184,7 @@ namespace qualelia.View.FFT
                 valuePopup.text = AddAdditionalTextToValuePopup(valuePopupText, valuePopup, precY);
 
                 Point textPoint = valuePopup.Location;
-                Size textSize = Utility.MeasureText(gfx, valuePopup.text, manager.ResourceSettings.scaledFontLabel.ActualFont);
+                Size textSize = TextUtility.MeasureText(gfx, valuePopup.text, manager.ResourceSettings.scaledFontLabel.ActualFont);
                 // The text goes 10 pixels right of the point unless it would pass the plot's right
                 // edge, and above the point unless it would go past the top.
                 textPoint.X += (textPoint.X + textSize.Width + 10 < frontRect.Width) ? 10 : (-textSize.Width - 10);
@@ -443,11 +443,11 @@ namespace qualelia.View.FFT
                     double y = bestCurve.PaintData.GetData()[bestIndex];
 
                     // Scale
-                    int pxX = scaleX.TransformToPixel(x);
-                    int pxY = scaleY.TransformToPixel(y);
+                    int pxXMarker = scaleX.TransformToPixel(x);
+                    int pxYMarker = scaleY.TransformToPixel(y);
 
                     // Result
-                    ScatterMarkerValue result = new ScatterMarkerValue(x, y, pxX, pxY, record, NearestMarkerValueColor, null);
+                    ScatterMarkerValue result = new ScatterMarkerValue(x, y, pxXMarker, pxYMarker, record, NearestMarkerValueColor, null);
                     curveGuidOfResult = bestCurve.GetCurveId();
                     return result;
                 }

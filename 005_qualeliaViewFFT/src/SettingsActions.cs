@@ -15,7 +15,7 @@ namespace qualelia.View.FFT
     /// </summary>
     public class SettingsActions
     {
-        public SettingsActions(bool initialValue, bool initialValueFullLayoutMainAndSlaves = false)
+        public SettingsActions(bool initialValue = false, bool initialValueFullLayoutMainAndSlaves = false)
         {
             layout = initialValue;
             layoutModeChanged = false;

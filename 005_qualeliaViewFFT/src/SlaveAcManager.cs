@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using qualelia.Client.View;
 using qualelia.View.Utility;
-using qualelia.View.Framework;
 
 namespace qualelia.View.FFT
 {
@@ -81,19 +80,19 @@ namespace qualelia.View.FFT
 			}
 		}
 
-        public System.Collections.Generic.List<qualelia.Client.View.Axis> TopLeftAxes
+        public System.Collections.Generic.List<Axis> TopLeftAxes
 		{
 			get
 			{
-                return new System.Collections.Generic.List<qualelia.Client.View.Axis>(ValueAxes.FindAll(axis => axis.CreateSettings().prefPosition == Position.TopLeft));
+                return new System.Collections.Generic.List<Axis>(ValueAxes.FindAll(axis => axis.CreateSettings().prefPosition == Position.TopLeft));
 			}
 		}
 
-        public System.Collections.Generic.List<qualelia.Client.View.Axis> BottomRightAxes
+        public System.Collections.Generic.List<Axis> BottomRightAxes
 		{
 			get
 			{
-                return new System.Collections.Generic.List<qualelia.Client.View.Axis>(ValueAxes.FindAll(axis => axis.CreateSettings().prefPosition == Position.BottomRight));
+                return new System.Collections.Generic.List<Axis>(ValueAxes.FindAll(axis => axis.CreateSettings().prefPosition == Position.BottomRight));
 			}
 		}
 
@@ -375,7 +374,7 @@ namespace qualelia.View.FFT
             slaveManager.AllSlavesManager.View.ResetLeftWidth();
 
             // check if slave is teach marker slave
-            qualelia.FFT.Managed.Curve curve = slaveManager.View.Manager.AcManager.GetCurveWithCurveId(newCurve.GetCurveId());
+            Curve curve = slaveManager.View.Manager.AcManager.GetCurveWithCurveId(newCurve.GetCurveId());
             // Colour zones are enabled only for curves that exist in the main chart and are not
             // teach curves.
             if(curve != null && curve.IsTeach == false)

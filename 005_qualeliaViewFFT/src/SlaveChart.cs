@@ -187,6 +187,7 @@ namespace qualelia.View.FFT
                     gfx.Transform = oldTransformation;
                     gfx.Clip = oldRegion;
 
+                    if (Painter.GdiPlusOnly) continue;
                     IntPtr dc = gfx.GetHdc();
                     // The GDI state is saved before the graphics mode, world transform and clip
                     // are changed, and restored before ReleaseHdc. Without this, the transform and
@@ -401,7 +402,7 @@ namespace qualelia.View.FFT
                     newCursor = QualeliaCursors.DragAnalog;
                 else if (slaveManager.MarkerManager != null && 
                     slaveManager.MarkerManager.MouseOverInteractiveMarker(e, out draggedInteractiveMarker))
-                    newCursor = slaveManager.LayoutManager.BaseAlign == BaseAxisAlign.bottom ? Cursors.SizeWE : Cursors.SizeNS;
+                    newCursor = slaveManager.LayoutManager.BaseAlign == Orientation.Horizontal ? Cursors.SizeWE : Cursors.SizeNS;
                 else if(slaveManager.MarkerManager != null && slaveManager.View.CanRotateLabelOfInteractiveMarker() && 
                     slaveManager.MarkerManager.MouseOverInteractiveMarkerLabel(e.Location))
                     newCursor = Cursors.Arrow;

@@ -29,7 +29,7 @@ namespace qualelia.View.FFT
 
 			// The painter is chosen by curve style when the curve is built, and is built again
 			// when the style changes.
-			this.painter = Painter.Create(slaveManager, this, this.CurveStyle);
+			this.painter = (GraphPainter)Painter.Create(slaveManager, this, this.CurveStyle);
 		}
 
 		public void Dispose() {
@@ -223,7 +223,7 @@ namespace qualelia.View.FFT
 			// A real style change makes a new painter. MainWindow takes the main curve's style and
 			// rebuilds only when the painter's style differs.
 			if (oldSettings.CurveStyle != newSettings.CurveStyle && newSettings.CurveStyle != FFT.CurveStyle.MainWindow) {
-				painter = Painter.Create(this.slaveManager, this, newSettings.CurveStyle);
+				painter = (GraphPainter)Painter.Create(this.slaveManager, this, newSettings.CurveStyle);
 
 				actions.invalidateChart = true;
 				actions.calcPaintData = true;
@@ -232,7 +232,7 @@ namespace qualelia.View.FFT
 				if (curveSettings != null) {
 					CurveStyle realStyle = curveSettings.CurveStyle;
 					if (this.painter == null || this.painter.CurveStyle != realStyle) {
-						this.painter = Painter.Create(this.slaveManager, this, realStyle);
+						this.painter = (GraphPainter)Painter.Create(this.slaveManager, this, realStyle);
 						actions.invalidateChart = true;
 						actions.calcPaintData = true;
 					}
@@ -284,7 +284,7 @@ namespace qualelia.View.FFT
 			get {
 				ICurve curve = slaveManager.View.Manager.AcManager.GetCurveWithCurveId(GetCurveId());
 
-				return curve != null ? curve.TeachCalculationInformation : null;
+				return (curve as Curve)?.TeachCalculationInformation;
 			} 
 		}
 

@@ -2,7 +2,6 @@ using System;
 using qualelia.View.Utility;
 using System.Xml;
 using qualelia.Logging;
-using qualelia.SignalService;
 using qualelia.Utilities.Interfaces;
 
 namespace qualelia.View.FFT

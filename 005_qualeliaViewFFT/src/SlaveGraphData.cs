@@ -4,9 +4,6 @@ using qualelia.View;
 using qualelia.View.Utility;
 
 namespace qualelia.View.FFT {
-	public interface ICurveDataSlave : ICurveData {
-		System.Collections.Generic.List<ZoneDataSegment> GetZoneSegments(ColorManager colorManager, ScaleDouble valueScale);
-	}
 
 	/// <summary>
 	/// Base for chart data in the slave graphs. X zones and Y zone segments are fixed at
@@ -154,7 +151,7 @@ namespace qualelia.View.FFT {
 		/// In marker mode the marker y values are returned, otherwise the marker x values.
 		/// </summary>
 		public override double[] GetData() {
-			if (sliceManager.SliceMode == SlaveGraphManager.SliceMode.Markers) {
+			if (sliceManager.SliceMode == SliceMode.Marker) {
 				return data;
 			} else {
 				return dataMarkers;

@@ -6,12 +6,10 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Utility;
-using qualelia.Data;
-using qualelia.Processing;
-using qualelia.Controls;
 using qualelia.View.Utility;
 using qualelia.View.FFT.LayoutControls;
 using cytaRio.Shared.Inspectra;
+using XmlHelper = qualelia.View.Utility.XmlHelper;
 
 namespace qualelia.View.FFT
 {
@@ -481,7 +479,7 @@ namespace qualelia.View.FFT
 		/// <summary>
 		/// check if the report is busy generating for printing
 		/// </summary>
-		public bool GetPrinting() { return allSlavesManager.Printing; }
+		public bool GetPrinting() { return allSlavesManager.Printing || Painter.GdiPlusOnly; }
 
 		/// <summary>
 		/// gets the resource settings
@@ -1092,7 +1090,7 @@ namespace qualelia.View.FFT
 			CalcPaintData(axis);
 		}
 
-		private void CalcPaintData(Axis axis)
+		public void CalcPaintData(Axis axis = null)
 		{
 			List<SlaveCurve> curveList;
 
@@ -1849,14 +1847,14 @@ namespace qualelia.View.FFT
             else if (dragEvent.Data.GetData(typeof(Client.View.ChannelDragObject)) is Client.View.ChannelDragObject &&
                 dragStrings != null && dragStrings.Length > 0)
             {
-                Guid[] ids = view.AddCurvesWithIds(dragStrings);
+                var ids = view.AddCurvesWithIds(dragStrings);
                 foreach (Guid id in ids)
                     OnDragDropFromLegendHelp(id);
             }
             else if (dragStrings != null && dragStrings.Length > 0)
             {
                 // could be MIME text from other application
-                Guid[] ids = view.AddCurvesWithIds(dragStrings);
+                var ids = view.AddCurvesWithIds(dragStrings);
                 foreach (Guid id in ids)
                     OnDragDropFromLegendHelp(id);
             }

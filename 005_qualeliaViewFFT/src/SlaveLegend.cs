@@ -314,7 +314,7 @@ namespace qualelia.View.FFT
             curveInfo.Id = string.IsNullOrEmpty(sSettings.InspectraId) ? sSettings.DataId : sSettings.InspectraId;
  
 
-            using (dragImage = new Utility.DragImage(image, Color.Magenta))
+            using (dragImage = new Utility.DragImage(image, Color.Magenta, Point.Empty))
             {
                 data.SetData(new ChannelDragObject(curveOld.CreateSettings().DataId));
                 data.SetData(curveInfo);

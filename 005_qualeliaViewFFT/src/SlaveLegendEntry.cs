@@ -1,10 +1,6 @@
 using System.Windows.Forms;
-using qualelia.Utility.Definitions;
-using qualelia.Utility.Forms;
 using qualelia.Utility;
-using qualelia.Data;
 using DevExpress.Data;
-using garroVik;
 using qualelia.View.Utility;
 
 namespace qualelia.View.FFT
@@ -16,8 +12,8 @@ namespace qualelia.View.FFT
 	{
 		public int iColorAxis = 0;
 		public int iColorCurve = 0;
-		public LegendArrow arrow = null;
-        public LegendNode node = null;
+		public LegendArrow arrow = LegendArrow.None;
+        public LegendNode node = LegendNode.None;
         public string text;
         public int errorIndex = -1;
         public SlaveLegendEntry() { }

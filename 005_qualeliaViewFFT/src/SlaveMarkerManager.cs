@@ -89,11 +89,11 @@ namespace qualelia.View.FFT
             InitSettings();
 
             // overlay windows
-            olwMarkers = manager.OlwManager.CreateOverlayWindow(Rectangle.Empty, OnPaintMarkers, OverlayWindow.Layer.layer1);
+            olwMarkers = manager.OlwManager.CreateOverlayWindow(Rectangle.Empty, OnPaintMarkers, (int)OverlayPriority.Medium);
             // Marker lines and labels go on layer1, the value popup on layer4, so the popup is
             // drawn above the markers.
             olwMarkers.Visible = false;
-            olwPopup = manager.OlwManager.CreateOverlayWindow(Rectangle.Empty, OnPaintPopup, OverlayWindow.Layer.layer4);
+            olwPopup = manager.OlwManager.CreateOverlayWindow(Rectangle.Empty, OnPaintPopup, (int)OverlayPriority.High);
             olwPopup.Visible = false;
             // Without a stack manager there is no triangle stack layer, and every later use of
             // markerStackLayer is guarded by a null check.
@@ -168,7 +168,7 @@ namespace qualelia.View.FFT
                 SlaveMarker parentMarker = info.Parent;
                 for (int i = 0; i < info.Number; i++)
                 {
-                    SlaveMarker sub = new SlaveMarker(parentMarker.Id, showtext: false, info.Collapsed, info.MarkerType);
+                    SlaveMarker sub = new SlaveMarker(parentMarker.Id, showText: false, info.Collapsed, info.MarkerType);
                     sub.IsInspectra = parentMarker.IsInspectra;
                     sub.Color = parentMarker.Color;
                     sub.DashStyle = dashStyle;
@@ -277,7 +277,7 @@ namespace qualelia.View.FFT
                         // this is dependent on the usage: whether it is now the interactive marker
                         markerType = MarkerType.InteractiveMainMarker;
                     }
-                    SlaveMarker mainMarker = new SlaveMarker(settings.Ids[n], showtext: false, settings.Collapsed[n], markerType);
+                    SlaveMarker mainMarker = new SlaveMarker(settings.Ids[n], showText: false, settings.Collapsed[n], markerType);
                     mainMarker.DashStyle = settings.DashStyleFundamental;
                     mainMarker.Bold = settings.BoldFundamental;
 
@@ -1365,7 +1365,7 @@ namespace qualelia.View.FFT
                 }
 
                 int px;
-                Size s = Utility.MeasureText(gfx, m.text, font);
+                Size s = TextUtility.MeasureText(gfx, m.text, font);
                 // The label goes right of the line when it fits 5 pixels inside the tick axis
                 // range, and otherwise left of the line.
                 if (m.pxFreq + s.Width + 5 < axis.Control.PixelRange)
@@ -1546,7 +1546,7 @@ namespace qualelia.View.FFT
 
                 Point popupPoint = valuePopup.Location;
 
-                Size rTextSize = Utility.MeasureText(gfx, valuePopup.text, manager.ResourceSettings.scaledFontLabel.ActualFont);
+                Size rTextSize = TextUtility.MeasureText(gfx, valuePopup.text, manager.ResourceSettings.scaledFontLabel.ActualFont);
 
                 // The popup goes 10 pixels right of the point unless it would pass the front plane
                 // width, in which case it goes left. Vertically it sits 7 pixels above unless it

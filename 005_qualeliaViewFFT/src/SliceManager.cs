@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Client.View;
-using qualelia.Data.Bins;
-using qualelia.Data.DataComponents;
-using qualelia.Loader;
 using qualelia.Logging;
 using qualelia.Utility;
 using qualelia.View.FFT.Dialogs;
 using qualelia.View.FFT.Properties;
-using qualelia.View.Interfaces;
 using qualelia.View.Utility;
 using Icons.Gui.All;
 

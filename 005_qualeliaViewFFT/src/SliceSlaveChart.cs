@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using qualelia.View.Interfaces;
 using qualelia.Logging;
 
 namespace qualelia.View.FFT

@@ -81,7 +81,7 @@ namespace qualelia.View.FFT
                         e.iColorCurve = cmd.ColorIndex;
                         e.iColorAxis = va.ColorIndex;
                       
-                        string typeSlice = (sliceGenSettings.SliceMode == SliceGraphHelper.ModeValues.Spectrum) ? Properties.Resources.Spectrum : Properties.Resources.Marker;
+                        string typeSlice = (sliceGenSettings.SliceMode == SliceMode.Spectrum) ? Properties.Resources.Spectrum : Properties.Resources.Marker;
                         if (!allGood)
                             e.errorIndex = cmd.SignalText.Length + 3+ typeSlice.Length;
 
@@ -90,7 +90,7 @@ namespace qualelia.View.FFT
                         Size szTmp;
                         try
                         {
-                            szTmp = Utility.MeasureText(gfx, e.text, slaveManager.ResourceSettings.scaledFontLegend.ActualFont);
+                            szTmp = TextUtility.MeasureText(gfx, e.text, slaveManager.ResourceSettings.scaledFontLegend.ActualFont);
                         }
                         catch (Exception)
                         {

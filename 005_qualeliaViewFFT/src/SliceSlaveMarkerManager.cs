@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using qualelia.Utility;
 using qualelia.View.FFT.Properties;
+using SliceSlaveMode = qualelia.View.FFT.SliceMode;
 
 namespace qualelia.View.FFT
 {
@@ -226,7 +227,7 @@ namespace qualelia.View.FFT
             var sliceGeneralSettings = manager.GeneralSettings as SliceSlaveGeneralSettings;
             var otherValue = marker.OtherValue;
             var otherDisplayed = double.IsNaN(otherValue) ? Resources.Invalid : otherValue.ToString("f" + precision);
-            var abbreviation = (sliceGeneralSettings.SliceMode == SliceSlaveMode.Spectra ? Resources.MarkerAbbreviation : Resources.SpectrumAbbreviation);
+            var abbreviation = (sliceGeneralSettings.SliceMode == SliceSlaveMode.Spectrum ? Resources.MarkerAbbreviation : Resources.SpectrumAbbreviation);
             return valuePopupText + "\n " + abbreviation + " = " + otherDisplayed;
 
         }
@@ -253,7 +254,7 @@ namespace qualelia.View.FFT
             if (!double.IsNaN(v1))
             {
                 SliceMarkerValue mv;
-                if (generalSettings.SliceMode == SliceSlaveMode.Spectra)
+                if (generalSettings.SliceMode == SliceSlaveMode.Spectrum)
                     mv = new SliceMarkerValue(m.tickFreq, v1, m.pxFreq, vScale.TransformToPixel(v1), v2, m.Color, m);
                 else
                     mv = new SliceMarkerValue(m.tickFreq, v2, m.pxFreq, vScale.TransformToPixel(v2), v1, m.Color, m);

@@ -3,6 +3,7 @@ using System.Xml;
 using qualelia.View.FFT.Tables;
 using qualelia.View.Utility;
 using qualelia.Utility;
+using XmlHelper = qualelia.View.Utility.XmlHelper;
 
 namespace qualelia.View.FFT
 {

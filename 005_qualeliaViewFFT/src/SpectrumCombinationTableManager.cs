@@ -4,7 +4,6 @@ using qualelia.View.Utility;
 using cytaRio.Shared.Inspectra;
 using System.Collections.Generic;
 using System.Xml;
-using static qualelia.Utility.SortUtils;
 using ObjectModel = System.Collections.ObjectModel;
 
 namespace qualelia.View.FFT

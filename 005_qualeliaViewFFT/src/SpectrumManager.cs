@@ -7,15 +7,12 @@ using System.Windows.Forms;
 using System.Linq;
 using DevExpress.Data;
 using qualelia.Client.View;
-using qualelia.Client.ViewExt;
-using qualelia.ComponentModel;
-using qualelia.Math;
-using qualelia.Plots;
 using qualelia.Utility;
 using qualelia.View.FFT.Tables;
 using qualelia.View.Utility;
 using cytaRio.Shared.Inspectra;
 using System.Xml;
+using FFTMode = qualelia.View.FFT.FFTView.ViewMode;
 
 namespace qualelia.View.FFT
 {
@@ -452,7 +449,7 @@ namespace qualelia.View.FFT
                 SpectrumSlaveChart specSlaveChart = chart as SpectrumSlaveChart;
                 if (specSlaveChart != null)
                 {
-                    if (SpectrumSlaveChart.ShouldChangeCursor(chart, allSlavesManager.View))
+                    if (ChartBase.ShouldChangeCursor(chart, allSlavesManager.View))
                     {
                         specSlaveChart.CallOnMouseMoveAfterPaint = true;
                     }

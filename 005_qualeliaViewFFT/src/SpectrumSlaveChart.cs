@@ -560,7 +560,7 @@ public class SpectrumSlaveChart : SlaveChart
 			return false;
 		}
 		Guid markerGuuid = highlightedMarkers[highlightedMarkers.Count - 1];
-		slaveManager.View.ChangeMarkerEnabledState(markerGuuid, enabled: false);
+		slaveManager.View.ChangeMarkerEnabledState(markerGuuid, enable: false);
 		return true;
 	}
 
@@ -1045,7 +1045,7 @@ public class SpectrumSlaveChart : SlaveChart
 			if (slaveManager.MarkerManager.EnableCollapsedMarkers)
 			{
 				List<Guid> list = new List<Guid>();
-				slaveManager.MarkerManager.GetHoveredMarkers(e.Location, list, markerExactIsSelectable: true, sidebandsNonInteractiveMarkerCanMove: true);
+				slaveManager.MarkerManager.GetHoveredMarkers(e.Location, list, true, true);
 				if (list.Count > 0)
 				{
 					slaveManager.View.ChangeMarkerCollapsedState(list[list.Count - 1]);
@@ -1694,7 +1694,7 @@ public class SpectrumSlaveChart : SlaveChart
 		long ticks = now.Ticks;
 		bool taskExecutionTimeOver = false;
 		UpdateBandMetadata();
-		Brush background = slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.chartColor, unmanageObject: false);
+		Brush background = slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.chartColor, false);
 		Font fontLabel = slaveManager.ResourceSettings.scaledFontLabel.ActualFont;
 		List<SpectrumSlaveCurve> list = new List<SpectrumSlaveCurve>();
 		foreach (SlaveCurve curf in slaveManager.AcManager.Curves)
@@ -1748,7 +1748,7 @@ public class SpectrumSlaveChart : SlaveChart
 					bandsInformations.Sort();
 				}
 				Color color = slaveManager.ResourceSettings.colorPool[item.ColorIndex];
-				slaveManager.ResourceManager.ManagedSpecialPen(color, 2, unmanageObject: false);
+				slaveManager.ResourceManager.ManagedSpecialPen(color, 2, false);
 				string text = ((slaveManager.AllSlavesManager.View.GetInputMode() != 0) ? Resources.Order : ((!(slaveManager.AllSlavesManager.View.GetCurveSettings(item.GetCurveId()) is FFTCurveSettings fFTCurveSettings) || !fFTCurveSettings.FrequencyUnitInCPM) ? Resources.Hz : "CPM"));
 				int max = currentScale2.TransformToPixel(currentScale2.Max) + top;
 				int min = currentScale2.TransformToPixel(currentScale2.Min) + top;
@@ -1762,7 +1762,7 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					val3 = currentScale2.TransformToPixel(currentScale2.Min) + top;
 				}
-				FFTCurveSettings fFTSettings = item.FFTSettings;
+				var fFTSettings = item.FFTSettings;
 				if (fFTSettings != null && fFTSettings.CalculationSettings.Component == FFTComponent.PolarMagnitude)
 				{
 					val3 = currentScale2.TransformToPixel(currentScale2.Min) + top;
@@ -1858,9 +1858,9 @@ public class SpectrumSlaveChart : SlaveChart
 					int num10 = currentScale2.TransformToPixel(item3.Result.Peak) + top;
 					int num11 = currentScale2.TransformToPixel(item3.Result.RMS) + top;
 					int num12 = currentScale.TransformToPixel(item3.Result.PeakPosition) + top;
-					slaveManager.ResourceManager.ManagedBrush(color2, unmanageObject: true);
-					Pen val6 = slaveManager.ResourceManager.ManagedSpecialPen(color2, 1, unmanageObject: false);
-					Pen val7 = slaveManager.ResourceManager.ManagedSpecialPen(color2, 2, unmanageObject: false);
+					slaveManager.ResourceManager.ManagedBrush(color2, true);
+					Pen val6 = slaveManager.ResourceManager.ManagedSpecialPen(color2, 1, false);
+					Pen val7 = slaveManager.ResourceManager.ManagedSpecialPen(color2, 2, false);
 					int num13 = -1;
 					int num14 = -1;
 					if (!flag8)
@@ -1912,8 +1912,8 @@ public class SpectrumSlaveChart : SlaveChart
 							if (bandsAndEventsSettings.ShowBandShading && (!flag9 || visualizeBandBetter))
 							{
 								Color color3 = (value.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover) ? GetHighlightedColor(color2) : color2;
-								Brush val9 = slaveManager.ResourceManager.ManagedBrush(color3, unmanageObject: true);
-								slaveManager.ResourceManager.ManagedBrush(color3, unmanageObject: false);
+								Brush val9 = slaveManager.ResourceManager.ManagedBrush(color3, true);
+								slaveManager.ResourceManager.ManagedBrush(color3, false);
 								if (val8.Width < 0)
 								{
 									int num16 = val8.Left + val8.Width;
@@ -2325,7 +2325,7 @@ public class SpectrumSlaveChart : SlaveChart
 							}
 							if (i == 1)
 							{
-								Pen val22 = slaveManager.ResourceManager.ManagedSpecialPen(GetColor(viewBandEventMetadata.Type), flag18 ? 3 : 2, unmanageObject: false);
+								Pen val22 = slaveManager.ResourceManager.ManagedSpecialPen(GetColor(viewBandEventMetadata.Type), flag18 ? 3 : 2, false);
 								gfx.DrawLine(val22, point13, point14);
 							}
 							bool flag19 = ((viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper) ? bandsAndEventsSettings.ShowAlarmsOrUpperLabels : bandsAndEventsSettings.ShowAlertsOrLowerLabels);
@@ -2419,13 +2419,13 @@ public class SpectrumSlaveChart : SlaveChart
 			{
 				Color val23 = label.BandColor;
 				MakeColorDarkEnough(ref val23);
-				Pen val24 = slaveManager.ResourceManager.ManagedSpecialPen(val23, 1, unmanageObject: false);
+				Pen val24 = slaveManager.ResourceManager.ManagedSpecialPen(val23, 1, false);
 				DashStyle dashStyle4 = val24.DashStyle;
 				val24.DashStyle = DashStyle.Solid;
 				gfx.DrawLine(val24, label.Line.StartPoint, label.Line.EndPoint);
 				if (label.UseLabelStartCircle)
 				{
-					Brush val25 = slaveManager.ResourceManager.ManagedBrush(val23, unmanageObject: false);
+					Brush val25 = slaveManager.ResourceManager.ManagedBrush(val23, false);
 					Rectangle val26 = new Rectangle(label.Line.StartPoint.X - 3, label.Line.StartPoint.Y - 3, 6, 6);
 					gfx.FillEllipse(val25, val26);
 				}
@@ -2446,8 +2446,8 @@ public class SpectrumSlaveChart : SlaveChart
 			gfx.FillRectangle(background, label2.Rect);
 			Color val28 = (label2.Highlight ? GetHighlightedColor(label2.BandColor) : label2.BandColor);
 			MakeColorDarkEnough(ref val28);
-			slaveManager.ResourceManager.ManagedBrush(val28, unmanageObject: false);
-			Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(val28, 1, unmanageObject: false);
+			slaveManager.ResourceManager.ManagedBrush(val28, false);
+			Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(val28, 1, false);
 			string text4 = "";
 			for (int j = 0; j < label2.Texts.Count; j++)
 			{
@@ -2463,13 +2463,13 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			else
 			{
-				gfx.DrawString(text4, fontLabel, slaveManager.ResourceManager.ManagedBrush(val28, unmanageObject: false), (RectangleF)label2.Rect, val27);
+				gfx.DrawString(text4, fontLabel, slaveManager.ResourceManager.ManagedBrush(val28, false), (RectangleF)label2.Rect, val27);
 			}
 			gfx.DrawRectangle(actPen, label2.Rect);
 			if (label2.DiamondLocation != Point.Empty)
 			{
 				MoveDiamondTo(label2.DiamondLocation);
-				gfx.FillPath(slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.colorPool[label2.CurveColorIndex], unmanageObject: false), diamond);
+				gfx.FillPath(slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.colorPool[label2.CurveColorIndex], false), diamond);
 				gfx.DrawPath(actPen, diamond);
 			}
 		}
@@ -2634,7 +2634,7 @@ public class SpectrumSlaveChart : SlaveChart
 						continue;
 					}
 					Color eventNumberColor = GetEventNumberColor(item);
-					Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(eventNumberColor, 3, unmanageObject: false);
+					Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(eventNumberColor, 3, false);
 					gfx.DrawLines(actPen, list.ToArray());
 				}
 			}
@@ -2751,7 +2751,7 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	public static void PaintTriangle(Graphics gfx, Color color, ResourceManager resourceManager, Point triangleLocation, int direction, bool addOffset = false)
 	{
-		Brush background = resourceManager.ManagedBrush(color, unmanageObject: false);
+		Brush background = resourceManager.ManagedBrush(color, false);
 		GraphicsState val = gfx.Save();
 		int num = direction * 90;
 		gfx.TranslateTransform((float)triangleLocation.X, (float)triangleLocation.Y);

@@ -5,8 +5,10 @@ using System.Drawing;
 using System.Linq;
 using System.Xml;
 using cytaRio.Shared.Inspectra;
-using View.Utility;
 using qualelia.Utility;
+using OperatingMode = qualelia.View.FFT.FFTView.ViewMode;
+using InputModes = qualelia.FFT.Managed.FFTInputMode;
+using DifferenceConfig = cytaRio.Shared.Inspectra.CurveData.DifferenceConfig;
 
 namespace qualelia.View.FFT
 {

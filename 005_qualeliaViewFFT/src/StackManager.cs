@@ -31,7 +31,7 @@ namespace qualelia.View.FFT
             this.metadataRetriever = metadataRetriever;
 
             // Create OverlayWindow
-            overlayWindow = overlayWindowManager.CreateOverlayWindow(Rectangle.Empty, OnPaint, OverlayWindowOptions.MessageTransparent);
+            overlayWindow = overlayWindowManager.CreateOverlayWindow(Rectangle.Empty, OnPaint, (int)OverlayPriority.Medium);
             overlayWindow.Visible = true;
         }
 

@@ -6,9 +6,7 @@ using System.Windows.Forms;
 using System.Xml;
 using DevExpress.XtraGrid.Views.Grid;
 using qualelia.Client.View;
-using qualelia.Plugins;
 using qualelia.Utility;
-using qualelia.View.FFT.CustomScalingSlider;
 using qualelia.View.FFT.Dialogs;
 using qualelia.View.FFT.Properties;
 using qualelia.View.FFT.Tables;
@@ -467,7 +465,7 @@ namespace qualelia.View.FFT
                      {
                          return new ControlAxisValueSlave(ControlDialogInfo.Get (this),
                                                           (this.PropSettingsForForm as SlaveGraphManagerSettings),
-                                                          managerSettings);
+                                                          managerSettings, true);
                      });
 
             // Indexes ValueAxes[0] and throws if the manager has no value axis.

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using qualelia.View.Interfaces;
 using qualelia.Logging;
-using ReportGeneration;
 using qualelia.Utility;
-using qualelia.Controls;
 
 namespace qualelia.View.FFT
 {
@@ -282,7 +279,7 @@ namespace qualelia.View.FFT
 
             // Replays a mouse move at the current cursor position so the hover highlight follows
             // the labels just placed, even if the mouse did not move.
-            if (bMouseOverControl && (int)leftMouseMode<=(int)LeftMouseMode.MODE_EOR_EXCLUDE)
+            if (bMouseOverControl && leftMouseMode == MouseOperation.None)
             {
                 Point loc = PointToClient(Cursor.Position); //used as mouse is moving and we want the 'old style'
                 MouseEventArgs mea = new MouseEventArgs(MouseButtons.None, 0, loc.X, loc.Y, 0);

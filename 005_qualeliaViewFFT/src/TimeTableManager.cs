@@ -1,7 +1,6 @@
 using qualelia.View.FFT.Tables;
 using qualelia.View.Utility;
 using System.Collections.Generic;
-using Db = qualelia.Data;
 using System.Xml;
 using qualelia.Utility;
 

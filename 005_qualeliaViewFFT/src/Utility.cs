@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace qualelia.View.FFT
 {
-    class Utility
+    class TextUtility
     {
         /// <summary>
         /// Without a Graphics object this falls back to GDI text measurement, whose size can differ

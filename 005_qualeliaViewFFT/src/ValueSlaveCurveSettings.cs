@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using cytaRio.Shared.Inspectra;
 using cytaRio.Shared.Inspectra.CurveData;
-using cytaRio.Shared.Inspectra.InspectraAnalogSignalFunctions;
 
 namespace qualelia.View.FFT
 {

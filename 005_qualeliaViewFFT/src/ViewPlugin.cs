@@ -4,13 +4,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Client.View;
-using qualelia.Data;
 using qualelia.Logging;
 using qualelia.View.FFT.Dialogs;
-using qualelia.View.Gui.Shared.Views;
 using qualelia.View.Utility;
-using qualelia.View.Utility.Commands;
-using qualelia.View.Utility.Utility;
 using Icons;
 
 namespace qualelia.View.FFT {

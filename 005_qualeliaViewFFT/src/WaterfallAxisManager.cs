@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using qualelia.Client.Data;
-using qualelia.Data;
 
 namespace qualelia.View.FFT
 {

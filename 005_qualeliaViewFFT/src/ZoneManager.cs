@@ -1,7 +1,5 @@
 using qualelia.Client.View;
-using qualelia.Data;
 using cytaRio.Shared.Inspectra;
-using cytaRioServerInterfaces.Clients;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

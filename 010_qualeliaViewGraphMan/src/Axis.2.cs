@@ -1,4 +1,3 @@
-using hdCommon.Graphing;
 using qualelia.Client.View;
 using qualelia.HD.View;
 using qualelia.Utility;
@@ -358,7 +357,7 @@ namespace qualelia.View.GraphMan
 			if (manager.PlrMode && manager.ProviderId != -2)
 			{
 				if (eType == AxisType.Time || eType == AxisType.FixedTime)
-					eType = Preferences.PlrXAxis.Mode == TimeMode.Absolute ? AxisType.PlrTime : AxisType.PlrLength;
+					eType = Preferences.PlrXAxis.Mode == PlrXAxisMode.Time ? AxisType.PlrTime : AxisType.PlrLength;
 			}
 			else if (!manager.PlrMode || manager.ProviderId == -2)
 			{

@@ -9,6 +9,8 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+    using TimeRange = qualelia.Client.Data.TimeRange;
     public class ScaleSegment
     {
         public long xBegin;
@@ -360,7 +362,7 @@ namespace qualelia.View.GraphMan
             int nr = 0;
             double xPos;
 
-            if (axis as YAxis != null && ((YAxis)axis).ScaleMode == YAxis.eScaleMode.Manual && ((YAxis)axis).Config.UseManualTicks)
+            if (axis as YAxis != null && ((YAxis)axis).ScaleMode == ScaleModeEnum.Manual && ((YAxis)axis).Config.UseManualTicks)
             {
                 FirstTick = ((YAxis)axis).Config.ManualTickMajorStep;
                 nr_minor = ((YAxis)axis).Config.ManualTickNrMinor + 1;

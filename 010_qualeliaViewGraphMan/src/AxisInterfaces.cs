@@ -4,6 +4,7 @@ using qualelia.Client.Data;
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// Axis that is divided into scale segments
     /// </summary>

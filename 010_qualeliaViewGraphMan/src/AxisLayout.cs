@@ -10,8 +10,8 @@ namespace qualelia.View.GraphMan
     {
         protected Axis axis;
         protected bool bAlignLeftOrTop; protected bool bVertical;
-        protected int zoomArrowIndex;
-        protected int drawingOffset; public int pixelRange;
+        protected internal int zoomArrowIndex;
+        protected internal int drawingOffset; public int pixelRange;
         protected GdiResources gdi; protected Size sizeFont;
         protected int tickSize;
         protected object tag;

@@ -9,6 +9,8 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using DoubleEx = qualelia.View.Utility.DoubleEx;
+    using TimeRange = qualelia.Client.Data.TimeRange;
     #region line
     /// <summary>
     /// Paints one analog or text channel: points go through a min/max parser into a PolyLine that

@@ -4,6 +4,7 @@ using qualelia.View.GraphMan.Utility;
 
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	/// <summary>
 	/// Cached XText and color data for a single channel
 	/// </summary>

@@ -4,6 +4,7 @@ using qualelia.Client.Data;
 
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	/// <summary>
 	/// Cached XY data for a single channel, with style (color, line width) information.
 	/// </summary>

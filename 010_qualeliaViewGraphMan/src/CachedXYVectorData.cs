@@ -5,6 +5,7 @@ using qualelia.View.GraphMan.Utility;
 
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	/// <summary>
 	/// Cached XY vector data, e.g. for FFT or STFT
 	/// </summary>

@@ -1,5 +1,6 @@
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	using System;
 
 	using HD.Client.Interfaces;

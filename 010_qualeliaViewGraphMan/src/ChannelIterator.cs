@@ -1,11 +1,13 @@
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	using System.Windows.Forms;
 
 	using qualelia.Client.Data;
 	using qualelia.HD.Client.Interfaces;
 	using qualelia.HD.Common;
 
+#if false // repeated in IHdChannelRef.cs (the public copy is built)
 	#region IHdChannelData
 
 	internal interface IHdChannelData
@@ -16,6 +18,7 @@ namespace qualelia.View.GraphMan
 		#endregion
 	}
 	#endregion
+#endif
 
 	#region HdTimeIterator
 

@@ -19,6 +19,9 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+   using XmlHelper = qualelia.View.Utility.XmlHelper;
+   using DoubleEx = qualelia.View.Utility.DoubleEx;
+   using TimeRange = qualelia.Client.Data.TimeRange;
    [Serializable]
    public class ChannelRef: IDisposable, IDragDropObject
    {
@@ -1587,7 +1590,7 @@ namespace qualelia.View.GraphMan
             else
             {
                // A manual scale is kept as configured; otherwise the current zoom is copied.
-               newScale = oldYAxis.ScaleMode == ScaleMode.Manual ? oldYAxis.ManualScale.Clone() : (Scale)oldYAxis.Zoomed.Clone();
+               newScale = oldYAxis.ScaleMode == ScaleModeEnum.Manual ? oldYAxis.ManualScale.Clone() : (Scale)oldYAxis.Zoomed.Clone();
                oldYAxisConfig = oldYAxis.Config;
             }
             // This local hides the yAxis property within this block.

@@ -248,7 +248,7 @@ namespace qualelia.View.GraphMan
 				if (colors.Positions[i] < min || colors.Positions[i] > max)
 					continue;
 				double relPos = (colors.Positions[i] - min) / range;
-				if (yAxis.GetColor(relPos) != colors.Colors[i])
+				if (yAxis.GetColor(relPos) != colors.Colors[i].ToArgb())
 					wrongZones.Add(i);
 			}
 

@@ -5,6 +5,7 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using DoubleEx = qualelia.View.Utility.DoubleEx;
     public class DynamicValue
     {
         private double defaultValue;

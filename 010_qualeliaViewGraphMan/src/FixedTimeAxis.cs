@@ -7,14 +7,12 @@ using qualelia.View.GraphMan.Common;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 using qualelia.Utility;
-using qualelia.View.GraphMan.Widget.Time;
 using qualelia.HD.Common;
-using qualelia.HD.View.HdSignalTree;
-using qualelia.HD.Utility.ChannelBL;
-using qualelia.HD.Core.Enumeration;
+using static qualelia.HD.View.HdSignalTree;
 
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	#region FixedTimeAxis
 	public class FixedTimeAxis : TimeAxis
 	{

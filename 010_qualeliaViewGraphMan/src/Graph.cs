@@ -5,17 +5,16 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Client.Data;
-using qualelia.Data;
-using qualelia.Processing;
 using qualelia.Utility;
 using qualelia.View.GraphMan.Common;
 using qualelia.View.GraphMan.Utility;
 using qualelia.View.Utility;
 using qualelia.View.Utility.UserStrings.UI;
-using qualelia.View.GraphMan.Interfaces;
 
 namespace qualelia.View.GraphMan
 {
+	using XmlHelper = qualelia.View.Utility.XmlHelper;
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	//--------------------------------------------------------------------------------------------------------
 	public class Graph : IDragDropObject
 	{
@@ -645,7 +644,7 @@ namespace qualelia.View.GraphMan
 		/// Positive deltaPixels scrolls the content by that amount. Negative values repaint
 		/// everything. Zero does nothing, and nothing happens while the panel is off-screen.
 		/// </summary>
-		public virtual void UpdateContent(int deltaPixels)
+		public virtual void UpdateContent(int deltaPixels = -1)
 		{
             if (!manager.IsRectangleVisible(rectAll))
                 return;
@@ -1158,7 +1157,7 @@ namespace qualelia.View.GraphMan
                 timeRanges = new List<TimeRange>() { xAxis.Range };
             }
             foreach (YAxis yAxis in yAxises)
-				yAxis.AutoScale(timeRanges);
+				yAxis.AutoScale(new List<TimeRange>(timeRanges));
 		}
 
 		public void RestoreManualOrVisualScale()

@@ -13,6 +13,7 @@ using qualelia.View.GraphMan.Traverse;
 
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
     public class Graph2D : Graph
     {
         protected IChannelInfo2 beginZone;

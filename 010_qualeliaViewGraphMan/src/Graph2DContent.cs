@@ -1,14 +1,13 @@
 using System.Drawing;
 using System.Windows.Forms;
-using qualelia.Controls;
 using qualelia.Utility;
 
-using qualelia.Data;
 using qualelia.Client.Data;
 
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// Chart area for a 2D graph. It paints through GraphPainter2D and draws no signal bars.
     /// </summary>

@@ -12,6 +12,8 @@ using qualelia.Client.Data;
 
 namespace qualelia.View.GraphMan
 {
+	using User32 = qualelia.Client.Win32.User32;
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	public class GraphContent : CustomPrintControlChild, IMouseWheelHandler
 	{
 		internal List<Rectangle> scrollRects;
@@ -249,7 +251,7 @@ namespace qualelia.View.GraphMan
 
 		protected void DrawHorizontalGrid(Graphics g, Axis axis, bool bDrawMinor)
 		{
-			Scale.Layout layout = axis.layout;
+			AxisLayout layout = axis.layout;
 			if (layout == null || layout.divisions == null)
 				return;
 
@@ -269,7 +271,7 @@ namespace qualelia.View.GraphMan
 
 		protected void DrawVerticalGrid(Graphics g, Axis axis, bool bDrawMinor)
 		{
-			Scale.Layout layout = axis.layout;
+			AxisLayout layout = axis.layout;
 			if (layout == null || layout.divisions == null)
 				return;
 

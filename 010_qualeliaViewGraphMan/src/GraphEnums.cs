@@ -9,7 +9,8 @@ namespace qualelia.View.GraphMan
         Auto,
         NewGraph,
         NewYAxis,
-        SingleYAxis
+        SingleYAxis,
+        Default = Auto
     }
 
     /// <summary>Anchoring of a marker</summary>
@@ -47,7 +48,8 @@ namespace qualelia.View.GraphMan
         /// <summary>
         /// Length axis for HD channels.
         /// </summary>
-        HdLength
+        HdLength,
+        Profile
     }
 
     /// <summary>Paint style of a channel</summary>
@@ -71,7 +73,17 @@ namespace qualelia.View.GraphMan
         FilledLineTop,
         TextBold,
         TextItalic,
-        TextBoldItalic
+        TextBoldItalic,
+        FilledArea,
+        FilledAreaPealingOnly,
+        Symbol,
+        SymbolCrossHorizontal,
+        SymbolCrossVertical,
+        SymbolEllipse,
+        SymbolFilledEllipse,
+        SymbolPlus,
+        SymbolSquare,
+        SymbolFilledSquare
     }
 
     /// <summary>How dropped channels are distributed</summary>
@@ -109,7 +121,9 @@ namespace qualelia.View.GraphMan
         YT,
         YL,
         T2D,
-        L2D
+        L2D,
+        T = YT,
+        undefined = -1
     }
 
     /// <summary>Layout direction</summary>
@@ -118,7 +132,9 @@ namespace qualelia.View.GraphMan
         LeftToRight,
         RightToLeft,
         TopToBottom,
-        BottomToTop
+        BottomToTop,
+        Vertical = LeftToRight,
+        Horizonal = BottomToTop
     }
 
     /// <summary>Format of the legend</summary>
@@ -189,7 +205,11 @@ namespace qualelia.View.GraphMan
         /// </summary>
         Min,
         Center,
-        Max
+        Max,
+        Begin = Min,
+        End = Max,
+        Right = Min,
+        Left = Max
     }
 
     /// <summary>Cursors of the graph</summary>

@@ -41,7 +41,7 @@ namespace qualelia.View.GraphMan
 				{
 					// The overlay window is created the first time the legend gets a non-empty
 					// size, and it is then reused and moved for later bounds.
-					overlay = graph.manager.CreateOverlayWindow(rectLegend, OnPaint, default(qualelia.Utility.OverlayWindow.Flags));
+					overlay = graph.manager.CreateOverlayWindow(rectLegend, OnPaint, 0);
 				}
 				if (overlay != null)
 				{

@@ -5,12 +5,12 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using qualelia.ViewInterfaces;
 using qualelia.View.GraphMan.Utility;
 using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using DoubleEx = qualelia.View.Utility.DoubleEx;
     public class GraphLegendTextGenerator
     {
         private static readonly string[] customParameters;

@@ -11,7 +11,7 @@ namespace qualelia.View.GraphMan
     /// <summary>
     /// Summary description for PropertiesTab.
     /// </summary>
-    internal class GraphManPropertiesTab : UserControl, qualelia.View.GraphMan.Common.IViewPropertiesNode, qualelia.Client.View.IViewPreferencesNodeWithHelp, qualelia.Client.View.IViewPreferencesNode
+    internal partial class GraphManPropertiesTab : UserControl, qualelia.View.GraphMan.Common.IViewPropertiesNode, qualelia.Client.View.IViewPreferencesNodeWithHelp, qualelia.Client.View.IViewPreferencesNode
     {
         /// <summary>
         /// Cache of open tabs keyed by preference graph name. Every tab loaded from a GraphManager
@@ -19,12 +19,12 @@ namespace qualelia.View.GraphMan
         /// when its tab is disposed.
         /// </summary>
         private static readonly Dictionary<string, GraphManPropertiesTab> instances = new Dictionary<string, GraphManPropertiesTab>();
-        private readonly Utility.GradientEditControl gradEdit;
-        private readonly Utility.GenericValueEditor edFontAxis;
-        private readonly Utility.GenericValueEditor edFontLegend;
-        private readonly Utility.GenericValueEditor edFontText;
-        private readonly Utility.ButtonColorEdit[] clSignals;       
-        private Utility.ChannelTreeCombobox comboOrientation = null;
+        private readonly qualelia.View.Utility.GradientEditControl gradEdit;
+        private readonly qualelia.View.Utility.GenericValueEditor edFontAxis;
+        private readonly qualelia.View.Utility.GenericValueEditor edFontLegend;
+        private readonly qualelia.View.Utility.GenericValueEditor edFontText;
+        private readonly qualelia.View.Utility.ButtonColorEdit[] clSignals;       
+        private qualelia.View.Utility.ChannelTreeCombobox comboOrientation = null;
         private bool ignoreColorChanged;
         private string graphPrefName = null;
         private readonly qualelia.Client.View.IViewHost host;
@@ -37,36 +37,36 @@ namespace qualelia.View.GraphMan
         private RadioButton rbGraphGrad;
         private RadioButton rbGraphSingle;
         private CheckBox ckSmooth;
-        private Utility.ImageCombo cbOrientation;
+        private qualelia.View.Utility.ImageCombo cbOrientation;
         private Label label2;
         private Label label4;
         private Label label5;
         private Label label6;
-        private Utility.ButtonColorEdit btSignal0;
-        private Utility.ButtonColorEdit btSignal1;
-        private Utility.ButtonColorEdit btSignal2;
-        private Utility.ButtonColorEdit btSignal3;
-        private Utility.ButtonColorEdit btSignal4;
-        private Utility.ButtonColorEdit btSignal5;
-        private Utility.ButtonColorEdit btSignal6;
-        private Utility.ButtonColorEdit btSignal7;
-        private Utility.ButtonColorEdit btSignal8;
-        private Utility.ButtonColorEdit btSignal9;
-        private Utility.ButtonColorEdit btSignal10;
-        private Utility.ButtonColorEdit btSignal11;
-        private Utility.ButtonColorEdit btSignal12;
-        private Utility.ButtonColorEdit btSignal13;
-        private Utility.ButtonColorEdit btSignal14;
-        private Utility.ButtonColorEdit btSignal15;
+        private qualelia.View.Utility.ButtonColorEdit btSignal0;
+        private qualelia.View.Utility.ButtonColorEdit btSignal1;
+        private qualelia.View.Utility.ButtonColorEdit btSignal2;
+        private qualelia.View.Utility.ButtonColorEdit btSignal3;
+        private qualelia.View.Utility.ButtonColorEdit btSignal4;
+        private qualelia.View.Utility.ButtonColorEdit btSignal5;
+        private qualelia.View.Utility.ButtonColorEdit btSignal6;
+        private qualelia.View.Utility.ButtonColorEdit btSignal7;
+        private qualelia.View.Utility.ButtonColorEdit btSignal8;
+        private qualelia.View.Utility.ButtonColorEdit btSignal9;
+        private qualelia.View.Utility.ButtonColorEdit btSignal10;
+        private qualelia.View.Utility.ButtonColorEdit btSignal11;
+        private qualelia.View.Utility.ButtonColorEdit btSignal12;
+        private qualelia.View.Utility.ButtonColorEdit btSignal13;
+        private qualelia.View.Utility.ButtonColorEdit btSignal14;
+        private qualelia.View.Utility.ButtonColorEdit btSignal15;
         private GroupBox groupBox3;
         private Label label7;
         private Label label8;
         private Label lblFontAxis;
         private Label lblFontLegend;
-        private Utility.ButtonColorEdit clGrid;
-        private Utility.ButtonColorEdit clAxis;
-        private Utility.ButtonColorEdit clBack;
-        private Utility.ButtonColorEdit clGraphSingle;
+        private qualelia.View.Utility.ButtonColorEdit clGrid;
+        private qualelia.View.Utility.ButtonColorEdit clAxis;
+        private qualelia.View.Utility.ButtonColorEdit clBack;
+        private qualelia.View.Utility.ButtonColorEdit clGraphSingle;
         private Label label1;
         private CheckBox ckShowToolbar;
         private Label lbMaxIdleTime;
@@ -85,7 +85,7 @@ namespace qualelia.View.GraphMan
         private CheckBox ckTextOverlap;
         private CheckBox ckDisableYAxes;
         private CheckBox ckSetLastKnownTime;
-        private Utility.ButtonColorEdit clMinorGrid;
+        private qualelia.View.Utility.ButtonColorEdit clMinorGrid;
         private Label label15;
         private CheckBox ckAlwaysShowX;
         private CheckBox ckShowColorAxis;
@@ -119,7 +119,7 @@ namespace qualelia.View.GraphMan
             
             // The gradient editor takes the place of the bordered placeholder label, copying its
             // geometry and tab order. The label stays in the group underneath it.
-            gradEdit = new Utility.GradientEditControl();
+            gradEdit = new qualelia.View.Utility.GradientEditControl();
             gradEdit.Size = lblGradEdit.Size;
             gradEdit.Location = lblGradEdit.Location;
             gradEdit.Anchor = lblGradEdit.Anchor;
@@ -140,10 +140,10 @@ namespace qualelia.View.GraphMan
                 cbOrientation.ImageList.Images.Add(Icons.Gui.Standard.Images.ArrowDown(16));
                 cbOrientation.ImageList.Images.Add(Icons.Gui.Standard.Images.ArrowUp(16));
 
-                cbOrientation.Items.Add(new Utility.ImageComboItem(View.Properties.Resources.Recorder_LR, 0));
-                cbOrientation.Items.Add(new Utility.ImageComboItem(View.Properties.Resources.Recorder_RL, 1));
-                cbOrientation.Items.Add(new Utility.ImageComboItem(View.Properties.Resources.Recorder_TB, 2));
-                cbOrientation.Items.Add(new Utility.ImageComboItem(View.Properties.Resources.Recorder_BT, 3));
+                cbOrientation.Items.Add(new qualelia.View.Utility.ImageComboItem(View.Properties.Resources.Recorder_LR, 0));
+                cbOrientation.Items.Add(new qualelia.View.Utility.ImageComboItem(View.Properties.Resources.Recorder_RL, 1));
+                cbOrientation.Items.Add(new qualelia.View.Utility.ImageComboItem(View.Properties.Resources.Recorder_TB, 2));
+                cbOrientation.Items.Add(new qualelia.View.Utility.ImageComboItem(View.Properties.Resources.Recorder_BT, 3));
             }
 
             cbAnchorMarkers.Items.Add(View.Properties.Resources.AnchorMarkersNone);
@@ -160,7 +160,7 @@ namespace qualelia.View.GraphMan
             // Stays at default (empty) colours until LoadDatasource or a button change fills it.
             SignalColors = new Color[16];
             this.host = host;
-            Utility.AutoSelectionHelper.Register(Controls);
+            qualelia.View.Utility.AutoSelectionHelper.Register(Controls);
 
             // In analyzer mode the signal-bar and idle-time settings stay visible but cannot be
             // edited.
@@ -200,9 +200,9 @@ namespace qualelia.View.GraphMan
         /// Overlays a font editor on a designer placeholder label. The label must already have a
         /// parent, and it is left in place.
         /// </summary>
-        private static Utility.GenericValueEditor ReplaceLabelWithFontControl(Label lbl)
+        private static qualelia.View.Utility.GenericValueEditor ReplaceLabelWithFontControl(Label lbl)
         {
-            var edFont = new Utility.GenericValueEditor();
+            var edFont = new qualelia.View.Utility.GenericValueEditor();
             edFont.EditedType = typeof(Font);
             edFont.Size = lbl.Size;
             edFont.Location = lbl.Location;
@@ -297,7 +297,7 @@ namespace qualelia.View.GraphMan
                 // In the live-graph path the orientation combo is swapped for a channel tree. This
                 // lets orientation come from a channel or from a fixed layout. The replacement is
                 // disposed in Dispose.
-                comboOrientation = Utility.ReplaceUtil.ReplaceControl(cbOrientation, new Utility.ChannelTreeCombobox(host as qualelia.Client.View.IViewHost2));
+                comboOrientation = qualelia.View.Utility.ReplaceUtil.ReplaceControl(cbOrientation, new qualelia.View.Utility.ChannelTreeCombobox(host as qualelia.Client.View.IViewHost2));
                 if (gMan.IsOfflineTrend)
                     comboOrientation.MultiSource = true;
                 else if (config.HdMode)
@@ -452,33 +452,33 @@ namespace qualelia.View.GraphMan
             this.ckShowSignalBars = new CheckBox();
             this.lbMaxIdleTime = new Label();
             this.ckShowToolbar = new CheckBox();
-            this.cbOrientation = new Utility.ImageCombo();
+            this.cbOrientation = new qualelia.View.Utility.ImageCombo();
             this.label2 = new Label();
             this.ckSmooth = new CheckBox();
             this.groupBox2 = new GroupBox();
-            this.clMinorGrid = new Utility.ButtonColorEdit();
+            this.clMinorGrid = new qualelia.View.Utility.ButtonColorEdit();
             this.label15 = new Label();
-            this.clGraphSingle = new Utility.ButtonColorEdit();
-            this.clBack = new Utility.ButtonColorEdit();
-            this.clAxis = new Utility.ButtonColorEdit();
-            this.clGrid = new Utility.ButtonColorEdit();
-            this.btSignal15 = new Utility.ButtonColorEdit();
-            this.btSignal14 = new Utility.ButtonColorEdit();
-            this.btSignal13 = new Utility.ButtonColorEdit();
-            this.btSignal12 = new Utility.ButtonColorEdit();
-            this.btSignal7 = new Utility.ButtonColorEdit();
-            this.btSignal6 = new Utility.ButtonColorEdit();
-            this.btSignal5 = new Utility.ButtonColorEdit();
-            this.btSignal4 = new Utility.ButtonColorEdit();
-            this.btSignal11 = new Utility.ButtonColorEdit();
-            this.btSignal10 = new Utility.ButtonColorEdit();
-            this.btSignal9 = new Utility.ButtonColorEdit();
-            this.btSignal8 = new Utility.ButtonColorEdit();
-            this.btSignal3 = new Utility.ButtonColorEdit();
-            this.btSignal2 = new Utility.ButtonColorEdit();
-            this.btSignal1 = new Utility.ButtonColorEdit();
+            this.clGraphSingle = new qualelia.View.Utility.ButtonColorEdit();
+            this.clBack = new qualelia.View.Utility.ButtonColorEdit();
+            this.clAxis = new qualelia.View.Utility.ButtonColorEdit();
+            this.clGrid = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal15 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal14 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal13 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal12 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal7 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal6 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal5 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal4 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal11 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal10 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal9 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal8 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal3 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal2 = new qualelia.View.Utility.ButtonColorEdit();
+            this.btSignal1 = new qualelia.View.Utility.ButtonColorEdit();
             this.label6 = new Label();
-            this.btSignal0 = new Utility.ButtonColorEdit();
+            this.btSignal0 = new qualelia.View.Utility.ButtonColorEdit();
             this.label5 = new Label();
             this.label4 = new Label();
             this.label1 = new Label();

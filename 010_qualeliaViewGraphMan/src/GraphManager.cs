@@ -24,18 +24,18 @@ using static qualelia.View.GraphMan.GraphManager;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
 using Icons;
-using qualelia.Client.View.DynamicProperties;
 using System.ComponentModel;
 
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
     /// <summary>
     /// Stacked trend graphs sharing one x axis, with two grid markers (X1, X2), optional custom
     /// markers, a marker value grid below a splitter, a toolbar and context menus. Live mode is a
     /// saved flag (savedRealtime) plus a suspend counter (counterRT); the effective flag bRealTime
     /// follows savedRealtime only while the counter is zero.
     /// </summary>
-    public class GraphManager : CustomPrintControl, IMultiSourceView2, IView3, IControlView, IViewWithProperties2, IInteractiveView, IScaledView, IViewWithUnits
+    public partial class GraphManager : CustomPrintControl, IMultiSourceView2, IView3, IControlView, IViewWithProperties2, IInteractiveView, IScaledView, IViewWithUnits
     {
         internal ChannelRef CustomLegendTextChannel { get; set; }
 
@@ -509,6 +509,8 @@ namespace qualelia.View.GraphMan
                 // Blocks InternalLayout and OnLayout while graphs and markers are torn down.
                 // Nothing resets it, because the object is not used afterwards.
                 bIgnoreLayout = true;
+                // Set first: disposing the panels that hold this control disposes it again.
+                isDisposed = true;
                 garroVik.Log(Logging.Level.Debug, "Disposing graphManager " + Name);
                 SuspendLayout();
                 // References are removed in one batch between Begin and EndRemoveReferences, so
@@ -776,13 +778,13 @@ namespace qualelia.View.GraphMan
                         // available range.
                         var endTime = data.AvailableTimeRange.End - 1;
 
-                        text = CustomLegendTextChannel.GetText(endTime, scalepos); // use the last known value
+                        text = CustomLegendTextChannel.GetText(endTime, scalepos, false); // use the last known value
                     }
                 }
                 else
                 {
                     // long.MaxValue asks for the last known text, whatever the marker position.
-                    text = CustomLegendTextChannel.GetText(long.MaxValue, scalepos); // use the last known value
+                    text = CustomLegendTextChannel.GetText(long.MaxValue, scalepos, false); // use the last known value
                 }
 
                 if (!string.IsNullOrEmpty(text))

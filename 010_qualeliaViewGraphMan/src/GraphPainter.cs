@@ -1,11 +1,11 @@
 using qualelia.Client.Data;
-using qualelia.View.Configuration;
 using qualelia.View.GraphMan.Common;
 using System;
 using System.Drawing;
 
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	public abstract class GraphPainter
 	{
 		protected Graphics g;
@@ -1004,7 +1004,7 @@ namespace qualelia.View.GraphMan
 
 	#region pixel parser
 
-	class HorizontalMinMaxParser : qualelia.View.GraphMan.Common.IPixelParser
+	class HorizontalMinMaxParser : IPixelParser
 	{
 		protected float minY, maxY, beginY, lastY;
 		protected float xVal;

@@ -6,6 +6,7 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using DoubleEx = qualelia.View.Utility.DoubleEx;
     /// <summary>
     /// Paints a vector channel as a color map: each zone index becomes a ZChannel row of per-pixel
     /// averages, then rows are blended or filled into a pixel buffer that is drawn as one bitmap.

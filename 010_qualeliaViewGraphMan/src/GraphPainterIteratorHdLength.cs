@@ -5,6 +5,7 @@ using qualelia.Logging;
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// Walks the value, colour, width and text iterators of one channel dimension and hands points,
     /// samples and text labels to an IPainter along the length axis.

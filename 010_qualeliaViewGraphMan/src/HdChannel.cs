@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
 using qualelia.Client.Data;
-using qualelia.Client.Data.Channels;
 using qualelia.HD.Client.Interfaces;
 using qualelia.HD.Common;
 using qualelia.View.GraphMan.Traverse;
@@ -10,6 +9,7 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// Base for historical-data channels. Requests are sent asynchronously, and each reply is
     /// matched to its callback by request id.
@@ -101,7 +101,7 @@ namespace qualelia.View.GraphMan
         }
     }
 
-    internal class HdTimeChannel : HdChannel, IScaledChannel
+    internal class HdTimeChannel : HdChannel, IScaledChannel, IChannelInfo2
     {
         private readonly IHdTimeChannel hdChannel;
         private readonly HdTimeChannelData data;
@@ -236,7 +236,7 @@ namespace qualelia.View.GraphMan
         }
     }
 
-    internal class HdLengthChannel : HdChannel, IScaledChannel
+    internal class HdLengthChannel : HdChannel, IScaledChannel, IChannelInfo2
     {
         private readonly IHdLengthChannel hdChannel;
         private readonly HdLengthChannelData data;

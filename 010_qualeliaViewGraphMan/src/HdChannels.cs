@@ -8,6 +8,7 @@ using qualelia.HD.Common;
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     internal class HdTextChannel : HdChannel, IChannel, ITextChannelInfo3
     {
         private readonly HdTextChannelData data;
@@ -447,7 +448,7 @@ namespace qualelia.View.GraphMan
     /// Placeholder that stands in for a channel that could not be created. It is never valid,
     /// carries no data and rejects requests.
     /// </summary>
-    internal class HdErrorChannel : HdChannel, IChannel
+    internal class HdErrorChannel : HdChannel, IChannel, IChannelInfo2
     {
         public HdErrorChannel(string id)
         {
@@ -507,7 +508,7 @@ namespace qualelia.View.GraphMan
             throw new NotSupportedException();
         }
     }
-    internal class HdTimeChannelData : IHdChannelData
+    internal class HdTimeChannelData : IHdChannelData, IChannelData
     {
         private readonly HdChannelType type;
         private readonly HdSignalAggregate aggregate;

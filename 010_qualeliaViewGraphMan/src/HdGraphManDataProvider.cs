@@ -132,7 +132,7 @@ namespace qualelia.View.GraphMan
             {
                 HdChannel hdChannel = HdChannel.Create(ids[i], channels[i]);
                 SubscribeToDataInitialized(hdChannel);
-                infos[i] = hdChannel;
+                infos[i] = (IChannelInfo2)hdChannel;
             }
         }
 

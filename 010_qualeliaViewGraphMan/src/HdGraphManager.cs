@@ -15,12 +15,11 @@ using qualelia.Logging;
 using qualelia.Utilities.Interfaces;
 
 using qualelia.View.GraphMan.Utility;
-using qualelia.ViewUtilities;
 using velbeVio;
 
 namespace qualelia.View.GraphMan
 {
-    public class HdGraphManager : GraphManager, ICommandableView, ILicensedView2
+    public partial class HdGraphManager : GraphManager, ICommandableView, ILicensedView2
     {
         #region fields
         public const string HdPluginViewType = "HdTrendGraph";

@@ -5,8 +5,7 @@ using System.Xml;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 using qualelia.HD.Common;
-using qualelia.HD.View.HdSignalTree;
-using qualelia.View.GraphMan.AxisControls;
+using static qualelia.HD.View.HdSignalTree;
 using qualelia.View.GraphMan.Common;
 using qualelia.View.GraphMan.Utility;
 using qualelia.View.Utility;
@@ -14,6 +13,8 @@ using qualelia.HD.Client.Interfaces;
 
 namespace qualelia.View.GraphMan
 {
+	using XmlHelper = qualelia.View.Utility.XmlHelper;
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	/// <summary>
 	/// A length axis for a HyperDisplay graph.
 	/// </summary>
@@ -445,7 +446,7 @@ namespace qualelia.View.GraphMan
 
 		#endregion
 
-		public override Func<IViewPropertiesNode> CreatePropertiesNode(IViewHost3 host, bool isPlr, Properties hdProp)
+		public override Func<IViewPropertiesNode> CreatePropertiesNode(IViewHost3 host, bool isPlr, qualelia.HD.View.HdSignalTree.Properties hdProp)
 		{
 			return () => new XAxisPropertiesTab(host, isPlr, hdProp);
 		}

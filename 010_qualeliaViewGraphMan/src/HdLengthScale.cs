@@ -11,6 +11,8 @@ using HDAPI = qualelia.HD.Client.Interfaces;
 
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+    using DoubleEx = qualelia.View.Utility.DoubleEx;
     /// <summary>
     /// Length scale in thousandths of a display unit (Factor 1000), with Start and Stop in those
     /// units. Builds tick divisions that restart their labels in each product range.

@@ -5,6 +5,7 @@ using qualelia.Client.Data;
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// Issues one round of scroll data requests and calls the manager back once when every counted
     /// request has answered.

@@ -1,12 +1,9 @@
 using System.Windows.Forms;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
-using qualelia.Client.Buffer;
 using System.Drawing.Design;
 using qualelia.Client;
 using qualelia.Client.Data;
-using qualelia.View.Remoting;
-using qualelia.View.Remoting.Interfaces;
 
 namespace qualelia.View.GraphMan
 {

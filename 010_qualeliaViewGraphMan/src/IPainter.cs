@@ -2,6 +2,7 @@ using qualelia.Client.Data;
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// Device that draws the points, samples and texts of a channel
     /// </summary>

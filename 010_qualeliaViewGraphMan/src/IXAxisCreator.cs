@@ -1,6 +1,5 @@
 using qualelia.Client;
 using qualelia.Client.Data;
-using qualelia.View.Remoting.Interfaces;
 
 namespace qualelia.View.GraphMan
 {

@@ -6,6 +6,7 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
     /// <summary>
     /// A time scale whose visible window is clamped to [xMin, xMax]; the window is the span
     /// SpanSoll ending at reference, so reference must stay within [xMin + span, xMax].

@@ -435,5 +435,7 @@ namespace qualelia.View.GraphMan
 		}
 	}
 
+#if false // repeated in MarkerGridForm.cs (that copy is built)
 	public delegate void MarkerPositionChanged( Marker marker , int xPixel , long timestamp , double scalePos , bool bInteractive );
+#endif
 }

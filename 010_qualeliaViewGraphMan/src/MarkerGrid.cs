@@ -21,6 +21,8 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// Grid under the trend chart with one row per plotted signal that can report values. Marker
     /// data is kept in two-element arrays: index 0 is the first marker and index 1 the second.

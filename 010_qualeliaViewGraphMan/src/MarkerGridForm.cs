@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors.Repository;
-using qualelia.View.Remoting.Interfaces;
 using System.Windows.Forms;
 using qualelia.Utility;
 using qualelia.View.Utility;
@@ -34,7 +33,10 @@ namespace qualelia.View.GraphMan
         Never,
         WhenPaused,
         Always,
-        Manual
+        Manual,
+        AlwaysOpen = Always,
+        WhenDataLoaded = WhenPaused,
+        WhenFileOpened = WhenPaused
     }
 
     /// <summary>

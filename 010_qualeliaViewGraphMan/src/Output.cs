@@ -1,22 +1,11 @@
-using qualelia.Data;
 using System;
 using System.Linq;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Xml;
-using qualelia.Controls;
-using qualelia.Drawing;
-using qualelia.Data.Classes;
-using qualelia.Data.Interfaces;
-using qualelia.Data.Interfaces.Quality;
-using qualelia.Data.Serializers;
 using System.Resources;
-using qualelia.Properties;
-using qualelia.Qualities;
 using qualelia.Utility;
-using qualelia.Qualities.Evaluation;
-using qualelia.Qualities.QualityConfiguration;
 
 namespace qualelia.View.GraphMan
 {
@@ -123,8 +112,8 @@ namespace qualelia.View.GraphMan
 
             if (!(config is PrefYAxis2D prefAxis))
                 return;
-            Utility.XmlHelper.AddElement(xmlOut, "FirstZone", prefAxis.FirstZone);
-            Utility.XmlHelper.AddElement(xmlOut, "ZoneWidth", prefAxis.ZoneWidth);
+            qualelia.View.Utility.XmlHelper.AddElement(xmlOut, "FirstZone", prefAxis.FirstZone);
+            qualelia.View.Utility.XmlHelper.AddElement(xmlOut, "ZoneWidth", prefAxis.ZoneWidth);
         }
 
         protected override void InternalLoadFromXml(XmlNode axisNode, int version)
@@ -134,8 +123,8 @@ namespace qualelia.View.GraphMan
             if (!(config is PrefYAxis2D prefAxis))
                 return;
 
-            prefAxis.FirstZone = Utility.XmlHelper.LoadElementDouble(axisNode, "FirstZone", prefAxis.FirstZone);
-            prefAxis.ZoneWidth = Utility.XmlHelper.LoadElementDouble(axisNode, "ZoneWidth", prefAxis.ZoneWidth);
+            prefAxis.FirstZone = qualelia.View.Utility.XmlHelper.LoadElementDouble(axisNode, "FirstZone", prefAxis.FirstZone);
+            prefAxis.ZoneWidth = qualelia.View.Utility.XmlHelper.LoadElementDouble(axisNode, "ZoneWidth", prefAxis.ZoneWidth);
 
             if (config.ScaleMode == ScaleModeEnum.Auto)
             {
@@ -264,7 +253,7 @@ namespace qualelia.View.GraphMan
         {
             get { return AxisType.Color; }
         }
-        public Utility.ColorList ColorList 
+        public qualelia.View.Utility.ColorList ColorList 
         { 
             get { return ((PrefColorAxis)config).ColorList; } 
             // The incoming list is cloned, so later edits by the caller do not change the axis.
@@ -299,7 +288,7 @@ namespace qualelia.View.GraphMan
             int c = Math.Max(PixelRange, 1000);
             colorRange = new int[c];
 
-            Utility.ColorList list = ColorList;
+            qualelia.View.Utility.ColorList list = ColorList;
             if (list.UsePositions)
             {
                 // Positions are in value units, so entry i stands for the value x + i / c * d.
@@ -308,7 +297,7 @@ namespace qualelia.View.GraphMan
 
                 //evaluate color list at each pixel
                 for (int i = 0; i < colorRange.Length; i++)
-                    colorRange[i] = list.GetColor(((double)i / c) * d + x);
+                    colorRange[i] = list.GetColor(((double)i / c) * d + x).ToArgb();
                 //evaluate color list at defined positions
                 //if they are on a pixel, then override that pixel with the exact color defined by the position
                 //this way, that color is not changed by sampling
@@ -319,14 +308,14 @@ namespace qualelia.View.GraphMan
                     // exactly at Y, which gives pp equal to the length.
                     int pp = (int)(((list.Positions[i] - x) / d) * colorRange.Length);
                     if (pp >= 0 && pp < colorRange.Length)
-                        colorRange[pp] = list.Colors[i];
+                        colorRange[pp] = list.Colors[i].ToArgb();
                     else if (pp == colorRange.Length) //right end of range
-                        colorRange[colorRange.Length - 1] = list.Colors[i];
+                        colorRange[colorRange.Length - 1] = list.Colors[i].ToArgb();
                 }
             }
             else
                 for (int i = 0; i < colorRange.Length; i++)
-                    colorRange[i] = list.GetColor((double)i / c);
+                    colorRange[i] = list.GetColor((double)i / c).ToArgb();
         }
 
         protected override void GetMinMax(Client.Data.TimeRange range, out double min, out double max)
@@ -353,22 +342,22 @@ namespace qualelia.View.GraphMan
 
             var list = ColorList;
             list.SaveToStrings(out string as1, out string as2);
-            Utility.XmlHelper.AddElement(xmlOut, "Colors", as1);
-            Utility.XmlHelper.AddElement(xmlOut, "Positions", as2);
-            Utility.XmlHelper.AddElement(xmlOut, "UseIntermediateColors", list.UseIntermediateColors);
+            qualelia.View.Utility.XmlHelper.AddElement(xmlOut, "Colors", as1);
+            qualelia.View.Utility.XmlHelper.AddElement(xmlOut, "Positions", as2);
+            qualelia.View.Utility.XmlHelper.AddElement(xmlOut, "UseIntermediateColors", list.UseIntermediateColors);
         }
 
         protected override void InternalLoadFromXml(XmlNode axisNode, int version)
         {
             base.InternalLoadFromXml(axisNode, version);
 
-            var as1 = Utility.XmlHelper.LoadElementString(axisNode, "Colors", "");
-            var as2 = Utility.XmlHelper.LoadElementString(axisNode, "Positions", "");
+            var as1 = qualelia.View.Utility.XmlHelper.LoadElementString(axisNode, "Colors", "");
+            var as2 = qualelia.View.Utility.XmlHelper.LoadElementString(axisNode, "Positions", "");
             var list = ColorList;
             // Positions are read against the X and Y just restored by the base load, so the base
             // call must come first.
             list.LoadFromStrings(as1, as2, X, Y);
-            list.UseIntermediateColors = Utility.XmlHelper.LoadElementBool(axisNode, "UseIntermediateColors", list.UseIntermediateColors);
+            list.UseIntermediateColors = qualelia.View.Utility.XmlHelper.LoadElementBool(axisNode, "UseIntermediateColors", list.UseIntermediateColors);
             // Positions are in axis values, so they are used only when both limits are fixed
             // manual numbers. Limits that follow the channel would move the positions.
             list.UsePositions = config.ScaleMode == ScaleModeEnum.Manual && !config.ManualScaleMin.UseChannel && !config.ManualScaleMax.UseChannel;

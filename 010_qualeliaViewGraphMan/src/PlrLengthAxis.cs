@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using qualelia.Client.Data;
 using qualelia.View.GraphMan.Common;
+using qualelia.View.GraphMan.Traverse;
 using qualelia.View.GraphMan.Traverse.LengthBased;
 using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// This class represents an axis that get's its length from a channel
     /// </summary>

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Xml;
 using qualelia.Client.Data;
 using qualelia.Client.View;
-using qualelia.HD.View.HdSignalTree;
+using static qualelia.HD.View.HdSignalTree;
 using qualelia.View.GraphMan.Common;
 using qualelia.View.GraphMan.Traverse;
 using qualelia.View.GraphMan.Traverse.LengthBased;
@@ -13,6 +13,7 @@ using qualelia.View.GraphMan.Traverse.TimeBased;
 
 namespace qualelia.View.GraphMan
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// This XAxis belongs to the plr2 type of qualeliaView graph. It uses a segmented scale,
     /// that can zoom and scroll independently for each of its segments. The range used
@@ -707,7 +708,7 @@ namespace qualelia.View.GraphMan
                 }
                 else
                 {
-                    e = it.Current > 0.5f; // 0 - not segmented, 1 - segmented
+                    e = it.CurrentFloat > 0.5f; // 0 - not segmented, 1 - segmented
                 }
 
                 if (e)
@@ -854,7 +855,7 @@ namespace qualelia.View.GraphMan
                 channels.Add(pauseChannel.Id);
         }
 
-        public override Func<IViewPropertiesNode> CreatePropertiesNode(IViewHost3 host, bool isPlr, Properties hdProp)
+        public override Func<IViewPropertiesNode> CreatePropertiesNode(IViewHost3 host, bool isPlr, qualelia.HD.View.HdSignalTree.Properties hdProp)
         {
             return () =>
             {

@@ -6,15 +6,10 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using qualelia.Client;
-using qualelia.Data;
-using qualelia.Client.Manager;
 using qualelia.Client.View;
-using qualelia.Drawing.DynamicRange;
 using qualelia.Utility;
 using qualelia.View.Utility;
-using qualelia.View.PropertiesNodes;
-using qualelia.HD.View.HdSignalTree;
-using qualelia.Utility.Properties;
+using static qualelia.HD.View.HdSignalTree;
 using qualelia.Utilities.Forms;
 
 namespace qualelia.View.GraphMan

@@ -12,6 +12,9 @@ using qualelia.HD.Common.GraphConfig;
 
 namespace qualelia.View.GraphMan
 {
+  using XmlHelper = qualelia.View.Utility.XmlHelper;
+  using TimeRange = qualelia.Client.Data.TimeRange;
+  using DynValueSettings = qualelia.View.Utility.DynValueSettings;
   /// <summary>
   /// Axis scaling, tick and color preferences for one value axis, stored under its own registry
   /// section; the constructor fills defaults, before any load.
@@ -57,8 +60,7 @@ namespace qualelia.View.GraphMan
     /// </summary>
     public void Load(AxisY cfg)
     {
-      DisplayMode = cfg.Notation;
-      ScaleMode = cfg.Scale;
+      ScaleMode = cfg.ManualScale ? ScaleModeEnum.Manual : ScaleModeEnum.DynamicAuto;
       ManualScaleMin = new PrefDynamicValue(cfg.ManualMin);
       ManualScaleMax = new PrefDynamicValue(cfg.ManualMax);
       UseManualTicks = cfg.UseLayout;

@@ -154,7 +154,7 @@ namespace qualelia.View.GraphMan
 			// Magenta pixels are drawn transparent in images that have no alpha channel.
 			ImageList.TransparentColor = Color.Magenta;
 
-			ImageList.Images.Add(Utility.Properties.Resources.signal_analog_16);
+			ImageList.Images.Add(qualelia.View.Utility.Properties.Resources.signal_analog_16);
 			ImageList.Images.Add(Icons.Gui.All.Images.AxisY(16));
 			ImageList.Images.Add(Icons.Gui.All.Images.AxisX(16));
 			ImageList.Images.Add(Icons.Gui.Standard.Images.TrendGraph(16));

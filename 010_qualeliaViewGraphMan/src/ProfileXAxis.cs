@@ -4,7 +4,6 @@ using System.Xml;
 
 using qualelia.Client.View;
 using qualelia.Client.Data;
-using qualelia.Utility.Config;
 using qualelia.Utilities.Interfaces;
 
 using qualelia.View.GraphMan.Utility;
@@ -12,12 +11,12 @@ using qualelia.View.GraphMan.Common;
 using qualelia.View.Utility;
 
 using qualelia.HD.Common;
-using qualelia.HD.View.HdSignalTree;
-using qualelia.HD.Utility.ChannelBL;
-using qualelia.HD.Core.Enumeration;
+using static qualelia.HD.View.HdSignalTree;
 
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+    using TimeRange = qualelia.Client.Data.TimeRange;
     public class ProfileXAxis : XAxis
     {
         private TimeRange fileRange;
@@ -185,7 +184,7 @@ namespace qualelia.View.GraphMan
                 Unzoomed = scaleProfile;
         }
 
-        public override Func<IViewPropertiesNode> CreatePropertiesNode(IViewHost3 host, bool isPlr, Properties hdProp)
+        public override Func<IViewPropertiesNode> CreatePropertiesNode(IViewHost3 host, bool isPlr, qualelia.HD.View.HdSignalTree.Properties hdProp)
         {
             return null;
         }

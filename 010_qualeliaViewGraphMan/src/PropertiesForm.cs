@@ -6,7 +6,7 @@ using qualelia.View.GraphMan.Common;
 using qualelia.View.Utility;
 using Crownwood.DotNetMagic.Controls;
 using qualelia.Client.View;
-using qualelia.HD.View.HdSignalTree;
+using static qualelia.HD.View.HdSignalTree;
 using Gui = Icons.Gui;
 using System.Xml.Linq;
 using System.Drawing;
@@ -73,7 +73,7 @@ namespace qualelia.View.GraphMan
         //------------------------------------------------------------------
         protected GraphManager GraphMan
         {
-            get { return view as GraphManager; }
+            get { return View as GraphManager; }
         }
 
         //------------------------------------------------------------------
@@ -458,7 +458,7 @@ namespace qualelia.View.GraphMan
     /// Tree node for print settings. Its page is built on first access and edits the PrefPrint
     /// through PrintColorSettings.
     /// </summary>
-    internal class PrintPropertiesNode : ViewPropertiesNode
+    internal class PrintPropertiesNode : ViewPropertiesNode, IViewPropertiesNode
     {
         public PrintPropertiesNode(string name, Image image, PrefPrint printSettings) :
             base(name, image, printSettings, string.Empty, false, null) { }

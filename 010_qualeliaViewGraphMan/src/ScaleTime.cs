@@ -10,12 +10,14 @@ using qualelia.HD.Client.Interfaces;
 
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+    using TimeRange = qualelia.Client.Data.TimeRange;
 /// <summary>
 	/// The time scale class - also holds all the stuff about dates and converting from time
 	/// to xposition and back again. Time unit is 1/10 of microsecond
 	/// </summary>
 	[Serializable()]
-	public class ScaleTime : Scale, IXScale, ITimeScale
+	public partial class ScaleTime : Scale, IXScale, ITimeScale
 	{
 		#region Constants
 

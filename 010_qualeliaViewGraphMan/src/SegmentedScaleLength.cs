@@ -1,6 +1,9 @@
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+    using TimeRange = qualelia.Client.Data.TimeRange;
     using System;
+    using qualelia.View.GraphMan.Traverse;
     using System.Collections.Generic;
     using System.Linq;
     using System.Xml;
@@ -927,7 +930,7 @@ namespace qualelia.View.GraphMan
 
             // In Shift mode the right edge stays fixed; in the other modes the reference moves
             // with the span.
-            if (axis.Config.LengthScrollMode != Client.PlrClientManager.LengthScrollMode.Shift)
+            if (axis.Config.LengthScrollMode != PlrLengthScrollMode.FixedScroll)
             {
                 refLength += d;
             }

@@ -1,8 +1,11 @@
 namespace qualelia.View.GraphMan
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+    using TimeRange = qualelia.Client.Data.TimeRange;
     using qualelia.View.GraphMan.Common;
     using qualelia.View.Utility;
     using System;
+    using qualelia.View.GraphMan.Traverse;
     using System.Collections.Generic;
     using System.Globalization;
     using System.Xml;

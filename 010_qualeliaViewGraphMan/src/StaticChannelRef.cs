@@ -1,8 +1,6 @@
 using System;
 
-using qualelia.Data;
 using qualelia.Utility;
-using qualelia.Processing;
 
 using qualelia.Utility;
 

@@ -1,12 +1,12 @@
 using System;
 using System.Linq;
 
-using qualelia.Data;
 using qualelia.Client.View;
 using qualelia.Client.Data;
 
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	public class TextChannelRef : ChannelRef
 	{
 		private ITextChannelData clonedTextData;

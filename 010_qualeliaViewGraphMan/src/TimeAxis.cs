@@ -7,22 +7,17 @@ using System.Xml;
 using qualelia.Client;
 using qualelia.Client.Data;
 using qualelia.Client.View;
-using qualelia.Data;
-using qualelia.HD.View.HdSignalTree;
+using static qualelia.HD.View.HdSignalTree;
 using qualelia.Logging;
-using qualelia.Processing;
-using qualelia.PropertiesGrid;
-using qualelia.TriggerRecording;
-using qualelia.TriggerRecording.Data;
 using qualelia.Utility;
 using qualelia.View.GraphMan.Common;
-using qualelia.View.GraphMan.Layouts;
-using qualelia.View.GraphMan.Setup;
 using qualelia.View.GraphMan.Utility;
 using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+	using XmlHelper = qualelia.View.Utility.XmlHelper;
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	/// <summary>
 	/// X-Axis drawing times in human-readable form,
 	/// e.g. using hours, seconds, etc.
@@ -905,7 +900,7 @@ namespace qualelia.View.GraphMan
 			}
 		}
 
-		public override Func<IViewPropertiesNode> CreatePropertiesNode(IViewHost3 host, bool isPlr, Properties hdProp)
+		public override Func<IViewPropertiesNode> CreatePropertiesNode(IViewHost3 host, bool isPlr, qualelia.HD.View.HdSignalTree.Properties hdProp)
 		{
 			return () => new XAxisPropertiesTab(host, isPlr, hdProp);
 		}

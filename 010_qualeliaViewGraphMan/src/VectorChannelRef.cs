@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 
-using qualelia.Data;
-using qualelia.Processing;
 
 using qualelia.Client.Data;
 using qualelia.Client.View;
@@ -10,6 +8,8 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.GraphMan
 {
+	using DoubleEx = qualelia.View.Utility.DoubleEx;
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	/// <summary>
 	/// The class for a reference to a vector channel.
 	/// </summary>

@@ -5,16 +5,14 @@ using System.Windows.Forms;
 
 using qualelia.Client.Data;
 using qualelia.Client.View;
-using qualelia.Data;
 
 using qualelia.Logging;
-using qualelia.Processing;
 using qualelia.Utility;
-using qualelia.View.GraphMan.Layouts;
 using qualelia.View.GraphMan.Utility;
 
 namespace qualelia.View.GraphMan
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	/// <summary>
 	/// Base class for x-axis types (e.g. time axis, event axis).
 	/// </summary>

@@ -1,5 +1,5 @@
 using qualelia.Client.View;
-using qualelia.HD.View.HdSignalTree;
+using static qualelia.HD.View.HdSignalTree;
 using qualelia.View.Utility;
 using System;
 using System.Collections.Generic;

@@ -137,14 +137,14 @@ namespace qualelia.View.GraphMan
 
         #endregion
 
-        public Utility.RepeatButton btPanRightFast;
-        public Utility.RepeatButton btPanLeftFast;
-        public Utility.RepeatButton btPanLeft;
-        public Utility.RepeatButton btPanRight;
-        public Utility.RepeatButton btZoomIn;
-        public Utility.RepeatButton btZoomOut;
+        public qualelia.View.Utility.RepeatButton btPanRightFast;
+        public qualelia.View.Utility.RepeatButton btPanLeftFast;
+        public qualelia.View.Utility.RepeatButton btPanLeft;
+        public qualelia.View.Utility.RepeatButton btPanRight;
+        public qualelia.View.Utility.RepeatButton btZoomIn;
+        public qualelia.View.Utility.RepeatButton btZoomOut;
         public System.Windows.Forms.Button btDateTimePicker;
-        public Utility.RepeatButton btZoomAuto;
+        public qualelia.View.Utility.RepeatButton btZoomAuto;
         private System.Windows.Forms.ToolTip toolTip1;
 
     }

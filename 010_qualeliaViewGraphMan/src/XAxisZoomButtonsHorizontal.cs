@@ -17,7 +17,7 @@ namespace qualelia.View.GraphMan
 
             // ripple date time picker
             SuspendLayout();
-            DTPicker = new Utility.RippleDateTimePicker();
+            DTPicker = new qualelia.View.Utility.RippleDateTimePicker();
             DTPicker.Format = DateTimePickerFormat.Custom;
             DTPicker.CustomFormat = CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " HH:mm:ss";
             // Seven buttons wide; LayoutButtons places it eight widths from the right so it ends
@@ -79,7 +79,7 @@ namespace qualelia.View.GraphMan
             m_bEnterKeyDown = false;
         }
 
-        public Utility.RippleDateTimePicker DTPicker { get; }
+        public qualelia.View.Utility.RippleDateTimePicker DTPicker { get; }
 
         public GraphManager Manager
         {
@@ -198,7 +198,7 @@ namespace qualelia.View.GraphMan
                 if (date < DTPicker.MinDate || date > DTPicker.MaxDate)
                     date = DateTime.Now;
                 DTPicker.Value = date;
-                this.btDateTimePicker.Image = Utility.Properties.Resources.arrow_goto_right_16;
+                this.btDateTimePicker.Image = qualelia.View.Utility.Properties.Resources.arrow_goto_right_16;
                 DTPicker.Show();
                 DTPicker.Focus();
             }

@@ -119,14 +119,14 @@ namespace qualelia.View.GraphMan
 
         #endregion
 
-        public Utility.RepeatButton btZoomOut;
-        public Utility.RepeatButton btZoomIn;
-        public Utility.RepeatButton btPanUpFast;
-        public Utility.RepeatButton btPanUp;
-        public Utility.RepeatButton btPanDownFast;
-        public Utility.RepeatButton btPanDown;
+        public qualelia.View.Utility.RepeatButton btZoomOut;
+        public qualelia.View.Utility.RepeatButton btZoomIn;
+        public qualelia.View.Utility.RepeatButton btPanUpFast;
+        public qualelia.View.Utility.RepeatButton btPanUp;
+        public qualelia.View.Utility.RepeatButton btPanDownFast;
+        public qualelia.View.Utility.RepeatButton btPanDown;
         public System.Windows.Forms.Button btDateTimePicker;
-        public Utility.RepeatButton btZoomAuto;
+        public qualelia.View.Utility.RepeatButton btZoomAuto;
         private System.Windows.Forms.ToolTip toolTip1;
     }
 }

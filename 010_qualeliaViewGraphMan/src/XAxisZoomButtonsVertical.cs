@@ -279,7 +279,7 @@ namespace qualelia.View.GraphMan
                 DTPicker.Visible = true;
                 // While the picker is open the button shows a go-to arrow, meaning the next click
                 // applies the time.
-                btDateTimePicker.Image = Utility.Properties.Resources.arrow_goto_right_16;
+                btDateTimePicker.Image = qualelia.View.Utility.Properties.Resources.arrow_goto_right_16;
                 DTPicker.BringToFront();
                 DTPicker.Focus();
             }

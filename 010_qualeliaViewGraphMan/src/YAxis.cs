@@ -1,5 +1,5 @@
 using qualelia.Client.Data;
-using qualelia.HD.View.HdSignalTree;
+using static qualelia.HD.View.HdSignalTree;
 using qualelia.View.Utility;
 using System;
 using System.Drawing;
@@ -12,12 +12,13 @@ using qualelia.View.GraphMan.Common;
 using qualelia.Client.View;
 using qualelia.Utility;
 using System.Xml.XPath;
-using qualelia.View.Common;
 using qualelia.Logging;
 using qualelia.View.GraphMan.Utility;
 
 namespace qualelia.View.GraphMan
 {
+  using XmlHelper = qualelia.View.Utility.XmlHelper;
+  using TimeRange = qualelia.Client.Data.TimeRange;
   public class YAxis : Axis, IDragDropObject
   {
     [NonSerialized]

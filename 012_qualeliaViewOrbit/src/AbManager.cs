@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using qualelia.Client.View;
-using DoubleTick = qualelia.Controls.Tick<double>;
 
 namespace qualelia.View.Orbit
 {

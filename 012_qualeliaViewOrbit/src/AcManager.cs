@@ -107,7 +107,7 @@ namespace qualelia.View.Orbit
                 LayoutManager layManager = this.Manager.LayoutManager;
                 //from last to first, to adhere to order defined in settings
                 for (int i = axes.Count - 1; i >= 0; --i)
-                    if (layManager.GetValuePos(axes[i].Layout.Position) == AxisValue.ValuePos.Left)
+                    if (layManager.GetValuePos(axes[i].Layout.Position) == Position.Left)
                         result.Add(axes[i]);
                 return result;
             }
@@ -120,7 +120,7 @@ namespace qualelia.View.Orbit
                 LayoutManager layManager = this.Manager.LayoutManager;
                 //from last to first, to adhere to order defined in settings
                 for (int i = axes.Count - 1; i >= 0; --i)
-                    if (layManager.GetValuePos(axes[i].Layout.Position) != AxisValue.ValuePos.Left)
+                    if (layManager.GetValuePos(axes[i].Layout.Position) != Position.Left)
                         result.Add(axes[i]);
                 return result;
             }
@@ -133,7 +133,7 @@ namespace qualelia.View.Orbit
         {
             // Only the Left position is checked here; every other position is counted against the
             // bottom-right group.
-            if (vAxis.Layout.Position == AxisValue.ValuePos.Left)
+            if (vAxis.Layout.Position == Position.Left)
                 return this.TopLeftAxes.Count == 1;
             else
                 return this.BottomRightAxes.Count == 1;

@@ -11,6 +11,7 @@ using System.Xml;
 
 namespace qualelia.View.Orbit
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
     internal class AdditionalLegendSettings : RegistrySettings
     {
         /// <summary>
@@ -243,7 +244,7 @@ namespace qualelia.View.Orbit
                                     // off a quarter turn and the layout offset (degrees to
                                     // radians), with the sign depending on paint direction. With
                                     // an offset of 90, the offset term is PI/2.
-                                    if (manager.LayoutManager.PaintDirectionForCircleMode == OrbitView.CircleModePaintDirection.ClockWise)
+                                    if (manager.LayoutManager.PaintDirectionForCircleMode == PaintDirection.Clockwise)
                                         value = manager.MarkerManager.Settings.AngleMarkerPosition1.Angle - Math.PI / 2 - manager.LayoutManager.OffsetAngle / 180.0 * Math.PI;
                                     else
                                         value = Math.PI / 2 - manager.LayoutManager.OffsetAngle / 180.0 * Math.PI - manager.MarkerManager.Settings.AngleMarkerPosition1.Angle;
@@ -264,7 +265,7 @@ namespace qualelia.View.Orbit
                                 if (curveForScale != null)
                                 {
                                     double value;
-                                    if (manager.LayoutManager.PaintDirectionForCircleMode == OrbitView.CircleModePaintDirection.ClockWise)
+                                    if (manager.LayoutManager.PaintDirectionForCircleMode == PaintDirection.Clockwise)
                                         value = manager.MarkerManager.Settings.AngleMarkerPosition2.Angle - Math.PI / 2 - manager.LayoutManager.OffsetAngle / 180.0 * Math.PI;
                                     else
                                         value = Math.PI / 2 - manager.LayoutManager.OffsetAngle / 180.0 * Math.PI - manager.MarkerManager.Settings.AngleMarkerPosition2.Angle;
@@ -285,7 +286,7 @@ namespace qualelia.View.Orbit
                                 if (curveForScale != null)
                                 {
                                     double value;
-                                    if (manager.LayoutManager.PaintDirectionForCircleMode == OrbitView.CircleModePaintDirection.ClockWise)
+                                    if (manager.LayoutManager.PaintDirectionForCircleMode == PaintDirection.Clockwise)
                                         value = manager.MarkerManager.Settings.AngleMarkerPosition1.Angle - Math.PI / 2 - manager.LayoutManager.OffsetAngle / 180.0 * Math.PI;
                                     else
                                         value = Math.PI / 2 - manager.LayoutManager.OffsetAngle / 180.0 * Math.PI - manager.MarkerManager.Settings.AngleMarkerPosition1.Angle;
@@ -307,7 +308,7 @@ namespace qualelia.View.Orbit
                                 if (curveForScale != null)
                                 {
                                     double value;
-                                    if (manager.LayoutManager.PaintDirectionForCircleMode == OrbitView.CircleModePaintDirection.ClockWise)
+                                    if (manager.LayoutManager.PaintDirectionForCircleMode == PaintDirection.Clockwise)
                                         value = manager.MarkerManager.Settings.AngleMarkerPosition2.Angle - Math.PI / 2 - manager.LayoutManager.OffsetAngle / 180.0 * Math.PI;
                                     else
                                         value = Math.PI / 2 - manager.LayoutManager.OffsetAngle / 180.0 * Math.PI - manager.MarkerManager.Settings.AngleMarkerPosition2.Angle;

@@ -47,7 +47,7 @@ namespace qualelia.View.Orbit
             if (Parent is AxisBase)
                 printLabel = (Parent as AxisBase).CreateSettings().bShowLabel;
             else
-                printLabel = (Parent as AxisValue).CreateSettings().LabelType != AxisValue.ELabelType.ltNone;
+                printLabel = (Parent as AxisValue).CreateSettings().LabelType != AxisValueLabelType.None;
 
             if (printLabel && (!string.IsNullOrEmpty(Label)))
             {

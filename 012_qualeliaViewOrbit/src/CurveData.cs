@@ -4,17 +4,11 @@ using qualelia.View.Orbit.Properties;
 using cytaRio.Shared;
 using System.Windows.Forms;
 using qualelia.Client.Data;
-using qualelia.DataAccess.WrappingContract;
-using qualelia.Shared;
 using qualelia.Utility;
 using cytaRio.Shared.Inspectra;
-using qualeliaAnalyzer;
 using cytaRio.Shared.Inspectra.CurveData;
 using System.Drawing;
-using Colors = qualelia.Utility.Colors;
-using Transform = qualelia.Utility.Transform;
 using Point = System.Drawing.Point;
-using cytaRio.Shared.qualeliaT;
 
 namespace qualelia.View.Orbit
 {

@@ -347,14 +347,14 @@ namespace qualelia.View.Orbit
 			bandCurveFunction = InspectraAnalogSignalFunction.DATA1;
 			// Created here so that LoadFromXml and LoadFromRegistry can load into it in place.
 			// Clone depends on it being non-null.
-			bandFunctionDifferenceConfig = new CurveData.DifferenceConfig();
+			bandFunctionDifferenceConfig = new cytaRio.Shared.Inspectra.CurveData.DifferenceConfig();
 
 			bDisplayBands = false;
 			bDisplayLimitCurves = false;
 		}
 
 		protected InspectraAnalogSignalFunction bandCurveFunction;
-		protected CurveData.DifferenceConfig bandFunctionDifferenceConfig;
+		protected cytaRio.Shared.Inspectra.CurveData.DifferenceConfig bandFunctionDifferenceConfig;
 
 		protected bool bDisplayBands;
 		protected bool bDisplayLimitCurves;
@@ -395,7 +395,7 @@ namespace qualelia.View.Orbit
 			}
 		}
 
-		public CurveData.DifferenceConfig BandFunctionDifferenceConfig
+		public cytaRio.Shared.Inspectra.CurveData.DifferenceConfig BandFunctionDifferenceConfig
 		{
 			get
 			{

@@ -4,7 +4,6 @@ using qualelia.Client.View;
 using qualelia.Utility;
 using qualelia.View.Orbit.Properties;
 using qualelia.View.Utility;
-using cytaRio.Client.View;
 using cytaRio.Shared;
 using System;
 using System.Collections.Generic;
@@ -15,6 +14,7 @@ using System.Xml;
 
 namespace qualelia.View.Orbit
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
 
     /// <summary>
     /// Chart item that draws a marker at the top and bottom edge of the plot, each at an x position
@@ -405,7 +405,7 @@ namespace qualelia.View.Orbit
         {
             xPos = manager.AbManager.Axes[settings.XAxis].CurrentScale.TransformToPixel(topCursorDynPos.CurrentValue);
 
-            if (manager.LayoutManager.BaseAlign == AxisPosition.Bottom) //if normal, draws top cursor on topAxis
+            if (manager.LayoutManager.BaseAlign == System.Windows.Forms.Orientation.Horizontal) //if normal, draws top cursor on topAxis
             {
                 //triangle
                 if (settings.TopCursorStyle == CursorStyle.Triangle)
@@ -492,7 +492,7 @@ namespace qualelia.View.Orbit
         {
             xPos = manager.AbManager.Axes[settings.XAxis].CurrentScale.TransformToPixel(botCursorDynPos.CurrentValue);
 
-            if (manager.LayoutManager.BaseAlign == AxisPosition.Bottom) //normal -> bottom
+            if (manager.LayoutManager.BaseAlign == System.Windows.Forms.Orientation.Horizontal) //normal -> bottom
             {
                 // The clip bounds are used as the plot extent, so the marker follows the current
                 // clip region rather than a fixed control size.
@@ -580,7 +580,7 @@ namespace qualelia.View.Orbit
         {
             //connects top and bottomCursor
 
-            if (manager.LayoutManager.BaseAlign == AxisPosition.Bottom) //normal, draws vertical
+            if (manager.LayoutManager.BaseAlign == System.Windows.Forms.Orientation.Horizontal) //normal, draws vertical
             {
                 if (settings.EnableTopCursor && settings.EnableBotCursor)
                 {

@@ -10,11 +10,12 @@ using cytaRio.Shared.Inspectra;
 
 namespace qualelia.View.Orbit
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     /// <summary>
     /// Object which represents a curve in the chart.
     /// This class might be orbit curve or 2x Yt curve.
     /// </summary>
-    internal abstract class ItemCurve : qualelia.View.IItem
+    internal abstract class ItemCurve : IItem
     {
         /// <summary>
         /// Default name for a curve.

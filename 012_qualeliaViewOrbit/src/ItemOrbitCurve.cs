@@ -10,6 +10,7 @@ using qualelia.View.Orbit.Properties;
 
 namespace qualelia.View.Orbit
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     internal class ItemOrbitCurve : ItemCurve
     {
         public ItemOrbitCurve(Manager manager, CurveSettings settings, bool createChannels)
@@ -49,7 +50,7 @@ namespace qualelia.View.Orbit
             }
         }
 
-        public override Bitmap Bitmap => Icons.Gui.Standard.Images.Orbit(16);
+        public override Bitmap Bitmap => (Bitmap)Icons.Gui.Standard.Images.Orbit(16);
 
         public override ProfileBaseType ProfileType => ProfileBaseType.OrbitPlot;
 

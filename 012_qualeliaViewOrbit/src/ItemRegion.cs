@@ -230,7 +230,7 @@ namespace qualelia.View.Orbit
             // In the vertical layout the tick axis runs horizontally and the value axis
             // vertically. In the other layout the roles swap, so left/right values map to y and
             // bottom/top values map to x.
-            if (manager.LayoutManager.BaseAlign == AbBaseAlignment.Vertical)
+            if (manager.LayoutManager.BaseAlign == System.Windows.Forms.Orientation.Vertical)
             {
                 if (!settings.BindToTicks)
                 {

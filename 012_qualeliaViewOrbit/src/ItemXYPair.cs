@@ -9,12 +9,12 @@ using qualelia.Utility;
 using qualelia.View.Orbit.Dialogs;
 using System.Drawing.Drawing2D;
 using cytaRio.Shared;
-using OrbitModule;
 using Orientation = System.Windows.Forms.Orientation;
 using qualelia.View.Orbit.Properties;
 
 namespace qualelia.View.Orbit
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     #region ItemXYPair
     /// <summary>
     /// One plotted point; ConnectToNextPoint decides whether Paint draws a line from the previous

@@ -6,6 +6,7 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.Orbit
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
     #region ItemXYPairSettings
     /// <summary>
     /// Settings for one XY pair item: the two plotted signals, the optional enable and reset

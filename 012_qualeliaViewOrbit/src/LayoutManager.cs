@@ -530,7 +530,7 @@ namespace qualelia.View.Orbit
 
 		public int GetMaxPlanecount ()
 		{
-			if( manager.View.Mode == ViewMode.Trend )
+			if( manager.View.Mode == OrbitView.ViewMode.Trend )
 				return 500;
             else
                 return GetMaxPlanecount_Cycle(manager.AcManager.GetMaxNumberOfValues_Cycle(), 

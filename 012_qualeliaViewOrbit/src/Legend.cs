@@ -10,6 +10,7 @@ using qualelia.View.Utility;
 
 namespace qualelia.View.Orbit
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
     class Legend : ILegend
     {
         const int size = 16;
@@ -185,7 +186,7 @@ namespace qualelia.View.Orbit
                     // rather than the item name.
                     entry.showIcon = item != null;
                     entries.Add(entry);
-                    Size sTemp = Utility.MeasureText(gfx, entry.text, manager.Res.scaledFontLegend.ActualFont);
+                    Size sTemp = TextUtility.MeasureText(gfx, entry.text, manager.Res.scaledFontLegend.ActualFont);
                     sText.Height = Math.Max(sText.Height, sTemp.Height);
                     sText.Width = Math.Max(sText.Width, sTemp.Width);
                 }
@@ -511,7 +512,7 @@ namespace qualelia.View.Orbit
     }
 
 
-    class Utility
+    class TextUtility
     {
         /// <summary>
         /// A null Graphics uses GDI measurement through TextRenderer. Otherwise GDI+ measurement is

@@ -11,10 +11,11 @@ using qualelia.Client.View;
 using qualelia.Logging;
 using qualelia.Utility;
 using qualelia.View.Utility;
-using cytaRio.Shared.Gui.Data;
 
 namespace qualelia.View.Orbit
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+    using PdaChannelType = cytaRio.QuadaRo.Data.PdaChannelType;
     /// <summary>
     /// This class managed the Orbit view.
     /// </summary>
@@ -416,7 +417,7 @@ namespace qualelia.View.Orbit
                 LayoutManager.DoLayout();
                 // After the first layout the axes know their pixel size; auto scaling then picks
                 // ranges for that size, and a second layout places the new labels.
-                if (AbManager.MainAxis.ScalingMode != Axis.ScaleMode.Manual)
+                if (AbManager.MainAxis.ScalingMode != ScalingMode.Manual)
                 {
                     AbManager.MainAxis.AutoScale();
                     foreach (AxisValue av in AcManager.ValueAxes)
@@ -1419,7 +1420,7 @@ namespace qualelia.View.Orbit
                 {
                     switch (ab.ScalingMode)
                     {
-                        case Axis.ScaleMode.Manual:
+                        case ScalingMode.Manual:
                             // Each axis is rescaled in its own mode and laid out again only when
                             // its range changed; the full layout then fits all sides together.
                             if (ab.ManualScale())
@@ -1436,7 +1437,7 @@ namespace qualelia.View.Orbit
                 {
                     switch (va.ScalingMode)
                     {
-                        case Axis.ScaleMode.Manual:
+                        case ScalingMode.Manual:
                             if (va.ManualScale()) { va.Layout.DoLayout(g); }
                             break;
                         default:

@@ -28,7 +28,14 @@ namespace qualelia.View.Orbit
         public enum ViewMode
         {
             Orbit,
-            Circle
+            Circle,
+            // Names of the orbit (X/Y) mode used by the code; frequency response is a mode of no
+            // view this plugin offers.
+            Cartesian = Orbit,
+            XY = Orbit,
+            Linear = Orbit,
+            FrequencyRespomse,
+            Trend
         }
 
         // Toolbar.
@@ -884,7 +891,7 @@ namespace qualelia.View.Orbit
         {
             // A programmatic add reuses the drag-and-drop path with a single channel id.
             Manager.DragStrings = new[] { id };
-            Manager.DropCurve();
+            Manager.DropCurve(null);
         }
 
         public void GetChannels(List<string> channels)

@@ -6,14 +6,13 @@ using System.Windows.Forms;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Xml;
-using alviTroGui;
-using qualelia.Fonts;
 using qualelia.Utility;
 using qualelia.View.Utility;
 using qualelia.Icons;
 
 namespace qualelia.View.Orbit
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
     class ResourceSettings : RegistrySettings, IDisposable
     {
         public static ImageList ToolbarImages;

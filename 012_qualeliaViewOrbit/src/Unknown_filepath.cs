@@ -12,13 +12,15 @@ internal enum AxisValueColorStyle
 {
     Foreground,
     Item,
-    Custom
+    Custom,
+    CustomPreset = Custom
 }
 public enum AxisValueLabelType
 {
     None,
     Unit,
-    Custom
+    Custom,
+    TagName = Unit
 }
 internal enum BaseAxisAutoscaleType
 {
@@ -136,7 +138,8 @@ internal enum Notation
 {
     Auto,
     Standard,
-    Scientific
+    Scientific,
+    Automatic = Auto
 }
 /// <summary>
 /// Receives zoom operations from a linked view so both views stay at the same zoom.
@@ -148,12 +151,15 @@ public interface OtherZoomSynchronizationSide
 internal enum PaintDirection
 {
     Counterclockwise,
-    Clockwise
+    Clockwise,
+    CounterClockWise = Counterclockwise
 }
 internal enum Position
 {
     TopLeft,
-    BottomRight
+    BottomRight,
+    Left = TopLeft,
+    Bottom = BottomRight
 }
 internal enum ScaleType
 {

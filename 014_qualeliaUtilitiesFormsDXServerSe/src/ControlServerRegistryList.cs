@@ -531,10 +531,10 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
 
             ServerItemViewObject focusedViewObject = gridView.GetRow(gridView.FocusedRowHandle) as ServerItemViewObject;
 
-            // A favourite whose LastConnectionTime is int.MinValue is dropped from the list
+            // A favourite whose LastConnectionTime is long.MinValue is dropped from the list
             // entirely instead of being unpinned. Focus is cleared if it pointed at that row, and
             // a null row skips the scroll step in RefreshGridView.
-            if (viewObject.Favorite && viewObject.LastConnectionTime == int.MinValue) // un-saved favorite server
+            if (viewObject.Favorite && viewObject.LastConnectionTime == long.MinValue) // un-saved favorite server
             {
                 datasource.Remove(viewObject);
                 if (focusedViewObject == viewObject)

@@ -763,7 +763,7 @@ public class ServerRegistryList
         itemsCopy.Sort((x, y) => y.LastUTCTime.CompareTo(x.LastUTCTime));
 
         // delete too much items
-        CheckMaxHistoryItems(items);
+        CheckMaxHistoryItems(itemsCopy);
 
         // save
         ServerItemRegistry.SaveToRegistryAndRemoveOthers(profiler, itemsCopy, software);

@@ -411,6 +411,8 @@ namespace qualelia.HD.Client.Interfaces
         /// Closed store. Cannot be resumed.
         /// </summary>
         Closed,
+
+        Running = Open,
     }
 
     public enum HdUserLoginOptions

@@ -592,7 +592,9 @@ namespace qualelia.HD.Client.Interfaces
         Valid,
         Error,
         Conflict,
-        CannotConnect
+        CannotConnect,
+        Warning,
+        Successful = Valid
     }
     #region Search
 

@@ -64,9 +64,12 @@ namespace qualelia.HD.Common
 
         public bool IsBool() => Value == 0;
         public bool IsInt() => Value >= 1 && Value <= 3;
-        public bool IsFloat() => Value == 4 || Value == 5;
+        public bool IsInt16() => Value == 1;
+        public bool IsInt32() => Value == 2;
+        public bool IsFloat() => Value == 4;
+        public bool IsDouble() => Value == 5;
         public bool IsString() => Value == 6;
-        public bool IsNumeric() => IsInt() || IsFloat();
+        public bool IsNumeric() => IsInt() || IsFloat() || IsDouble();
         public bool IsRun() => index >= 10 && index < 20;
         public bool IsRle3() => index >= 20;
 

@@ -26,16 +26,10 @@ namespace qualelia.HD.Common
         }
 
         /// <summary>
-        /// True when none of the messages is a warning or an error, so that they can be ignored.
+        /// A validation listener that ignores the messages.
         /// </summary>
-        public static bool Ignore(HdValidationMessage[] messages)
+        public static void Ignore(HdValidationMessage[] messages)
         {
-            if (messages == null)
-                return true;
-            foreach (HdValidationMessage m in messages)
-                if (m != null && (m.Type == HdValidationType.Warning || m.Type == HdValidationType.Error))
-                    return false;
-            return true;
         }
 
         public override string ToString() => Type + ": " + Text;

@@ -73,13 +73,13 @@ namespace qualelia.HD.Common
         Calc = 0x00100000,
     };
 
-    public enum HdValidationType { Debug = 0, Info = 1, Warning = 2, Error = 3, None = 4 };
+    public enum HdValidationType { Debug = 0, Info = 1, Warning = 2, Error = 3, None = 4, Information = Info };
     public delegate void HdValidatorSingle(HdValidationMessage message);
     public delegate void HdValidatorMulti(HdValidationMessage[] messages);
     public enum HdQueryType { TimePeriod, Event, TimePeriodsTable = TimePeriod }
     public enum HdWriterFormat { Standard, ProtoBuf }
     public enum HdWriterSchemaAction { ExistsOrAdd, AddOrUpdate, Delete }
-    public enum HdWriterSolution { Append, Clear, Overwrite }
+    public enum HdWriterSolution { Append, Clear, Overwrite, AcceptSuggestion }
     public enum HdSortOrder { None, Ascending, Descending }
     public enum HdAggregationMode { Automatic, Custom, Avgerage }
     public enum HdWriteFault {

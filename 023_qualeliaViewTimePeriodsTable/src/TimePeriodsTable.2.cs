@@ -52,6 +52,8 @@ using Timer = System.Timers.Timer;
 using qualelia.Client.ViewAdmin;
 namespace qualelia.View.TimePeriodsTable
 {
+	using IHelpService = qualelia.Client.View.IHelpService;
+
 	public partial class TimePeriodsTable : UserControl, IView3, IView, IDisposable, IViewWithProperties2, IViewWithProperties, ICommandingView, IInteractiveView, IScaledView, IViewWithUnits
 	{
 		private void OpenQueryConfigDialog()
@@ -61,7 +63,7 @@ namespace qualelia.View.TimePeriodsTable
 				var serverQueries = GetServerQueries();
 				var localQueries = settings.Queries;
 
-				using (var dialog = new QueryConfigForm(this, QueryType.Trend,
+				using (var dialog = new QueryConfigForm(this, QueryType.TimePeriod,
 					serverQueries, localQueries, hdReader, ViewName))
 				{
 					// A clone is taken because the dialog is handed the same SelectedQuery
@@ -130,7 +132,7 @@ namespace qualelia.View.TimePeriodsTable
 
 		private List<IMultiHdQuery> GetServerQueries()
 		{
-			return hdReader.GetQueries(HdQueryType.TimePeriodsTable).ToList();
+			return hdReader.GetQueries(HdQueryType.TimePeriodsTable).ToList<IMultiHdQuery>();
 		}
 
 		/// <summary>

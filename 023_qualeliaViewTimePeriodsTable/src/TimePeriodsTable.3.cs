@@ -22,6 +22,7 @@ using qualelia.View.HdQueries.Dialogs;
 using qualelia.View.TimePeriodsTable.Data;
 using qualelia.View.TimePeriodsTable.Properties;
 using qualelia.View.TimePeriodsTable.Serialization;
+using qualelia.View.Utility.Enums;
 
 namespace qualelia.View.TimePeriodsTable
 {
@@ -671,7 +672,7 @@ namespace qualelia.View.TimePeriodsTable
                     // variable values stay unchanged until OK is pressed.
                     executeQuery = query.Clone();
 
-                    using (QueryVariablesForm form = new QueryVariablesForm(this, QueryType.Extreme,
+                    using (QueryVariablesForm form = new QueryVariablesForm(this, QueryType.TimePeriod,
                                                                             executeQuery, bIsOriginalQueryVariable,
                                                                             hdReader))
                     {

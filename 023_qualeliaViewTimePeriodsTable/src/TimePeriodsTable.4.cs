@@ -15,6 +15,7 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
+using qualelia.Client.View;
 using qualelia.Client.Common;
 using qualelia.Client.Common.Forms;
 using qualelia.Client.View.Forms;
@@ -39,7 +40,6 @@ namespace qualelia.View.TimePeriodsTable
     /// <summary>
     /// View that shows a table with time periods.
     /// </summary>
-    [System.ComponentModel.ToolboxItem(false)]
     public partial class TimePeriodsTable : System.Windows.Forms.UserControl, IView3
     {
         #region Events

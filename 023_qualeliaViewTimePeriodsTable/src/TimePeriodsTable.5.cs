@@ -23,6 +23,7 @@ using qualelia.View.HdQueries;
 using qualelia.View.TimePeriodsTable.Data;
 using qualelia.View.TimePeriodsTable.Properties;
 using qualelia.View.Utility;
+using qualelia.View.Utility.Enums;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -366,15 +366,15 @@ namespace qualelia.View.TimePeriodsTable
         public void SetScaleFactor(float f)
         {
             settings.scaledFont.Factor = f;
-            // doScale is false, so only the new factor is applied and the font is not scaled a
-            // second time.
-            ApplySettings(settings, doScale: false);
+            // force is set because the settings object is the same one: without it nothing is
+            // applied and the new factor does not take effect.
+            ApplySettings(settings, force: true);
         }
 
         public void ResetScaleFactor()
         {
             settings.scaledFont.ResetFactor();
-            ApplySettings(settings, doScale: false);
+            ApplySettings(settings, force: true);
         }
 
         #endregion SCALING

@@ -205,7 +205,7 @@ namespace qualelia.View.TimePeriodsTable
             isQueryRunning = false;
             isNewQuery = false;
 
-            comboQuery = new QueryEdit(QueryType.TimePeriodQuery, hdReader.ServerHost, ViewName);
+            comboQuery = new QueryEdit(QueryType.TimePeriod, hdReader.ServerHost, ViewName);
 
             // The designer placeholder combo is replaced by the query editor at the same toolbar
             // position, copying its tooltip and enabled state before the placeholder is disposed.

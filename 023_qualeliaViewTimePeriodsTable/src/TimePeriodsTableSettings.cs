@@ -12,6 +12,8 @@ using qualelia.View.Utility.Enums;
 
 namespace qualelia.View.TimePeriodsTable
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+
     public class TimePeriodsTableSettings
     {
         private const string registrySection = "";

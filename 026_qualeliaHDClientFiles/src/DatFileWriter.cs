@@ -572,7 +572,7 @@ namespace qualelia.HD.Client.Files
           m_infoChannels.Add(ach);
         }
       }
-      wst.Signals = wsl.ToArray();
+      wst.Signals = wsl;
     }
 
     private TimeRangeUtc GetTimeRange()
@@ -658,7 +658,7 @@ namespace qualelia.HD.Client.Files
           long utcOffset = info.UtcOffset;
           // Without a stored UTC offset, the local machine's offset at the start time is used.
           if (!info.UtcOffsetValid)
-            utcOffset = (long)(info.StartTime.ToUniversalTime() - info.StartTime).TotalMinutes;
+            utcOffset = (long)(info.StartTime - info.StartTime.ToUniversalTime()).TotalMinutes;
           long offsetTicks = utcOffset * TimeSpan.TicksPerMinute;
           return new TimeRangeUtc(info.StartTime.Ticks - offsetTicks, info.EndTime.Ticks - offsetTicks, true);
         }

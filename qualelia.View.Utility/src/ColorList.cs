@@ -14,6 +14,7 @@ namespace qualelia.View.Utility
     /// mapped, blended between neighbours (UseIntermediateColors) or in steps. Without UsePositions the
     /// colours are spread evenly.
     /// </summary>
+    [Serializable]
     public class ColorList
     {
         public List<Color> Colors = new List<Color>();

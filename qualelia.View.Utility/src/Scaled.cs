@@ -11,6 +11,7 @@ namespace qualelia.View.Utility
     /// A font kept at its unscaled size (InternalFont); ActualFont is that font times the view's
     /// scale factor. Setting ActualFont stores it back unscaled.
     /// </summary>
+    [Serializable]
     public class ScaledFont
     {
         private Font internalFont;

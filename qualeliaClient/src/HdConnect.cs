@@ -23,13 +23,17 @@ namespace qualelia.ClientHost
             form.Host.AddService(typeof(IUnitSystemManager), new UnitSystemManager());
         }
 
-        public static void Connect(MainForm form, string hdDataFile, string liveDataFile)
+        public static void Connect(MainForm form, string hdDataFile, string liveDataFile, string host = null, int port = 0)
         {
             if (hdDataFile != null)
             {
                 (form.Host.GetService(typeof(IHdReader)) as IHdReader)?.Dispose();
                 var reader = new HdReader(HdDataFile.Load(hdDataFile));
-                reader.Connect(reader.Server.Host, reader.Server.Port, null);
+                reader.Connect(host ?? reader.Server.Host, host == null ? reader.Server.Port : port, null);
+                if (!reader.IsConnected())
+                    throw new InvalidOperationException(reader.ConnectionError);
+                if (host != null)
+                    ServerPickerDialog.AddRecent(host, port);
                 form.Host.AddService(typeof(IHdReaderWF), reader);
                 form.Host.AddService(typeof(IHdReader), reader);
                 form.Host.AddService(typeof(IUserInfoProvider), new HdUserInfoProvider(reader));
@@ -50,7 +54,11 @@ namespace qualelia.ClientHost
             string live = Ask(form, "Open live data file", "Live data (*.xml)|*.xml|All files|*.*");
             try
             {
-                Connect(form, hd, live);
+                string host = null;
+                int port = 0;
+                if (hd != null && !ServerPickerDialog.Ask(form, HdDataFile.Load(hd), out host, out port))
+                    return;
+                Connect(form, hd, live, host, port);
             }
             catch (Exception ex)
             {

@@ -334,7 +334,7 @@ namespace qualelia.View.EventTable.Dialogs
 				{
 					list = commandRule.ViewIds;
 				}
-				string[] names = viewCommander.GetNames(list);
+				string[] names = viewCommander.GetNames(list).ToArray();
 				foreach (string value in names)
 				{
 					// Ids the commander cannot name, including an empty focus id, give empty

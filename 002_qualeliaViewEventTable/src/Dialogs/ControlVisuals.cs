@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using qualelia.Utility.Classes;
 using DevExpress.Utils;
 using DevExpress.XtraGrid.Views.Base;
-using qualelia.Resources;
 using qualelia.View.Utility;
 using qualelia.View.Utility.Enums;
 using qualelia.HD.Client.Forms.Reader;

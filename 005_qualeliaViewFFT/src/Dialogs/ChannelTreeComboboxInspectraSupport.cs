@@ -13,9 +13,12 @@ namespace qualelia.View.FFT.Dialogs
     {
         #region construction
 
+        readonly IViewHost2 host;
+
         public ChannelTreeComboboxInspectraSupport(IViewHost2 host)
             : base(host)
         {
+            this.host = host;
         }
 
         #endregion

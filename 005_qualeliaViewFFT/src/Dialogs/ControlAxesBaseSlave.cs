@@ -26,7 +26,7 @@ namespace qualelia.View.FFT.Dialogs
 
             // The invert checkbox is only offered in YT view; when any FFT curve computes a
             // Millstrum component, the same checkbox is relabelled rather than hidden.
-            if (info.ViewMode != qualelia.Plotting.ViewMode.YT)
+            if (info.ViewMode != FFTView.ViewMode.Cycle)
                 cbInvertScale.Visible = false;
 
             else if (settings.acSettings.slaveCurveSettingsList.Any(x => (x is FFTSlaveCurveSettings) && ((x as FFTSlaveCurveSettings).CalculationSettings.Component == qualelia.FFT.Managed.FFTComponent.Millstrum || (x as FFTSlaveCurveSettings).CalculationSettings.Component == qualelia.FFT.Managed.FFTComponent.MillstrumPhase)))

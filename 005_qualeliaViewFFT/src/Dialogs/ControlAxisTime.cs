@@ -126,7 +126,7 @@ namespace qualelia.View.FFT.Dialogs
 		{
 			int index = comboPosition.SelectedIndex;
 			comboPosition.Items.Clear();
-			if (layoutSettings.baseAlign == BaseAlign.Left)
+			if (layoutSettings.baseAlign == Orientation.Vertical)
 			{
 				comboPosition.Items.Add(Properties.Resources.Left);
 				comboPosition.Items.Add(Properties.Resources.Right);
@@ -179,7 +179,7 @@ namespace qualelia.View.FFT.Dialogs
 			// Stored in milliseconds, shown in seconds. Integer division drops the fraction, so
 			// 2500 ms loads as 2.
 			udManualNrSeconds.Value = Math.Min(udManualNrSeconds.Maximum, Math.Max(udManualNrSeconds.Minimum, atSettings.AxisTimeSettings.manualTimeRangeMs / 1000));
-			udManualSortingSignalRange.SetValue(atSettings.AxisTimeSettings.manualSortingSignalRange);
+			udManualSortingSignalRange.SetValue((decimal)atSettings.AxisTimeSettings.manualSortingSignalRange);
 
 			radioPlaneByNumber.Checked = atSettings.AxisTimeSettings.axisTimeType == AxisTimeType.TimePlanes;
 			radioPlaneByTime.Checked = atSettings.AxisTimeSettings.axisTimeType == AxisTimeType.TimeStamps;
@@ -335,7 +335,7 @@ namespace qualelia.View.FFT.Dialogs
 			int maxPlanecount;
 			if (!applyToPreferences)
 			{
-				if (this.info.ViewMode == ViewFunctionsAndDefines.ViewMode.FFT)
+				if (this.info.ViewMode == FFTView.ViewMode.FFT)
 					maxPlanecount = LayoutManager.GetMaxPlanecount_FFT(
 						AcManager.GetMaxNumberOfSamples_FFT(this.acSettings),
 						generalSettings.maxDataMemoryMegabytes, this.info.Offline);

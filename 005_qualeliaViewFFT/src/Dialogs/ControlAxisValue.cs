@@ -8,8 +8,7 @@ using qualelia.View.Utility;
 using qualelia.View.FFT.Properties;
 using cytaRio.Shared.Inspectra;
 using cytaRio.Shared;
-using cytaRio.Shared.UserTypes;
-using cytaRio.Shared.ServerComponents;
+using View3dMode = qualelia.View.FFT.FFTView.ViewMode;
 
 namespace qualelia.View.FFT.Dialogs
 {
@@ -73,7 +72,7 @@ namespace qualelia.View.FFT.Dialogs
 
         #region Constructors
 
-        public ControlAxisValue(IView v, ControlDialogInfo info, ManagerSettings settings, int index, int curveIndexToSelect)
+        public ControlAxisValue(IView v, ControlDialogInfo info, ManagerSettings settings, int index = 0, int curveIndexToSelect = -1)
         {
             InitializeComponent();
 

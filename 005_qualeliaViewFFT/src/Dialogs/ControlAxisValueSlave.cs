@@ -9,8 +9,8 @@ using qualelia.Client.View;
 using qualelia.Utilities;
 using qualelia.Utilities.Forms;
 using qualelia.View.Utility;
-using qualelia.View.FFT.Controls.XTrendControl;
 using qualelia.View.FFT.Properties;
+using ViewMode = qualelia.View.FFT.FFTView.ViewMode;
 
 namespace qualelia.View.FFT.Dialogs
 {

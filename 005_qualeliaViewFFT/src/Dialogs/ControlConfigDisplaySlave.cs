@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using qualelia.Client.View;
-using qualelia.Properties;
 using qualelia.View.Utility;
 
 namespace qualelia.View.FFT.Dialogs

@@ -142,7 +142,7 @@ namespace qualelia.View.FFT.Dialogs
                 string advUnit = Curve.GetUnit(curveSettings.AdvanceId, info.Host);
                 var mode = FFTCurveSettings.ConvertToInspectraInputMode(curveSettings.CalcSettings.InputMode);
                 InspectraUnit parsedUnit = default(InspectraUnit);
-                if (SpectrumCalculationProperties.ParseAdvanceSignalUnit(advUnit, mode, ref parsedUnit))
+                if (SpectrumCalculationProperties.ParseAdvanceSignalUnit(advUnit, mode, out parsedUnit))
                     unit = parsedUnit;
             }
 

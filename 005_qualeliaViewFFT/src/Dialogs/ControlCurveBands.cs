@@ -185,8 +185,8 @@ namespace qualelia.View.FFT.Dialogs
 			cbPercentualDifference.Checked = config.EnablePercentage;
 			cbOnlyExceededLimits.Checked = config.OnlyExceededLimits;
 			cbAbsoluteDifference.Checked = config.EnableAbsoluteValues;
-			radioReferenceCurve.Checked = config.Reference == CurveData.DifferenceReference.ReferenceCurve;
-			radioAlarmThreshold.Checked = config.Reference == CurveData.DifferenceReference.AlarmThreshold;
+			radioReferenceCurve.Checked = config.Reference == cytaRio.Shared.Inspectra.CurveData.DifferenceReference.ReferenceCurve;
+			radioAlarmThreshold.Checked = config.Reference == cytaRio.Shared.Inspectra.CurveData.DifferenceReference.AlarmThreshold;
 			cbDisplayLimitCurves.Checked = settings.acSettings.bandsAndEventsSettings.DisplayLimitCurves;
 
 			UpdateVisibility();
@@ -211,8 +211,8 @@ namespace qualelia.View.FFT.Dialogs
 			// If neither radio button is checked, AlarmThreshold is stored.
 			cs.BandFunctionDifferenceConfig.Reference =
 				radioReferenceCurve.Checked
-				? CurveData.DifferenceReference.ReferenceCurve
-				: CurveData.DifferenceReference.AlarmThreshold;
+				? cytaRio.Shared.Inspectra.CurveData.DifferenceReference.ReferenceCurve
+				: cytaRio.Shared.Inspectra.CurveData.DifferenceReference.AlarmThreshold;
 			acSettings.bandsAndEventsSettings.DisplayLimitCurves = cbDisplayLimitCurves.Checked;
 
 			if (bApplyToPreferences)

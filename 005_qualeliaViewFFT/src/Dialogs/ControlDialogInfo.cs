@@ -35,19 +35,19 @@ namespace qualelia.View.FFT.Dialogs
         /// Slave managers share the view of their AllSlavesManager, so the context comes from that
         /// view.
         /// </summary>
-        public static ControlDialogInfo Get(SlaveManagerBase m, bool bPreferences)
+        public static ControlDialogInfo Get(SlaveManagerBase m, bool bPreferences = false)
         {
             ControlDialogInfo r = GetInfo(m.AllSlavesManager.View);
             r.Preferences = bPreferences;
             return r;
         }
 
-        static ControlDialogInfo GetInfo(qualelia.FFT.FFTView v)
+        static ControlDialogInfo GetInfo(FFTView v)
         {
             return GetInfo(v.Plr, v.ViewHost3, v.Mode, v.OfflineHost);
         }
 
-        public static ControlDialogInfo Get(qualelia.FFT.FFTView view, bool bPreferences)
+        public static ControlDialogInfo Get(FFTView view, bool bPreferences)
         {
             ControlDialogInfo r = GetInfo(view);
             r.Preferences = bPreferences;

@@ -18,6 +18,7 @@ using qualelia.Client.Data;
 using qualelia.View.FFT.Properties;
 using qualelia.View.Utility;
 using qualelia.Utilities.Forms;
+using qualelia.FFT.Managed;
 
 namespace qualelia.View.FFT.Dialogs
 {
@@ -503,7 +504,7 @@ namespace qualelia.View.FFT.Dialogs
 			ckShowTrackingFundamentalHarmonics.Checked = settings.markerSettings.ShowHarmonicsFundamentalTracking;
 			// The control shows the order as the reciprocal of the stored factor. For example,
 			// factor 0.5 shows as order 2. A stored factor of 0 would divide by zero.
-			nudOrderOfTrackingMarker.SetValue(1/settings.markerSettings.TrackingFundamentalMarkerDefinition.Factor);
+			nudOrderOfTrackingMarker.SetValue((decimal)(1/settings.markerSettings.TrackingFundamentalMarkerDefinition.Factor));
 			ckEnableTrackingMarkerFundamental.Checked = settings.markerSettings.TrackingFundamentalMarkerDefinition.Active;
 		}
 
@@ -905,6 +906,19 @@ namespace qualelia.View.FFT.Dialogs
 			// The timer starts once the grid has loaded, so the new marker can be handled after
 			// the grid exists. Its interval is 50 ms.
 			if (timerAddNewLocalMarker != null) timerAddNewLocalMarker.Start();
+		}
+
+		/// <summary>
+		/// Once the grid exists, the new row that LoadProperties added is focused and opened for editing.
+		/// </summary>
+		void timerAddNewLocalMarker_Method(object sender, EventArgs e)
+		{
+			timerAddNewLocalMarker.Stop();
+			if (!addNewLocalMarker || addNewLocalMarkerHandled)
+				return;
+			addNewLocalMarkerHandled = true;
+			gridViewLocalMarkers.FocusedRowHandle = gridViewLocalMarkers.RowCount - 1;
+			gridViewLocalMarkers.ShowEditor();
 		}
 
 		private void DrawItem(DrawItemEventArgs e, ComboBox comboBox)

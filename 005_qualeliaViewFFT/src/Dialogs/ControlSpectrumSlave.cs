@@ -6,6 +6,7 @@ using qualelia.Client.View;
 using qualelia.View;
 using qualelia.View.Utility;
 using qualelia.View.FFT.Tables;
+using SpectrumViewMode = qualelia.View.FFT.FFTView.ViewMode;
 
 namespace qualelia.View.FFT.Dialogs
 {

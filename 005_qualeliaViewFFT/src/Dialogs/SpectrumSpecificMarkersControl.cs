@@ -15,8 +15,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using Crownwood.DotNetMagic.Controls;
-using qualelia.View.Common;
-using qualelia.ViewInterfaces;
 
 namespace qualelia.View.FFT.Dialogs
 {

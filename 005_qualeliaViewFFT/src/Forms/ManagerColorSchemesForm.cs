@@ -386,7 +386,7 @@ namespace qualelia.View.FFT.Forms
                         }
 
                         // Eight hex digits per colour, e.g. -16776961 is written as FF0000FF.
-                        stringBuilder.Append(cs.ColorList.Colors[i].ToString("X8"));
+                        stringBuilder.Append(cs.ColorList.Colors[i].ToArgb().ToString("X8"));
                     }
                     stringBuilder.Append('\t');
 
@@ -511,7 +511,7 @@ namespace qualelia.View.FFT.Forms
                         ReportDataProblemWhenImporting();
                         return;
                     }
-                    cs.ColorList.Colors.Add(color);
+                    cs.ColorList.Colors.Add(System.Drawing.Color.FromArgb(color));
                 }
                 #endregion Colors
                 #region Positions

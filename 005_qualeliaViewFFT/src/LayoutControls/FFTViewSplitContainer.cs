@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Xml;
 
 using qualelia.View.Utility;
-using qualelia.View.FFT.Charts;
 using qualelia.Client.View;
 
 using qualelia.Logging;

@@ -12,12 +12,11 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using qualelia.View.FFT.Dialogs;
-using qualelia.View.FFT.Dialogs.InspectraDialogs.Secret_BusinessLogic;
 using qualelia.View.FFT.Properties;
 using qualelia.View.Utility;
 using cytaRio.Shared;
-using cytaRio.Shared.Gui.Inspectra.PropertyGrid;
 using cytaRio.Shared.Inspectra;
+using cytaRio.QuadaRo.Inspectra.PropertyGrid;
 
 namespace qualelia.View.FFT.Tables
 {

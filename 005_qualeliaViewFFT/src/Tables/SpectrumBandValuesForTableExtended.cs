@@ -1,7 +1,4 @@
 using System;
-using qualelia.Data;
-using qualelia.Controls;
-using cytaRioServerInterfaces.Inspectra;
 using cytaRio.Shared.Inspectra;
 
 namespace qualelia.View.FFT.Tables

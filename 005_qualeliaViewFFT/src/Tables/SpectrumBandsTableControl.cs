@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using qualelia.Data;
 using cytaRio.Shared.Inspectra;
 using qualelia.View.FFT.Tables;
 using DevExpress.XtraEditors.Controls;

@@ -11,7 +11,6 @@ using DevExpress.XtraGrid.Views.BandedGrid;
 using DevExpress.XtraGrid.Views.BandedGrid.ViewInfo;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using qualelia.Processing;
 using cytaRio.Shared.Inspectra;
 using System.Linq;
 using qualelia.View.Utility;
@@ -630,7 +629,7 @@ namespace qualelia.View.FFT.Tables
             // Without AutoSort the order is always ascending.
             if (tableSettings.AutoSort)
             {
-                if (tableSettings.AutoSortOrder == SpectrumCombinationsTableSortOrder.ASCENDING)
+                if (tableSettings.AutoSortOrder == SortOrder.Ascending)
                     return DevExpress.Data.ColumnSortOrder.Ascending;
                 else
                     return DevExpress.Data.ColumnSortOrder.Descending;

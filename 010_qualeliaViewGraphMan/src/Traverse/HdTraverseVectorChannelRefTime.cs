@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using qualelia.Client.View;
 using qualelia.Client.Data;
 using qualelia.HD.View;
-using qualelia.HD.Client.Data;
 using qualelia.HD.Client.Forms.Reader;
 using qualelia.View.Utility;
 using qualelia.View.GraphMan.Utility;
@@ -13,6 +12,7 @@ using qualelia.View.GraphMan.Traverse.TimeBased;
 
 namespace qualelia.View.GraphMan.Traverse
 {
+    using TimeRange = qualelia.Client.Data.TimeRange;
     class HdTraverseVectorChannelRefTime : HdTraverseVectorChannelRefBase
     {
         /// <summary>

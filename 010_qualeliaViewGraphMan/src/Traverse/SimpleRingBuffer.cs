@@ -6,7 +6,7 @@ namespace qualelia.View.GraphMan.Traverse
     /// <summary>
     /// Fixed-size buffer that overwrites the oldest item once full.
     /// </summary>
-    class SimpleRingBuffer<T> : IEnumerable<T>
+    partial class SimpleRingBuffer<T> : IEnumerable<T>
     {
         protected T[] buffer;
         protected int writeIndex;

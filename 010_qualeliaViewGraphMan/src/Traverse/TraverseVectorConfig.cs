@@ -5,6 +5,7 @@ using qualelia.View.GraphMan.Utility;
 
 namespace qualelia.View.GraphMan.Traverse
 {
+	using XmlHelper = qualelia.View.Utility.XmlHelper;
 	class TraverseVectorConfig
 	{
 		public string Name;

@@ -49,6 +49,7 @@ namespace qualelia.View.GraphMan.Utility
     {
         public static qualelia.Utilities.Interfaces.IProfiler profiler = qualelia.Utility.AppProfiler.CreateProfiler("");
 
+        public const int MillisecondToMicrosecond = 1000;
         public static string InvalidId = "~invalid~";
         public static string UnusedId = "~unused~";
         public static string VisibleId = "~visible~";

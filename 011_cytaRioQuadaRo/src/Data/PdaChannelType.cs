@@ -27,7 +27,7 @@ namespace cytaRio.QuadaRo.Data
                 return ChannelType.PQU;
 
             if (PdaId.IsWagoId(id))
-                return ChannelType.WAGO;
+                return ChannelType.Wago;
 
             // Only ids that parse as a signal id come out as Analog or Digital. Anything else
             // falls through to Invalid.
@@ -40,7 +40,7 @@ namespace cytaRio.QuadaRo.Data
                     return ChannelType.Digital;
             }
 
-            return ChannelType.Invalid;
+            return ChannelType.InvalidId;
         }
     }
 }

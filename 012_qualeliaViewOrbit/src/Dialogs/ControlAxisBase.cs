@@ -15,7 +15,6 @@ namespace qualelia.View.Orbit.Dialogs
 
     using qualelia.Client.View;
     using qualelia.View.Utility;
-    using qualelia.View.Utility.UserStrings.UI.GridEdit;
     using qualelia.View.Utility.UserStrings.UI;
 
     using qualelia.View.Orbit.Properties;
@@ -181,7 +180,7 @@ namespace qualelia.View.Orbit.Dialogs
             }
             if (IsMainAxis())
             {
-                if (info.ViewMode == OrbitViewMode.Orbit)
+                if (info.ViewMode == OrbitView.ViewMode.Orbit)
                 {
                     this.gbOverview.Text = Properties.Resources.OrbitAxis;
                 }

@@ -75,7 +75,7 @@ namespace qualelia.View.Orbit.Dialogs {
         private void Adjust() {
             int selIndex = this.comboPosition.SelectedIndex;
             this.comboPosition.Items.Clear();
-            if (settings.layoutSettings.baseAlign == BaseAlign.Left) {
+            if (settings.layoutSettings.baseAlign == Orientation.Horizontal) {
                 this.comboPosition.Items.Add(Properties.Resources.Left);
                 this.comboPosition.Items.Add(Properties.Resources.Right);
             } else {
@@ -132,7 +132,7 @@ namespace qualelia.View.Orbit.Dialogs {
             this.tbNewAxisName.Text = settings.acSettings.AxisSettingsList[index].name;
 
             if (this.MainAxis) {
-                if (info.ViewMode == ViewModeKind.Orbit)
+                if (info.ViewMode == OrbitView.ViewMode.Orbit)
                     this.gbOverview.Text = Properties.Resources.OrbitAxis;
                 else
                     this.gbOverview.Text = Properties.Resources.CircleAxis;

@@ -5,11 +5,8 @@ using System.Windows.Forms;
 using qualelia.Utility;
 using qualelia.View.Utility;
 using qualelia.Utilities.Forms;
-using qualelia.View.Utility.Interfaces;
 using qualelia.View.Orbit.Properties;
 using qualelia.Client.View;
-using qualelia.Client.View.Model;
-using qualelia.Data.View;
 
 namespace qualelia.View.Orbit.Dialogs
 {

@@ -11,6 +11,7 @@ using qualelia.Client.Data;
 
 namespace qualelia.View.Orbit.Dialogs
 {
+    using CurveData = cytaRio.Shared.Inspectra.CurveData;
 	internal partial class ControlCurvesCircle : UserControl, IViewPropertyControl2, IViewPropertyControl, IControlItem, IApplyToPreferencesControl
 	{
 		private CurveSettings       settings;

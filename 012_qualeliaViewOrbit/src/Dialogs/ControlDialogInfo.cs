@@ -1,5 +1,4 @@
 using qualelia.Client.View;
-using qualelia.Data;
 using cytaRio.Shared;
 
 namespace qualelia.View.Orbit.Dialogs

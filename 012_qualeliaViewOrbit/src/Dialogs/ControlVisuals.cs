@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using qualelia.View.Utility;
 using qualelia.Client.View;
-using qualelia.View.Orbit.Framework;
 using qualelia.View.Orbit.Properties;
 
 namespace qualelia.View.Orbit.Dialogs

@@ -5,7 +5,6 @@ using Crownwood.DotNetMagic.Controls;
 using qualelia.Client.View;
 using qualelia.View.Orbit.Properties;
 using qualelia.View.Utility;
-using qualelia.Client.Items;
 
 namespace qualelia.View.Orbit.Dialogs
 {
@@ -177,7 +176,7 @@ namespace qualelia.View.Orbit.Dialogs
         /// This is null when the base view is not an OrbitView. GenerateTree checks for that before
         /// calling CallPropertiesShown.
         /// </summary>
-        private OrbitView OrbitView { get { return view as OrbitView; } }
+        private OrbitView OrbitView { get { return View as OrbitView; } }
         private System.Drawing.Bitmap MainNodeBitmap
         {
             get
@@ -185,9 +184,9 @@ namespace qualelia.View.Orbit.Dialogs
                 // The root node's icon follows the current view mode: an orbit icon or a circle
                 // icon.
                 if (this.OrbitView.Mode == OrbitView.ViewMode.Orbit)
-                    return Icons.Gui.Standard.Images.Orbit(16);
+                    return (System.Drawing.Bitmap)Icons.Gui.Standard.Images.Orbit(16);
                 else
-                    return Icons.Gui.All.Images.CircleView(16);
+                    return (System.Drawing.Bitmap)Icons.Gui.All.Images.CircleView(16);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Xml;
 using System.Linq;
 using qualelia.View.Utility;
+using qualelia.View.Utility.Enums;
 using qualelia.View.TimePeriodsTable.Data;
 
 namespace qualelia.View.TimePeriodsTable.Rules

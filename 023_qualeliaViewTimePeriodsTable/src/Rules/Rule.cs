@@ -1,4 +1,5 @@
 using qualelia.View.TimePeriodsTable.Data;
+using qualelia.View.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

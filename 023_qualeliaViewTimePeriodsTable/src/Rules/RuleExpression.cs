@@ -7,6 +7,8 @@ using qualelia.View.TimePeriodsTable.Properties;
 
 namespace qualelia.View.TimePeriodsTable.Rules
 {
+    using XmlHelper = qualelia.View.Utility.XmlHelper;
+
     /// <summary>
     /// A single test comparing one field of a time period against a string value.
     /// </summary>

@@ -27,7 +27,9 @@ namespace qualelia.IoConfiguration
 			List.Images.AddStrip(img);
 
 			// Each Overlay*Index image in the strip is registered as overlay number Overlay*. The
-			// OverlayX values are the overlay numbers that tree nodes select.
+			// OverlayX values are the overlay numbers that tree nodes select. The native image list
+			// (comctl32) exists on Windows only; elsewhere the nodes show no overlays.
+			if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
 			ImageList_SetOverlayImage(List.Handle, OverlayInvalidIndex, OverlayInvalid);
 			ImageList_SetOverlayImage(List.Handle, OverlayDisabledIndex, OverlayDisabled);
 			ImageList_SetOverlayImage(List.Handle, OverlayNewIndex, OverlayNew);

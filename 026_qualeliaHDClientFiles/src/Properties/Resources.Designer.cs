@@ -49,9 +49,9 @@ namespace qualelia.HD.Client.Files.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Do you really want to erase the file..
         /// </summary>
-        internal static string EraseWarningCaption {
+        internal static string EraseOverlapsCaption {
             get {
-                return ResourceManager.GetString("EraseWarningCaption", resourceCulture);
+                return ResourceManager.GetString("EraseOverlapsCaption", resourceCulture);
             }
         }
         
@@ -60,90 +60,90 @@ namespace qualelia.HD.Client.Files.Properties {
         ///
         ///It is not possible to undo this action..
         /// </summary>
-        internal static string EraseWarningText {
+        internal static string EraseOverlaps {
             get {
-                return ResourceManager.GetString("EraseWarningText", resourceCulture);
+                return ResourceManager.GetString("EraseOverlaps", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Could not connect the qualelia datastore: {0}.
         /// </summary>
-        internal static string ErrorConnectServer {
+        internal static string StoreConfigUnavailable {
             get {
-                return ResourceManager.GetString("ErrorConnectServer", resourceCulture);
+                return ResourceManager.GetString("StoreConfigUnavailable", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Error creating signal &apos;{0}&apos; in file: {1}.
         /// </summary>
-        internal static string ErrorCreateDatSignal {
+        internal static string ChannelReadFailed {
             get {
-                return ResourceManager.GetString("ErrorCreateDatSignal", resourceCulture);
+                return ResourceManager.GetString("ChannelReadFailed", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Error opening file: {0}.
         /// </summary>
-        internal static string ErrorFileOpen {
+        internal static string FileOpenFailed {
             get {
-                return ResourceManager.GetString("ErrorFileOpen", resourceCulture);
+                return ResourceManager.GetString("FileOpenFailed", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Store type is not supported.
         /// </summary>
-        internal static string ErrorStoreTypeSupport {
+        internal static string UnsupportedStoreType {
             get {
-                return ResourceManager.GetString("ErrorStoreTypeSupport", resourceCulture);
+                return ResourceManager.GetString("UnsupportedStoreType", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Unknown store type..
         /// </summary>
-        internal static string ErrorStoreUnknown {
+        internal static string UnknownStore {
             get {
-                return ResourceManager.GetString("ErrorStoreUnknown", resourceCulture);
+                return ResourceManager.GetString("UnknownStore", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Exceeded timestamp range for dat file: {0}.
         /// </summary>
-        internal static string ErrorTimebaseOverflow {
+        internal static string InvalidXBase {
             get {
-                return ResourceManager.GetString("ErrorTimebaseOverflow", resourceCulture);
+                return ResourceManager.GetString("InvalidXBase", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to UNC file paths are no longer supported..
         /// </summary>
-        internal static string ErrorUncPath {
+        internal static string UncShareConnectFailed {
             get {
-                return ResourceManager.GetString("ErrorUncPath", resourceCulture);
+                return ResourceManager.GetString("UncShareConnectFailed", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Error. Unexpected error occured.
         /// </summary>
-        internal static string ErrorUnexpected {
+        internal static string UnexpectedError {
             get {
-                return ResourceManager.GetString("ErrorUnexpected", resourceCulture);
+                return ResourceManager.GetString("UnexpectedError", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Corrupt Dat file format..
         /// </summary>
-        internal static string ExceptionCorruptDatFile {
+        internal static string FileReadFailed {
             get {
-                return ResourceManager.GetString("ExceptionCorruptDatFile", resourceCulture);
+                return ResourceManager.GetString("FileReadFailed", resourceCulture);
             }
         }
         
@@ -169,36 +169,36 @@ namespace qualelia.HD.Client.Files.Properties {
         /// <summary>
         ///   Looks up a localized string similar to While converting InfoField &apos;{0}&apos;: unknown channel nr {1}.
         /// </summary>
-        internal static string InfoFieldToTextChannelError {
+        internal static string DuplicateFieldSignal {
             get {
-                return ResourceManager.GetString("InfoFieldToTextChannelError", resourceCulture);
+                return ResourceManager.GetString("DuplicateFieldSignal", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to While converting InfoField &apos;{0}&apos;: unknown module nr {1}.
         /// </summary>
-        internal static string InfoFieldToTextModuleError {
+        internal static string FieldsModuleFailed {
             get {
-                return ResourceManager.GetString("InfoFieldToTextModuleError", resourceCulture);
+                return ResourceManager.GetString("FieldsModuleFailed", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Invalid DatRangeStop {0} smaller than DatRangeStart {1} for merge file {2}.
         /// </summary>
-        internal static string InvalidDataRange {
+        internal static string InvalidTimeRange {
             get {
-                return ResourceManager.GetString("InvalidDataRange", resourceCulture);
+                return ResourceManager.GetString("InvalidTimeRange", resourceCulture);
             }
         }
         
         /// <summary>
         ///   Looks up a localized string similar to Options.
         /// </summary>
-        internal static string Options {
+        internal static string ExportDAT {
             get {
-                return ResourceManager.GetString("Options", resourceCulture);
+                return ResourceManager.GetString("ExportDAT", resourceCulture);
             }
         }
     }

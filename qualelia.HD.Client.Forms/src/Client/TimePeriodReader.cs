@@ -123,7 +123,10 @@ namespace qualelia.HD.Client
 {
     public static class HdViewUtilities
     {
-        /// <summary>Provider id of a channel no data provider knows (the live providers are 0 and 1).</summary>
-        public const int InvalidProviderId = -1;
+        /// <summary>
+        /// Provider id of a view no live data provider serves (the live providers are 0 and 1): the
+        /// HD trend graph's, which reads HD ids itself.
+        /// </summary>
+        public const int InvalidProviderId = -2;
     }
 }

@@ -337,7 +337,18 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
         public string[] GetCheckedSignalIds(string rootHdId, bool reduceIntoFolders)
         {
             var roots = tree.Nodes.Cast<TreeNode>().Where(n => string.IsNullOrEmpty(rootHdId) || n.Text == rootHdId || (n.Tag as HdReaderStore)?.Id?.ToString() == rootHdId);
-            return roots.SelectMany(r => SignalNodes(r.Nodes)).Where(n => n.Checked).Select(n => (string)n.Tag).ToArray();
+            return roots.SelectMany(r => SignalNodes(r.Nodes)).Where(n => n.Checked).Select(HdIdOf).ToArray();
+        }
+
+        /// <summary>The node's signal as an HD id (hd|host|store|kind|subId), as the views keep them.</summary>
+        private string HdIdOf(TreeNode n)
+        {
+            var p = n.Parent;
+            while (p != null && !(p.Tag is HdReaderStore))
+                p = p.Parent;
+            var store = p?.Tag as HdReaderStore;
+            var signal = store?.GetSignals().FirstOrDefault(s => s.Id == (string)n.Tag);
+            return signal == null ? (string)n.Tag : HdId.GetId(reader?.ServerHost, store.Id.StoreName, signal, HdSignalAggregate.Average);
         }
 
         public bool IsPathVisible(string path)
@@ -371,7 +382,7 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
             var set = new HashSet<string>(ids ?? Enumerable.Empty<string>());
             checking = true;
             foreach (var n in SignalNodes(tree.Nodes))
-                if (set.Contains((string)n.Tag))
+                if (set.Contains((string)n.Tag) || set.Contains(HdIdOf(n)))
                     n.Checked = true;
                 else if (reset)
                     n.Checked = false;

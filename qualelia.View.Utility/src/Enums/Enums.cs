@@ -34,12 +34,16 @@ namespace qualelia.View.Utility.Enums
         Play
     }
 
+    /// <summary>
+    /// The table modes a colour rule applies in; the rule's modes are and-ed with the current one.
+    /// </summary>
+    [System.Flags]
     public enum StyleModes
     {
-        All,
-        Live,
-        Alarm,
-        Query
+        Live = 1,
+        Alarm = 2,
+        Query = 4,
+        All = Live | Alarm | Query
     }
 
     public enum GridSelectedRowDisplayStyle

@@ -42,7 +42,8 @@ namespace qualelia.HdServer.Stub
 
         public string[] GetStoreNames() => EventStores.Select(s => s.Name).ToArray();
 
-        public string[] GetDynEventStoreNames() => new string[0];
+        // The alarm lists: event stores with alarm signals stand in for the dynamic event stores that carry alarms.
+        public string[] GetDynEventStoreNames() => EventStores.Where(s => s.AlarmIds.Count > 0).Select(s => s.Name).ToArray();
 
         /// <summary>
         /// The event signal an id names: a full HD id, or a sub id searched in all event stores.

@@ -19,7 +19,7 @@ namespace qualelia.HdServer.Stub
         {
             ReaderFeature.Time, ReaderFeature.Event, ReaderFeature.EventAck, ReaderFeature.EventNote, ReaderFeature.EventQuery,
             ReaderFeature.FieldsEventQuery, ReaderFeature.ComputedValue, ReaderFeature.UserManagement, ReaderFeature.TimePeriod,
-            ReaderFeature.HdQueryUM, ReaderFeature.StoreInfo,
+            ReaderFeature.HdQueryUM, ReaderFeature.StoreInfo, ReaderFeature.DynEvent,
         };
 
         private readonly HdEventManager eventManager;

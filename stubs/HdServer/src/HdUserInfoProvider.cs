@@ -23,7 +23,8 @@ namespace qualelia.HdServer.Stub
         public List<UserInfo> GetUsers() =>
             reader.UserManager.GetAllUsers().Select(u => new UserInfo(UserType.Hd, u.UserName)).ToList();
 
-        public UserInfo CurrentUserPda => null;
+        // No acquisition server login: an unnamed client user.
+        public UserInfo CurrentUserPda { get; } = new UserInfo(UserType.Pda, "");
 
         public UserInfo CurrentUserHd
         {

@@ -17,7 +17,7 @@ namespace qualelia.LiveData.Stub
         public ChannelType GetChannelType(string id)
         {
             var channel = provider.GetChannel(id);
-            return channel == null ? ChannelType.InvalidId : channel.Digital ? ChannelType.Digital : ChannelType.Analog;
+            return channel == null ? ChannelType.InvalidId : System.Enum.TryParse(channel.Type, out ChannelType type) ? type : channel.Digital ? ChannelType.Digital : ChannelType.Analog;
         }
 
         public string GetDisplayName(string id) => provider.GetChannel(id)?.Name ?? id;

@@ -51,7 +51,7 @@ namespace qualelia.LiveData.Stub
                 if (values.Length == 0)
                     throw new FormatException("Live channel " + c.GetAttribute("id") + " has no values");
                 list.Add(new LiveChannel(c.GetAttribute("id"), c.GetAttribute("name"), c.GetAttribute("unit"), c.GetAttribute("comment1"),
-                    c.GetAttribute("comment2"), c.GetAttribute("digital") == "true", TimeSpan.FromSeconds(seconds).Ticks, values));
+                    c.GetAttribute("comment2"), c.GetAttribute("digital") == "true", TimeSpan.FromSeconds(seconds).Ticks, values) { Type = c.GetAttribute("type") });
             }
             return new LiveDataProvider(list, clock);
         }
@@ -152,6 +152,8 @@ namespace qualelia.LiveData.Stub
         public string Comment1 { get; }
         public string Comment2 { get; }
         public bool Digital { get; }
+        /// <summary>A ChannelType name from the file (e.g. "PA", the channels the FFT view takes), else empty.</summary>
+        public string Type { get; set; }
         public bool IsText => false;
         public int ImageIndex => Digital ? 1 : 0;
         public int Timebase => (int)Math.Min(int.MaxValue, TimebaseL);

@@ -2,6 +2,7 @@ using qualelia.Client.Data;
 
 namespace qualelia.View.GraphMan.Traverse.LengthBased
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	internal class CachedXYTraverseVectorData : CachedXYData
 	{
 		/// <summary>

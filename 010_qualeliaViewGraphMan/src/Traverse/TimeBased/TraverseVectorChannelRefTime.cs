@@ -5,6 +5,8 @@ using System.Linq;
 
 namespace qualelia.View.GraphMan.Traverse.TimeBased
 {
+	using ChannelDataRange = qualelia.Client.Data.TimeRange;
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	internal class TraverseVectorChannelRefTime : TraverseVectorChannelRefBase
 	{
 		public TraverseVectorChannelRefTime(string id, IViewHost3 viewHost) : base(id, new TraverseVectorChannelInfo(), viewHost)

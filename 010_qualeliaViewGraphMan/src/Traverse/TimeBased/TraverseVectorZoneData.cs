@@ -4,6 +4,7 @@ using System.Linq;
 
 namespace qualelia.View.GraphMan.Traverse.TimeBased
 {
+	using TimeRange = qualelia.Client.Data.TimeRange;
 	struct XYData
 	{
 		public XYData(long x, double y)

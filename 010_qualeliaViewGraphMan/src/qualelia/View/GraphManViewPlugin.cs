@@ -11,6 +11,8 @@ using qualelia.View.Utility;
 
 namespace qualelia.View
 {
+    using ViewPropertiesNode = qualelia.View.GraphMan.ViewPropertiesNode;
+    using PrintPropertiesNode = qualelia.View.GraphMan.PrintPropertiesNode;
     /// <summary>
     /// Registers the standard and HD trend graph views. A host name of "PLR" switches views and
     /// preferences to their PLR variants.

@@ -321,7 +321,7 @@ namespace cytaRio.QuadaRo.Common.Protection
 
         private void ImportClick(object sender, EventArgs e)
         {
-            var imp = new IOImporter(existingProtectionManager, temporaryElementsManager);
+            var imp = new IOImporter(existingProtectionManager, temporaryElementsManager, null);
 
             // configure resolution handling
             imp.ConflictResolution = ResolveConflict;

@@ -8,5 +8,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
 		TypeSupport,
 		Popup,
 		AsynchrPopupLoading,
+		// The type-support tooltip (HideIt hides it like TypeSupport).
+		TooltipSupport = TypeSupport,
 	}
 }

@@ -138,13 +138,14 @@ namespace cytaRio.QuadaRo.Controls.Grid
 		/// <summary>
 		/// When the owner editor is not on a WinForms Form, for example when hosted in a foreign
 		/// window, the popup's owner window is set to the editor's top-level window. This ties the
-		/// popup to the window that is actually being activated and deactivated.
+		/// popup to the window that is actually being activated and deactivated (Windows only: the
+		/// user32 calls do not exist elsewhere).
 		/// </summary>
 		public override void ShowPopupForm()
 		{
 			base.ShowPopupForm();
 			var hostForm = OwnerEdit.FindForm();
-			if (hostForm == null)
+			if (hostForm == null && Environment.OSVersion.Platform == PlatformID.Win32NT)
 			{
 				var parentOfHandle = GetAncestor(OwnerEdit.Handle, GA_ROOT);
 				SetWindowLongPtr(Handle, GWL_HWNDPARENT, parentOfHandle);

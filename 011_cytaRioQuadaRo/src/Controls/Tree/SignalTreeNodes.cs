@@ -1049,7 +1049,7 @@ namespace cytaRio.QuadaRo.Controls.Tree
       {
          // A placeholder signal carries the id, so special nodes act like signals for keys, search
          // and dragging.
-         CSignal sig = new CSignal(new SignalId(id), text, string.Empty, string.Empty, DataType.Int16, 10000, false, false, string.Empty, string.Empty, false);
+         CSignal sig = new CSignal(new SignalId(id), text, string.Empty, string.Empty, DataType.dtInt16, 10000, false, false, string.Empty, string.Empty, false);
          Node node = new Node(text, imageIndex + imgIndexOffset);
          node.Tag = sig;
          node.Key = sig.Id.ToString();
@@ -1062,7 +1062,7 @@ namespace cytaRio.QuadaRo.Controls.Tree
 
       public void AddSpecialNode(ulong id, string text, Image image)
       {
-         CSignal sig = new CSignal(new SignalId(id), text, string.Empty, string.Empty, DataType.Int16, 10000, false, false, string.Empty, string.Empty, false);
+         CSignal sig = new CSignal(new SignalId(id), text, string.Empty, string.Empty, DataType.dtInt16, 10000, false, false, string.Empty, string.Empty, false);
          Node node = new Node(text);
          node.Image = image;
          node.Tag = sig;

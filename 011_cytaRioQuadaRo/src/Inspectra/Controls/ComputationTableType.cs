@@ -8,5 +8,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 		Analog,
 		Digital,
 		AnalogIndicators,
+		// The non-analog table (callers pass it for !bAnalog).
+		Numeric = Digital,
 	}
 }

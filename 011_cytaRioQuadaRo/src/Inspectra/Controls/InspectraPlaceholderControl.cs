@@ -29,7 +29,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 {
     public class InspectraPlaceholderControl : 
       System.Windows.Forms.UserControl,
-      qualelia.Utility.IChanged,
+      IChanged,
       ICopyPasteHandler
     {
       private InspectraProfileBase loadedProfile = (InspectraProfileBase) null;
@@ -887,7 +887,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       {
         bool flag = e.MenuType == GridMenuType.Row;
         if (e.MenuType == GridMenuType.User)
-          e.Menu = (DevExpress.Utils.Menu.DXPopupMenu) new GridViewMenu(this.gridView);
+          e.Menu = new GridViewMenu(this.gridView);
         DevExpress.Utils.Menu.DXMenuItem dxMenuItem1 = new DevExpress.Utils.Menu.DXMenuItem(Resources.MoveUp, new System.EventHandler(this.OnMovePlaceholdersUp), Images.ArrowUp(16));
         e.Menu.Items.Add(dxMenuItem1);
         dxMenuItem1.Enabled = this.CanMoveCurrentPlaceholders(false) & flag;

@@ -24,7 +24,7 @@ using qualelia.Utility;
 using cytaRio.QuadaRo.Common.Controls.Grid;
 using cytaRio.QuadaRo.Controls.Grid;
 using cytaRio.QuadaRo.Properties;
-using cytaRio.Shared.SnapshotProfile;
+using cytaRio.Shared;
 
 namespace cytaRio.QuadaRo.Inspectra.Controls
 {

@@ -419,7 +419,7 @@ namespace cytaRio.QuadaRo.Inspectra.PropertyGrid
                 var speedSignalUnit = defaultProperties["SpeedSignalUnit"];
                 var speedSignalUnitConverter = new InspectraEnumConverter(typeof(InspectraUnit));
                 var speedSignalUnitProperty = new LocalizedPropertyDescriptor(speedSignalUnit, LockAll, speedSignalUnitConverter);
-                speedSignalUnitConverter.ChangeStandardValueCollection(new List<object>(new[]
+                speedSignalUnitConverter.ChangeStandardValueCollection(new List<object>(new object[]
                 {
                     InspectraUnit.Hz,
                     InspectraUnit.Rps,

@@ -7,5 +7,7 @@ namespace cytaRio.QuadaRo.Inspectra.PropertyGrid
 	{
 		Signals,
 		Calculations,
+		// The sensor/signal configuration rows.
+		Configuration = Signals,
 	}
 }

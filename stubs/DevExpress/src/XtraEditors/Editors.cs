@@ -85,15 +85,18 @@ namespace DevExpress.XtraEditors
         public virtual object EditValue
         {
             get => editValue;
-            set
-            {
-                if (Equals(editValue, value)) return;
-                var e = new ChangingEventArgs(editValue, value);
-                if (!Properties.RaiseEditValueChanging(this, e)) { UpdateDisplayText(); return; }
-                OldEditValue = editValue;
-                editValue = e.NewValue;
-                OnEditValueChanged();
-            }
+            set => SetEditValueCore(value);
+        }
+
+        /// <summary>The value change itself (typing goes here, past an overridden EditValue setter).</summary>
+        internal void SetEditValueCore(object value)
+        {
+            if (Equals(editValue, value)) return;
+            var e = new ChangingEventArgs(editValue, value);
+            if (!Properties.RaiseEditValueChanging(this, e)) { UpdateDisplayText(); return; }
+            OldEditValue = editValue;
+            editValue = e.NewValue;
+            OnEditValueChanged();
         }
         internal void SetEditValueQuiet(object value) { editValue = value; UpdateDisplayText(); }
 
@@ -228,7 +231,15 @@ namespace DevExpress.XtraEditors
 
         protected virtual void OnMaskBox_ValueChanged(object sender, EventArgs e)
         {
-            ParseEditorValue();
+            // DevExpress puts the typed text into EditValue and runs ParseEditorValue only on
+            // validation; an editor outside this library that overrides ParseEditorValue relies on that.
+            if (GetType().GetMethod(nameof(ParseEditorValue), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).DeclaringType.Assembly != typeof(TextEdit).Assembly)
+            {
+                updating = true;
+                try { SetEditValueCore(maskBox.Text); } finally { updating = false; }
+            }
+            else
+                ParseEditorValue();
             IsModified = true;
             OnTextChanged(EventArgs.Empty);
         }

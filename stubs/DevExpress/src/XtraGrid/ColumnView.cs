@@ -574,7 +574,7 @@ namespace DevExpress.XtraGrid.Views.Base
             if (item.ReadOnly) return;
             var editor = item.CreateEditor();
             editor.Properties.Assign(item);
-            editor.EditValue = GetRowCellValue(row, column);
+            editor.SetEditValueQuiet(GetRowCellValue(row, column)); // opening the editor is no user change
             editor.IsModified = false;
             editingRow = row; editingColumn = column;
             activeEditor = editor;

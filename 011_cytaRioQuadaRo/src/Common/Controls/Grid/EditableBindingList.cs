@@ -64,7 +64,7 @@ namespace cytaRio.QuadaRo.Common.Controls.Grid
             this.RaiseListChangedEvents = false;
             // Highest index first, so {2,3} becomes swap(3,4), then swap(2,3). The same ascending,
             // distinct precondition applies.
-            foreach (int i in indexes.Reverse<int>())
+            foreach (int i in Enumerable.Reverse(indexes))
                 Swap(i, i + 1);
             this.RaiseListChangedEvents = activeValue;
 

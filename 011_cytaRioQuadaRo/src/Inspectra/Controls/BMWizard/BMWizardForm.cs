@@ -61,7 +61,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls.BMWizard
 
     internal BMWizardForm(cytaRio.Shared.Inspectra.CInspectraBand callingBand, InspectraBandTableControl bandControl,
       cytaRio.Shared.Inspectra.CInspectraMarker callingMarker, InspectraMarkerTableControl markerControl, WizardFormMode wizardMode,
-      qualelia.Utility.IConfig config)
+      IConfig config)
     {
       InitializeComponent();
 

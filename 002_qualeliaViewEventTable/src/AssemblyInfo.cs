@@ -1,0 +1,4 @@
+using qualelia.Client.View;
+
+// Lets the client find the event table plugin.
+[assembly: ViewPluginClass(typeof(qualelia.View.EventTable.EventTablePlugin))]

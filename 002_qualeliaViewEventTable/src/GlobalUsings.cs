@@ -1,0 +1,1 @@
+global using XmlHelper = qualelia.View.Utility.XmlHelper;

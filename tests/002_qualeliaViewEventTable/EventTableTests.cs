@@ -1,0 +1,271 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
+using qualelia.Client.View;
+using qualelia.ClientHost;
+using qualelia.HD.Client.Forms.HdSignalTree;
+using qualelia.HD.Client.Forms.Reader;
+using qualelia.HD.Client.Interfaces;
+using qualelia.HD.Common;
+using qualelia.HdServer.Stub;
+using qualelia.Logging;
+using Xunit;
+
+namespace qualelia.Tests.EventTable
+{
+    /// <summary>
+    /// The event table as the client runs it: plugin from the assembly attribute, a view in the
+    /// main window, the HD server stand-in with the events of events.hd.xml.
+    /// </summary>
+    public class EventTableTests : IDisposable
+    {
+        private long now = DateTime.UtcNow.Ticks;
+        private readonly MainForm form;
+        private readonly HdReader reader;
+        private readonly IView view;
+        private readonly GridView grid;
+
+        public EventTableTests()
+        {
+            // The view posts reader callbacks to the UI context it saw first; each test has its own thread.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var ui = typeof(View.EventTable.EventTable).GetField("_uiContext", BindingFlags.NonPublic | BindingFlags.Static);
+            RuntimeHelpers.RunClassConstructor(typeof(View.EventTable.EventTable).TypeHandle);
+            ui.SetValue(null, SynchronizationContext.Current);
+            var plugins = new PluginCatalog();
+            foreach (ViewPluginClassAttribute a in typeof(View.EventTable.EventTable).Assembly.GetCustomAttributes(typeof(ViewPluginClassAttribute), false))
+                plugins.Plugins.Add((IViewPlugin)Activator.CreateInstance(a.PluginType, true));
+            form = new MainForm(plugins);
+            form.Show();
+            reader = new HdReader(HdDataFile.Load(DataFile(), () => now));
+            reader.ConnectEx("localhost", 9180, null);
+            form.Host.AddService(typeof(IHdReaderWF), reader);
+            form.Host.AddService(typeof(IHdReader), reader);
+            form.Host.AddService(typeof(IUserInfoProvider), new HdUserInfoProvider(reader));
+            view = form.AddView(plugins.Plugins.Single(), "EventTable");
+            grid = (GridView)Find<GridControl>(view.MainControl).MainView;
+        }
+
+        private static readonly List<IDisposable> timers = new List<IDisposable>();
+
+        public void Dispose()
+        {
+            timers.ForEach(t => t.Dispose());
+            form.Dispose();
+        }
+
+        private static string DataFile([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "events.hd.xml");
+
+        private static IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
+        private static T Find<T>(Control c) => All(c).OfType<T>().First();
+        private ToolStripItem Button(string name) => All(view.MainControl).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Name == name);
+
+        /// <summary>Lets the reader advance and the view's timers run for a while.</summary>
+        private void Run(int ms = 2500)
+        {
+            for (int t = 0; t < ms; t += 50)
+            {
+                if (t % 500 == 0) reader.RaiseAdvance();
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+
+        private List<EventReaderData> Rows() =>
+            Enumerable.Range(0, grid.RowCount).Select(h => grid.GetRow(h)).OfType<EventReaderData>().ToList();
+
+        private void TickInTree(params string[] names)
+        {
+            if (!All(view.MainControl).OfType<HdSignalTreeControl>().Any())
+                Button("btnShowSignalTree").PerformClick();
+            var tree = Find<HdSignalTreeControl>(view.MainControl).TreeView;
+            foreach (TreeNode node in Nodes(tree.Nodes))
+                if (names.Contains(node.Text))
+                    node.Checked = true;
+        }
+
+        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) =>
+            nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+
+
+        private View.EventTable.EventTableSettings Settings =>
+            (View.EventTable.EventTableSettings)typeof(View.EventTable.EventTable).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+
+        /// <summary>Answers the next modal dialog (the user's part) once it is open.</summary>
+        private static void OnDialog(Action<Form> answer)
+        {
+            var t = new System.Windows.Forms.Timer { Interval = 100 };
+            timers.Add(t);
+            t.Tick += (s, e) =>
+            {
+                var f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
+                if (f == null) return;
+                t.Dispose();
+                answer(f);
+            };
+            t.Start();
+        }
+
+        /// <summary>A mouse event on the grid cell of a row and field, as the grid's display gets it.</summary>
+        private void Mouse(string what, int row, string field)
+        {
+            var display = All(Find<GridControl>(view.MainControl)).OfType<DataGridView>().First();
+            var cell = display.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>())
+                .Select(c => display.GetCellDisplayRectangle(c.ColumnIndex, c.RowIndex, false))
+                .First(r => { var h = grid.CalcHitInfo(new System.Drawing.Point(r.X + r.Width / 2, r.Y + r.Height / 2)); return h.RowHandle == row && h.Column?.FieldName == field; });
+            var pt = new System.Drawing.Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2);
+            Cursor.Position = display.PointToScreen(pt);
+            var args = what == "OnDoubleClick" ? EventArgs.Empty : new MouseEventArgs(MouseButtons.Left, 1, pt.X, pt.Y, 0);
+            typeof(Control).GetMethod(what, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(display, new object[] { args });
+        }
+
+        private class Log : Logger
+        {
+            public readonly List<string> Lines = new List<string>();
+            protected override void Write(Event ev) => Lines.Add(ev.Message);
+        }
+
+        [Fact]
+        public void LiveListShowsTheTickedEventSignalsAndNewEvents()
+        {
+            Run(500);
+            Assert.Empty(Rows());
+            TickInTree("Oil pressure low");
+            Run();
+            Assert.Equal(new[] { "Pressure below 80 bar", "Pressure back", "Pressure below 80 bar" }, Rows().Select(r => r.Message));
+
+            TickInTree("Die change");
+            now += TimeSpan.FromSeconds(60).Ticks;
+            Run();
+            Assert.Equal(5, Rows().Count);
+            Assert.Equal("Die D7 in", Rows().First().Message);
+        }
+        [Fact]
+        public void OneEventAndThenAllAreAcknowledgedWithCommentAndUser()
+        {
+            TickInTree("Oil pressure low", "Die change");
+            Run();
+            Settings.ForceAckComment = true;
+            OnDialog(f => { All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First().EditValue = "seal replaced"; f.DialogResult = DialogResult.OK; });
+            // The user ticks the ack box of the first row.
+            grid.FocusedRowHandle = 0;
+            grid.FocusedColumn = grid.Columns.ColumnByFieldName("AckState");
+            grid.ShowEditor();
+            ((DevExpress.XtraEditors.CheckEdit)grid.ActiveEditor).Checked = true;
+            Run(1500);
+            var first = Rows()[0];
+            Assert.Equal(EventState.Acknowledged, first.AckState);
+            Assert.Equal("seal replaced", first.AckComment);
+            Assert.Equal("localhost/operator", first.UserHd);
+            Assert.Equal(1, Rows().Count(r => r.AckState == EventState.Acknowledged));
+
+            OnDialog(f => { All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First().EditValue = "shift check"; f.DialogResult = DialogResult.OK; });
+            Button("btnAckAll").PerformClick();
+            Run(1500);
+            Assert.All(Rows(), r => Assert.Equal(EventState.Acknowledged, r.AckState));
+            Assert.Equal(3, Rows().Count(r => r.AckComment == "shift check"));
+        }
+
+        [Fact]
+        public void AlarmModeListsTheUnacknowledgedAlarmAndQueuesItsSound()
+        {
+            var log = new Log();
+            garroVik.Logger = log;
+            TickInTree("Oil pressure low", "Die change");
+            Button("btnAlarm").PerformClick();
+            Run();
+            // One row per alarm signal: its newest state.
+            var alarm = Assert.Single(Rows());
+            Assert.Equal("Tom", alarm.TextValues["Operator"]);
+            // No sound device and no sound file here: the sound thread tried to load the signal's file.
+            Assert.Contains(log.Lines, l => l.StartsWith("Error playing horn.wav"));
+            garroVik.Logger = null;
+        }
+
+        [Fact]
+        public void ParetoCountsTheAlarms()
+        {
+            TickInTree("Oil pressure low", "Die change");
+            Run(500);
+            OnDialog(f => f.DialogResult = DialogResult.OK);
+            Button("btnPareto").PerformClick();
+            Run();
+            var counts = Enumerable.Range(0, grid.RowCount).Select(h => (ParetoReaderData)grid.GetRow(h)).ToList();
+            Assert.Equal(new long[] { 3, 1 }, counts.Select(c => c.Count));
+        }
+
+        private class Commander : IViewCommander
+        {
+            public readonly List<IViewCommand> Sent = new List<IViewCommand>();
+            public IViewTree CreateViewTree() => null;
+            public IViewTree CreateViewTree(IViewContainer subContainer) => null;
+            public List<string> GetNames(List<string> viewIds) => viewIds;
+            public IViewContainer GetParentContainer(IView containedView) => null;
+            public void SendCommand(IViewCommand command, IViewContainer container = null) => Sent.Add(command);
+            public void SendCommand(IViewCommand command, List<string> viewIds, IViewContainer container = null) => Sent.Add(command);
+            public void SendCommand(IViewCommand command, List<string> viewIds, string focusViewId, IViewContainer container = null) => Sent.Add(command);
+        }
+
+        [Fact]
+        public void DoubleClickedRowSendsItsCommandAndRowsCopyAndExport()
+        {
+            var commander = new Commander();
+            form.Host.AddService(typeof(IViewCommander), commander);
+            TickInTree("Oil pressure low");
+            Run();
+            Mouse("OnMouseUp", 1, "Message");
+            Mouse("OnDoubleClick", 1, "Message");
+            var command = (EventRowCommand)Assert.Single(commander.Sent);
+            Assert.Equal(Rows()[1].UtcTicks, command.Stamp.Ticks);
+            Assert.Equal("Oil pressure low", command.Name);
+
+            // Copy and export work on the selected rows of a paused table.
+            Button("btnPause").PerformClick();
+            grid.SelectAll();
+            Button("btnCopy").PerformClick();
+            Assert.Contains("Pressure back", Clipboard.GetText());
+            string file = Path.Combine(Path.GetTempPath(), "events" + Guid.NewGuid() + ".csv");
+            OnDialog(f =>
+            {
+                All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+                All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDownList).SelectedIndex = 2;
+                All(f).OfType<Button>().First(b => b.Text.Contains("Save")).PerformClick();
+            });
+            Button("btnExport").PerformClick();
+            Assert.Contains("Pressure back", File.ReadAllText(file));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void LayoutSavesAndLoadsBackAndADroppedSignalFiltersTheTable()
+        {
+            Settings.MaxRows = 42;
+            Settings.ForceAckComment = true;
+            var gridControl = Find<GridControl>(view.MainControl);
+            var id = HdId.GetEventId("localhost", "Press", "[1:2]");
+            var data = new DataObject(new ChannelDragObject(id));
+            foreach (string handler in new[] { "OnDragOver", "OnDragDrop" })
+                typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gridControl, new object[] { new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.All) });
+            Run();
+            Assert.Equal(new[] { id }, Settings.LiveIds);
+            Assert.All(Rows(), r => Assert.Equal("Die change", r.Name));
+            Assert.Single(Rows());
+
+            string file = Path.GetTempFileName();
+            form.SaveLayout(file);
+            form.OpenLayout(file);
+            File.Delete(file);
+            var loaded = form.Views.Single().View;
+            Assert.NotSame(view, loaded);
+            var settings = (View.EventTable.EventTableSettings)typeof(View.EventTable.EventTable).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(loaded);
+            Assert.True(settings.IsSame(Settings));
+        }
+    }
+}

@@ -1,0 +1,247 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using qualelia.Client.View;
+using qualelia.ClientHost;
+using Xunit;
+
+namespace qualelia.Tests.FFT
+{
+    using FFTView = qualelia.View.FFT.FFTView;
+    using LayoutMode = qualelia.View.FFT.LayoutMode;
+    using ScaleType = qualelia.View.FFT.ScaleType;
+
+    public class FFTViewTests
+    {
+        static string Folder => Path.GetDirectoryName(typeof(qualelia.View.FFT.FFTView).Assembly.Location);
+
+        static string LiveFile(double frequency)
+        {
+            // 0:7 is a 12.5 Hz sine sampled at 1 kHz (one 0.2 s period of 200 values, played in a loop).
+            string file = Path.GetTempFileName();
+            var values = Enumerable.Range(0, 400).Select(i => Math.Sin(2 * Math.PI * frequency * i / 1000.0).ToString("F4", System.Globalization.CultureInfo.InvariantCulture));
+            File.WriteAllText(file, "<LiveData><Channel id=\"0:7\" type=\"PA\" name=\"Sine\" unit=\"mm/s\" timebase=\"0.001\">" + string.Join(" ", values) + "</Channel></LiveData>");
+            return file;
+        }
+
+        [Fact]
+        public void FFTAndCycleViewsAreOfferedAndOpen()
+        {
+            PluginCatalog catalog = PluginCatalog.Load(Folder);
+            IViewPlugin plugin = catalog.FindPlugin("FFTView");
+            Assert.NotNull(plugin);
+            Assert.Same(plugin, catalog.FindPlugin("CycleView"));
+            using (var form = new MainForm(catalog))
+            {
+                Assert.IsType<qualelia.View.FFT.FFTView>(form.AddView(plugin, "FFTView", "Spectrum"));
+                Assert.IsType<qualelia.View.FFT.FFTView>(form.AddView(plugin, "CycleView", "Cycle"));
+            }
+        }
+
+        [Fact]
+        public void SavedLayoutReportsItsChannelsAndLoadsBack()
+        {
+            PluginCatalog catalog = PluginCatalog.Load(Folder);
+            IViewPlugin plugin = catalog.FindPlugin("FFTView");
+            string live = LiveFile(12.5), layout = Path.GetTempFileName();
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                IView view = form.AddView(plugin, "FFTView", "Spectrum");
+                view.AddChannel("0:7");
+                var channels = new List<string>();
+                view.GetChannels(channels);
+                Assert.Contains("0:7", channels);
+                form.SaveLayout(layout);
+            }
+            var doc = new XmlDocument();
+            doc.Load(layout);
+            var fromLayout = new List<string>();
+            foreach (XmlNode node in doc.DocumentElement.SelectNodes("//*[@Type='FFTView']|//View"))
+                plugin.GetChannels(node, fromLayout);
+            Assert.Contains("0:7", fromLayout);
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                form.OpenLayout(layout);
+                var channels = new List<string>();
+                form.Views.Single().View.GetChannels(channels);
+                Assert.Contains("0:7", channels);
+            }
+        }
+
+        static void Pump(double seconds)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        /// <summary>The client's main window, connected to a 50 Hz sine (0:7), with an FFT view shown.</summary>
+        static MainForm OpenSpectrum(out FFTView view, out IViewPlugin plugin)
+        {
+            PluginCatalog catalog = PluginCatalog.Load(Folder);
+            var form = new MainForm(catalog);
+            HdConnect.Connect(form, null, LiveFile(50));
+            form.Show();
+            plugin = catalog.FindPlugin("FFTView");
+            view = (FFTView)form.AddView(plugin, "FFTView", "Spectrum");
+            return form;
+        }
+
+        static bool Saturated(Color c) => Math.Max(c.R, Math.Max(c.G, c.B)) - Math.Min(c.R, Math.Min(c.G, c.B)) > 100;
+
+        static bool Green(Color c) => c.G > 200 && c.R < 50 && c.B < 50;
+
+        /// <summary>The colours of the chart as it paints itself.</summary>
+        static HashSet<Color> Colours(Control chart)
+        {
+            using (var bitmap = new Bitmap(chart.Width, chart.Height))
+            {
+                chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
+                var colours = new HashSet<Color>();
+                for (int x = 0; x < bitmap.Width; x++)
+                    for (int y = 0; y < bitmap.Height; y++)
+                        colours.Add(bitmap.GetPixel(x, y));
+                return colours;
+            }
+        }
+
+        static void AssertPeakAt50Hz(qualelia.View.FFT.Curve curve, int record)
+        {
+            double peak = curve.VisibleValueAt(50, record, ScaleType.Linear);
+            Assert.True(peak > 0.5, "peak " + peak);
+            Assert.True(peak > 10 * curve.VisibleValueAt(100, record, ScaleType.Linear));
+            Assert.True(peak > 10 * curve.VisibleValueAt(25, record, ScaleType.Linear));
+        }
+
+        [Fact]
+        public void DroppedSineShowsItsPeakAsSpectrumWaterfallAndContour()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                Pump(3);
+                var manager = view.Manager;
+                AssertPeakAt50Hz(manager.AcManager.Curves.Single(), manager.LayoutManager.LastRecord);
+                Assert.Contains(Colours(manager.Chart), Saturated);
+
+                var settings = manager.CreateSettings();
+                settings.layoutSettings.planeCount = 5;
+                settings.layoutSettings.LayoutMode = LayoutMode.Waterfall;
+                manager.ApplySettings(settings);
+                Pump(3);
+                Assert.Equal(5, manager.LayoutManager.PlaneCount);
+                for (int record = 2; record < 5; record++)
+                    AssertPeakAt50Hz(manager.AcManager.Curves.Single(), record);
+                Assert.Contains(Colours(manager.Chart), Saturated);
+
+                view.ChangeIsometry(LayoutMode.Contour);
+                Pump(1);
+                Assert.IsType<qualelia.View.FFT.ContourChart>(manager.Chart);
+                Assert.Contains(Colours(manager.Chart), Saturated);
+            }
+        }
+
+        static void Drop(Control target, IDataObject data)
+        {
+            var args = new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.None);
+            foreach (string handler in new[] { "OnDragEnter", "OnDragDrop" })
+                typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { args });
+        }
+
+        [Fact]
+        public void CurvesAreAddedByDragAndDropAndFromTheClipboard()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                Drop(view.Manager.Chart, new DataObject(new ChannelDragObject("0:7")));
+                Assert.Single(view.Manager.AcManager.Curves);
+                Drop(view.Manager.Chart, new DataObject(DataFormats.UnicodeText, "0:7"));
+                Assert.Equal(2, view.Manager.AcManager.Curves.Count);
+                Drop(view.Manager.Chart, new DataObject(DataFormats.UnicodeText, "0:99"));
+                Assert.Equal(2, view.Manager.AcManager.Curves.Count);
+            }
+        }
+
+        [Fact]
+        public void LevelZoneColoursThePeakAndMarkerShowsItsValue()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                Pump(3);
+                var manager = view.Manager;
+                Assert.DoesNotContain(Colours(manager.Chart), Green);
+                var settings = manager.CreateSettings();
+                var zone = new qualelia.View.FFT.VerticalZoneSettings { Color = Color.Lime };
+                zone.DynSettings.SetStatic(0.5);
+                settings.zoneSettings.ySettings.Add(zone);
+                manager.ApplySettings(settings);
+                Pump(2);
+                Assert.Contains(Colours(manager.Chart), Green);
+                view.Toolbar.Items.OfType<ToolStripSplitButton>().Single().PerformClick(); // markers on
+                manager.MarkerManager.BringInteractiveMarkerTo(50, out bool ok);
+                var curve = manager.AcManager.Curves.Single();
+                Pump(1);
+                Assert.True(ok && manager.GetInteractiveMarkerX(out double x) && Math.Abs(x - 50) < 1, "marker at 50 Hz");
+                Assert.True(manager.GetInteractiveMarkerY(curve.GetCurveId(), out double y));
+                Assert.Equal(curve.VisibleValueAt(50, ScaleType.Linear), y, 2);
+            }
+        }
+
+        [Fact]
+        public void PropertiesDialogAndPreferencePagesTakeEffect()
+        {
+            using (MainForm form = OpenSpectrum(out FFTView view, out IViewPlugin viewPlugin))
+            {
+                view.AddChannel("0:7");
+                // View > Properties: 8 planes as a waterfall on the general page, then OK.
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<qualelia.View.Utility.ViewPropertiesForm>().FirstOrDefault(f => f.Visible);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    SetGeneralPage(dialog, 8, LayoutMode.Waterfall);
+                    ((Button)dialog.AcceptButton).PerformClick();
+                };
+                timer.Start();
+                view.ShowProperties(form);
+                Assert.Equal(8, view.Manager.LayoutManager.PlaneCountSetting);
+                Assert.Equal(LayoutMode.Waterfall, view.Manager.LayoutManager.LayoutMode);
+
+                // Tools > Preferences: the FFT general page's planes become the default of new views.
+                var plugin = (IViewPlugin2)viewPlugin;
+                var before = ((FFTView)form.AddView(plugin, "FFTView")).Manager.LayoutManager;
+                foreach (int planes in new[] { before.PlaneCountSetting + 3, before.PlaneCountSetting })
+                {
+                    IViewPreferences preferences = plugin.GetPreferences(form.Host);
+                    preferences.LoadPreferences();
+                    SetGeneralPage(preferences.Nodes[0].PreferencesControl, planes, before.LayoutMode);
+                    preferences.SavePreferences();
+                    Assert.Equal(planes, ((FFTView)form.AddView(plugin, "FFTView")).Manager.LayoutManager.PlaneCountSetting);
+                    preferences.Dispose();
+                }
+            }
+        }
+
+        /// <summary>Sets the planes and the mode on the general page (the first page) of a dialog.</summary>
+        static void SetGeneralPage(Control dialog, int planes, LayoutMode mode)
+        {
+            NumericUpDown numPlanes = All(dialog).OfType<NumericUpDown>().First();
+            // The dialogs show a page and tell it so (IViewPropertyControl2.Selected), then it loads its values.
+            var page = (qualelia.View.Utility.IViewPropertyControl2)numPlanes.Parent.Parent;
+            page.Selected();
+            numPlanes.Value = planes;
+            All(dialog).OfType<ComboBox>().First().SelectedItem = mode;
+        }
+
+        static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+    }
+}
+

@@ -1,0 +1,242 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reflection;
+using System.Windows.Forms;
+using System;
+using System.IO;
+using System.Linq;
+using cytaRio.QuadaRo.Common.Controls;
+using cytaRio.QuadaRo.Common.Protection;
+using cytaRio.QuadaRo.Controls.Grid;
+using cytaRio.QuadaRo.Controls.Tree;
+using cytaRio.QuadaRo.Inspectra.Controls;
+using cytaRio.QuadaRo.Inspectra.Controls.BMWizard;
+using cytaRio.QuadaRo.Profiles.SignalMapper;
+using cytaRio.QuadaRo.Units;
+using cytaRio.Shared.Common.Profiles;
+using cytaRio.Shared.Units;
+using qualelia.IoConfiguration;
+using cytaRio.QuadaRo.Filters.Forms;
+using cytaRio.QuadaRo.Inspectra.Controls.Forms;
+using cytaRio.QuadaRo.Inspectra.PropertyGrid;
+using cytaRio.Shared;
+using cytaRio.Shared.Inspectra;
+using cytaRio.Shared.Preprocessing;
+using Xunit;
+
+namespace qualelia.Tests.CytaRioQuadaRo
+{
+    /// <summary>Each editor opens (under Xvfb) and an edit made in it reaches its object.</summary>
+    public class EditorsTests
+    {
+        /// <summary>The acquisition configuration a host hands the editors: one analog signal.</summary>
+        private class Config : IConfig
+        {
+            public CIoConfig Io;
+            public ISignal GetSignalWithSignalId(SignalId id) { return null; }
+            public ISignal GetSignalWithName(string name) { return null; }
+            public CIoConfig CreateConfiguration() { return Io; }
+            public IEnumerable<ISignal> EnumerateInputSignals() { return new ISignal[0]; }
+            public List<string> GetPreprocessors(bool a, bool b) { return new List<string>(); }
+            public CExpressionCompilerBase CreateCompiler(bool check) { return new Compiler(this); }
+            public List<ISignal> GetIntellisenseSignals(bool a, bool d) { return new List<ISignal>(); }
+            public CircularReferenceCacheBase CreateCircularCache(bool all) { return null; }
+            public CProtectionScheme GetProtectionScheme(IProtectableElement e) { return null; }
+            public CProtectionScheme GetProtectionScheme(Guid id) { return null; }
+            public void AddProtectedElement(IProtectableElement e, CProtectionScheme s) { }
+        }
+
+        private class Compiler : CExpressionCompilerBase
+        {
+            public Compiler(IConfig config) : base(config) { }
+            public override bool Offline => true;
+            public override qualelia.Expressions.Data.IChannelData SearchChannel(string id) { return null; }
+            public override qualelia.Expressions.Data.IChannelData GetTimeChannel() { return null; }
+            public override qualelia.Expressions.Data.IChannelData SearchTextChannel(string id) { return null; }
+            protected override void CreateSignalDictionary() { }
+        }
+
+        private static T F<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        private static void Click(Form form, string button)
+        {
+            form.Show();
+            Application.DoEvents();
+            F<Button>(form, button).PerformClick();
+        }
+
+        private static C Find<C>(Control root) where C : Control
+        {
+            foreach (Control c in root.Controls)
+            {
+                if (c is C found)
+                    return found;
+                C inner = Find<C>(c);
+                if (inner != null)
+                    return inner;
+            }
+            return null;
+        }
+
+        private static Form Host(Control c)
+        {
+            var form = new Form { Width = 800, Height = 500 };
+            c.Dock = DockStyle.Fill;
+            form.Controls.Add(c);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        [Fact]
+        public void EditorsEditTheirObjects()
+        {
+            var profile = (InspectraSpectrumProfile)ProfileBase.CreateProfile(true, ProfileBaseType.Spectrum);
+            var sigId = new qualelia.SignalId(1, 0, false);
+            var io = new CIoConfig(new[] { new CModule("module1", 1, 0, 0,
+                new[] { new CSignal(sigId, "speed", "rpm", "", qualelia.DataType.dtFloat, 1000, true, false, "", "") }, new CSignal[0]) }, new CGroup[0]);
+            var config = new Config { Io = io };
+            // the host hands the expression editors the function table
+            RepositoryItemExpressionEdit.AllFunctions = qualelia.Expressions.Functions.FunctionTable.Functions.Concat(qualelia.Expressions.Functions.FunctionTable.Operators).Cast<qualelia.Expressions.Plugin.PluginFunctionInfo>().ToList();
+
+            // PropertyGrid adapter
+            var adapter = new PropertyGridInspectraProfile(profile, null, false, false);
+            using (var grid = new PropertyGrid { SelectedObject = adapter })
+            {
+                PropertyDescriptor factor = TypeDescriptor.GetProperties(adapter)["MultiplicationFactor"];
+                factor.SetValue(adapter, 2.5);
+                Assert.Equal(2.5, profile.MultiplicationFactor);
+            }
+
+            // teach limit form
+            using (var form = new TeachLimitPercentagesForm(new TeachLimitPercentages(false), InspectraEventMode.Detection))
+            {
+                F<NumericUpDown>(form, "nud1_limit_factor").Value = 0.3m;
+                Click(form, "btnOk");
+                Assert.Equal(30, form.TeachLimitPercentages.AlertLimitPercentage, 6);
+            }
+
+            // preprocessor manager: opens with a default preprocessor, OK keeps it in the configuration
+            var protection = new TemporaryProfileManager();
+            var preprocessors = new PreprocessManager(protection);
+            using (var form = new PreprocessingForm(protection, preprocessors, new List<IPreprocessing>(), true, null))
+            {
+                Click(form, "buttonOk");
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+                Assert.Contains(form.GetPreprocessorLastAdded(), protection.LoadedElements);
+            }
+
+            // ONNX model panel shows the model file of an AI profile
+            var aiProfile = new InspectraSpectrumAIProfile();
+            string onnx = Path.GetTempFileName();
+            File.WriteAllBytes(onnx, new byte[] { 8, 7, 1, 2, 3 });
+            aiProfile.ModelWithMetadata.Read(onnx);
+            File.Delete(onnx);
+            var onnxPanel = new ONNXControl();
+            using (Host(onnxPanel))
+            {
+                onnxPanel.LoadModelWithMetadata(aiProfile);
+                Assert.Equal(aiProfile.ModelWithMetadata.Model.Hash, F<Label>(onnxPanel, "lbHash").Text);
+            }
+
+            // unit table editor: a unit added in the grid reaches the table
+            UnitTable units = UnitTable.LoadDefaultUnitTable();
+            int unitCount = units.Units.Count;
+            var unitEditor = new UnitTableControl();
+            using (Host(unitEditor))
+            {
+                unitEditor.LoadUnitTable(units);
+                unitEditor.AddUnit();
+                unitEditor.SaveUnitTable();
+                Assert.Equal(unitCount + 1, units.Units.Count);
+            }
+
+            // signal mapper editor: a name typed into the grid reaches the mapped signal
+            var signals = new List<MappingSignal> { new MappingSignal { Nr = 1, Name = "in1" } };
+            var mapper = new SignalMapperProfileTableControl();
+            using (Host(mapper))
+            {
+                mapper.LoadProfile(new SignalMapperProfile(), signals);
+                var view = F<DevExpress.XtraGrid.Views.Grid.GridView>(mapper.SignalMapperGrid, "view");
+                view.SetRowCellValue(0, "Name", "renamed");
+                Assert.Equal("renamed", mapper.SignalMapperGrid.Signals[0].Name);
+            }
+
+            // band table and the bands and markers wizard: generating harmonics adds bands to the profile
+            var bandEditor = new InspectraEditableBandTableControl(ProfileBaseType.XBand);
+            using (Form host = Host(bandEditor))
+            {
+                var bandTable = Find<InspectraBandTableControl>(bandEditor);
+                bandTable.InitAfterConfigIsAvailable(config, true);
+                bandEditor.LoadBands(profile);
+                var bandView = F<DevExpress.XtraGrid.Views.Grid.GridView>(bandTable, "viewBands");
+                bandView.SetRowCellValue(0, "BandName", "fundamental");
+                Assert.Equal("fundamental", profile.ProfileBands[0].BandName);
+
+                new BMWizardWrapper(host, bandTable, null);
+                int before = profile.ProfileBands.Count;
+                bandTable.OpenWizard();
+                Form wizard = bandTable.BMWizardWrapper.CurrentBMWizardForm;
+                Assert.NotNull(wizard);
+                wizard.Controls.Find("btGenerate", true).OfType<Button>().First().PerformClick();
+                Assert.True(profile.ProfileBands.Count > before);
+                wizard.Close();
+            }
+
+            // I/O configuration signal tree and the variable picker
+            var tree = new CSignalTreeEx();
+            using (Host(tree))
+            {
+                tree.Config = io;
+                tree.Fill(SignalTreeMode.Modules);
+                tree.GetSignalNode(sigId).Select();
+                Assert.Equal("speed", tree.GetSelectedSignals()[0].Name);
+            }
+
+            // expression editor: a signal and a function picked from its trees land in the expression;
+            // typing in its grid cell editor opens IntelliSense on the matching function
+            using (var form = new ExpressionEditorForm(null, null, null, false) { Config = config })
+            {
+                form.Show();
+                Application.DoEvents();
+                var editor = Find<ExpressionEditor>(form);
+                var signalTree = F<CSignalTreeEx>(editor, "sigTree");
+                var funcTree = F<TreeView>(editor, "funcTree");
+                Assert.NotEmpty(funcTree.Nodes);
+                MethodInfo addSignal = typeof(ExpressionEditor).GetMethod("AddSignal", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True((bool)addSignal.Invoke(editor, new object[] { signalTree.GetSignalNode(sigId) }));
+                Assert.Contains(sigId.IdString, form.Expression);
+
+                var cell = F<GridExpressionEdit>(editor, "editor");
+
+                cell.EditValue = "";
+                cell.Focus();
+                cell.MaskBox.SelectedText = "S";
+                var popup = F<DevExpress.XtraEditors.ListBoxControl>(F<RepositoryItemExpressionEdit>(editor, "repositoryItemExpressionEdit"), "popupListBox");
+                for (int i = 0; i < 40 && popup.SelectedItem == null; i++)
+                {
+                    System.Threading.Thread.Sleep(50);
+                    Application.DoEvents();
+                }
+                var rep = F<RepositoryItemExpressionEdit>(editor, "repositoryItemExpressionEdit");
+                Assert.Equal("", cell.IsPopupOpen + "|" + typeof(RepositoryItemExpressionEdit).GetField("textForIntellisense", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(rep) + "|" + rep.CurrentIntellisenseType + "|" + popup.ItemCount + "|" + popup.DataSource);
+                Assert.StartsWith("S", ((qualelia.Expressions.Plugin.PluginFunctionInfo)popup.SelectedItem).Name.ToUpperInvariant());
+            }
+
+            var variableItem = new RepositoryItemVariableGridEdit { Config = io };
+            VariableGridEdit variableEdit = variableItem.CreateEditor();
+            using (Host(variableEdit))
+            {
+                variableEdit.Variable = new Variable();
+                variableEdit.ShowPopup();
+                variableItem.SignalTree.GetSignalNode(sigId).Select();
+                Application.DoEvents();
+                Assert.Equal(VariableType.Channel, variableEdit.Variable.Type);
+                Assert.Equal(sigId, variableEdit.Variable.ChannelId);
+            }
+        }
+    }
+}
