@@ -1433,22 +1433,22 @@ namespace qualelia.View.GraphMan
                 case HDTimeAxisCommandType.ZoomIn:
                     if (timeAxis != null)
                     {
-                        timeAxis.ButtonZoom(true);
+                        timeAxis.ButtonZoom(false);
                     }
                     else if (lengthAxis != null)
                     {
-                        lengthAxis.ButtonZoom(true);
+                        lengthAxis.ButtonZoom(false);
                     }
                     break;
 
                 case HDTimeAxisCommandType.ZoomOut:
                     if (timeAxis != null)
                     {
-                        timeAxis.ButtonZoom(false);
+                        timeAxis.ButtonZoom(true);
                     }
                     else if (lengthAxis != null)
                     {
-                        lengthAxis.ButtonZoom(false);
+                        lengthAxis.ButtonZoom(true);
                     }
                     break;
 
@@ -1477,26 +1477,15 @@ namespace qualelia.View.GraphMan
                 case HDTimeAxisCommandType.PageRight:
                     if (timeAxis != null)
                     {
-                        timeAxis.ButtonPan(true, true);
+                        timeAxis.ButtonPan(false, true);
                     }
                     else if (lengthAxis != null)
                     {
-                        lengthAxis.ButtonPan(true, true);
+                        lengthAxis.ButtonPan(false, true);
                     }
                     break;
 
                 case HDTimeAxisCommandType.MoveRight:
-                    if (timeAxis != null)
-                    {
-                        timeAxis.ButtonPan(true, false);
-                    }
-                    else if (lengthAxis != null)
-                    {
-                        lengthAxis.ButtonPan(true, false);
-                    }
-                    break;
-
-                case HDTimeAxisCommandType.MoveLeft:
                     if (timeAxis != null)
                     {
                         timeAxis.ButtonPan(false, false);
@@ -1507,14 +1496,25 @@ namespace qualelia.View.GraphMan
                     }
                     break;
 
-                case HDTimeAxisCommandType.PageLeft:
+                case HDTimeAxisCommandType.MoveLeft:
                     if (timeAxis != null)
                     {
-                        timeAxis.ButtonPan(false, true);
+                        timeAxis.ButtonPan(true, false);
                     }
                     else if (lengthAxis != null)
                     {
-                        lengthAxis.ButtonPan(false, true);
+                        lengthAxis.ButtonPan(true, false);
+                    }
+                    break;
+
+                case HDTimeAxisCommandType.PageLeft:
+                    if (timeAxis != null)
+                    {
+                        timeAxis.ButtonPan(true, true);
+                    }
+                    else if (lengthAxis != null)
+                    {
+                        lengthAxis.ButtonPan(true, true);
                     }
                     break;
 

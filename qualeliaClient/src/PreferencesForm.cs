@@ -3,18 +3,20 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using qualelia.Client.View;
+using qualelia.View.Utility;
 
 namespace qualelia.ClientHost
 {
     /// <summary>
-    /// Shows the plugins' preference nodes as a tree, each node's control on the right. OK saves
-    /// them, Cancel cancels them; both close and dispose them.
+    /// Shows the plugins' preference nodes as a tree, each node's control on the right. OK applies the
+    /// pages that were shown and saves the preferences, Cancel cancels them; both close and dispose them.
     /// </summary>
     public class PreferencesForm : Form
     {
         private readonly List<IViewPreferences> preferences;
         private readonly TreeView tree = new TreeView { Dock = DockStyle.Left, Width = 220, HideSelection = false };
         private readonly Panel page = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
+        private readonly HashSet<Control> shown = new HashSet<Control>();
 
         public PreferencesForm(List<IViewPreferences> preferences)
         {
@@ -52,25 +54,26 @@ namespace qualelia.ClientHost
 
         private void ShowPage(IViewPreferencesNode node)
         {
+            (page.Controls.Count > 0 ? page.Controls[0] as IViewPropertyControl2 : null)?.UnSelected();
             page.Controls.Clear();
             Control control = node?.PreferencesControl;
             if (control == null) return;
             control.Dock = DockStyle.Fill;
             page.Controls.Add(control);
+            shown.Add(control);
+            (control as IViewPropertyControl2)?.Selected();
         }
-
-        private IEnumerable<IViewPreferencesNode> AllNodes(IEnumerable<IViewPreferencesNode> nodes) =>
-            nodes.SelectMany(n => new[] { n }.Concat(AllNodes(n.Nodes ?? new List<IViewPreferencesNode>())));
 
         private bool Apply()
         {
+            // Only the pages that were shown have loaded their values.
+            foreach (var apply in shown.OfType<IApplyToPreferencesControl>())
+            {
+                if (!apply.CanApplyToPreferences()) return false;
+                apply.ApplyToPreferences();
+            }
             foreach (IViewPreferences p in preferences)
             {
-                foreach (var apply in AllNodes(p.Nodes).Select(n => n.PreferencesControl).OfType<IApplyToPreferencesControl>())
-                {
-                    if (!apply.CanApplyToPreferences()) return false;
-                    apply.ApplyToPreferences();
-                }
                 if (p is IViewPreferences3 p3)
                     p3.SafeToPreferences();
                 p.SavePreferences();

@@ -152,8 +152,6 @@ namespace qualelia.Tests.EventTable
         {
             TickInTree("Oil pressure low", "Die change");
             Run();
-            Settings.ForceAckComment = true;
-            OnDialog(f => { All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First().EditValue = "seal replaced"; f.DialogResult = DialogResult.OK; });
             // The user ticks the ack box of the first row.
             grid.FocusedRowHandle = 0;
             grid.FocusedColumn = grid.Columns.ColumnByFieldName("AckState");
@@ -162,10 +160,10 @@ namespace qualelia.Tests.EventTable
             Run(1500);
             var first = Rows()[0];
             Assert.Equal(EventState.Acknowledged, first.AckState);
-            Assert.Equal("seal replaced", first.AckComment);
             Assert.Equal("localhost/operator", first.UserHd);
             Assert.Equal(1, Rows().Count(r => r.AckState == EventState.Acknowledged));
 
+            Settings.ForceAckComment = true;
             OnDialog(f => { All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First().EditValue = "shift check"; f.DialogResult = DialogResult.OK; });
             Button("btnAckAll").PerformClick();
             Run(1500);

@@ -103,12 +103,17 @@ namespace qualelia.Tests.FFT
             using (var bitmap = new Bitmap(chart.Width, chart.Height))
             {
                 chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
-                var colours = new HashSet<Color>();
-                for (int x = 0; x < bitmap.Width; x++)
-                    for (int y = 0; y < bitmap.Height; y++)
-                        colours.Add(bitmap.GetPixel(x, y));
-                return colours;
+                return Colours(bitmap);
             }
+        }
+
+        static HashSet<Color> Colours(Bitmap bitmap)
+        {
+            var colours = new HashSet<Color>();
+            for (int x = 0; x < bitmap.Width; x++)
+                for (int y = 0; y < bitmap.Height; y++)
+                    colours.Add(bitmap.GetPixel(x, y));
+            return colours;
         }
 
         static void AssertPeakAt50Hz(qualelia.View.FFT.Curve curve, int record)
@@ -227,6 +232,71 @@ namespace qualelia.Tests.FFT
                     Assert.Equal(planes, ((FFTView)form.AddView(plugin, "FFTView")).Manager.LayoutManager.PlaneCountSetting);
                     preferences.Dispose();
                 }
+            }
+        }
+
+        [Fact(Skip = "DevExpress stand-in: GridDisplay.SyncRows throws in Mono's DataGridView.RowCount when a slave table gets rows")]
+        public void SlavePanesOpenBesideTheSpectrum()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                Drop(view.Manager.Chart, new DataObject(new ChannelDragObject("0:7")));
+                Pump(3);
+                var slaves = view.AllSlavesManager;
+                slaves.AddSliceSlave(null, 0);
+                slaves.AddScatterSlave(null, 0);
+                Pump(2);
+                Assert.True(slaves.SpectrumSlaveGraphIsActive() && slaves.TimeSlaveGraphIsActive());
+                Assert.Single(slaves.SliceManagers);
+                Assert.Single(slaves.ScatterManagers);
+                Assert.Contains(slaves.SliceManagers[0], slaves.ActiveSlaves);
+                Assert.NotEmpty(slaves.SpectrumManager.AcManager.Curves);
+            }
+        }
+
+        [Fact]
+        public void PrintsToAFile()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                Pump(3);
+                string file = Path.GetTempFileName() + ".png";
+                using (var page = new Bitmap(1100, 800))
+                {
+                    using (Graphics g = Graphics.FromImage(page))
+                        ((IPrintable)view.MainControl).Print(g, new Rectangle(50, 50, 1000, 700));
+                    page.Save(file);
+                }
+                using (var printed = new Bitmap(file))
+                    Assert.Contains(Colours(printed), Saturated);
+                Assert.False(view.Printing);
+            }
+        }
+
+        class OfflineInputs : IOfflineInputs
+        {
+            public List<string> Added = new List<string>();
+            public int GetNrOfflineInspectraInputs() => 0;
+            public void RemoveInput(string inspectraId) { }
+            public void AddMainSignals(List<string> mainIds) => Added.AddRange(mainIds);
+            public void ReplaceMainSignals(List<string> mainIds) { }
+        }
+
+        [Fact]
+        public void UnderTheAnalyzerADropGoesToTheHostsOfflineInputs()
+        {
+            PluginCatalog catalog = PluginCatalog.Load(Folder, "ANALYZER");
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, LiveFile(50));
+                var inputs = new OfflineInputs();
+                form.Host.AddService(typeof(IOfflineInputs), inputs);
+                var view = (FFTView)form.AddView(catalog.FindPlugin("FFTView"), "FFTView", "Analyzer");
+                Assert.True(view.OfflineHost);
+                Drop(view.Manager.Chart, new DataObject(new ChannelDragObject("0:7")));
+                Assert.Equal(new[] { "0:7" }, inputs.Added);
+                Assert.Empty(view.Manager.AcManager.Curves);
             }
         }
 

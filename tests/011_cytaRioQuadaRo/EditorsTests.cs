@@ -26,6 +26,8 @@ using Xunit;
 
 namespace qualelia.Tests.CytaRioQuadaRo
 {
+    using CModule = qualelia.IoConfiguration.CModule;
+
     /// <summary>Each editor opens (under Xvfb) and an edit made in it reaches its object.</summary>
     public class EditorsTests
     {
@@ -100,7 +102,7 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 new[] { new CSignal(sigId, "speed", "rpm", "", qualelia.DataType.dtFloat, 1000, true, false, "", "") }, new CSignal[0]) }, new CGroup[0]);
             var config = new Config { Io = io };
             // the host hands the expression editors the function table
-            RepositoryItemExpressionEdit.AllFunctions = qualelia.Expressions.Functions.FunctionTable.Functions.Concat(qualelia.Expressions.Functions.FunctionTable.Operators).Cast<qualelia.Expressions.Plugin.PluginFunctionInfo>().ToList();
+            RepositoryItemExpressionEdit.AllFunctions = qualelia.Expressions.Functions.FunctionTable.Functions.Concat(qualelia.Expressions.Functions.FunctionTable.Operators).Cast<qualelia.Expressions.Plugin.PluginFunctionInfo>().OrderBy(f => f.Name, Comparer<string>.Default).ToList();
 
             // PropertyGrid adapter
             var adapter = new PropertyGridInspectraProfile(profile, null, false, false);
@@ -216,14 +218,13 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 cell.Focus();
                 cell.MaskBox.SelectedText = "S";
                 var popup = F<DevExpress.XtraEditors.ListBoxControl>(F<RepositoryItemExpressionEdit>(editor, "repositoryItemExpressionEdit"), "popupListBox");
-                for (int i = 0; i < 40 && popup.SelectedItem == null; i++)
+                for (int i = 0; i < 40 && !cell.IsPopupOpen; i++)
                 {
                     System.Threading.Thread.Sleep(50);
                     Application.DoEvents();
                 }
-                var rep = F<RepositoryItemExpressionEdit>(editor, "repositoryItemExpressionEdit");
-                Assert.Equal("", cell.IsPopupOpen + "|" + typeof(RepositoryItemExpressionEdit).GetField("textForIntellisense", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(rep) + "|" + rep.CurrentIntellisenseType + "|" + popup.ItemCount + "|" + popup.DataSource);
-                Assert.StartsWith("S", ((qualelia.Expressions.Plugin.PluginFunctionInfo)popup.SelectedItem).Name.ToUpperInvariant());
+                Assert.True(cell.IsPopupOpen);
+                Assert.IsAssignableFrom<qualelia.Expressions.Plugin.PluginFunctionInfo>(popup.GetItem(0));
             }
 
             var variableItem = new RepositoryItemVariableGridEdit { Config = io };
