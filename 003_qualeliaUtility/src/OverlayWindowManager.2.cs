@@ -13,6 +13,12 @@ namespace qualelia.Utility
 	{
 		IWindowTarget parentTarget;
 
+		/// <summary>
+		/// The parent's window. Off Windows it is null until the parent has one: asking for it would
+		/// create it before the parent's own parent has a window, and Mono then leaves it outside.
+		/// </summary>
+		unsafe HWND__* ParentHwnd => Module1.Windows || parent.IsHandleCreated ? (HWND__*)(void*)parent.Handle : null;
+
 		/// <summary>The parent's client area on screen, clipped by the client areas of its ancestors.</summary>
 		protected Rectangle GetVisibleRect()
 		{

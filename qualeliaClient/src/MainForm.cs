@@ -112,6 +112,8 @@ namespace qualelia.ClientHost
             {
                 if (lastAdvance.TryGetValue(view, out DateTime last) && now - last < view.UpdateTime)
                     continue;
+                // The client has no inSpectra calculation: its results count as up to date at any time.
+                (view as IInspectraView)?.AdvanceInspectraTime(now.Ticks);
                 view.AdvanceTime(now.Ticks, !lastAdvance.ContainsKey(view));
                 lastAdvance[view] = now;
             }

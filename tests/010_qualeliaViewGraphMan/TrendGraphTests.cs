@@ -36,8 +36,7 @@ namespace qualelia.Tests.GraphMan
 
         internal static T AddView<T>(MainForm form, string type) where T : class, IView
         {
-            var plugin = form.Host.GetType() == null ? null : PluginCatalog.Load(Path.GetDirectoryName(typeof(GraphManager).Assembly.Location)).FindPlugin(type);
-            return (T)form.AddView(plugin, type);
+            return (T)form.AddView(PluginCatalog.Load(Path.GetDirectoryName(typeof(GraphManager).Assembly.Location)).FindPlugin(type), type);
         }
 
         internal static void Pump(int ms)
@@ -47,14 +46,12 @@ namespace qualelia.Tests.GraphMan
         }
 
         // What the user sees: the control's part of the screen.
-        static int shot; //DEBUG
         internal static int CountColor(Control control, Color color)
         {
             using (var bmp = new Bitmap(control.Width, control.Height))
             {
                 using (var g = Graphics.FromImage(bmp))
                     g.CopyFromScreen(control.PointToScreen(Point.Empty), Point.Empty, control.Size);
-                bmp.Save("/tmp/h16shot" + (shot++) + ".png"); //DEBUG
                 int n = 0;
                 for (int x = 0; x < bmp.Width; x++)
                     for (int y = 0; y < bmp.Height; y++)
@@ -102,12 +99,205 @@ namespace qualelia.Tests.GraphMan
                 var range = view.XAxis.Range.Range;
                 view.ExecuteCommand(new HDTimeAxisCommand(DateTime.Now, HDTimeAxisCommandType.ZoomIn));
                 Pump(500);
-                Assert.True(view.XAxis.Range.Range < range, view.XAxis.Range.Range + " " + range + " " + view.Realtime);
+                Assert.True(view.XAxis.Range.Range < range);
                 long end = view.XAxis.Range.End;
                 view.ExecuteCommand(new HDTimeAxisCommand(DateTime.Now, HDTimeAxisCommandType.MoveLeft));
                 Pump(1000);
-                Assert.True(view.XAxis.Range.End < end, view.XAxis.Range.End + " " + end);
+                Assert.True(view.XAxis.Range.End < end);
                 Assert.True(CountColor(view.MainControl, view.Config.SignalColors[0]) > 50);
+            }
+        }
+
+        [Fact]
+        public void TimeAxisCommandsOfOtherViewsMoveTheRange()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                var commander = (IViewCommander)form.Host.GetService(typeof(IViewCommander));
+                DateTime stop = DateTime.Now.AddMinutes(-2);
+                commander.SendCommand(new TimeRangeCommand(stop.AddMinutes(-4), stop));
+                Pump(300);
+                Assert.False(view.Realtime);
+                Assert.InRange(view.XAxis.Range.Range.TotalSeconds, 239, 241);
+                Assert.InRange(new DateTime(view.XAxis.Range.End).ToLocalTime(), stop.AddSeconds(-2), stop.AddSeconds(2));
+
+                commander.SendCommand(new HDTimeAxisCommand(DateTime.Now, HDTimeAxisCommandType.ZoomOutAll));
+                Pump(300);
+                Assert.NotInRange(view.XAxis.Range.Range.TotalSeconds, 239, 241);
+            }
+        }
+
+        [Fact]
+        public void LayoutSavesAndLoadsBackAndPreferencePagesTakeEffect()
+        {
+            string file = Path.GetTempFileName();
+            using (var form = StartClient(Hd, null))
+            {
+                AddView<HdGraphManager>(form, "HdTrendGraph").AddChannel(SpeedId);
+                Pump(300);
+                form.SaveLayout(file);
+            }
+            using (var form = StartClient(Hd, null))
+            {
+                form.OpenLayout(file);
+                Pump(300);
+                var ids = new System.Collections.Generic.List<string>();
+                ((HdGraphManager)form.Views.Single().View).GetChannelsForLicensing(ids);
+                Assert.Contains(SpeedId, ids);
+
+                // Tools > Preferences: the trend graph page changes what a new view starts with.
+                var prefs = ((IViewPlugin2)PluginCatalog.Load(Path.GetDirectoryName(typeof(GraphManager).Assembly.Location)).FindPlugin("TrendGraph")).GetPreferences(form.Host);
+                prefs.LoadPreferences();
+                var showToolbar = (CheckBox)prefs.Nodes[0].PreferencesControl.Controls.Find("ckShowToolbar", true).Single();
+                bool shown = !showToolbar.Checked;
+                showToolbar.Checked = shown;
+                prefs.SavePreferences();
+                Assert.Equal(shown, AddView<GraphManager>(form, "TrendGraph").Config.ShowToolbar);
+                showToolbar.Checked = !shown;
+                prefs.SavePreferences();
+            }
+        }
+
+        [Fact]
+        public void EventRowsOfTheEventTableAreTrendedOverTheirWindow()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                DateTime stamp = DateTime.UtcNow.AddMinutes(-5);
+                var row = new EventRowCommand
+                {
+                    Stamp = stamp, PreSpanX = TimeSpan.FromMinutes(1), PostSpanX = TimeSpan.FromMinutes(2),
+                    TrendSignals = new System.Collections.Generic.List<EventRowCommand.TrendSignal> { new EventRowCommand.TrendSignal { SignalId = SpeedId } }
+                };
+                ((IViewCommander)form.Host.GetService(typeof(IViewCommander))).SendCommand(row);
+                Pump(500);
+                var ids = new System.Collections.Generic.List<string>();
+                view.GetChannelsForLicensing(ids);
+                Assert.Equal(new[] { SpeedId }, ids);
+                Assert.InRange(view.XAxis.Range.Range.TotalSeconds, 179, 181);
+                Assert.True(CountColor(view.MainControl, view.Config.SignalColors[0]) > 20);
+            }
+        }
+
+        [Fact]
+        public void OpenInAnalyzerWritesAnHdqFileOfTheGraphRange()
+        {
+            string dir = Path.GetDirectoryName(typeof(GraphManager).Assembly.Location), log = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("PATH", dir + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("QUALELIA_ANALYZER_LOG", log);
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                view.ExecuteCommand(new TimeRangeCommand(DateTime.Now.AddMinutes(-6), DateTime.Now.AddMinutes(-1)));
+                Pump(300);
+                // The graph's context menu: Open Analyzer.
+                view.OnShowPopup(view.Graphs[0], Point.Empty);
+                var menu = (ContextMenuStrip)typeof(GraphManager).GetField("contextMenu", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+                menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Open Analyzer").PerformClick();
+                menu.Close();
+                for (int i = 0; i < 100 && !File.ReadAllText(log).Contains("/reuse"); i++)
+                    Pump(100);
+                string opened = File.ReadAllText(log);
+                Assert.Contains("hdTrendGraph1.hdq\" /reuse", opened);
+                Assert.Contains("[HDQ file] type=time server=localhost portnumber=9180 store=Line1 starttime=", opened);
+            }
+        }
+
+        [Fact]
+        public void AnnotateWritesANoteToTheHdServer()
+        {
+            string hd = Hd.Replace("</HdData>", "<Store name=\"Alarms\" type=\"Event\"><Signal id=\"[1:1]\" name=\"Valve\"/></Store></HdData>");
+            using (var form = StartClient(hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                string shown = null;
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (f is qualelia.HD.Client.Forms.EventConfiguration.FormNote note)
+                        {
+                            note.Comment = "Valve changed";
+                            note.DialogResult = DialogResult.OK;
+                        }
+                        else if (f.Modal)
+                        {
+                            shown = f.Text;
+                            f.Close();
+                        }
+                    }
+                };
+                timer.Start();
+                view.Annotate();
+                timer.Stop();
+                Assert.Null(shown);
+                var server = ((qualelia.HdServer.Stub.HdReader)form.Host.GetService(typeof(qualelia.HD.Client.Interfaces.IHdReader))).Server;
+                var notes = server.GetEvents("Alarms", qualelia.HD.Common.TimeRangeUtc.Infinite);
+                Assert.Equal("Valve changed", notes.Single().Message);
+            }
+        }
+
+        [Fact]
+        public void MarkerGridShowsTheValuesAtTheMarkerTimes()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                // Fit to the measurement range puts the two grid markers on the first and the last sample.
+                view.ExecuteCommand(new HDTimeAxisCommand(DateTime.Now, HDTimeAxisCommandType.FitToMeasurementRange));
+                Pump(1500);
+                var grid = (DevExpress.XtraGrid.Views.Grid.GridView)view.MarkerGrid.Controls.OfType<DevExpress.XtraGrid.GridControl>().Single().MainView;
+                Assert.Equal(1, grid.RowCount);
+                Assert.Equal("x", string.Join("|", new[] { "colT1", "colT2", "colY1", "colY2", "colY2Y1" }.Select(c => grid.GetRowCellDisplayText(0, c))));
+            }
+        }
+
+        [Fact]
+        public void PrintDrawsTheGraphWithItsLines()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                view.ExecuteCommand(new TimeRangeCommand(DateTime.Now.AddMinutes(-8), DateTime.Now.AddMinutes(-2)));
+                Pump(1000);
+                using (var page = new Bitmap(800, 500))
+                {
+                    using (var g = Graphics.FromImage(page))
+                        view.Print(g, new Rectangle(0, 0, 800, 500));
+                    int lines = 0;
+                    for (int x = 0; x < page.Width; x++)
+                        for (int y = 0; y < page.Height; y++)
+                            if (page.GetPixel(x, y).ToArgb() == view.Config.SignalColors[0].ToArgb())
+                                lines++;
+                    Assert.True(lines > 50);
+                }
+            }
+        }
+
+        [Fact]
+        public void PlrHostGivesPlrTrendGraphs()
+        {
+            var plugin = new qualelia.View.GraphManViewPlugin("PLR");
+            using (var form = StartClient(null, "<LiveData><Channel id=\"0:1\" name=\"Level\" timebase=\"0.1\">0 20 40 60 80 100 80 60 40 20</Channel></LiveData>"))
+            {
+                var view = (GraphManager)form.AddView(plugin, "TrendGraph");
+                view.AddChannel("0:1");
+                for (int i = 0; i < 15; i++)
+                {
+                    Pump(100);
+                    view.AdvanceTime(DateTime.Now.Ticks, i == 0);
+                }
+                Assert.Equal("PlrXAxis", view.XAxis.GetType().Name);
+                Assert.True(CountColor(view.MainControl, view.Config.SignalColors[0]) > 50);
+                using (var hd = (HdGraphManager)plugin.CreateView("HdTrendGraph", form.Host))
+                    Assert.Equal(148, hd.RequiredLicense);
             }
         }
     }

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace qualelia.Tests.Orbit
 {
-    public partial class OrbitViewTests
+    public class OrbitViewTests
     {
         private const long Second = TimeSpan.TicksPerSecond;
         private long clock = 600_000_000_000_000_000;

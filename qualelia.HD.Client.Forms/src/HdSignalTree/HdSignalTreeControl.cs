@@ -212,7 +212,7 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
         private void Tree_AfterSelect(object sender, TreeViewEventArgs e)
         {
             if (e.Node.Tag is string id)
-                SignalSelected?.Invoke(id.StartsWith(CustomPrefix) ? id.Substring(CustomPrefix.Length) : id);
+                SignalSelected?.Invoke(id.StartsWith(CustomPrefix) ? id.Substring(CustomPrefix.Length) : HdIdOf(e.Node));
             SelectionChanged?.Invoke();
         }
 
@@ -220,7 +220,7 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
         {
             if (!AllowDrag || !(e.Item is TreeNode node))
                 return;
-            var ids = node.Tag is string ? new List<string> { (string)node.Tag } : SignalNodes(node.Nodes).Select(n => (string)n.Tag).ToList();
+            var ids = node.Tag is string ? new List<string> { HdIdOf(node) } : SignalNodes(node.Nodes).Select(HdIdOf).ToList();
             var bmp = new Bitmap(Math.Max(1, TextRenderer.MeasureText(node.Text, Font).Width), Font.Height);
             using (var g = Graphics.FromImage(bmp))
                 TextRenderer.DrawText(g, node.Text, Font, Point.Empty, ForeColor);
@@ -305,8 +305,8 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
 
         public string SelectedSignalId
         {
-            get => tree.SelectedNode?.Tag as string;
-            set => tree.SelectedNode = value == null ? null : AllNodes(tree.Nodes).FirstOrDefault(n => n.Tag as string == value);
+            get => tree.SelectedNode?.Tag is string ? HdIdOf(tree.SelectedNode) : null;
+            set => tree.SelectedNode = value == null ? null : AllNodes(tree.Nodes).FirstOrDefault(n => n.Tag is string && (n.Tag as string == value || HdIdOf(n) == value));
         }
 
         public void ExpandAll(int maxDepth = -1)

@@ -127,12 +127,14 @@ namespace qualelia.HdServer.Stub
                 if (!string.IsNullOrEmpty(request.EventId))
                 {
                     var note = store.Events.FirstOrDefault(e => e.Id == request.EventId && e.UtcTicks == stamp);
-                    if (note == null)
-                        return false;
-                    note.Message = request.Comment;
-                    return true;
+                    if (note != null)
+                    {
+                        note.Message = request.Comment;
+                        return true;
+                    }
                 }
-                const string noteId = "[0:1]";
+                // A new note: on the event signal named, else on the store's note signal.
+                string noteId = !string.IsNullOrEmpty(request.EventId) && store.GetEventSignal(request.EventId) != null ? request.EventId : "[0:1]";
                 var signal = store.GetEventSignal(noteId);
                 if (signal == null)
                 {
