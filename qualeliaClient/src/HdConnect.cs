@@ -42,6 +42,8 @@ namespace qualelia.ClientHost
             {
                 var live = LiveDataProvider.Load(liveDataFile);
                 form.Host.DataProvider = live;
+                form.Host.AddService(typeof(IDataProvider2), live);
+                form.Host.AddService(typeof(IDataProvider3), live);
                 var parser = new LiveChannelIdParser(live);
                 form.Host.AddService(typeof(IChannelIdParser), parser);
                 form.Host.AddService(typeof(IChannelPropertiesProvider), parser);

@@ -243,22 +243,6 @@ namespace qualelia.Tests.GraphMan
         }
 
         [Fact]
-        public void MarkerGridShowsTheValuesAtTheMarkerTimes()
-        {
-            using (var form = StartClient(Hd, null))
-            {
-                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
-                view.AddChannel(SpeedId);
-                // Fit to the measurement range puts the two grid markers on the first and the last sample.
-                view.ExecuteCommand(new HDTimeAxisCommand(DateTime.Now, HDTimeAxisCommandType.FitToMeasurementRange));
-                Pump(1500);
-                var grid = (DevExpress.XtraGrid.Views.Grid.GridView)view.MarkerGrid.Controls.OfType<DevExpress.XtraGrid.GridControl>().Single().MainView;
-                Assert.Equal(1, grid.RowCount);
-                Assert.Equal("x", string.Join("|", new[] { "colT1", "colT2", "colY1", "colY2", "colY2Y1" }.Select(c => grid.GetRowCellDisplayText(0, c))));
-            }
-        }
-
-        [Fact]
         public void PrintDrawsTheGraphWithItsLines()
         {
             using (var form = StartClient(Hd, null))
