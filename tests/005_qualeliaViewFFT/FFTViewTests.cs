@@ -235,7 +235,7 @@ namespace qualelia.Tests.FFT
             }
         }
 
-        [Fact(Skip = "DevExpress stand-in: GridDisplay.SyncRows throws in Mono's DataGridView.RowCount when a slave table gets rows")]
+        [Fact]
         public void SlavePanesOpenBesideTheSpectrum()
         {
             using (OpenSpectrum(out FFTView view, out _))

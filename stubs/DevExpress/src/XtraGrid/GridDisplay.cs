@@ -102,8 +102,7 @@ namespace DevExpress.XtraGrid
                 bandRow = bv != null && bv.Bands.Count > 0 && bv.OptionsView.ShowBands != DefaultBoolean.False && ColumnHeadersVisible ? Font.Height + 8 : 0;
                 ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
                 ColumnHeadersHeight = Font.Height + 9 + bandRow;
-                RowCount = 0;
-                RowCount = view.RowCount;
+                SetRowCount(view.RowCount);
             }
             finally { syncing = false; }
             SyncFocus();
@@ -133,6 +132,16 @@ namespace DevExpress.XtraGrid
         static DataGridViewContentAlignment Align(HorzAlignment a) =>
             a == HorzAlignment.Center ? DataGridViewContentAlignment.MiddleCenter : a == HorzAlignment.Far ? DataGridViewContentAlignment.MiddleRight : DataGridViewContentAlignment.MiddleLeft;
 
+        /// <summary>
+        /// Mono's RowCount setter can throw in UpdateRowHeightInfo while rows are added; adding them
+        /// through the row collection does the same without it.
+        /// </summary>
+        private void SetRowCount(int count)
+        {
+            Rows.Clear();
+            if (count > 0 && Columns.Count > 0) Rows.Add(count);
+        }
+
         internal void SyncRows()
         {
             if (syncing || view == null) return;
@@ -140,7 +149,7 @@ namespace DevExpress.XtraGrid
             try
             {
                 if (Columns.Count == 0 && view.VisibleColumns.Count > 0) { syncing = false; SyncColumns(); return; }
-                if (RowCount != view.RowCount) { RowCount = 0; RowCount = view.RowCount; }
+                if (RowCount != view.RowCount) SetRowCount(view.RowCount);
                 Invalidate();
             }
             finally { syncing = false; }
