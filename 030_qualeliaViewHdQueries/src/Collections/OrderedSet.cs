@@ -22,7 +22,10 @@ namespace qualelia.View.HdQueries.Collections
             Comparer = comparer ?? Comparer<T>.Default;
         }
 
-        public OrderedSet(IEnumerable<T> collection) : this(collection, null)
+        /// <summary>
+        /// Takes the items of another sequence; the comparer of a source set is kept.
+        /// </summary>
+        public OrderedSet(IEnumerable<T> collection) : this(collection, (collection as OrderedSet<T>)?.Comparer)
         {
         }
 
@@ -94,12 +97,12 @@ namespace qualelia.View.HdQueries.Collections
         /// <summary>
         /// The items from the given one on (itself included or not), in order.
         /// </summary>
-        public IEnumerable<T> RangeFrom(T from, bool inclusive)
+        public OrderedSet<T> RangeFrom(T from, bool inclusive)
         {
-            return items.Where(i => inclusive ? Comparer.Compare(i, from) >= 0 : Comparer.Compare(i, from) > 0).ToList();
+            return new OrderedSet<T>(items.Where(i => inclusive ? Comparer.Compare(i, from) >= 0 : Comparer.Compare(i, from) > 0), Comparer);
         }
 
-        public IEnumerable<T> FindAll(Predicate<T> match) => items.FindAll(match);
+        public List<T> FindAll(Predicate<T> match) => items.FindAll(match);
 
         public void Clear() => items.Clear();
 
