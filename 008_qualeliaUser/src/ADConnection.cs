@@ -109,6 +109,7 @@ namespace qualelia.User
                     }
                     // Offset 0 because the attribute holds the raw binary SID with nothing before
                     // it.
+                    ADHelper.LoadBinaryValues(result.GetDirectoryEntry(), "objectSid");
                     byte[] rawSid = (byte[])result.GetDirectoryEntry().Properties["objectSid"].Value;
                     return new SecurityIdentifier(rawSid, 0).ToString();
                 }
@@ -174,6 +175,7 @@ namespace qualelia.User
 
             // refresh cached user properties
             directoryEntry.RefreshCache(new string[] { "tokenGroups" });
+            ADHelper.LoadBinaryValues(directoryEntry, "objectSid", "tokenGroups");
             PropertyValueCollection tokenGroups = directoryEntry.Properties["tokenGroups"];
             SecurityIdentifier identity = new SecurityIdentifier((byte[])directoryEntry.Properties["objectSid"].Value, 0);
             groups.Add(identity.ToString());

@@ -2,6 +2,7 @@ using System;
 using System.DirectoryServices;
 
 using System.DirectoryServices.AccountManagement;
+using System.Reflection;
 
 namespace qualelia.User
 {
@@ -48,6 +49,30 @@ namespace qualelia.User
         {
             if (Environment.OSVersion.Platform != PlatformID.Win32NT)
                 entry.Name.ToString();
+        }
+
+        /// <summary>
+        /// Mono's DirectoryEntry, built on Novell.Directory.Ldap, hands every value out as a string
+        /// decoded as UTF-8, which breaks binary ones (objectSid, tokenGroups). There they are read
+        /// again as bytes over the entry's own LDAP connection; .NET's entries hold bytes already.
+        /// </summary>
+        internal static void LoadBinaryValues(DirectoryEntry entry, params string[] names)
+        {
+            const BindingFlags inner = BindingFlags.Instance | BindingFlags.NonPublic;
+            PropertyInfo connection = typeof(DirectoryEntry).GetProperty("conn", inner);
+            if (connection == null)
+                return;
+            string dn = (string)typeof(DirectoryEntry).GetProperty("Fdn", inner).GetValue(entry);
+            dynamic ldapEntry = ((dynamic)connection.GetValue(entry)).Read(dn, names);
+            foreach (string name in names)
+            {
+                dynamic attribute = ldapEntry.getAttribute(name);
+                PropertyValueCollection values = entry.Properties[name];
+                values.Value = null;
+                if (attribute != null)
+                    foreach (sbyte[] value in attribute.ByteValueArray)
+                        values.Add((byte[])(Array)value);
+            }
         }
 
         public static bool IsLoggedIntoDomain()

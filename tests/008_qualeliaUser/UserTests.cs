@@ -51,7 +51,8 @@ namespace qualelia.Tests.User
         private readonly Process process;
         public readonly int Port;
 
-        static string Sid(int rid) => "S-1-5-21-1-2-3-" + rid;
+        // Sub-authorities with bytes over 0x7F, as a real domain's have: they are no valid UTF-8.
+        static string Sid(int rid) => "S-1-5-21-3623811015-3361044348-30300820-" + rid;
 
         static string Base64(string sid)
         {
@@ -130,10 +131,7 @@ namespace qualelia.Tests.User
             Assert.Equal("Connection to domain test.local was successful.", status);
             Assert.Equal("Jo Doe", connection.GetDisplayNameForUser(Slapd.Jo));
             Assert.Equal("dc1.test.local", ADHelper.GetDomainController(config));
-            if (Type.GetType("Mono.Runtime") == null)
-                Assert.Equal(new[] { Slapd.Jo, Slapd.Users, Slapd.Staff }, connection.GetGroupsForUser(Slapd.Jo));
-            else // Mono's System.DirectoryServices hands binary attributes (objectSid, tokenGroups) out as strings.
-                Assert.Throws<InvalidCastException>(() => connection.GetGroupsForUser(Slapd.Jo));
+            Assert.Equal(new[] { Slapd.Jo, Slapd.Users, Slapd.Staff }, connection.GetGroupsForUser(Slapd.Jo));
         }
 
         [Fact]
@@ -143,7 +141,7 @@ namespace qualelia.Tests.User
             Assert.False(new ADConnection(config).TestConnection(out string status));
             Assert.StartsWith("Error connecting to domain: " + config.Domain, status);
             config.Password = Slapd.Password;
-            var ex = Assert.Throws<Exception>(() => new ADConnection(config).GetDisplayNameForUser("S-1-5-21-1-2-3-9999"));
+            var ex = Assert.Throws<Exception>(() => new ADConnection(config).GetDisplayNameForUser(Slapd.Jo + "9"));
             Assert.StartsWith("No such user found in domain.", ex.Message);
         }
     }
