@@ -239,11 +239,13 @@ namespace Crownwood.DotNetMagic.Controls
             if (view == null || !InView(item))
                 return;
             TreeControl t = Tree;
-            t?.Forget(item);
+            bool lost = t != null && t.Forget(item) && t.SelectedNode == null;
             t?.BeginChange();
             item.Detaching();
             view.Remove(item);
             t?.EndChange();
+            if (lost)
+                t.RaiseSelectionLost();
         }
     }
 }

@@ -157,11 +157,19 @@ namespace Crownwood.DotNetMagic.Controls
         }
 
         /// <summary>Drops a node that leaves the tree, and its children, from the selection.</summary>
-        internal void Forget(Node node)
+        internal bool Forget(Node node)
         {
-            DeselectQuietly(node);
+            bool dropped = DeselectQuietly(node);
             foreach (Node child in node.Nodes)
-                Forget(child);
+                dropped |= Forget(child);
+            return dropped;
+        }
+
+        /// <summary>Tells that the selection went away with a removed node.</summary>
+        internal void RaiseSelectionLost()
+        {
+            AfterSelect?.Invoke(this, new NodeEventArgs(null));
+            AfterSelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Draws a node in the highlight colours or in its own.</summary>
