@@ -161,6 +161,54 @@ namespace qualelia.Tests.GraphMan
         }
 
         [Fact]
+        public void MarkerGridShowsTheValuesAtTheMarkerTimes()
+        {
+            string hd = Hd.Substring(0, Hd.IndexOf("<Samples")) + "<Samples start=\"-300\" step=\"60\">10 20 30 40 50 60</Samples></Signal></Store></HdData>";
+            using (var form = StartClient(hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                // Fit to the measurement range puts the two grid markers on the first and the last sample.
+                view.ExecuteCommand(new HDTimeAxisCommand(DateTime.Now, HDTimeAxisCommandType.FitToMeasurementRange));
+                Pump(1500);
+                var grid = (DevExpress.XtraGrid.Views.Grid.GridView)view.MarkerGrid.Controls.OfType<DevExpress.XtraGrid.GridControl>().Single().MainView;
+                Assert.Equal(1, grid.RowCount);
+                Assert.Equal("10.000 m/min|60.000 m/min|50.000 m/min|5:00", string.Join("|", new[] { "colY1", "colY2", "colY2Y1", "colX2X1" }.Select(c => grid.GetRowCellDisplayText(0, c))));
+            }
+        }
+
+        [Fact]
+        public void PropertiesDialogOfOneViewSetsAManualYScale()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                var axis = view.Graphs[0].yAxises[0];
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var dialog in Application.OpenForms.OfType<PropertiesForm>().ToList())
+                    {
+                        // The Y axis page: manual scale from 10 to 500, then OK.
+                        ((RadioButton)dialog.Controls.Find("rbManualscale", true).Single()).Checked = true;
+                        var editors = All(dialog).OfType<qualelia.View.Utility.DynValueEdit>().ToList();
+                        editors[0].DynValue = new qualelia.View.Utility.DynValueSettings(10);
+                        editors[1].DynValue = new qualelia.View.Utility.DynValueSettings(500);
+                        ((Button)dialog.Controls.Find("btOk", true).Single()).PerformClick();
+                    }
+                };
+                timer.Start();
+                Assert.True(view.ShowPropertiesInternal(axis));
+                timer.Stop();
+                Assert.Equal(ScaleModeEnum.Manual, axis.ScaleMode);
+                Assert.Equal(new[] { 10.0, 500.0 }, new[] { axis.X, axis.Y });
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+        [Fact]
         public void EventRowsOfTheEventTableAreTrendedOverTheirWindow()
         {
             using (var form = StartClient(Hd, null))

@@ -48,7 +48,7 @@ namespace qualelia.Tests.StandIns
             channel.ExecuteRequest(channel.AddRequest(now - TimeSpan.TicksPerMinute, now + TimeSpan.TicksPerMinute, 1, false, (r, it) => answer = it));
             Assert.Equal(13, answer.SampleCount);
             Assert.Equal(now - TimeSpan.TicksPerMinute, answer.XStart);
-            Assert.Equal(now, answer.XStop);
+            Assert.Equal(now + 5 * TimeSpan.TicksPerSecond, answer.XStop); // the last probe (5 s) ends after now
             Assert.Equal("m/min", answer.Details.Unit);
         }
 

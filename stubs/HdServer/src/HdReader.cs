@@ -199,8 +199,23 @@ namespace qualelia.HdServer.Stub
         public DynEventFolder GetDynEventFolder(string storeName, string path) => null;
         public DynEventFolder GetDynEventSubFolder(DynEventFolder folder, string storeName, string path) => null;
 
-        public HdSegmentInfo GetSegmentFirst(HdSegmentRequest request) => null;
-        public HdSegmentInfo GetSegmentLast(HdSegmentRequest request) => null;
+        public HdSegmentInfo GetSegmentFirst(HdSegmentRequest request) => Segment(request);
+        public HdSegmentInfo GetSegmentLast(HdSegmentRequest request) => Segment(request);
+
+        /// <summary>
+        /// The stand-in keeps a store in one segment: its oldest to newest stamp up to now (of the named
+        /// signal, if any), in the client's local time as the reader library hands it out; null without data.
+        /// </summary>
+        private HdSegmentInfo Segment(HdSegmentRequest request)
+        {
+            var store = VisibleStores().FirstOrDefault(s => s.Name == request.StoreName);
+            string sub = request.SignalId?.Split(';')[0];
+            long now = Server.Now;
+            var stamps = store == null ? new List<long>() : store.Samples.Where(s => sub == null || s.Key == sub).SelectMany(s => s.Value.X)
+                .Concat(store.Events.Where(e => sub == null || e.Id == sub).Select(e => e.UtcTicks)).Where(t => t <= now).ToList();
+            return stamps.Count == 0 ? null : new HdSegmentInfo(0, new DateTime(TimeSynchronizer.ServerToLocal(stamps.Min()), DateTimeKind.Local),
+                new DateTime(TimeSynchronizer.ServerToLocal(stamps.Max()), DateTimeKind.Local));
+        }
         public List<HdSegmentInfo> GetSegmentRange(HdSegmentRequest request) => new List<HdSegmentInfo>();
 
         /// <summary>
@@ -230,7 +245,7 @@ namespace qualelia.HdServer.Stub
         }
 
         /// <summary>
-        /// Replaces the stored queries of a type; without overwrite it refuses (0) when they are no longer oldQueries.
+        /// Replaces the stored queries of a type (2); without overwrite it refuses as outdated (1) when they are no longer oldQueries.
         /// </summary>
         public int SetQueries(HdQueryType queryType, List<MultiHdQuery> oldQueries, List<MultiHdQuery> newQueries, bool overwrite = false)
         {
@@ -238,10 +253,10 @@ namespace qualelia.HdServer.Stub
             {
                 var stored = Server.HdQueries.Where(q => q.QueryType == queryType).ToList();
                 if (!overwrite && oldQueries != null && (stored.Count != oldQueries.Count || stored.Where((q, i) => !q.Equals(oldQueries[i])).Any()))
-                    return 0;
+                    return 1;
                 Server.HdQueries.RemoveAll(q => q.QueryType == queryType);
                 Server.HdQueries.AddRange(newQueries.Select(q => q.Clone()));
-                return 1;
+                return 2;
             }
         }
 

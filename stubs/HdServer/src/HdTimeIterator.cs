@@ -32,8 +32,9 @@ namespace qualelia.HdServer.Stub
 
         public int SampleCount => x.Length;
         public long XStart => x.Length > 0 ? x[0] : 0;
-        public long XStop => x.Length > 0 ? x[x.Length - 1] : 0;
-        public long X => index < x.Length ? x[index] : XStop;
+        // The stop of the last probe: its stamp plus one time base (the views read the last value one time base before).
+        public long XStop => x.Length > 0 ? x[x.Length - 1] + Timebase : 0;
+        public long X => index < x.Length ? x[index] : x.Length > 0 ? x[x.Length - 1] : 0;
         public IHdChannelValue Y => new HdChannelValue(index < y.Length, index < y.Length ? y[index] : 0, digital);
 
         public void Next()
