@@ -136,7 +136,7 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
         {
             if (stateChange > 0)
                 return;
-            var checkedIds = new HashSet<string>(GetCheckedSignalIds());
+            var checkedIds = new HashSet<string>(GetCheckedSignalIds(), StringComparer.OrdinalIgnoreCase);
             var expanded = GetExpandedNodes();
             string selected = SelectedSignalId;
             string text = search?.Text;
@@ -147,7 +147,7 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
             foreach (var store in stores.Where(StoreShown))
             {
                 var storeNode = new TreeNode(store.Id?.StoreName ?? "") { Tag = store, ImageIndex = HdTreeNodeImages.Store, SelectedImageIndex = HdTreeNodeImages.Store };
-                var signals = store.GetSignals().Where(s => SignalShown(s, text)).ToList();
+                var signals = PeriodsTree ? new List<HdReaderSignal>() : store.GetSignals().Where(s => SignalShown(s, text)).ToList();
                 if (comparer != null)
                     signals.Sort(comparer);
                 foreach (var signal in signals)
@@ -159,6 +159,8 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
                         parent = Folder(storeNode, signal.GetInfoStringsSafe("GRP").FirstOrDefault() ?? "").Nodes;
                     parent.Add(new TreeNode(SignalText(signal)) { Tag = signal.Id, Checked = checkedIds.Contains(signal.Id), ImageIndex = HdTreeNodeImages.Signal, SelectedImageIndex = HdTreeNodeImages.Signal });
                 }
+                if (PeriodsTree && !AddPeriods(store as TimeReaderStore, storeNode, checkedIds, text))
+                    continue;
                 tree.Nodes.Add(storeNode);
             }
             SetExpandedNodes(expanded);
@@ -168,6 +170,35 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
             if (selected != null)
                 SelectedSignalId = selected;
             OnTreeUpdated?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The filters that only the trees picking time periods set: the time periods table, its rule
+        /// and preference dialogs, and the time period queries (TimePeriod alone).
+        /// </summary>
+        private const HdTreeLogicalFilter PeriodFilters = HdTreeLogicalFilter.Mixed | HdTreeLogicalFilter.StoreId
+            | HdTreeLogicalFilter.OnlyGroupHierarchy | HdTreeLogicalFilter.TimePeriodsOnly | HdTreeLogicalFilter.TimePeriodsInfoFieldsOnly;
+
+        private bool PeriodsTree => (LogicalFilter & PeriodFilters) != 0 || LogicalFilter == HdTreeLogicalFilter.TimePeriod;
+
+        /// <summary>
+        /// Adds a time store's time period configurations (HD id kind "P") in place of its signals, with
+        /// their info fields below (id + "|" + column) where the caller picks fields. False when none is shown.
+        /// </summary>
+        private bool AddPeriods(TimeReaderStore store, TreeNode storeNode, HashSet<string> checkedIds, string text)
+        {
+            foreach (var period in store?.TimePeriods ?? new List<TimeReaderPeriod>())
+            {
+                if (!string.IsNullOrEmpty(text) && period.Name.IndexOf(text, StringComparison.OrdinalIgnoreCase) < 0)
+                    continue;
+                string id = HdId.GetTimePeriodStoreId(store, period.Name);
+                var node = new TreeNode(period.Name) { Tag = id, Checked = checkedIds.Contains(id), ImageIndex = HdTreeNodeImages.Signal, SelectedImageIndex = HdTreeNodeImages.Signal };
+                if (LogicalFilter.HasFlag(HdTreeLogicalFilter.TimePeriodsInfoFieldsOnly))
+                    foreach (var field in period.MetaDataList ?? new List<TimePeriodMetaData>())
+                        node.Nodes.Add(new TreeNode(field.DisplayName) { Tag = id + "|" + field.InfoColumnName, ImageIndex = HdTreeNodeImages.Signal, SelectedImageIndex = HdTreeNodeImages.Signal });
+                storeNode.Nodes.Add(node);
+            }
+            return storeNode.Nodes.Count > 0;
         }
 
         private static TreeNode Folder(TreeNode storeNode, string name)
@@ -379,7 +410,8 @@ namespace qualelia.HD.Client.Forms.HdSignalTree
 
         public void CheckSignalIds(IEnumerable<string> ids, bool reset)
         {
-            var set = new HashSet<string>(ids ?? Enumerable.Empty<string>());
+            // Host names are case-blind: ids built from a store carry its upper-case host, others the reader's.
+            var set = new HashSet<string>(ids ?? Enumerable.Empty<string>(), StringComparer.OrdinalIgnoreCase);
             checking = true;
             foreach (var n in SignalNodes(tree.Nodes))
                 if (set.Contains((string)n.Tag) || set.Contains(HdIdOf(n)))

@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
+using qualelia.ClientHost;
+using qualelia.HD.Client.Forms.HdSignalTree;
+using qualelia.HD.Client.Forms.Reader;
+using qualelia.HD.Common;
+using qualelia.View.HdQueries.Dialogs;
+using qualelia.View.TimePeriodsTable;
+using qualelia.View.Utility.Enums;
+using Xunit;
+
+namespace qualelia.Tests.TimePeriodsTables
+{
+    // The signal tree, the query variables dialog and the export, as the table reaches them in the client.
+    public class TreeQueryExportTests : IDisposable
+    {
+        private readonly MainForm form;
+        private readonly TimePeriodsTable table;
+        private readonly GridView grid;
+
+        private static string Data([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "oven.hd.xml");
+
+        public TreeQueryExportTests()
+        {
+            var catalog = PluginCatalog.Load(Path.GetDirectoryName(typeof(TimePeriodsTable).Assembly.Location));
+            form = new MainForm(catalog);
+            HdConnect.AddHostServices(form);
+            HdConnect.Connect(form, Data(), null);
+            form.Show();
+            table = (TimePeriodsTable)form.AddView(catalog.FindPlugin("TimePeriodsTable"), "TimePeriodsTable");
+            grid = (GridView)Find<GridControl>(table).MainView;
+        }
+
+        public void Dispose() => form.Dispose();
+
+        private static T Find<T>(Control c) where T : Control =>
+            c as T ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
+
+        private static bool WaitFor(Func<bool> done)
+        {
+            var end = DateTime.Now.AddSeconds(10);
+            while (!done() && DateTime.Now < end)
+                Application.DoEvents();
+            return done();
+        }
+
+        // Answers the next modal window the table opens (a timer ticks inside the modal loop).
+        private static void Answer(Action<Form> answer)
+        {
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                answer(dialog);
+            };
+            timer.Start();
+        }
+
+        private string[] Names() => Enumerable.Range(0, grid.DataRowCount).Select(h => grid.GetRowCellDisplayText(h, grid.Columns["Name"])).ToArray();
+
+        [Fact]
+        public void ATimePeriodTickedInTheSignalTreeIsShown()
+        {
+            var settings = table.GetSettings().Clone();
+            settings.ShowSignalTree = true;
+            table.ApplySettings(settings);
+            var tree = Find<HdSignalTreeControl>(table).TreeView;
+            var charge = tree.Nodes.Cast<TreeNode>().Single(n => n.Text == "Oven").Nodes.Cast<TreeNode>().Single();
+            Assert.Equal("Charge", charge.Text);
+            charge.Checked = true;
+            Assert.True(WaitFor(() => grid.DataRowCount == 3));
+            Assert.Equal(new[] { HdId.GetTimePeriodStoreId("localhost", "Oven", "Charge") }, table.GetSettings().LiveIds, StringComparer.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public void AQueryWithAVariableRunsWithTheValueEnteredInTheDialog()
+        {
+            var reader = (IHdReaderWF)form.Host.GetService(typeof(IHdReaderWF));
+            var query = reader.GetQueries(HdQueryType.TimePeriodsTable).Single(q => q.Name == "Product?");
+            Answer(dialog =>
+            {
+                Assert.IsType<QueryVariablesForm>(dialog);
+                Find<TextBox>(dialog.Controls.Find("gbParam", true).Single()).Text = "Cake";
+                ((Button)dialog.Controls.Find("btnOk", true).Single()).PerformClick();
+            });
+            table.GoQuery(query, PlayMode.Query, true);
+            Assert.True(WaitFor(() => grid.DataRowCount == 1));
+            Assert.Equal(new[] { "C2" }, Names());
+            Assert.Equal("Bread", query.GetVariables().Single().Value.Text);
+        }
+
+        [Fact]
+        public void ExportWritesTheRowsAsTextWithRoundTripTimes()
+        {
+            var settings = table.GetSettings().Clone();
+            settings.LiveIds.Add(HdId.GetTimePeriodStoreId("localhost", "Oven", "Charge"));
+            table.ApplySettings(settings);
+            Assert.True(WaitFor(() => grid.DataRowCount == 3));
+            table.Realtime = false;
+            WaitFor(() => false);
+            grid.SelectAll();
+            string file = Path.Combine(Path.GetTempPath(), "tp023export.txt");
+            File.Delete(file);
+            Answer(dialog =>
+            {
+                var all = Enumerable.Repeat((Control)dialog, 1).Concat(Descendants(dialog)).OfType<ComboBox>().ToList();
+                var type = all.Single(c => c.Items.Cast<object>().Any(i => i.ToString().Contains("*.txt")));
+                type.SelectedIndex = 2;
+                all.Single(c => c.Text.StartsWith(table.Name + "_")).Text = file;
+                dialog.AcceptButton.PerformClick();
+            });
+            table.Controls.OfType<ToolStrip>().Single(t => t.Name == "toolbar").Items["btnExport"].PerformClick();
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal("Name", lines[0].Split('\t')[0]);
+            Assert.Equal(new[] { "C3", "C2", "C1" }, lines.Skip(1).Select(l => l.Split('\t')[0]));
+            var start = DateTime.Parse(lines[3].Split('\t')[1], null, System.Globalization.DateTimeStyles.RoundtripKind);
+            Assert.Equal(grid.GetRowCellValue(2, grid.Columns["StartTime"]), start);
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control c) =>
+            c.Controls.Cast<Control>().SelectMany(x => Enumerable.Repeat(x, 1).Concat(Descendants(x)));
+    }
+}
