@@ -51,6 +51,9 @@ namespace qualelia.View.FFT
 
 		internal abstract Axis Parent { get; }
 
+		// While printing, the place the print layout gave the axis (the print paints it there).
+		public new Rectangle ClientRectangle => Printing ? Bounds : base.ClientRectangle;
+
 		//---------------------------------------------------------------------------
 		internal abstract void PopulateMenu(ContextMenuStrip menu);
 		internal abstract bool AutoScale(Graphics gfx, ref bool fullLayReq);

@@ -73,6 +73,11 @@ namespace qualelia.View.FFT
         public abstract void DoPaint(Graphics gfx);
 
         /// <summary>
+        /// While the view prints, the place the print layout gave the chart (Manager.Print paints there).
+        /// </summary>
+        public new Rectangle ClientRectangle => manager.Printing ? Bounds : base.ClientRectangle;
+
+        /// <summary>
         /// The chart is sized by the window system while its manager is still being built; the
         /// resize handling waits until the manager has its legend.
         /// </summary>

@@ -62,9 +62,12 @@ namespace qualelia.View.Utility
             return other != null && factor == other.factor && Equals(internalFont, other.internalFont);
         }
 
+        /// <summary>
+        /// A copy with its own font, so that disposing one (a view's print copy) leaves the other usable.
+        /// </summary>
         public ScaledFont Clone()
         {
-            return new ScaledFont(internalFont) { factor = factor };
+            return new ScaledFont((Font)internalFont?.Clone()) { factor = factor };
         }
 
         public void LoadFromRegistry(IProfiler p, string section, string key)

@@ -255,22 +255,60 @@ namespace qualelia.Tests.FFT
         }
 
         [Fact]
-        public void PrintsToAFile()
+        public void PrintsTheChartWithItsPeakToAFile()
         {
             using (OpenSpectrum(out FFTView view, out _))
             {
                 view.AddChannel("0:7");
                 Pump(3);
+                // The legend's unit is a text, not the name of the unit's enum member.
+                Assert.DoesNotContain("PerSqrt", view.Manager.AcManager.Curves.Single().GetSpectrumUnit());
                 string file = Path.GetTempFileName() + ".png";
-                using (var page = new Bitmap(1100, 800))
+                using (var page = new Bitmap(1000, 700))
                 {
                     using (Graphics g = Graphics.FromImage(page))
-                        ((IPrintable)view.MainControl).Print(g, new Rectangle(50, 50, 1000, 700));
+                        ((IPrintable)view.MainControl).Print(g, new Rectangle(0, 0, 1000, 700));
                     page.Save(file);
                 }
                 using (var printed = new Bitmap(file))
-                    Assert.Contains(Colours(printed), Saturated);
+                {
+                    // The page column with the most curve pixels is the 50 Hz peak, a tenth along the 0-500 Hz axis.
+                    int[] counts = Enumerable.Range(0, printed.Width).Select(x => Enumerable.Range(0, printed.Height).Count(y => Saturated(printed.GetPixel(x, y)))).ToArray();
+                    Assert.InRange(Array.IndexOf(counts, counts.Max()), printed.Width / 20, printed.Width / 5);
+                }
                 Assert.False(view.Printing);
+            }
+        }
+
+        [Fact]
+        public void PerspectivesAndColourSchemesAreKeptInTheLayout()
+        {
+            PluginCatalog catalog = PluginCatalog.Load(Folder);
+            string layout = Path.GetTempFileName(), live = LiveFile(50);
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                var manager = ((FFTView)form.AddView(catalog.FindPlugin("FFTView"), "FFTView", "Spectrum")).Manager;
+                var settings = manager.CreateSettings();
+                var steep = new qualelia.View.FFT.PerspectiveSettings(FFTView.ViewMode.FFT) { name = "Steep", fctBackPlaneCenterH = 0.9, fctBackPlaneCenterV = 0.1 };
+                settings.layoutSettings.PerspectiveList.Add(steep);
+                settings.layoutSettings.UpdateCurrentPerspective(steep);
+                var mine = settings.colorSettings.CurrentColorScheme.Clone();
+                mine.Name = "Mine";
+                mine.ReadOnly = mine.Default = false;
+                settings.colorSettings.ColorSchemes.Add(mine);
+                settings.colorSettings.UpdateCurrentColorScheme(mine);
+                manager.ApplySettings(settings);
+                form.SaveLayout(layout);
+            }
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                form.OpenLayout(layout);
+                var settings = ((FFTView)form.Views.Single().View).Manager.CreateSettings();
+                Assert.Contains(settings.layoutSettings.PerspectiveList, p => p.Name == "Steep");
+                Assert.Equal(0.9, settings.layoutSettings.CurrentPerspective.FctBackPlaneCenterH);
+                Assert.Equal("Mine", settings.colorSettings.CurrentColorScheme.Name);
             }
         }
 

@@ -45,15 +45,20 @@ namespace qualelia.View.Utility
 
         public void Print(Graphics printGfx, Rectangle printRect)
         {
-            Print(printGfx, printRect, PrintCommand.Full, null);
+            Print(() => PrintTo(printGfx, printRect));
         }
 
         public void Print(Graphics printGfx, Rectangle printRect, PrintCommand printCommand, object[] printCommandInfo)
         {
+            Print(() => PrintTo(printGfx, printRect, printCommand, printCommandInfo));
+        }
+
+        private void Print(System.Action printTo)
+        {
             printing = true;
             try
             {
-                PrintTo(printGfx, printRect, printCommand, printCommandInfo);
+                printTo();
             }
             finally
             {
@@ -75,10 +80,14 @@ namespace qualelia.View.Utility
         }
 
         /// <summary>
-        /// Draws the control into printRect, scaled from its client size.
+        /// Draws the control into printRect, scaled from its client size. A control that prints
+        /// itself (overrides PrintTo) and calls this first gets nothing drawn here.
         /// </summary>
         protected virtual void PrintTo(Graphics printGfx, Rectangle printRect)
         {
+            if (GetType().GetMethod(nameof(PrintTo), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null,
+                    new[] { typeof(Graphics), typeof(Rectangle) }, null).DeclaringType != typeof(CustomPrintControlBase))
+                return;
             if (Width <= 0 || Height <= 0 || printRect.Width <= 0 || printRect.Height <= 0)
                 return;
             using (var b = new SolidBrush(BackColor))
@@ -97,7 +106,7 @@ namespace qualelia.View.Utility
                     continue;
                 var r = new Rectangle(printRect.X + (int)(c.Left * sx), printRect.Y + (int)(c.Top * sy), (int)(c.Width * sx), (int)(c.Height * sy));
                 if (c is CustomPrintControlBase pc)
-                    pc.PrintTo(printGfx, r, PrintCommand.Full, null);
+                    pc.PrintTo(printGfx, r);
                 else
                     DrawScaled(c, printGfx, r);
             }
