@@ -192,7 +192,12 @@ namespace qualelia.View.Orbit
 
         private static List<DoubleTick> CreateDefaultTicks(bool bMainAxis)
         {
+            // The clearance circle's edges and its center, for the default clearance diameter,
+            // labelled with their values; UpdateTicksForOrbit moves and relabels them.
+            double r = cytaRio.Shared.Inspectra.OrbitCalculationProperties.DefaultClearanceDiameter / 2;
             var doubleTicks = new List<DoubleTick>();
+            foreach (double value in new[] { -r, 0, r })
+                doubleTicks.Add(new DoubleTick(0, value, value.ToString()));
             return doubleTicks;
         }
 
@@ -438,7 +443,10 @@ namespace qualelia.View.Orbit
                     a.TickList.ticks[i].RelativePosition = clearanceDiameter / 2;
                 }
                 if (oldPos != a.TickList.ticks[i].RelativePosition)
+                {
                     ticksChanged = true;
+                    a.TickList.ticks[i].UpdateFixedLabel(a.TickList.ticks[i].RelativePosition.ToString());
+                }
             }
             if (ticksChanged)
             {

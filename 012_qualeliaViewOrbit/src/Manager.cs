@@ -885,7 +885,7 @@ namespace qualelia.View.Orbit
 
         private void SetDragStrings(IDataObject dataObject)
         {
-            // Only analog and digital channels are accepted. Ids from both drag object types are
+            // Only analog, digital and inSpectra channels are accepted. Ids from both drag object types are
             // merged; the clipboard is read only when neither has ids.
             dragStrings.Clear();
 
@@ -911,7 +911,7 @@ namespace qualelia.View.Orbit
                 foreach (var id in ids)
                 {
                     chanType = parser.GetChannelType(id);
-                    if (chanType == ChannelType.Analog || chanType == ChannelType.Digital)
+                    if (chanType == ChannelType.Analog || chanType == ChannelType.Digital || chanType == ChannelType.Inspectra)
                     {
                         dragStrings.Add(id);
                     }
@@ -923,7 +923,7 @@ namespace qualelia.View.Orbit
                 if (id != null)
                 {
                     chanType = parser.GetChannelType(id);
-                    if (chanType == ChannelType.Analog || chanType == ChannelType.Digital)
+                    if (chanType == ChannelType.Analog || chanType == ChannelType.Digital || chanType == ChannelType.Inspectra)
                     {
                         dragStrings.Add(id);
                     }
@@ -993,14 +993,14 @@ namespace qualelia.View.Orbit
                         textChannelsID.Add(dragStrings[i]);
                         dragStrings.RemoveAt(i);
                     }
-                    else if (chanType == ChannelType.Analog)
+                    else if (chanType == ChannelType.Analog || chanType == ChannelType.Inspectra)
                     {
                         curveChannelsID.Add(dragStrings[i]);
                         dragStrings.RemoveAt(i);
                     }
                 }
 
-                // Only the first analog channel becomes a curve; text items are created only when
+                // Only the first analog or inSpectra channel becomes a curve; text items are created only when
                 // no curve was dropped.
                 if (curveChannelsID.Count > 0 && DropCurve(axis, curveChannelsID[0]))
                     return;

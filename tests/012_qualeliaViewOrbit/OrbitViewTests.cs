@@ -4,6 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml;
+using System.Drawing;
+using System.Windows.Forms;
+using qualelia.View.Orbit.Dialogs;
+using cytaRio.Shared.Inspectra;
 using qualelia.Client.Data;
 using qualelia.Client.View;
 using qualelia.ClientHost;
@@ -31,6 +35,7 @@ namespace qualelia.Tests.Orbit
             var live = LiveDataProvider.Load(Sample("orbit.live.xml"), () => clock);
             form.Host.DataProvider = live;
             form.Host.AddService(typeof(IChannelIdParser), new LiveChannelIdParser(live));
+            form.Host.AddService(typeof(IInspectraInfoProvider), live);
             form.Show();
             return form;
         }
@@ -95,6 +100,166 @@ namespace qualelia.Tests.Orbit
                 Assert.Equal(double.NegativeInfinity, AdvanceTo(view, start, 4.5)[1]); // reset from 4 s
             }
         }
+
+        // An orbit view on the inSpectra orbit module of orbit.live.xml, 3.5 s after the start.
+        private OrbitView OrbitOfInspectra(MainForm form, IViewPlugin plugin, out long start)
+        {
+            var view = (OrbitView)form.AddView(plugin, "OrbitView");
+            start = clock;
+            view.AddChannel("{i:1}");
+            for (int i = 1; i <= 70; i++)
+            {
+                clock = start + i * Second / 20;
+                view.AdvanceInspectraTime(clock);
+                view.AdvanceTime(clock, false);
+            }
+            for (DateTime until = DateTime.Now.AddMilliseconds(300); DateTime.Now < until; System.Threading.Thread.Sleep(10))
+                Application.DoEvents();   // the view's 75 ms timer draws the new orbits
+            return view;
+        }
+
+        [Fact]
+        public void OrbitCurveDrawsTheInspectraOrbitOfTheTwoSines()
+        {
+            using (var form = Client(out IViewPlugin plugin))
+            {
+                var view = OrbitOfInspectra(form, plugin, out long start);
+                ItemCurve curve = view.Manager.AcManager.Curves.Single();
+                Assert.Equal("Shaft orbit", curve.Name);
+                // one orbit a turn, between key phasor pulses (at 0, 1, 2 and 3 s)
+                Assert.Equal(3, curve.Buffer.Count);
+                InspectraOrbitResult orbit = curve.GetMostRecentCurveData().OrbitResult;
+                Assert.Equal(start + 3 * Second, orbit.X);
+                Assert.Equal(1.5, orbit.XResampledValues.Max(), 1);
+                Assert.Equal(1.0, orbit.YResampledValues.Max(), 1);
+                Assert.Equal(0, orbit.CenterX, 1);
+                // the base axis marks the bearing clearance (4 mm) and its center
+                Assert.Equal(new[] { -2.0, 0, 2 }.Select(v => v.ToString()), view.Manager.AbManager.MainAxis.Layout.TickList.ticks.Select(t => t.FixedLabel));
+            }
+        }
+
+        [Fact]
+        public void ItemsMarkersAndZoomWorkOnTheOrbit()
+        {
+            using (var form = Client(out IViewPlugin plugin))
+            {
+                var view = OrbitOfInspectra(form, plugin, out _);
+                ManagerSettings settings = view.Manager.CreateSettings();
+                AcSettings ac = settings.acSettings;
+                ac.ItemSettingsList.AddRange(new IItemSettings[] { new ItemRegionSettings(ac), new ItemCursorSettings(ac), new ItemTextSettings(ac), new ItemImageSettings(ac) });
+                view.Manager.ApplySettings(settings);
+                Assert.Equal(new[] { "ItemCursor", "ItemImage", "ItemOrbitCurve", "ItemRegion", "ItemText" },
+                    view.Manager.AcManager.Items.Select(i => i.GetType().Name).OrderBy(n => n));
+                using (var bitmap = new Bitmap(view.Width, view.Height))
+                    view.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
+
+                MarkerManager markers = view.Manager.MarkerManager;
+                MarkerSettings marker = markers.CreateSettings();
+                marker.MarkerVisible = true;
+                markers.ApplySettings(marker, new SettingsActions(false));
+                markers.CenterXYMarkers();
+                ScaleDouble x = view.Manager.AbManager.MainAxis.CurrentScale, y = view.Manager.AcManager.MainAxis.CurrentScale;
+                Assert.Equal(Math.Sqrt(Math.Pow((x.Max - x.Min) / 2, 2) + Math.Pow((y.Max - y.Min) / 2, 2)), markers.GetDistanceBetweenMarkers(), 6);
+
+                // a rubber band over the value axis: a smaller range, undone by the toolbar's zoom undo
+                AxisValue axis = view.Manager.AcManager.MainAxis;
+                double range = axis.CurrentScale.Max - axis.CurrentScale.Min;
+                axis.Zoom(10, 60);
+                Assert.True(view.Manager.IsZoomed());
+                Assert.True(axis.CurrentScale.Max - axis.CurrentScale.Min < range);
+                view.BtnZoomUndoClick(null, EventArgs.Empty);
+                Assert.False(view.Manager.IsZoomed());
+                Assert.Equal(range, axis.CurrentScale.Max - axis.CurrentScale.Min, 6);
+            }
+        }
+
+        [Fact]
+        public void PropertiesDialogSetsThePerspectiveAndUpdateTime()
+        {
+            using (var form = Client(out IViewPlugin plugin))
+            {
+                var view = OrbitOfInspectra(form, plugin, out _);
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<FDPropertiesForm>().FirstOrDefault(f => f.Visible);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    All(dialog).OfType<RadioButton>().Single(r => r.Name == "radio3D").Checked = true;
+                    All(dialog).OfType<NumericUpDown>().Single(n => n.Name == "spTimerInterval").Value = 300;
+                    ((Button)dialog.AcceptButton).PerformClick();
+                };
+                timer.Start();
+                view.ShowProperties(form);
+                Assert.True(view.Manager.LayoutManager.ShowPlanes);
+                Assert.Equal(TimeSpan.FromMilliseconds(300), view.UpdateTime);
+            }
+        }
+
+        [Fact]
+        public void PrintDrawsTheOrbitInItsColour()
+        {
+            using (var form = Client(out IViewPlugin plugin))
+            {
+                var view = OrbitOfInspectra(form, plugin, out _);
+                Assert.Single(view.GetPrintableObjects());
+                Color colour = view.Manager.AcManager.GetColorOfItem(0);
+                using (var bitmap = new Bitmap(800, 600))
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                        ((IPrintable)view).Print(g, new Rectangle(0, 0, 800, 600));
+                    int hits = 0;
+                    for (int i = 0; i < 800; i++)
+                        for (int j = 0; j < 600; j++)
+                            if (bitmap.GetPixel(i, j).ToArgb() == colour.ToArgb()) hits++;
+                    Assert.True(hits > 100, hits + " pixels of the curve colour");
+                }
+            }
+        }
+
+        // The analyzer's part: one inSpectra input ({i:0}, an orbit module) and its results.
+        private class Analyzer : IOfflineInputs, IInspectraInfoProvider
+        {
+            public int GetNrOfflineInspectraInputs() => 1;
+            public void RemoveInput(string inspectraId) { }
+            public void AddMainSignals(List<string> mainIds) { }
+            public void ReplaceMainSignals(List<string> mainIds) { }
+            public object GetInspectraInfo(string id) => id == "{i:0}" ? new OrbitInfo(0, "Analyzed") { CalculationProperties = new OrbitCalculationProperties() } : null;
+            public bool IsInCycleModuleType(string id) => false;
+        }
+
+        private class Results : OfflineResult
+        {
+            public List<object> List = new List<object>();
+            public override System.Collections.IEnumerator SubResultIterator => List.GetEnumerator();
+            public override int NrSubResults => List.Count;
+            public override object LastSubResult => List.Last();
+        }
+
+        [Fact]
+        public void OfflineResultsOfTheAnalyzerBecomeOrbits()
+        {
+            using (var form = Client(out IViewPlugin _))
+            {
+                var analyzer = new Analyzer();
+                form.Host.AddService(typeof(IOfflineInputs), analyzer);
+                form.Host.AddService(typeof(IInspectraInfoProvider), analyzer);
+                var view = (OrbitView)new OrbitViewPlugin("ANALYZER").CreateView("OrbitView", form.Host);
+                new Form { Controls = { view }, MdiParent = form }.Show();
+                view.OnChannelsUpdated();
+                Assert.Equal("Analyzed", view.Manager.AcManager.Curves.Single().Name);
+                var results = new Results();
+                for (int n = 1; n <= 2; n++)
+                    results.List.Add(new InspectraOrbitResult { Counter = n, X = n, XResampledValues = new[] { n, 0.0, -n, 0 }, YResampledValues = new[] { 0.0, n, 0, -n } });
+                view.Results = new OfflineResultCollection { results };
+                view.Manager.ProcessAllNewData();
+                ItemCurve curve = view.Manager.AcManager.Curves.Single();
+                Assert.Equal(2, curve.Buffer.Count);
+                Assert.Equal(2, curve.GetMostRecentCurveData().OrbitResult.XResampledValues.Max());
+            }
+        }
+
+        static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
         [Fact]
         public void LayoutSavesAndLoadsBack()

@@ -429,9 +429,9 @@ namespace qualelia.View.Orbit.Dialogs
             for (int i = 0; i < settings.acSettings.ItemSettingsList.Count; i++)
             {
                 // The client info is looked up by the item's list index. A missing retriever or
-                // missing info gives the default profile type.
+                // missing info (a curve not applied yet) gives the curve type of the view's mode.
                 cytaRio.Shared.ProfileBaseType? clientInfo = clientInfoRetriever?.GetClientInfo(i)?.ProfileType;
-                cytaRio.Shared.ProfileBaseType profileBaseType = clientInfo.GetValueOrDefault();
+                cytaRio.Shared.ProfileBaseType profileBaseType = clientInfo.GetValueOrDefault(OrbitView.Mode == OrbitView.ViewMode.Orbit ? cytaRio.Shared.ProfileBaseType.Orbit : cytaRio.Shared.ProfileBaseType.Circle);
                 IViewPreferencesNode controlNode = settings.acSettings.ItemSettingsList[i].CreatePropertiesNode(controlDialogInfo, settings, profileBaseType);
                 // A settings type without a properties node ends the build here. In that case the
                 // tree control is not refilled and the add and remove flags stay set.

@@ -17,10 +17,12 @@ namespace qualelia.LiveData.Stub
         public ChannelType GetChannelType(string id)
         {
             var channel = provider.GetChannel(id);
+            if (provider.GetInspectraChannel(id) != null)
+                return ChannelType.Inspectra;
             return channel == null ? ChannelType.InvalidId : System.Enum.TryParse(channel.Type, out ChannelType type) ? type : channel.Digital ? ChannelType.Digital : ChannelType.Analog;
         }
 
-        public string GetDisplayName(string id) => provider.GetChannel(id)?.Name ?? id;
+        public string GetDisplayName(string id) => provider.GetChannel(id)?.Name ?? provider.GetInspectraChannel(id)?.Name ?? id;
 
         public int GetChannelDimension(string id) => provider.GetChannel(id) == null ? 0 : 1;
 
@@ -32,7 +34,7 @@ namespace qualelia.LiveData.Stub
 
         public bool UpdateIdBasedOnActualChannelType(ref string id) => false;
 
-        public IChannel GetChannel(string id) => provider.GetChannel(id);
+        public IChannel GetChannel(string id) => (IChannel)provider.GetChannel(id) ?? provider.GetInspectraChannel(id);
 
         public IChannel GetFirstChannelOfVector(string vectorId) => provider.GetChannel(vectorId);
     }

@@ -5,7 +5,7 @@
 //   <LiveData>
 //     <Channel id="0:1" name="Speed" unit="m/min" comment1="" comment2="" timebase="0.1" digital="false">1 2 3 2 1</Channel>
 //   </LiveData>
-// timebase is in seconds.
+// timebase is in seconds. <Inspectra> elements add inSpectra channels over these (LiveInspectra.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,7 +15,9 @@ using qualelia.Client.Data;
 
 namespace qualelia.LiveData.Stub
 {
-    public class LiveDataProvider : IDataProvider3
+    using TimeRange = qualelia.Client.Data.TimeRange;
+
+    public class LiveDataProvider : IDataProvider3, IInspectraInfoProvider, IModuleNumberProvider
     {
         private readonly Dictionary<string, LiveChannel> channels = new Dictionary<string, LiveChannel>();
         private readonly Dictionary<string, int> references = new Dictionary<string, int>();
@@ -53,10 +55,39 @@ namespace qualelia.LiveData.Stub
                 list.Add(new LiveChannel(c.GetAttribute("id"), c.GetAttribute("name"), c.GetAttribute("unit"), c.GetAttribute("comment1"),
                     c.GetAttribute("comment2"), c.GetAttribute("digital") == "true", TimeSpan.FromSeconds(seconds).Ticks, values) { Type = c.GetAttribute("type") });
             }
-            return new LiveDataProvider(list, clock);
+            var provider = new LiveDataProvider(list, clock);
+            foreach (XmlElement i in doc.DocumentElement.SelectNodes("Inspectra"))
+            {
+                string id = i.GetAttribute("id");
+                if (!cytaRio.Shared.PdaId.ParseInspectraId(id, out int module))
+                    throw new FormatException("Not an inSpectra id: " + id);
+                provider.inspectra[id] = new LiveInspectraChannel(provider, id, i.GetAttribute("name"), module,
+                    i.GetAttribute("x"), i.GetAttribute("y"), i.GetAttribute("keyphasor"),
+                    i.HasAttribute("clearance") ? double.Parse(i.GetAttribute("clearance"), CultureInfo.InvariantCulture) : 1);
+            }
+            return provider;
         }
 
+        private readonly Dictionary<string, LiveInspectraChannel> inspectra = new Dictionary<string, LiveInspectraChannel>();
+
+        /// <summary>
+        /// The inSpectra channel of an id ("{i:N}"), else null.
+        /// </summary>
+        public LiveInspectraChannel GetInspectraChannel(string id)
+        {
+            inspectra.TryGetValue(id ?? "", out var channel);
+            return channel;
+        }
+
+        public object GetInspectraInfo(string id) => GetInspectraChannel(id)?.Info;
+
+        public bool IsInCycleModuleType(string id) => GetInspectraChannel(id)?.Info.ProfileType == cytaRio.Shared.ProfileBaseType.Cycle;
+
+        public int GetModuleNumber(string id) => GetInspectraChannel(id)?.Info.ModuleId ?? -1;
+
         public IEnumerable<LiveChannel> Channels => channels.Values;
+
+        public IEnumerable<LiveInspectraChannel> InspectraChannels => inspectra.Values;
 
         public LiveChannel GetChannel(string id)
         {
@@ -74,7 +105,8 @@ namespace qualelia.LiveData.Stub
                 foreach (string id in ids)
                     references[id] = references.TryGetValue(id, out int n) ? n + 1 : 1;
             }
-            return ids.Select(id => (IChannelInfo)new LiveChannelInfo(id, GetChannel(id))).ToArray();
+            return ids.Select(id => GetInspectraChannel(id) is LiveInspectraChannel i ? new LiveInspectraInfo(id, i)
+                : (IChannelInfo)new LiveChannelInfo(id, GetChannel(id))).ToArray();
         }
 
         public void AddReferencesEx(string[] ids, out IChannelInfo2[] infos) =>
