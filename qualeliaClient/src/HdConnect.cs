@@ -21,6 +21,8 @@ namespace qualelia.ClientHost
             form.Host.AddService(typeof(IMarkerSynchronization), new MarkerSynchronization());
             form.Host.AddService(typeof(IHelpService), new HelpService());
             form.Host.AddService(typeof(IUnitSystemManager), new UnitSystemManager());
+            // No live channels until File > Connect.
+            form.Host.DataProvider = new LiveDataProvider(new LiveChannel[0]);
         }
 
         public static void Connect(MainForm form, string hdDataFile, string liveDataFile, string host = null, int port = 0)
@@ -47,6 +49,8 @@ namespace qualelia.ClientHost
                 var parser = new LiveChannelIdParser(live);
                 form.Host.AddService(typeof(IChannelIdParser), parser);
                 form.Host.AddService(typeof(IChannelPropertiesProvider), parser);
+                form.Host.AddService(typeof(IInspectraInfoProvider), live);
+                form.Host.AddService(typeof(IModuleNumberProvider), live);
             }
         }
 

@@ -53,6 +53,7 @@ namespace qualelia.ClientHost
             newView.Enabled = newView.DropDownItems.Count > 0;
             view.DropDownItems.Add(newView);
             view.DropDownItems.Add("&Properties...", null, (s, e) => ShowViewProperties());
+            view.DropDownItems.Add("&Channels", null, (s, e) => new ChannelsForm(Host) { MdiParent = this }.Show());
             var tools = new ToolStripMenuItem("&Tools");
             tools.DropDownItems.Add("&Preferences...", null, (s, e) => ShowPreferences());
             tools.DropDownItems.Add("&Users...", null, (s, e) =>
@@ -112,7 +113,7 @@ namespace qualelia.ClientHost
             {
                 if (lastAdvance.TryGetValue(view, out DateTime last) && now - last < view.UpdateTime)
                     continue;
-                // The client has no inSpectra calculation: its results count as up to date at any time.
+                // The inSpectra stand-in computes its results when they are read: they are up to date at any time.
                 (view as IInspectraView)?.AdvanceInspectraTime(now.Ticks);
                 view.AdvanceTime(now.Ticks, !lastAdvance.ContainsKey(view));
                 lastAdvance[view] = now;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using qualelia.Client.Data;
 using qualelia.Client.View;
+using qualelia.HD.Client.Forms.Reader;
+using qualelia.HD.View;
 
 namespace qualelia.ClientHost
 {
@@ -41,7 +43,9 @@ namespace qualelia.ClientHost
         {
         }
 
-        public IChannelTree CreateChannelTree() => GetService(typeof(IChannelTree)) as IChannelTree;
+        /// <summary>A new tree of the connected HD server's signals; null before File > Connect.</summary>
+        public IChannelTree CreateChannelTree() =>
+            GetService(typeof(IHdReaderWF)) is IHdReaderWF reader ? new HdSignalTree(reader, true) : null;
     }
 
     /// <summary>
