@@ -45,7 +45,7 @@ namespace qualelia.Client.Data
         [System.Obsolete]
         HdCamera = 15,
         Wago = 16,
-        IN = 17,
+        IN = Inspectra,
         PA = 18,
         PV = 19,
         ZoneMeasurement = 20,
