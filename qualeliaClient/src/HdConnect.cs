@@ -4,6 +4,7 @@ using qualelia.Client.Data;
 using qualelia.Client.View;
 using qualelia.HD.Client.Forms.Reader;
 using qualelia.HD.Client.Interfaces;
+using qualelia.HD.Common;
 using qualelia.HdServer.Stub;
 using qualelia.LiveData.Stub;
 
@@ -47,6 +48,8 @@ namespace qualelia.ClientHost
                 form.Host.AddService(typeof(IDataProvider2), live);
                 form.Host.AddService(typeof(IDataProvider3), live);
                 var parser = new LiveChannelIdParser(live);
+                parser.OtherDisplayName = id => HdId.IsHdId(id) && form.Host.GetService(typeof(IHdReader)) is IHdReader hd
+                    ? hd.GetDisplayName(id, HdSignalNamePermissions.Disallowed, HdSignalNamePermissions.Disallowed) : null;
                 form.Host.AddService(typeof(IChannelIdParser), parser);
                 form.Host.AddService(typeof(IChannelPropertiesProvider), parser);
                 form.Host.AddService(typeof(IInspectraInfoProvider), live);

@@ -22,7 +22,10 @@ namespace qualelia.LiveData.Stub
             return channel == null ? ChannelType.InvalidId : System.Enum.TryParse(channel.Type, out ChannelType type) ? type : channel.Digital ? ChannelType.Digital : ChannelType.Analog;
         }
 
-        public string GetDisplayName(string id) => provider.GetChannel(id)?.Name ?? provider.GetInspectraChannel(id)?.Name ?? id;
+        /// <summary>Names the ids of other providers (the client hands HD signal ids to its HD reader).</summary>
+        public System.Func<string, string> OtherDisplayName { get; set; }
+
+        public string GetDisplayName(string id) => provider.GetChannel(id)?.Name ?? provider.GetInspectraChannel(id)?.Name ?? OtherDisplayName?.Invoke(id) ?? id;
 
         public int GetChannelDimension(string id) => provider.GetChannel(id) == null ? 0 : 1;
 
