@@ -733,7 +733,8 @@ namespace qualelia.View.EventTable
             if (hostType == HostType.Analyst)
                 return;
 
-            if (formAckComment.Visible)
+            // The comment dialog's editor shares these handlers; its Clear runs before it is shown.
+            if (formAckComment.Visible || formAckComment.Contains(sender as Control))
                 return;
 
             if (gridView.FocusedRowHandle < 0)

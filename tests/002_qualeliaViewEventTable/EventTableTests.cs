@@ -15,6 +15,9 @@ using qualelia.HD.Client.Forms.Reader;
 using qualelia.HD.Client.Interfaces;
 using qualelia.HD.Common;
 using qualelia.HdServer.Stub;
+using qualelia.View.HdQueries;
+using qualelia.View.HdQueries.Controls;
+using qualelia.View.HdQueries.Dialogs;
 using qualelia.Logging;
 using Xunit;
 
@@ -31,6 +34,7 @@ namespace qualelia.Tests.EventTable
         private readonly HdReader reader;
         private readonly IView view;
         private readonly GridView grid;
+        private readonly PluginCatalog plugins = new PluginCatalog();
 
         public EventTableTests()
         {
@@ -39,7 +43,6 @@ namespace qualelia.Tests.EventTable
             var ui = typeof(View.EventTable.EventTable).GetField("_uiContext", BindingFlags.NonPublic | BindingFlags.Static);
             RuntimeHelpers.RunClassConstructor(typeof(View.EventTable.EventTable).TypeHandle);
             ui.SetValue(null, SynchronizationContext.Current);
-            var plugins = new PluginCatalog();
             foreach (ViewPluginClassAttribute a in typeof(View.EventTable.EventTable).Assembly.GetCustomAttributes(typeof(ViewPluginClassAttribute), false))
                 plugins.Plugins.Add((IViewPlugin)Activator.CreateInstance(a.PluginType, true));
             form = new MainForm(plugins);
@@ -152,7 +155,9 @@ namespace qualelia.Tests.EventTable
         {
             TickInTree("Oil pressure low", "Die change");
             Run();
-            // The user ticks the ack box of the first row.
+            // The user ticks the ack box of the first row and gives the asked comment.
+            Settings.ForceAckComment = true;
+            OnDialog(f => { All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First().EditValue = "checked"; f.DialogResult = DialogResult.OK; });
             grid.FocusedRowHandle = 0;
             grid.FocusedColumn = grid.Columns.ColumnByFieldName("AckState");
             grid.ShowEditor();
@@ -161,14 +166,133 @@ namespace qualelia.Tests.EventTable
             var first = Rows()[0];
             Assert.Equal(EventState.Acknowledged, first.AckState);
             Assert.Equal("localhost/operator", first.UserHd);
+            Assert.Equal("checked", first.AckComment);
             Assert.Equal(1, Rows().Count(r => r.AckState == EventState.Acknowledged));
 
-            Settings.ForceAckComment = true;
             OnDialog(f => { All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First().EditValue = "shift check"; f.DialogResult = DialogResult.OK; });
             Button("btnAckAll").PerformClick();
             Run(1500);
             Assert.All(Rows(), r => Assert.Equal(EventState.Acknowledged, r.AckState));
             Assert.Equal(3, Rows().Count(r => r.AckComment == "shift check"));
+        }
+
+        [Fact]
+        public void PauseHoldsTheListAndAStoredQueryIsEditedAskedForItsVariableAndListed()
+        {
+            TickInTree("Oil pressure low", "Die change");
+            Run();
+            Button("btnPause").PerformClick();
+            now += TimeSpan.FromSeconds(60).Ticks;
+            Run();
+            Assert.Equal(4, Rows().Count);
+
+            // The stored query, chosen in the toolbar's query editor and edited in QueryConfigForm:
+            // its limit becomes a variable. Storing it on the server needs the user's rights.
+            ((PdaClientUser)reader.UserManager.GetCurrentUser()).ServerRights = PdaClientUser.ServerFlags.EditHdQueries | PdaClientUser.ServerFlags.SetEventQueries;
+            var combo = Find<QueryEdit>(view.MainControl);
+            combo.ShowPopup();
+            OnDialog(f =>
+            {
+                var config = (QueryConfigForm)f;
+                config.SelectedQuery = config.GetServerQueries().Single();
+                var qc = All(f).OfType<QueryControl>().Single();
+                Click(All(qc).OfType<PictureBox>().First(p => p.Image?.Tag is int i && i == 0));
+                All(qc).OfType<TextBox>().Single(t => t.Text == "variable").Text = "limit";
+                f.DialogResult = DialogResult.OK;
+            });
+            All(combo.PopupForm).OfType<Button>().Single().PerformClick();
+            Assert.Equal("Low pressure", combo.SelectedQuery.Name);
+            Assert.Equal("limit", reader.EventManager.GetQueries().Single().GetVariables().Single().Name);
+
+            // Running it asks for the variable; the result is listed.
+            OnDialog(f =>
+            {
+                All(f).OfType<NumericUpDown>().Single(n => n.Tag as string == "limit").Value = 76;
+                All(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            });
+            Button("btnQuery").PerformClick();
+            Run();
+            Assert.Equal(new[] { 75.0 }, Rows().Select(r => r.FloatValues["Pressure"]));
+        }
+
+        private static void Click(Control c) =>
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+
+        /// <summary>Shows a page of a preferences/properties dialog by its tree node and returns the page's control of that name.</summary>
+        private static T Page<T>(Form f, string node, string name) where T : Control
+        {
+            var tree = f.Controls.OfType<TreeView>().Single();
+            tree.SelectedNode = Nodes(tree.Nodes).Single(n => n.Text == node);
+            return All(f).OfType<T>().Single(c => c.Name == name);
+        }
+
+        [Fact]
+        public void PropertyPagesTakeEffectOnTheView()
+        {
+            var commander = new Commander { Client = new ViewCommander(form.Views) };
+            form.Host.AddService(typeof(IViewCommander), commander);
+            TickInTree("Oil pressure low", "Die change");
+            Run();
+            var userHd = grid.Columns.ColumnByFieldName("UserHd");
+            Assert.False(userHd.Visible);
+            OnDialog(f =>
+            {
+                Page<CheckBox>(f, "Event List", "cbShowSignalTree").Checked = false;
+                Page<CheckBox>(f, "Alarms", "cbLocalAck").Checked = true;
+                Page<CheckBox>(f, "Columns", "cbAckHdUser").Checked = true;
+                Page<CheckBox>(f, "Commands", "cbCommandOnSelect").Checked = true;
+                // A colour rule on the "Die change" events, made in FormRule and given a yellow background.
+                OnDialog(r =>
+                {
+                    All(r).OfType<RadioButton>().Single(b => b.Name == "rbEvents").Checked = true;
+                    Nodes(All(r).OfType<TreeView>().Single().Nodes).Single(n => n.Text == "Die change").Checked = true;
+                    All(r).OfType<Button>().Single(b => b.Name == "btnOk").PerformClick();
+                });
+                Page<Button>(f, "Style", "btnAdd").PerformClick();
+                var rules = (GridView)All(f).OfType<GridControl>().Single().MainView;
+                rules.SetRowCellValue(rules.RowCount - 1, rules.Columns.ColumnByFieldName("BackColor"), System.Drawing.Color.Yellow);
+                All(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+            });
+            ((IViewWithProperties)view).ShowProperties(form);
+            Run(1000);
+
+            Assert.DoesNotContain(All(view.MainControl).OfType<HdSignalTreeControl>(), t => t.Visible);
+            Assert.True(userHd.Visible);
+            int die = Rows().FindIndex(r => r.Name == "Die change" && grid.FocusedRowHandle != grid.GetRowHandle(Rows().IndexOf(r)));
+            var cell = typeof(GridView).GetMethod("GetCellAppearance", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal(System.Drawing.Color.Yellow, ((DevExpress.Utils.AppearanceObject)cell.Invoke(grid, new object[] { die, userHd, false, false })).BackColor);
+            // Commands on select: a click sends the row's command.
+            Mouse("OnMouseDown", 1, "Message");
+            Assert.Single(commander.Sent);
+            // Local acknowledge in alarm mode: the alarm is marked here, the server is not asked.
+            Button("btnAlarm").PerformClick();
+            Run();
+            Button("btnAckAll").PerformClick();
+            Assert.True(Rows().Single().Ack);
+            Assert.DoesNotContain(reader.Server.Stores.SelectMany(st => st.Events), e => e.Ack);
+        }
+
+        [Fact]
+        public void PreferencesGiveNewViewsTheirDefaults()
+        {
+            var before = new View.EventTable.EventTableSettings(View.Utility.Enums.HostType.View);
+            try
+            {
+                OnDialog(f =>
+                {
+                    Page<CheckBox>(f, "Columns", "cbAckHdUser").Checked = true;
+                    All(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
+                });
+                All(form).OfType<MenuStrip>().First().Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripItem>())
+                    .Single(i => i.Text == "&Preferences...").PerformClick();
+                Assert.False(grid.Columns.ColumnByFieldName("UserHd").Visible);
+                var fresh = form.AddView(plugins.Plugins.Single(), "EventTable");
+                Assert.True(((GridView)Find<GridControl>(fresh.MainControl).MainView).Columns.ColumnByFieldName("UserHd").Visible);
+            }
+            finally
+            {
+                before.SaveToRegistry();
+            }
         }
 
         [Fact]
@@ -202,7 +326,8 @@ namespace qualelia.Tests.EventTable
         private class Commander : IViewCommander
         {
             public readonly List<IViewCommand> Sent = new List<IViewCommand>();
-            public IViewTree CreateViewTree() => null;
+            public ViewCommander Client;
+            public IViewTree CreateViewTree() => Client?.CreateViewTree();
             public IViewTree CreateViewTree(IViewContainer subContainer) => null;
             public List<string> GetNames(List<string> viewIds) => viewIds;
             public IViewContainer GetParentContainer(IView containedView) => null;

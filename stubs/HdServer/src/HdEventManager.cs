@@ -68,17 +68,17 @@ namespace qualelia.HdServer.Stub
         }
 
         /// <summary>
-        /// Replaces the stored queries; without force it refuses (0) when the stored ones are no longer oldQueries.
+        /// Replaces the stored queries (2); without force it refuses as outdated (1) when the stored ones are no longer oldQueries.
         /// </summary>
         public int SetQueries(List<MultiEventQuery> oldQueries, List<MultiEventQuery> newQueries, bool force = false)
         {
             lock (Server.SyncRoot)
             {
                 if (!force && oldQueries != null && !oldQueries.SequenceEqual(Server.EventQueries, new QueryComparer()))
-                    return 0;
+                    return 1;
                 Server.EventQueries.Clear();
                 Server.EventQueries.AddRange(newQueries.Select(q => q.Clone()));
-                return 1;
+                return 2;
             }
         }
 
