@@ -5,7 +5,8 @@
 //   <LiveData>
 //     <Channel id="0:1" name="Speed" unit="m/min" comment1="" comment2="" timebase="0.1" digital="false">1 2 3 2 1</Channel>
 //   </LiveData>
-// timebase is in seconds. <Inspectra> elements add inSpectra channels over these (LiveInspectra.cs).
+// timebase is in seconds. <Inspectra> elements add inSpectra channels over these (LiveInspectra.cs,
+// kind="spectrum": LiveSpectrum.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -61,7 +62,7 @@ namespace qualelia.LiveData.Stub
                 string id = i.GetAttribute("id");
                 if (!cytaRio.Shared.PdaId.ParseInspectraId(id, out int module))
                     throw new FormatException("Not an inSpectra id: " + id);
-                provider.inspectra[id] = new LiveInspectraChannel(provider, id, i.GetAttribute("name"), module,
+                provider.inspectra[id] = i.GetAttribute("kind") == "spectrum" ? new LiveSpectrumChannel(provider, id, module, i) : new LiveInspectraChannel(provider, id, i.GetAttribute("name"), module,
                     i.GetAttribute("x"), i.GetAttribute("y"), i.GetAttribute("keyphasor"),
                     i.HasAttribute("clearance") ? double.Parse(i.GetAttribute("clearance"), CultureInfo.InvariantCulture) : 1);
             }

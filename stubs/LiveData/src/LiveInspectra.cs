@@ -20,8 +20,19 @@ namespace qualelia.LiveData.Stub
     public class LiveInspectraChannel : IChannel2, IInspectraChannelData, ISignalSearcher2
     {
         private readonly OrbitCalculator calculator;
-        private readonly List<InspectraRepetitiveResult> results = new List<InspectraRepetitiveResult>();
+        private readonly List<InspectraResult> results = new List<InspectraResult>();
         private long calculated, end;
+
+        /// <summary>
+        /// For other module kinds (LiveSpectrum.cs): they set Info and override Calculate.
+        /// </summary>
+        protected LiveInspectraChannel(LiveDataProvider provider, string id, string name)
+        {
+            Provider = provider;
+            Id = id;
+            Name = name;
+            calculated = end = provider.Start;
+        }
 
         public LiveInspectraChannel(LiveDataProvider provider, string id, string name, int module, string x, string y, string keyPhasor, double clearance)
         {
@@ -48,7 +59,7 @@ namespace qualelia.LiveData.Stub
 
         public LiveDataProvider Provider { get; }
         public string Id { get; }
-        public CalculationInformation Info { get; }
+        public CalculationInformation Info { get; protected set; }
         public string IdString => Id;
         public string Name { get; }
         public string Unit => "";
@@ -72,12 +83,19 @@ namespace qualelia.LiveData.Stub
                 long now = Provider.Clock() + 1;
                 if (now <= calculated)
                     return;
-                int done = results.Count;
                 end = now;
-                calculator.Calculate(calculated, now);
+                results.AddRange(Calculate(calculated, now, results.Count));
                 calculated = now;
-                results.AddRange(calculator.GetResults().Skip(done));
             }
+        }
+
+        /// <summary>
+        /// The new results of [from, to); done is the count of results so far.
+        /// </summary>
+        protected virtual IEnumerable<InspectraResult> Calculate(long from, long to, int done)
+        {
+            calculator.Calculate(from, to);
+            return calculator.GetResults().Skip(done);
         }
 
         public TimeRange AvailableTimeRange => new TimeRange(Provider.Start, Math.Max(Provider.Start, Provider.Clock() + 1));
@@ -107,7 +125,7 @@ namespace qualelia.LiveData.Stub
         public void addObject(object obj)
         {
             lock (results)
-                results.Add((InspectraRepetitiveResult)obj);
+                results.Add((InspectraResult)obj);
         }
 
         public float GetFloat(long timestamp) => (float)GetDouble(timestamp);
@@ -186,10 +204,10 @@ namespace qualelia.LiveData.Stub
     /// </summary>
     public class LiveInspectraIterator : IInspectraChannelDataIterator
     {
-        private readonly List<InspectraRepetitiveResult> results;
+        private readonly List<InspectraResult> results;
         private int index;
 
-        public LiveInspectraIterator(List<InspectraRepetitiveResult> results)
+        public LiveInspectraIterator(List<InspectraResult> results)
         {
             this.results = results;
         }

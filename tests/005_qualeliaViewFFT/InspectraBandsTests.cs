@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using qualelia.ClientHost;
+using Xunit;
+
+namespace qualelia.Tests.FFT
+{
+    using FFTView = qualelia.View.FFT.FFTView;
+
+    public class InspectraBandsTests
+    {
+        [Fact]
+        public void SpectrumModuleShowsItsBandValueAndAlarm()
+        {
+            // A 50 Hz sine of amplitude 1 at 1 kHz; the inSpectra spectrum module {i:2} has a band at 50 Hz with an alarm above 0.5.
+            string live = Path.GetTempFileName();
+            var values = Enumerable.Range(0, 200).Select(i => Math.Sin(2 * Math.PI * 50 * i / 1000.0).ToString("F4", System.Globalization.CultureInfo.InvariantCulture));
+            File.WriteAllText(live, "<LiveData><Channel id=\"0:1\" type=\"PA\" name=\"Sine\" unit=\"mm/s\" timebase=\"0.001\">" + string.Join(" ", values) + "</Channel>"
+                + "<Inspectra id=\"{i:2}\" kind=\"spectrum\" name=\"Sine spectrum\" input=\"0:1\" lines=\"500\"><Band number=\"1\" name=\"50 Hz\" center=\"50\" delta=\"10\">"
+                + "<Event number=\"1\" type=\"ALARM\" limit=\"0.5\"/></Band></Inspectra></LiveData>");
+            var catalog = PluginCatalog.Load(Path.GetDirectoryName(typeof(FFTView).Assembly.Location));
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                form.Show();
+                var view = (FFTView)form.AddView(catalog.FindPlugin("FFTView"), "FFTView", "Spectrum");
+                view.AddChannel("{i:2}");
+                var curve = view.Manager.AcManager.Curves.Single();
+                Assert.Equal("{i:2}", curve.InspectraId);
+                for (DateTime end = DateTime.Now.AddSeconds(4); DateTime.Now < end && curve.GetFrontCurveData() == null; System.Threading.Thread.Sleep(20))
+                    Application.DoEvents();
+                var band = curve.GetFrontCurveData().BandInformations.Single();
+                Assert.Equal("50 Hz", band.BandName);
+                Assert.InRange(band.Result.Peak, 0.5, 1.1);
+                Assert.True(band.Result.EventResults.Single().Value, "alarm");
+            }
+        }
+    }
+}
