@@ -182,9 +182,10 @@ namespace qualelia.Tests.TimePeriodsTables
             Assert.True(WaitFor(() => sink.Commands.Count == 1));
             Assert.Equal("C3", sink.Commands[0].Name);
 
-            // A double click on the second row (C2) sends that one.
+            // A double click on the row of C2 (below the auto filter row) sends that one.
             var display = Find<DataGridView>(table);
-            Rectangle cell = display.GetCellDisplayRectangle(0, 1, false);
+            int row = Enumerable.Range(0, display.RowCount).First(i => (string)display[0, i].FormattedValue == "C2");
+            Rectangle cell = display.GetCellDisplayRectangle(0, row, false);
             Cursor.Position = display.PointToScreen(new Point(cell.X + 5, cell.Y + cell.Height / 2));
             Call(display, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 2, 0));
             Call(display, "OnDoubleClick", EventArgs.Empty);

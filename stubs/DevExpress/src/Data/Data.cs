@@ -37,6 +37,8 @@ namespace DevExpress.Data.Filtering
         public static CriteriaOperator Or(params CriteriaOperator[] operands) => new GroupOperator(GroupOperatorType.Or, operands);
         public static bool ReferenceEqualsNull(CriteriaOperator op) => ReferenceEquals(op, null);
         public static string ToString(CriteriaOperator op) => op?.ToString() ?? "";
+        /// <summary>Reads criteria text as ToString writes it, e.g. "[IsUsed] = True And StartsWith([Name], 'a')".</summary>
+        public static CriteriaOperator Parse(string text, params object[] parameters) => CriteriaParser.Parse(text);
 
         internal static int Compare(object a, object b)
         {
@@ -66,7 +68,7 @@ namespace DevExpress.Data.Filtering
         public OperandValue(object value) { Value = value; }
         public object Value { get; set; }
         public override bool Fit(Func<string, object> getValue) => Value is bool b && b;
-        public override string ToString() => Value is string s ? "'" + s.Replace("'", "''") + "'" : Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
+        public override string ToString() => Value is string s ? "'" + s.Replace("'", "''") + "'" : Value is DateTime d ? "#" + d.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture) + "#" : Value == null ? "Null" : Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public class BinaryOperator : CriteriaOperator

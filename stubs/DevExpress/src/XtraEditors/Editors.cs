@@ -352,6 +352,7 @@ namespace DevExpress.XtraEditors
                     Enabled = eb.Enabled,
                 };
                 b.MouseDown += (s, e) => { if (e.Button == MouseButtons.Left) Properties.RaiseButtonPressed(this, new ButtonPressedEventArgs(eb)); };
+                b.MouseDown += (s, e) => OnMouseDown(e); // the buttons are part of the editor: a press is the editor's MouseDown too
                 b.Click += (s, e) => OnClickButton(new EditorButtonObjectInfoArgs(eb, Properties.Appearance) { Bounds = b.Bounds });
                 buttons.Add(b);
                 Controls.Add(b);

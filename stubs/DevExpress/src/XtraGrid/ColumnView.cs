@@ -18,7 +18,7 @@ using DevExpress.XtraGrid.Columns;
 
 namespace DevExpress.XtraGrid.Views.Base
 {
-    public abstract class ColumnView : BaseView
+    public abstract partial class ColumnView : BaseView
     {
         IList list;
         PropertyDescriptorCollection props;
@@ -129,7 +129,7 @@ namespace DevExpress.XtraGrid.Views.Base
         internal void RebuildRows(bool keepFocus)
         {
             dirtyRows = false;
-            object focusedItem = keepFocus && IsValidRowHandle(focusedRowHandle) && focusedRowHandle < rows.Count && list != null && rows[focusedRowHandle] < list.Count ? list[rows[focusedRowHandle]] : null;
+            object focusedItem = keepFocus && focusedRowHandle >= 0 && focusedRowHandle < rows.Count && list != null && rows[focusedRowHandle] < list.Count ? list[rows[focusedRowHandle]] : null;
             int oldCount = rows.Count;
             var result = new List<int>();
             if (list != null)
@@ -159,17 +159,19 @@ namespace DevExpress.XtraGrid.Views.Base
                     EndSorting?.Invoke(this, EventArgs.Empty);
                 }
             }
-            rows = result;
+            rows = BuildGroups(result);
+            BuildShown();
             selected.RemoveWhere(i => list == null || i >= list.Count);
             GridControl?.Display?.SyncRows();
             if (oldCount != rows.Count) RowCountChanged?.Invoke(this, EventArgs.Empty);
+            if (groupRows.Count > 0) OnGroupsBuilt();
             if (focusedItem != null && OptionsBehavior.KeepFocusedRowOnUpdate)
             {
                 int idx = -1;
                 for (int h = 0; h < rows.Count; h++) if (Equals(list[rows[h]], focusedItem)) { idx = h; break; }
                 SetFocusedRowHandleCore(idx >= 0 ? idx : Math.Min(focusedRowHandle, rows.Count - 1), true);
             }
-            else if (focusedRowHandle >= rows.Count || (focusedRowHandle < 0 && rows.Count > 0 && focusedRowHandle != GridControl.NewItemRowHandle && focusedRowHandle != GridControl.AutoFilterRowHandle))
+            else if (focusedRowHandle >= rows.Count || (focusedRowHandle < 0 && rows.Count > 0 && GetGroup(focusedRowHandle) == null && focusedRowHandle != GridControl.NewItemRowHandle && focusedRowHandle != GridControl.AutoFilterRowHandle))
                 SetFocusedRowHandleCore(rows.Count > 0 ? Math.Max(0, Math.Min(focusedRowHandle, rows.Count - 1)) : GridControl.InvalidRowHandle, true);
             else GridControl?.Display?.SyncFocus();
         }
@@ -275,7 +277,7 @@ namespace DevExpress.XtraGrid.Views.Base
         internal void OnColumnsChanged() { if (lockUpdate == 0) { dirtyRows = true; GridControl?.Display?.SyncColumns(); } }
         internal void OnColumnChanged(GridColumn c) { if (lockUpdate == 0) GridControl?.Display?.SyncColumns(); ColumnChanged?.Invoke(this, new ColumnEventArgs(c)); }
         internal void OnSortChanged() { if (lockUpdate == 0) RebuildRows(true); else dirtyRows = true; }
-        internal void OnFilterChanged() { if (lockUpdate == 0) RebuildRows(true); else dirtyRows = true; ColumnFilterChanged?.Invoke(this, EventArgs.Empty); }
+        internal void OnFilterChanged() { if (lockUpdate == 0) RebuildRows(true); else dirtyRows = true; GridControl?.UpdateFilterPanel(this as DevExpress.XtraGrid.Views.Grid.GridView); ColumnFilterChanged?.Invoke(this, EventArgs.Empty); }
         protected virtual void OnOptionsChanged() => GridControl?.Display?.SyncColumns();
         internal void RaiseColumnPositionChanged(GridColumn c) => ColumnPositionChanged?.Invoke(c, EventArgs.Empty);
 
@@ -304,8 +306,9 @@ namespace DevExpress.XtraGrid.Views.Base
         #endregion
 
         #region rows
-        public int RowCount { get { EnsureRows(); return rows.Count; } }
-        public int DataRowCount => RowCount;
+        /// <summary>The rows shown: group rows and the data rows of expanded groups (all data rows when not grouped).</summary>
+        public int RowCount { get { EnsureRows(); return shown?.Count ?? rows.Count; } }
+        public int DataRowCount { get { EnsureRows(); return rows.Count; } }
         public bool IsEmpty => RowCount == 0;
         public object GetRow(int rowHandle) { EnsureRows(); return rowHandle >= 0 && rowHandle < rows.Count ? list[rows[rowHandle]] : null; }
         public DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as DataRowView)?.Row;
@@ -313,27 +316,27 @@ namespace DevExpress.XtraGrid.Views.Base
         public DataRow GetFocusedDataRow() => GetDataRow(FocusedRowHandle);
         public int GetDataSourceRowIndex(int rowHandle) { EnsureRows(); return rowHandle >= 0 && rowHandle < rows.Count ? rows[rowHandle] : -1; }
         public int GetRowHandle(int dataSourceIndex) { EnsureRows(); int h = rows.IndexOf(dataSourceIndex); return h >= 0 ? h : GridControl.InvalidRowHandle; }
-        public int GetVisibleIndex(int rowHandle) => IsValidRowHandle(rowHandle) ? rowHandle : -1;
-        public int GetVisibleRowHandle(int visibleIndex) => visibleIndex >= 0 && visibleIndex < RowCount ? visibleIndex : GridControl.InvalidRowHandle;
+        public int GetVisibleIndex(int rowHandle) { EnsureRows(); return shown != null ? shown.IndexOf(rowHandle) : IsValidRowHandle(rowHandle) ? rowHandle : -1; }
+        public int GetVisibleRowHandle(int visibleIndex) => visibleIndex >= 0 && visibleIndex < RowCount ? (shown != null ? shown[visibleIndex] : visibleIndex) : GridControl.InvalidRowHandle;
         public int GetNextVisibleRow(int visibleIndex) => visibleIndex + 1 < RowCount ? visibleIndex + 1 : GridControl.InvalidRowHandle;
         public int GetPrevVisibleRow(int visibleIndex) => visibleIndex - 1 >= 0 && visibleIndex - 1 < RowCount ? visibleIndex - 1 : GridControl.InvalidRowHandle;
-        public bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < rows.Count || rowHandle == GridControl.NewItemRowHandle && IsNewRowPending;
-        public bool IsDataRow(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount;
+        public bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < rows.Count || GetGroup(rowHandle) != null || rowHandle == GridControl.NewItemRowHandle && IsNewRowPending;
+        public bool IsDataRow(int rowHandle) => rowHandle >= 0 && rowHandle < DataRowCount;
         public virtual bool IsGroupRow(int rowHandle) => false;
         public bool IsNewItemRow(int rowHandle) => rowHandle == GridControl.NewItemRowHandle;
         public bool IsFilterRow(int rowHandle) => rowHandle == GridControl.AutoFilterRowHandle;
-        public bool IsLastRow => FocusedRowHandle == RowCount - 1;
+        public bool IsLastRow => GetVisibleIndex(FocusedRowHandle) == RowCount - 1;
         internal bool IsNewRowPending { get; set; }
         public int LocateByValue(string fieldName, object value) => LocateByValue(0, Columns.ColumnByFieldName(fieldName), value);
         public int LocateByValue(int startRowHandle, GridColumn column, object value)
         {
             if (column == null) return GridControl.InvalidRowHandle;
-            for (int h = Math.Max(0, startRowHandle); h < RowCount; h++) if (Equals(GetRowCellValue(h, column), value)) return h;
+            for (int h = Math.Max(0, startRowHandle); h < DataRowCount; h++) if (Equals(GetRowCellValue(h, column), value)) return h;
             return GridControl.InvalidRowHandle;
         }
         public int LocateByDisplayText(int startRowHandle, GridColumn column, string text)
         {
-            for (int h = Math.Max(0, startRowHandle); h < RowCount; h++) if (GetRowCellDisplayText(h, column) == text) return h;
+            for (int h = Math.Max(0, startRowHandle); h < DataRowCount; h++) if (GetRowCellDisplayText(h, column) == text) return h;
             return GridControl.InvalidRowHandle;
         }
         public int FindRow(object row) { EnsureRows(); for (int h = 0; h < rows.Count; h++) if (Equals(list[rows[h]], row)) return h; return GridControl.InvalidRowHandle; }
@@ -429,7 +432,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
         public virtual GridColumn FocusedColumn
         {
-            get => focusedColumn ?? (VisibleColumns.Count > 0 ? VisibleColumns[0] : null);
+            get => focusedColumn != null && Columns.Contains(focusedColumn) ? focusedColumn : (VisibleColumns.Count > 0 ? VisibleColumns[0] : null);
             set
             {
                 if (focusedColumn == value) return;
@@ -445,11 +448,11 @@ namespace DevExpress.XtraGrid.Views.Base
         public void MakeRowVisible(int rowHandle) => GridControl?.Display?.MakeRowVisible(rowHandle);
         public void MakeRowVisible(int rowHandle, bool invalidate) => MakeRowVisible(rowHandle);
         public void MakeColumnVisible(GridColumn column) { }
-        public void MoveFirst() => FocusedRowHandle = 0;
-        public void MoveLast() => FocusedRowHandle = RowCount - 1;
-        public void MoveNext() { if (FocusedRowHandle + 1 < RowCount) FocusedRowHandle = FocusedRowHandle + 1; }
-        public void MovePrev() { if (FocusedRowHandle > 0) FocusedRowHandle = FocusedRowHandle - 1; }
-        public void MoveBy(int delta) => FocusedRowHandle = Math.Max(0, Math.Min(RowCount - 1, FocusedRowHandle + delta));
+        public void MoveFirst() => FocusedRowHandle = GetVisibleRowHandle(0);
+        public void MoveLast() => FocusedRowHandle = GetVisibleRowHandle(RowCount - 1);
+        public void MoveNext() => MoveBy(1);
+        public void MovePrev() => MoveBy(-1);
+        public void MoveBy(int delta) { if (RowCount > 0) FocusedRowHandle = GetVisibleRowHandle(Math.Max(0, Math.Min(RowCount - 1, GetVisibleIndex(FocusedRowHandle) + delta))); }
         public void MoveNextPage() => MoveBy(10);
         public void MovePrevPage() => MoveBy(-10);
 
@@ -471,7 +474,7 @@ namespace DevExpress.XtraGrid.Views.Base
             SetSelected(Enumerable.Range(a, b - a + 1), true, false);
         }
         public void SelectRange(int startRowHandle, int endRowHandle) => SelectRows(startRowHandle, endRowHandle);
-        public virtual void SelectAll() => SetSelected(Enumerable.Range(0, RowCount), true, false);
+        public virtual void SelectAll() => SetSelected(Enumerable.Range(0, DataRowCount), true, false);
         public void ClearSelection() => SetSelected(new int[0], false, true);
         public void InvertRowSelection(int rowHandle) { if (IsRowSelected(rowHandle)) UnselectRow(rowHandle); else SelectRow(rowHandle); }
         public virtual void BeginSelection() => BeginUpdate();
@@ -508,7 +511,18 @@ namespace DevExpress.XtraGrid.Views.Base
         #region sorting and filtering
         public void ClearSorting() => SortInfo.Clear();
         public void ClearGrouping() { BeginUpdate(); foreach (GridColumn c in Columns) c.SetGroupQuiet(-1); EndUpdate(); }
-        public string ActiveFilterString { get => activeFilter?.ToString() ?? ""; set { if (string.IsNullOrEmpty(value)) ActiveFilterCriteria = null; } }
+        /// <summary>The filter as text: the column filters and the view's own criteria; set, it is parsed into the view's criteria.</summary>
+        public string ActiveFilterString
+        {
+            get
+            {
+                var all = Columns.Cast<GridColumn>().Select(c => c.FilterInfo.FilterCriteria).Where(f => !ReferenceEquals(f, null)).ToList();
+                if (!ReferenceEquals(activeFilter, null)) all.Add(activeFilter);
+                return all.Count == 0 ? "" : all.Count == 1 ? all[0].ToString() : CriteriaOperator.And(all.ToArray()).ToString();
+            }
+            set => ActiveFilterCriteria = string.IsNullOrEmpty(value) ? null : CriteriaOperator.Parse(value);
+        }
+        public ViewFilter ActiveFilter => new ViewFilter(this);
         public CriteriaOperator ActiveFilterCriteria { get => activeFilter; set { activeFilter = value; OnFilterChanged(); } }
         public void ClearColumnsFilter()
         {
@@ -557,7 +571,8 @@ namespace DevExpress.XtraGrid.Views.Base
 
         internal virtual bool CanEditCellCore(int rowHandle, GridColumn column) => true;
         internal bool CanEditCell(int rowHandle, GridColumn column) =>
-            column != null && CanEditCellCore(rowHandle, column) && IsEditableView && column.OptionsColumn.AllowEdit && !column.OptionsColumn.ReadOnly && (IsValidRowHandle(rowHandle) || rowHandle == GridControl.AutoFilterRowHandle);
+            column != null && (rowHandle == GridControl.AutoFilterRowHandle ? column.OptionsFilter.AllowAutoFilter && column.OptionsFilter.AllowFilter
+                : CanEditCellCore(rowHandle, column) && IsEditableView && column.OptionsColumn.AllowEdit && !column.OptionsColumn.ReadOnly && (IsDataRow(rowHandle) || rowHandle == GridControl.NewItemRowHandle && IsNewRowPending));
 
         internal virtual RepositoryItem GetRowCellRepositoryItem(int rowHandle, GridColumn column, bool forEditing) => column.ColumnEdit;
 
@@ -571,7 +586,7 @@ namespace DevExpress.XtraGrid.Views.Base
             ShowingEditor?.Invoke(this, ce);
             if (ce.Cancel) return;
             var item = GetRowCellRepositoryItem(row, column, true) ?? new RepositoryItemTextEdit();
-            if (item.ReadOnly) return;
+            if (item.ReadOnly && row != GridControl.AutoFilterRowHandle) return;
             var editor = item.CreateEditor();
             editor.Properties.Assign(item);
             editor.SetEditValueQuiet(GetRowCellValue(row, column)); // opening the editor is no user change

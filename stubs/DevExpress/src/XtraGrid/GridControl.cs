@@ -75,10 +75,21 @@ namespace DevExpress.XtraGrid
             ViewCollection = new ViewRepositoryCollection(this);
             Display = new GridDisplay(this) { Dock = DockStyle.Fill };
             Controls.Add(Display);
+            // The filter panel: the active filter's text below the rows; a click on it clears the filter.
+            FilterPanel = new Label { Dock = DockStyle.Bottom, Visible = false, AutoEllipsis = true, BorderStyle = BorderStyle.FixedSingle, Height = Font.Height + 8, TextAlign = ContentAlignment.MiddleLeft, Cursor = Cursors.Hand };
+            FilterPanel.Click += (s, e) => (MainView as ColumnView)?.ClearColumnsFilter();
+            Controls.Add(FilterPanel);
             LevelTree = new GridLevelNode();
         }
 
         internal GridDisplay Display { get; }
+        readonly Label FilterPanel;
+        internal void UpdateFilterPanel(DevExpress.XtraGrid.Views.Grid.GridView view)
+        {
+            if (view == null || view != MainView) return;
+            FilterPanel.Text = "[x]  " + view.ActiveFilterString;
+            FilterPanel.Visible = view.IsShowFilterPanel;
+        }
 
         public object DataSource
         {

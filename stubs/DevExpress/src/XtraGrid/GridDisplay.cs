@@ -48,10 +48,30 @@ namespace DevExpress.XtraGrid
 
         internal void SetView(ColumnView v) { view = v; SyncColumns(); }
 
+        /// <summary>The view's visible index of the top row.</summary>
         internal int TopRow
         {
-            get => FirstDisplayedScrollingRowIndex < 0 ? 0 : FirstDisplayedScrollingRowIndex;
-            set { if (value >= 0 && value < RowCount) try { FirstDisplayedScrollingRowIndex = value; } catch (InvalidOperationException) { } }
+            get => Math.Max(0, FirstDisplayedScrollingRowIndex - FilterRows);
+            set { if (value >= 0 && value + FilterRows < RowCount) try { FirstDisplayedScrollingRowIndex = value + FilterRows; } catch (InvalidOperationException) { } }
+        }
+
+        /// <summary>Display rows: the auto filter row on top when shown, then the view's visible rows (group rows and data rows).</summary>
+        int FilterRows => view != null && view.OptionsView.ShowAutoFilterRow && Columns.Count > 0 ? 1 : 0;
+        internal int HandleAt(int index) => view == null || index < 0 || index >= RowCount ? GridControl.InvalidRowHandle : index < FilterRows ? GridControl.AutoFilterRowHandle : view.GetVisibleRowHandle(index - FilterRows);
+        internal int RowIndexOf(int handle)
+        {
+            if (view == null) return -1;
+            int i = handle == GridControl.AutoFilterRowHandle ? (FilterRows > 0 ? 0 : -1) : view.GetVisibleIndex(handle);
+            if (i >= 0 && handle != GridControl.AutoFilterRowHandle) i += FilterRows;
+            return i < RowCount ? i : -1;
+        }
+        bool ShowsCells(int handle) => view.IsDataRow(handle) || handle == GridControl.AutoFilterRowHandle;
+
+        /// <summary>The expand button of a group row, indented by its level.</summary>
+        Rectangle GroupButton(int rowIndex, int level)
+        {
+            var r = GetRowDisplayRectangle(rowIndex, false);
+            return new Rectangle((RowHeadersVisible ? RowHeadersWidth : 0) + level * 16 + 4, r.Y + (r.Height - 9) / 2, 9, 9);
         }
 
         GridColumn ColumnAt(int index) => index >= 0 && index < Columns.Count ? Columns[index].Tag as GridColumn : null;
@@ -102,7 +122,7 @@ namespace DevExpress.XtraGrid
                 bandRow = bv != null && bv.Bands.Count > 0 && bv.OptionsView.ShowBands != DefaultBoolean.False && ColumnHeadersVisible ? Font.Height + 8 : 0;
                 ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
                 ColumnHeadersHeight = Font.Height + 9 + bandRow;
-                SetRowCount(view.RowCount);
+                SetRowCount(view.RowCount + FilterRows);
             }
             finally { syncing = false; }
             SyncFocus();
@@ -149,7 +169,7 @@ namespace DevExpress.XtraGrid
             try
             {
                 if (Columns.Count == 0 && view.VisibleColumns.Count > 0) { syncing = false; SyncColumns(); return; }
-                if (RowCount != view.RowCount) SetRowCount(view.RowCount);
+                if (RowCount != view.RowCount + FilterRows) SetRowCount(view.RowCount + FilterRows);
                 Invalidate();
             }
             finally { syncing = false; }
@@ -162,18 +182,18 @@ namespace DevExpress.XtraGrid
             syncing = true;
             try
             {
-                int h = view.FocusedRowHandle;
-                if (h >= 0 && h < RowCount && Columns.Count > 0 && IsHandleCreated && ClientSize.Height > ColumnHeadersHeight + RowTemplate.Height)
+                int h = RowIndexOf(view.FocusedRowHandle);
+                if (h >= 0 && Columns.Count > 0 && IsHandleCreated && ClientSize.Height > ColumnHeadersHeight + RowTemplate.Height)
                 {
                     int ci = Math.Max(0, IndexOf(view.FocusedColumn));
                     int top = FirstDisplayedScrollingRowIndex, shown = DisplayedRowCount(false);
                     if (CurrentCell == null || CurrentCell.RowIndex != h || CurrentCell.ColumnIndex != ci)
                         try { CurrentCell = this[ci, h]; } catch (InvalidOperationException) { }
-                    if (top >= 0 && h >= top && h < top + shown && FirstDisplayedScrollingRowIndex != top) TopRow = top;
+                    if (top >= 0 && h >= top && h < top + shown && FirstDisplayedScrollingRowIndex != top) try { FirstDisplayedScrollingRowIndex = top; } catch (InvalidOperationException) { }
                 }
                 ClearSelection();
                 foreach (int r in view.GetSelectedRows())
-                    if (r >= 0 && r < RowCount) Rows[r].Selected = true;
+                    if (RowIndexOf(r) >= 0) Rows[RowIndexOf(r)].Selected = true;
                 Invalidate();
             }
             finally { syncing = false; }
@@ -190,12 +210,13 @@ namespace DevExpress.XtraGrid
         protected override void OnHandleCreated(EventArgs e) { base.OnHandleCreated(e); SyncFocus(); }
 
         internal ScrollBar GetScrollBar(bool horz) => horz ? HorizontalScrollBar : (ScrollBar)VerticalScrollBar;
-        internal void InvalidateRow(int h) { if (h >= 0 && h < RowCount) base.InvalidateRow(h); }
+        internal void InvalidateRow(int h) { h = RowIndexOf(h); if (h >= 0) base.InvalidateRow(h); }
         internal void MakeRowVisible(int h)
         {
-            if (h < 0 || h >= RowCount) return;
-            int shown = DisplayedRowCount(false);
-            if (h < TopRow || h >= TopRow + shown) TopRow = Math.Max(0, h - shown / 2);
+            h = RowIndexOf(h);
+            if (h < 0) return;
+            int shown = DisplayedRowCount(false), top = Math.Max(0, FirstDisplayedScrollingRowIndex);
+            if (h < top || h >= top + shown) try { FirstDisplayedScrollingRowIndex = Math.Max(0, h - shown / 2); } catch (InvalidOperationException) { }
         }
 
         #region values and painting
@@ -203,21 +224,24 @@ namespace DevExpress.XtraGrid
         {
             base.OnCellValueNeeded(e);
             var c = ColumnAt(e.ColumnIndex);
-            if (view == null || c == null || e.RowIndex >= view.RowCount) return;
+            int h = HandleAt(e.RowIndex);
+            if (view == null || c == null) return;
+            if (!ShowsCells(h)) { if (Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn) e.Value = false; return; }
             if (Columns[e.ColumnIndex] is DataGridViewCheckBoxColumn)
             {
-                object v = view.GetRowCellValue(e.RowIndex, c);
+                object v = view.GetRowCellValue(h, c);
                 e.Value = c.ColumnEdit is RepositoryItemCheckEdit ce ? ce.IsChecked(v) : v is bool b && b;
             }
-            else e.Value = view.GetRowCellDisplayText(e.RowIndex, c);
+            else e.Value = view.GetRowCellDisplayText(h, c);
         }
 
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
         {
             base.OnCellFormatting(e);
             var c = ColumnAt(e.ColumnIndex);
-            if (GridView == null || c == null || e.RowIndex < 0 || e.RowIndex >= view.RowCount) return;
-            var a = GridView.GetCellAppearance(e.RowIndex, c, view.IsRowSelected(e.RowIndex), e.RowIndex == view.FocusedRowHandle);
+            int h = HandleAt(e.RowIndex);
+            if (GridView == null || c == null || !ShowsCells(h)) return;
+            var a = GridView.GetCellAppearance(h, c, view.IsRowSelected(h), h == view.FocusedRowHandle);
             Apply(a, e.CellStyle);
         }
 
@@ -248,20 +272,21 @@ namespace DevExpress.XtraGrid
             }
             using (var cache = new GraphicsCache(e.Graphics))
             {
-                if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && gv.HasCustomDrawCell && e.RowIndex < view.RowCount)
+                int h = HandleAt(e.RowIndex);
+                if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && gv.HasCustomDrawCell && ShowsCells(h))
                 {
                     var c = ColumnAt(e.ColumnIndex);
                     bool sel = (e.State & DataGridViewElementStates.Selected) != 0;
-                    var a = gv.GetCellAppearance(e.RowIndex, c, sel, e.RowIndex == view.FocusedRowHandle);
+                    var a = gv.GetCellAppearance(h, c, sel, h == view.FocusedRowHandle);
                     if (sel && !a.Options.UseBackColor) { a.BackColor = e.CellStyle.SelectionBackColor; a.ForeColor = e.CellStyle.SelectionForeColor; }
                     if (!a.Options.UseBackColor) a.BackColor = e.CellStyle.BackColor;
                     if (!a.Options.UseForeColor) a.ForeColor = e.CellStyle.ForeColor;
                     if (a.TextOptions.HAlignment == HorzAlignment.Default) a.TextOptions.HAlignment = e.CellStyle.Alignment == DataGridViewContentAlignment.MiddleRight ? HorzAlignment.Far : e.CellStyle.Alignment == DataGridViewContentAlignment.MiddleCenter ? HorzAlignment.Center : HorzAlignment.Near;
-                    string text = view.GetRowCellDisplayText(e.RowIndex, c);
-                    var args = new RowCellCustomDrawEventArgs(cache, e.CellBounds, a, e.RowIndex, c, view.GetRowCellValue(e.RowIndex, c), text);
+                    string text = view.GetRowCellDisplayText(h, c);
+                    var args = new RowCellCustomDrawEventArgs(cache, e.CellBounds, a, h, c, view.GetRowCellValue(h, c), text);
                     var rowRect = new Rectangle(0, e.CellBounds.Y, ClientSize.Width, e.CellBounds.Height);
-                    var info = new GridCellInfo(c, e.RowIndex, e.CellBounds) { CellValue = args.CellValue, DisplayText = text, Appearance = a,
-                        RowInfo = new GridDataRowInfo { RowHandle = e.RowIndex, VisibleIndex = e.RowIndex, Bounds = rowRect, DataBounds = rowRect, Cache = cache } };
+                    var info = new GridCellInfo(c, h, e.CellBounds) { CellValue = args.CellValue, DisplayText = text, Appearance = a,
+                        RowInfo = new GridDataRowInfo { RowHandle = h, VisibleIndex = e.RowIndex - FilterRows, Bounds = rowRect, DataBounds = rowRect, Cache = cache } };
                     args.Cell = info;
                     bool drawn = false;
                     args.defaultDraw = () => { e.Paint(e.ClipBounds, DataGridViewPaintParts.All); drawn = true; };
@@ -279,8 +304,8 @@ namespace DevExpress.XtraGrid
                 }
                 else if (e.RowIndex >= 0 && e.ColumnIndex < 0 && gv.HasCustomDrawRowIndicator)
                 {
-                    var info = new IndicatorObjectInfoArgs(e.CellBounds, new AppearanceObject()) { Cache = cache, Kind = IndicatorKind.Row, ImageIndex = e.RowIndex == view.FocusedRowHandle ? 0 : -1 };
-                    var args = new RowIndicatorCustomDrawEventArgs(cache, e.RowIndex, new IndicatorObjectPainter(), info);
+                    var info = new IndicatorObjectInfoArgs(e.CellBounds, new AppearanceObject()) { Cache = cache, Kind = IndicatorKind.Row, ImageIndex = h == view.FocusedRowHandle ? 0 : -1 };
+                    var args = new RowIndicatorCustomDrawEventArgs(cache, h, new IndicatorObjectPainter(), info);
                     gv.RaiseCustomDrawRowIndicator(args);
                     if (args.Handled) { e.Handled = true; return; }
                     if (!string.IsNullOrEmpty(info.DisplayText)) { args.Painter.DrawObject(info); e.Handled = true; }
@@ -300,11 +325,12 @@ namespace DevExpress.XtraGrid
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            if (view != null && RowCount == 0)
+            if (view != null && view.RowCount == 0)
                 using (var cache = new GraphicsCache(e.Graphics))
                 {
                     var r = ClientRectangle;
-                    if (ColumnHeadersVisible) r = new Rectangle(r.X, r.Y + ColumnHeadersHeight, r.Width, Math.Max(0, r.Height - ColumnHeadersHeight));
+                    int top = (ColumnHeadersVisible ? ColumnHeadersHeight : 0) + (FilterRows > 0 ? Rows[0].Height : 0);
+                    r = new Rectangle(r.X, r.Y + top, r.Width, Math.Max(0, r.Height - top));
                     view.RaiseCustomDrawEmptyForeground(new CustomDrawEventArgs(cache, r, new AppearanceObject()));
                 }
         }
@@ -314,6 +340,36 @@ namespace DevExpress.XtraGrid
             base.OnRowPrePaint(e);
             if (view?.OptionsSelection.EnableAppearanceFocusedCell == true) return;
             e.PaintParts &= ~DataGridViewPaintParts.Focus;
+        }
+
+        /// <summary>Draws a group row over its (empty) cells: CustomDrawGroupRow first, else the button and the group text.</summary>
+        protected override void OnRowPostPaint(DataGridViewRowPostPaintEventArgs e)
+        {
+            base.OnRowPostPaint(e);
+            int h = HandleAt(e.RowIndex);
+            var g = view?.GetGroup(h);
+            if (g == null || GridView == null) return;
+            int x = RowHeadersVisible ? RowHeadersWidth : 0;
+            var bounds = new Rectangle(x, e.RowBounds.Y, Math.Max(0, e.RowBounds.Right - x), e.RowBounds.Height - 1);
+            var button = GroupButton(e.RowIndex, g.Level);
+            bool focused = h == view.FocusedRowHandle, expanded = view.IsGroupExpanded(h);
+            var a = GridView.GetGroupRowAppearance(h, focused);
+            var info = new GridGroupRowInfo { RowHandle = h, VisibleIndex = e.RowIndex - FilterRows, Bounds = bounds, ButtonBounds = button, Level = g.Level, Appearance = a,
+                DataBounds = new Rectangle(button.Right + 4, bounds.Y, Math.Max(0, bounds.Right - button.Right - 4), bounds.Height), GroupText = view.GetGroupText(g), EditValue = g.Value, Column = g.Column, GroupExpanded = expanded };
+            using (var cache = new GraphicsCache(e.Graphics))
+            {
+                var args = new RowObjectCustomDrawEventArgs(cache, h, new GridObjectPainter(GridView), info, a);
+                GridView.RaiseCustomDrawGroupRow(args);
+                if (args.Handled) return;
+                Color back = a.Options.UseBackColor ? a.BackColor : focused ? SystemColors.Highlight : SystemColors.Control;
+                Color fore = a.Options.UseForeColor ? a.ForeColor : focused ? SystemColors.HighlightText : SystemColors.ControlText;
+                using (var b = new SolidBrush(back)) e.Graphics.FillRectangle(b, bounds);
+                e.Graphics.FillRectangle(Brushes.White, button);
+                e.Graphics.DrawRectangle(SystemPens.ControlDark, button);
+                e.Graphics.DrawLine(SystemPens.ControlText, button.X + 2, button.Y + 4, button.Right - 2, button.Y + 4);
+                if (!expanded) e.Graphics.DrawLine(SystemPens.ControlText, button.X + 4, button.Y + 2, button.X + 4, button.Bottom - 2);
+                TextRenderer.DrawText(e.Graphics, info.GroupText, a.Options.UseFont ? a.Font : Font, info.DataBounds, fore, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
+            }
         }
         #endregion
 
@@ -326,7 +382,10 @@ namespace DevExpress.XtraGrid
             try
             {
                 view.SetFocusedColumnFromDisplay(ColumnAt(CurrentCell.ColumnIndex));
-                if (view.FocusedRowHandle != CurrentCell.RowIndex) view.SetFocusedRowHandleCore(CurrentCell.RowIndex, false);
+                int h = HandleAt(CurrentCell.RowIndex);
+                // The auto filter row takes the focus only from the user (the display puts its current cell on row 0 by itself).
+                if (h == GridControl.AutoFilterRowHandle && userInput == 0 && view.FocusedRowHandle != h) { if (IsHandleCreated) BeginInvoke((Action)SyncFocus); return; }
+                if (view.FocusedRowHandle != h) view.SetFocusedRowHandleCore(h, false);
             }
             finally { syncing = false; }
         }
@@ -338,7 +397,7 @@ namespace DevExpress.XtraGrid
             var handles = SelectionMode == DataGridViewSelectionMode.FullRowSelect
                 ? SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index)
                 : SelectedCells.Cast<DataGridViewCell>().Select(c => c.RowIndex).Distinct();
-            view.SetSelectionFromDisplay(handles.ToList());
+            view.SetSelectionFromDisplay(handles.Select(HandleAt).Where(view.IsDataRow).ToList());
         }
 
         protected override void OnColumnHeaderMouseClick(DataGridViewCellMouseEventArgs e)
@@ -389,8 +448,11 @@ namespace DevExpress.XtraGrid
         protected override void OnMouseDown(MouseEventArgs e)
         {
             if (editor != null && !editor.Bounds.Contains(e.Location)) view?.CloseEditor();
-            base.OnMouseDown(e);
+            var hit = GridView != null && e.Button == MouseButtons.Left ? CalcHitInfo(GridView, e.Location) : null;
+            userInput++;
+            try { base.OnMouseDown(e); } finally { userInput--; }
             view?.RaiseMouseDown(new DXMouseEventArgs(e));
+            if (hit != null && hit.HitTest == GridHitTest.RowGroupButton) GridView.SetRowExpanded(hit.RowHandle, !view.IsGroupExpanded(hit.RowHandle));
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
@@ -424,23 +486,27 @@ namespace DevExpress.XtraGrid
             base.OnCellMouseClick(e);
             if (view == null || e.Button != MouseButtons.Left || e.RowIndex < 0 || e.ColumnIndex < 0) return;
             var c = ColumnAt(e.ColumnIndex);
-            if (!view.CanEditCell(e.RowIndex, c)) return;
+            int h = HandleAt(e.RowIndex);
+            // A column that can't take the focus gets no in-place editor from a click (the view's own MouseDown handler may open one).
+            if (!view.CanEditCell(h, c) || !c.OptionsColumn.AllowFocus) return;
             if (c.ColumnEdit is RepositoryItemCheckEdit ce)
             {
                 if (ce.ReadOnly) return;
-                object v = view.GetRowCellValue(e.RowIndex, c);
-                view.SetRowCellValue(e.RowIndex, c, ce.GetNextValue(v));
+                object v = view.GetRowCellValue(h, c);
+                view.SetRowCellValue(h, c, ce.GetNextValue(v));
                 return;
             }
             var mode = view.OptionsBehavior.EditorShowMode;
-            if (mode == EditorShowMode.MouseDown || mode == EditorShowMode.MouseUp || mode == EditorShowMode.Click || (mode == EditorShowMode.Default || mode == EditorShowMode.MouseDownFocused) && e.Clicks == 1 && view.FocusedRowHandle == e.RowIndex && !view.OptionsSelection.MultiSelect)
+            if (mode == EditorShowMode.MouseDown || mode == EditorShowMode.MouseUp || mode == EditorShowMode.Click || (mode == EditorShowMode.Default || mode == EditorShowMode.MouseDownFocused) && e.Clicks == 1 && view.FocusedRowHandle == h && (!view.OptionsSelection.MultiSelect || h == GridControl.AutoFilterRowHandle))
                 view.ShowEditor();
         }
 
         protected override void OnCellMouseDoubleClick(DataGridViewCellMouseEventArgs e)
         {
             base.OnCellMouseDoubleClick(e);
-            if (view != null && e.RowIndex >= 0 && e.ColumnIndex >= 0 && !(ColumnAt(e.ColumnIndex)?.ColumnEdit is RepositoryItemCheckEdit)) view.ShowEditor();
+            int h = HandleAt(e.RowIndex);
+            if (GridView != null && view.GetGroup(h) != null && e.Button == MouseButtons.Left) GridView.SetRowExpanded(h, !view.IsGroupExpanded(h));
+            else if (view != null && e.RowIndex >= 0 && e.ColumnIndex >= 0 && !(ColumnAt(e.ColumnIndex)?.ColumnEdit is RepositoryItemCheckEdit)) view.ShowEditor();
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
@@ -448,9 +514,14 @@ namespace DevExpress.XtraGrid
             view?.RaiseKeyDown(e);
             if (e.Handled || grid.RaiseProcessGridKey(e)) return;
             if (view != null && e.KeyCode == Keys.F2) { view.ShowEditor(); e.Handled = true; return; }
+            if (GridView != null && view.GetGroup(view.FocusedRowHandle) != null && (e.KeyCode == Keys.Right || e.KeyCode == Keys.Add || e.KeyCode == Keys.Left || e.KeyCode == Keys.Subtract))
+            { GridView.SetRowExpanded(view.FocusedRowHandle, e.KeyCode == Keys.Right || e.KeyCode == Keys.Add); e.Handled = true; return; }
             if (e.Control && e.KeyCode == Keys.C) { CopyToClipboard(); e.Handled = true; return; }
-            base.OnKeyDown(e);
+            userInput++;
+            try { base.OnKeyDown(e); } finally { userInput--; }
         }
+        int userInput;
+        protected override bool ProcessDialogKey(Keys keyData) { userInput++; try { return base.ProcessDialogKey(keyData); } finally { userInput--; } }
         protected override void OnKeyUp(KeyEventArgs e) { view?.RaiseKeyUp(e); if (!e.Handled) base.OnKeyUp(e); }
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
@@ -469,11 +540,11 @@ namespace DevExpress.XtraGrid
         #region editor
         internal void PlaceEditor(BaseEdit ed, int row, GridColumn column)
         {
-            int ci = IndexOf(column);
-            if (ci < 0 || row < 0 || row >= RowCount) return;
+            int ci = IndexOf(column), ri = RowIndexOf(row);
+            if (ci < 0 || ri < 0) return;
             MakeRowVisible(row);
             editor = ed;
-            var r = GetCellDisplayRectangle(ci, row, false);
+            var r = GetCellDisplayRectangle(ci, ri, false);
             ed.Bounds = r;
             ed.InGrid = true;
             Controls.Add(ed);
@@ -509,9 +580,12 @@ namespace DevExpress.XtraGrid
             switch (ht.Type)
             {
                 case DataGridViewHitTestType.Cell:
-                    hi.HitTest = GridHitTest.RowCell; hi.RowHandle = ht.RowIndex; hi.Column = ColumnAt(ht.ColumnIndex); break;
+                    hi.RowHandle = HandleAt(ht.RowIndex);
+                    var g = view?.GetGroup(hi.RowHandle);
+                    if (g != null) { hi.HitTest = GroupButton(ht.RowIndex, g.Level).Contains(pt) ? GridHitTest.RowGroupButton : GridHitTest.Row; break; }
+                    hi.HitTest = GridHitTest.RowCell; hi.Column = ColumnAt(ht.ColumnIndex); break;
                 case DataGridViewHitTestType.RowHeader:
-                    hi.HitTest = GridHitTest.RowIndicator; hi.RowHandle = ht.RowIndex; break;
+                    hi.HitTest = GridHitTest.RowIndicator; hi.RowHandle = HandleAt(ht.RowIndex); break;
                 case DataGridViewHitTestType.ColumnHeader:
                     hi.HitTest = GridHitTest.Column; hi.Column = ColumnAt(ht.ColumnIndex); break;
                 case DataGridViewHitTestType.TopLeftHeader:
@@ -546,16 +620,24 @@ namespace DevExpress.XtraGrid
                 vi.ColumnsInfo.Add(ci);
             }
             if (view == null || RowCount == 0) return;
-            int first = TopRow, count = DisplayedRowCount(true);
+            int first = Math.Max(0, FirstDisplayedScrollingRowIndex), count = DisplayedRowCount(true);
             for (int r = first; r < Math.Min(RowCount, first + count); r++)
             {
                 var rowRect = GetRowDisplayRectangle(r, false);
-                var ri = new GridDataRowInfo { RowHandle = r, VisibleIndex = r, Bounds = rowRect, DataBounds = rowRect };
+                int h = HandleAt(r);
+                var g = view.GetGroup(h);
+                if (g != null)
+                {
+                    vi.RowsInfo.Add(new GridGroupRowInfo { RowHandle = h, VisibleIndex = r - FilterRows, Bounds = rowRect, DataBounds = rowRect, ButtonBounds = GroupButton(r, g.Level), Level = g.Level,
+                        GroupText = view.GetGroupText(g), EditValue = g.Value, Column = g.Column, GroupExpanded = view.IsGroupExpanded(h) });
+                    continue;
+                }
+                var ri = new GridDataRowInfo { RowHandle = h, VisibleIndex = r - FilterRows, Bounds = rowRect, DataBounds = rowRect };
                 if (RowHeadersVisible) ri.IndicatorRect = new Rectangle(rowRect.X, rowRect.Y, RowHeadersWidth, rowRect.Height);
                 for (int i = 0; i < Columns.Count; i++)
                 {
                     var c = ColumnAt(i);
-                    var cell = new GridCellInfo(c, r, GetCellDisplayRectangle(i, r, false)) { RowInfo = ri, CellValue = view.GetRowCellValue(r, c), DisplayText = view.GetRowCellDisplayText(r, c) };
+                    var cell = new GridCellInfo(c, h, GetCellDisplayRectangle(i, r, false)) { RowInfo = ri, CellValue = view.GetRowCellValue(h, c), DisplayText = view.GetRowCellDisplayText(h, c) };
                     ri.Cells.Add(cell);
                 }
                 vi.RowsInfo.Add(ri);
@@ -569,7 +651,7 @@ namespace DevExpress.XtraGrid
             var cols = view.VisibleColumns;
             var sb = new StringBuilder();
             if (view.OptionsBehavior.CopyToClipboardWithColumnHeaders) sb.AppendLine(string.Join("\t", cols.Select(c => c.Caption)));
-            foreach (int h in view.GetSelectedRows())
+            foreach (int h in view.GetSelectedRows().Where(view.IsDataRow))
             {
                 var texts = cols.Select(c => view.GetRowCellDisplayText(h, c)).ToList();
                 if (GridView != null)

@@ -97,8 +97,6 @@ namespace DevExpress.XtraGrid.Views.Grid
     /// <summary>The tabular grid view.</summary>
     public class GridView : ColumnView
     {
-        readonly HashSet<int> collapsedGroups = new HashSet<int>();
-
         public GridView() : this(null) { }
         public GridView(GridControl grid)
         {
@@ -239,41 +237,67 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void SelectCell(int rowHandle, GridColumn column) { FocusedRowHandle = rowHandle; FocusedColumn = column; SelectRow(rowHandle); }
         public void UnselectCell(int rowHandle, GridColumn column) => UnselectRow(rowHandle);
         public GridCell[] GetSelectedCells() => GetSelectedRows().SelectMany(h => VisibleColumns.Select(c => new GridCell(h, c))).ToArray();
-        public bool IsShowFilterPanel => OptionsView.ShowFilterPanelMode == ShowFilterPanelMode.ShowAlways;
-        public RowVisibleState IsRowVisible(int rowHandle) => IsDataRow(rowHandle) ? RowVisibleState.Visible : RowVisibleState.Hidden;
+        public bool IsShowFilterPanel => OptionsView.ShowFilterPanelMode == ShowFilterPanelMode.ShowAlways || OptionsView.ShowFilterPanelMode == ShowFilterPanelMode.Default && !ActiveFilter.IsEmpty;
+        public RowVisibleState IsRowVisible(int rowHandle) => GetVisibleIndex(rowHandle) >= 0 ? RowVisibleState.Visible : RowVisibleState.Hidden;
 
-        #region grouping (groups are shown flat, sorted by the grouped columns)
+        #region grouping (group rows with negative handles, see Grouping.cs)
+        internal override List<GridColumn> GroupingColumns => GroupedColumns.ToList();
+        internal override DevExpress.XtraGrid.GroupSummarySortInfo GroupSortFor(GridColumn column) => GroupSummarySortInfo.OfType<DevExpress.XtraGrid.GroupSummarySortInfo>().FirstOrDefault(s => s.GroupColumn == column);
+        internal override IEnumerable<DevExpress.XtraGrid.GridSummaryItem> GroupSummaryItems => GroupSummary;
+        internal override void OnGroupsBuilt() => EndGrouping?.Invoke(this, EventArgs.Empty);
+        internal bool HasCustomDrawGroupRow => CustomDrawGroupRow != null;
+        internal void RaiseCustomDrawGroupRow(RowObjectCustomDrawEventArgs e) => CustomDrawGroupRow?.Invoke(this, e);
+
+        /// <summary>Appearance of a group row: GroupRow, focus, then the RowStyle handlers.</summary>
+        internal AppearanceObject GetGroupRowAppearance(int rowHandle, bool isFocused)
+        {
+            var a = new AppearanceObject();
+            a.Combine(Appearance.GroupRow);
+            if (isFocused && OptionsSelection.EnableAppearanceFocusedRow) a.Combine(Appearance.FocusedRow);
+            RowStyle?.Invoke(this, new RowStyleEventArgs(rowHandle, a, isFocused ? GridRowCellState.Focused : GridRowCellState.Default));
+            return a;
+        }
+
         public override bool IsGroupRow(int rowHandle) => rowHandle < 0 && rowHandle > GridControl.AutoFilterRowHandle;
-        public bool GetRowExpanded(int rowHandle) => !collapsedGroups.Contains(rowHandle);
+        public bool GetRowExpanded(int rowHandle) => IsGroupExpanded(rowHandle);
         public void SetRowExpanded(int rowHandle, bool expanded) => SetRowExpanded(rowHandle, expanded, false);
         public void SetRowExpanded(int rowHandle, bool expanded, bool recursive)
         {
-            if (!IsGroupRow(rowHandle)) return;
-            if (expanded)
-            {
-                var a = new RowAllowEventArgs(rowHandle, true); GroupRowExpanding?.Invoke(this, a);
-                if (a.Allow && collapsedGroups.Remove(rowHandle)) GroupRowExpanded?.Invoke(this, new RowEventArgs(rowHandle));
-            }
-            else
-            {
-                var a = new RowAllowEventArgs(rowHandle, true); GroupRowCollapsing?.Invoke(this, a);
-                if (a.Allow && collapsedGroups.Add(rowHandle)) GroupRowCollapsed?.Invoke(this, new RowEventArgs(rowHandle));
-            }
+            var g = GetGroup(rowHandle);
+            if (g == null || expanded == GetRowExpanded(rowHandle) && !recursive) return;
+            var a = new RowAllowEventArgs(rowHandle, true);
+            (expanded ? GroupRowExpanding : GroupRowCollapsing)?.Invoke(this, a);
+            if (!a.Allow) return;
+            SetGroupsExpanded(g, expanded, recursive);
+            (expanded ? GroupRowExpanded : GroupRowCollapsed)?.Invoke(this, new RowEventArgs(rowHandle));
         }
         public void ExpandGroupRow(int rowHandle) => SetRowExpanded(rowHandle, true);
-        public void ExpandGroupRow(int rowHandle, bool recursive) => SetRowExpanded(rowHandle, true);
+        public void ExpandGroupRow(int rowHandle, bool recursive) => SetRowExpanded(rowHandle, true, recursive);
         public void CollapseGroupRow(int rowHandle) => SetRowExpanded(rowHandle, false);
-        public void CollapseGroupRow(int rowHandle, bool recursive) => SetRowExpanded(rowHandle, false);
-        public void ExpandAllGroups() => collapsedGroups.Clear();
-        public void CollapseAllGroups() { }
-        public int GetParentRowHandle(int rowHandle) => GridControl.InvalidRowHandle;
-        public int GetChildRowHandle(int rowHandle, int childIndex) => GridControl.InvalidRowHandle;
-        public int GetChildRowCount(int rowHandle) => 0;
-        public int GetDataRowHandleByGroupRowHandle(int groupRowHandle) => GridControl.InvalidRowHandle;
-        public object GetGroupRowValue(int rowHandle) => null;
-        public object GetGroupRowValue(int rowHandle, GridColumn column) => null;
-        public string GetGroupRowDisplayText(int rowHandle) => "";
-        public int GetRowLevel(int rowHandle) => 0;
+        public void CollapseGroupRow(int rowHandle, bool recursive) => SetRowExpanded(rowHandle, false, recursive);
+        public void ExpandAllGroups() => SetAllExpanded(true);
+        public void CollapseAllGroups() => SetAllExpanded(false);
+        void SetAllExpanded(bool expanded)
+        {
+            EnsureRowsBuilt();
+            var a = new RowAllowEventArgs(GridControl.InvalidRowHandle, true);
+            (expanded ? GroupRowExpanding : GroupRowCollapsing)?.Invoke(this, a);
+            if (!a.Allow) return;
+            SetGroupsExpanded(null, expanded, true);
+            (expanded ? GroupRowExpanded : GroupRowCollapsed)?.Invoke(this, new RowEventArgs(GridControl.InvalidRowHandle));
+        }
+        public int GetParentRowHandle(int rowHandle) { EnsureRowsBuilt(); return GroupParent(rowHandle); }
+        public int GetChildRowHandle(int rowHandle, int childIndex)
+        {
+            var g = GetGroup(rowHandle);
+            return g != null && childIndex >= 0 && childIndex < (g.Groups.Count > 0 ? g.Groups.Count : g.Count) ? g.Children.ElementAt(childIndex) : GridControl.InvalidRowHandle;
+        }
+        public int GetChildRowCount(int rowHandle) { var g = GetGroup(rowHandle); return g == null ? 0 : g.Groups.Count > 0 ? g.Groups.Count : g.Count; }
+        public int GetDataRowHandleByGroupRowHandle(int groupRowHandle) => GetGroup(groupRowHandle)?.First ?? GridControl.InvalidRowHandle;
+        public object GetGroupRowValue(int rowHandle) => GetGroup(rowHandle)?.Value;
+        public object GetGroupRowValue(int rowHandle, GridColumn column) { var g = GetGroup(rowHandle); return g == null ? null : g.Column == column ? g.Value : GetRowCellValue(g.First, column); }
+        public string GetGroupRowDisplayText(int rowHandle) { var g = GetGroup(rowHandle); return g == null ? "" : GetGroupText(g); }
+        public int GetRowLevel(int rowHandle) => GetGroup(rowHandle)?.Level ?? (groupRows.Count > 0 && IsDataRow(rowHandle) ? GroupedColumns.Count : 0);
         public bool GetMasterRowExpanded(int rowHandle) => false;
         public void SetMasterRowExpanded(int rowHandle, bool expand) { }
         public void CollapseAllDetails() { }

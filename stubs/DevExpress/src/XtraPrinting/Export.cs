@@ -84,7 +84,7 @@ namespace DevExpress.XtraPrinting
             using (var w = new StreamWriter(path, false, o.Encoding ?? Encoding.UTF8))
             {
                 w.WriteLine(string.Join(o.Separator, cols.Select(c => Quote(c.Caption, o))));
-                for (int h = 0; h < view.RowCount; h++)
+                for (int h = 0; h < view.DataRowCount; h++)
                     w.WriteLine(string.Join(o.Separator, cols.Select(c => Quote(o.TextExportMode == TextExportMode.Value ? Convert.ToString(view.GetRowCellValue(h, c)) : view.GetRowCellDisplayText(h, c), o))));
             }
         }
@@ -108,7 +108,7 @@ namespace DevExpress.XtraPrinting
             var dateStyle = wb.CreateCellStyle(); dateStyle.DataFormat = wb.CreateDataFormat().GetFormat("yyyy-mm-dd hh:mm:ss");
             var head = sheet.CreateRow(0);
             for (int i = 0; i < cols.Count; i++) { var cell = head.CreateCell(i); cell.SetCellValue(cols[i].Caption ?? ""); cell.CellStyle = headStyle; }
-            for (int h = 0; h < view.RowCount; h++)
+            for (int h = 0; h < view.DataRowCount; h++)
             {
                 var row = sheet.CreateRow(h + 1);
                 for (int i = 0; i < cols.Count; i++)
@@ -137,7 +137,7 @@ namespace DevExpress.XtraPrinting
             var sb = new StringBuilder("<html><body><table border=\"1\"><tr>");
             foreach (var c in cols) sb.Append("<th>").Append(System.Net.WebUtility.HtmlEncode(c.Caption)).Append("</th>");
             sb.Append("</tr>");
-            for (int h = 0; h < view.RowCount; h++)
+            for (int h = 0; h < view.DataRowCount; h++)
             {
                 sb.Append("<tr>");
                 foreach (var c in cols) sb.Append("<td>").Append(System.Net.WebUtility.HtmlEncode(view.GetRowCellDisplayText(h, c))).Append("</td>");
@@ -162,12 +162,12 @@ namespace DevExpress.XtraPrinting
                 using (var bold = new Font(font, FontStyle.Bold))
                     for (int i = 0; i < cols.Count; i++) e.Graphics.DrawString(cols[i].Caption, bold, Brushes.Black, new RectangleF(x0 + i * cw, y, cw, lh));
                 y += lh;
-                while (next < view.RowCount && y + lh <= e.MarginBounds.Bottom)
+                while (next < view.DataRowCount && y + lh <= e.MarginBounds.Bottom)
                 {
                     for (int i = 0; i < cols.Count; i++) e.Graphics.DrawString(view.GetRowCellDisplayText(next, cols[i]), font, Brushes.Black, new RectangleF(x0 + i * cw, y, cw, lh));
                     y += lh; next++;
                 }
-                e.HasMorePages = next < view.RowCount;
+                e.HasMorePages = next < view.DataRowCount;
             };
             if (preview) using (var dlg = new PrintPreviewDialog { Document = doc }) dlg.ShowDialog();
             else doc.Print();
