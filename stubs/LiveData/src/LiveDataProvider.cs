@@ -143,9 +143,9 @@ namespace qualelia.LiveData.Stub
     /// </summary>
     public class LiveChannelInfo : IChannelInfo3
     {
-        private readonly LiveChannel channel;
+        private readonly IChannel channel;
 
-        public LiveChannelInfo(string id, LiveChannel channel)
+        public LiveChannelInfo(string id, IChannel channel)
         {
             Id = id;
             this.channel = channel;
@@ -155,8 +155,8 @@ namespace qualelia.LiveData.Stub
         public string Id { get; }
         public IChannel Channel => channel;
         public bool Valid { get; set; }
-        public IChannelData Data => channel;
-        public IChannelData CloneData() => channel;
+        public IChannelData Data => channel as IChannelData;
+        public IChannelData CloneData() => Data;
         public int ProviderId => ProviderIds.PDALive;
         public object GetChannelProperty(ChannelInfoType type) => null;
     }

@@ -174,29 +174,20 @@ namespace qualelia.LiveData.Stub
     /// <summary>
     /// A view's reference to an inSpectra channel.
     /// </summary>
-    public class LiveInspectraInfo : IInspectraChannelInfo, IChannelInfo3
+    public class LiveInspectraInfo : LiveChannelInfo, IInspectraChannelInfo
     {
         private readonly LiveInspectraChannel channel;
 
-        public LiveInspectraInfo(string id, LiveInspectraChannel channel)
+        public LiveInspectraInfo(string id, LiveInspectraChannel channel) : base(id, channel)
         {
-            Id = id;
             this.channel = channel;
-            Valid = channel != null;
         }
 
-        public string Id { get; }
-        public IChannel Channel => channel;
-        public bool Valid { get; set; }
-        public IChannelData Data => channel;
-        public IChannelData CloneData() => channel;
         public IInspectraChannelData GetInspectraData() => channel;
         public IInspectraChannelData CloneInspectraData() => channel;
         public int getModuleId() => channel?.Info.ModuleId ?? -1;
         public void setInvalidAndAdaptBuffer(bool bufferWanted) => Valid = false;
         public void clearBuffer() { }
-        public int ProviderId => ProviderIds.PDALive;
-        public object GetChannelProperty(ChannelInfoType type) => null;
     }
 
     /// <summary>
