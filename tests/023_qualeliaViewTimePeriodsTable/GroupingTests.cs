@@ -15,34 +15,14 @@ using Xunit;
 namespace qualelia.Tests.TimePeriodsTables
 {
     // Job 3 (grouping, sorting and filtering, with summaries) as the user sees it in the table's grid.
-    public class GroupingTests : IDisposable
+    public class GroupingTests : TableFixture
     {
-        private readonly MainForm form;
-        private readonly TimePeriodsTable table;
-        private readonly GridView grid;
         private readonly DataGridView display;
-
-        private static string Data([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "oven.hd.xml");
 
         public GroupingTests()
         {
-            var catalog = PluginCatalog.Load(Path.GetDirectoryName(typeof(TimePeriodsTable).Assembly.Location));
-            form = new MainForm(catalog);
-            HdConnect.AddHostServices(form);
-            HdConnect.Connect(form, Data(), null);
-            form.Show();
-            table = (TimePeriodsTable)form.AddView(catalog.FindPlugin("TimePeriodsTable"), "TimePeriodsTable");
-            grid = (GridView)Find<GridControl>(table).MainView;
             display = Find<DataGridView>(table);
         }
-
-        public void Dispose() => form.Dispose();
-
-        private static T Find<T>(Control c) where T : Control =>
-            c as T ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
-
-        private static void Call(object target, string method, params object[] args) =>
-            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
 
         private void Show(bool grouped)
         {
@@ -51,9 +31,7 @@ namespace qualelia.Tests.TimePeriodsTables
             settings.UseGrouping = grouped;
             settings.GroupColumn = "InfoField_Product";
             table.ApplySettings(settings);
-            var end = DateTime.Now.AddSeconds(10);
-            while (grid.DataRowCount < 3 && DateTime.Now < end) Application.DoEvents();
-            Assert.Equal(3, grid.DataRowCount);
+            Assert.True(WaitFor(() => grid.DataRowCount == 3));
         }
 
         // The grid's rows below its auto filter row: group rows show their text, data rows their name.

@@ -23,21 +23,20 @@ namespace qualelia.Tests.TimePeriodsTables
 {
     using OffsetMode = qualelia.View.TimePeriodsTable.OffsetMode;
 
-    public class TimePeriodsTableTests : IDisposable
+    // The client with the plugin found in its folder, connected to the HD data, and a new table.
+    public abstract class TableFixture : IDisposable
     {
-        private readonly PluginCatalog catalog;
-        private readonly MainForm form;
-        private readonly TimePeriodsTable table;
-        private readonly GridView grid;
+        protected readonly PluginCatalog catalog;
+        protected readonly MainForm form;
+        protected readonly TimePeriodsTable table;
+        protected readonly GridView grid;
 
-        private static string Data([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "oven.hd.xml");
+        protected static string Data([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "oven.hd.xml");
 
-        // The client with the plugin found in its folder, connected to the HD data, and a new table.
-        public TimePeriodsTableTests()
+        protected TableFixture()
         {
             catalog = PluginCatalog.Load(Path.GetDirectoryName(typeof(TimePeriodsTable).Assembly.Location));
             form = new MainForm(catalog);
-            HdConnect.AddHostServices(form);
             HdConnect.Connect(form, Data(), null);
             form.Show();
             table = (TimePeriodsTable)form.AddView(catalog.FindPlugin("TimePeriodsTable"), "TimePeriodsTable");
@@ -46,10 +45,10 @@ namespace qualelia.Tests.TimePeriodsTables
 
         public void Dispose() => form.Dispose();
 
-        private static T Find<T>(Control c) where T : Control =>
+        protected static T Find<T>(Control c) where T : Control =>
             c as T ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
 
-        private bool WaitFor(Func<bool> done)
+        protected static bool WaitFor(Func<bool> done)
         {
             var end = DateTime.Now.AddSeconds(10);
             while (!done() && DateTime.Now < end)
@@ -57,6 +56,12 @@ namespace qualelia.Tests.TimePeriodsTables
             return done();
         }
 
+        protected static object Call(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+    }
+
+    public class TimePeriodsTableTests : TableFixture
+    {
         private string[] Column(string field) =>
             Enumerable.Range(0, grid.DataRowCount).Select(h => grid.GetRowCellDisplayText(h, grid.Columns[field])).ToArray();
 
@@ -77,9 +82,6 @@ namespace qualelia.Tests.TimePeriodsTables
         }
     
         private static readonly string Charge = HdId.GetTimePeriodStoreId("localhost", "Oven", "Charge");
-
-        private static object Call(object target, string method, params object[] args) =>
-            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
 
         private string Status() => string.Join("|", Find<StatusStrip>(table).Items.Cast<ToolStripItem>().Where(i => i.Visible).Select(i => i.Text));
 

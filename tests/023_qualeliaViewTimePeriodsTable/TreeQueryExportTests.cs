@@ -17,38 +17,8 @@ using Xunit;
 namespace qualelia.Tests.TimePeriodsTables
 {
     // The signal tree, the query variables dialog and the export, as the table reaches them in the client.
-    public class TreeQueryExportTests : IDisposable
+    public class TreeQueryExportTests : TableFixture
     {
-        private readonly MainForm form;
-        private readonly TimePeriodsTable table;
-        private readonly GridView grid;
-
-        private static string Data([CallerFilePath] string here = "") => Path.Combine(Path.GetDirectoryName(here), "oven.hd.xml");
-
-        public TreeQueryExportTests()
-        {
-            var catalog = PluginCatalog.Load(Path.GetDirectoryName(typeof(TimePeriodsTable).Assembly.Location));
-            form = new MainForm(catalog);
-            HdConnect.AddHostServices(form);
-            HdConnect.Connect(form, Data(), null);
-            form.Show();
-            table = (TimePeriodsTable)form.AddView(catalog.FindPlugin("TimePeriodsTable"), "TimePeriodsTable");
-            grid = (GridView)Find<GridControl>(table).MainView;
-        }
-
-        public void Dispose() => form.Dispose();
-
-        private static T Find<T>(Control c) where T : Control =>
-            c as T ?? c.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(x => x != null);
-
-        private static bool WaitFor(Func<bool> done)
-        {
-            var end = DateTime.Now.AddSeconds(10);
-            while (!done() && DateTime.Now < end)
-                Application.DoEvents();
-            return done();
-        }
-
         // Answers the next modal window the table opens (a timer ticks inside the modal loop).
         private static void Answer(Action<Form> answer)
         {
