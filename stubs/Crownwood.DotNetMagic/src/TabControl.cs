@@ -32,6 +32,22 @@ namespace Crownwood.DotNetMagic.Controls
         public bool ShowClose { get; set; }
         public bool ShowDropSelect { get; set; }
         public Color TextInactiveColor { get; set; }
+
+        // Mono keeps the index when a page is removed or inserted at it but leaves the old page shown
+        // (or none): after each layout only the selected page is visible.
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            base.OnLayout(e);
+            int i = SelectedIndex;
+            if (i < 0 || i >= TabCount)
+                return;
+            for (int k = 0; k < TabCount; k++)
+            {
+                Control page = TabPages[k];
+                if (page.Visible != (k == i))
+                    page.Visible = k == i;
+            }
+        }
     }
 
     public class TabPage : System.Windows.Forms.TabPage
