@@ -6,8 +6,8 @@ namespace qualelia.Utility
 	/// <summary>
 	/// The rest of OverlayWindowManager. Off Windows there are no layered windows: the manager takes
 	/// the managed path and draws its visible overlays with GDI+ on the parent control each time
-	/// the parent has painted (it hooks the parent's WindowTarget, so this works also for controls
-	/// that override OnPaint without raising Paint).
+	/// the parent or one of its children has painted (it hooks their WindowTargets, so this works
+	/// also for controls that override OnPaint without raising Paint).
 	/// </summary>
 	public partial class OverlayWindowManager : IWindowTarget
 	{
@@ -34,13 +34,63 @@ namespace qualelia.Utility
 				return;
 			parentTarget = parent.WindowTarget;
 			parent.WindowTarget = this;
+			foreach (Control child in parent.Controls)
+				HookChild(child);
+			parent.ControlAdded += (s, e) => HookChild(e.Control);
+		}
+
+		/// <summary>
+		/// Child controls have windows of their own that cover the parent: the overlays are drawn on
+		/// each child too, after it has painted.
+		/// </summary>
+		void HookChild(Control child)
+		{
+			if (!(child.WindowTarget is ChildTarget))
+				child.WindowTarget = new ChildTarget(this, child);
+		}
+
+		/// <summary>Draws the visible overlays on the parent or one of its children.</summary>
+		void PaintManaged(Control control)
+		{
+			if (!bVisible || !IsVisible() || parent.IsDisposed || control.IsDisposed)
+				return;
+			Point offset = control == parent ? Point.Empty : parent.PointToClient(control.PointToScreen(Point.Empty));
+			using (Graphics g = control.CreateGraphics())
+			{
+				g.TranslateTransform(-offset.X, -offset.Y);
+				foreach (OverlayWindow window in windows)
+					window.PaintManaged(g, Rectangle.Intersect(parent.ClientRectangle, new Rectangle(offset, control.ClientSize)));
+			}
+		}
+
+		class ChildTarget : IWindowTarget
+		{
+			readonly OverlayWindowManager manager;
+			readonly Control child;
+			readonly IWindowTarget target;
+
+			internal ChildTarget(OverlayWindowManager manager, Control child)
+			{
+				this.manager = manager;
+				this.child = child;
+				target = child.WindowTarget;
+			}
+
+			public void OnHandleChange(System.IntPtr newHandle) => target.OnHandleChange(newHandle);
+
+			public void OnMessage(ref Message m)
+			{
+				target.OnMessage(ref m);
+				if (m.Msg == 0x000F) // WM_PAINT
+					manager.PaintManaged(child);
+			}
 		}
 
 		/// <summary>Managed path: makes the parent repaint an overlay area (given in parent client coordinates).</summary>
 		internal void InvalidateOverlay(Rectangle rect)
 		{
 			if (parentTarget != null && !parent.IsDisposed)
-				parent.Invalidate(rect);
+				parent.Invalidate(rect, true);
 		}
 
 		internal void UpdateOverlay()
@@ -57,12 +107,8 @@ namespace qualelia.Utility
 		void IWindowTarget.OnMessage(ref Message m)
 		{
 			parentTarget.OnMessage(ref m);
-			if (m.Msg == 0x000F && bVisible && IsVisible() && !parent.IsDisposed) // WM_PAINT
-			{
-				using (Graphics g = parent.CreateGraphics())
-					foreach (OverlayWindow window in windows)
-						window.PaintManaged(g, parent.ClientRectangle);
-			}
+			if (m.Msg == 0x000F) // WM_PAINT
+				PaintManaged(parent);
 		}
 	}
 }

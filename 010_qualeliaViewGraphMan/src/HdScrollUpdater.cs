@@ -68,7 +68,8 @@ namespace qualelia.View.GraphMan
         {
             List<TimeRange> timeValues = new List<TimeRange>();
 
-            List<HdChannel> hdChannels = manager.GetHdChannels(true, false);
+            // Channels the server does not know (error channels) take no requests.
+            List<HdChannel> hdChannels = manager.GetHdChannels(true, false).FindAll(c => !(c is HdErrorChannel));
 
             foreach (HdChannel hdChan in hdChannels)
             {
@@ -98,7 +99,8 @@ namespace qualelia.View.GraphMan
 
         private void DoRequests()
         {
-            List<HdChannel> hdChannels = manager.GetHdChannels(false, true);
+            // Channels the server does not know (error channels) take no requests.
+            List<HdChannel> hdChannels = manager.GetHdChannels(false, true).FindAll(c => !(c is HdErrorChannel));
 
             foreach (HdChannel hdChan in hdChannels)
             {

@@ -53,8 +53,9 @@ namespace qualelia.ClientHost
         public static IView CreateView(IViewPlugin plugin, string viewType, IViewHost host)
         {
             IView view = plugin is IViewPlugin2 plugin2 ? plugin2.CreateView(viewType, host) : plugin.CreateView(viewType);
+            // A view that needs no licence (RequiredLicense -1) is licensed; every licence a view needs is refused.
             if (view is ILicensedView licensed)
-                licensed.Licensed = false;
+                licensed.Licensed = licensed.RequiredLicense < 0;
             if (view is ILicensedOptionsView options)
                 LicensedOptionsHelper.SetOptionLicenseValues(new int[0], new int[0], new List<ILicensedOptionsView> { options });
             return view;

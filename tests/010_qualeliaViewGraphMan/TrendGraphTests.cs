@@ -85,6 +85,19 @@ namespace qualelia.Tests.GraphMan
 
         internal static readonly string SpeedId = qualelia.HD.Common.HdId.GetId("localhost", "Line1", qualelia.HD.Common.HdChannelType.TimeAnalog, "[1:1]");
 
+        // The HD trend graph needs no licence: the client lets it request data in realtime.
+        [Fact]
+        public void HdTrendGraphDrawsInRealtime()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                Pump(2500);
+                Assert.True(CountColor(view.MainControl, view.Config.SignalColors[0]) > 50);
+            }
+        }
+
         [Fact]
         public void HdTrendGraphDrawsHistoricalSamplesAndZoomsAndScrolls()
         {
@@ -174,6 +187,8 @@ namespace qualelia.Tests.GraphMan
                 var grid = (DevExpress.XtraGrid.Views.Grid.GridView)view.MarkerGrid.Controls.OfType<DevExpress.XtraGrid.GridControl>().Single().MainView;
                 Assert.Equal(1, grid.RowCount);
                 Assert.Equal("10.000 m/min|60.000 m/min|50.000 m/min|5:00", string.Join("|", new[] { "colY1", "colY2", "colY2Y1", "colX2X1" }.Select(c => grid.GetRowCellDisplayText(0, c))));
+                // The two red marker lines are drawn over the graph.
+                Assert.True(CountColor(view.MainControl, Color.Red) > 100);
             }
         }
 
@@ -203,6 +218,34 @@ namespace qualelia.Tests.GraphMan
                 timer.Stop();
                 Assert.Equal(ScaleModeEnum.Manual, axis.ScaleMode);
                 Assert.Equal(new[] { 10.0, 500.0 }, new[] { axis.X, axis.Y });
+            }
+        }
+
+        [Fact]
+        public void LiveYAxisPageTakesTypedLimits()
+        {
+            using (var form = StartClient(Hd, "<LiveData><Channel id=\"0:1\" name=\"Level\" timebase=\"0.1\">0 20 40</Channel></LiveData>"))
+            {
+                var view = AddView<GraphManager>(form, "TrendGraph");
+                view.AddChannel("0:1");
+                var axis = view.Graphs[0].yAxises[0];
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var dialog in Application.OpenForms.OfType<PropertiesForm>().ToList())
+                    {
+                        // The live page's value editors: the numbers typed in are the manual limits.
+                        var boxes = All(dialog).OfType<DynamicValueEditor>().Select(d => d.Controls.OfType<TextBox>().Single()).ToList();
+                        boxes[0].Text = "5";
+                        boxes[1].Text = "50";
+                        ((Button)dialog.Controls.Find("btOk", true).Single()).PerformClick();
+                    }
+                };
+                timer.Start();
+                Assert.True(view.ShowPropertiesInternal(axis));
+                timer.Stop();
+                Assert.Equal(ScaleModeEnum.Manual, axis.ScaleMode);
+                Assert.Equal(new[] { 5.0, 50.0 }, new[] { axis.X, axis.Y });
             }
         }
 

@@ -16,6 +16,9 @@ namespace qualelia.LiveData.Stub
 
         public ChannelType GetChannelType(string id)
         {
+            // A plain number is a static value (the views' value editors type one in).
+            if (double.TryParse(id, out _))
+                return ChannelType.StaticDouble;
             var channel = provider.GetChannel(id);
             if (provider.GetInspectraChannel(id) != null)
                 return ChannelType.Inspectra;
