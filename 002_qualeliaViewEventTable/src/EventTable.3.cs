@@ -700,7 +700,9 @@ namespace qualelia.View.EventTable
                     if (rect.Contains(ghi.HitPoint))
                         cb.CheckState = CheckState.Checked;
                 }
-                ((BaseView)gridView).CloseEditor();
+                // The acknowledge may have opened the inline comment editor in its place; that one stays open.
+                if (((BaseView)gridView).ActiveEditor == cb)
+                    ((BaseView)gridView).CloseEditor();
             }
 
 

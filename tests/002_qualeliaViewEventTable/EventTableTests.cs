@@ -177,6 +177,26 @@ namespace qualelia.Tests.EventTable
         }
 
         [Fact]
+        public void TheAckBoxOfAPausedRowAsksItsCommentInTheRow()
+        {
+            TickInTree("Oil pressure low", "Die change");
+            Run();
+            Button("btnPause").PerformClick();
+            Settings.ForceAckComment = true;
+            grid.Columns.ColumnByFieldName("AckComment").Visible = true;
+            // A click on the ack box opens the comment cell's editor; typing alone acknowledges nothing, Return does.
+            Mouse("OnMouseDown", 1, "AckState");
+            var edit = (DevExpress.XtraEditors.ComboBoxEdit)grid.ActiveEditor;
+            Assert.Equal("AckComment", grid.FocusedColumn.FieldName);
+            edit.Text = "valve replaced";
+            Assert.Equal(EventState.NotAcknowledged, Rows()[1].AckState);
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(edit, new object[] { new KeyEventArgs(Keys.Return) });
+            Run(1000);
+            Assert.Equal(new[] { EventState.Acknowledged.ToString(), "valve replaced" }, new[] { Rows()[1].AckState.ToString(), Rows()[1].AckComment });
+            Assert.Null(grid.ActiveEditor);
+        }
+
+        [Fact]
         public void PauseHoldsTheListAndAStoredQueryIsEditedAskedForItsVariableAndListed()
         {
             TickInTree("Oil pressure low", "Die change");

@@ -183,13 +183,17 @@ namespace DevExpress.Utils.Drawing
 
     public class CheckObjectPainter : ObjectPainter
     {
+        internal static Rectangle CalcGlyph(Rectangle bounds, HorzAlignment alignment)
+        {
+            var size = new Size(13, 13);
+            int x = alignment == HorzAlignment.Center ? bounds.X + (bounds.Width - size.Width) / 2
+                : alignment == HorzAlignment.Far ? bounds.Right - size.Width - 2 : bounds.X + 2;
+            return new Rectangle(x, bounds.Y + (bounds.Height - size.Height) / 2, size.Width, size.Height);
+        }
         public override void DrawObject(ObjectInfoArgs e)
         {
             if (!(e is CheckObjectInfoArgs c) || e.Graphics == null) return;
-            var size = new Size(13, 13);
-            int x = c.GlyphAlignment == HorzAlignment.Center ? e.Bounds.X + (e.Bounds.Width - size.Width) / 2
-                : c.GlyphAlignment == HorzAlignment.Far ? e.Bounds.Right - size.Width - 2 : e.Bounds.X + 2;
-            var glyph = new Rectangle(x, e.Bounds.Y + (e.Bounds.Height - size.Height) / 2, size.Width, size.Height);
+            var glyph = CalcGlyph(e.Bounds, c.GlyphAlignment);
             c.GlyphRect = glyph;
             ButtonState st = c.CheckState == CheckState.Checked ? ButtonState.Checked : ButtonState.Normal;
             if ((e.State & ObjectState.Disabled) != 0) st |= ButtonState.Inactive;

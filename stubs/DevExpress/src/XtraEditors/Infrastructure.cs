@@ -131,9 +131,14 @@ namespace DevExpress.XtraEditors.ViewInfo
 
     public class CheckEditViewInfo : BaseEditViewInfo
     {
-        public CheckEditViewInfo(RepositoryItem item) : base(item) { CheckInfo = new CheckObjectInfoArgs(Appearance); }
+        public CheckEditViewInfo(RepositoryItem item) : base(item) { checkInfo = new CheckObjectInfoArgs(Appearance); }
         public new RepositoryItemCheckEdit Item => (RepositoryItemCheckEdit)base.Item;
-        public CheckObjectInfoArgs CheckInfo { get; }
+        readonly CheckObjectInfoArgs checkInfo;
+        /// <summary>Calculated like the editor's: the glyph rectangle follows the bounds before any paint (centred by default in a grid cell).</summary>
+        public CheckObjectInfoArgs CheckInfo
+        {
+            get { if (!Bounds.IsEmpty) checkInfo.GlyphRect = CheckObjectPainter.CalcGlyph(Bounds, Item?.GlyphAlignment == HorzAlignment.Default && OwnerEdit?.InGrid == true ? HorzAlignment.Center : Item?.GlyphAlignment ?? HorzAlignment.Center); return checkInfo; }
+        }
         public CheckState CheckState => Item?.GetCheckState(EditValue) ?? CheckState.Unchecked;
     }
 

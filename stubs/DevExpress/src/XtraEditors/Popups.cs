@@ -139,7 +139,8 @@ namespace DevExpress.XtraEditors
         }
         internal virtual object ValueOf(object item) => item;
         internal virtual int IndexOfValue(object value) => Properties.Items.IndexOf(value);
-        protected override void OnEditValueChanged() { base.OnEditValueChanged(); Properties.RaiseSelectedIndexChanged(this); }
+        // Typed text that leaves the selected entry as it was (none) is no selection change.
+        protected override void OnEditValueChanged() { base.OnEditValueChanged(); if (IndexOfValue(OldEditValue) != SelectedIndex) Properties.RaiseSelectedIndexChanged(this); }
         protected override PopupBaseForm CreatePopupForm() => new PopupListBoxForm(this);
         public new PopupListBoxForm PopupForm => base.PopupForm as PopupListBoxForm;
 
@@ -303,7 +304,37 @@ namespace DevExpress.XtraEditors.Popup
         protected override void OnDeactivate(EventArgs e)
         {
             base.OnDeactivate(e);
+            OnOuterClick();
+        }
+        void OnOuterClick()
+        {
             if (!closing && Visible && !DevExpress.Utils.Win.PopupHelper.SuppressClosePopupForm && (Properties == null || Properties.CloseOnOuterMouseClick)) BeginInvoke((Action)(() => { if (Visible) ClosePopup(PopupCloseMode.Normal); }));
+        }
+
+        // Without a window manager (Xvfb) no window gets activated, so no Deactivate comes: a mouse
+        // press in another window of the program closes the popup as well (not on the editor, whose
+        // button toggles it, nor in a drop-down menu or a modal dialog opened over the editor's form).
+        OuterClickFilter outerClick;
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible) Application.AddMessageFilter(outerClick ?? (outerClick = new OuterClickFilter(this)));
+            else if (outerClick != null) Application.RemoveMessageFilter(outerClick);
+        }
+        sealed class OuterClickFilter : IMessageFilter
+        {
+            readonly PopupBaseForm popup;
+            public OuterClickFilter(PopupBaseForm popup) { this.popup = popup; }
+            public bool PreFilterMessage(ref Message m)
+            {
+                if (m.Msg != 0x201 && m.Msg != 0x204 && m.Msg != 0x207 && m.Msg != 0xA1) return false; // button down, client or caption
+                var c = Control.FromChildHandle(m.HWnd);
+                var f = c?.FindForm();
+                var edit = popup.OwnerEdit;
+                if (c == null || f == null || f == popup || edit != null && (c == edit || edit.Contains(c)) || f.Modal && f != edit?.FindForm()) return false;
+                popup.OnOuterClick();
+                return false;
+            }
         }
 
         protected override void OnKeyDown(KeyEventArgs e)

@@ -84,9 +84,9 @@ namespace DevExpress.XtraGrid
             syncing = true;
             try
             {
-                RemoveEditor(editor);
+                var ed = editor; // an open in-place editor stays open over its cell, as the grid lays out again
                 Columns.Clear();
-                if (view == null || view.lockUpdate > 0) { RowCount = 0; return; }
+                if (view == null || view.lockUpdate > 0) { RemoveEditor(ed); RowCount = 0; return; }
                 var gv = GridView;
                 RowHeadersVisible = view.OptionsView.ShowIndicator;
                 if (gv != null && gv.IndicatorWidth > 0) RowHeadersWidth = Math.Max(4, gv.IndicatorWidth);
@@ -123,6 +123,9 @@ namespace DevExpress.XtraGrid
                 ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
                 ColumnHeadersHeight = Font.Height + 9 + bandRow;
                 SetRowCount(view.RowCount + FilterRows);
+                int ci = IndexOf(view.FocusedColumn), ri = RowIndexOf(view.FocusedRowHandle);
+                if (ed != null && (ci < 0 || ri < 0)) RemoveEditor(ed);
+                else if (ed != null) ed.Bounds = GetCellDisplayRectangle(ci, ri, false);
             }
             finally { syncing = false; }
             SyncFocus();
@@ -440,7 +443,7 @@ namespace DevExpress.XtraGrid
         {
             base.OnScroll(e);
             if (e.ScrollOrientation == ScrollOrientation.VerticalScroll) view?.RaiseTopRowChanged();
-            if (editor != null) view?.CloseEditor();
+            if (editor != null && !syncing) view?.CloseEditor(); // a layout rebuild places the editor again itself
         }
         #endregion
 
@@ -521,7 +524,12 @@ namespace DevExpress.XtraGrid
             try { base.OnKeyDown(e); } finally { userInput--; }
         }
         int userInput;
-        protected override bool ProcessDialogKey(Keys keyData) { userInput++; try { return base.ProcessDialogKey(keyData); } finally { userInput--; } }
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            // Return and Escape in an open in-place editor reach its KeyDown (EditorKeyDown), not the row navigation.
+            if (editor != null && editor.ContainsFocus && ((keyData & Keys.KeyCode) == Keys.Enter || (keyData & Keys.KeyCode) == Keys.Escape)) return false;
+            userInput++; try { return base.ProcessDialogKey(keyData); } finally { userInput--; }
+        }
         protected override void OnKeyUp(KeyEventArgs e) { view?.RaiseKeyUp(e); if (!e.Handled) base.OnKeyUp(e); }
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
@@ -548,7 +556,7 @@ namespace DevExpress.XtraGrid
             ed.Bounds = r;
             ed.InGrid = true;
             Controls.Add(ed);
-            ed.KeyDown += EditorKeyDown;
+            ed.Properties.KeyDown += EditorKeyDown; // after the editor's own KeyDown handlers, which may take the key
             ed.Leave += EditorLeave;
             ed.Focus();
             ed.SelectAllOnFocus();
@@ -556,6 +564,7 @@ namespace DevExpress.XtraGrid
 
         void EditorKeyDown(object sender, KeyEventArgs e)
         {
+            if (e.Handled) return;
             if (e.KeyCode == Keys.Enter && !(sender is BaseEdit b && b.IsPopupOpen)) { e.Handled = true; if (view.CloseEditor()) Focus(); }
             else if (e.KeyCode == Keys.Escape) { e.Handled = true; view.HideEditor(); Focus(); }
         }
@@ -564,7 +573,7 @@ namespace DevExpress.XtraGrid
         internal void RemoveEditor(BaseEdit ed)
         {
             if (ed == null) return;
-            ed.KeyDown -= EditorKeyDown;
+            ed.Properties.KeyDown -= EditorKeyDown;
             ed.Leave -= EditorLeave;
             if (editor == ed) editor = null;
             Controls.Remove(ed);
