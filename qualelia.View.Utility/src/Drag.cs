@@ -61,10 +61,15 @@ namespace qualelia.View.Utility
                 current.window.Visible = show;
         }
 
+        /// <summary>
+        /// The hotspot is the pointer's place in the image. The window is kept off the pointer itself:
+        /// a window under it would take the drop.
+        /// </summary>
         private void Move()
         {
             var p = Cursor.Position;
-            window.Location = new Point(p.X + hotspot.X, p.Y + hotspot.Y);
+            var at = new Point(p.X - hotspot.X, p.Y - hotspot.Y);
+            window.Location = new Rectangle(at, window.Size).Contains(p) ? new Point(p.X + 3, p.Y + 3) : at;
         }
 
         public void Dispose()
