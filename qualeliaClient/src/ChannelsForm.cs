@@ -1,8 +1,7 @@
-using System.Linq;
 using System.Windows.Forms;
-using qualelia.Client.Data;
 using qualelia.Client.View;
-using qualelia.LiveData.Stub;
+using qualelia.HD.Client.Forms.Reader;
+using qualelia.HD.View;
 
 namespace qualelia.ClientHost
 {
@@ -16,17 +15,13 @@ namespace qualelia.ClientHost
         {
             Text = "Channels";
             var split = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
-            var live = new TreeView { Dock = DockStyle.Fill };
-            if (host.DataProvider is LiveDataProvider provider)
-                foreach (IChannel2 c in provider.Channels.Cast<IChannel2>().Concat(provider.InspectraChannels))
-                    live.Nodes.Add(new TreeNode(c.Name + " (" + c.IdString + ")") { Tag = c.IdString });
-            live.ItemDrag += (s, e) => live.DoDragDrop(new ChannelDragObject((string)((TreeNode)e.Item).Tag), DragDropEffects.Copy);
-            split.Panel1.Controls.Add(live);
-            IChannelTree hd = host.CreateChannelTree();
-            if (hd != null)
+            IChannelTree live = host.CreateChannelTree();
+            live.AllowDrag = true;
+            live.Control.Dock = DockStyle.Fill;
+            split.Panel1.Controls.Add(live.Control);
+            if (host.GetService(typeof(IHdReaderWF)) is IHdReaderWF reader)
             {
-                hd.AllowDrag = true;
-                hd.MultiSelect = true;
+                var hd = new HdSignalTree(reader, true) { AllowDrag = true, MultiSelect = true };
                 hd.Control.Dock = DockStyle.Fill;
                 split.Panel2.Controls.Add(hd.Control);
             }

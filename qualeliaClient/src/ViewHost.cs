@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using qualelia.Client.Data;
 using qualelia.Client.View;
-using qualelia.HD.Client.Forms.Reader;
-using qualelia.HD.View;
+using qualelia.LiveData.Stub;
 
 namespace qualelia.ClientHost
 {
@@ -43,9 +42,7 @@ namespace qualelia.ClientHost
         {
         }
 
-        /// <summary>A new tree of the connected HD server's signals; null before File > Connect.</summary>
-        public IChannelTree CreateChannelTree() =>
-            GetService(typeof(IHdReaderWF)) is IHdReaderWF reader ? new HdSignalTree(reader, true) : null;
+        public IChannelTree CreateChannelTree() => new LiveChannelTree((LiveDataProvider)DataProvider);
     }
 
     /// <summary>
