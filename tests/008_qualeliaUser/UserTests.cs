@@ -89,8 +89,14 @@ namespace qualelia.Tests.User
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             process = Run("/usr/sbin/slapd", $"-d 0 -f {conf} -h ldap://127.0.0.1:{Port}/");
+            // Ready once it answers a search of its root entry.
             for (int i = 0; i < 100; i++, Thread.Sleep(100))
-                try { new TcpClient("127.0.0.1", Port).Close(); return; } catch (SocketException) { }
+            {
+                var search = Run("/usr/bin/ldapsearch", $"-x -H ldap://127.0.0.1:{Port}/ -b \"\" -s base");
+                search.WaitForExit();
+                if (search.ExitCode == 0)
+                    return;
+            }
             throw new Exception("slapd did not start");
         }
 

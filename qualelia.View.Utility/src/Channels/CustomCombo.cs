@@ -26,7 +26,7 @@ namespace qualelia.View.Utility
         protected readonly TextBox m_editbox;
         protected readonly Button m_button;
         protected Image displayImage;
-        private readonly ToolStripDropDown popup = new ToolStripDropDown { AutoSize = false, Padding = Padding.Empty };
+        private readonly ToolStripDropDown popup = new ToolStripDropDown { Padding = Padding.Empty };
 
         public CustomCombo()
         {
@@ -84,9 +84,11 @@ namespace qualelia.View.Utility
                 if (c == null || popup.Visible)
                     return;
                 if (popup.Items.Count == 0)
-                    popup.Items.Add(new ToolStripControlHost(c) { AutoSize = false, Margin = Padding.Empty, Padding = Padding.Empty });
-                popup.Size = new Size(Math.Max(Width, 250), 300);
-                popup.Items[0].Size = popup.Size;
+                {
+                    // The popup takes the control's own size: Mono draws nothing of a control whose host sets another.
+                    c.Size = new Size(Math.Max(Width, 250), 300);
+                    popup.Items.Add(new ToolStripControlHost(c) { Margin = Padding.Empty, Padding = Padding.Empty });
+                }
                 popup.Show(this, new Point(0, Height));
             }
         }
