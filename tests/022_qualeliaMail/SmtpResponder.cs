@@ -25,7 +25,7 @@ namespace qualelia.Tests.MailSending
             this.user = user;
             this.password = password;
             listener.Start();
-            new Thread(() => { try { while (true) { var c = listener.AcceptTcpClient(); new Thread(() => Serve(c)) { IsBackground = true }.Start(); } } catch (SocketException) { } }) { IsBackground = true }.Start();
+            new Thread(() => { try { while (true) { var c = listener.AcceptTcpClient(); new Thread(() => Serve(c)) { IsBackground = true }.Start(); } } catch (Exception) { } }) { IsBackground = true }.Start();
         }
 
         public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
