@@ -47,13 +47,51 @@ namespace qualelia.ClientHost
                 form.Host.DataProvider = live;
                 form.Host.AddService(typeof(IDataProvider2), live);
                 form.Host.AddService(typeof(IDataProvider3), live);
-                var parser = new LiveChannelIdParser(live);
-                parser.OtherDisplayName = id => HdId.IsHdId(id) && form.Host.GetService(typeof(IHdReader)) is IHdReader hd
-                    ? hd.GetDisplayName(id, HdSignalNamePermissions.Disallowed, HdSignalNamePermissions.Disallowed) : null;
-                form.Host.AddService(typeof(IChannelIdParser), parser);
-                form.Host.AddService(typeof(IChannelPropertiesProvider), parser);
                 form.Host.AddService(typeof(IInspectraInfoProvider), live);
                 form.Host.AddService(typeof(IModuleNumberProvider), live);
+            }
+            if (hdDataFile == null && liveDataFile == null)
+                return;
+            // Connected to either file: the parser knows the live channels and the HD ids.
+            var parser = new LiveChannelIdParser((LiveDataProvider)form.Host.DataProvider);
+            parser.OtherDisplayName = id => HdId.IsHdId(id) && form.Host.GetService(typeof(IHdReader)) is IHdReader hd
+                ? hd.GetDisplayName(id, HdSignalNamePermissions.Disallowed, HdSignalNamePermissions.Disallowed) : null;
+            parser.OtherChannelType = GetHdChannelType;
+            form.Host.AddService(typeof(IChannelIdParser), parser);
+            form.Host.AddService(typeof(IChannelPropertiesProvider), parser);
+        }
+
+        /// <summary>
+        /// The channel type of an HD id, from the HD type the id carries; InvalidId for anything else.
+        /// </summary>
+        private static ChannelType GetHdChannelType(string id)
+        {
+            if (!HdId.IsHdId(id))
+                return ChannelType.InvalidId;
+            switch (HdId.GetType(id))
+            {
+                case HdChannelType.Unknown:
+                case HdChannelType.TimePeriodStore:
+                    return ChannelType.InvalidId;
+                case HdChannelType.TimeDigital:
+                case HdChannelType.LengthDigital:
+                case HdChannelType.LoopDigital:
+                    return ChannelType.Digital;
+                case HdChannelType.TimeText:
+                case HdChannelType.EventTextField:
+                case HdChannelType.LoopText:
+                    return ChannelType.Text;
+                case HdChannelType.Event:
+                case HdChannelType.HdStateEvent:
+                    return ChannelType.HdEvent;
+                case HdChannelType.TimeVector:
+                case HdChannelType.LengthVector:
+                    return ChannelType.Vector;
+                case HdChannelType.TimeCamera:
+                case HdChannelType.LengthCamera:
+                    return ChannelType.Camera;
+                default:
+                    return ChannelType.Analog;
             }
         }
 

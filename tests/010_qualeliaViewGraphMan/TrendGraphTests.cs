@@ -98,6 +98,26 @@ namespace qualelia.Tests.GraphMan
             }
         }
 
+        internal static void Call(Control control, string handler, EventArgs args) =>
+            typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(control, new object[] { args });
+
+        // View > Channels' HD tree drags a ChannelDragObject of the signal's HD id; connected to an HD data file alone.
+        [Fact]
+        public void HdSignalDraggedFromTheChannelsTreeIsDrawn()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                var data = new DataObject(new ChannelDragObject(SpeedId));
+                var over = new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.None);
+                Call(view, "OnDragOver", over);
+                Assert.Equal(DragDropEffects.Copy, over.Effect);
+                Call(view, "OnDragDrop", new DragEventArgs(data, 0, 10, 10, DragDropEffects.Copy, DragDropEffects.Copy));
+                Pump(1500);
+                Assert.True(CountColor(view.MainControl, view.Config.SignalColors[0]) > 50);
+            }
+        }
+
         [Fact]
         public void HdTrendGraphDrawsHistoricalSamplesAndZoomsAndScrolls()
         {
@@ -269,6 +289,48 @@ namespace qualelia.Tests.GraphMan
                 view.GetChannelsForLicensing(ids);
                 Assert.Equal(new[] { SpeedId }, ids);
                 Assert.InRange(view.XAxis.Range.Range.TotalSeconds, 179, 181);
+                Assert.True(CountColor(view.MainControl, view.Config.SignalColors[0]) > 20);
+            }
+        }
+
+        // The event signal's info strings (the HD data file's <Info> children) name its trend signal and window.
+        [Fact]
+        public void DoubleClickedEventRowTrendsItsSignalAroundTheEvent()
+        {
+            string hd = Hd.Replace("</HdData>", "<Store name=\"Alarms\" type=\"Event\"><Signal id=\"[1:1]\" name=\"Overload\">"
+                + "<Info name=\"TrendSignal\" value=\"" + SpeedId + "\"/><Info name=\"TrendGraph\" value=\"0\"/><Info name=\"TrendYAxis\" value=\"0\"/>"
+                + "<Info name=\"TimeSpanX\" value=\"60000\"/><Info name=\"TimeSpanX\" value=\"120000\"/></Signal>"
+                + "<Event signal=\"[1:1]\" t=\"-300\" message=\"Overload\"/></Store></HdData>");
+            using (var form = StartClient(hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                var table = AddView<IView>(form, "EventTable");
+                // The table posts the reader's events to the UI context it first saw (another test's thread, maybe).
+                table.GetType().GetField("_uiContext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, SynchronizationContext.Current);
+                var grid = All(table.MainControl).OfType<DevExpress.XtraGrid.GridControl>().Single();
+                var data = new DataObject(new ChannelDragObject(qualelia.HD.Common.HdId.GetEventId("localhost", "Alarms", "[1:1]")));
+                Call(grid, "OnDragOver", new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+                Call(grid, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+                Pump(2500);
+                // The user double-clicks the row's message.
+                var rows = (DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView;
+                var display = All(grid).OfType<DataGridView>().First();
+                var cell = display.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>())
+                    .Select(c => display.GetCellDisplayRectangle(c.ColumnIndex, c.RowIndex, false))
+                    .Select(r => new Point(r.X + r.Width / 2, r.Y + r.Height / 2))
+                    .First(p => { var h = rows.CalcHitInfo(p); return h.RowHandle == 0 && h.Column?.FieldName == "Message"; });
+                Cursor.Position = display.PointToScreen(cell);
+                Call(display, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, cell.X, cell.Y, 0));
+                Call(display, "OnDoubleClick", EventArgs.Empty);
+                Pump(1000);
+                var ids = new System.Collections.Generic.List<string>();
+                view.GetChannelsForLicensing(ids);
+                Assert.Equal(new[] { SpeedId }, ids);
+                Assert.InRange(view.XAxis.Range.Range.TotalSeconds, 179, 181);
+                long end = ((qualelia.HD.Common.EventReaderData)rows.GetRow(0)).UtcTicks + TimeSpan.FromMinutes(2).Ticks;
+                Assert.InRange(view.XAxis.Range.End, end - TimeSpan.TicksPerSecond, end + TimeSpan.TicksPerSecond);
+                view.MainControl.FindForm().BringToFront();
+                Pump(500);
                 Assert.True(CountColor(view.MainControl, view.Config.SignalColors[0]) > 20);
             }
         }

@@ -15,7 +15,9 @@
 //     </Store>
 //     <Store name="Alarms" type="Event">
 //       <Signal id="[1:1]" name="Motor overload" comment1="" priority="High" alarm="true" module="Drive" sound="alarm.wav"
-//               textFields="Operator" floatFields="Current"/>
+//               textFields="Operator" floatFields="Current">
+//         <Info name="TrendSignal" value="hd|localhost|Line1|1|[1:1]"/>     (info strings; a name given twice holds two values)
+//       </Signal>
 //       <Event signal="[1:1]" t="-30" message="Overload" out="false"><Text name="Operator" value="Bob"/><Float name="Current" value="12.3"/></Event>
 //     </Store>
 //     <EventQueries><MultiQuery>...</MultiQuery></EventQueries>         (MultiEventQuery XML)
@@ -81,6 +83,8 @@ namespace qualelia.HdServer.Stub
                     var signal = new EventReaderSignal(s.GetAttribute("id"), Text(s), s.GetAttribute("priority"), s.GetAttribute("format"),
                         List(s, "textFields"), List(s, "floatFields"), List(s, "floatFields").Select(f => "").ToArray(), new string[0], true, true, false);
                     AddModule(signal, s);
+                    foreach (XmlElement info in s.SelectNodes("Info"))
+                        signal.AddInfo(info.GetAttribute("name"), info.GetAttribute("value"));
                     signals.Add(signal);
                     if (Attr(s, "alarm", "false") == "true")
                         data.AlarmIds.Add(signal.Id);

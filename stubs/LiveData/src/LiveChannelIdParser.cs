@@ -22,8 +22,11 @@ namespace qualelia.LiveData.Stub
             var channel = provider.GetChannel(id);
             if (provider.GetInspectraChannel(id) != null)
                 return ChannelType.Inspectra;
-            return channel == null ? ChannelType.InvalidId : System.Enum.TryParse(channel.Type, out ChannelType type) ? type : channel.Digital ? ChannelType.Digital : ChannelType.Analog;
+            return channel == null ? OtherChannelType?.Invoke(id) ?? ChannelType.InvalidId : System.Enum.TryParse(channel.Type, out ChannelType type) ? type : channel.Digital ? ChannelType.Digital : ChannelType.Analog;
         }
+
+        /// <summary>Types the ids of other providers (the client types HD signal ids by the HD type they carry).</summary>
+        public System.Func<string, ChannelType> OtherChannelType { get; set; }
 
         /// <summary>Names the ids of other providers (the client hands HD signal ids to its HD reader).</summary>
         public System.Func<string, string> OtherDisplayName { get; set; }
