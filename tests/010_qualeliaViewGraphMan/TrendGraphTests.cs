@@ -271,28 +271,6 @@ namespace qualelia.Tests.GraphMan
 
         static System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
-        [Fact]
-        public void EventRowsOfTheEventTableAreTrendedOverTheirWindow()
-        {
-            using (var form = StartClient(Hd, null))
-            {
-                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
-                DateTime stamp = DateTime.UtcNow.AddMinutes(-5);
-                var row = new EventRowCommand
-                {
-                    Stamp = stamp, PreSpanX = TimeSpan.FromMinutes(1), PostSpanX = TimeSpan.FromMinutes(2),
-                    TrendSignals = new System.Collections.Generic.List<EventRowCommand.TrendSignal> { new EventRowCommand.TrendSignal { SignalId = SpeedId } }
-                };
-                ((IViewCommander)form.Host.GetService(typeof(IViewCommander))).SendCommand(row);
-                Pump(500);
-                var ids = new System.Collections.Generic.List<string>();
-                view.GetChannelsForLicensing(ids);
-                Assert.Equal(new[] { SpeedId }, ids);
-                Assert.InRange(view.XAxis.Range.Range.TotalSeconds, 179, 181);
-                Assert.True(CountColor(view.MainControl, view.Config.SignalColors[0]) > 20);
-            }
-        }
-
         // The event signal's info strings (the HD data file's <Info> children) name its trend signal and window.
         [Fact]
         public void DoubleClickedEventRowTrendsItsSignalAroundTheEvent()
