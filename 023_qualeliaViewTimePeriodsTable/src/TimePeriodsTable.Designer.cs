@@ -106,6 +106,7 @@ namespace qualelia.View.TimePeriodsTable
             this.gridView.GridControl = this.gridControl;
             this.gridView.Name = "gridView";
             this.gridView.OptionsBehavior.Editable = false;
+            this.gridView.OptionsPrint.PrintSelectedRowsOnly = true;
             this.gridView.OptionsSelection.MultiSelect = true;
             this.gridView.OptionsView.ShowGroupPanel = false;
             this.gridView.OptionsView.ShowAutoFilterRow = true;

@@ -56,6 +56,21 @@ namespace qualelia.Tests.TimePeriodsTables
             return done();
         }
 
+        // Answers the next modal window the table opens (a timer ticks inside the modal loop).
+        protected static void Answer(Action<Form> answer)
+        {
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                if (dialog == null)
+                    return;
+                timer.Dispose();
+                answer(dialog);
+            };
+            timer.Start();
+        }
+
         protected static object Call(object target, string method, params object[] args) =>
             target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
     }

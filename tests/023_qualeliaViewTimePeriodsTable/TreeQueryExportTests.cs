@@ -19,21 +19,6 @@ namespace qualelia.Tests.TimePeriodsTables
     // The signal tree, the query variables dialog and the export, as the table reaches them in the client.
     public class TreeQueryExportTests : TableFixture
     {
-        // Answers the next modal window the table opens (a timer ticks inside the modal loop).
-        private static void Answer(Action<Form> answer)
-        {
-            var timer = new Timer { Interval = 300 };
-            timer.Tick += (s, e) =>
-            {
-                var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-                if (dialog == null)
-                    return;
-                timer.Dispose();
-                answer(dialog);
-            };
-            timer.Start();
-        }
-
         private string[] Names() => Enumerable.Range(0, grid.DataRowCount).Select(h => grid.GetRowCellDisplayText(h, grid.Columns["Name"])).ToArray();
 
         [Fact]
@@ -68,7 +53,7 @@ namespace qualelia.Tests.TimePeriodsTables
         }
 
         [Fact]
-        public void ExportWritesTheRowsAsTextWithRoundTripTimes()
+        public void ExportWritesTheSelectedRowsAsTextWithRoundTripTimes()
         {
             var settings = table.GetSettings().Clone();
             settings.LiveIds.Add(HdId.GetTimePeriodStoreId("localhost", "Oven", "Charge"));
@@ -76,7 +61,9 @@ namespace qualelia.Tests.TimePeriodsTables
             Assert.True(WaitFor(() => grid.DataRowCount == 3));
             table.Realtime = false;
             WaitFor(() => false);
-            grid.SelectAll();
+            grid.ClearSelection();
+            grid.SelectRow(0);
+            grid.SelectRow(2);
             string file = Path.Combine(Path.GetTempPath(), "tp023export.txt");
             File.Delete(file);
             Answer(dialog =>
@@ -90,8 +77,8 @@ namespace qualelia.Tests.TimePeriodsTables
             table.Controls.OfType<ToolStrip>().Single(t => t.Name == "toolbar").Items["btnExport"].PerformClick();
             string[] lines = File.ReadAllLines(file);
             Assert.Equal("Name", lines[0].Split('\t')[0]);
-            Assert.Equal(new[] { "C3", "C2", "C1" }, lines.Skip(1).Select(l => l.Split('\t')[0]));
-            var start = DateTime.Parse(lines[3].Split('\t')[1], null, System.Globalization.DateTimeStyles.RoundtripKind);
+            Assert.Equal(new[] { "C3", "C1" }, lines.Skip(1).Select(l => l.Split('\t')[0]));
+            var start = DateTime.Parse(lines[2].Split('\t')[1], null, System.Globalization.DateTimeStyles.RoundtripKind);
             Assert.Equal(grid.GetRowCellValue(2, grid.Columns["StartTime"]), start);
         }
 

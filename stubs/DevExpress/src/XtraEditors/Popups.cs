@@ -53,7 +53,7 @@ namespace DevExpress.XtraEditors
         /// <summary>Closes the popup; unless cancelled, its ResultValue (after CloseUp) becomes the EditValue.</summary>
         protected virtual void ClosePopup(PopupCloseMode closeMode)
         {
-            if (!popupOpen || popupForm == null) return;
+            if (!popupOpen || popupForm == null || !popupForm.Visible) return; // not open before its form shows (a close from OnBeforeShowPopup)
             if (closeMode != PopupCloseMode.Cancel && !Properties.RaiseQueryCloseUp(this)) return;
             popupOpen = false;
             object value = popupForm.ResultValue;

@@ -379,7 +379,8 @@ namespace DevExpress.XtraGrid.Views.Base
                 if (v == null && list[li] is DataRowView) v = DBNull.Value;
                 else if (v != null && v != DBNull.Value && !t.IsInstanceOfType(v))
                 {
-                    try { v = t.IsEnum ? Enum.Parse(t, v.ToString()) : Convert.ChangeType(v, t); } catch (Exception) { }
+                    // Edited text goes through the type's converter (a colour name to a Color); a value it can't convert keeps the cell's old value.
+                    try { v = t.IsEnum ? Enum.Parse(t, v.ToString()) : v is string s ? TypeDescriptor.GetConverter(t).ConvertFromString(null, System.Globalization.CultureInfo.CurrentCulture, s) : Convert.ChangeType(v, t); } catch (Exception) { v = p.GetValue(list[li]); }
                 }
                 p.SetValue(list[li], v);
                 if (list[li] is DataRowView drv && drv.IsEdit) drv.EndEdit();

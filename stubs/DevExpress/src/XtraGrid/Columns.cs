@@ -101,7 +101,7 @@ namespace DevExpress.XtraGrid.Columns
             set { visibleIndex = value; visible = value >= 0; View?.NormalizeVisibleIndexes(this); Changed(); }
         }
         internal int RawVisibleIndex { get => visibleIndex; set => visibleIndex = value; }
-        public int Width { get => width; set { width = value; Changed(); } }
+        public int Width { get => width; set { width = Math.Max(value, MinWidth); Changed(); } }
         public int MinWidth { get; set; } = 20;
         public int MaxWidth { get; set; }
         public int VisibleWidth => Width;

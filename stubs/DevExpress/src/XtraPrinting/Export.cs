@@ -84,10 +84,13 @@ namespace DevExpress.XtraPrinting
             using (var w = new StreamWriter(path, false, o.Encoding ?? Encoding.UTF8))
             {
                 w.WriteLine(string.Join(o.Separator, cols.Select(c => Quote(c.Caption, o))));
-                for (int h = 0; h < view.DataRowCount; h++)
+                foreach (int h in Rows(view))
                     w.WriteLine(string.Join(o.Separator, cols.Select(c => Quote(o.TextExportMode == TextExportMode.Value ? Convert.ToString(view.GetRowCellValue(h, c)) : view.GetRowCellDisplayText(h, c), o))));
             }
         }
+
+        /// <summary>The data rows written: only the selected ones where the view's OptionsPrint.PrintSelectedRowsOnly is set.</summary>
+        static int[] Rows(ColumnView view) => Enumerable.Range(0, view.DataRowCount).Where(h => !view.OptionsPrint.PrintSelectedRowsOnly || view.IsRowSelected(h)).ToArray();
 
         static string Quote(string s, TextExportOptions o)
         {
@@ -108,9 +111,10 @@ namespace DevExpress.XtraPrinting
             var dateStyle = wb.CreateCellStyle(); dateStyle.DataFormat = wb.CreateDataFormat().GetFormat("yyyy-mm-dd hh:mm:ss");
             var head = sheet.CreateRow(0);
             for (int i = 0; i < cols.Count; i++) { var cell = head.CreateCell(i); cell.SetCellValue(cols[i].Caption ?? ""); cell.CellStyle = headStyle; }
-            for (int h = 0; h < view.DataRowCount; h++)
+            int n = 0;
+            foreach (int h in Rows(view))
             {
-                var row = sheet.CreateRow(h + 1);
+                var row = sheet.CreateRow(++n);
                 for (int i = 0; i < cols.Count; i++)
                 {
                     var cell = row.CreateCell(i);
