@@ -286,6 +286,16 @@ namespace qualelia.View.EventTable
             this.host = host;
             this.hostType = hostType;
 
+            // The view cannot work without the reader; the constructor throws before any control, timer or
+            // hdReader subscription is made or the sound thread starts, and the half-made view is not
+            // finalized (Dispose needs them), so a failed construction leaves nothing behind.
+            this.hdReader = host.GetService(typeof(IHdReaderWF)) as IHdReaderWF;
+            if (this.hdReader == null)
+            {
+                GC.SuppressFinalize(this);
+                throw new NotSupportedException("View host doesn't provide HD reader service");
+            }
+
             InitializeComponent();            
             InitializeControlIcons();
             this.CreateControl();
@@ -391,15 +401,6 @@ namespace qualelia.View.EventTable
 
             this.expandedGroupValues = new HashSet<object>();
             this.ignoreCollapsedExpanded = false;
-
-            // The view cannot work without the reader; the constructor throws before any hdReader
-            // events are subscribed or the sound thread starts, so a failed construction leaves no
-            // handlers behind.
-            this.hdReader = host.GetService(typeof(IHdReaderWF)) as IHdReaderWF;
-            if (this.hdReader == null)
-            {
-                throw new NotSupportedException("View host doesn't provide HD reader service");
-            }
 
             // Needs the reader's ServerHost, so it must come after the reader check; ViewName
             // guards against a null comboQuery because ApplySettings and other setters may run

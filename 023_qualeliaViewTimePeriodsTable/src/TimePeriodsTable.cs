@@ -176,10 +176,11 @@ namespace qualelia.View.TimePeriodsTable
             ignoreCollapsedExpanded = false;
 
             // The HD reader service is required; without it the constructor throws before any
-            // timers or subscriptions exist.
+            // timers or subscriptions exist, and the half-made view is not finalized (Dispose needs the reader).
             hdReader = host.GetService(typeof(IHdReaderWF)) as IHdReaderWF;
             if (hdReader == null)
             {
+                GC.SuppressFinalize(this);
                 throw new NotSupportedException("View host doesn't provide HD reader service");
             }
             requestManager = new RequestManager(host);

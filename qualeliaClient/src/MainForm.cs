@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
@@ -41,6 +42,9 @@ namespace qualelia.ClientHost
             file.DropDownItems.Add("&Open layout...", null, (s, e) => AskOpenLayout());
             file.DropDownItems.Add("&Save layout...", null, (s, e) => AskSaveLayout());
             file.DropDownItems.Add(new ToolStripSeparator());
+            file.DropDownItems.Add("&Print...", null, (s, e) => PrintActiveView(false));
+            file.DropDownItems.Add("Print pre&view...", null, (s, e) => PrintActiveView(true));
+            file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add("E&xit", null, (s, e) => Close());
             var view = new ToolStripMenuItem("&View");
             var newView = new ToolStripMenuItem("&New");
@@ -48,7 +52,7 @@ namespace qualelia.ClientHost
             {
                 var p = plugin;
                 string type = info.Type;
-                newView.DropDownItems.Add(info.DisplayName, info.SmallImage, (s, e) => AddView(p, type));
+                newView.DropDownItems.Add(info.DisplayName, info.SmallImage, (s, e) => ShowFailure(info.DisplayName, () => AddView(p, type)));
             }
             newView.Enabled = newView.DropDownItems.Count > 0;
             view.DropDownItems.Add(newView);
@@ -93,6 +97,24 @@ namespace qualelia.ClientHost
             return view;
         }
 
+        /// <summary>
+        /// Runs an action of the user's on a view; an exception it throws is shown to the user, after the view's
+        /// name, instead of ending the client.
+        /// </summary>
+        private bool ShowFailure(string viewName, Action action)
+        {
+            try
+            {
+                action();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, viewName + ": " + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
         private IView ActiveView => (ActiveMdiChild?.Tag as ContainedView)?.View;
 
         private void ShowViewProperties()
@@ -101,6 +123,44 @@ namespace qualelia.ClientHost
                 withProperties.ShowProperties(this);
             else
                 MessageBox.Show(this, "The active view has no properties.", Text);
+        }
+
+        /// <summary>
+        /// A document that prints the active view (its MainControl or the view itself as IPrintable) on one
+        /// page, scaled from its PixelSize to fit inside the page's margins; null when the active view can't print.
+        /// </summary>
+        public PrintDocument CreatePrintDocument()
+        {
+            IView view = ActiveView;
+            IPrintable printable = view?.MainControl as IPrintable ?? view as IPrintable;
+            if (printable == null)
+                return null;
+            var document = new PrintDocument { DocumentName = view.ViewName };
+            document.PrintPage += (s, e) =>
+            {
+                Size size = printable.PixelSize;
+                float scale = Math.Min(e.MarginBounds.Width / (float)size.Width, e.MarginBounds.Height / (float)size.Height);
+                // The views print from the rectangle's origin: the page's origin is moved to the margins.
+                e.Graphics.TranslateTransform(e.MarginBounds.X, e.MarginBounds.Y);
+                printable.Print(e.Graphics, new Rectangle(0, 0, (int)(size.Width * scale), (int)(size.Height * scale)));
+            };
+            return document;
+        }
+
+        private void PrintActiveView(bool preview)
+        {
+            using (PrintDocument document = CreatePrintDocument())
+            {
+                if (document == null)
+                    MessageBox.Show(this, "The active view can't be printed.", Text);
+                else if (preview)
+                    using (var dialog = new PrintPreviewDialog { Document = document })
+                        dialog.ShowDialog(this);
+                else
+                    using (var dialog = new PrintDialog { Document = document, UseEXDialog = true })
+                        if (dialog.ShowDialog(this) == DialogResult.OK)
+                            document.Print();
+            }
         }
 
         /// <summary>
@@ -149,8 +209,17 @@ namespace qualelia.ClientHost
             {
                 IViewPlugin plugin = catalog.FindPlugin(node.GetAttribute("Type"));
                 if (plugin == null) continue;
-                IView view = AddView(plugin, node.GetAttribute("Type"), node.GetAttribute("Name"));
-                view.LoadFromXml(node);
+                IView view = null;
+                // A view that can't be made or loaded is not opened; the others are.
+                if (!ShowFailure(node.GetAttribute("Name"), () =>
+                {
+                    view = AddView(plugin, node.GetAttribute("Type"), node.GetAttribute("Name"));
+                    view.LoadFromXml(node);
+                }))
+                {
+                    view?.MainControl.FindForm()?.Close();
+                    continue;
+                }
                 var bounds = (Rectangle)new RectangleConverter().ConvertFromInvariantString(node.GetAttribute("Bounds"));
                 view.MainControl.FindForm().Bounds = bounds;
             }

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using qualelia.ClientHost;
+using Xunit;
+
+namespace qualelia.Tests.Client
+{
+    public class ClientViewTests
+    {
+        static PluginCatalog Catalog => PluginCatalog.Load(Path.GetDirectoryName(typeof(qualelia.View.EventTable.EventTable).Assembly.Location));
+
+        static void Pump(double seconds)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        [Fact]
+        public void AViewThatCantBeMadeOrLoadedIsToldAndTheOthersOpen()
+        {
+            // The message boxes the user gets, closed as they come.
+            var messages = new List<string>();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box));
+                    box.Close();
+                }
+            };
+            string layout = Path.GetTempFileName();
+            using (var form = new MainForm(Catalog))
+            {
+                form.Show();
+                timer.Start();
+                var newView = (ToolStripMenuItem)((ToolStripMenuItem)form.MainMenu.Items[1]).DropDownItems[0];
+                newView.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Time Period Table").PerformClick();
+                Assert.Empty(form.Views);
+                // What is left of the view that couldn't be made doesn't end the client when it's collected.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+
+                // A layout of an event list (before Connect), a trend graph and a trend graph whose XML is damaged.
+                form.AddView(Catalog.FindPlugin("TrendGraph"), "TrendGraph", "Recorder");
+                form.SaveLayout(layout);
+                string xml = File.ReadAllText(layout), view = xml.Substring(xml.IndexOf("<View"), xml.IndexOf("</Layout>") - xml.IndexOf("<View"));
+                File.WriteAllText(layout, xml.Replace("</Layout>", "<View Type=\"EventTable\" Name=\"List\" />" + view.Replace("Version=\"8\"", "Version=\"x\"") + "</Layout>"));
+                form.OpenLayout(layout);
+                Pump(0.5);
+                timer.Stop();
+                Assert.Equal("TrendGraph", form.Views.Single().View.ViewType);
+                Assert.Equal(3, messages.Count);
+                Assert.Equal(2, messages.Count(m => m.Contains("View host doesn't provide HD reader service")));
+            }
+            File.Delete(layout);
+        }
+
+        [Fact]
+        public void PrintPreviewOfTheActiveViewShowsTheSpectrumOfASine()
+        {
+            string live = Path.GetTempFileName();
+            var sine = Enumerable.Range(0, 200).Select(i => Math.Sin(2 * Math.PI * 50 * i / 1000.0).ToString("F4", System.Globalization.CultureInfo.InvariantCulture));
+            File.WriteAllText(live, "<LiveData><Channel id=\"0:1\" type=\"PA\" name=\"Sine\" timebase=\"0.001\">" + string.Join(" ", sine) + "</Channel></LiveData>");
+            PluginCatalog catalog = Catalog;
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                form.Show();
+                form.AddView(catalog.FindPlugin("FFTView"), "FFTView", "Spectrum").AddChannel("0:1");
+                Pump(3);
+                // A letter page at 100 dpi with its one-inch margins; Mono prints (and previews) only where a printer is installed.
+                using (var page = new Bitmap(850, 1100))
+                {
+                    using (PrintDocument document = form.CreatePrintDocument())
+                    using (Graphics g = Graphics.FromImage(page))
+                        typeof(PrintDocument).GetMethod("OnPrintPage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                            .Invoke(document, new object[] { new PrintPageEventArgs(g, new Rectangle(100, 100, 650, 900), new Rectangle(0, 0, 850, 1100), null) });
+                    // The page column with the most curve pixels is the 50 Hz peak, a tenth along the 0-500 Hz axis inside the margins.
+                    int[] counts = Enumerable.Range(0, page.Width).Select(x => Enumerable.Range(0, page.Height)
+                        .Count(y => { Color c = page.GetPixel(x, y); return Math.Max(c.R, Math.Max(c.G, c.B)) - Math.Min(c.R, Math.Min(c.G, c.B)) > 100; })).ToArray();
+                    Assert.InRange(Array.IndexOf(counts, counts.Max()), 100 + 650 / 20, 100 + 650 / 5);
+                }
+            }
+            File.Delete(live);
+        }
+    }
+}
