@@ -583,7 +583,9 @@ namespace qualelia.View.EventTable
 
         private void ackCommentEdit_Enter(object sender, EventArgs e)
         {
-            if (hostType == HostType.Analyst)
+            // The comment dialog's editor shares these handlers (FormAckComment assigns this
+            // repository item); it edits no row.
+            if (hostType == HostType.Analyst || formAckComment.Contains(sender as Control))
                 return;
 
             // Clearing first means Leave does nothing unless a valid row was captured here.
@@ -607,7 +609,7 @@ namespace qualelia.View.EventTable
 
         private void ackCommentEdit_Leave(object sender, EventArgs e)
         {
-            if (hostType == HostType.Analyst)
+            if (hostType == HostType.Analyst || formAckComment.Contains(sender as Control))
                 return;
 
             ackCommentEdit.Appearance.BackColor = SystemColors.Window;

@@ -74,6 +74,9 @@ namespace qualelia.View.EventTable
                                 // the remaining sounds in the batch still play.
                                 try
                                 {
+                                    // Logged where the client's log takes it: without a sound
+                                    // device Mono plays silently.
+                                    garroVik.Log(Level.Warning, $"Playing {sound}");
                                     player.SoundLocation = sound;
                                     player.Load();
                                     // PlaySync blocks this thread until the sound ends, so sounds

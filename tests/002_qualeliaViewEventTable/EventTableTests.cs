@@ -70,6 +70,13 @@ namespace qualelia.Tests.EventTable
         private static T Find<T>(Control c) => All(c).OfType<T>().First();
         private ToolStripItem Button(string name) => All(view.MainControl).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.Name == name);
 
+        /// <summary>Presses a toolbar button as a user can: only while it is enabled (Mono's PerformClick ignores Enabled).</summary>
+        private void Press(string name)
+        {
+            Assert.True(Button(name).Enabled, name + " is disabled");
+            Button(name).PerformClick();
+        }
+
         /// <summary>Lets the reader advance and the view's timers run for a while.</summary>
         private void Run(int ms = 2500)
         {
@@ -87,7 +94,7 @@ namespace qualelia.Tests.EventTable
         private void TickInTree(params string[] names)
         {
             if (!All(view.MainControl).OfType<HdSignalTreeControl>().Any())
-                Button("btnShowSignalTree").PerformClick();
+                Press("btnShowSignalTree");
             var tree = Find<HdSignalTreeControl>(view.MainControl).TreeView;
             foreach (TreeNode node in Nodes(tree.Nodes))
                 if (names.Contains(node.Text))
@@ -101,16 +108,16 @@ namespace qualelia.Tests.EventTable
         private View.EventTable.EventTableSettings Settings =>
             (View.EventTable.EventTableSettings)typeof(View.EventTable.EventTable).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
 
-        /// <summary>Answers the next modal dialog (the user's part) once it is open.</summary>
-        private static void OnDialog(Action<Form> answer)
+        /// <summary>Answers the next modal dialog (the user's part) once it is open; with which, every dialog it picks.</summary>
+        private static void OnDialog(Action<Form> answer, Func<Form, bool> which = null)
         {
             var t = new System.Windows.Forms.Timer { Interval = 100 };
             timers.Add(t);
             t.Tick += (s, e) =>
             {
-                var f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible);
+                var f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Modal && x.Visible && (which == null || which(x)));
                 if (f == null) return;
-                t.Dispose();
+                if (which == null) t.Dispose();
                 answer(f);
             };
             t.Start();
@@ -155,9 +162,11 @@ namespace qualelia.Tests.EventTable
         {
             TickInTree("Oil pressure low", "Die change");
             Run();
-            // The user ticks the ack box of the first row and gives the asked comment.
+            // The user ticks the ack box of the first row and gives the asked comment; a question he doesn't expect he answers Yes.
             Settings.ForceAckComment = true;
-            OnDialog(f => { All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First().EditValue = "checked"; f.DialogResult = DialogResult.OK; });
+            var questions = new List<string>();
+            OnDialog(m => { questions.Add(m.Text); m.DialogResult = DialogResult.Yes; }, m => !(m is View.EventTable.Dialogs.FormAckComment));
+            OnDialog(Comment("checked"));
             grid.FocusedRowHandle = 0;
             grid.FocusedColumn = grid.Columns.ColumnByFieldName("AckState");
             grid.ShowEditor();
@@ -169,19 +178,32 @@ namespace qualelia.Tests.EventTable
             Assert.Equal("checked", first.AckComment);
             Assert.Equal(1, Rows().Count(r => r.AckState == EventState.Acknowledged));
 
-            OnDialog(f => { All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First().EditValue = "shift check"; f.DialogResult = DialogResult.OK; });
-            Button("btnAckAll").PerformClick();
+            OnDialog(Comment("shift check"));
+            Press("btnAckAll");
             Run(1500);
             Assert.All(Rows(), r => Assert.Equal(EventState.Acknowledged, r.AckState));
             Assert.Equal(3, Rows().Count(r => r.AckComment == "shift check"));
+            Assert.Equal("checked", Rows()[0].AckComment);
+            Assert.Empty(questions);
         }
+
+        /// <summary>The user types the comment into the comment dialog and clicks its Ok button, which takes the focus.</summary>
+        private static Action<Form> Comment(string text) => f =>
+        {
+            var edit = All(f).OfType<DevExpress.XtraEditors.BaseEdit>().First();
+            edit.Focus();
+            edit.EditValue = text;
+            var ok = All(f).OfType<Button>().Single(b => b.Name == "btnOk");
+            ok.Focus();
+            ok.PerformClick();
+        };
 
         [Fact]
         public void TheAckBoxOfAPausedRowAsksItsCommentInTheRow()
         {
             TickInTree("Oil pressure low", "Die change");
             Run();
-            Button("btnPause").PerformClick();
+            Press("btnPause");
             Settings.ForceAckComment = true;
             grid.Columns.ColumnByFieldName("AckComment").Visible = true;
             // A click on the ack box opens the comment cell's editor; typing alone acknowledges nothing, Return does.
@@ -201,7 +223,7 @@ namespace qualelia.Tests.EventTable
         {
             TickInTree("Oil pressure low", "Die change");
             Run();
-            Button("btnPause").PerformClick();
+            Press("btnPause");
             now += TimeSpan.FromSeconds(60).Ticks;
             Run();
             Assert.Equal(4, Rows().Count);
@@ -230,9 +252,13 @@ namespace qualelia.Tests.EventTable
                 All(f).OfType<NumericUpDown>().Single(n => n.Tag as string == "limit").Value = 76;
                 All(f).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
             });
-            Button("btnQuery").PerformClick();
+            Press("btnQuery");
             Run();
             Assert.Equal(new[] { 75.0 }, Rows().Select(r => r.FloatValues["Pressure"]));
+            // Play again: the live list with the events that came meanwhile.
+            Press("btnPlay");
+            Run();
+            Assert.Equal(5, Rows().Count);
         }
 
         private static void Click(Control c) =>
@@ -285,9 +311,9 @@ namespace qualelia.Tests.EventTable
             Mouse("OnMouseDown", 1, "Message");
             Assert.Single(commander.Sent);
             // Local acknowledge in alarm mode: the alarm is marked here, the server is not asked.
-            Button("btnAlarm").PerformClick();
+            Press("btnAlarm");
             Run();
-            Button("btnAckAll").PerformClick();
+            Press("btnAckAll");
             Assert.True(Rows().Single().Ack);
             Assert.DoesNotContain(reader.Server.Stores.SelectMany(st => st.Events), e => e.Ack);
         }
@@ -318,15 +344,21 @@ namespace qualelia.Tests.EventTable
         [Fact]
         public void AlarmModeListsTheUnacknowledgedAlarmAndQueuesItsSound()
         {
-            var log = new Log();
+            var log = new Log { Level = Level.Warning };   // what the client's log file takes
             garroVik.Logger = log;
             TickInTree("Oil pressure low", "Die change");
-            Button("btnAlarm").PerformClick();
+            // As in the client, the reader advances before the user turns to the alarms.
+            Run();
+            Press("btnAlarm");
             Run();
             // One row per alarm signal: its newest state.
             var alarm = Assert.Single(Rows());
             Assert.Equal("Tom", alarm.TextValues["Operator"]);
-            // No sound device and no sound file here: the sound thread tried to load the signal's file.
+            // A new alarm sounds. No sound device and no sound file here: the attempt and its error are logged.
+            now += TimeSpan.FromSeconds(120).Ticks;
+            Run();
+            Assert.Equal("Ida", Assert.Single(Rows()).TextValues["Operator"]);
+            Assert.Contains("Playing horn.wav", log.Lines);
             Assert.Contains(log.Lines, l => l.StartsWith("Error playing horn.wav"));
             garroVik.Logger = null;
         }
@@ -337,7 +369,7 @@ namespace qualelia.Tests.EventTable
             TickInTree("Oil pressure low", "Die change");
             Run(500);
             OnDialog(f => f.DialogResult = DialogResult.OK);
-            Button("btnPareto").PerformClick();
+            Press("btnPareto");
             Run();
             var counts = Enumerable.Range(0, grid.RowCount).Select(h => (ParetoReaderData)grid.GetRow(h)).ToList();
             Assert.Equal(new long[] { 3, 1 }, counts.Select(c => c.Count));
@@ -370,9 +402,9 @@ namespace qualelia.Tests.EventTable
             Assert.Equal("Oil pressure low", command.Name);
 
             // Copy and export work on the selected rows of a paused table.
-            Button("btnPause").PerformClick();
+            Press("btnPause");
             grid.SelectAll();
-            Button("btnCopy").PerformClick();
+            Press("btnCopy");
             Assert.Contains("Pressure back", Clipboard.GetText());
             string file = Path.Combine(Path.GetTempPath(), "events" + Guid.NewGuid() + ".csv");
             OnDialog(f =>
@@ -381,7 +413,7 @@ namespace qualelia.Tests.EventTable
                 All(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDownList).SelectedIndex = 2;
                 All(f).OfType<Button>().First(b => b.Text.Contains("Save")).PerformClick();
             });
-            Button("btnExport").PerformClick();
+            Press("btnExport");
             Assert.Contains("Pressure back", File.ReadAllText(file));
             File.Delete(file);
         }

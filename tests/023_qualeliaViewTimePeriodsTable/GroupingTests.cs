@@ -42,7 +42,8 @@ namespace qualelia.Tests.TimePeriodsTables
         public void GroupRowsCarryTheirSummaryExpandFromTheMenuAndKeepTheUsersChoice()
         {
             Show(true);
-            Assert.Equal(new[] { "Group: Cake (MAX=Cake)", "Group: Bread (MAX=Bread)" }, Rows());
+            // Live, the newest row (C3) is selected and its group expanded.
+            Assert.Equal(new[] { "Group: Cake (MAX=Cake)", "Group: Bread (MAX=Bread)", "C3", "C1" }, Rows());
 
             Call(display, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
             var menu = (ContextMenuStrip)typeof(TimePeriodsTable).GetField("contextMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table);

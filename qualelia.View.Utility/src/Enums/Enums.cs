@@ -29,9 +29,9 @@ namespace qualelia.View.Utility.Enums
         Pause,
         Offline,
         Query,
-        Default,
-        Online,
-        Play
+        Default = Live,
+        Online = Live,
+        Play = Live
     }
 
     /// <summary>
