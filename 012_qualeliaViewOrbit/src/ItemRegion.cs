@@ -227,10 +227,10 @@ namespace qualelia.View.Orbit
         private void CreateRectangle(Graphics gfx)
         {
             int y, width, x, height;
-            // In the vertical layout the tick axis runs horizontally and the value axis
+            // In the normal layout the tick axis runs horizontally and the value axis
             // vertically. In the other layout the roles swap, so left/right values map to y and
             // bottom/top values map to x.
-            if (manager.LayoutManager.BaseAlign == System.Windows.Forms.Orientation.Vertical)
+            if (manager.LayoutManager.BaseAlign == System.Windows.Forms.Orientation.Horizontal)
             {
                 if (!settings.BindToTicks)
                 {

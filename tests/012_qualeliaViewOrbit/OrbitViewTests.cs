@@ -197,6 +197,64 @@ namespace qualelia.Tests.Orbit
         }
 
         [Fact]
+        public void CursorPageShowsItsPositionEditors()
+        {
+            using (var form = Client(out IViewPlugin plugin))
+            {
+                var view = OrbitOfInspectra(form, plugin, out _);
+                ManagerSettings settings = view.Manager.CreateSettings();
+                settings.acSettings.ItemSettingsList.Add(new ItemCursorSettings(settings.acSettings) { Name = "Cursor" });
+                view.Manager.ApplySettings(settings);
+                int editors = -1;
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<FDPropertiesForm>().FirstOrDefault(f => f.Visible);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    var tree = All(dialog).OfType<Crownwood.DotNetMagic.Controls.TreeControl>().Single();
+                    tree.SelectedNode = All(tree.Nodes).Single(n => n.Text.StartsWith("Cursor"));
+                    editors = All(dialog).OfType<qualelia.View.Utility.DynValueEditor>().Count(c => c.Visible);
+                    ((Button)dialog.AcceptButton).PerformClick();
+                };
+                timer.Start();
+                view.ShowProperties(form);
+                Assert.Equal(2, editors);   // top and bottom position
+            }
+        }
+
+        [Fact]
+        public void RegionLimitedInHeightIsABandOnTheValueAxis()
+        {
+            using (var form = Client(out IViewPlugin plugin))
+            {
+                var view = OrbitOfInspectra(form, plugin, out _);
+                ManagerSettings settings = view.Manager.CreateSettings();
+                settings.acSettings.ItemSettingsList.Add(new ItemRegionSettings(settings.acSettings)
+                {
+                    Color = Color.Red, Intensity = 100, DynBottom = new qualelia.View.Utility.DynValueSettings(1.0), DynTop = new qualelia.View.Utility.DynValueSettings(2.0)
+                });
+                view.Manager.ApplySettings(settings);
+                ScaleDouble y = view.Manager.AcManager.MainAxis.CurrentScale;
+                using (var bitmap = new Bitmap(400, 300))
+                {
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                    {
+                        g.SetClip(new Rectangle(0, 0, 400, 300));   // the chart's paint clips to its plane
+                        view.Manager.AcManager.Items.OfType<ItemRegion>().Single().Paint(g, 0);
+                    }
+                    var red = new List<Point>();
+                    for (int i = 0; i < 400; i++)
+                        for (int j = 0; j < 300; j++)
+                            if (bitmap.GetPixel(i, j).ToArgb() == Color.Red.ToArgb()) red.Add(new Point(i, j));
+                    // full width, from the pixel of 2 down to the pixel of 1 on the value axis
+                    Assert.Equal(new[] { 0, 399 }, new[] { red.Min(p => p.X), red.Max(p => p.X) });
+                    Assert.Equal(new[] { y.TransformToPixel(2), y.TransformToPixel(1) - 1 }, new[] { red.Min(p => p.Y), red.Max(p => p.Y) });
+                }
+            }
+        }
+
+        [Fact]
         public void PrintDrawsTheOrbitInItsColour()
         {
             using (var form = Client(out IViewPlugin plugin))
@@ -260,6 +318,7 @@ namespace qualelia.Tests.Orbit
         }
 
         static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        static IEnumerable<Crownwood.DotNetMagic.Controls.Node> All(Crownwood.DotNetMagic.Controls.NodeCollection nodes) => nodes.SelectMany(n => new[] { n }.Concat(All(n.Nodes)));
 
         [Fact]
         public void LayoutSavesAndLoadsBack()

@@ -74,8 +74,8 @@ namespace qualelia.View.Orbit.Dialogs
             cbStyleTop.SelectedIndex = 0;
             cbStyleBot.SelectedIndex = 0;
 
-            tbPositionBot.Visible = true;
-            tbPositionTop.Visible = true;
+            positionBot.Visible = true;
+            positionTop.Visible = true;
             lbPositionBot.Visible = true;
             lbPositionTop.Visible = true;
 
