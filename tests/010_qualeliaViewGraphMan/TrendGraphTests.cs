@@ -249,6 +249,41 @@ namespace qualelia.Tests.GraphMan
             }
         }
 
+        [Fact]
+        public void EveryPropertiesPageLiesWithinReach()
+        {
+            using (var form = StartClient(null, "<LiveData><Channel id=\"0:1\" name=\"Level\" timebase=\"0.1\">0 20 40</Channel></LiveData>"))
+            {
+                var view = AddView<GraphManager>(form, "TrendGraph");
+                view.AddChannel("0:1");
+                var outside = new System.Collections.Generic.List<string>();
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var dialog in Application.OpenForms.OfType<PropertiesForm>().ToList())
+                    {
+                        timer.Stop();
+                        var tree = All(dialog).OfType<Crownwood.DotNetMagic.Controls.TreeControl>().Single();
+                        foreach (var node in Nodes(tree.Nodes))
+                        {
+                            tree.SelectedNode = node;
+                            // the page scrolls as far as its panel's scroll size: each control lies inside it
+                            var page = (Control)((IViewPreferencesNode)node.Tag).PreferencesControl;
+                            var panel = (ScrollableControl)page.Parent;
+                            var reach = new Rectangle(Point.Empty, new Size(Math.Max(panel.AutoScrollMinSize.Width, panel.ClientSize.Width), Math.Max(panel.AutoScrollMinSize.Height, panel.ClientSize.Height)));
+                            outside.AddRange(All(page).Where(c => c.Visible && !reach.Contains(page.RectangleToClient(c.RectangleToScreen(new Rectangle(Point.Empty, c.Size))))).Select(c => node.Text + ": " + c.Name));
+                        }
+                        ((Button)dialog.Controls.Find("btCancel", true).Single()).PerformClick();
+                    }
+                };
+                timer.Start();
+                view.ShowPropertiesInternal(view);
+                Assert.Empty(outside);
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Crownwood.DotNetMagic.Controls.Node> Nodes(Crownwood.DotNetMagic.Controls.NodeCollection nodes) => nodes.SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+
         static System.Collections.Generic.IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
         [Fact]

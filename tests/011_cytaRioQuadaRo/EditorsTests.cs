@@ -208,6 +208,10 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 var signalTree = F<CSignalTreeEx>(editor, "sigTree");
                 var funcTree = F<TreeView>(editor, "funcTree");
                 Assert.NotEmpty(funcTree.Nodes);
+                // the editor fills its panel; its trees and help lie inside their panes
+                Assert.Equal(editor.Parent.ClientSize, editor.Size);
+                foreach (var c in new Control[] { signalTree, funcTree, F<Control>(editor, "lbHelp2") })
+                    Assert.True(c.Parent.ClientRectangle.Contains(c.Bounds), c.Name + " " + c.Bounds + " in " + c.Parent.ClientRectangle);
                 MethodInfo addSignal = typeof(ExpressionEditor).GetMethod("AddSignal", BindingFlags.NonPublic | BindingFlags.Instance);
                 Assert.True((bool)addSignal.Invoke(editor, new object[] { signalTree.GetSignalNode(sigId) }));
                 Assert.Contains(sigId.IdString, form.Expression);
