@@ -79,7 +79,8 @@ namespace qualelia.HdServer.Stub
         }
 
         /// <summary>
-        /// Marks the events of the request as acknowledged; one answer per store.
+        /// Marks the events of the request as acknowledged; one answer per store. A request with an acknowledged
+        /// event's own ack stamp changes its comment (the event table keeps the stamp for a comment edit).
         /// </summary>
         public List<EventAckResponse> Acknowledge(EventAckRequest request)
         {
@@ -95,7 +96,7 @@ namespace qualelia.HdServer.Stub
                     var done = new List<EventAckItem>();
                     foreach (var item in request.GetItems(storeName))
                     {
-                        foreach (var e in store.Events.Where(e => e.Id == item.EventId && e.UtcTicks == item.Stamp && !e.Ack))
+                        foreach (var e in store.Events.Where(e => e.Id == item.EventId && e.UtcTicks == item.Stamp && (!e.Ack || e.AckUtcTicks == request.AckStamp)))
                         {
                             e.Ack = true;
                             e.AckState = EventState.Acknowledged;
