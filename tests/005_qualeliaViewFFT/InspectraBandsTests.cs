@@ -37,5 +37,32 @@ namespace qualelia.Tests.FFT
                 Assert.True(band.Result.EventResults.Single().Value, "alarm");
             }
         }
+
+        [Fact]
+        public void CycleViewShowsTheCyclesOfADroppedCycleModule()
+        {
+            // A 50 Hz sine at 1 kHz cut into cycles by a pulse every 100 samples: each cycle holds five sine periods.
+            string live = Path.GetTempFileName();
+            var values = Enumerable.Range(0, 100).Select(i => Math.Sin(2 * Math.PI * 50 * i / 1000.0).ToString("F4", System.Globalization.CultureInfo.InvariantCulture));
+            File.WriteAllText(live, "<LiveData><Channel id=\"0:1\" name=\"Sine\" unit=\"mm/s\" timebase=\"0.001\">" + string.Join(" ", values) + "</Channel>"
+                + "<Channel id=\"0:2\" name=\"Trigger\" digital=\"true\" timebase=\"0.001\">1 " + string.Join(" ", Enumerable.Repeat("0", 99)) + "</Channel>"
+                + "<Inspectra id=\"{i:3}\" kind=\"cycle\" name=\"Cycles\" input=\"0:1\" trigger=\"0:2\" cycles=\"1\"/></LiveData>");
+            var catalog = PluginCatalog.Load(Path.GetDirectoryName(typeof(FFTView).Assembly.Location));
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                form.Show();
+                var view = (FFTView)form.AddView(catalog.FindPlugin("CycleView"), "CycleView", "Cycle");
+                var drop = new DragEventArgs(new DataObject(new qualelia.Client.View.InspectraChannelDragObject("{i:3}")), 0, 10, 10, DragDropEffects.Copy, DragDropEffects.None);
+                foreach (string handler in new[] { "OnDragEnter", "OnDragDrop" })
+                    typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view.Manager.Chart, new object[] { drop });
+                var curve = view.Manager.AcManager.Curves.Single();
+                for (DateTime end = DateTime.Now.AddSeconds(4); DateTime.Now < end && curve.GetFrontCurveData() == null; System.Threading.Thread.Sleep(20))
+                    Application.DoEvents();
+                // Sample 5 of a cycle is a sine crest, sample 15 a trough.
+                Assert.Equal(1, curve.VisibleValueAt(5, qualelia.View.FFT.ScaleType.Linear), 1);
+                Assert.Equal(-1, curve.VisibleValueAt(15, qualelia.View.FFT.ScaleType.Linear), 1);
+            }
+        }
     }
 }

@@ -6,7 +6,7 @@
 //     <Channel id="0:1" name="Speed" unit="m/min" comment1="" comment2="" timebase="0.1" digital="false">1 2 3 2 1</Channel>
 //   </LiveData>
 // timebase is in seconds. <Inspectra> elements add inSpectra channels over these (LiveInspectra.cs,
-// kind="spectrum": LiveSpectrum.cs).
+// kind="spectrum": LiveSpectrum.cs, kind="cycle": LiveCycle.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -54,7 +54,7 @@ namespace qualelia.LiveData.Stub
                 if (values.Length == 0)
                     throw new FormatException("Live channel " + c.GetAttribute("id") + " has no values");
                 list.Add(new LiveChannel(c.GetAttribute("id"), c.GetAttribute("name"), c.GetAttribute("unit"), c.GetAttribute("comment1"),
-                    c.GetAttribute("comment2"), c.GetAttribute("digital") == "true", TimeSpan.FromSeconds(seconds).Ticks, values) { Type = c.GetAttribute("type") });
+                    c.GetAttribute("comment2"), c.GetAttribute("digital") == "true", (long)Math.Round(seconds * TimeSpan.TicksPerSecond), values) { Type = c.GetAttribute("type") });
             }
             var provider = new LiveDataProvider(list, clock);
             foreach (XmlElement i in doc.DocumentElement.SelectNodes("Inspectra"))
@@ -62,7 +62,8 @@ namespace qualelia.LiveData.Stub
                 string id = i.GetAttribute("id");
                 if (!cytaRio.Shared.PdaId.ParseInspectraId(id, out int module))
                     throw new FormatException("Not an inSpectra id: " + id);
-                provider.inspectra[id] = i.GetAttribute("kind") == "spectrum" ? new LiveSpectrumChannel(provider, id, module, i) : new LiveInspectraChannel(provider, id, i.GetAttribute("name"), module,
+                provider.inspectra[id] = i.GetAttribute("kind") == "spectrum" ? new LiveSpectrumChannel(provider, id, module, i)
+                    : i.GetAttribute("kind") == "cycle" ? new LiveCycleChannel(provider, id, module, i) : new LiveInspectraChannel(provider, id, i.GetAttribute("name"), module,
                     i.GetAttribute("x"), i.GetAttribute("y"), i.GetAttribute("keyphasor"),
                     i.HasAttribute("clearance") ? double.Parse(i.GetAttribute("clearance"), CultureInfo.InvariantCulture) : 1);
             }

@@ -29,6 +29,9 @@ namespace qualelia.LiveData.Stub
         {
             string input = e.GetAttribute("input");
             LiveChannel channel = provider.GetChannel(input) ?? throw new System.FormatException("inSpectra channel " + id + ": no input " + input);
+            // Without its own timebase the input plays one value a second: a spectrum would take its samples' count in seconds.
+            if (!((XmlElement)e.OwnerDocument.DocumentElement.SelectSingleNode("Channel[@id='" + input + "']")).HasAttribute("timebase"))
+                throw new System.FormatException("inSpectra channel " + id + ": its input " + input + " has no timebase");
             var profile = (InspectraSpectrumProfile)ProfileBase.CreateProfile(true, ProfileBaseType.Spectrum);
             profile.Name = Name;
             if (e.HasAttribute("lines"))
