@@ -2597,8 +2597,8 @@ namespace qualelia.View.FFT
                 unit = Settings.SensorUnit.StringValue;
                 return true;
             }
-            //the user has specified EU as sensor unit
-            if (Settings.SensorUnit.EnumValue == InspectraUnit.EU)
+            //the sensor unit is the input signal's own unit (EU)
+            if (Settings.SensorUnit.EnumValue == InspectraUnit.UnitOfInputSignal)
             {
                 if (CycleCalculationInfo != null)
                 {

@@ -535,9 +535,8 @@ namespace qualelia.View.FFT {
 			s.curveStyle = (CurveStyle)pf.ReadProfileInt(CurveSettings.section, "style", (int)qualelia.View.FFT.CurveStyle.Line);
 			s.fillStyle = (FillStyle)pf.ReadProfileInt(CurveSettings.section, "fill", (int)qualelia.View.FFT.FillStyle.NoFill);
 			s.improveVisibilityOfCurvesIfNoFill = pf.ReadProfileBool(section, "improveVisibilityOfCurvesIfNoFill", false);
-			// The sensor unit defaults to decibel microvolts per square root hertz when the
-			// profile holds no value.
-			s.SensorUnit.EnumValue = (InspectraUnit)pf.ReadProfileInt(section, "sensorUnit", (int)InspectraUnit.DecibelMicrovoltsPerSqrtHertz);
+			// The sensor unit defaults to the input signal's own unit when the profile holds no value.
+			s.SensorUnit.EnumValue = (InspectraUnit)pf.ReadProfileInt(section, "sensorUnit", (int)InspectraUnit.UnitOfInputSignal);
 			s.bandFunctionDifferenceConfig.LoadFromRegistry(pf, section);
 		}
 

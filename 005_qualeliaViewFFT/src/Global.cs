@@ -12,7 +12,8 @@ namespace qualelia.View.FFT
 {
     public enum Position
     {
-        TopLeft, BottomRight, Far, TopRight, Top, Bottom, Left
+        // Bottom is the time axis' default side: its page offers the sides by index (0 top/left, 1 bottom/right).
+        TopLeft, BottomRight, Far, TopRight, Top, Bottom = BottomRight, Left = 6
     }
 
     public enum Side

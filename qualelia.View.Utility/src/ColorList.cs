@@ -69,6 +69,17 @@ namespace qualelia.View.Utility
             return new ColorList { Colors = new List<Color>(Colors), Positions = new List<double>(Positions), UseIntermediateColors = UseIntermediateColors, UsePositions = UsePositions, min = min, max = max };
         }
 
+        /// <summary>
+        /// Whether two lists give the same scale: the same colours at the same positions, blended alike.
+        /// </summary>
+        public static bool Equals(ColorList a, ColorList b)
+        {
+            if (a == null || b == null)
+                return a == b;
+            return a.UseIntermediateColors == b.UseIntermediateColors && a.Positions.SequenceEqual(b.Positions)
+                && a.Colors.Select(c => c.ToArgb()).SequenceEqual(b.Colors.Select(c => c.ToArgb()));
+        }
+
         private double PositionOf(int i)
         {
             if (UsePositions && i < Positions.Count)

@@ -89,7 +89,8 @@ namespace qualelia.View.Utility
         public virtual void SaveToXml(XmlWriter xmlOut)
         {
             xmlOut.WriteStartElement("DynamicValue");
-            XmlHelper.AddElement(xmlOut, "ChannelId", ChannelId);
+            if (!IsStatic())
+                XmlHelper.AddElement(xmlOut, "ChannelId", ChannelId);
             XmlHelper.AddElement(xmlOut, "DefaultValue", DefaultValue);
             xmlOut.WriteEndElement();
         }

@@ -65,6 +65,8 @@ namespace qualelia.Tests.FFT
             foreach (XmlNode node in doc.DocumentElement.SelectNodes("//*[@Type='FFTView']|//View"))
                 plugin.GetChannels(node, fromLayout);
             Assert.Contains("0:7", fromLayout);
+            // A static value (a number, not a channel) names no channel in the layout.
+            Assert.Empty(doc.SelectNodes("//DynamicValue/ChannelId[.='']").Cast<XmlNode>());
             using (var form = new MainForm(catalog))
             {
                 HdConnect.Connect(form, null, live);
@@ -148,6 +150,7 @@ namespace qualelia.Tests.FFT
                 view.ChangeIsometry(LayoutMode.Contour);
                 Pump(1);
                 Assert.IsType<qualelia.View.FFT.ContourChart>(manager.Chart);
+                Assert.False(manager.AtManager.Axis.Control.Bounds.IntersectsWith(manager.Chart.Bounds), "time axis over the chart");
                 Assert.Contains(Colours(manager.Chart), Saturated);
             }
         }
@@ -236,6 +239,36 @@ namespace qualelia.Tests.FFT
         }
 
         [Fact]
+        public void MarkersPageShowsItsMarkerTables()
+        {
+            using (MainForm form = OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                Rectangle page = Rectangle.Empty;
+                var tables = new List<Rectangle>();
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<qualelia.View.Utility.ViewPropertiesForm>().FirstOrDefault(f => f.Visible);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    var tree = All(dialog).OfType<TreeView>().Single();
+                    tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Markers");
+                    var markers = All(dialog).Single(c => c.GetType().Name == "ControlMarkers");
+                    All(markers).OfType<TabControl>().Single().SelectedIndex = 1;   // Configured Markers
+                    Application.DoEvents();
+                    page = markers.RectangleToScreen(markers.ClientRectangle);
+                    tables.AddRange(All(markers).OfType<DevExpress.XtraGrid.GridControl>().Where(g => g.Visible).Select(g => g.RectangleToScreen(g.ClientRectangle)));
+                    dialog.Close();
+                };
+                timer.Start();
+                view.ShowProperties(form);
+                Assert.NotEmpty(tables);
+                Assert.All(tables, t => Assert.True(page.Contains(t) && t.Height > 100, t + " in " + page));
+            }
+        }
+
+        [Fact]
         public void SlavePanesOpenBesideTheSpectrum()
         {
             using (OpenSpectrum(out FFTView view, out _))
@@ -251,6 +284,11 @@ namespace qualelia.Tests.FFT
                 Assert.Single(slaves.ScatterManagers);
                 Assert.Contains(slaves.SliceManagers[0], slaves.ActiveSlaves);
                 Assert.NotEmpty(slaves.SpectrumManager.AcManager.Curves);
+                view.BtnShowSpectrumSlaveTableClick();
+                Pump(1);
+                var table = All(slaves.AllSlavesControl).OfType<qualelia.View.Utility.CustomPrintControlSplitContainer>().Single();
+                Assert.False(table.Bounds.IntersectsWith(All(slaves.AllSlavesControl).OfType<qualelia.View.FFT.SpectrumSlaveChart>().Single().Bounds));
+                Assert.Equal(table.Width, All(table).OfType<DevExpress.XtraGrid.GridControl>().First().Width);
             }
         }
 
@@ -261,8 +299,8 @@ namespace qualelia.Tests.FFT
             {
                 view.AddChannel("0:7");
                 Pump(3);
-                // The legend's unit is a text, not the name of the unit's enum member.
-                Assert.DoesNotContain("PerSqrt", view.Manager.AcManager.Curves.Single().GetSpectrumUnit());
+                // The legend shows the channel's own unit.
+                Assert.Equal("mm/s", view.Manager.AcManager.Curves.Single().GetSpectrumUnit());
                 string file = Path.GetTempFileName() + ".png";
                 using (var page = new Bitmap(1000, 700))
                 {
@@ -295,17 +333,26 @@ namespace qualelia.Tests.FFT
                 settings.layoutSettings.UpdateCurrentPerspective(steep);
                 var mine = settings.colorSettings.CurrentColorScheme.Clone();
                 mine.Name = "Mine";
+                mine.ColorList.Colors[0] = Color.Black;   // a scheme of its own colours (one like a built-in loads as the built-in)
                 mine.ReadOnly = mine.Default = false;
                 settings.colorSettings.ColorSchemes.Add(mine);
                 settings.colorSettings.UpdateCurrentColorScheme(mine);
                 manager.ApplySettings(settings);
                 form.SaveLayout(layout);
             }
+            for (int i = 0; i < 2; i++)
+                using (var form = new MainForm(catalog))
+                {
+                    HdConnect.Connect(form, null, live);
+                    form.OpenLayout(layout);
+                    form.SaveLayout(layout);
+                }
             using (var form = new MainForm(catalog))
             {
                 HdConnect.Connect(form, null, live);
                 form.OpenLayout(layout);
                 var settings = ((FFTView)form.Views.Single().View).Manager.CreateSettings();
+                Assert.Equal(6, settings.colorSettings.ColorSchemes.Count);   // the five built-in schemes and Mine
                 Assert.Contains(settings.layoutSettings.PerspectiveList, p => p.Name == "Steep");
                 Assert.Equal(0.9, settings.layoutSettings.CurrentPerspective.FctBackPlaneCenterH);
                 Assert.Equal("Mine", settings.colorSettings.CurrentColorScheme.Name);

@@ -332,10 +332,7 @@ public enum InspectraUnit
     CPM = 136,
     Cycle = 137,
     Decibel = 138,
-    [Description("DecibelMicrovoltsPerSqrtHertz")]
-    DecibelMicrovoltsPerSqrtHertz = 139,
     Default = 140,
-    EU = 141,
     External = 142,
     ExternalDivGain = 143,
     ExternalMulGain = 144,

@@ -177,7 +177,6 @@ namespace qualelia.View.Utility
         public CustomPrintControlSplitContainer(CustomPrintControlBase printParent)
             : base(printParent)
         {
-            Dock = DockStyle.Fill;
         }
 
         protected override void OnLayout(LayoutEventArgs e)
