@@ -216,6 +216,17 @@ namespace qualelia.Tests.EventTable
             Run(1000);
             Assert.Equal(new[] { EventState.Acknowledged.ToString(), "valve replaced" }, new[] { Rows()[1].AckState.ToString(), Rows()[1].AckComment });
             Assert.Null(grid.ActiveEditor);
+
+            // The acknowledged row's comment, changed in its cell and confirmed on leaving it, reaches the server
+            // with the ack time kept: the paused list read again from the server shows it.
+            long acked = Rows()[1].AckUtcTicks;
+            grid.ShowEditor();
+            grid.ActiveEditor.Text = "seal replaced";
+            OnDialog(m => m.DialogResult = DialogResult.Yes);
+            All(Find<GridControl>(view.MainControl)).OfType<DataGridView>().First().Focus();
+            Press("btnRefresh");
+            Run();
+            Assert.Equal(new[] { EventState.Acknowledged.ToString(), "seal replaced", acked.ToString() }, new[] { Rows()[1].AckState.ToString(), Rows()[1].AckComment, Rows()[1].AckUtcTicks.ToString() });
         }
 
         [Fact]
