@@ -198,7 +198,8 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 Assert.Equal("speed", tree.GetSelectedSignals()[0].Name);
             }
 
-            // expression editor: a signal and a function picked from its trees land in the expression;
+            // expression editor: a function picked from its tree, then a signal that fills its
+            // placeholder, an operator and a second signal land in the expression;
             // typing in its grid cell editor opens IntelliSense on the matching function
             using (var form = new ExpressionEditorForm(null, null, null, false) { Config = config })
             {
@@ -213,8 +214,21 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 foreach (var c in new Control[] { signalTree, funcTree, F<Control>(editor, "lbHelp2") })
                     Assert.True(c.Parent.ClientRectangle.Contains(c.Bounds), c.Name + " " + c.Bounds + " in " + c.Parent.ClientRectangle);
                 MethodInfo addSignal = typeof(ExpressionEditor).GetMethod("AddSignal", BindingFlags.NonPublic | BindingFlags.Instance);
-                Assert.True((bool)addSignal.Invoke(editor, new object[] { signalTree.GetSignalNode(sigId) }));
-                Assert.Contains(sigId.IdString, form.Expression);
+                MethodInfo addFunction = typeof(ExpressionEditor).GetMethod("AddMathFunction", BindingFlags.NonPublic | BindingFlags.Instance);
+                var math = funcTree.Nodes.Cast<TreeNode>().First(n => n.Text == "Mathematics").Nodes.Cast<TreeNode>();
+                // each pick is made in a tree, which takes the focus from the expression
+                Func<Control, MethodInfo, object, bool> pick = (from, add, node) =>
+                {
+                    from.Focus();
+                    Application.DoEvents();
+                    return (bool)add.Invoke(editor, new[] { node });
+                };
+                Assert.True(pick(funcTree, addFunction, math.First(n => n.Text == "Abs")));
+                Assert.True(pick(signalTree.Tree, addSignal, signalTree.GetSignalNode(sigId)));
+                Assert.Equal("Abs(" + sigId + ")", form.Expression);
+                Assert.True(pick(funcTree, addFunction, math.First(n => n.Text == "+")));
+                Assert.True(pick(signalTree.Tree, addSignal, signalTree.GetSignalNode(sigId)));
+                Assert.Equal("Abs(" + sigId + ") + " + sigId, form.Expression);
 
                 var cell = F<GridExpressionEdit>(editor, "editor");
 

@@ -192,7 +192,7 @@ namespace DevExpress.XtraEditors
     public class TextEdit : BaseEdit
     {
         TextBoxMaskBox maskBox;
-        bool updating;
+        bool updating, selectionSet;
 
         public TextEdit()
         {
@@ -200,7 +200,7 @@ namespace DevExpress.XtraEditors
             maskBox.OwnerEdit = this;
             maskBox.Dock = DockStyle.Fill;
             maskBox.ValueChanged += (s, e) => { if (!updating) OnMaskBox_ValueChanged(s, e); };
-            maskBox.Enter += (s, e) => { if (!InGrid && Properties is RepositoryItemTextEdit) maskBox.SelectAll(); };
+            maskBox.Enter += (s, e) => { if (!InGrid && !selectionSet && Properties is RepositoryItemTextEdit) maskBox.SelectAll(); };
             ForwardEvents(maskBox);
             Controls.Add(maskBox);
             Padding = new Padding(2, 3, 2, 1);
@@ -211,8 +211,8 @@ namespace DevExpress.XtraEditors
         public new RepositoryItemTextEdit Properties => (RepositoryItemTextEdit)base.Properties;
         public TextBoxMaskBox MaskBox => maskBox;
         protected virtual TextBoxMaskBox CreateMaskBoxInstance() => new TextBoxMaskBox();
-        public int SelectionStart { get => maskBox.SelectionStart; set => maskBox.SelectionStart = value; }
-        public int SelectionLength { get => maskBox.SelectionLength; set => maskBox.SelectionLength = value; }
+        public int SelectionStart { get => maskBox.SelectionStart; set { selectionSet = true; maskBox.SelectionStart = value; } }
+        public int SelectionLength { get => maskBox.SelectionLength; set { selectionSet = true; maskBox.SelectionLength = value; } }
         public string SelectedText { get => maskBox.SelectedText; set => maskBox.SelectedText = value; }
         public override string Text { get => maskBox.Text; set { maskBox.Text = value ?? ""; } }
         public bool CanUndo => maskBox.CanUndo;
@@ -222,7 +222,7 @@ namespace DevExpress.XtraEditors
         public void Cut() => maskBox.Cut();
         public void DeselectAll() => maskBox.DeselectAll();
         public override void SelectAll() => maskBox.SelectAll();
-        public void Select(int start, int length) => maskBox.Select(start, length);
+        public void Select(int start, int length) { selectionSet = true; maskBox.Select(start, length); }
         public void ScrollToCaret() => maskBox.ScrollToCaret();
         internal override void SelectAllOnFocus() { maskBox.Focus(); maskBox.SelectAll(); }
         public override bool Focused => base.Focused || maskBox.Focused;
