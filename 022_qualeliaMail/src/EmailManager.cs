@@ -739,6 +739,7 @@ namespace qualelia.Mail
         /// </summary>
         public void SendTestMail(EmailAccountSettings accSettings, EmailMessageSettings msgSettings, IGarroVikCallback cb)
         {
+            string address = null; // the address being read, named when it is not valid
             try
             {
                 if (msgSettings == null || accSettings == null)
@@ -768,7 +769,7 @@ namespace qualelia.Mail
                         return;
                     }
 
-                    message.From.Add(new MailboxAddress(accSettings.FullName, accSettings.EmailAddress));
+                    message.From.Add(new MailboxAddress(accSettings.FullName, address = accSettings.EmailAddress));
 
                     // Recipient fields are separated by semicolons and blank entries are skipped.
                     // An address that cannot be parsed throws ParseException, which is reported as
@@ -776,19 +777,19 @@ namespace qualelia.Mail
                     foreach (var adr in msgSettings.ToField.Split(';'))
                     {
                         if (!string.IsNullOrWhiteSpace(adr))
-                            message.To.Add(MailboxAddress.Parse(adr));
+                            message.To.Add(MailboxAddress.Parse(address = adr));
                     }
 
                     foreach (var adr in msgSettings.CcField.Split(';'))
                     {
                         if (!string.IsNullOrWhiteSpace(adr))
-                            message.Cc.Add(MailboxAddress.Parse(adr));
+                            message.Cc.Add(MailboxAddress.Parse(address = adr));
                     }
 
                     foreach (var adr in msgSettings.BccField.Split(';'))
                     {
                         if (!string.IsNullOrWhiteSpace(adr))
-                            message.Bcc.Add(MailboxAddress.Parse(adr));
+                            message.Bcc.Add(MailboxAddress.Parse(address = adr));
                     }
 
                     message.Subject = "[TEST] " + msgSettings.Subject;
@@ -855,7 +856,7 @@ namespace qualelia.Mail
             {
                 try
                 {
-                    this.emailLogger.LogError(cb, Resources.EmailTestInvalidAddress);
+                    this.emailLogger.LogError(cb, Resources.EmailTestInvalidAddress, address.Trim());
                 }
                 catch (Exception)
                 {

@@ -13,6 +13,7 @@ using qualelia.Logging;
 using qualelia.Mail;
 using qualelia.Mail.Common;
 using qualelia.Mail.Forms;
+using MimeKit;
 
 namespace MailExample
 {
@@ -106,7 +107,16 @@ namespace MailExample
                 var sender = new Sender();
                 var mail = new EmailMessage("Example", message, data.GetAccountSettings(message.AccountID), data.Fields, null);
                 mail.EmailSent += (m, t) => send.BeginInvoke((Action)(() => send.Text = "Sent at " + t));
-                mail.Enqueue(sender, DateTime.Now, 0);
+                try
+                {
+                    mail.Enqueue(sender, DateTime.Now, 0);
+                }
+                catch (ParseException ex)
+                {
+                    // An address that can't be read: the mail is not queued.
+                    send.Text = "Not sent: " + ex.Message;
+                    return;
+                }
                 sender.Initialize(data.AccountList, new List<EmailMessage> { mail });
             };
 

@@ -102,6 +102,29 @@ namespace qualelia.Tests.MailSending
         }
 
         [Fact]
+        public void FailedTestsTellWhy()
+        {
+            using (var server = new SmtpResponder(null, null))
+            using (var manager = new FieldManager())
+            {
+                var mail = new Callback();
+                manager.SendTestMail(Account(server.Port, "secret"), new EmailMessageSettings { ToField = "ops@example.com" }, mail);
+                var credentials = new Callback();
+                manager.TestSmtpServerCredentials(Account(server.Port, "secret"), credentials);
+                var address = new Callback();
+                var account = Account(server.Port, "secret");
+                account.AuthenticationMethod = EmailAuthMethod.None;
+                manager.SendTestMail(account, new EmailMessageSettings { ToField = "ops@example.com; not an address" }, address);
+
+                const string noAuth = "Exception: Test encountered CRAM-MD5, NTLM, OAUTH2, DIGEST-MD5, LOGIN nor PLAIN SASL authentication mechanisms are not supported by the sending SMTP server.";
+                Assert.StartsWith(noAuth, mail.Reports.Single());
+                Assert.StartsWith(noAuth, credentials.Reports[1]);
+                Assert.Equal("Exception: Could not authenticate at the SMTP server.", credentials.Reports.Last());
+                Assert.Equal("Exception: 'not an address' is not a valid email address.", address.Reports.Single());
+            }
+        }
+
+        [Fact]
         public void ProtocolLogRecordsTheExchange()
         {
             string path = Path.GetTempFileName();

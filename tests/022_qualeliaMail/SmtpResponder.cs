@@ -10,7 +10,8 @@ namespace qualelia.Tests.MailSending
 {
     /// <summary>
     /// A minimal SMTP server on 127.0.0.1 (a free port) for the tests: it needs AUTH PLAIN with the
-    /// given user and password before MAIL FROM, and keeps the envelope and data of each mail.
+    /// given user and password before MAIL FROM (without a user it offers no AUTH), and keeps the
+    /// envelope and data of each mail.
     /// </summary>
     public sealed class SmtpResponder : IDisposable
     {
@@ -43,7 +44,7 @@ namespace qualelia.Tests.MailSending
                 while ((line = reader.ReadLine()) != null)
                 {
                     string cmd = line.ToUpperInvariant();
-                    if (cmd.StartsWith("EHLO")) writer.Write("250-localhost\r\n250 AUTH PLAIN\r\n");
+                    if (cmd.StartsWith("EHLO")) writer.Write(user == null ? "250 localhost\r\n" : "250-localhost\r\n250 AUTH PLAIN\r\n");
                     else if (cmd.StartsWith("AUTH PLAIN"))
                     {
                         string[] parts = Encoding.UTF8.GetString(Convert.FromBase64String(line.Substring(11).Trim())).Split('\0');
