@@ -22,8 +22,9 @@ namespace qualelia.ClientHost
             form.Host.AddService(typeof(IMarkerSynchronization), new MarkerSynchronization());
             form.Host.AddService(typeof(IHelpService), new HelpService());
             form.Host.AddService(typeof(IUnitSystemManager), new UnitSystemManager());
-            // No live channels until File > Connect.
+            // No live channels until File > Connect; the channel id parser knows none yet.
             form.Host.DataProvider = new LiveDataProvider(new LiveChannel[0]);
+            Connect(form, null, null);
         }
 
         public static void Connect(MainForm form, string hdDataFile, string liveDataFile, string host = null, int port = 0)
@@ -50,9 +51,7 @@ namespace qualelia.ClientHost
                 form.Host.AddService(typeof(IInspectraInfoProvider), live);
                 form.Host.AddService(typeof(IModuleNumberProvider), live);
             }
-            if (hdDataFile == null && liveDataFile == null)
-                return;
-            // Connected to either file: the parser knows the live channels and the HD ids.
+            // The parser knows the live channels and the HD ids.
             var parser = new LiveChannelIdParser((LiveDataProvider)form.Host.DataProvider);
             parser.OtherDisplayName = id => HdId.IsHdId(id) && form.Host.GetService(typeof(IHdReader)) is IHdReader hd
                 ? hd.GetDisplayName(id, HdSignalNamePermissions.Disallowed, HdSignalNamePermissions.Disallowed) : null;

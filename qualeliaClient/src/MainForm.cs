@@ -199,7 +199,12 @@ namespace qualelia.ClientHost
             }
         }
 
-        public void OpenLayout(string fileName)
+        /// <summary>
+        /// Opens a layout file; a file that can't be read is told, after its name, and the open views stay.
+        /// </summary>
+        public void OpenLayout(string fileName) => ShowFailure(fileName, () => LoadLayout(fileName));
+
+        private void LoadLayout(string fileName)
         {
             var doc = new XmlDocument();
             doc.Load(fileName);

@@ -58,6 +58,8 @@ namespace qualelia.ClientHost
             page.Controls.Clear();
             Control control = node?.PreferencesControl;
             if (control == null) return;
+            // The page fills the panel, but not below its own size: the panel scrolls to the rest.
+            page.AutoScrollMinSize = control.Size;
             control.Dock = DockStyle.Fill;
             page.Controls.Add(control);
             shown.Add(control);

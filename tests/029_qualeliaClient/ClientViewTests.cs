@@ -53,12 +53,105 @@ namespace qualelia.Tests.Client
                 File.WriteAllText(layout, xml.Replace("</Layout>", "<View Type=\"EventTable\" Name=\"List\" />" + view.Replace("Version=\"8\"", "Version=\"x\"") + "</Layout>"));
                 form.OpenLayout(layout);
                 Pump(0.5);
+                var recorder = form.Views.Single().View;
+
+                // A layout with its closing tags of Orientation deleted by hand, and one that isn't there: each is
+                // told after the file's name, and the open view stays.
+                string damaged = Path.GetTempFileName();
+                File.WriteAllText(damaged, File.ReadAllText(layout).Replace("</Orientation>", ""));
+                form.OpenLayout(damaged);
+                form.OpenLayout(layout + ".missing");
+                Pump(0.5);
                 timer.Stop();
-                Assert.Equal("TrendGraph", form.Views.Single().View.ViewType);
-                Assert.Equal(3, messages.Count);
+                Assert.Equal("TrendGraph", recorder.ViewType);
+                Assert.Same(recorder, form.Views.Single().View);
+                Assert.Equal(5, messages.Count);
                 Assert.Equal(2, messages.Count(m => m.Contains("View host doesn't provide HD reader service")));
+                Assert.StartsWith(damaged + ": ", messages[3]);
+                Assert.StartsWith(layout + ".missing: ", messages[4]);
+                File.Delete(damaged);
             }
             File.Delete(layout);
+        }
+
+        // Tools > Preferences as the user opens it: the action gets the dialog and closes it.
+        static void OnPreferences(MainForm form, Action<PreferencesForm> action)
+        {
+            Exception error = null;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (PreferencesForm dialog in Application.OpenForms.OfType<PreferencesForm>().ToList())
+                {
+                    timer.Stop();
+                    try { action(dialog); }
+                    catch (Exception ex) { error = ex; dialog.Close(); }
+                }
+            };
+            timer.Start();
+            ((ToolStripMenuItem)form.MainMenu.Items[2]).DropDownItems[0].PerformClick();
+            timer.Stop();
+            Assert.Null(error);
+        }
+
+        static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+
+        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+        [Fact]
+        public void TimeRangeTypedInPreferencesBeforeConnectIsTakenByANewRecorder()
+        {
+            PluginCatalog catalog = Catalog;
+            using (var form = new MainForm(catalog))
+            {
+                form.Show();
+                string old = null;
+                // Online Recorder > X Axis: "Time range" typed in, then OK.
+                Action<string> typeTimeRange = text => OnPreferences(form, dialog =>
+                {
+                    var tree = dialog.Controls.OfType<TreeView>().Single();
+                    tree.SelectedNode = Nodes(tree.Nodes).Single(n => n.FullPath == "Online Recorder\\X Axis");
+                    TextBox box = All(dialog).OfType<qualelia.View.GraphMan.DynamicValueEditor>().First().Controls.OfType<TextBox>().Single();
+                    old = old ?? box.Text;
+                    box.Text = text;
+                    dialog.AcceptButton.PerformClick();
+                });
+                typeTimeRange("120");
+                // After Connect a new recorder's first channel shows 120 s.
+                string live = Path.GetTempFileName();
+                File.WriteAllText(live, "<LiveData><Channel id=\"0:1\" name=\"Level\" timebase=\"0.1\">0 20 40</Channel></LiveData>");
+                HdConnect.Connect(form, null, live);
+                var recorder = (qualelia.View.GraphMan.GraphManager)form.AddView(catalog.FindPlugin("TrendGraph"), "TrendGraph");
+                recorder.AddChannel("0:1");
+                typeTimeRange(old);
+                Assert.InRange(recorder.XAxis.Range.Range.TotalSeconds, 119, 121);
+                File.Delete(live);
+            }
+        }
+
+        [Fact]
+        public void EveryOnlineRecorderPreferencePageLiesWithinReach()
+        {
+            using (var form = new MainForm(Catalog))
+            {
+                form.Show();
+                var outside = new List<string>();
+                OnPreferences(form, dialog =>
+                {
+                    var tree = dialog.Controls.OfType<TreeView>().Single();
+                    foreach (TreeNode node in Nodes(tree.Nodes).Where(n => n.FullPath.StartsWith("Online Recorder")).ToList())
+                    {
+                        tree.SelectedNode = node;
+                        // the page scrolls as far as its panel's scroll size: each control lies inside it
+                        var page = ((qualelia.Client.View.IViewPreferencesNode)node.Tag).PreferencesControl;
+                        var panel = (ScrollableControl)page.Parent;
+                        var reach = new Rectangle(Point.Empty, new Size(Math.Max(panel.AutoScrollMinSize.Width, panel.ClientSize.Width), Math.Max(panel.AutoScrollMinSize.Height, panel.ClientSize.Height)));
+                        outside.AddRange(All(page).Where(c => c.Visible && !reach.Contains(page.RectangleToClient(c.RectangleToScreen(new Rectangle(Point.Empty, c.Size))))).Select(c => node.Text + ": " + c.Name));
+                    }
+                    dialog.CancelButton.PerformClick();
+                });
+                Assert.Empty(outside);
+            }
         }
 
         [Fact]
