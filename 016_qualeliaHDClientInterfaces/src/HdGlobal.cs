@@ -150,9 +150,9 @@ namespace qualelia.HD.Client.Interfaces
 
         FilterLength = Length,
 
-        ArchiveWithTime = Time,
+        ArchiveWithTime = Length,
 
-        SignalStores = Time | Length,
+        SignalStores = Time,
 
         InputDigital = Time,
 

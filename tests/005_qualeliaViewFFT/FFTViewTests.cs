@@ -244,6 +244,9 @@ namespace qualelia.Tests.FFT
             using (MainForm form = OpenSpectrum(out FFTView view, out _))
             {
                 view.AddChannel("0:7");
+                var settings = view.Manager.CreateSettings();
+                settings.markerSettings.StaticMarkerDefinitions.Add(new qualelia.View.FFT.MarkerDefinition { Name = "M1", Factor = 1, Freq = new qualelia.View.Utility.DynValueSettings(10), SidebandOffset = new qualelia.View.Utility.DynValueSettings(0) });
+                view.Manager.ApplySettings(settings);
                 Rectangle page = Rectangle.Empty;
                 var tables = new List<Rectangle>();
                 var timer = new Timer { Interval = 200 };
@@ -259,12 +262,22 @@ namespace qualelia.Tests.FFT
                     Application.DoEvents();
                     page = markers.RectangleToScreen(markers.ClientRectangle);
                     tables.AddRange(All(markers).OfType<DevExpress.XtraGrid.GridControl>().Where(g => g.Visible).Select(g => g.RectangleToScreen(g.ClientRectangle)));
-                    dialog.Close();
+                    // the local marker's fundamental typed into its cell and taken with Return, then OK
+                    var grid = (DevExpress.XtraGrid.Views.Grid.GridView)All(markers).OfType<DevExpress.XtraGrid.GridControl>().Single(g => g.Name == "gridControlLocalMarkers").MainView;
+                    grid.FocusedRowHandle = 0;
+                    grid.FocusedColumn = grid.Columns["Freq"];
+                    grid.ShowEditor();
+                    var cell = (DevExpress.XtraEditors.TextEdit)grid.ActiveEditor;
+                    cell.Focus();
+                    cell.MaskBox.Text = "25";
+                    grid.CloseEditor();
+                    ((Button)dialog.AcceptButton).PerformClick();
                 };
                 timer.Start();
                 view.ShowProperties(form);
                 Assert.NotEmpty(tables);
                 Assert.All(tables, t => Assert.True(page.Contains(t) && t.Height > 100, t + " in " + page));
+                Assert.Equal(25, view.Manager.CreateSettings().markerSettings.StaticMarkerDefinitions.Single().Freq.DefaultValue);
             }
         }
 

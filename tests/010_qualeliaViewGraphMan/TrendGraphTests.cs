@@ -190,6 +190,34 @@ namespace qualelia.Tests.GraphMan
                 Assert.Equal(shown, AddView<GraphManager>(form, "TrendGraph").Config.ShowToolbar);
                 showToolbar.Checked = !shown;
                 prefs.SavePreferences();
+
+                // Tools > Preferences > HD trend graph > Time: the time range typed in is that of a new HD trend graph.
+                foreach (int seconds in new[] { 300, 40 })
+                {
+                    var hdPrefs = ((IViewPlugin2)PluginCatalog.Load(Path.GetDirectoryName(typeof(GraphManager).Assembly.Location)).FindPlugin("HdTrendGraph")).GetPreferences(form.Host);
+                    var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                    timer.Tick += (s, e) =>
+                    {
+                        foreach (var dialog in Application.OpenForms.OfType<PreferencesForm>().ToList())
+                        {
+                            timer.Stop();
+                            var tree = All(dialog).OfType<TreeView>().Single();
+                            tree.Focus();
+                            tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => n.Text == "Time");
+                            Type(All(dialog).OfType<qualelia.View.Utility.DynValueEdit>().Single(c => c.Visible), seconds.ToString());
+                            var ok = (Button)dialog.AcceptButton;
+                            ok.Focus();
+                            ok.PerformClick();
+                        }
+                    };
+                    timer.Start();
+                    using (var dialog = new PreferencesForm(new System.Collections.Generic.List<IViewPreferences> { hdPrefs }))
+                        dialog.ShowDialog(form);
+                    var hdView = AddView<HdGraphManager>(form, "HdTrendGraph");
+                    hdView.AddChannel(SpeedId);
+                    Pump(300);
+                    Assert.InRange(hdView.XAxis.Range.Range.TotalSeconds, seconds - 0.1, seconds + 0.1);
+                }
             }
         }
 
@@ -225,12 +253,18 @@ namespace qualelia.Tests.GraphMan
                 {
                     foreach (var dialog in Application.OpenForms.OfType<PropertiesForm>().ToList())
                     {
-                        // The Y axis page: manual scale from 10 to 500, then OK.
+                        // The Y axis page: manual scale from 10 to 500 typed in; the X axis page: a time range of 10 s; then OK.
                         ((RadioButton)dialog.Controls.Find("rbManualscale", true).Single()).Checked = true;
                         var editors = All(dialog).OfType<qualelia.View.Utility.DynValueEdit>().ToList();
-                        editors[0].DynValue = new qualelia.View.Utility.DynValueSettings(10);
-                        editors[1].DynValue = new qualelia.View.Utility.DynValueSettings(500);
-                        ((Button)dialog.Controls.Find("btOk", true).Single()).PerformClick();
+                        Type(editors[0], "10");
+                        Type(editors[1], "500");
+                        var tree = All(dialog).OfType<Crownwood.DotNetMagic.Controls.TreeControl>().Single();
+                        tree.Focus();
+                        tree.SelectedNode = Nodes(tree.Nodes).Single(n => n.Text == "X Axis");
+                        Type(All(dialog).OfType<qualelia.View.Utility.DynValueEdit>().Single(c => c.Visible), "10");
+                        var ok = (Button)dialog.Controls.Find("btOk", true).Single();
+                        ok.Focus();
+                        ok.PerformClick();
                     }
                 };
                 timer.Start();
@@ -238,7 +272,15 @@ namespace qualelia.Tests.GraphMan
                 timer.Stop();
                 Assert.Equal(ScaleModeEnum.Manual, axis.ScaleMode);
                 Assert.Equal(new[] { 10.0, 500.0 }, new[] { axis.X, axis.Y });
+                Assert.InRange(view.XAxis.Range.Range.TotalSeconds, 9.9, 10.1);
             }
+        }
+
+        // The user clicks into the editor and types; the next click moves the focus on.
+        static void Type(DevExpress.XtraEditors.TextEdit edit, string text)
+        {
+            edit.Focus();
+            edit.MaskBox.Text = text;
         }
 
         [Fact]

@@ -235,13 +235,22 @@ namespace DevExpress.XtraEditors
             // validation; an editor outside this library that overrides ParseEditorValue relies on that.
             if (GetType().GetMethod(nameof(ParseEditorValue), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).DeclaringType.Assembly != typeof(TextEdit).Assembly)
             {
-                updating = true;
+                typed = updating = true;
                 try { SetEditValueCore(maskBox.Text); } finally { updating = false; }
             }
             else
                 ParseEditorValue();
             IsModified = true;
             OnTextChanged(EventArgs.Empty);
+        }
+
+        bool typed;
+
+        /// <summary>Text typed since the last validation is parsed here, once, by the editor's ParseEditorValue.</summary>
+        public override bool DoValidate()
+        {
+            if (typed) { typed = false; ParseEditorValue(); }
+            return base.DoValidate();
         }
 
         /// <summary>Takes the typed text into EditValue, in the value's type where the text parses.</summary>

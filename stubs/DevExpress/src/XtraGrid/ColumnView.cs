@@ -605,6 +605,7 @@ namespace DevExpress.XtraGrid.Views.Base
         {
             if (activeEditor == null) return true;
             if (!activeEditor.IsModified) return true;
+            if (!activeEditor.DoValidate()) return false;
             var e = new BaseContainerValidateEditorEventArgs(activeEditor.EditValue);
             ValidatingEditor?.Invoke(this, e);
             if (!e.Valid)
