@@ -178,7 +178,8 @@ namespace qualelia.Tests.EventTable
             Assert.Equal("checked", first.AckComment);
             Assert.Equal(1, Rows().Count(r => r.AckState == EventState.Acknowledged));
 
-            OnDialog(Comment("shift check"));
+            // Ack All: the user types the comment at once and presses Return.
+            OnDialog(TypeAtOnce("shift check"));
             Press("btnAckAll");
             Run(1500);
             Assert.All(Rows(), r => Assert.Equal(EventState.Acknowledged, r.AckState));
@@ -196,6 +197,21 @@ namespace qualelia.Tests.EventTable
             var ok = All(f).OfType<Button>().Single(b => b.Name == "btnOk");
             ok.Focus();
             ok.PerformClick();
+        };
+
+        /// <summary>
+        /// The user types into the dialog at once and presses Return: the keys go to what has the keyboard focus,
+        /// through the dialog's own message loop (Mono's queue, as keys from the display come).
+        /// </summary>
+        private static Action<Form> TypeAtOnce(string text) => f =>
+        {
+            var xplat = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI");
+            var msg = typeof(Form).Assembly.GetType("System.Windows.Forms.Msg");
+            var post = xplat.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).First(m => m.Name == "PostMessage");
+            var focus = xplat.GetMethod("GetFocus", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+            foreach (char c in text)
+                post.Invoke(null, new object[] { focus, Enum.ToObject(msg, 0x0102 /* WM_CHAR */), (IntPtr)c, IntPtr.Zero });
+            post.Invoke(null, new object[] { focus, Enum.ToObject(msg, 0x0100 /* WM_KEYDOWN */), (IntPtr)(int)Keys.Return, IntPtr.Zero });
         };
 
         [Fact]
@@ -327,6 +343,33 @@ namespace qualelia.Tests.EventTable
             Press("btnAckAll");
             Assert.True(Rows().Single().Ack);
             Assert.DoesNotContain(reader.Server.Stores.SelectMany(st => st.Events), e => e.Ack);
+        }
+
+        [Fact]
+        public void PropertyPagesNameTheirFieldsBesideThem()
+        {
+            var unnamed = new List<string>();
+            OnDialog(f =>
+            {
+                var tree = f.Controls.OfType<TreeView>().Single();
+                foreach (var node in Nodes(tree.Nodes))
+                {
+                    tree.SelectedNode = node;
+                    var shown = All(f).Where(c => c.Visible).ToList();
+                    var captions = shown.Where(c => c is Label || c is CheckBox).ToList();
+                    unnamed.AddRange(captions.OfType<Label>().Where(l => l.Text.Length > 0 && l.Text.All(char.IsDigit)).Select(l => node.Text + ": " + l.Name + " reads " + l.Text));
+                    // A field with no caption of its own has one on its row, left of it.
+                    foreach (var field in shown.Where(c => c is NumericUpDown || c is View.Utility.ButtonColorEdit || c is View.Utility.GenericValueEditor))
+                    {
+                        var r = field.Parent.RectangleToScreen(field.Bounds);
+                        if (!captions.Select(l => l.Parent.RectangleToScreen(l.Bounds)).Any(b => b.Right <= r.Left && b.Top < r.Bottom && r.Top < b.Bottom))
+                            unnamed.Add(node.Text + ": " + field.Name + " has no caption beside it");
+                    }
+                }
+                f.DialogResult = DialogResult.Cancel;
+            });
+            ((IViewWithProperties)view).ShowProperties(form);
+            Assert.Empty(unnamed);
         }
 
         [Fact]

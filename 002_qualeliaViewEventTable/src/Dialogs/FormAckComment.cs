@@ -68,6 +68,8 @@ namespace qualelia.View.EventTable.Dialogs
         {
             this.edit.Text = string.Empty;
             this.edit.EditValue = string.Empty;
+            // The form is shown again for each comment: the box, not the button last pressed, takes what is typed.
+            this.ActiveControl = this.edit;
         }
 
         public string Comment
