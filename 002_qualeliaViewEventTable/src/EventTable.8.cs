@@ -74,8 +74,7 @@ namespace qualelia.View.EventTable
                                 // the remaining sounds in the batch still play.
                                 try
                                 {
-                                    // Logged where the client's log takes it: without a sound
-                                    // device Mono plays silently.
+                                    // Logged where the client's log takes it (warnings and worse).
                                     garroVik.Log(Level.Warning, $"Playing {sound}");
                                     player.SoundLocation = sound;
                                     player.Load();
