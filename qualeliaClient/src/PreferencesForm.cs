@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -56,14 +57,23 @@ namespace qualelia.ClientHost
         {
             (page.Controls.Count > 0 ? page.Controls[0] as IViewPropertyControl2 : null)?.UnSelected();
             page.Controls.Clear();
-            Control control = node?.PreferencesControl;
-            if (control == null) return;
-            // The page fills the panel, but not below its own size: the panel scrolls to the rest.
-            page.AutoScrollMinSize = control.Size;
-            control.Dock = DockStyle.Fill;
-            page.Controls.Add(control);
-            shown.Add(control);
-            (control as IViewPropertyControl2)?.Selected();
+            try
+            {
+                Control control = node?.PreferencesControl;
+                if (control == null) return;
+                // The page fills the panel, but not below its own size: the panel scrolls to the rest.
+                page.AutoScrollMinSize = control.Size;
+                control.Dock = DockStyle.Fill;
+                page.Controls.Add(control);
+                (control as IViewPropertyControl2)?.Selected();
+                shown.Add(control);
+            }
+            catch (Exception ex)
+            {
+                // A page that can't be made or loaded (an HD page before File > Connect) is told, as a view is.
+                page.Controls.Clear();
+                MessageBox.Show(this, node.NodeName + ": " + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private bool Apply()

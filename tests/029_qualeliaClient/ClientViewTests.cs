@@ -20,20 +20,26 @@ namespace qualelia.Tests.Client
                 Application.DoEvents();
         }
 
-        [Fact]
-        public void AViewThatCantBeMadeOrLoadedIsToldAndTheOthersOpen()
+        // The message boxes the user gets, closed as they come once the timer is started.
+        static Timer CloseMessages(List<string> messages)
         {
-            // The message boxes the user gets, closed as they come.
-            var messages = new List<string>();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !(f is PreferencesForm)).ToList())
                 {
                     messages.Add((string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box));
                     box.Close();
                 }
             };
+            return timer;
+        }
+
+        [Fact]
+        public void AViewThatCantBeMadeOrLoadedIsToldAndTheOthersOpen()
+        {
+            var messages = new List<string>();
+            var timer = CloseMessages(messages);
             string layout = Path.GetTempFileName();
             using (var form = new MainForm(Catalog))
             {
@@ -130,18 +136,25 @@ namespace qualelia.Tests.Client
         }
 
         [Fact]
-        public void EveryOnlineRecorderPreferencePageLiesWithinReach()
+        public void EveryPreferencePageBeforeConnectLiesWithinReachOrIsTold()
         {
             using (var form = new MainForm(Catalog))
             {
                 form.Show();
                 var outside = new List<string>();
+                var messages = new List<string>();
                 OnPreferences(form, dialog =>
                 {
                     var tree = dialog.Controls.OfType<TreeView>().Single();
-                    foreach (TreeNode node in Nodes(tree.Nodes).Where(n => n.FullPath.StartsWith("Online Recorder")).ToList())
+                    foreach (TreeNode node in Nodes(tree.Nodes).ToList())
                     {
-                        tree.SelectedNode = node;
+                        // a page that can't be made before Connect (the HD graph's signal tree) is told
+                        using (var closer = CloseMessages(messages))
+                        {
+                            closer.Start();
+                            tree.SelectedNode = node;
+                        }
+                        if (dialog.Controls.OfType<Panel>().First(p => p.AutoScroll).Controls.Count == 0) continue;
                         // the page scrolls as far as its panel's scroll size: each control lies inside it
                         var page = ((qualelia.Client.View.IViewPreferencesNode)node.Tag).PreferencesControl;
                         var panel = (ScrollableControl)page.Parent;
@@ -151,6 +164,7 @@ namespace qualelia.Tests.Client
                     dialog.CancelButton.PerformClick();
                 });
                 Assert.Empty(outside);
+                Assert.Contains(messages, m => m.StartsWith("Signals: "));
             }
         }
 
