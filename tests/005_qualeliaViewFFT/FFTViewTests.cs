@@ -100,7 +100,7 @@ namespace qualelia.Tests.FFT
         static bool Green(Color c) => c.G > 200 && c.R < 50 && c.B < 50;
 
         /// <summary>The colours of the chart as it paints itself.</summary>
-        static HashSet<Color> Colours(Control chart)
+        internal static HashSet<Color> Colours(Control chart)
         {
             using (var bitmap = new Bitmap(chart.Width, chart.Height))
             {
@@ -396,7 +396,7 @@ namespace qualelia.Tests.FFT
             All(dialog).OfType<ComboBox>().First().SelectedItem = mode;
         }
 
-        static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        internal static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
     }
 }
 

@@ -35,6 +35,15 @@ namespace qualelia.Tests.FFT
                 Assert.Equal("50 Hz", band.BandName);
                 Assert.InRange(band.Result.Peak, 0.5, 1.1);
                 Assert.True(band.Result.EventResults.Single().Value, "alarm");
+                // The band pane draws the alarm's limit line (red) from the module's event settings, and the band table colours the alarm cell red.
+                view.MainControl.FindForm().WindowState = FormWindowState.Maximized;
+                view.BtnShowSpectrumSlaveTableClick();
+                for (DateTime end = DateTime.Now.AddSeconds(3); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                    Application.DoEvents();
+                Control slaves = view.AllSlavesManager.AllSlavesControl;
+                foreach (Control c in new Control[] { FFTViewTests.All(slaves).OfType<qualelia.View.FFT.SpectrumSlaveChart>().Single(),
+                    FFTViewTests.All(FFTViewTests.All(slaves).OfType<qualelia.View.FFT.Tables.SpectrumBandsTableControl>().Single()).OfType<DataGridView>().Single() })
+                    Assert.True(FFTViewTests.Colours(c).Any(colour => colour.ToArgb() == System.Drawing.Color.Red.ToArgb()), c.GetType().Name);
             }
         }
 

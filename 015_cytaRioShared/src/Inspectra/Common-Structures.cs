@@ -29,14 +29,14 @@ namespace cytaRio.Shared.Inspectra
         /// <summary> One of the Limits is exceeded, positive flank</summary>
         ActiveHigh = 2,
 
-        // Members named by the parts that use this enum; new values follow the stored ones.
-        ACTIVE = 3,
-        BreachedLimit = 4,
-        DETECTED = 5,
-        NOTACTIVE = 6,
-        Nothing = 7,
-        Passive = 8,
-        WithinLimits = 9,
+        // Names the parts use for these states.
+        ACTIVE = ActiveHigh,
+        BreachedLimit = ActiveHigh,
+        DETECTED = ActiveLow,
+        NOTACTIVE = InActive,
+        Nothing = InActive,
+        Passive = InActive,
+        WithinLimits = InActive,
 
     };
 

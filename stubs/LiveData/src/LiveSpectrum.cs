@@ -60,8 +60,11 @@ namespace qualelia.LiveData.Stub
                     Events = new List<EventDefinition>(),
                 };
                 band.ChosenFunctions.Add(InspectraAnalogSignalFunction.Peak);
+                var metadata = new BandMetadata { BandNumber = band.BandNumber, Name = band.BandName,
+                    Center = b.GetAttribute("center"), Delta = b.GetAttribute("delta") };
                 foreach (XmlElement v in b.SelectNodes("Event"))
-                    band.Events.Add(new EventDefinition
+                {
+                    var ev = new EventDefinition
                     {
                         EventNumber = Int(v, "number"),
                         EventName = v.GetAttribute("name"),
@@ -70,10 +73,14 @@ namespace qualelia.LiveData.Stub
                         Limit = new StaticOrStringValue(Double(v, "limit")),
                         DeadBand = new StaticOrStringValue(0.0),
                         Time = new StaticOrStringValue(0.0),
-                    });
+                    };
+                    band.Events.Add(ev);
+                    // The module's event settings as the views get them (the slave chart draws the limit and its label from them).
+                    metadata.BandEventMetadata.Add(new BandEventMetadata { EventNumber = ev.EventNumber, Name = ev.EventName, Type = ev.EventType,
+                        ToMonitor = ev.ToMonitor, Limit = v.GetAttribute("limit"), DeadBand = "0", Time = "0" });
+                }
                 definitions.BandDefinitions.Add(band);
-                info.BandMetadata.Add(new BandMetadata { BandNumber = band.BandNumber, Name = band.BandName,
-                    Center = b.GetAttribute("center"), Delta = b.GetAttribute("delta") });
+                info.BandMetadata.Add(metadata);
             }
             Info = info;
 
