@@ -12,8 +12,8 @@ namespace qualelia.View.FFT
 {
     public enum Position
     {
-        // Bottom is the time axis' default side: its page offers the sides by index (0 top/left, 1 bottom/right).
-        TopLeft, BottomRight, Far, TopRight, Top, Bottom = BottomRight, Left = 6
+        // Bottom is the time axis' default side, Left the value axis' one: their pages offer the sides by index (0 top/left, 1 bottom/right).
+        TopLeft, BottomRight, Far, TopRight, Top, Bottom = BottomRight, Left = TopLeft
     }
 
     public enum Side

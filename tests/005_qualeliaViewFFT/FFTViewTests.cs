@@ -268,6 +268,62 @@ namespace qualelia.Tests.FFT
             }
         }
 
+        /// <summary>
+        /// Shows each page of a properties or preferences dialog and lists its visible controls that lie outside
+        /// their parent (a scrolling parent: outside what it scrolls to; the page itself: outside its panel), and
+        /// its labels that read a bare number instead of naming their field.
+        /// </summary>
+        static IEnumerable<string> FaultsOnEveryPage(Form dialog)
+        {
+            Size Reach(Control c) => c is ScrollableControl s && s.AutoScroll ? new Size(Math.Max(s.DisplayRectangle.Width, s.ClientSize.Width), Math.Max(s.DisplayRectangle.Height, s.ClientSize.Height)) : c.ClientSize;
+            var outside = new List<string>();
+            var tree = All(dialog).OfType<TreeView>().Single();
+            foreach (TreeNode node in Nodes(tree.Nodes).ToList())
+            {
+                tree.SelectedNode = node;
+                Application.DoEvents();
+                var page = (Control)((IViewPreferencesNode)tree.SelectedNode.Tag).PreferencesControl;
+                if (page?.Parent != null)
+                    outside.AddRange(new[] { page }.Concat(All(page)).Where(c => c.Visible && (!new Rectangle(Point.Empty, Reach(c.Parent)).Contains(c.Bounds) || c is Label && c.Text.Trim().All(char.IsDigit) && c.Text.Trim() != ""))
+                        .Select(c => tree.SelectedNode.FullPath + ": " + c.Name + " '" + c.Text + "' " + c.Bounds + " in " + Reach(c.Parent)));
+            }
+            return outside;
+        }
+
+        static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+
+        [Fact]
+        public void EveryPropertiesAndPreferencesPageLiesWithinReachAndNamesItsFields()
+        {
+            using (MainForm form = OpenSpectrum(out FFTView view, out IViewPlugin plugin))
+            {
+                Drop(view.Manager.Chart, new DataObject(new ChannelDragObject("0:7")));
+                Pump(3);
+                view.AllSlavesManager.AddSliceSlave(null, 0);
+                view.AllSlavesManager.AddScatterSlave(null, 0);
+                Pump(2);
+                // View > Properties with the slave panes' pages, then Tools > Preferences (FFT and Cycle view).
+                var outside = new List<string>();
+                var timer = new Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    var dialog = Application.OpenForms.OfType<qualelia.View.Utility.ViewPropertiesForm>().FirstOrDefault(f => f.Visible);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    outside.AddRange(FaultsOnEveryPage(dialog));
+                    dialog.Close();
+                };
+                timer.Start();
+                view.ShowProperties(form);
+                using (var preferences = new PreferencesForm(new List<IViewPreferences> { ((IViewPlugin2)plugin).GetPreferences(form.Host) }))
+                {
+                    preferences.Show();
+                    outside.AddRange(FaultsOnEveryPage(preferences));
+                }
+                Assert.True(outside.Count == 0, string.Join("\n", outside));
+            }
+        }
+
         [Fact]
         public void SlavePanesOpenBesideTheSpectrum()
         {
