@@ -197,14 +197,11 @@ namespace qualelia.Tests.Orbit
         }
 
         [Fact]
-        public void CursorPageShowsItsPositionEditors()
+        public void CursorAddedFromTheItemsMenuTakesItsTypedPosition()
         {
             using (var form = Client(out IViewPlugin plugin))
             {
                 var view = OrbitOfInspectra(form, plugin, out _);
-                ManagerSettings settings = view.Manager.CreateSettings();
-                settings.acSettings.ItemSettingsList.Add(new ItemCursorSettings(settings.acSettings) { Name = "Cursor" });
-                view.Manager.ApplySettings(settings);
                 int editors = -1;
                 var timer = new Timer { Interval = 200 };
                 timer.Tick += (s, e) =>
@@ -212,14 +209,28 @@ namespace qualelia.Tests.Orbit
                     var dialog = Application.OpenForms.OfType<FDPropertiesForm>().FirstOrDefault(f => f.Visible);
                     if (dialog == null) return;
                     timer.Stop();
+                    // a right click on the Items node (the main node is selected): Add item > Add cursor
                     var tree = All(dialog).OfType<Crownwood.DotNetMagic.Controls.TreeControl>().Single();
-                    tree.SelectedNode = All(tree.Nodes).Single(n => n.Text.StartsWith("Cursor"));
-                    editors = All(dialog).OfType<qualelia.View.Utility.DynValueEditor>().Count(c => c.Visible);
+                    Rectangle items = tree.Nodes.Single(n => n.Text == "Items").Bounds;
+                    var click = new MouseEventArgs(MouseButtons.Right, 1, items.X + 5, items.Y + items.Height / 2, 0);
+                    foreach (string handler in new[] { "OnMouseDown", "OnMouseUp" })
+                        typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(tree, new object[] { click });
+                    var menu = (ContextMenuStrip)typeof(FDPropertiesForm).GetField("contextMenu", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dialog);
+                    var addItem = (ToolStripMenuItem)menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Add item");
+                    menu.Close();
+                    addItem.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Add cursor").PerformClick();
+                    // the new cursor's page: its top and bottom position typed
+                    var positions = All(dialog).OfType<qualelia.View.Utility.DynValueEditor>().Where(c => c.Visible).ToList();
+                    editors = positions.Count;
+                    foreach (var position in positions)
+                        All(position).OfType<TextBox>().Single().Text = "5";
                     ((Button)dialog.AcceptButton).PerformClick();
                 };
                 timer.Start();
                 view.ShowProperties(form);
-                Assert.Equal(2, editors);   // top and bottom position
+                Assert.Equal(2, editors);
+                ItemCursorSettings cursor = view.Manager.CreateSettings().acSettings.ItemSettingsList.OfType<ItemCursorSettings>().Single();
+                Assert.Equal(new[] { 5.0, 5.0 }, new[] { cursor.TopCursorPosition.DefaultValue, cursor.BotCursorPosition.DefaultValue });
             }
         }
 

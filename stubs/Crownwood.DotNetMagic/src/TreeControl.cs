@@ -279,6 +279,9 @@ namespace Crownwood.DotNetMagic.Controls
                 else if (n == base.SelectedNode && !selected.Contains(n))
                     SelectByUser(n);
             }
+            // A right press selects its node, so the MouseUp handlers that build a menu find it selected.
+            else if (e.Button == MouseButtons.Right && n != null && !selected.Contains(n))
+                SelectNode(n, false);
             base.OnMouseDown(e);
         }
 
