@@ -159,11 +159,11 @@ namespace qualelia.Tests.Client
                         var page = ((qualelia.Client.View.IViewPreferencesNode)node.Tag).PreferencesControl;
                         var panel = (ScrollableControl)page.Parent;
                         var reach = new Rectangle(Point.Empty, new Size(Math.Max(panel.AutoScrollMinSize.Width, panel.ClientSize.Width), Math.Max(panel.AutoScrollMinSize.Height, panel.ClientSize.Height)));
-                        outside.AddRange(All(page).Where(c => c.Visible && !reach.Contains(page.RectangleToClient(c.RectangleToScreen(new Rectangle(Point.Empty, c.Size))))).Select(c => node.Text + ": " + c.Name));
+                        outside.AddRange(All(page).Where(c => c.Visible && !reach.Contains(page.RectangleToClient(c.RectangleToScreen(new Rectangle(Point.Empty, c.Size))))).Select(c => node.Text + ": " + c.Name + c.GetType().Name + page.RectangleToClient(c.RectangleToScreen(new Rectangle(Point.Empty, c.Size))) + reach + "|" + c.Parent.GetType().Name + c.Parent.Name));
                     }
                     dialog.CancelButton.PerformClick();
                 });
-                Assert.Empty(outside);
+                Assert.True(outside.Count == 0, string.Join(", ", outside));
                 Assert.Contains(messages, m => m.StartsWith("Signals: "));
             }
         }
