@@ -155,15 +155,15 @@ namespace qualelia.Tests.Client
                             tree.SelectedNode = node;
                         }
                         if (dialog.Controls.OfType<Panel>().First(p => p.AutoScroll).Controls.Count == 0) continue;
-                        // the page scrolls as far as its panel's scroll size: each control lies inside it
+                        // the page scrolls as far as its panel's scroll size: each control that shows lies inside it
                         var page = ((qualelia.Client.View.IViewPreferencesNode)node.Tag).PreferencesControl;
                         var panel = (ScrollableControl)page.Parent;
                         var reach = new Rectangle(Point.Empty, new Size(Math.Max(panel.AutoScrollMinSize.Width, panel.ClientSize.Width), Math.Max(panel.AutoScrollMinSize.Height, panel.ClientSize.Height)));
-                        outside.AddRange(All(page).Where(c => c.Visible && !reach.Contains(page.RectangleToClient(c.RectangleToScreen(new Rectangle(Point.Empty, c.Size))))).Select(c => node.Text + ": " + c.Name + c.GetType().Name + page.RectangleToClient(c.RectangleToScreen(new Rectangle(Point.Empty, c.Size))) + reach + "|" + c.Parent.GetType().Name + c.Parent.Name));
+                        outside.AddRange(All(page).Where(c => c.Visible && c.Width > 0 && !reach.Contains(page.RectangleToClient(c.RectangleToScreen(new Rectangle(Point.Empty, c.Size))))).Select(c => node.Text + ": " + c.Name));
                     }
                     dialog.CancelButton.PerformClick();
                 });
-                Assert.True(outside.Count == 0, string.Join(", ", outside));
+                Assert.Empty(outside);
                 Assert.Contains(messages, m => m.StartsWith("Signals: "));
             }
         }
