@@ -178,6 +178,23 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 bandView.SetRowCellValue(0, "BandName", "fundamental");
                 Assert.Equal("fundamental", profile.ProfileBands[0].BandName);
 
+                // a centre frequency typed key by key into its cell is compiled into the band's
+                // expression (its error is found), and the first click after the cell closed
+                // passes the expression editor's hide hook
+                string centre = profile.ProfileBands[0].CenterExpressionInfo.Expression + "+1)";
+                bandView.FocusedRowHandle = 0;
+                bandView.FocusedColumn = bandView.Columns["CenterExpressionInfo"];
+                bandView.ShowEditor();
+                var centreEdit = (GridExpressionEdit)bandView.ActiveEditor;
+                centreEdit.SelectionStart = centreEdit.Text.Length;
+                foreach (char key in "+1)")
+                    centreEdit.MaskBox.SelectedText = key.ToString();
+                Assert.True(bandView.CloseEditor());
+                Message click = Message.Create(bandView.GridControl.Handle, 0x0201, IntPtr.Zero, IntPtr.Zero); // WM_LBUTTONDOWN
+                Application.FilterMessage(ref click);
+                Assert.Equal(centre, profile.ProfileBands[0].CenterExpressionInfo.Expression);
+                Assert.Contains("')'", profile.ProfileBands[0].CenterExpressionInfo.CompileError ?? "");
+
                 new BMWizardWrapper(host, bandTable, null);
                 int before = profile.ProfileBands.Count;
                 bandTable.OpenWizard();

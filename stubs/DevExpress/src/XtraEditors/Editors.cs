@@ -59,6 +59,8 @@ namespace DevExpress.XtraEditors
         public bool ShowToolTips { get; set; } = true;
         public BaseEditViewInfo GetViewInfo() => ViewInfo;
         public object OldEditValue { get; private set; }
+        /// <summary>The editor's Tag is its repository item's (an in-place editor gets its column item's by Assign).</summary>
+        public new object Tag { get => Properties.Tag; set => Properties.Tag = value; }
         public BaseEditViewInfo ViewInfo
         {
             get
@@ -89,12 +91,12 @@ namespace DevExpress.XtraEditors
         }
 
         /// <summary>The value change itself (typing goes here, past an overridden EditValue setter).</summary>
-        internal void SetEditValueCore(object value)
+        internal void SetEditValueCore(object value, bool keepOldEditValue = false)
         {
             if (Equals(editValue, value)) return;
             var e = new ChangingEventArgs(editValue, value);
             if (!Properties.RaiseEditValueChanging(this, e)) { UpdateDisplayText(); return; }
-            OldEditValue = editValue;
+            if (!keepOldEditValue) OldEditValue = editValue;
             editValue = e.NewValue;
             OnEditValueChanged();
         }
@@ -202,6 +204,7 @@ namespace DevExpress.XtraEditors
             maskBox.ValueChanged += (s, e) => { if (!updating) OnMaskBox_ValueChanged(s, e); };
             maskBox.Enter += (s, e) => { if (!InGrid && !selectionSet && Properties is RepositoryItemTextEdit) maskBox.SelectAll(); };
             ForwardEvents(maskBox);
+            maskBox.LostFocus += (s, e) => OnLostFocus(e); // the editor loses the focus with its text box
             Controls.Add(maskBox);
             Padding = new Padding(2, 3, 2, 1);
             ApplyProperties();
@@ -235,8 +238,9 @@ namespace DevExpress.XtraEditors
             // validation; an editor outside this library that overrides ParseEditorValue relies on that.
             if (GetType().GetMethod(nameof(ParseEditorValue), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).DeclaringType.Assembly != typeof(TextEdit).Assembly)
             {
+                bool keepOld = typed; // OldEditValue stays the value from before the first key
                 typed = updating = true;
-                try { SetEditValueCore(maskBox.Text); } finally { updating = false; }
+                try { SetEditValueCore(maskBox.Text, keepOld); } finally { updating = false; }
             }
             else
                 ParseEditorValue();
