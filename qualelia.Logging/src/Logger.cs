@@ -85,7 +85,25 @@ namespace qualelia.Logging
         public void LogFormat(Level level, string format, params object[] args)
         {
             if (IsEnabledFor(level))
-                Log(level, args == null || args.Length == 0 ? format : string.Format(format, args));
+                Log(level, Format(format, args));
+        }
+
+        /// <summary>
+        /// The text with its arguments; a text whose placeholders don't match its arguments is given as it is,
+        /// with its arguments after it, instead of throwing.
+        /// </summary>
+        internal static string Format(string format, object[] args)
+        {
+            if (args == null || args.Length == 0)
+                return format;
+            try
+            {
+                return string.Format(format, args);
+            }
+            catch (FormatException)
+            {
+                return format + " (" + string.Join(", ", args) + ")";
+            }
         }
 
         internal void Log(Event ev)

@@ -69,16 +69,7 @@ namespace qualelia.Logging
 
         private static void Write(IGarroVikCallback cb, Level level, bool overwrite, string format, object[] args)
         {
-            string message;
-            try
-            {
-                message = args == null || args.Length == 0 ? format : string.Format(format, args);
-            }
-            catch (FormatException)
-            {
-                // A text whose placeholders don't match its arguments is reported as it is, with its arguments.
-                message = format + " (" + string.Join(", ", args) + ")";
-            }
+            string message = Logger.Format(format, args);
             Log(level, message);
             cb?.Report(level, message, overwrite);
         }

@@ -194,7 +194,7 @@ namespace DevExpress.XtraEditors
     public class TextEdit : BaseEdit
     {
         TextBoxMaskBox maskBox;
-        bool updating, selectionSet;
+        bool updating, selectionSet, typed;
 
         public TextEdit()
         {
@@ -247,8 +247,6 @@ namespace DevExpress.XtraEditors
             IsModified = true;
             OnTextChanged(EventArgs.Empty);
         }
-
-        bool typed;
 
         /// <summary>Text typed since the last validation is parsed here, once, by the editor's ParseEditorValue.</summary>
         public override bool DoValidate()
