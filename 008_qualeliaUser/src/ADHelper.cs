@@ -42,13 +42,13 @@ namespace qualelia.User
         }
 
         /// <summary>
-        /// Mono's DirectoryEntry reads the RootDSE only once its Name was asked; before that its
-        /// Properties search "RootDSE" as a DN, which fails.
+        /// Mono's DirectoryEntry searches "RootDSE" as a DN, which fails; its own RootDSE read (once
+        /// Name is asked) leaves a connection open, whose finalizer can end the process. There the
+        /// entry is pointed at the RootDSE's own DN, the empty one.
         /// </summary>
         internal static void LoadRootDse(DirectoryEntry entry)
         {
-            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
-                entry.Name.ToString();
+            typeof(DirectoryEntry).GetField("_Fdn", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(entry, "");
         }
 
         /// <summary>

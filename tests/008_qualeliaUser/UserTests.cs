@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Principal;
@@ -100,6 +101,11 @@ namespace qualelia.Tests.User
             throw new Exception("slapd did not start");
         }
 
+        /// <summary>Connections to this server still open: Mono's finalizer of one can end the process.</summary>
+        public int OpenConnections() => File.ReadLines("/proc/net/tcp").Skip(1)
+            .Select(line => line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            .Count(f => f[2].EndsWith(":" + Port.ToString("X4")) && f[3] == "01");
+
         static Process Run(string file, string args) =>
             Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
 
@@ -123,9 +129,11 @@ namespace qualelia.Tests.User
         }
 
         private readonly Config config;
+        private readonly Slapd ldap;
 
         public ADConnectionTests(Slapd ldap)
         {
+            this.ldap = ldap;
             config = new Config { Domain = "127.0.0.1:" + ldap.Port };
         }
 
@@ -135,6 +143,7 @@ namespace qualelia.Tests.User
             var connection = new ADConnection(config);
             Assert.True(connection.TestConnection(out string status), status);
             Assert.Equal("Connection to domain test.local was successful.", status);
+            Assert.Equal(0, ldap.OpenConnections());
             Assert.Equal("Jo Doe", connection.GetDisplayNameForUser(Slapd.Jo));
             Assert.Equal("dc1.test.local", ADHelper.GetDomainController(config));
             Assert.Equal(new[] { Slapd.Jo, Slapd.Users, Slapd.Staff }, connection.GetGroupsForUser(Slapd.Jo));
