@@ -3,6 +3,7 @@ using System.DirectoryServices;
 
 using System.DirectoryServices.AccountManagement;
 using System.Reflection;
+using HarmonyLib;
 
 namespace qualelia.User
 {
@@ -19,6 +20,23 @@ namespace qualelia.User
         static string currentWindowsUserName;
         // SID of current user
         static string currentWindowsUserSid;
+
+        /// <summary>
+        /// Mono's DirectoryEntry talks LDAP through Novell.Directory.Ldap, whose connection, when it
+        /// closes, sends its unbind and closes its stream before it stops its reader thread, which then
+        /// races it: a NullReferenceException out of Dispose or a finalizer, or an
+        /// ObjectDisposedException on the reader thread, which ends the process. There the unbind is
+        /// left out, so the reader is stopped before the stream closes. .NET has no such connection.
+        /// </summary>
+        static ADHelper()
+        {
+            Type connection = typeof(DirectoryEntry).GetField("_conn", BindingFlags.Instance | BindingFlags.NonPublic)?
+                .FieldType.Assembly.GetType("Novell.Directory.Ldap.Connection");
+            if (connection != null)
+                new Harmony("qualelia.User").Patch(AccessTools.Method(connection, "shutdown"), new HarmonyMethod(typeof(ADHelper), nameof(WithoutUnbind)));
+        }
+
+        static void WithoutUnbind(object __instance) => Traverse.Create(__instance).Field("bindProperties").SetValue(null);
 
         public static string GetDomainController(IADConnectionConfig config)
         {
