@@ -61,8 +61,8 @@ namespace qualelia.User
 
         /// <summary>
         /// Mono's DirectoryEntry searches "RootDSE" as a DN, which fails; its own RootDSE read (once
-        /// Name is asked) leaves a connection open, whose finalizer can end the process. There the
-        /// entry is pointed at the RootDSE's own DN, the empty one.
+        /// Name is asked) leaves a connection open until it is collected. There the entry is pointed
+        /// at the RootDSE's own DN, the empty one.
         /// </summary>
         internal static void LoadRootDse(DirectoryEntry entry)
         {

@@ -101,7 +101,7 @@ namespace qualelia.Tests.User
             throw new Exception("slapd did not start");
         }
 
-        /// <summary>Connections to this server still open: Mono's finalizer of one can end the process.</summary>
+        /// <summary>Connections to this server still open (one left to the garbage collector stays open until then).</summary>
         public int OpenConnections() => File.ReadLines("/proc/net/tcp").Skip(1)
             .Select(line => line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
             .Count(f => f[2].EndsWith(":" + Port.ToString("X4")) && f[3] == "01");
