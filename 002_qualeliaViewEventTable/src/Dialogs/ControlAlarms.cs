@@ -75,14 +75,15 @@ namespace qualelia.View.EventTable.Dialogs
         #region IViewPropertyControl Members
 
         /// <summary>
-        /// Fills the controls from the settings. Auto-ack is set before local-ack so that the
-        /// local-ack change event leaves auto-ack enabled only when local-ack is on. The style
+        /// Fills the controls from the settings. Auto-ack is set before local-ack, and auto-ack
+        /// is left enabled only when local-ack is on. The style
         /// controls keep their constructor values when no matching rule is found.
         /// </summary>
         public void LoadProperties()
         {
             cbAutoAck.Checked = settings.AutoAck;
             cbLocalAck.Checked = settings.LocalAck;
+            cbAutoAck.Enabled = cbLocalAck.Checked;
             cbUseOutStyle.Checked = settings.UseAlarmOutStyle;
 
             foreach (ColorRule cr in settings.ColorRules)
