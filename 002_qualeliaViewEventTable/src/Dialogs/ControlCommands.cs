@@ -321,7 +321,7 @@ namespace qualelia.View.EventTable.Dialogs
 			if (srcIndex >= 0 && srcIndex < settings.CommandRules.Count)
 			{
 				CommandRule commandRule = settings.CommandRules[srcIndex];
-				if (!(host.GetService(typeof(IViewCommander)) is IViewCommander viewCommander))
+				if (!(host?.GetService(typeof(IViewCommander)) is IViewCommander viewCommander))
 				{
 					return stringBuilder.ToString();
 				}
