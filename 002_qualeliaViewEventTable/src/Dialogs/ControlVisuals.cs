@@ -152,6 +152,8 @@ namespace qualelia.View.EventTable.Dialogs
 		{
 			if (gridView.FocusedRowHandle < 0)
 				return;
+			if ((gridView.GetRow(gridView.FocusedRowHandle) as ColorRule)?.DisplayName == "__ALARMOUTSTYLE__")
+				return;
 			// FocusedRowHandle is a view handle, not a list index, so it is mapped to the data
 			// source row before touching ColorRules; sorting, grouping and filtering are switched
 			// off, so the two normally agree.
