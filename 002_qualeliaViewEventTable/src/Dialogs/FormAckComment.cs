@@ -54,7 +54,7 @@ namespace qualelia.View.EventTable.Dialogs
             if (this.edit.IsPopupOpen)
                 return;
 
-            if (e.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Return && btnOk.Enabled)
                 this.DialogResult = DialogResult.OK;
         }
 
