@@ -346,6 +346,20 @@ namespace qualelia.Tests.EventTable
         }
 
         [Fact]
+        public void AnAckOrTriggerConditionOpenedForEditingKeepsItsValue()
+        {
+            // FormRule's Edit hands the condition to FormExpression before showing it; OK gives it back unchanged.
+            var type = typeof(View.EventTable.EventTable).Assembly.GetType("qualelia.View.EventTable.Dialogs.FormExpression");
+            foreach (var field in new[] { View.Utility.RuleField.Ack, View.Utility.RuleField.Trigger })
+                using (var f = (Form)Activator.CreateInstance(type, new object[] { reader }))
+                {
+                    type.GetMethod("SetExpression").Invoke(f, new object[] { new View.EventTable.RuleExpression(field, "1") });
+                    f.Show();
+                    Assert.Equal("1", ((View.EventTable.RuleExpression)type.GetMethod("GetExpression").Invoke(f, null)).Value);
+                }
+        }
+
+        [Fact]
         public void PropertyPagesNameTheirFieldsBesideThem()
         {
             var unnamed = new List<string>();

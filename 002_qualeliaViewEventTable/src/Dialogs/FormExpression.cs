@@ -218,14 +218,19 @@ namespace qualelia.View.EventTable.Dialogs
             // comboValue, editEvent and tbValue share one spot; comboField_SelectedIndexChanged
             // shows only one of them.
             comboValue.Bounds = tbValue.Bounds;
-            editEvent.Bounds = tbValue.Bounds;
-            // The popup is 1.5 times the edit width and 300 high, e.g. a 201-pixel edit gives 301
-            // by 300 (integer division).
-            editEvent.Properties.PopupControl.Size = new System.Drawing.Size(editEvent.Width * 3 / 2, 300);
-            editCustom.Properties.PopupControl.Size = new System.Drawing.Size(editCustom.Width * 3 / 2, 300);
+            if (editEvent != null)
+            {
+                editEvent.Bounds = tbValue.Bounds;
+                // The popup is 1.5 times the edit width and 300 high, e.g. a 201-pixel edit gives 301
+                // by 300 (integer division).
+                editEvent.Properties.PopupControl.Size = new System.Drawing.Size(editEvent.Width * 3 / 2, 300);
+                editCustom.Properties.PopupControl.Size = new System.Drawing.Size(editCustom.Width * 3 / 2, 300);
+            }
 
             // load ui
+            int valueIndex = comboValue.SelectedIndex;
             comboField_SelectedIndexChanged(this, EventArgs.Empty);
+            comboValue.SelectedIndex = valueIndex;
         }
 
 
@@ -248,12 +253,14 @@ namespace qualelia.View.EventTable.Dialogs
             }
 
             // editCustom stays visible for every field but is editable only for Custom.
-            editCustom.Enabled = (field == RuleField.Custom);
+            if (editCustom != null)
+                editCustom.Enabled = (field == RuleField.Custom);
 
-            editEvent.Visible = (field == RuleField.Event);
+            if (editEvent != null)
+                editEvent.Visible = (field == RuleField.Event);
             comboValue.Visible = (field == RuleField.Ack || field == RuleField.Trigger);
             // Custom and all plain fields take their value from tbValue.
-            tbValue.Visible = !editEvent.Visible && !comboValue.Visible;
+            tbValue.Visible = (editEvent == null || !editEvent.Visible) && !comboValue.Visible;
         }
 
         private void ClearSignalId(object sender, EventArgs e)
@@ -274,7 +281,7 @@ namespace qualelia.View.EventTable.Dialogs
                 return;
 
             ignoreValueChanged = true;
-            if (sender == tbValue)
+            if (sender == tbValue && editEvent != null)
                 editEvent.Text = tbValue.Text;
             else
             if (sender == editEvent)
@@ -296,7 +303,7 @@ namespace qualelia.View.EventTable.Dialogs
             else
             if (field == RuleField.Event)
             {
-                e = new RuleExpression(field, editEvent.Text);
+                e = new RuleExpression(field, editEvent != null ? editEvent.Text : tbValue.Text);
                 // SignalId is empty when the name was typed rather than picked.
                 if (treeEvent != null)
                     e.SignalId = treeEvent.SelectedSignalId;
@@ -304,7 +311,7 @@ namespace qualelia.View.EventTable.Dialogs
             else if (field == RuleField.Custom)
             {
                 e = new RuleExpression(field, tbValue.Text);
-                e.FieldName = editCustom.Text;
+                e.FieldName = editCustom != null ? editCustom.Text : tbFieldName.Text;
                 if (treeCustom != null)
                     e.SignalId = treeCustom.SelectedSignalId;
             }
@@ -333,8 +340,10 @@ namespace qualelia.View.EventTable.Dialogs
             // Clearing all editors keeps values of the previous field from showing; these changes
             // also run ValueChanged and ClearSignalId.
             tbValue.Text = string.Empty;
-            editEvent.Text = string.Empty;
-            editCustom.Text = string.Empty;
+            if (editEvent != null)
+                editEvent.Text = string.Empty;
+            if (editCustom != null)
+                editCustom.Text = string.Empty;
 
             if (expr.Field == RuleField.Ack || expr.Field == RuleField.Trigger)
             {
@@ -345,7 +354,10 @@ namespace qualelia.View.EventTable.Dialogs
             else
             if (expr.Field == RuleField.Event)
             {
-                editEvent.Text = expr.Value;
+                if (editEvent != null)
+                    editEvent.Text = expr.Value;
+                else
+                    tbValue.Text = expr.Value;
                 // The text set above has already cleared the tree selection through ClearSignalId,
                 // so the id has to be set after it.
                 if (treeEvent != null)
@@ -353,7 +365,10 @@ namespace qualelia.View.EventTable.Dialogs
             }
             else if (expr.Field == RuleField.Custom)
             {
-                editCustom.Text = expr.FieldName;
+                if (editCustom != null)
+                    editCustom.Text = expr.FieldName;
+                else
+                    tbFieldName.Text = expr.FieldName;
                 // Set after the field name for the same reason as the event tree.
                 if (treeCustom != null)
                     treeCustom.SelectedSignalId = expr.SignalId;

@@ -153,14 +153,17 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
 
             tbValue.Width = tbInfoFieldName.Width;
             comboValue.Bounds = tbValue.Bounds;
-            // The time period edit sits exactly over tbValue; the two swap visibility in the same
-            // spot.
-            editTimePeriod.Bounds = tbValue.Bounds;
+            if (editTimePeriod != null)
+            {
+                // The time period edit sits exactly over tbValue; the two swap visibility in the same
+                // spot.
+                editTimePeriod.Bounds = tbValue.Bounds;
 
-            // Popup is one and a half times the edit width, e.g. a 200 px edit gives a 300 x 300
-            // popup.
-            editTimePeriod.Properties.PopupControl.Size = new System.Drawing.Size(editTimePeriod.Width * 3 / 2, 300);
-            editCustom.Properties.PopupControl.Size = new System.Drawing.Size(editCustom.Width * 3 / 2, 300);
+                // Popup is one and a half times the edit width, e.g. a 200 px edit gives a 300 x 300
+                // popup.
+                editTimePeriod.Properties.PopupControl.Size = new System.Drawing.Size(editTimePeriod.Width * 3 / 2, 300);
+                editCustom.Properties.PopupControl.Size = new System.Drawing.Size(editCustom.Width * 3 / 2, 300);
+            }
 
             // Reapplies visibility for the current field now that the bounds above are final.
             comboField_SelectedIndexChanged(this, EventArgs.Empty);
@@ -170,11 +173,13 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
         {
             var field = ((Item)comboField.SelectedItem).Field;
 
-            editCustom.Enabled = field == RuleField.InfoField;
-            editTimePeriod.Visible = field == RuleField.TimePeriod;
+            if (editCustom != null)
+                editCustom.Enabled = field == RuleField.InfoField;
+            if (editTimePeriod != null)
+                editTimePeriod.Visible = field == RuleField.TimePeriod;
 
             // tbValue is the fallback editor, shown only when no other value control is visible.
-            tbValue.Visible = !editTimePeriod.Visible && !comboValue.Visible;
+            tbValue.Visible = (editTimePeriod == null || !editTimePeriod.Visible) && !comboValue.Visible;
         }
 
         private void ClearSignalId(object sender, EventArgs e)
@@ -203,7 +208,7 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
 
             ignoreValueChanged = true;
 
-            if (sender == tbValue)
+            if (sender == tbValue && editTimePeriod != null)
             {
                 editTimePeriod.Text = tbValue.Text;
             }
@@ -261,7 +266,7 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
             var field = ((Item)comboField.SelectedItem).Field;
             if (field == RuleField.TimePeriod)
             {
-                result = new RuleExpression(field, editTimePeriod.Text);
+                result = new RuleExpression(field, editTimePeriod != null ? editTimePeriod.Text : tbValue.Text);
 
                 if (signalTree != null)
                 {
@@ -273,7 +278,7 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
                 // For info fields the value comes from tbValue, while the field name comes from
                 // editCustom.
                 result = new RuleExpression(field, tbValue.Text);
-                result.FieldName = editCustom.Text;
+                result.FieldName = editCustom != null ? editCustom.Text : tbInfoFieldName.Text;
 
                 if (infoFieldsTree != null)
                 {
@@ -302,15 +307,20 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
             // Clearing tbValue also clears editTimePeriod through ValueChanged, and both clears
             // drop any tree selection through ClearSignalId.
             tbValue.Text = string.Empty;
-            editTimePeriod.Text = string.Empty;
+            if (editTimePeriod != null)
+                editTimePeriod.Text = string.Empty;
 
-            editCustom.Text = string.Empty;
+            if (editCustom != null)
+                editCustom.Text = string.Empty;
 
             if (expr.Field == RuleField.TimePeriod)
             {
                 // The text must be set before the signal id: setting the text raises
                 // ClearSignalId, which would erase an id assigned earlier.
-                editTimePeriod.Text = expr.Value;
+                if (editTimePeriod != null)
+                    editTimePeriod.Text = expr.Value;
+                else
+                    tbValue.Text = expr.Value;
                 if (signalTree != null)
                 {
                     signalTree.SelectedSignalId = expr.SignalId;
@@ -320,7 +330,10 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
             {
                 if (expr.Field == RuleField.InfoField)
                 {
-                    editCustom.Text = expr.FieldName;
+                    if (editCustom != null)
+                        editCustom.Text = expr.FieldName;
+                    else
+                        tbInfoFieldName.Text = expr.FieldName;
                     if (infoFieldsTree != null)
                     {
                         infoFieldsTree.SelectedSignalId = expr.SignalId;
