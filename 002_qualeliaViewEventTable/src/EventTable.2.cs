@@ -255,6 +255,7 @@ namespace qualelia.View.EventTable
             if (IsHdReaderError(out strError))
             {
                 SetErrorStatus(strError);
+                return;
             }
 
             lblStatus.Text = string.Empty;
