@@ -629,35 +629,41 @@ namespace qualelia.View.EventTable
 
             int index = gridView.GetDataSourceRowIndex(gridView.FocusedRowHandle);
             bool commitChanged = false;
+            EventReaderData data = null;
 
             lock (dataLock)
             {
                 if (index >= 0 && index < list.Count)
+                    data = list[index];
+            }
+
+            if (data != null)
+            {
+                string comment = acommentEdit.EditValue as string;
+                // The server is asked only if the text really changed and the user confirmed;
+                // otherwise the original comment is put back.
+                if (comment != null && comment != resetAckComment &&
+                    MessageBox.Show(this, Resources.AcknowledgeEventMessage,
+                                            Resources.AcknowledgeCaption,
+                                            MessageBoxButtons.YesNo) == DialogResult.Yes &&
+                     UpdateAckComment(data, comment))
                 {
-                    string comment = acommentEdit.EditValue as string;
-                    // The server is asked only if the text really changed and the user confirmed;
-                    // otherwise the original comment is put back.
-                    if (comment != null && comment != resetAckComment &&
-                        MessageBox.Show(this, Resources.AcknowledgeEventMessage,
-                                                Resources.AcknowledgeCaption,
-                                                MessageBoxButtons.YesNo) == DialogResult.Yes &&
-                         UpdateAckComment(list[index], comment))
-                    {
-                        list[index].AckState = EventState.Pending;
-                        commitChanged = true;
-                    }
-
-                    if (commitChanged)
-                        gridView.CloseEditor();
-                    else
-                    {
-                        list[index].AckComment = resetAckComment;
-                        gridView.HideEditor();
-                    }
-                    resetAckComment = null;
-
-                    gridView.RefreshRow(gridView.FocusedRowHandle);
+                    lock (dataLock)
+                        data.AckState = EventState.Pending;
+                    commitChanged = true;
                 }
+
+                if (commitChanged)
+                    gridView.CloseEditor();
+                else
+                {
+                    lock (dataLock)
+                        data.AckComment = resetAckComment;
+                    gridView.HideEditor();
+                }
+                resetAckComment = null;
+
+                gridView.RefreshRow(gridView.FocusedRowHandle);
             }
         }
 
@@ -748,13 +754,16 @@ namespace qualelia.View.EventTable
 
             lock (dataLock)
             {
-                // This handler does not check the index range the way the other ack handlers do.
+                // Like the other ack handlers, only an index inside the list is used.
                 int index = gridView.GetDataSourceRowIndex(gridView.FocusedRowHandle);
                 ComboBoxEdit ackCommentEdit = sender as ComboBoxEdit;
-                if (ackCommentEdit != null && UpdateAckComment(list[index], ackCommentEdit.Text))
-                    list[index].AckState = EventState.Pending;
-                else
-                    list[index].AckComment = resetAckComment ?? string.Empty;
+                if (index >= 0 && index < list.Count)
+                {
+                    if (ackCommentEdit != null && UpdateAckComment(list[index], ackCommentEdit.Text))
+                        list[index].AckState = EventState.Pending;
+                    else
+                        list[index].AckComment = resetAckComment ?? string.Empty;
+                }
             }
             resetAckComment = null;
             gridView.CloseEditor();
