@@ -598,6 +598,8 @@ namespace qualelia.View.EventTable
 						else if (data?.Subset?.EventIds?.Contains(sig.Id) == true)
 							filteredIds.Add(sig.Id);
 					}
+					else
+						filteredIds.Add(sig.Id);
 				}
 				// New signals that fall outside the subset and its filters leave the table
 				// unchanged.
