@@ -716,10 +716,10 @@ namespace qualelia.View.EventTable
         {
             // This must match the element name written by SaveToXml.
             xmlIn = xmlIn["EventTable"];
-            settings.LoadFromXml(xmlIn);
-            // Force makes the loaded settings apply even though they are the same object as the
-            // current settings.
-            ApplySettings(settings, true);
+            EventTableSettings loadedSettings = settings.Clone();
+            loadedSettings.LoadFromXml(xmlIn);
+            // Force makes the loaded settings apply even when they match the current settings.
+            ApplySettings(loadedSettings, true);
 
             // execute queries
             if (this.hostType != HostType.FullWriter)
@@ -757,13 +757,13 @@ namespace qualelia.View.EventTable
         public void SetScaleFactor(float f)
         {
             settings.scaledFont.Factor = f;
-            ApplySettings(settings);
+            ApplySettings(settings, true);
         }
 
         public void ResetScaleFactor()
         {
             settings.scaledFont.ResetFactor();
-            ApplySettings(settings);
+            ApplySettings(settings, true);
         }
     }
 }
