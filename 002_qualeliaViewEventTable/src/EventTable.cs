@@ -758,7 +758,7 @@ namespace qualelia.View.EventTable
             this.btnPlay.Checked = this.settings.Mode == PlayMode.Live;
 
             this.btnPause.Visible = this.hostType != HostType.Offline;
-            this.btnPause.Enabled = this.settings.Mode == PlayMode.Default && !this.isQueryRunning;
+            this.btnPause.Enabled = this.settings.Mode == PlayMode.Live && !this.isQueryRunning;
             this.btnPause.Checked = this.settings.Mode == PlayMode.Pause;
             
             this.btnAlarm.Visible = this.hostType != HostType.Offline;
