@@ -205,7 +205,7 @@ namespace qualelia.View.EventTable
             clone.UseMaxIdleTime = UseMaxIdleTime;
             clone.MaxIdleTime = MaxIdleTime;
             clone.UseFilters = UseFilters;
-            clone.InfoFieldFilters = InfoFieldFilters;
+            clone.InfoFieldFilters = new List<InfoFieldFilter>(InfoFieldFilters);
             clone.ShowDate = ShowDate;
             clone.ShowShortYear = ShowShortYear;
             clone.ShowMilliseconds = ShowMilliseconds;
