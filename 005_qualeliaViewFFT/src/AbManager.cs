@@ -1344,13 +1344,13 @@ namespace qualelia.View.FFT
                     //is done by simply multiplying the tick position by the factor, also the offset must be incorporated accordingly
                     factor = 1 / factor;
                 }
-                if (factor != 0 && factor != 1)
+                if (factor != 0 && (factor != 1 || offset != 0))
                 {
                     foreach (DoubleTick tick in tickList.ticks)
                     {
                         // Converts a tick from factor-axis coordinates back to base coordinates.
                         // Example: tick 365 with offset 5 and factor 10 becomes (365 - 5) * 10 =
-                        // 3600. A factor of 0 or 1 leaves the ticks as computed.
+                        // 3600. A factor of 0, or 1 with no offset, leaves the ticks as computed.
                         tick.value = (tick.value - offset) * factor;
                     }
                 }
@@ -1589,6 +1589,10 @@ namespace qualelia.View.FFT
                 { 
                     channels.Add(axis.DynSettings.ChannelId);
                 }                
+                if (!axis.DynOffsetSettings.IsStatic())
+                {
+                    channels.Add(axis.DynOffsetSettings.ChannelId);
+                }
             }
 
             if (ManualMinMax != null)
