@@ -405,14 +405,18 @@ namespace qualelia.View.FFT
                 settings = FFTCurveSettings.LoadFromServer(manager.View.ViewHost3, manager.ZoneManager.GetColorOfBand, dataId, inspectraId,
                         InspectraAnalogSignalFunction.Spectrum, UnusedColorIndex(),
                         CurveStyle.Curve, FillStyle.None, false, hidden, Guid.NewGuid(), new List<ViewBandMetadata>(), new cytaRio.Shared.Inspectra.CurveData.DifferenceConfig());
+                if (settings == null) // getting the settings from the server failed.
+                    settings = FFTCurveSettings.LoadFromRegistry(manager.MainInputMode, UnusedColorIndex(), dataId, advanceId, hidden, Guid.NewGuid());
             }
             else
             {
-                // Unlike the overload above, there is no registry fallback here, so a failed
-                // server load passes null settings to the Curve constructor.
+                // As in the overload above, a failed server load falls back to the registry
+                // settings.
                 settings = CycleCurveSettings.LoadFromServer(manager.View.ViewHost3, manager.View.GetColorOfBand, dataId, inspectraId,
                         InspectraAnalogSignalFunction.CycleSignal, UnusedColorIndex(),
                         CurveStyle.Curve, FillStyle.None, false, hidden, Guid.NewGuid(), new List<ViewBandMetadata>(), new cytaRio.Shared.Inspectra.CurveData.DifferenceConfig());
+                if (settings == null) // getting the settings from the server failed.
+                    settings = CycleCurveSettings.LoadFromRegistry(UnusedColorIndex(), dataId, hidden, Guid.NewGuid());
             }
 
             var c = new Curve(manager, settings, true);
@@ -1158,7 +1162,11 @@ namespace qualelia.View.FFT
 
                 AxisValue av = AxisValue.LoadFromXml(acNode, manager);
                 if (curveNodeList.Count > 0 && DecibelIsWanted(curveNodeList[0]))
-                    av.CreateSettings().scaleType = ScaleType.DecibelAmpl;
+                {
+                    var avSettings = av.CreateSettings();
+                    avSettings.scaleType = ScaleType.DecibelAmpl;
+                    av.ApplySettings(avSettings, new SettingsActions(false, false), false);
+                }
                 if (curveList.Count > 0)
                     av.ColorIndex = curveList[0].ColorIndex;
                 axes.Add(av);

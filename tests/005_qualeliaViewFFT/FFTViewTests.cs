@@ -75,6 +75,16 @@ namespace qualelia.Tests.FFT
                 form.Views.Single().View.GetChannels(channels);
                 Assert.Contains("0:7", channels);
             }
+            // A layout of an older version whose curve used the amplitude component opens with the decibel amplitude scale.
+            XmlNode curve = doc.SelectSingleNode("//AcPair/Curve");
+            curve.AppendChild(doc.CreateElement("component")).InnerText = "1";
+            doc.Save(layout);
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                form.OpenLayout(layout);
+                Assert.Equal(ScaleType.DecibelAmpl, ((FFTView)form.Views.Single().View).Manager.AcManager.ValueAxes[0].CurrentScaleType);
+            }
         }
 
         static void Pump(double seconds)
