@@ -129,6 +129,8 @@ namespace qualelia.View.FFT
                 if (configDisplayGeneralSettings.Visible)
                 {
                     InitConfigDisplayManager();
+                    inActiveSlaves.Remove(ConfigDisplayManager);
+                    ActiveSlaves.Add(ConfigDisplayManager);
                     ConfigDisplayManager.Active = true;
                 }
 
@@ -1711,13 +1713,13 @@ namespace qualelia.View.FFT
                 {
                     int i = csst.CurrentPostion;
                     // GetSlaveBasedOnPosition returns null for a position outside ActiveSlaves.
-                    // The IsCollapsed call on otherSlave does not handle a null result.
+                    // A drop outside every slave is ignored.
                     SlaveManagerBase otherSlave = GetSlaveBasedOnPosition(i);
                     int j = csst.OldPostion;
                     SlaveManagerBase sourceSlave = csst.SourceSlave;
 
                     // Dropping on a collapsed slave, or dragging a collapsed one, is ignored.
-                    if (otherSlave.IsCollapsed() || sourceSlave.IsCollapsed())
+                    if (otherSlave == null || otherSlave.IsCollapsed() || sourceSlave.IsCollapsed())
                     { // don't drag if one of the graphs is collapsed
                         return;
                     }

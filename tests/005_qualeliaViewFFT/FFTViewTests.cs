@@ -368,6 +368,10 @@ namespace qualelia.Tests.FFT
                 var table = All(slaves.AllSlavesControl).OfType<qualelia.View.Utility.CustomPrintControlSplitContainer>().Single();
                 Assert.False(table.Bounds.IntersectsWith(All(slaves.AllSlavesControl).OfType<qualelia.View.FFT.SpectrumSlaveChart>().Single().Bounds));
                 Assert.Equal(table.Width, All(table).OfType<DevExpress.XtraGrid.GridControl>().First().Width);
+                // A pane dragged to a point outside every pane (Drop's 10,10 on the screen) stays where it was.
+                var order = slaves.ActiveSlaves.ToList();
+                Drop(All(slaves.AllSlavesControl).OfType<qualelia.View.FFT.SpectrumSlaveChart>().Single(), new DataObject(new qualelia.View.FFT.ChangeSlavePositionDragObject { FFTView = view, SourceSlave = order[1], OldPostion = 1 }));
+                Assert.Equal(order, slaves.ActiveSlaves);
             }
         }
 
