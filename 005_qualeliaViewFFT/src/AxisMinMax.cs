@@ -84,9 +84,10 @@ namespace qualelia.View.FFT
                     return;
 
                 bManualScalingMode = false;
-                // Clearing the IDs releases the channel references once manual scaling is off.
-                MinId = "";
-                MaxId = "";
+                // Setting the IDs to themselves releases the channel references once manual scaling
+                // is off, while the stored IDs are kept.
+                MinId = MinId;
+                MaxId = MaxId;
             }
         }
 
