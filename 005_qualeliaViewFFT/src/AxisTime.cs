@@ -359,16 +359,25 @@ namespace qualelia.View.FFT
             }
             else if (s.axisTimeType == AxisTimeType.TimeStamps)
             {
-                time.scale = ScaleDouble.Create(ScaleType.Linear, -5 * s.manualTimeRangeMs, s.manualTimeRangeMs, 0, s.manualTimeRangeMs);
+                if (time.atManager.Manager.LayoutManager.OldestPlaneInFront)
+                    time.scale = ScaleDouble.Create(ScaleType.Linear, 0, 6 * s.manualTimeRangeMs, 0, s.manualTimeRangeMs);
+                else
+                    time.scale = ScaleDouble.Create(ScaleType.Linear, -5 * s.manualTimeRangeMs, s.manualTimeRangeMs, 0, s.manualTimeRangeMs);
             }
             else if (s.axisTimeType == AxisTimeType.SortSignal)
             {
-                time.scale = ScaleDouble.Create(ScaleType.Linear, -5 * s.manualSortingSignalRange, s.manualSortingSignalRange, 0, s.manualSortingSignalRange);
+                if (time.atManager.Manager.LayoutManager.Settings.HighestPlaneInFront)
+                    time.scale = ScaleDouble.Create(ScaleType.Linear, -5 * s.manualSortingSignalRange, s.manualSortingSignalRange, 0, s.manualSortingSignalRange);
+                else
+                    time.scale = ScaleDouble.Create(ScaleType.Linear, 0, 6 * s.manualSortingSignalRange, 0, s.manualSortingSignalRange);
             }
 
             time.scale.Scaled += time.OnScaled;
             time.manualNrPlanes = s.manualNrPlanes;
             time.manualTimeRangeMs = s.manualTimeRangeMs;
+            time.axisTimeType = s.axisTimeType;
+            time.manualSignalRange = s.manualSortingSignalRange;
+            time.manualNrPlanesAutomatic = s.manualNrPlanesAutomatic;
 
             time.layout.Notation = s.notation;
             time.layout.Position = s.prefPosition;
