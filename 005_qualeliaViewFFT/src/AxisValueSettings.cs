@@ -192,9 +192,9 @@ namespace qualelia.View.FFT
                 scalingMode = this.scalingMode,
                 min = this.min,
                 max = this.max,
-                minManual = this.minManual,
-                maxManual = this.maxManual,
-                referenceForPercentage = this.referenceForPercentage,
+                minManual = this.minManual.Clone(),
+                maxManual = this.maxManual.Clone(),
+                referenceForPercentage = this.referenceForPercentage.Clone(),
                 hidden = this.hidden,
                 amplitudeScaling = this.amplitudeScaling,
                 bandNumberForBandPeak = this.bandNumberForBandPeak
