@@ -215,7 +215,7 @@ namespace qualelia.View.FFT
 					}
 					else
 					{
-						double dataValue = calcPointData[dataIndex];
+						double dataValue = ScaleDecibel.LinearizeStatic(calcPointData[dataIndex]);
 
 						double magnitudePercent = (dataValue - yMin) / magnitudeSpan;
 
@@ -274,7 +274,7 @@ namespace qualelia.View.FFT
 					}
 					else
 					{
-						double dataValue = calcPointData[dataIndex];
+						double dataValue = ScaleLog.LinearizeStatic(calcPointData[dataIndex]);
 
 						double magnitudePercent = (dataValue - yMin) / magnitudeSpan;
 
