@@ -940,7 +940,7 @@ namespace qualelia.View.FFT
                         calculator = null;
                     }
                 }
-                else if(FFTSettings != null && calculator == null)
+                else if(FFTSettings != null && calculator == null && !bDoNotCreateCalculator)
                 {
                     calculator = new FFTCalculator(this, 
                         FFTSettings.CalcSettings,
