@@ -30,7 +30,8 @@ namespace qualelia.View.FFT
     }
 
     /// <summary>
-    /// Looks up band limits for one curve from the band list given at construction.
+    /// Looks up band limits: for its own curve from the band list given at construction, for
+    /// another curve from that curve's front data.
     /// </summary>
     public class InspectraBandValueRetriever
     {
@@ -47,15 +48,16 @@ namespace qualelia.View.FFT
 
         public double GetBandValue(Guid curveId, int bandNumber, bool minTrueMaxFalse, out bool ok)
         {
-            // For another curve the lookup still answers from this retriever's own band list.
+            // For another curve the lookup answers from that curve's front data band list.
+            List<BandInformation> bands = bandInformations;
             if (CurveId != curveId)
             {
                 Curve curve = allCurves.Find(x => x.GetCurveId() == curveId);
-                curve?.GetFrontCurveData();
+                bands = (curve?.GetFrontCurveData() as CurveData)?.BandInformations;
             }
-            if (bandInformations != null)
+            if (bands != null)
             {
-                var bi = bandInformations.Find(x => x.Result.BandNumber == bandNumber);
+                var bi = bands.Find(x => x.Result.BandNumber == bandNumber);
                 if (bi != null)
                 {
                     ok = true;
