@@ -154,7 +154,7 @@ namespace qualelia.View.FFT
             // the first and the last point of the bin.
 
             int lastBinPx = binPixels[0];
-            double binValue = iMin * deltaFreq;
+            double binValue = MinBaseValue + iMin * deltaFreq;
             // The first visible value seeds the first, last, minimum and maximum of the first
             // column.
             double lastPoint = values[iMin];
