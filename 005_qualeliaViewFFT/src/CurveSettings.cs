@@ -44,11 +44,13 @@ namespace qualelia.View.FFT {
 		{
 			if (s is FFTCurveSettings)
 			{
-				return LoadFromXml(host, s, node, loadDataId);
+				s.LoadFromXmlNonStatic(host, node, loadDataId);
+				return s;
 			}
 			if (s is CycleCurveSettings)
 			{
-				return LoadFromXml(host, s, node, loadDataId);
+				s.LoadFromXmlNonStatic(host, node, loadDataId);
+				return s;
 			}
 			return null;
 		}
