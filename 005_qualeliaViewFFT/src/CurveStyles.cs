@@ -473,9 +473,10 @@ namespace qualelia.View.FFT
 					}
 				for (int i = 1; i < colRectSet.Count; i++)
 				{
-					// Colour groups after the first are not faded, unlike group 0 and unlike
+					// Colour groups after the first are faded, like group 0 and like
 					// PaintPlus.
 					c = colRectSet.GetColor(i);
+					c = DoFading(c, originalzIndex);
 					if (bXORColor)
 						c = Color.FromArgb(255, c.R ^ 255, c.G ^ 255, c.B ^ 255);
 					rects = colRectSet.GetRects(i);
