@@ -84,9 +84,9 @@ namespace qualelia.View.FFT
 			pssett.BandFunctionDifferenceConfig = curveSettings.BandFunctionDifferenceConfig.Clone();
 			pssett.CalculationProperties = ((CycleCalculationProperties)curveSettings.Properties).Clone() as InspectraCycleCalculationProperties;
 
-			// A self-assignment, so Hidden keeps its current value.
+			// Hidden is copied from the source curve.
 			if (bPortHiddenParameter) {
-				pssett.Hidden = pssett.Hidden;
+				pssett.Hidden = curveSettings.Hidden;
 			}
 			return pssett;
 		}
@@ -106,7 +106,7 @@ namespace qualelia.View.FFT
 			slcs.CalculationProperties = ((CycleCalculationProperties)curveSettings.Properties).Clone() as InspectraCycleCalculationProperties;
 			slcs.BandFunctionDifferenceConfig = curveSettings.BandFunctionDifferenceConfig.Clone();
 			if (bPortHiddenParameter) {
-				slcs.Hidden = slcs.Hidden;
+				slcs.Hidden = curveSettings.Hidden;
 			}
 			return slcs;
 		}
