@@ -245,10 +245,10 @@ namespace qualelia.View.FFT.Dialogs
 
 			cols.FadeOutColorsForPlanesInTheBack = cbFadeOut.Checked;
 
-			layoutSettings.OldestPlaneInFront = radioOldestInFront.Checked;
-			layoutSettings.SortingBasedOnSignal = radioBasedOnSignal.Checked;
-			layoutSettings.HighestPlaneInFront = radioHighestInFront.Checked;
-			layoutSettings.SortingSignalId = comboSortingSignal.ChannelId;
+			ls.OldestPlaneInFront = radioOldestInFront.Checked;
+			ls.SortingBasedOnSignal = radioBasedOnSignal.Checked;
+			ls.HighestPlaneInFront = radioHighestInFront.Checked;
+			ls.SortingSignalId = comboSortingSignal.ChannelId;
 
 			if (saveToRegistry)
 			{
@@ -320,7 +320,7 @@ namespace qualelia.View.FFT.Dialogs
 					MessageBox.Show(this.FindForm(), msg, Properties.Resources.Planecount);
 				}
 				else
-					udPlaneCount.Value = Math.Max(udPlaneCount.Minimum, planecountProposal);
+					udPlaneCount.Value = Math.Max(udPlaneCount.Minimum, maxPlanecount);
 			}
 			else
 				udPlaneCount.Value = planecountProposal;
