@@ -265,6 +265,10 @@ namespace qualelia.View.FFT.Dialogs
         {
             get
             {
+                if (index >= settings.acSettings.order.Length)
+                {
+                    return false;
+                }
                 List<int> curveOrder = settings.acSettings.order[index];
                 foreach (int curveIndex in curveOrder)
                 {
@@ -407,7 +411,7 @@ namespace qualelia.View.FFT.Dialogs
             {
                 foreach (var control in controlCurves)
                 {
-                    ((ControlCurve)control).LoadProperties();
+                    ((IViewPropertyControl)control).LoadProperties();
                 }
             }
 
@@ -498,7 +502,7 @@ namespace qualelia.View.FFT.Dialogs
             //Store settings to registry
             if (saveToRegistry)
             {
-                acSettings.axisSettingsList[0].SaveToRegistry();
+                axisSettings.SaveToRegistry();
                 cs.SaveToRegistry();
             }
             #endregion
@@ -577,11 +581,11 @@ namespace qualelia.View.FFT.Dialogs
 
         private void UpdateDecibelLabels()
         {
-            List<int> curveOrder = settings.acSettings.order[index];
+            List<int> curveOrder = index < settings.acSettings.order.Length ? settings.acSettings.order[index] : new List<int>();
 
             //add modifier for power spectrum db unit
             bool isPowerSpectrum = false;
-            FFTCurveSettings curveSettingsFFT = settings.acSettings.curveSettingsList[curveOrder[0]] as FFTCurveSettings;
+            FFTCurveSettings curveSettingsFFT = curveOrder.Count > 0 ? settings.acSettings.curveSettingsList[curveOrder[0]] as FFTCurveSettings : null;
             if (curveSettingsFFT != null)
             {
                 isPowerSpectrum = (curveSettingsFFT.CalcSettings.Component == qualelia.FFT.Managed.FFTComponent.PowerSpectrum);
@@ -698,9 +702,8 @@ namespace qualelia.View.FFT.Dialogs
 
 			SavePropertiesInternal(acSettingsCopy, cs, true);
 			// save the selected curve data to the registry
-			List<int> curveOrder = settings.acSettings.order[index];
 			int selectedTab = tabControl.SelectedIndex;
-			if (selectedTab >= 0 && selectedTab < curveOrder.Count)
+			if (selectedTab >= 0 && selectedTab < controlCurves.Count)
 			{
 				IApplyToPreferencesControl control = controlCurves[selectedTab] as IApplyToPreferencesControl;
 				if (control != null)
