@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
@@ -364,9 +365,10 @@ namespace qualelia.View.FFT.Dialogs
             // Only the first displayed curve decides single- or double-sided; it is looked up by
             // CurveId in the manager's curve list, and when nothing matches the 20·log10 form is
             // kept.
-            if(settings.acSettings.slaveCurveSettingsList?.Count > 0)
+            var firstCurve = settings.acSettings.slaveCurveSettingsList?.FirstOrDefault(x => x != null);
+            if(firstCurve != null)
 			{
-				Guid calcId = settings.acSettings.slaveCurveSettingsList[0].CurveId;
+				Guid calcId = firstCurve.CurveId;
                 CurveSettings poss = managerSettings.acSettings.curveSettingsList.Find(x=> x.CurveId == calcId);
                 if (poss != null && poss is FFTCurveSettings fftSettings)
                     singleSided = fftSettings.CalcSettings.Component == qualelia.FFT.Managed.FFTComponent.Positive;
