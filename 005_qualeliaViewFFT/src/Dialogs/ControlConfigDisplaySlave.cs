@@ -73,12 +73,15 @@ namespace qualelia.View.FFT.Dialogs
             // controls hold their designer defaults rather than loaded values.
             if(!selected && !info.Preferences) { return; }
 
+            // LoadProperties sets DataSource to a List<ConfigDisplayElement>; if the page was never
+            // selected there is nothing loaded to write back.
+            List<ConfigDisplayElement> elements = gridControlAxes.DataSource as List<ConfigDisplayElement>;
+            if (elements == null) { return; }
+
             gs.SetVisible(cbShowTable.Checked);
 
             ds.DisplayElements.Clear();
-            // Relies on LoadProperties having set DataSource to a List<ConfigDisplayElement>; if
-            // the page was never selected the cast yields null and the foreach throws.
-            foreach (ConfigDisplayElement elem in gridControlAxes.DataSource as List<ConfigDisplayElement>)
+            foreach (ConfigDisplayElement elem in elements)
             {
                 ds.DisplayElements.Add(elem);
             }
