@@ -134,7 +134,7 @@ namespace qualelia.View.FFT.Dialogs
 
             // Once a signal has been loaded, the combo is locked so the data source cannot change
             // while the curve is being edited.
-            comboData.Enabled = false; // allow no changes to the combobox if selecting data
+            comboData.Enabled = string.IsNullOrEmpty(curveSettings.InspectraId); // allow no changes to the combobox if selecting data
         }
 
         public void LoadProperties()
