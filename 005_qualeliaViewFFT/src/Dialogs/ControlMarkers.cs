@@ -690,7 +690,7 @@ namespace qualelia.View.FFT.Dialogs
 					// turned back into the fixed "inspectraSpeed" id before saving, the reverse of
 					// LoadLocalMarkers. A clone is used so the row bound to the grid keeps its
 					// tree id.
-					if (dt.Freq.ChannelId == this.inspectraSpeedSpecialNodeId) {
+					if (this.inspectraSpeedSpecialNodeId != null && dt.Freq.ChannelId == this.inspectraSpeedSpecialNodeId) {
 						dtToUse = dtToUse.Clone();
 						dtToUse.Freq.ChannelId = "inspectraSpeed";
 					}
@@ -986,6 +986,9 @@ namespace qualelia.View.FFT.Dialogs
 					bPastedViaKeyboard = true;
 					Paste();
 					e.Handled = true;
+					// Messages already queued by this key are handled first, then the flag is
+					// cleared if no editor was shown.
+					BeginInvoke(new MethodInvoker(delegate { bPastedViaKeyboard = false; }));
 				}
 			}
 		}
