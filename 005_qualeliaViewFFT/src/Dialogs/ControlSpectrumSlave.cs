@@ -25,6 +25,7 @@ namespace qualelia.View.FFT.Dialogs
 
 
         private bool selected;
+        private bool loaded;
         private System.Windows.Forms.GroupBox gbAdditionalLegend;
         private System.Windows.Forms.CheckBox cbEnableAddLegend;
         private System.Windows.Forms.TextBox tbPlaceholders;
@@ -173,6 +174,7 @@ namespace qualelia.View.FFT.Dialogs
             if (!selected)
                 return;
 
+            loaded = true;
             cbShowGraph.Checked = generalSettings.GraphVisible;
             cbShowTable.Checked = generalSettings.TableVisible;
             cbShowExpandCollapseIcon.Checked = generalSettings.ShowCollapseExpandIcon;
@@ -197,6 +199,15 @@ namespace qualelia.View.FFT.Dialogs
 
         public void SaveProperties()
         {
+            if (!selected && info.Preferences)
+            {
+                if (loaded)
+                {
+                    generalSettings.SaveVisiblityToRegistry();
+                    tableSettings.SaveSortingToRegistry();
+                }
+                return;
+            }
             SavePropertiesInternal(generalSettings, alSettings, tableSettings, info.Preferences);
         }
 
@@ -207,9 +218,9 @@ namespace qualelia.View.FFT.Dialogs
         /// </summary>
         private void SavePropertiesInternal(GraphSlaveGeneralSettings gs, AdditonalLegendSettings adds, SpectrumBandTableSettings ts, bool saveToRegistry)
         {
-            // Outside preferences mode, a page that was never shown keeps its designer defaults,
+            // A page that is not shown may still hold its designer defaults,
             // so saving it would overwrite the real settings.
-            if (!selected && !info.Preferences)
+            if (!selected)
                 return;
 
             gs.GraphVisible = cbShowGraph.Checked;
