@@ -27,6 +27,7 @@ namespace qualelia.View.FFT.Dialogs
 
             this.info = info;
             this.settings = settings;
+            LoadProperties();
 
             AutoSelectionHelper.Register(Controls);
         }
@@ -48,7 +49,7 @@ namespace qualelia.View.FFT.Dialogs
         }
         public void LoadProperties()
         {
-            if (!selected)
+            if (!selected && !info.Preferences)
                 return;
 
             cbShowGraph.Checked = settings.GraphVisible;
