@@ -121,6 +121,7 @@ namespace qualelia.View.FFT.Dialogs
 		private readonly LocalizableCombobox comboAlignBase;
 		private readonly LocalizableCombobox comboAlignValue;
 		bool selected = false;
+		bool loaded = false;
 		/// <summary>
 		/// The flag must be set first, or LoadProperties returns without doing anything.
 		/// </summary>
@@ -144,6 +145,7 @@ namespace qualelia.View.FFT.Dialogs
 		{
 			if (!selected)
 				return;
+			loaded = true;
 
 			checkGridlines.Checked = settings.generalSettings.showGrid;
 			checkToolbar.Checked = settings.generalSettings.showToolbar;
@@ -195,11 +197,11 @@ namespace qualelia.View.FFT.Dialogs
 
 		/// <summary>
 		/// Writes into the objects passed in, so callers choose live or fresh settings. Nothing is
-		/// written if the page was never selected, unless this is the preferences dialog.
+		/// written if the page was never selected, or if it is not selected outside the preferences dialog.
 		/// </summary>
 		private void SavePropertiesInternal(GeneralSettings generalSettings, LayoutSettings layoutSettings, ResourceSettings resourceSettings, bool saveToRegistry)
 		{
-			if (!selected && !info.Preferences)
+			if (!selected && !(info.Preferences && loaded))
 				return;
 
 			generalSettings.showGrid = checkGridlines.Checked;
