@@ -51,8 +51,8 @@ namespace qualelia.View.FFT.Dialogs
         {
             get
             {
-                // Throws if AcSettings is null. The other accessors check for that first.
-                CurveSettings cs = AcSettings.curveSettingsList.Find(x => x.CurveId == CurveId);
+                // A null AcSettings is treated like a curve that is not found.
+                CurveSettings cs = AcSettings?.curveSettingsList.Find(x => x.CurveId == CurveId);
                 if (cs != null)
                 {
                     string descr;
