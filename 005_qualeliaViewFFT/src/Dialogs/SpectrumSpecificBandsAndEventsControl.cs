@@ -308,7 +308,7 @@ namespace qualelia.View.FFT.Dialogs
 		{
 			for (int i = 0; i < managerSettings.acSettings.curveSettingsList.Count; i++)
 			{
-				if (managerSettings.acSettings.curveSettingsList[i].CurveId == curveId)
+				if (managerSettings.acSettings.curveSettingsList[i] != null && managerSettings.acSettings.curveSettingsList[i].CurveId == curveId)
 				{
 					return managerSettings.acSettings.curveSettingsList[i];
 				}
@@ -867,7 +867,7 @@ namespace qualelia.View.FFT.Dialogs
 
 			// The grouping column, and grouping by curve, are used only when more than one curve
 			// has an InspectraId.
-			colGrouping.Visible = curveSettingsList.Count((CurveSettings x) => (!string.IsNullOrEmpty(x.InspectraId))) > 1;
+			colGrouping.Visible = curveSettingsList.Count((CurveSettings x) => (x != null && !string.IsNullOrEmpty(x.InspectraId))) > 1;
 			colGrouping.GroupIndex = colGrouping.Visible ? 0 : -1;
 
 			gridViewInspectra.ExpandAllGroups();
@@ -883,7 +883,7 @@ namespace qualelia.View.FFT.Dialogs
 			var parser = (qualelia.Client.Data.IChannelIdParser)info.Host.GetService(typeof(qualelia.Client.Data.IChannelIdParser));
 
 			// items for the Inspectra curves
-			foreach (CurveSettings cs in curveSettingsList)
+			foreach (CurveSettings cs in curveSettingsList.Where(x => x != null))
 			{
 				string info;
 				if (parser != null)
