@@ -190,6 +190,10 @@ namespace qualelia.View.FFT.Dialogs
 
             var currentCurveGuid = GetCurveIndexCurveGuid();
 
+            // Nothing was loaded into the grids, so the stored markers stay as they are.
+            if (!(gridControlNonLinked.DataSource is BindingList<MarkerDefinition>) || !(gridControlLinked.DataSource is BindingList<MarkerDefinition>))
+                return;
+
             //Remove all linkedMarkers of this curve index from managerSettings
             for (int i = markerSettings.StaticMarkerDefinitions.Count - 1; i >= 0; i--)
             {
