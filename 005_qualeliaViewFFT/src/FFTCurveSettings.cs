@@ -66,7 +66,7 @@ namespace qualelia.View.FFT
             {
                 // Linear and speed advance units give Position order mode, as does None. Every
                 // other unit gives RPM.
-                if (AdvanceUnit == InspectraUnit.mm_s || AdvanceUnit == InspectraUnit.Metre || AdvanceUnit == InspectraUnit.Kilometre || AdvanceUnit == InspectraUnit.Inch || AdvanceUnit == InspectraUnit.Feet || AdvanceUnit == InspectraUnit.M_S || AdvanceUnit == InspectraUnit.Knots || AdvanceUnit == InspectraUnit.None)
+                if (AdvanceUnit == InspectraUnit.mm || AdvanceUnit == InspectraUnit.mm_s || AdvanceUnit == InspectraUnit.Metre || AdvanceUnit == InspectraUnit.Kilometre || AdvanceUnit == InspectraUnit.Inch || AdvanceUnit == InspectraUnit.Feet || AdvanceUnit == InspectraUnit.M_S || AdvanceUnit == InspectraUnit.Knots || AdvanceUnit == InspectraUnit.None)
                     return InspectraOrderMode.Position;
                 else
                     return InspectraOrderMode.RPM;
