@@ -101,10 +101,10 @@ namespace qualelia.View.FFT
 			pssett.MaxBase = maxBase;
 			pssett.CalculationSettings = curveSettings.CalcSettings.Clone();
 			pssett.BandFunctionDifferenceConfig = curveSettings.BandFunctionDifferenceConfig.Clone();
-			// This assigns Hidden to itself, so the flag keeps its current value whatever
-			// bPortHiddenParameter is.
+			// Hidden is copied from the main curve only when bPortHiddenParameter is set;
+			// otherwise it keeps its default value.
 			if (bPortHiddenParameter) {
-				pssett.Hidden = pssett.Hidden;
+				pssett.Hidden = curveSettings.Hidden;
 			}
 			return pssett;
 		}
@@ -125,7 +125,7 @@ namespace qualelia.View.FFT
 			slcs.CalculationSettings = curveSettings.CalcSettings.Clone();
 			slcs.BandFunctionDifferenceConfig = curveSettings.BandFunctionDifferenceConfig.Clone();
 			if (bPortHiddenParameter) {
-				slcs.Hidden = slcs.Hidden;
+				slcs.Hidden = curveSettings.Hidden;
 			}
 			return slcs;
 		}
