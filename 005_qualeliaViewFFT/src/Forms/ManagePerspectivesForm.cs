@@ -340,8 +340,8 @@ namespace qualelia.View.FFT.Forms
         double doubleFacth, doubleFactv;
         // One unparsable number aborts the whole paste. The list is left unchanged, because it is
         // only modified after every row has parsed.
-        if (!double.TryParse(facth, NumberStyles.Any, culture, out doubleFacth)
-          || !double.TryParse(factv, NumberStyles.Any, culture, out doubleFactv))
+        if (!double.TryParse(facth, NumberStyles.Float, culture, out doubleFacth)
+          || !double.TryParse(factv, NumberStyles.Float, culture, out doubleFactv))
         {
           MessageBox.Show(this, Resources.PastePerspectivesDataProblemText,
           Resources.PastePerspectivesDataProblemCaption,
