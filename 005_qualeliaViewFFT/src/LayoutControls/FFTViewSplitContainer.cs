@@ -217,7 +217,7 @@ namespace qualelia.View.FFT.LayoutControls
                 bool main = !manager.LayoutManager.MainWindowInvisible;
                 // Keys are tested as bit masks, so modifier combinations such as Ctrl+Delete still
                 // match.
-                bool isDelete = ((int)keyData & (int)Keys.Delete) == (int)Keys.Delete;
+                bool isDelete = (keyData & Keys.KeyCode) == Keys.Delete;
                 bool isControl = ((int)keyData & (int)Keys.Control) == (int)Keys.Control;
                 bool callProcessKeyDown = true;
 
