@@ -209,10 +209,10 @@ namespace qualelia.View.FFT.LayoutControls
         {
             if (vScroll.Visible)
             {
-                // The bar clamps nothing here; the next DoLayout pulls the value back to Maximum -
-                // LargeChange + 1.
-                vScroll.Value = vScroll.Maximum;
-                HandleScroll(this, new ScrollEventArgs(ScrollEventType.ThumbPosition, vScroll.Maximum, ScrollOrientation.VerticalScroll));
+                // Uses the largest value the user can reach, Maximum - LargeChange + 1, so the last
+                // page is shown.
+                vScroll.Value = vScroll.Maximum - vScroll.LargeChange + 1;
+                HandleScroll(this, new ScrollEventArgs(ScrollEventType.ThumbPosition, vScroll.Value, ScrollOrientation.VerticalScroll));
             }
         }
 
@@ -235,7 +235,7 @@ namespace qualelia.View.FFT.LayoutControls
                 int verticalOffset = vScroll.Value;
                 if (rect.Top < 0)
                     // Need to scroll UP to see full top of rectangle in plane's client area.
-                    verticalOffset = Math.Min(vScroll.Maximum, vScroll.Value + rect.Top);
+                    verticalOffset = Math.Max(0, Math.Min(vScroll.Maximum, vScroll.Value + rect.Top));
                 else if (rect.Bottom >= this.ClientSize.Height)
                     // Need to scroll DOWN to see full bottom of rectangle in plane's client area.
                     verticalOffset = Math.Max(0, Math.Min(vScroll.Maximum, vScroll.Value + rect.Bottom - this.ClientSize.Height));
