@@ -940,7 +940,7 @@ namespace qualelia.View.FFT
 			bool bVerticalBaseAxis = BaseAlign == Orientation.Horizontal;
 			int val = bVerticalBaseAxis ? p.Y : p.X;
 			int backOrigin = bVerticalBaseAxis ? backPlaneOrigin.Y : backPlaneOrigin.X;
-			double off = bVerticalBaseAxis ? planeOffset.Width : planeOffset.Height;
+			double off = bVerticalBaseAxis ? planeOffset.Height : planeOffset.Width;
 
 			return Math.Abs(backOrigin - val) / off;
 		}
