@@ -874,12 +874,13 @@ namespace qualelia.View.FFT
 					VisualizeSubControls(true);
 				}
 
-				// While printing, both the print bounds and the screen bounds receive the value,
-				// and the full screen invalidation is skipped.
+				// While printing, only the print bounds receive the value, and the full screen
+				// invalidation is skipped.
 				if (View.Printing)
 					printBounds = value;
+				else
+					bounds = value;
 				HashSet<IGraphManager> iManagersAlsoHavingNewLayout = new HashSet<IGraphManager>();
-				bounds = value;
 				LayoutManager.DoLayout(iManagersAlsoHavingNewLayout);
 				CalcPaintData(null, false);
 				MarkerManager.Update();
