@@ -274,7 +274,7 @@ namespace qualelia.View.FFT
         {
             if (!Freq.EqualsNotOverride(other.Freq))
                 return false;
-            if (Factor != other.Factor)
+            if (!Factor.Equals(other.Factor))
                 return false;
             if (OrderUnit != other.OrderUnit)
                 return false;
