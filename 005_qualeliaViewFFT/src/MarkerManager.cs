@@ -2299,9 +2299,12 @@ namespace qualelia.View.FFT
         /// </summary>
         public void UpdateValueLabels()
         {
-            if (this.UpdateValueLabels(Manager.Chart.CreateGraphics()))
+            using (Graphics gfx = Manager.Chart.CreateGraphics())
             {
-                this.InvalidatePopup();
+                if (this.UpdateValueLabels(gfx))
+                {
+                    this.InvalidatePopup();
+                }
             }
         }
 
@@ -4450,10 +4453,10 @@ namespace qualelia.View.FFT
             if (defInt.SidebandCount == 0)
                 return result;
 
-            // The outermost interactive sidebands are the ones whose offset factor equals the
-            // sideband count.
-            Marker signBelow = this.sideBelow.Find(x => x.Id == defInt.Id && x.OffsetFactor == -defInt.SidebandCount);
-            Marker signAbove = this.sideAbove.Find(x => x.Id == defInt.Id && x.OffsetFactor == defInt.SidebandCount);
+            // The outermost interactive sidebands are the ones whose sideband multiplier equals
+            // the sideband count.
+            Marker signBelow = this.sideBelow.Find(x => x.Id == defInt.Id && x.SidebandMultiplier == -defInt.SidebandCount);
+            Marker signAbove = this.sideAbove.Find(x => x.Id == defInt.Id && x.SidebandMultiplier == defInt.SidebandCount);
             if (null == signBelow || null == signAbove)
                 return result;
 
