@@ -541,8 +541,8 @@ namespace qualelia.View.FFT
                     // These values come from a view file written before marker definitions were
                     // stored as elements. They are mapped onto the interactive marker, and only
                     // when a "freq" element holds a value of zero or more.
-                    settings.InteractiveMarkerDefinition.HarmonicAbove = XmlHelper.LoadElementInt(node, "harmonicBelow", 0);
-                    settings.InteractiveMarkerDefinition.HarmonicBelow = XmlHelper.LoadElementInt(node, "harmonicAbove", 0);
+                    settings.InteractiveMarkerDefinition.HarmonicAbove = XmlHelper.LoadElementInt(node, "harmonicAbove", 0);
+                    settings.InteractiveMarkerDefinition.HarmonicBelow = XmlHelper.LoadElementInt(node, "harmonicBelow", 0);
                     settings.InteractiveMarkerDefinition.SidebandCount = XmlHelper.LoadElementInt(node, "sidebandCount", 0);
                     settings.InteractiveMarkerDefinition.SidebandOffset.DefaultValue = XmlHelper.LoadElementDouble(node, "sidebandOffset", 0D);
                     settings.InteractiveMarkerDefinition.SidebandOffset.ChannelId = null;
