@@ -556,7 +556,7 @@ namespace qualelia.View.FFT
                 return dynValueSettings.DefaultValue;
             else
             {
-                if (!String.IsNullOrEmpty(dynValueSettings.ChannelId))
+                if (!String.IsNullOrEmpty(dynValueSettings.ChannelId) && this.dataRetriever != null)
                 {
                     double value = Math.Round(this.dataRetriever.GetAverage(timeRefLow, timeRefhigh, out ok), 7);
                     if (value < 0)
