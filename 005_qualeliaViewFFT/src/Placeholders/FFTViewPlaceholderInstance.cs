@@ -155,7 +155,7 @@ namespace qualelia.View.FFT.Placeholders
 
           if (bandNumber >= 0)
           {
-            if (bandInformation == null)
+            if (bandInformation == null && bandinfos != null)
             {
               bandInformation = bandinfos.Find(x => x.Result.BandNumber == bandNumber);
             }
