@@ -232,7 +232,7 @@ namespace qualelia.View.FFT
             ValidateRange();
 
             // Zoom could not be made since range was the same --> no beautifying!
-            if (oldMin == min)
+            if (oldMin == min && oldMax == max)
                 return false;
 
             ratio *= (oldMax - oldMin) / (max - min);
@@ -366,7 +366,7 @@ namespace qualelia.View.FFT
                         ++decimals;
 
                     if (scientific)
-                        diff /= nextTick.value - Math.Pow(10, min);
+                        diff /= Math.Pow(10, Math.Floor(Math.Log10(Math.Max(Math.Abs(tick.value), Math.Abs(nextTick.value)))));
 
                     decimals = Math.Max(0, decimals - (int)Math.Floor(Math.Log10(diff)));
                     tick.text = scientific
