@@ -294,8 +294,8 @@ namespace qualelia.View.FFT
 
             ValidateRange();
 
-            // Only min is compared, since max stays put unless the extreme clamp moves it.
-            if (oldMin == min)
+            // Both bounds are compared, since the extreme clamp may move max.
+            if (oldMin == min && oldMax == max)
                 return false;
 
             ratio *= (oldMax - oldMin) / (max - min);

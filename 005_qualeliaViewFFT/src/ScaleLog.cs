@@ -329,7 +329,7 @@ namespace qualelia.View.FFT
 
             ValidateRange();
 
-            if (oldMin == min)
+            if (oldMin == min && oldMax == max)
                 return false;
 
             ratio *= (oldMax - oldMin) / (max - min);

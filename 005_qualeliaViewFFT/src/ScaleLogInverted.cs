@@ -247,7 +247,7 @@ namespace qualelia.View.FFT
             ValidateRange();
 
             // Zoom could not be made since range was the same --> no beautifying!
-            if (oldMin == min)
+            if (oldMin == min && oldMax == max)
                 return false;
 
             ratio *= (oldMax - oldMin) / (max - min);
