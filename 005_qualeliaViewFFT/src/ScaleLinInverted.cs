@@ -478,10 +478,10 @@ namespace qualelia.View.FFT
                         round++;
                     }
 
-                    // In scientific form the gap is divided by the next tick's value minus 10
-                    // raised to the internal min.
+                    // In scientific form the gap is divided by the power of ten of the next
+                    // tick's value.
                     if (scientific)
-                        range /= dt2.value - Math.Pow(10.0, min);
+                        range /= Math.Pow(10.0, Math.Floor(Math.Log10(Math.Abs(dt2.value))));
 
                     // Gaps of 10 or more would give negative digit counts, which are clamped to 0.
                     round = Math.Max(0, round - (int)Math.Floor(Math.Log10(range)));
