@@ -443,9 +443,9 @@ namespace qualelia.View.FFT
             else
                 distance = 2.5 * pow;
 
-            // Walks every decade from the one containing min up to max.
+            // Walks every decade from the one containing min until the hidden tick past max is added.
             double startExp = Math.Floor(min);
-            for (double exponent = Math.Floor(min); exponent <= max; exponent++)
+            for (double exponent = Math.Floor(min); exponent <= max + 1 && (list.ticks.Count == 0 || list.ticks[list.ticks.Count - 1].drawTick); exponent++)
             {
                 double baseValue = Math.Pow(10.0, exponent);
                 double factor = 1.0;
@@ -482,7 +482,7 @@ namespace qualelia.View.FFT
                     factor = factor + distance;
                 }
             }
-            // Decades above max add nothing, because their first value already exceeds max.
+            // The decade above max adds at most the hidden tick, because its first value already exceeds max.
             return list;
         }
 
