@@ -332,7 +332,8 @@ namespace qualelia.View.FFT
 
             // i walks whole decades in linearized space, and factor = 10^i * relFactor is the raw
             // log quantity.
-            for (double i = Math.Floor(min); i <= max; ++i)
+            bool sentinelAdded = false;
+            for (double i = Math.Floor(min); !sentinelAdded && i <= max + 1; ++i)
             {
                 double mag = Math.Pow(10, i);
                 // In the first decade of a sub-decade span, the loop starts from the step multiple
@@ -357,6 +358,7 @@ namespace qualelia.View.FFT
                             DoubleTick tick = new DoubleTick(TransformToPixel(factorInv), factor);
                             tick.drawTick = false;
                             list.ticks.Add(tick);
+                            sentinelAdded = true;
                             break;
                         }
 
