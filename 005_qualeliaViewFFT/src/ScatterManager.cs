@@ -615,10 +615,11 @@ namespace qualelia.View.FFT
 			{
 				// The settings snapshot is taken before the marker id or harmonic is changed.
 				SlaveGraphManagerSettings genSettingsNew = CreateSettings() as SlaveGraphManagerSettings;
+				ScatterSlaveGeneralSettings newGenSettings = genSettingsNew.generalSettings as ScatterSlaveGeneralSettings;
 				if (changeMarkerId)
-					genSettings.MarkerId = markerSettings.InteractiveMarkerDefinition.Id;
+					newGenSettings.MarkerId = markerSettings.InteractiveMarkerDefinition.Id;
 				if (changeMarkerHarmonic)
-					genSettings.MarkerHarmonic = 1;
+					newGenSettings.MarkerHarmonic = 1;
 				
 				SettingsActions actions = new SettingsActions(false, false);
 				ApplyPropertiesSettings(genSettingsNew, actions);
