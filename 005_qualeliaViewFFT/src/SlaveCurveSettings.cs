@@ -204,9 +204,9 @@ namespace qualelia.View.FFT
             s.MaxBase = maxBase;
             if (portHiddenParameter)
             {
-                // When the flag is set, Hidden is assigned its own value, so the result is always
-                // the constructor default of false either way.
-                s.Hidden = s.Hidden;
+                // When the flag is set, Hidden is copied from the source curve; otherwise it keeps
+                // the constructor default of false.
+                s.Hidden = curveSettings.Hidden;
             }
             return s;
         }
