@@ -1361,7 +1361,9 @@ namespace qualelia.View.FFT
 			switch (keys)
 			{
 				case Keys.Right:
+				case Keys.R:
 				case Keys.Left:
+				case Keys.L:
 					keyStep.Reset();
 					return true;
 
@@ -1617,7 +1619,7 @@ namespace qualelia.View.FFT
                 base.Active = value;
                 // A deactivated slave drops its interactive marker state.
                 if (this.MarkerManager != null && !value) this.MarkerManager.Reset();
-                olwManager.Visible = value && !bHidden;
+                olwManager.Visible = value && !bHidden && GraphVisible;
             }
         }
 
