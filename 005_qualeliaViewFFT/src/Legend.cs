@@ -643,9 +643,17 @@ namespace qualelia.View.FFT
             manager.View.RaiseBeginDrag();
 
             iStart = iPrev = (ConvertYPixelToInnerBounds(e.Y) - rText.Y)/rowHeight;
-            // A click below the last row still leaves dragging set and the manager paused.
+            // A click above the first row or below the last ends the drag and restores the pause
+            // state without dragging.
             if (iStart < 0 || iStart >= entries.Count)
+            {
+                manager.View.RaiseEndDrag();
+                if (!wasPaused)
+                    manager.UnPause(false);
+                dragging = false;
+                iStart = iPrev = -1;
                 return;
+            }
             manager.Chart.Invalidate();
             manager.Chart.Update();
             //create image and cursor to drag

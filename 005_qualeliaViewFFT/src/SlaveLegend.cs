@@ -269,10 +269,14 @@ namespace qualelia.View.FFT
             slaveManager.View.RaiseBeginDrag();
 
             // Integer division maps the click to a row; clicks above the first row or below the
-            // last return without a drag, and the view stays paused.
+            // last return without a drag, after ending the drag and restoring the pause state.
             iStart = (e.Y - rText.Y) / rowHeight;
             if (iStart < 0 || iStart >= entries.Count)
             {
+                slaveManager.View.RaiseEndDrag();
+                if (!wasPaused)
+                    slaveManager.View.UnPause();
+                iStart = -1;
                 return;
             }
 

@@ -187,6 +187,24 @@ namespace qualelia.Tests.FFT
         }
 
         [Fact]
+        public void APressInTheLegendBelowItsRowsLeavesTheViewRunning()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                Pump(3);
+                var legend = view.Manager.Legend;
+                T Field<T>(string name) => (T)typeof(qualelia.View.FFT.Legend).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(legend);
+                Rectangle text = Field<Rectangle>("rText");
+                // a left press below the legend's last row starts no drag
+                legend.LeftMouseDown(new MouseEventArgs(MouseButtons.Left, 1, text.X + 2, text.Bottom + 2 * Field<int>("rowHeight"), 0));
+                legend.LeftMouseUp();
+                Assert.False(view.Manager.Paused, "view left paused");
+                Assert.False(view.IsPaused());
+            }
+        }
+
+        [Fact]
         public void LevelZoneColoursThePeakAndMarkerShowsItsValue()
         {
             using (OpenSpectrum(out FFTView view, out _))
