@@ -2346,7 +2346,10 @@ namespace qualelia.View.FFT
                 newPos = ApplyAdditionalMarkerBoundaries(newPos);
 
                 settings.ChangeTickValue(idOfInteractiveMarker, newPos);
-                m.tickFreq = newPos;
+                if (m != null)
+                {
+                    m.tickFreq = newPos;
+                }
                 Update();
                 if (!useOverlay)
                 {
@@ -2498,7 +2501,7 @@ namespace qualelia.View.FFT
             double best_y = double.MinValue;
 
             double oldBase = m.baseFreq;
-            oldBase = manager.AbManager.BaseAxis.CurrentScale.TransformToScaleFromContinuousPixel(manager.AbManager.TickAxis.CurrentScale.TransformToContinuousPixel(oldBase));// base frequency has to be adjusted as it's now not rounded to the right pixel anymore, and that is needed during the calculation below
+            oldBase = manager.AbManager.BaseAxis.CurrentScale.TransformToScaleFromContinuousPixel(manager.AbManager.TickAxis.CurrentScale.TransformToContinuousPixel(m.tickFreq));// base frequency has to be adjusted as it's now not rounded to the right pixel anymore, and that is needed during the calculation below
 
             double maxValue, minValue;
             GetAdditionalMarkerBoundaries(out minValue, out maxValue);
