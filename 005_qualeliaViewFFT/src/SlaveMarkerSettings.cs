@@ -522,9 +522,8 @@ namespace qualelia.View.FFT {
     public static new SliceSlaveMarkerSettings LoadFromXml(XmlNode node) {
       SliceSlaveMarkerSettings s = new SliceSlaveMarkerSettings();
       SlaveMarkerSettings.LoadFromXmlHelp(s, node);
-      // Read from the node passed in, not from its "Markers" child, while SaveToXmlHelp writes it
-      // inside "Markers".
-      s.LinkMarkerWithMainWindow = XmlHelper.LoadElementBool(node, "LinkMarkerWithMainWindow", true);
+      // Read from the "Markers" child, where SaveToXmlHelp writes it.
+      s.LinkMarkerWithMainWindow = XmlHelper.LoadElementBool(node["Markers"], "LinkMarkerWithMainWindow", true);
       return s;
     }
   }

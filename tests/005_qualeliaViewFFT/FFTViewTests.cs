@@ -460,6 +460,30 @@ namespace qualelia.Tests.FFT
             }
         }
 
+        [Fact]
+        public void SlicePaneKeepsItsUnlinkedMarkerInTheLayout()
+        {
+            PluginCatalog catalog = PluginCatalog.Load(Folder);
+            string layout = Path.GetTempFileName(), live = LiveFile(50);
+            qualelia.View.FFT.SliceSlaveMarkerManager SliceMarkers(FFTView view) => (qualelia.View.FFT.SliceSlaveMarkerManager)view.AllSlavesManager.SliceManagers.Single().MarkerManager;
+            using (MainForm form = OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                Pump(2);
+                view.AllSlavesManager.AddSliceSlave(null, 0);
+                Pump(1);
+                // the slice pane's menu entry "link marker with the waterfall" turned off
+                SliceMarkers(view).LinkMarkerWithMainWindow = false;
+                form.SaveLayout(layout);
+            }
+            using (var form = new MainForm(catalog))
+            {
+                HdConnect.Connect(form, null, live);
+                form.OpenLayout(layout);
+                Assert.False(SliceMarkers((FFTView)form.Views.Single().View).LinkMarkerWithMainWindow);
+            }
+        }
+
         class OfflineInputs : IOfflineInputs
         {
             public List<string> Added = new List<string>();
