@@ -757,11 +757,11 @@ namespace qualelia.View.FFT
                 SlaveGraphManagerSettings newSettings = CreateSettings() as SlaveGraphManagerSettings;
                 if (defIdNotPresent)
                 {
-                    settings.MarkerId = markerSettings.InteractiveMarkerDefinition.Id;
+                    ((SliceSlaveGeneralSettings)newSettings.generalSettings).MarkerId = markerSettings.InteractiveMarkerDefinition.Id;
                 }
                 if (harmonicNotApplicable)
                 {
-                    settings.MarkerHarmonic = 1;
+                    ((SliceSlaveGeneralSettings)newSettings.generalSettings).MarkerHarmonic = 1;
                 }
                 SettingsActions actions = new SettingsActions(false, false);
                 ApplyPropertiesSettings(newSettings, actions);
