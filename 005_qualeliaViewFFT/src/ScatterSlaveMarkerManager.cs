@@ -68,6 +68,7 @@ namespace qualelia.View.FFT
                 newSettings.Names.Clear();
                 newSettings.Collapsed.Clear();
                 newSettings.InspectraModuleNumbers.Clear();
+                newSettings.Ids.Clear();
 
                 newSettings.Ids.Add(System.Guid.NewGuid());
                 newSettings.sidebandOffset.Add(0);
