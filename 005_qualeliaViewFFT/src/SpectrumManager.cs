@@ -1147,11 +1147,9 @@ namespace qualelia.View.FFT
             int selectedBandIndex;
             ViewBandMetadata spectrumBandMetadata = BandTableManager != null ?
                 BandTableManager.GetFocusedSpectrumBandMetadata(out selectedBandIndex, out curveGuid) : null;
-            if (spectrumBandMetadata == null)
-                return;
 
             // A band that was hidden before the Z press is hidden again on release.
-            if (!bandWasEnabled)
+            if (spectrumBandMetadata != null && !bandWasEnabled)
                 EnableOrDisableBand(spectrumBandMetadata, curveGuid, false);
 
             OnRectZoom();
@@ -1597,6 +1595,7 @@ namespace qualelia.View.FFT
 
         private void EnableOrDisableBand(ViewBandMetadata spectrumBandMetadata, Guid curveGuid, bool enableBand)
         {
+            spectrumBandMetadata.ShowBand = enableBand;
             View.UpdateSpectrumBandMetadata(curveGuid, spectrumBandMetadata);
         }
 
