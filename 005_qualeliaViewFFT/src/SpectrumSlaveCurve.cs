@@ -408,15 +408,15 @@ namespace qualelia.View.FFT
             // and must be recalculated.
             bool clearData = oldSettings.DataId != Settings.DataId || oldSettings.InspectraId != Settings.InspectraId || oldSettings.AdvanceId != Settings.AdvanceId;
 
-            if (newSettings is FFTSlaveCurveSettings fSettings)
+            if (settings is FFTSlaveCurveSettings fSettings)
             {
                 var newFFTSettings = fSettings;
                 // Input mode and start length come from the view, not from the passed settings.
-                // They are written into newSettings, while the comparison uses the clone stored in
-                // settings.
+                // They are written into the clone stored in settings, which is compared with the
+                // old settings.
                 fSettings.CalculationSettings.InputMode = slaveManager.View.GetInputMode();
                 fSettings.CalculationSettings.StartLength = slaveManager.View.GetStartLength(settings.CurveId);
-                clearData = clearData || (newFFTSettings.CalculationSettings.InputMode != FFTSettings.CalculationSettings.InputMode);
+                clearData = clearData || (oldSettings is FFTSlaveCurveSettings oldFFTSettings && oldFFTSettings.CalculationSettings.InputMode != newFFTSettings.CalculationSettings.InputMode);
                 // Any input mode other than Hann1 always forces recalculation.
                 clearData = clearData || (FFTSettings.CalculationSettings.InputMode != InputModes.Hann1);
             }
@@ -504,8 +504,9 @@ namespace qualelia.View.FFT
         }
 
         /// <summary>
-        /// Lower rounds up and upper rounds down, so only samples inside the bounds count. Both
-        /// indices are clamped to the data. If the range holds no sample, indexLow ends above
+        /// Lower rounds up and upper rounds down, so only samples inside the bounds count. The
+        /// upper index is clamped to the data, the lower one to at most the data length. If the
+        /// range holds no sample, indexLow ends above
         /// indexUpp and the loop scans nothing.
         /// </summary>
         private void GetLowerAndUpperIndices(double lowerBound, double upperBound, double deltaBase, out int indexLow, out int indexUpp)
@@ -513,8 +514,8 @@ namespace qualelia.View.FFT
             indexLow = (int)Math.Ceiling(lowerBound / deltaBase);
             if (indexLow < 0)
                 indexLow = 0;
-            if (indexLow >= paintData.GetDataLength())
-                indexLow = paintData.GetDataLength() - 1;
+            if (indexLow > paintData.GetDataLength())
+                indexLow = paintData.GetDataLength();
             indexUpp = (int)Math.Floor(upperBound / deltaBase);
             if (indexUpp < 0)
                 indexUpp = 0;
