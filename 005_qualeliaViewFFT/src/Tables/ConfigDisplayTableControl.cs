@@ -121,9 +121,9 @@ namespace qualelia.View.FFT.Tables
             }
 
             int curveId;
-            if (col.Tag is int i)
+            if (col.Tag is Guid guid)
             {
-                curveId = i;
+                curveId = row.Properties.FindIndex(x => x.CurveId == guid);
             }
             else
             {
