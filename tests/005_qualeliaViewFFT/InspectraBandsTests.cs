@@ -44,6 +44,21 @@ namespace qualelia.Tests.FFT
                 foreach (Control c in new Control[] { FFTViewTests.All(slaves).OfType<qualelia.View.FFT.SpectrumSlaveChart>().Single(),
                     FFTViewTests.All(FFTViewTests.All(slaves).OfType<qualelia.View.FFT.Tables.SpectrumBandsTableControl>().Single()).OfType<DataGridView>().Single() })
                     Assert.True(FFTViewTests.Colours(c).Any(colour => colour.ToArgb() == System.Drawing.Color.Red.ToArgb()), c.GetType().Name);
+
+                // A band or combination that the module no longer reports leaves its table: two rows shown, then values for the first only.
+                var bands = FFTViewTests.All(slaves).OfType<qualelia.View.FFT.Tables.SpectrumBandsTableControl>().Single();
+                var bandRows = (System.ComponentModel.BindingList<qualelia.View.FFT.Tables.SpectrumBandValuesForTableExtended>)FFTViewTests.All(bands).OfType<DevExpress.XtraGrid.GridControl>().Single().DataSource;
+                var band1 = bandRows.Single();
+                var ids = new System.Collections.Generic.List<Guid> { band1.CurveGuid };
+                var band2 = new qualelia.View.FFT.Tables.SpectrumBandValuesForTableExtended(view.AllSlavesManager.SpectrumManager.AcManager as qualelia.View.FFT.SpectrumSlaveAcManager) { CurveGuid = band1.CurveGuid, BandNumber = 2, BandName = "100 Hz" };
+                bands.UpdateDataSource(new[] { band1, band2 }.ToList(), ids);
+                bands.UpdateDataSource(new[] { band1 }.ToList(), ids);
+                Assert.Equal(new[] { "50 Hz" }, bandRows.Select(r => r.BandName));
+                var combinations = FFTViewTests.All(slaves).OfType<qualelia.View.FFT.Tables.SpectrumCombinationTableControl>().Single();
+                var combination1 = new cytaRio.Shared.Inspectra.SpectrumCombinationValuesForTable { CurveGuid = ids[0], CombinationNumber = 1 };
+                combinations.UpdateDataSource(new[] { combination1, new cytaRio.Shared.Inspectra.SpectrumCombinationValuesForTable { CurveGuid = ids[0], CombinationNumber = 2 } }.ToList(), ids);
+                combinations.UpdateDataSource(new[] { combination1 }.ToList(), ids);
+                Assert.Equal(new[] { 1 }, ((System.ComponentModel.BindingList<cytaRio.Shared.Inspectra.SpectrumCombinationValuesForTable>)FFTViewTests.All(combinations).OfType<DevExpress.XtraGrid.GridControl>().Single().DataSource).Select(r => r.CombinationNumber));
             }
         }
 

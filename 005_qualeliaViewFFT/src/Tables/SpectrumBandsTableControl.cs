@@ -1300,6 +1300,10 @@ namespace qualelia.View.FFT.Tables
                         break;
                     }
                 }
+                // Fewer incoming values than rows means some rows must be removed, which only the
+                // rebuild path does.
+                if (inspectraSpectrumValues.Count != dataSource.Count)
+                    needToResetBindings = true;
             }
 
             if (needToResetBindings)

@@ -453,7 +453,8 @@ namespace qualelia.View.FFT.Tables
             }
 
             // The rows are refilled from scratch when a displayed curve is no longer in curveIds,
-            // or when an incoming curve/combination pair has no displayed row. Otherwise the bound
+            // when an incoming curve/combination pair has no displayed row, or when fewer pairs
+            // come in than rows are displayed. Otherwise the bound
             // objects are updated in place, which keeps the grouping, focus and expanded groups.
             bool bReset = false;
 
@@ -506,6 +507,10 @@ namespace qualelia.View.FFT.Tables
                         break;
                     }
                 }
+                // Fewer incoming values than rows means some rows must be removed, which only the
+                // rebuild does.
+                if (inspectraSpectrumValues != null && inspectraSpectrumValues.Count != dataSource.Count)
+                    bReset = true;
             }
 
             if (bReset)
