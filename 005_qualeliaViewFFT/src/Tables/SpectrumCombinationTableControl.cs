@@ -478,7 +478,7 @@ namespace qualelia.View.FFT.Tables
                     }
                 }
 
-                for (int iUpdateCounter = 0, icount = inspectraSpectrumValues.Count; iUpdateCounter < icount; iUpdateCounter++)
+                for (int iUpdateCounter = 0, icount = inspectraSpectrumValues != null ? inspectraSpectrumValues.Count : 0; iUpdateCounter < icount; iUpdateCounter++)
                 {
                     bool bUpdatedBandElement = false;
                     SpectrumCombinationValuesForTable combinationValues = inspectraSpectrumValues[iUpdateCounter];
@@ -683,7 +683,7 @@ namespace qualelia.View.FFT.Tables
             // Layout is suspended so that expanding or collapsing many groups does not re-layout
             // the grid once per group.
             gridControl1.SuspendLayout();
-            for (int i = 0, iend = gridView1.RowCount; i < iend; i++)
+            for (int i = 0; i < gridView1.RowCount; i++)
             {
                 int rowHandle = gridView1.GetVisibleRowHandle(i);
                 // Every group is set explicitly, expanded or collapsed, so the result depends only
