@@ -258,9 +258,9 @@ namespace qualelia.View.FFT
 				return false;
 			}
 
-			// The tick difference is divided as an integer before it becomes a double, so the
-			// range drops sub-millisecond parts; 25,000 ticks gives 2 ms.
-			double timeRange = Math.Abs(lowestStartTime - firstStartTime) / TimeSpan.TicksPerMillisecond;
+			// The tick difference is divided as a double, so the range keeps sub-millisecond
+			// parts; 25,000 ticks gives 2.5 ms.
+			double timeRange = (double)Math.Abs(lowestStartTime - firstStartTime) / TimeSpan.TicksPerMillisecond;
 
 			if (timeRange != CustomTimeRangeMs)
 			{
