@@ -173,7 +173,7 @@ namespace qualelia.View.FFT
             List<IZoneSettings> newZones = settingsList.FindAll( s => { return s.Id == -1; } );
             // Finds the gaps among the surviving ids in 0..Count-1. Example: surviving ids {0,2,5}
             // with Count 3 give a gap list of {1}. The first new zone gets 1 and the next ones get
-            // 3, 4, and so on. This assumes ids are unique.
+            // the list count, skipping ids in use: 4, 6, 7, and so on.
             List<int> ids = new List<int>();
             for( int i = 0; i < zoneList.Count; ++i)
             {
@@ -200,7 +200,11 @@ namespace qualelia.View.FFT
                     currIdId++;
                 }
                 else
+                {
                     id = zoneList.Count;
+                    while( zoneList.Exists( z => z.Id == id ) )
+                        id++;
+                }
                 // Writes the assigned id back into the caller's settings object, so it is no
                 // longer -1 after this call.
                 zs.Id = id;
