@@ -322,9 +322,8 @@ namespace qualelia.qualeliaFilesLiteDotNet
         }
 
         /// <summary>
-        /// The hash mixes every field, so IDs that Equals treats as equal can still hash
-        /// differently: Equals ignores the tag, and for expressions it also ignores module,
-        /// position, subchannel and the flags.
+        /// The hash mixes only the fields that Equals compares, so IDs that Equals treats as
+        /// equal hash the same: the tag is left out, and expressions hash by number alone.
         /// </summary>
         public override int GetHashCode()
         {   unchecked
@@ -332,19 +331,19 @@ namespace qualelia.qualeliaFilesLiteDotNet
                 int hash = 0;
                 if (m_digital)
                     ++hash;
-                if (m_digitalSort)
+                if (m_digitalSort && m_isSubChannel)
                     hash += 2;
                 if (m_isSubChannel)
                     hash += 4;
                 if (m_isExpression)
                 {
-                    hash += 8;
+                    return m_expressionNr * 239 ^ 8;
                 }
                 // Each field is multiplied by its own constant before the XOR so that swapped
                 // values, such as module 1 position 2 against module 2 position 1, usually hash
                 // differently; overflow wraps inside unchecked.
-                int hash2 = m_moduleNr * 1230013 ^ m_subChannelNr * 5011 ^ m_expressionNr * 239 ^ hash ^
-                       m_tag.GetHashCode() ^ m_nrInModule * 98129;
+                int hash2 = m_moduleNr * 1230013 ^ (m_isSubChannel ? m_subChannelNr * 5011 : 0) ^ hash ^
+                       m_nrInModule * 98129;
                 GC.KeepAlive(this);
                 return hash2;
             }
