@@ -26,6 +26,8 @@ namespace qualelia.qualeliaFilesLiteDotNet
       set => throw new ReadOnlyException();
       get
       {
+        if (this.m_reader.m_bFileClosed.fileClosed)
+          throw new ArgumentException("The file this module belongs to has been closed.");
         CQualeliaFile* file = m_file;
         int key1 = key;
         // A null result means there is no module with this number in the file.
