@@ -34,7 +34,10 @@ namespace qualelia.qualeliaFilesLiteDotNet
         dg* pIt = this.pIt;
         // A null pointer means enumeration never started, so there is nothing to free.
         if (pIt != null)
+        {
           Module1.delete((void*) pIt, 4U);
+          this.pIt = (dg*) 0;
+        }
         GC.KeepAlive((object) this);
       }
     }
