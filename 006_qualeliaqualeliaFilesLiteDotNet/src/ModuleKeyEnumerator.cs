@@ -29,7 +29,10 @@ namespace qualelia.qualeliaFilesLiteDotNet
       {
         dg* pIt = this.pIt;
         if (pIt != null)
+        {
+          this.pIt = (dg*) 0;
           Module1.delete((void*) pIt, 4U);
+        }
         GC.KeepAlive((object) this);
       }
     }
