@@ -37,7 +37,10 @@ namespace qualelia.qualeliaFilesLiteDotNet
       {
         dg* pIt = this.pIt;
         if (pIt != null)
+        {
           Module1.delete((void*) pIt, 4U);
+          this.pIt = (dg*) 0;
+        }
         GC.KeepAlive((object) this);
       }
     }
