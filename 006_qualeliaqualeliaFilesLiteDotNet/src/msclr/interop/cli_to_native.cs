@@ -122,6 +122,7 @@ namespace msclr.interop
         if (item_obj != null) item_obj.Dispose();
         has_items_to_remove = enumerator.MoveNext();
       }
+      this._clean_up_list.Clear();
       GC.KeepAlive((object) this);
     }
 
