@@ -787,15 +787,15 @@ namespace qualelia.Mail.Forms
         }
 
         /// <summary>
-        /// Renames the focused account live and redraws the grid. This is not guarded by
+        /// Renames the account being edited live and redraws the grid. This is not guarded by
         /// ignoreChange, so loading an account writes its own name back into it.
         /// </summary>
         private void tbAccountName_TextChanged(object sender, EventArgs e)
         {
-            int i = gvAccounts.FocusedRowHandle;
-            if (i >= 0)
+            EmailAccountSettings current = previousSettings;
+            if (current != null)
             {
-                settingsList[i].AccountName = tbAccountName.Text;
+                current.AccountName = tbAccountName.Text;
                 gcAccounts.Refresh();
             }
         }

@@ -69,6 +69,26 @@ namespace qualelia.Tests.MailForms
         }
 
         [Fact]
+        public void AnEmptiedAccountNameIsMadeFromTheHostAndRenamesNoOtherAccount()
+        {
+            var data = NewSource();
+            using (var form = new Form())
+            {
+                var ctrl = new EmailAccountsCtrl();
+                form.Controls.Add(ctrl);
+                form.Show();
+                ctrl.LoadDataSource(data);
+
+                Find<TextBox>(ctrl, "tbServerName").Text = "mail.plant.example.com";
+                Find<TextBox>(ctrl, "tbAccountName").Text = "";
+                Find<Button>(ctrl, "btnAdd").PerformClick();
+                ctrl.SaveDataSource();
+
+                Assert.Equal(new[] { "mail.plant.example.com:25", "E-mail account 2" }, data.AccountList.Select(a => a.AccountName));
+            }
+        }
+
+        [Fact]
         public void TemplateEditsAndDoubleClickedFieldsReachTheSettings()
         {
             var data = NewSource();
