@@ -293,7 +293,8 @@ namespace qualelia.Mail.Forms
             // the default.
             this.MessageSettings.Subject = this.rtbSubject.Text == defaultSubject ? string.Empty : this.rtbSubject.Text;
             this.MessageSettings.Body = this.rtbBody.Text;
-            this.MessageSettings.Attachment = this.rtbAttachment.Text;
+            if (!bHideAttachment)
+                this.MessageSettings.Attachment = this.rtbAttachment.Text;
 
             this.MessageSettings.DeadTime = decimal.ToInt32(numDeadTime.Value);
             this.MessageSettings.RetryPeriod = sudRetryPeriod.TimeSpanValue;
