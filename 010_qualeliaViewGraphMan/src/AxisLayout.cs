@@ -76,7 +76,7 @@ namespace qualelia.View.GraphMan
             PointF[] points = GetDivisionRects(divSizes);
             if (points.Length == 0) return;
             // Labels after the first nonblank one are compared against its extent. If all are
-            // blank, first ends at divisions.Length and points[first] throws.
+            // blank, there is nothing to hide.
             int first = 0;
             while (first < divisions.Length)
             {
@@ -84,6 +84,7 @@ namespace qualelia.View.GraphMan
                     break;
                 ++first;
             }
+            if (first >= divisions.Length) return;
             float lastLeft = points[first].X;
             int lastImportant = -1;
             int nextImportant = GetNextPriorityDiv(first + 1);
@@ -250,7 +251,7 @@ namespace qualelia.View.GraphMan
 
                 if (zoomArrowIndex >= 0)
                     gfx.DrawImageUnscaled(GdiResources.zoomVertical.Images[zoomArrowIndex],
-                        rect.Left + 2, rect.Top + 2);
+                        2, 2);
             }
             else
             {
@@ -307,7 +308,7 @@ namespace qualelia.View.GraphMan
 
                 if (zoomArrowIndex >= 0)
                     gfx.DrawImageUnscaled(GdiResources.zoom.Images[zoomArrowIndex],
-                        rect.Left + pixelRange - 35 - 2, rect.Top + 2);
+                        pixelRange - 35 - 2, 2);
             }
         }
 
