@@ -93,7 +93,7 @@ namespace qualelia.View.GraphMan
 
 			if (this.zoomArrowIndex >= 0)
 			{
-				gfx.DrawImageUnscaled(GdiResources.zoomVertical.Images[zoomArrowIndex], rect.Left + 2, rect.Top + 2);
+				gfx.DrawImageUnscaled(GdiResources.zoomVertical.Images[zoomArrowIndex], 2, 2);
 			}
 		}
 
