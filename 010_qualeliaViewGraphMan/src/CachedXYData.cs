@@ -243,6 +243,7 @@ namespace qualelia.View.GraphMan
 				yValues.Clear();
 				beginTime = range.Begin;
 				oldEnd = beginTime;
+				nextX = 0;
 			}
 			else
 			{

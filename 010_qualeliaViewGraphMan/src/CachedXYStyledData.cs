@@ -35,6 +35,7 @@ namespace qualelia.View.GraphMan
 				widthValues.Clear();
 				beginTime = range.Begin;
 				oldEnd = beginTime;
+				nextX = 0;
 			}
 			else
 			{

@@ -55,6 +55,7 @@ namespace qualelia.View.GraphMan
 				}
 				beginTime = range.Begin;
 				oldEnd = beginTime;
+				nextX = 0;
 			}
 			else
 			{
