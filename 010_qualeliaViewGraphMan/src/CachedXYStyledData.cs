@@ -131,13 +131,13 @@ namespace qualelia.View.GraphMan
 			public int CurrentColor
 			{
 				// Indexes by the base iterator's position; at the virtual end point that is one
-				// past the lists, unlike CurrentY.
-				get { return colorValues[currentIndex]; }
+				// past the lists, so the last stored entry is used there.
+				get { return colorValues[Math.Min(currentIndex, colorValues.Count - 1)]; }
 			}
 
 			public int CurrentWidth
 			{
-				get { return widthValues[currentIndex]; }
+				get { return widthValues[Math.Min(currentIndex, widthValues.Count - 1)]; }
 			}
 
 			private readonly FastList<int> colorValues;
