@@ -128,10 +128,6 @@ namespace qualelia.View.GraphMan
 							// Levels below the begin level are NaN; the value is clamped to
 							// 0..Dimension.
 							beginLevel = Math.Min(yVectorValues.Length, Math.Max(0, (int)beginIter.CurrentDouble));
-							for (int i = 0; i < beginLevel; ++i)
-							{
-								yVectorValues[i].Add(Double.NaN);
-							}
 						}
 					}
 
@@ -145,11 +141,34 @@ namespace qualelia.View.GraphMan
 							// The end zone value is inclusive, hence +1; example: end value 3
 							// keeps levels up to 3 and fills 4 onward with NaN.
 							endLevel = Math.Min(yVectorValues.Length, Math.Max(0, (int)endIter.CurrentDouble + 1));
-							for (int i = Math.Max(beginLevel, endLevel); i < yVectorValues.Length; ++i)
-							{
-								yVectorValues[i].Add(Double.NaN);
-							}
 						}
+					}
+
+					// All y iterators are positioned and checked before any level gets an entry.
+					for (int i = beginLevel; i < endLevel; ++i)
+					{
+						IChannelDataIterator yIter = yIters[i];
+						if (yIter == null)
+							continue;
+						// check if y value range has the point
+						yIter.NextX(xIter.CurrentX);
+						if (yIter.IsEob())
+						{
+							Debug.Assert(i != 0); // we hope that the first level is not empty...
+							// Ending here returns before any level or xValues gets an entry
+							// for this point.
+							endTime = xIter.CurrentX;
+							return;
+						}
+					}
+
+					for (int i = 0; i < beginLevel; ++i)
+					{
+						yVectorValues[i].Add(Double.NaN);
+					}
+					for (int i = Math.Max(beginLevel, endLevel); i < yVectorValues.Length; ++i)
+					{
+						yVectorValues[i].Add(Double.NaN);
 					}
 
 					// Each level gets exactly one entry per point, so all level lists stay as long
@@ -161,16 +180,6 @@ namespace qualelia.View.GraphMan
 						{
 							yVectorValues[i].Add(Double.NaN);
 							continue;
-						}
-						// check if y value range has the point
-						yIter.NextX(xIter.CurrentX);
-						if (yIter.IsEob())
-						{
-							Debug.Assert(i != 0); // we hope that the first level is not empty...
-							// Ending mid-point returns before xValues.Add, so lower levels may
-							// already hold one extra entry for this point.
-							endTime = xIter.CurrentX;
-							return;
 						}
 
 						yVectorValues[i].Add(yIter.CurrentDouble);
