@@ -573,12 +573,12 @@ namespace qualelia.View.GraphMan
 
 		/// <summary>
 		/// This scans by moving the shared iterator, so the position is left after the range. min
-		/// and max start from the current value, not from the range start.
+		/// and max start from sentinel values and cover only the values inside the range.
 		/// </summary>
 		public void GetMinMax(TimeRange t, out double min, out double max)
 		{
-			min = CurrentDouble;
-			max = CurrentDouble;
+			min = double.MaxValue;
+			max = double.MinValue;
 
 			GotoX(t.Begin);
 			while (it.X <= t.End && !IsEob())
@@ -590,8 +590,7 @@ namespace qualelia.View.GraphMan
 				Next();
 			}
 
-			// These sentinels are only turned into NaN if the data itself contains those extreme
-			// values.
+			// These sentinels remain when the range holds no values, and are then turned into NaN.
 			if (min == double.MaxValue)
 				min = double.NaN;
 			if (max == double.MinValue)
