@@ -849,7 +849,7 @@ namespace qualelia.View.GraphMan
             // range it returns.
             IChannelDataIterator iter = data.Read(ref range);
 
-            if (!range.IsEmpty)
+            if (!range.IsEmpty && (iter != null))
             {
                //next line is needed because some data providers only update upon call to IsEob().
                // (qualeliaDiagViewer)
@@ -943,9 +943,9 @@ namespace qualelia.View.GraphMan
             IChannelDataIterator iter = data.Read(ref newRange);
             if (iter == null)
             {
-               return;
+               // No iterator: the fallback range below is used.
             }
-            if (!range.IsEmpty)
+            else if (!range.IsEmpty)
             {
                while (iter.CurrentX < range.Begin)
                {   //If not moved to correct spot yet

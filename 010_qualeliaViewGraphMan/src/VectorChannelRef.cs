@@ -107,7 +107,7 @@ namespace qualelia.View.GraphMan
 						IChannelDataIterator iter = data.Read(ref scanRange);
 						// A sub-channel with nothing in the range is skipped before the iterator
 						// is read.
-						if (scanRange.IsEmpty)
+						if (scanRange.IsEmpty || iter == null)
 							continue;
 						do
 						{
