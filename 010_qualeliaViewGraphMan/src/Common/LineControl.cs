@@ -47,7 +47,7 @@ namespace qualelia.View.GraphMan.Common
 			// The line rect is stored relative to bounds, so later MoveToX/MoveToY values are in
 			// the same bounds-relative space.
 			this.lineRect.Offset( -bounds.X, -bounds.Y );
-			rubberBand.MoveTo( lineRect );
+			rubberBand.MoveTo( this.lineRect );
 
 			InitAdditionalValue( manager );
 		}
