@@ -16,6 +16,7 @@ namespace qualelia.View.GraphMan
 
         public bool ApplyConfiguration(PrefDynamicValue newConfig, long x, IDataProvider2 dataProvider)
         {
+            double previousValue = CurrentValue;
             defaultValue = newConfig.DefaultValue;
 
             if (newConfig.UseChannel)
@@ -35,7 +36,8 @@ namespace qualelia.View.GraphMan
                 ClearChannel(dataProvider);
             }
 
-            return UpdateValue(x);
+            UpdateValue(x);
+            return CurrentValue != previousValue;
         }
 
         public bool UpdateValue(long x)
