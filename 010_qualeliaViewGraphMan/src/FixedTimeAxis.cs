@@ -92,6 +92,7 @@ namespace qualelia.View.GraphMan
 			{
 				ScaleTime scaleX = (ScaleTime)ZoomedScale;
 				scaleX.SetReference(timeRef + scaleX.SpanSoll.Ticks);
+				cursorPos = timeRef;
 
 				if (layout != null)
 				{
