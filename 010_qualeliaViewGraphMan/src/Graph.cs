@@ -938,9 +938,9 @@ namespace qualelia.View.GraphMan
 						// front, otherwise to the back. An empty list always appends.
 						bool bInsertAtBeginning;
 						if (manager.IsLayoutHorizontal)
-							bInsertAtBeginning = dropPoint.Y < graphManager.Height / 2;
+							bInsertAtBeginning = p.Y < graphManager.Height / 2;
 						else
-							bInsertAtBeginning = dropPoint.X < graphManager.Width / 2;
+							bInsertAtBeginning = p.X < graphManager.Width / 2;
 						//this graph has to go
 						manager.Graphs.Remove(this);
 
