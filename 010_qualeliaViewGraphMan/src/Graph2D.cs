@@ -32,7 +32,7 @@ namespace qualelia.View.GraphMan
         {
             // Each graph starts from the shared 2D preferences. Config2D's setter clones, so edits
             // do not leak back to them.
-            config2D = Preferences.Graph2D;
+            Config2D = Preferences.Graph2D;
 
             // The y axis is built here without keeping a reference, which suggests its constructor
             // registers itself with the graph. CreateCopy depends on yAxises[0] existing.
@@ -208,13 +208,10 @@ namespace qualelia.View.GraphMan
             destGraph.ColorAxis.Unzoomed = ColorAxis.Unzoomed;
             destGraph.ColorAxis.Config = ColorAxis.Config;
             destGraph.ColorAxis.ApplyScaleMode();
-            destGraph.beginZoneId = beginZoneId;
-            // The zone channel objects are shared with the source graph and no new provider
-            // reference is added. Disposing the channels of either graph releases references the
-            // other still uses.
-            destGraph.beginZone = beginZone;
-            destGraph.endZoneId = endZoneId;
-            destGraph.endZone = endZone;
+            // Assigning through the properties takes a provider reference of the copy's own for
+            // each zone, so disposing the channels of either graph leaves the other's intact.
+            destGraph.BeginZoneId = beginZoneId;
+            destGraph.EndZoneId = endZoneId;
 
             return destGraph;
         }
