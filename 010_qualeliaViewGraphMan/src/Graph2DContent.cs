@@ -41,10 +41,10 @@ namespace qualelia.View.GraphMan
                 // While printing, the invalid rectangle can reach past the manager's bounds, so it
                 // is trimmed to them. An empty result means nothing on this page is painted.
                 if (realClip.Bottom > manager.Bottom - Top)
-                    realClip.Height = manager.Bottom - Top;
+                    realClip.Height = manager.Bottom - Top - realClip.Top;
 
                 if (realClip.Right > manager.Right - Left)
-                    realClip.Width = manager.Right - Left;
+                    realClip.Width = manager.Right - Left - realClip.Left;
 
                 if (realClip.Height <= 0 || realClip.Width <= 0)
                     return;

@@ -899,11 +899,11 @@ namespace qualelia.View.GraphMan
 				// result skips painting.
 				if (nonZeroClip.Bottom > manager.Bottom - Top)
 				{
-					nonZeroClip.Height = manager.Bottom - Top;
+					nonZeroClip.Height = manager.Bottom - Top - nonZeroClip.Top;
 				}
 				if (nonZeroClip.Right > manager.Right - Left)
 				{
-					nonZeroClip.Width = manager.Right - Left;
+					nonZeroClip.Width = manager.Right - Left - nonZeroClip.Left;
 				}
 				if (nonZeroClip.Height <= 0 || nonZeroClip.Width <= 0)
 				{
