@@ -149,7 +149,7 @@ namespace qualelia.View.GraphMan
                 fields.Add(new LegendField(type, prec, width, bReachWidthWithLeadingZeros));
 
                 if (stringStart < m.Index)
-                    fs.Append(input.Substring(stringStart, m.Index - stringStart));
+                    fs.Append(input.Substring(stringStart, m.Index - stringStart).Replace("{", "{{").Replace("}", "}}"));
                 // Each placeholder becomes a numbered composite-format item in order of
                 // appearance, so fields[k] fills "{k}". For "U=%u V" the result is "U={0} V".
                 fs.Append("{" + field + "}");
@@ -157,7 +157,7 @@ namespace qualelia.View.GraphMan
             }
 
             if (stringStart < input.Length) // add tail.
-                fs.Append(input.Substring(stringStart, input.Length - stringStart));
+                fs.Append(input.Substring(stringStart, input.Length - stringStart).Replace("{", "{{").Replace("}", "}}"));
 
             FormatString = fs.ToString();
         }

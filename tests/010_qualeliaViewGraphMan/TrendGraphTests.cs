@@ -276,6 +276,24 @@ namespace qualelia.Tests.GraphMan
             }
         }
 
+        // A custom legend text with braces in its literal part (Legend page, format Custom) shows them as typed.
+        [Fact]
+        public void CustomLegendTextKeepsItsBraces()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var view = AddView<HdGraphManager>(form, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                var config = view.Config.Clone();
+                config.LegendFormat = LegendFormat.Custom;
+                config.CustomLegendString = "{%n}";
+                view.Config = config;
+                Pump(300);
+                var channel = view.Graphs[0].yAxises[0].channelRefs[0];
+                Assert.Equal("{" + channel.Name + "}", view.CustomLegend.GenerateText(channel, false));
+            }
+        }
+
         // The user clicks into the editor and types; the next click moves the focus on.
         static void Type(DevExpress.XtraEditors.TextEdit edit, string text)
         {
