@@ -22,6 +22,7 @@ namespace qualelia.View.GraphMan
 
         protected List<ZChannel> zChannels;
         protected ZChannel zChannel;
+        private int zChannelZone;                // last zone index fed into zChannel
         protected int[] pixelBuffer;
         protected Rectangle normRect;            // normalized rectangle
 
@@ -134,6 +135,7 @@ namespace qualelia.View.GraphMan
                 // averaged together.
                 if (zChannel == null || zChannel.PixelPosition != pos)
                     zChannels.Add(zChannel = new ZChannel(normRect.Width, pos));
+                zChannelZone = i;
 
                 // iterate vector channel and fills the zChannel of the current yAxis
                 Iterator.DrawSingleSamples = false;
@@ -325,9 +327,9 @@ namespace qualelia.View.GraphMan
                 YAxis2D yAxis = graph.yAxises[0] as YAxis2D;
                 double start = yAxis.FirstZone;
                 double width = yAxis.ZoneWidth;
-                // The missing next zone is taken to sit one zone width past FirstZone, giving one
-                // zone height to fill.
-                int pos = (int)yAxis.ScaleToPixel(start + 1.0 * width);
+                // The missing next zone is taken to sit one zone width past the drawn zone, giving
+                // one zone height to fill.
+                int pos = (int)yAxis.ScaleToPixel(start + (zChannelZone + 1.0) * width);
 
                 // position relative to UpdateRect/normRect:
                 pos -= normRect.Top;
