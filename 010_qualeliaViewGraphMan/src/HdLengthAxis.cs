@@ -1186,7 +1186,7 @@ namespace qualelia.View.GraphMan
 					// the next call so sub-pixel steps add up instead of being dropped. Example:
 					// with a gain of 0.4 px per unit, three steps of 2 units give 0.8, 1.6 and 2.4
 					// px, which become deltas of 0, 1 and 1 with 0.4 left over, not 0, 0 and 0.
-					double retVal = (lengthRef - prevLengthRef) * scaleGain + scaleOffset;
+					double retVal = (lengthRef - prevLengthRef) * scaleGain;
 					retVal += prevDeltaPixels;
 
 					int delta = (int)retVal;
