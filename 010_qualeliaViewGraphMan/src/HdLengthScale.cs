@@ -516,8 +516,8 @@ namespace qualelia.View.GraphMan
         {
             HdLengthScale scale = new HdLengthScale(((double)Preferences.HdAxis.LengthSpan)/Factor);
 
-            scale.minSpan = XmlHelper.LoadElementInt64(xmlIn, "MinSpan", scale.minSpan);
-            scale.maxSpan = XmlHelper.LoadElementInt64(xmlIn, "MaxSpan", scale.maxSpan);
+            scale.minSpan = XmlHelper.LoadElementInt64(xmlIn, "minSpan", scale.minSpan);
+            scale.maxSpan = XmlHelper.LoadElementInt64(xmlIn, "maxSpan", scale.maxSpan);
             scale.Stop = XmlHelper.LoadElementInt64(xmlIn, "Stop", scale.Stop);
             // Stop is read before Span and the span is applied Back-aligned, so the saved Stop
             // stays fixed.
