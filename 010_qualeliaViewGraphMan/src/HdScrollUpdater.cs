@@ -14,6 +14,7 @@ namespace qualelia.View.GraphMan
     {
         private readonly bool isLive;
         private int reqCount;
+        private int reqIssued;
         private long reqTimeRef;
         private long reqTimeSpan;
         private long reqLengthSpan;
@@ -51,6 +52,7 @@ namespace qualelia.View.GraphMan
         public bool Start()
         {
             reqCount = 0;
+            reqIssued = 0;
 
             if (isLive)
             {
@@ -61,7 +63,7 @@ namespace qualelia.View.GraphMan
                 DoRequests();
             }
             // False when no non-null channel was requested, in which case no callback will come.
-            return reqCount > 0;
+            return reqIssued > 0;
         }
 
         private void DoLiveRequests()
@@ -84,6 +86,8 @@ namespace qualelia.View.GraphMan
                 }
                 timeValues.Add(new TimeRange(reqTimeRef - span, reqTimeRef));
             }
+
+            reqIssued = reqCount;
 
             for (int i = 0; i < hdChannels.Count; ++i)
             {
@@ -109,6 +113,8 @@ namespace qualelia.View.GraphMan
                 if (hdChan != null)
                     reqCount++;
             }
+
+            reqIssued = reqCount;
 
             int pixelRange = manager.XAxis.PixelRange;
             TimeRange timeRange = new TimeRange(reqTimeRef - reqTimeSpan, reqTimeRef);
