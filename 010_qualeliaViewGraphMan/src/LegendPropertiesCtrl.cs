@@ -142,7 +142,7 @@ namespace qualelia.View.GraphMan
             // Stored values are clamped into the spinner range before assignment, because setting
             // a NumericUpDown Value outside Minimum..Maximum throws.
             spPrecision.Value = Math.Max(Math.Min(config.NamesAndValuesCustomFormatting_Precision, spPrecision.Maximum), spPrecision.Minimum);
-            spWidth.Value = Math.Max(Math.Min(config.NamesAndValuesCustomFormatting_Width, spPrecision.Maximum), spPrecision.Minimum);
+            spWidth.Value = Math.Max(Math.Min(config.NamesAndValuesCustomFormatting_Width, spWidth.Maximum), spWidth.Minimum);
 
             UpdateEnabled();
         }
