@@ -287,9 +287,9 @@ namespace qualelia.View.GraphMan
 			{
 				newPos = manager.GetScrollPosForNextGraph( this.ClientSize );
 				// Past the last graph boundary, the wheel jumps to the end of the range, computed
-				// from the scrollbar's own height.
+				// from the page size.
 				if( newPos == int.MaxValue )
-					newPos = sb.Maximum - sb.Height + 1;
+					newPos = sb.Maximum - sb.LargeChange + 1;
 			}
 			else
 			{
