@@ -436,7 +436,7 @@ namespace qualelia.View.GraphMan
 
             }
 
-            // Min, max and average read data over the whole span between the markers. The ranges
+            // Min, max, average and standard deviation read data over the whole span between the markers. The ranges
             // are therefore computed once for all rows, and only while one of those columns is
             // visible. With neither ranges nor isLengthBased set, min and max stay "-".
             List<TimeRange> minMaxRanges = null;
@@ -444,7 +444,7 @@ namespace qualelia.View.GraphMan
             if (!manager.Realtime)
             {
                 //if we have to calculate averages (which is expensive), it is better to do this once
-                if (colMin.Visible || colMax.Visible || colAverage.Visible)
+                if (colMin.Visible || colMax.Visible || colAverage.Visible || colStdDev.Visible)
                 {
                     // PLR length axes are handled by the length-based methods below and ignore
                     // time ranges.
