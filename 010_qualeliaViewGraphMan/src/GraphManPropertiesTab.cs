@@ -209,6 +209,7 @@ namespace qualelia.View.GraphMan
             edFont.Anchor = lbl.Anchor;
             edFont.TabIndex = lbl.TabIndex;
             lbl.Parent.Controls.Add(edFont);
+            edFont.BringToFront();
             return edFont;
         }
 

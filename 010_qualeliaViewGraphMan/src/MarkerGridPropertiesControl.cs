@@ -257,6 +257,7 @@ namespace qualelia.View.GraphMan
       newControl.TabIndex = control.TabIndex;
 
       control.Parent.Controls.Add(newControl);
+      newControl.BringToFront();
 
       return newControl;
     }
