@@ -179,10 +179,11 @@ namespace qualelia.View.GraphMan
                 // Graph numbering restarts under each x axis. The third graph under an axis is
                 // named "<Recorder_Graph> 3".
                 string nodeName = Properties.Resources.Recorder_Graph + " " + (xAxisNode.Nodes.Count + 1);
+                var graphHdProp = hdProp;
 
                 if (graph is Graph2D graph2D)
                 {
-                    var graphNode = new ViewPropertiesNode(nodeName, Graph2DPropertiesControl.Image, graph, Graph2DPropertiesControl.HelpTopic, false, () => { return new Graph2DPropertiesControl(GraphMan.ViewHost, hdProp); });
+                    var graphNode = new ViewPropertiesNode(nodeName, Graph2DPropertiesControl.Image, graph, Graph2DPropertiesControl.HelpTopic, false, () => { return new Graph2DPropertiesControl(GraphMan.ViewHost, graphHdProp); });
                     xAxisNode.Nodes.Add(graphNode);
                     ColorAxis colorAxis = graph2D.ColorAxis;
                     graphNode.Nodes.Add(new ViewPropertiesNode(Properties.Resources.Recorder_ColorAxis, Preferences.ImageList.Images[8], colorAxis, YAxisPropertiesTab.HelpTopic, false, colorAxis.CreatePropertiesNode(GraphMan.ViewHost, GraphMan.PlrMode, hdProp)));
@@ -192,7 +193,7 @@ namespace qualelia.View.GraphMan
                     graphNode.Nodes.Add(new ViewPropertiesNode(Properties.Resources.Recorder_YAxis, YAxis2DPropertiesTab.Image, yAxis, YAxis2DPropertiesTab.HelpTopic, false, yAxis.CreatePropertiesNode(GraphMan.ViewHost, GraphMan.PlrMode, hdProp)));
                 } else
                 {
-                    var graphNode = new ViewPropertiesNode(nodeName, SignalPropertiesTab.Image, graph, SignalPropertiesTab.HelpTopic, false, () => { return new SignalPropertiesTab(GraphMan.ViewHost, hdProp); });
+                    var graphNode = new ViewPropertiesNode(nodeName, SignalPropertiesTab.Image, graph, SignalPropertiesTab.HelpTopic, false, () => { return new SignalPropertiesTab(GraphMan.ViewHost, graphHdProp); });
                     xAxisNode.Nodes.Add(graphNode);
 
                     int yCount = 1;
