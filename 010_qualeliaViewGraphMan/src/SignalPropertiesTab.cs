@@ -1067,6 +1067,7 @@ namespace qualelia.View.GraphMan
 			foreach (var chan in chans)
 				channels.Remove(chan);
 			deletedChannels.AddRange(chans);
+			gridView1.RefreshData();
 			gridView1.LayoutChanged();
 		}
 

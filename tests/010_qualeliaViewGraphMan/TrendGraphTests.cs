@@ -329,6 +329,48 @@ namespace qualelia.Tests.GraphMan
             }
         }
 
+        // The graph page's signal grid: a signal removed through the row's context menu leaves the grid.
+        [Fact]
+        public void GraphPageRemovesASignalFromItsGrid()
+        {
+            using (var form = StartClient(null, "<LiveData><Channel id=\"0:1\" name=\"Level\" timebase=\"0.1\">0 20 40</Channel>"
+                + "<Channel id=\"0:2\" name=\"Flow\" timebase=\"0.1\">5 6 7</Channel></LiveData>"))
+            {
+                var view = AddView<GraphManager>(form, "TrendGraph");
+                view.AddChannel("0:1");
+                view.AddChannel("0:2", false, true);
+                int before = -1, after = -1;
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var dialog in Application.OpenForms.OfType<PropertiesForm>().ToList())
+                    {
+                        timer.Stop();
+                        var page = All(dialog).Single(c => c.GetType().Name == "SignalPropertiesTab");
+                        var grid = All(page).OfType<DevExpress.XtraGrid.GridControl>().Single();
+                        var rows = (DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView;
+                        before = rows.RowCount;
+                        // The user right-clicks the first row and picks Remove signal.
+                        var display = All(grid).OfType<DataGridView>().First();
+                        var cell = display.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>())
+                            .Select(c => display.GetCellDisplayRectangle(c.ColumnIndex, c.RowIndex, false))
+                            .Select(r => new Point(r.X + r.Width / 2, r.Y + r.Height / 2))
+                            .First(p => rows.CalcHitInfo(p).RowHandle == 0);
+                        rows.FocusedRowHandle = 0;
+                        Call(display, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, cell.X, cell.Y, 0));
+                        var remove = (ToolStripItem)page.GetType().GetField("removeSignalMenuItem", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page);
+                        remove.Owner.Hide();
+                        remove.PerformClick();
+                        after = rows.RowCount;
+                        ((Button)dialog.Controls.Find("btCancel", true).Single()).PerformClick();
+                    }
+                };
+                timer.Start();
+                view.ShowPropertiesInternal(view.Graphs[0]);
+                Assert.Equal(new[] { 2, 1 }, new[] { before, after });
+            }
+        }
+
         [Fact]
         public void EveryPropertiesPageLiesWithinReach()
         {
