@@ -626,7 +626,7 @@ namespace qualelia.View.GraphMan
                     break;
             }
             // Dividing by 1e7 converts 100 ns ticks to seconds from the left edge.
-            scalePos = ((timestamp - XTicks) / 1e7);
+            scalePos = (((double)timestamp - XTicks) / 1e7);
         }
 
         public override double TimestampToScalePosition(long timestamp)

@@ -107,7 +107,7 @@ namespace qualelia.View.GraphMan
             // The scale position is in seconds (10,000,000 ticks per second), measured from
             // XTicks, so the left edge of the range is 0. A long.MinValue timestamp gives a very
             // large negative value here.
-            scalePos = (timestamp - XTicks) / 10000000.0;
+            scalePos = ((double)timestamp - XTicks) / 10000000.0;
 		}
 
 		public override double TimestampToScalePosition(long timestamp)

@@ -612,7 +612,7 @@ namespace qualelia.View.GraphMan
 			}
 			// Scale position is in seconds from the axis start: 10 ticks per us times 1,000,000 us
 			// per second.
-			scalePos = (timestamp - XTicks) / (10.0 * 1000 * 1000);
+			scalePos = ((double)timestamp - XTicks) / (10.0 * 1000 * 1000);
 		}
 
 		/// <summary>
