@@ -124,7 +124,7 @@ namespace qualelia.View.GraphMan
 				else if (d <= 250)
 				{
 					d = 250;
-					BasePrecision = 1;
+					BasePrecision = 2;
 					TimeFormatStr = "HH:mm:ss.ff";
 				}
 				else
