@@ -99,6 +99,7 @@ namespace qualelia.View.GraphMan.Traverse
             this.lastUsedPosTimestamp = range1.End;
 
             double lastPos = double.NaN;
+            double zoneIndexPos = double.NaN;
             int currentZoneIndex = 0;
 
             bool haveResetIter = resetIter != null;
@@ -177,8 +178,11 @@ namespace qualelia.View.GraphMan.Traverse
                 if (!this.inReset)
                 {
                     // Only calculate new zone index if there is really a new position
-                    if (posIter.CurrentDouble != lastPos) 
+                    if (posIter.CurrentDouble != zoneIndexPos) 
+                    {
+                        zoneIndexPos = posIter.CurrentDouble;
                         currentZoneIndex = this.GetZoneIndex(posIter.CurrentDouble);
+                    }
 
                     if (currentZoneIndex >= 0)
                         tsUpperBound = Math.Min(this.AveragedInsert(currentZoneIndex, valIter.CurrentDouble, valIter.CurrentX), tsUpperBound);

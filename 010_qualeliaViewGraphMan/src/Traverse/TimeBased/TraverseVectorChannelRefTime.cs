@@ -73,6 +73,7 @@ namespace qualelia.View.GraphMan.Traverse.TimeBased
 			lastUsedPosTimestamp = posDataRange.End;
 
 			double prevPos = double.NaN;
+			double zoneIndexPos = double.NaN;
 			int prevZoneIndex = 0;
 
 			bool hasResetChannel = resetIter != null;
@@ -141,8 +142,11 @@ namespace qualelia.View.GraphMan.Traverse.TimeBased
 					{
 						// Look up the zone only when the position changes; an unchanged position
 						// keeps the zone index from the previous sample.
-						if (posIter.CurrentDouble != prevPos)
+						if (posIter.CurrentDouble != zoneIndexPos)
+						{
+							zoneIndexPos = posIter.CurrentDouble;
 							prevZoneIndex = GetZoneIndex(posIter.CurrentDouble);
+						}
 						if (prevZoneIndex >= 0)
 							minProcessedTimestamp = Math.Min(AveragedInsert(prevZoneIndex, valIter.CurrentDouble, valIter.CurrentX), minProcessedTimestamp);
 						else if (avgLastZoneIndex != -1)
