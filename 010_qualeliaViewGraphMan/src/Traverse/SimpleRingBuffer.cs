@@ -105,13 +105,13 @@ namespace qualelia.View.GraphMan.Traverse
 
         protected SimpleRingBuffer(SimpleRingBuffer<T> org)
         {
-            // A partly filled source is copied into a buffer sized to its content, so the clone is
-            // full and cannot grow beyond it.
+            // A partly filled source is copied into a buffer of the same size, keeping its content
+            // and free slots.
             if (org.count < org.buffer.Length)
             {
-                this.buffer = new T[org.count];
-                Array.Copy(org.buffer, this.buffer, this.buffer.Length);
-                this.writeIndex = 0;
+                this.buffer = new T[org.buffer.Length];
+                Array.Copy(org.buffer, this.buffer, org.count);
+                this.writeIndex = org.writeIndex;
                 this.count = org.count;
             }
             else
