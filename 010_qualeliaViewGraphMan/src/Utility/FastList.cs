@@ -34,7 +34,7 @@ namespace qualelia.View.GraphMan.Utility
 
         public void Add(T p1, T p2)
         {
-            if (this.Count + 2 > this.data.Length)
+            while (this.Count + 2 > this.data.Length && this.data.Length > 0)
                 DoubleCapacity();
             this.data[this.Count++] = p1;
             this.data[this.Count++] = p2;
@@ -42,7 +42,7 @@ namespace qualelia.View.GraphMan.Utility
 
         public void Add(T p1, T p2, T p3)
         {
-            if (this.Count + 3 > this.data.Length)
+            while (this.Count + 3 > this.data.Length && this.data.Length > 0)
                 DoubleCapacity();
             this.data[this.Count++] = p1;
             this.data[this.Count++] = p2;
@@ -51,7 +51,7 @@ namespace qualelia.View.GraphMan.Utility
 
         public void Add(T p1, T p2, T p3, T p4)
         {
-            if (this.Count + 4 > this.data.Length)
+            while (this.Count + 4 > this.data.Length && this.data.Length > 0)
                 DoubleCapacity();
             this.data[this.Count++] = p1;
             this.data[this.Count++] = p2;
