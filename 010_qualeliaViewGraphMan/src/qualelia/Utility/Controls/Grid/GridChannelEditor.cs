@@ -124,6 +124,8 @@ namespace qualelia.Utility.Controls.Grid
             bIgnoreFirst = (channelTree.SelectedChannel != value);
             if (edit != null)
                 channelTree.Control.Parent.Width = edit.Width - 1;
+            channelTree.AfterSelect -= channelTree_AfterSelect;
+            channelTree.DoubleClick -= channelTree_AfterSelect;
             channelTree.AfterSelect += channelTree_AfterSelect;
             channelTree.DoubleClick += channelTree_AfterSelect;
         }
