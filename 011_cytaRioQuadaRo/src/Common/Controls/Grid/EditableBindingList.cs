@@ -40,13 +40,14 @@ namespace cytaRio.QuadaRo.Common.Controls.Grid
 
             // indexes must be distinct and ascending, because only the first one is range-checked.
             // Ascending order moves a block such as {2,3} up as a unit: swap(1,2), then swap(2,3).
-            // Events stay off during the swaps and are only restored afterward. Nothing here tells
-            // bound controls about the new order.
+            // Events stay off during the swaps and are only restored afterward. A single reset then
+            // tells bound controls about the new order.
             bool activeValue = this.RaiseListChangedEvents;
             this.RaiseListChangedEvents = false;
             foreach (int i in indexes)
                 Swap(i - 1, i);
             this.RaiseListChangedEvents = activeValue;
+            this.ResetBindings();
 
             return true;
         }
@@ -67,6 +68,7 @@ namespace cytaRio.QuadaRo.Common.Controls.Grid
             foreach (int i in Enumerable.Reverse(indexes))
                 Swap(i, i + 1);
             this.RaiseListChangedEvents = activeValue;
+            this.ResetBindings();
 
             return true;
         }
