@@ -43,6 +43,7 @@ namespace cytaRio.QuadaRo.Common.Controls.Grid
 		int startFindRow;
 		int nbStartPassed;
 		string searchString;
+		GridColumn[] lastCols;
 		readonly CellValueValidator cellValueValidator;
 
 		/// <summary>
@@ -133,6 +134,23 @@ namespace cytaRio.QuadaRo.Common.Controls.Grid
 
 			if (editable)
 				cols = validCols.Where(c => IsColumnEditable(c)).ToArray();
+
+			// currentCol and startFindCol index the list used by the previous search; map them
+			// onto this one.
+			if (lastCols != null && lastCols != cols && currentRow >= 0 && currentCol >= 0)
+			{
+				int start = Array.IndexOf(cols, lastCols[startFindCol]);
+				currentCol = Array.IndexOf(cols, lastCols[currentCol]);
+				if (start < 0)
+				{
+					startFindCol = currentCol;
+					startFindRow = currentRow;
+					nbStartPassed = 0;
+				}
+				else
+					startFindCol = start;
+			}
+			lastCols = cols;
 
 			if (currentRow < 0 || currentCol < 0)
 			{
@@ -267,7 +285,8 @@ namespace cytaRio.QuadaRo.Common.Controls.Grid
 			// just finds the next one.
 			if (view.ActiveEditor is TextEdit editor && !editor.ReadOnly && IsColumnEditable(view.FocusedColumn) && (string.Compare(editor.SelectedText, searchText, !ckCase.Checked) == 0))
 			{
-				string error = cellValueValidator?.Invoke(view.FocusedColumn, view.FocusedRowHandle, tbReplace.Text);
+				string newValue = editor.Text.Remove(editor.SelectionStart, editor.SelectionLength).Insert(editor.SelectionStart, tbReplace.Text);
+				string error = cellValueValidator?.Invoke(view.FocusedColumn, view.FocusedRowHandle, newValue);
 				if (string.IsNullOrEmpty(error))
 				{ 
 					// Resuming after the inserted text keeps the replacement from being found
