@@ -378,8 +378,8 @@ namespace cytaRio.QuadaRo.Controls.Grid
             if (!string.IsNullOrEmpty(firstLine))
             {
                 int partCount = firstLine.Split(new char[] { '\t' }).Length;
-                if (startIndex > 0 && startIndex + partCount > columns.Count)
-                    startIndex = columns.Count - partCount;
+                if (startIndex > 0 && columns.Count(c => c.VisibleIndex >= startIndex) < partCount)
+                    startIndex = columns[Math.Max(columns.Count - partCount, 0)].VisibleIndex;
             }
 
             startIndex = Math.Max(startIndex, 0);
@@ -395,10 +395,12 @@ namespace cytaRio.QuadaRo.Controls.Grid
                 return;
 
             startIndex = GetStartIndex(data, view, columns);
-            // Compares a visible index with a position in the filtered list. These two differ when
-            // columns before the start are filtered out.
+            // Keeps the filtered columns whose visible index is at or after the start.
             if (startIndex > 0)
-                columns = columns.Skip(startIndex).ToList();
+            {
+                int start = startIndex;
+                columns = columns.Where(c => c.VisibleIndex >= start).ToList();
+            }
         }
 
 
