@@ -97,7 +97,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
 		/// </summary>
 		public int GetRequiredWidthToShowText()
 		{
-			var leftPartWidth = ViewInfo.CloseButtonRect.Right - Left;
+			var leftPartWidth = ViewInfo.CloseButtonRect.Right - ViewInfo.Bounds.Left;
 			var textWidth = TextRenderer.MeasureText(labelText, Font).Width;
 			int result = leftPartWidth + textWidth + ViewInfo.SizeGripRect.Width + additionalWidthForText;
 			return result;
