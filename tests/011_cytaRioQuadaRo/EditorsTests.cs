@@ -41,7 +41,8 @@ namespace qualelia.Tests.CytaRioQuadaRo
             public IEnumerable<ISignal> EnumerateInputSignals() { return new ISignal[0]; }
             public List<string> GetPreprocessors(bool a, bool b) { return new List<string>(); }
             public CExpressionCompilerBase CreateCompiler(bool check) { return new Compiler(this); }
-            public List<ISignal> GetIntellisenseSignals(bool a, bool d) { return new List<ISignal>(); }
+            public List<ISignal> Signals = new List<ISignal>();
+            public List<ISignal> GetIntellisenseSignals(bool a, bool d) { return new List<ISignal>(Signals); }
             public CircularReferenceCacheBase CreateCircularCache(bool all) { return null; }
             public CProtectionScheme GetProtectionScheme(IProtectableElement e) { return null; }
             public CProtectionScheme GetProtectionScheme(Guid id) { return null; }
@@ -261,6 +262,15 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 Assert.True(cell.IsPopupOpen);
                 Assert.IsAssignableFrom<qualelia.Expressions.Plugin.PluginFunctionInfo>(popup.GetItem(0));
             }
+
+            // a signal name typed in another case than the signal's is looked up in the
+            // expression editors' signal list (one of the two cases sorts after the name)
+            config.Signals.Add(new CSignal(new qualelia.SignalId(1, 1, false), "Speed", "rpm", "", qualelia.DataType.dtFloat, 1000, true, false, "", ""));
+            config.Signals.Add(new CSignal(new qualelia.SignalId(1, 2, false), "torque", "Nm", "", qualelia.DataType.dtFloat, 1000, true, false, "", ""));
+            var expressionItem = new RepositoryItemExpressionEdit { Config = config };
+            expressionItem.InitConfigurationCacheBasedOnIntellisenseType(IntellisenseType.SignalNames);
+            foreach (string typed in new[] { "SPEED", "speed" })
+                Assert.Equal("Speed", expressionItem.FindSignalByName(typed, out _)?.Name);
 
             var variableItem = new RepositoryItemVariableGridEdit { Config = io };
             VariableGridEdit variableEdit = variableItem.CreateEditor();

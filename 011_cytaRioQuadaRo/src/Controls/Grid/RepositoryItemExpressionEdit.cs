@@ -2481,7 +2481,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
                             if (SignalsById[foundIndex - 1].Id.IdString.StartsWith(text))
                             {
                                 foundIndex = foundIndex - 1;
-                                return SignalsById[foundIndex - 1];
+                                return SignalsById[foundIndex];
                             }
                         }
                     }
@@ -2645,7 +2645,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
                 if (SignalsByName[foundIndex - 1].Name.StartsWith(text, StringComparison.InvariantCultureIgnoreCase))
                 {
                     foundIndex = foundIndex - 1;
-                    return SignalsByName[foundIndex - 1];
+                    return SignalsByName[foundIndex];
                 }
             }
             foundIndex = -1;
@@ -2703,7 +2703,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
                 if (GetFunctionName(functions[foundIndex - 1]).StartsWith(text, StringComparison.InvariantCultureIgnoreCase))
                 {
                     foundIndex = foundIndex - 1;
-                    return functions[foundIndex - 1];
+                    return functions[foundIndex];
                 }
             }
             foundIndex = -1;
@@ -2757,7 +2757,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
                 if (Placeholders[foundIndex - 1].PlaceholderString.StartsWith(text, StringComparison.InvariantCultureIgnoreCase))
                 {
                     foundIndex = foundIndex - 1;
-                    return Placeholders[foundIndex - 1];
+                    return Placeholders[foundIndex];
                 }
             }
             foundIndex = -1;
@@ -2813,7 +2813,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
                 if (Strings[foundIndex - 1].Name.StartsWith(text, StringComparison.InvariantCultureIgnoreCase))
                 {
                     foundIndex = foundIndex - 1;
-                    return Strings[foundIndex - 1];
+                    return Strings[foundIndex];
                 }
             }
             foundIndex = -1;
@@ -2867,7 +2867,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
                 if (TechnoSections[foundIndex - 1].Name.StartsWith(text, StringComparison.InvariantCultureIgnoreCase))
                 {
                     foundIndex = foundIndex - 1;
-                    return TechnoSections[foundIndex - 1];
+                    return TechnoSections[foundIndex];
                 }
             }
             foundIndex = -1;
