@@ -188,6 +188,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
             set {
                 channelTree = value;
                 if (channelTree == null) return;
+                ownsSignalTree = true;
 
                 channelTree.MultiSelect = false;
                 channelTree.Mode = SignalTreeMode.Modules;
@@ -199,6 +200,8 @@ namespace cytaRio.QuadaRo.Controls.Grid
         }
 
         private CSignalTreeEx channelTree;
+
+        private bool ownsSignalTree;
 
         public override string EditorTypeName
         {
@@ -227,6 +230,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
             // Set on the field, not the property, so the special nodes are not added a second time
             // to the shared tree.
             channelTree = source.SignalTree;
+            ownsSignalTree = false;
             TreeFilter = source.TreeFilter;
             Config = source.Config;
             this.UsePopupFormWidth = source.UsePopupFormWidth;
@@ -238,14 +242,14 @@ namespace cytaRio.QuadaRo.Controls.Grid
         }
 
         /// <summary>
-        /// Since Assign shares the tree, disposing either item also disposes the tree the other one
-        /// still uses.
+        /// Since Assign shares the tree, only the item that set the tree disposes it; copies leave
+        /// it to the source.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
-                if (SignalTree != null)
+                if (SignalTree != null && ownsSignalTree)
                 {
                     SignalTree.Dispose();
                     SignalTree = null;
