@@ -191,6 +191,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
             if (gripPosition == DevExpress.Utils.Drawing.SizeGripPosition.LeftTop || gripPosition == DevExpress.Utils.Drawing.SizeGripPosition.RightTop)
             {
                 toContentRect.Y = toContentRect.Y + 25;
+                toContentRect.Height = toContentRect.Height - 25;
             }
             else
             {
