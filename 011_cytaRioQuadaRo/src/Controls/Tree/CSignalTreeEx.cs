@@ -180,7 +180,7 @@ namespace cytaRio.QuadaRo.Controls.Tree
         [DefaultValue(true)]
         public bool AllowInvalids
         {
-            get => this.mInvalidSignals.Visible;
+            get => this.mInvalidSignals.Available;
             set
             {
                 this.mInvalidSignals.Visible = value;
