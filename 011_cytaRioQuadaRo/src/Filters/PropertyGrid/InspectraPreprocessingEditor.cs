@@ -100,6 +100,7 @@ namespace cytaRio.QuadaRo.Filters.PropertyGrid
                 // not close the drop-down or open the dialog.
                 lb.SelectedIndexChanged += new EventHandler(listBox_SelectedIndexChanged);
 
+                preprocessorLastAdded = null;
                 // drop down zeigen
                 svc.DropDownControl(lb);
 
