@@ -125,9 +125,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls.BMWizard
 
         public void UpdateGenerateButtonState()
         {
-            // Generating is allowed only when the generator reports at least one band; marker mode
-            // uses this same check.
-            this.btGenerate.Enabled = this.generateControl.GetNumberOfBands() > 0;
+            // Generating is allowed only when the generator reports at least one band; in marker
+            // mode it needs at least one marker.
+            this.btGenerate.Enabled = this.wizardForm.WizardMode == WizardFormMode.Marker
+                ? this.generateControl.GetNumberOfMarkers() > 0
+                : this.generateControl.GetNumberOfBands() > 0;
         }
 
         public void ProfileChanged(InspectraProfileWithMarkersAndBands profile)
@@ -170,9 +172,9 @@ namespace cytaRio.QuadaRo.Inspectra.Controls.BMWizard
 
                 if (newMarkerCount < this.generateControl.GetNumberOfMarkers())
                 {
-                    // The marker warning takes its owner from BandControl and reports the global
+                    // The marker warning takes its owner from this control's form and reports the global
                     // band maximum for stationary length profiles.
-                    MessageBox.Show(this.wizardForm.BandControl.FindForm(), String.Format(Resources.MaxNbMarkersReachedMessage, InspectraProfileWithMarkersAndBands.GetGlobalMaximumNumberOfBands(ProfileBaseType.StationaryLength)), Resources.MaxNbMarkersReachedCaption);
+                    MessageBox.Show(this.FindForm(), String.Format(Resources.MaxNbMarkersReachedMessage, InspectraProfileWithMarkersAndBands.GetGlobalMaximumNumberOfBands(ProfileBaseType.StationaryLength)), Resources.MaxNbMarkersReachedCaption);
                 }
             }
 
