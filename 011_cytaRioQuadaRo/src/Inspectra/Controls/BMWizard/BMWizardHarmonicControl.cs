@@ -40,7 +40,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls.BMWizard
 
         /// <summary>
         /// LoadFromRegistry runs last so saved values override the defaults set above; the name
-        /// template set here is replaced by the stored name or by the "%name" default.
+        /// template set here is kept unless a stored name replaces it.
         /// </summary>
         internal BMWizardHarmonicControl()
         {
@@ -178,10 +178,10 @@ namespace cytaRio.QuadaRo.Inspectra.Controls.BMWizard
             // nothing.
             generatedBandsHistory.Add(generatedBands);
 
-            // Shifts by harmonics.Count, not by the number actually inserted, so any failed
-            // insertions still count toward the shift.
+            // Shifts by the number of bands actually inserted, so rejected bands do not count
+            // toward the shift.
             if (insertionNumber >= 0)
-                profile.IncreaseBandNumberOfPlaceholders(config, insertionNumber, harmonics.Count);
+                profile.IncreaseBandNumberOfPlaceholders(config, insertionNumber, nbInsertedBands);
 
             BandsInProfileChanged?.Invoke(null, null);
         }
@@ -240,7 +240,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls.BMWizard
             generatedMarkersHistory.Add(generatedMarkers);
 
             if (insertionNumber >= 0)
-                profile.IncreaseMarkerNumberOfPlaceholders(config, insertionNumber, harmonics.Count);
+                profile.IncreaseMarkerNumberOfPlaceholders(config, insertionNumber, nbInsertedMarkers);
 
             MarkersInProfileChanged?.Invoke(null, null);
         }
@@ -455,7 +455,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls.BMWizard
             else if (type == 1)
                 comboType.SelectedItem = Resources.Odd;
 
-            string defaultName = "%" + Placeholders[0].Abbreviation;
+            string defaultName = tbName.Text;
             tbName.Text = profiler.ReadProfileString(RegistrySection, RegistryName, defaultName);
             // A stored value outside 0..32 makes NumericUpDown throw ArgumentOutOfRangeException.
             udUpper.Value = profiler.ReadProfileInt(RegistrySection, RegistryUpperHarmonics, 1);
@@ -463,8 +463,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls.BMWizard
         }
 
         /// <summary>
-        /// Counts the elements one generation will try to insert; this is also what is passed to
-        /// the placeholder renumbering.
+        /// Counts the elements one generation will try to insert.
         /// </summary>
         public int GetNumberOfBands()
         {
