@@ -1005,8 +1005,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 					cRow.IsUsed = sourceUseBand;
 				}
 			}
+			else
+				return;
 
 			gridBands.RefreshDataSource();
+			FireChanged();
 		}
 
 		public static bool ReplaceExprAllowedByHeaderClicking(bool bIgnoreExistingValues, string expression)
@@ -1246,6 +1249,9 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 									catch (Exception)
 									{
 										viewBands.InvalidValueException -= view_InvalidValueException;
+										pasteColumn = null;
+										pastingOrDeleting = false;
+										viewBands.EndUpdate();
 										return;
 									}
 								}
@@ -1358,8 +1364,9 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 				}
 				else if (e.KeyData == (Keys.V | Keys.Control))
 				{
-					// Ctrl+V is left unhandled when the view is not editable.
-					if (!gridView.OptionsBehavior.Editable)
+					// Ctrl+V is left unhandled when the view is not editable or pasting is not
+					// allowed.
+					if (!gridView.OptionsBehavior.Editable || !CanPaste())
 						return;
 
 					// Keyboard paste always fills from the first visible column, matching the

@@ -771,6 +771,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             break;
           combination.IsUsed = isUsed;
         }
+        FireChanged();
       }
       gridCombinations.RefreshDataSource();
     }
@@ -930,7 +931,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       }
       if (e.KeyData == (Keys.Control | Keys.V))
       {
-        if (!gridView.OptionsBehavior.Editable)
+        if (!gridView.OptionsBehavior.Editable || !CanPaste())
           return;
         // Keyboard paste always starts at the first visible column.
         viewCombinations.FocusedColumn = viewCombinations.GetVisibleColumn(0);

@@ -700,6 +700,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                         break;
                     m.IsUsed = used;
                 }
+                FireChanged();
             }
 
             //repaint the new values
@@ -1049,7 +1050,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                     }
                     else if (e.KeyData == (Keys.V | Keys.Control))
                     {
-                        if (view.OptionsBehavior.Editable)
+                        if (view.OptionsBehavior.Editable && CanPaste())
                         {
                             viewMarkers.FocusedColumn = viewMarkers.GetVisibleColumn(0);
                             bPastedViaKeyboard = true;

@@ -728,6 +728,8 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                             catch (Exception)
                             {
                                 view.InvalidValueException -= view_InvalidValueException;
+                                pastingOrDeleting = false;
+                                viewInputs.EndUpdate();
                                 return;
                             }
 
