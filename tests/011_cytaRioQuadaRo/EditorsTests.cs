@@ -84,6 +84,26 @@ namespace qualelia.Tests.CytaRioQuadaRo
             return null;
         }
 
+        /// <summary>Opens find/replace twice from a table's menu, then closes both, the last opened first.</summary>
+        private static void ReplaceTwice(Control table)
+        {
+            MethodInfo open = table.GetType().GetMethod("ReplacePopupHandler", BindingFlags.NonPublic | BindingFlags.Instance);
+            var forms = new List<Form>();
+            for (int i = 0; i < 2; i++)
+            {
+                open.Invoke(table, new object[] { null, EventArgs.Empty });
+                forms.Add(F<Form>(table, "replaceForm"));
+            }
+            Exception error = null;
+            System.Threading.ThreadExceptionEventHandler onError = (s, e) => error = e.Exception;
+            Application.ThreadException += onError;
+            forms[1].Close();
+            forms[0].Close();
+            Application.ThreadException -= onError;
+            Assert.Null(error);
+            Assert.Null(F<Form>(table, "replaceForm"));
+        }
+
         private static Form Host(Control c)
         {
             var form = new Form { Width = 800, Height = 500 };
@@ -204,7 +224,13 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 wizard.Controls.Find("btGenerate", true).OfType<Button>().First().PerformClick();
                 Assert.True(profile.ProfileBands.Count > before);
                 wizard.Close();
+
+                ReplaceTwice(bandTable);
             }
+
+            var combinationEditor = new InspectraEditableCombinationTableControl();
+            using (Host(combinationEditor))
+                ReplaceTwice(combinationEditor.CombinationControl);
 
             // I/O configuration signal tree and the variable picker
             var tree = new CSignalTreeEx();

@@ -1477,9 +1477,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
 		private void OnReplaceFormClose(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			ParentForm.RemoveOwnedForm(replaceForm);
-			replaceForm.FormClosing -= OnReplaceFormClose;
-			replaceForm = null;
+			var closingForm = (Form)sender;
+			ParentForm.RemoveOwnedForm(closingForm);
+			closingForm.FormClosing -= OnReplaceFormClose;
+			if (replaceForm == closingForm)
+				replaceForm = null;
 			ParentForm.Activate();
 		}
 

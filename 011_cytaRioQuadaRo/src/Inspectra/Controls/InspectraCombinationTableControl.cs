@@ -1027,10 +1027,12 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
     void OnReplaceFormClose(object sender, System.ComponentModel.CancelEventArgs e)
     {
       Form form = (Form)this.ParentForm;
-      form.RemoveOwnedForm(replaceForm);
+      var closingForm = (Form)sender;
+      form.RemoveOwnedForm(closingForm);
 
-      replaceForm.FormClosing -= OnReplaceFormClose;
-      replaceForm = null;
+      closingForm.FormClosing -= OnReplaceFormClose;
+      if (replaceForm == closingForm)
+        replaceForm = null;
       form.Activate();
     }
 

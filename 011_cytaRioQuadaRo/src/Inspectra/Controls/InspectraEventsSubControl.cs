@@ -1100,9 +1100,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
 		private void OnReplaceFormClose(object sender, CancelEventArgs e)
 		{
-			ParentForm.RemoveOwnedForm(replaceForm);
-			replaceForm.FormClosing -= OnReplaceFormClose;
-			this.replaceForm = null;
+			var closingForm = (Form)sender;
+			ParentForm.RemoveOwnedForm(closingForm);
+			closingForm.FormClosing -= OnReplaceFormClose;
+			if (this.replaceForm == closingForm)
+				this.replaceForm = null;
 			ParentForm.Activate();
 		}
 

@@ -936,9 +936,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       private void OnReplaceFormClose(object sender, CancelEventArgs e)
       {
         // Owner link and handler are removed so the closed form is not kept alive by the parent.
-        this.ParentForm.RemoveOwnedForm((System.Windows.Forms.Form) this.replaceForm);
-        this.replaceForm.FormClosing -= new FormClosingEventHandler(this.OnReplaceFormClose);
-        this.replaceForm = (ReplaceForm) null;
+        Form closingForm = (Form) sender;
+        this.ParentForm.RemoveOwnedForm(closingForm);
+        closingForm.FormClosing -= new FormClosingEventHandler(this.OnReplaceFormClose);
+        if (this.replaceForm == closingForm)
+          this.replaceForm = (ReplaceForm) null;
         this.ParentForm.Activate();
       }
 

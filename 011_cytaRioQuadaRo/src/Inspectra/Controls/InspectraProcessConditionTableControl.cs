@@ -942,9 +942,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
         void OnReplaceFormClose(object sender, CancelEventArgs e)
         {
-            ParentForm.RemoveOwnedForm(replaceForm);
-            replaceForm.FormClosing -= OnReplaceFormClose;
-            replaceForm = null;
+            var closingForm = (Form)sender;
+            ParentForm.RemoveOwnedForm(closingForm);
+            closingForm.FormClosing -= OnReplaceFormClose;
+            if (replaceForm == closingForm)
+                replaceForm = null;
             ParentForm.Activate();
         }
 

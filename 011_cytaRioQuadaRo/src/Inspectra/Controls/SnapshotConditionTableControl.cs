@@ -531,10 +531,12 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
         private void OnReplaceFormClose(object sender, CancelEventArgs e)
         {
-            ParentForm.RemoveOwnedForm(replaceForm);
-            replaceForm.FormClosing -= OnReplaceFormClose;
-            replaceForm.Dispose();
-            replaceForm = null;
+            var closingForm = (Form)sender;
+            ParentForm.RemoveOwnedForm(closingForm);
+            closingForm.FormClosing -= OnReplaceFormClose;
+            closingForm.Dispose();
+            if (replaceForm == closingForm)
+                replaceForm = null;
             ParentForm.Activate();
         }
 
