@@ -517,8 +517,8 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                 }
                 else if (e.KeyData == (Keys.Control | Keys.V))
                 {
-                    // Ctrl+V is ignored when the view is not editable.
-                    if (!view.OptionsBehavior.Editable) { return; }
+                    // Ctrl+V is ignored when the view is not editable or is read-only.
+                    if (!view.OptionsBehavior.Editable || view.OptionsBehavior.ReadOnly) { return; }
 
                     // A keyboard paste always starts at the first visible column.
                     view.FocusedColumn = view.GetVisibleColumn(0); // always start pasting on first visible column
@@ -707,6 +707,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
         private void contextMenu_Replace(object sender, EventArgs e)
         {
+            if (replaceForm != null)
+            {
+                replaceForm.Activate();
+                return;
+            }
             replaceForm = new ReplaceForm(view, null);
             replaceForm.FormClosing += OnReplaceFormClose;
 
