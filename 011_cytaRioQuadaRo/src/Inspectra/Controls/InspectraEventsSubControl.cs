@@ -874,7 +874,8 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 					catch (Exception)
 					{
 						view.InvalidValueException -= view_InvalidValueException;
-						return;
+						bPasteAbort = true;
+						break;
 					}
 					if (bPasteAbort)//abort
 						break;
@@ -904,6 +905,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 			// Compiling happens before the refresh, so the grid shows the compiled state. The
 			// EndUpdate here balances the BeginUpdate above.
 			CompileExpressions(expressionInfosToCompile, profile);
+			DoAdditionalCompilation(this.compiler);
 			gridControl.RefreshDataSource();
 			UpdateExternalButtons();
 			pasting = false;
