@@ -687,7 +687,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             {
                 HeaderClicking.HandleNameHeaderClicking(viewMarkers, focusedRow, colName, replaceAllValues, false);
             }
-            else if (column == colUseMarker)
+            else if (column == colUseMarker && m != null)
             {
                 // Copies the focused marker's used flag to every row below it until GetRow returns
                 // null at the end of the rows.
@@ -940,6 +940,8 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                                 // which the control does not accept normally.
                                 // In this case, the ValueException should be thrown and we should somehow ignore it
                                 view.InvalidValueException -= view_InvalidValueException;
+                                pastingOrDeleting = false;
+                                viewMarkers.EndUpdate();
                                 return;
                             }
 
