@@ -88,6 +88,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
         void MoveItems(bool bUp)
         {
             var selected = gridView.GetSelectedRows();
+            Array.Sort(selected);
 
             if (selected.Length == 0)
                 return;

@@ -1670,6 +1670,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 			int focusedRowHandle;
 			int[] selectedRows;
 			GetSelectedAndFocusedRows(out focusedRowHandle, out selectedRows);
+			Array.Sort(selectedRows);
 			if (moveDown)
 			{
 				// When moving down, the lowest band is handled first, so each band moves into a

@@ -1210,6 +1210,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       int focusedRowHandle;
       int[] selectedRows;
       GetSelectedAndFocusedRows(out focusedRowHandle, out selectedRows);
+      Array.Sort(selectedRows);
 
       if (moveDown)
       {

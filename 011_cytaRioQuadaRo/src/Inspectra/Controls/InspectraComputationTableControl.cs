@@ -275,7 +275,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         {
             // The new-item row and invalid handles are dropped, so the move and delete code only
             // ever receives indexes of existing rows.
-            return view.GetSelectedRows().Where(el => el != GridControl.NewItemRowHandle && el != GridControl.InvalidRowHandle).ToArray();
+            return view.GetSelectedRows().Where(el => el != GridControl.NewItemRowHandle && el != GridControl.InvalidRowHandle).OrderBy(el => el).ToArray();
         }
 
         /// <summary>

@@ -1336,6 +1336,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             int nMarkerNumber;
 
             //moving down requires that the first selected row is moved down first, and so on
+            Array.Sort(selectedRows);
             if (moveDown)
                 Array.Reverse(selectedRows);
 

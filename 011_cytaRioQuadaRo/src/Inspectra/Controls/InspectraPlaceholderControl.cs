@@ -515,9 +515,10 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
           return;
         this.gridView.CloseEditor();
         this.GetSelectedAndFocusedRows(out int focusedRowHandle, out int[] selectedRows);
-        // When moving down, the lowest row is handled first so that each swap does not push a
-        // selected row into the slot of the next selected row. Moving up handles the highest row
-        // last for the same reason.
+        // The rows are sorted. When moving down, the bottom row is handled first so that each swap
+        // does not push a selected row into the slot of the next selected row. Moving up handles
+        // the top row first for the same reason.
+        Array.Sort<int>(selectedRows);
         if (moveDown)
           Array.Reverse((Array) selectedRows);
         if (focusedRowHandle < 0 || !(this.gridView.GetRow(focusedRowHandle) is PlaceholderDefinitionViewObject))
@@ -756,10 +757,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                 }
                 catch (System.Exception)
                 {
-                  // An exception from setting a cell abandons the paste and returns immediately.
-                  // In that case pastingOrDeleting stays set and the grid stays inside
-                  // BeginUpdate.
+                  // An exception from setting a cell abandons the paste and returns immediately,
+                  // after clearing pastingOrDeleting and ending the update.
                   view.InvalidValueException -= new InvalidValueExceptionEventHandler(this.view_InvalidValueException);
+                  this.pastingOrDeleting = false;
+                  this.gridView.EndUpdate();
                   return;
                 }
                 if (this.bPasteAbort)
@@ -836,7 +838,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         }
         else
         {
-          if (e.KeyData != (System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.V) || !grid.OptionsBehavior.Editable)
+          if (e.KeyData != (System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.V) || !grid.OptionsBehavior.Editable || grid.OptionsBehavior.ReadOnly)
             return;
           // Keyboard paste always starts at the first visible column, whatever cell is focused.
           grid.FocusedColumn = grid.GetVisibleColumn(0);

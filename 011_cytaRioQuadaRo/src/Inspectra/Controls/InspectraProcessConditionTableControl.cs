@@ -1120,6 +1120,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             viewInputs.CloseEditor();
 
             GetSelectedAndFocusedRows(out int focusedRowHandle, out int[] selectedRows);
+            Array.Sort(selectedRows);
 
             // Moving down handles lower rows first. Otherwise, with rows 0 and 1 selected, row 0
             // would swap into slot 1 and then be moved again to slot 2.

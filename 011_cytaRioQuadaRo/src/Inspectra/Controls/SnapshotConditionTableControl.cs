@@ -124,6 +124,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             // on real rows of Conditions.
             return viewConditions.GetSelectedRows()
                 .Where(el => el != GridControl.NewItemRowHandle && el != GridControl.InvalidRowHandle)
+                .OrderBy(el => el)
                 .ToArray();
         }
 
