@@ -416,6 +416,8 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                             catch (Exception)
                             {
                                 viewConditions.InvalidValueException -= OnPaste_InvalidValueException;
+                                bIgnoreChanges = false;
+                                viewConditions.EndUpdate();
 
                                 // exception in SetCellValue()? it will call the InvalidValueException. the only way to stop the SetCellValue operation
                                 return;
