@@ -397,7 +397,7 @@ namespace cytaRio.QuadaRo.Inspectra.PropertyGrid
             // Frequency unit is locked for order analysis and cepstrum, because the getter then
             // reports Order, Samples or Quefrency, which the setter cannot store. The setter only
             // records whether CPM was chosen.
-            var propertyFrequencyUnit = new LocalizedPropertyDescriptor(frequencyUnit, OrderEnable || inspectraProfile.IsCepstrum, converterFU);
+            var propertyFrequencyUnit = new LocalizedPropertyDescriptor(frequencyUnit, LockAll || OrderEnable || inspectraProfile.IsCepstrum, converterFU);
             propertyFrequencyUnit.MoveCategoryUp(7);
             displayProperties.Add(propertyFrequencyUnit);
 
