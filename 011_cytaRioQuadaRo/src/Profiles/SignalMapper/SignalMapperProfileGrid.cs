@@ -199,7 +199,7 @@ namespace cytaRio.QuadaRo.Profiles.SignalMapper
             // The new-item row and invalid handles are excluded, so every returned value is a real
             // index into Signals. Callers treat these as list indexes.
             return view.GetSelectedRows().Where(el => el != DevExpress.XtraGrid.GridControl.NewItemRowHandle
-                && el != DevExpress.XtraGrid.GridControl.InvalidRowHandle).ToArray();
+                && el != DevExpress.XtraGrid.GridControl.InvalidRowHandle).OrderBy(el => el).ToArray();
         }
 
 
@@ -720,10 +720,12 @@ namespace cytaRio.QuadaRo.Profiles.SignalMapper
         {
             // Ownership is released, the handler detached and the form disposed on close. The
             // parent is then reactivated so focus returns to the editor.
-            this.ParentForm.RemoveOwnedForm(replaceForm);
-            replaceForm.FormClosing -= OnReplaceFormClose;
-            replaceForm.Dispose();
-            replaceForm = null;
+            ReplaceForm form = (ReplaceForm)sender;
+            this.ParentForm.RemoveOwnedForm(form);
+            form.FormClosing -= OnReplaceFormClose;
+            form.Dispose();
+            if (replaceForm == form)
+                replaceForm = null;
 
             this.ParentForm.Activate();
 
