@@ -14,15 +14,15 @@ namespace qualelia.Utility.Win32
 	}
 
 	/// <summary>
-	/// Fields are long (64-bit) here, while the native BITMAP uses 32-bit LONG, so this layout does
-	/// not match the native struct.
+	/// Fields are int (32-bit) here, as the native BITMAP uses 32-bit LONG, so this layout
+	/// matches the native struct.
 	/// </summary>
 	public struct BITMAP
 	{
-		public long bmType;
-		public long bmWidth;
-		public long bmHeight;
-		public long bmWidthBytes;
+		public int bmType;
+		public int bmWidth;
+		public int bmHeight;
+		public int bmWidthBytes;
 		public short bmPlanes;
 		public short bmBitsPixel;
 		public IntPtr bmBits;
@@ -123,7 +123,7 @@ namespace qualelia.Utility.Win32
 
 	/// <summary>
 	/// Mixes drop effects and shell attribute flags in one enum; several names share one value, for
-	/// example GHOSTED and HIDDEN.
+	/// example CANCOPY and DROPEFFECT_COPY.
 	/// </summary>
 	[Flags]
 	public enum GetAttributeOfFlags : long
@@ -152,7 +152,7 @@ namespace qualelia.Utility.Win32
 		SFGAO_LINK = 0x00010000, // display as a link
 		SFGAO_SHARE = 0x00020000, // display as shared
 		SFGAO_READONLY = 0x00040000, // read-only link
-		SFGAO_GHOSTED = 0x00080000, // ghosted icon
+		SFGAO_GHOSTED = 0x00008000, // ghosted icon
 		SFGAO_HIDDEN = 0x00080000, // hidden object
 
 		// Display Attributes Mask
