@@ -451,9 +451,10 @@ namespace qualelia.View.Orbit
 
             if (CachedPlaceholderInstances != null)
             {
-                // A unit change triggers Update only when the template contains the distance
-                // placeholder (index 5), or when nothing has been parsed yet.
-                if (CachedPlaceholderInstances.Find(x => x.Placeholder.Index == 5) != null)
+                // A unit change triggers Update only when the template contains the unit
+                // placeholder (index 4) or the distance placeholder (index 5), or when nothing has
+                // been parsed yet.
+                if (CachedPlaceholderInstances.Find(x => x.Placeholder.Index == 4 || x.Placeholder.Index == 5) != null)
                     Update();
             }
             else
