@@ -37,8 +37,10 @@ namespace qualelia.View.Orbit
             control = new AxisBaseControl(this);
             LayoutManager lm = manager.LayoutManager;
             // The scale starts with both the visible range and the extremes set to the manual min
-            // and max from the settings.
+            // and max from the settings. It is relative whatever type is given, so the axis shows
+            // the ticks of its settings (ScaleRelative.CalcTicks).
             scale = ScaleDouble.Create(ScaleType.Relative, s.ManualMin, s.ManualMax, s.ManualMin, s.ManualMax);
+            prefPos = s.Position;
             layout = new AxisBaseLayout(this,
                 lm.BaseAlign, lm.GetBasePos(prefPos),
                 s.Flipped, Notation.Standard, -1)
