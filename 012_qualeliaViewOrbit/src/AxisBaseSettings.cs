@@ -69,8 +69,7 @@ namespace qualelia.View.Orbit
 
         public AxisBaseSettings Clone()
         {
-            // ManualMin, ManualMax and ScalingMode are not copied, so a clone keeps the
-            // constructor values for them (ManualMin -10, ManualMax 10).
+            // ManualMin, ManualMax and ScalingMode are copied along with the other settings.
             return new AxisBaseSettings(0, Mode, MainAxis)
             {
                name = name,
@@ -81,7 +80,10 @@ namespace qualelia.View.Orbit
                Position = Position,
                Flipped = Flipped,
                Label = Label,
-               MainAxis = MainAxis
+               MainAxis = MainAxis,
+               ManualMin = ManualMin,
+               ManualMax = ManualMax,
+               ScalingMode = ScalingMode
             };
         }
 

@@ -101,6 +101,26 @@ namespace qualelia.Tests.Orbit
             }
         }
 
+        [Fact]
+        public void ManualScaleRestoresTheRangeSetForTheBaseAxis()
+        {
+            using (var form = Client(out IViewPlugin plugin))
+            {
+                var view = (OrbitView)form.AddView(plugin, "OrbitView");
+                AddXYPair(view);
+                ManagerSettings settings = view.Manager.CreateSettings();
+                AxisBaseSettings pairAxis = settings.abSettings.AxisSettingsList.Single(a => !a.MainAxis);
+                pairAxis.ManualMin = 0;
+                pairAxis.ManualMax = 5;
+                view.Manager.ApplySettings(settings);
+                // zoomed in, then back by the toolbar's manual scale
+                AxisBase axis = view.Manager.AbManager.Axes.Single(a => !a.MainAxis);
+                axis.CurrentScale.SetRange(1, 2);
+                view.BtnManualScaleClick(null, EventArgs.Empty);
+                Assert.Equal(new[] { 0.0, 5 }, new[] { axis.CurrentScale.Min, axis.CurrentScale.Max });
+            }
+        }
+
         // An orbit view on the inSpectra orbit module of orbit.live.xml, 3.5 s after the start.
         private OrbitView OrbitOfInspectra(MainForm form, IViewPlugin plugin, out long start)
         {
