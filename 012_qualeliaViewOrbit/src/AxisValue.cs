@@ -149,6 +149,8 @@ namespace qualelia.View.Orbit
             axis.customLabel = settings.CustomLabel;
             axis.Flipped = settings.Flipped;
             axis.bShowAxis = settings.ShowAxis;
+            axis.BaseAxisAutoscaleType = settings.BaseAxisAutoscaleType;
+            axis.bShowFullCircle = settings.ShowFullCircle;
             return axis;
         }
         /// <summary>
@@ -168,6 +170,9 @@ namespace qualelia.View.Orbit
         public bool ApplySettings(AxisValueSettings settings, SettingsActions actions)
         {
             bool bScaleChanged;
+            bool bScalingSettingsChanged = BaseAxisAutoscaleType != settings.BaseAxisAutoscaleType ||
+                bShowFullCircle != settings.ShowFullCircle ||
+                MinCirclePercentage != settings.minCirclePercentage;
             if (settings.notation != layout.Notation)
             {
                 layout.Notation = settings.notation;
@@ -210,9 +215,7 @@ namespace qualelia.View.Orbit
             // Manual mode always rescales, because its dynamic limits may have changed; the other
             // modes rescale only when a scaling setting changed.
             if (Mode != settings.mode || settings.mode == ScalingMode.Manual ||
-                BaseAxisAutoscaleType != settings.BaseAxisAutoscaleType ||
-                bShowFullCircle != settings.ShowFullCircle ||
-                MinCirclePercentage != settings.minCirclePercentage)
+                bScalingSettingsChanged)
             {
                 // The circle limits are reset to their sentinels so the next automatic pass does
                 // not merge stale incremental limits.
