@@ -242,6 +242,8 @@ namespace qualelia.View.Orbit
             avs.notation = (Notation)(XmlHelper.LoadElementInt(node, "notation", (int)avs.notation));
             avs.prefPosition = (Position)(XmlHelper.LoadElementInt(node, "position", (int)avs.prefPosition));
             avs.mode = (ScalingMode)(XmlHelper.LoadElementInt(node, "mode", (int)avs.mode));
+            avs.min = XmlHelper.LoadElementDouble(node, "min", avs.min);
+            avs.max = XmlHelper.LoadElementDouble(node, "max", avs.max);
             // If the file has no name, the axis keeps the numbered name built from number.
             avs.name = XmlHelper.LoadElementString(node, "name", avs.name);
             avs.bLabelZero = XmlHelper.LoadElementBool(node, "bLabelZero", avs.bLabelZero);
@@ -285,8 +287,7 @@ namespace qualelia.View.Orbit
             XmlHelper.AddElement(xmlOut, "notation", (int)notation);
             XmlHelper.AddElement(xmlOut, "position", (int)prefPosition);
             XmlHelper.AddElement(xmlOut, "mode", (int)mode);
-            // min and max are written here but LoadFromXml never reads them back, so a reloaded
-            // axis starts at -1..1.
+            // min and max are written here and read back by LoadFromXml.
             XmlHelper.AddElement(xmlOut, "min", min);
             XmlHelper.AddElement(xmlOut, "max", max);
             XmlHelper.AddElement(xmlOut, "name", name);
