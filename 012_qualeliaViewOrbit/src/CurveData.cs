@@ -20,6 +20,8 @@ namespace qualelia.View.Orbit
         private cytaRio.Shared.Inspectra.CurveData.DifferenceConfig cachedDc = null;
         private double[] cachedBandCurveData = null;
         private InspectraAnalogSignalFunction cachedBandCurveFunction = InspectraAnalogSignalFunction.NotUsed;
+        private InspectraEventMode cachedEventMode;
+        private InspectraTeachReferenceForLimits cachedReferenceForLimits;
 
         public CurveData(InspectraRepetitiveResult result)
         {
@@ -53,7 +55,8 @@ namespace qualelia.View.Orbit
                 //check cache
                 if (cachedBandCurveFunction == bandCurveFunction &&
                     cachedDc != null &&
-                    dc.EqualsNotOverride(cachedDc))
+                    dc.EqualsNotOverride(cachedDc) &&
+                    (!dc.Enable || (Equals(cachedEventMode, eventMode) && Equals(cachedReferenceForLimits, referenceForLimits))))
                 {
                     return cachedBandCurveData;
                 }
@@ -75,6 +78,8 @@ namespace qualelia.View.Orbit
                 //save to cache
                 cachedBandCurveFunction = bandCurveFunction;
                 cachedBandCurveData = convertedData;
+                cachedEventMode = eventMode;
+                cachedReferenceForLimits = referenceForLimits;
                 // A clone is stored so later changes to the caller's configuration do not make the
                 // cache look valid when it is not.
                 cachedDc = dc.Clone();
