@@ -122,7 +122,7 @@ namespace qualelia.View.Orbit.Dialogs
 				}
 				else
 				{
-					udPlaneCount.Value = Math.Max(udPlaneCount.Minimum, planecountProposal);
+					udPlaneCount.Value = Math.Max(udPlaneCount.Minimum, planecountMax);
 				}
 			}
 			else
