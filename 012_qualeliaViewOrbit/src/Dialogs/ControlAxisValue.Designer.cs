@@ -108,7 +108,7 @@ namespace qualelia.View.Orbit.Dialogs {
             double temp;
             //tbManualMin and tbManualMax are not checked here as their values are set programatically
             //only check if value is parsable when a value is really typed in, not the current value is undefined,or disabled
-            if (this.dynZeroLabelEditor.DynamicValue.IsStatic() && !Double.TryParse(this.dynZeroLabelEditor.Value, out temp)) {
+            if (this.dynZeroLabelEditor.Enabled && this.dynZeroLabelEditor.DynamicValue.IsStatic() && !Double.TryParse(this.dynZeroLabelEditor.Value, out temp)) {
                 e.Cancel = true;
                 errorProvider1.SetError(this.dynZeroLabelEditor, Properties.Resources.OnlyDecimalValuesSupported);
                 return;
