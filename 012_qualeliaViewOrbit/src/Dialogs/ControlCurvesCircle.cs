@@ -419,6 +419,7 @@ namespace qualelia.View.Orbit.Dialogs
 				ckOnlyExceededLimits.Checked = specCircSett.BandFunctionDifferenceConfig.OnlyExceededLimits;
 				ckAbsoluteDifference.Checked = specCircSett.BandFunctionDifferenceConfig.EnableAbsoluteValues;
 			}
+			UpdateVisibility();
 			
 			bConstructingOrLoading = false;
 		}
