@@ -73,6 +73,7 @@ namespace qualelia.View.Orbit.Dialogs
 		{
 			// Clearing DataSource first forces the combo boxes to rebind, so axes added or removed
 			// since construction show up.
+			bIsFirst = true;
 			cbxAxis.DataSource = null;
 			cbxAxis.DataSource = managerSettings.abSettings.AxisSettingsList;
 			cbyAxis.DataSource = null;
@@ -158,7 +159,7 @@ namespace qualelia.View.Orbit.Dialogs
 		private void cbxAxis_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			var i = cbxAxis.SelectedIndex;
-			// Until the first LoadProperties finishes, selection changes raised by data binding
+			// Until LoadProperties finishes, selection changes raised by data binding
 			// must not overwrite the stored axis index.
 			if (!bIsFirst)
 				settings.XAxis = i;
