@@ -197,7 +197,7 @@ namespace qualelia.View.Orbit.Dialogs
             {
                 // Only nodes whose control is a plot item are removed by Delete. Axis nodes are
                 // ignored here and can only be removed through the context menu.
-                qualelia.Client.View.IViewPreferencesNode propNode = propTree.SelectedNode.Tag as qualelia.Client.View.IViewPreferencesNode;
+                qualelia.Client.View.IViewPreferencesNode propNode = propTree.SelectedNode?.Tag as qualelia.Client.View.IViewPreferencesNode;
 
                 if (propNode != null)
                 {
@@ -1100,7 +1100,7 @@ namespace qualelia.View.Orbit.Dialogs
         }
 
         /// <summary>
-        /// Removes every selected axis or item and rebuilds the tree after each one. It returns
+        /// Removes every selected axis or item and rebuilds the tree once afterwards. It returns
         /// true if at least one entry was removed from the settings.
         /// </summary>
         private bool RemoveSelectedItems()
@@ -1111,6 +1111,8 @@ namespace qualelia.View.Orbit.Dialogs
             // rebuilds would read from disposed controls.
             bEnableSaveLastNode = false;
             itemToSelectAfterItemRemoval = null;
+            var baseAxesBefore = settings.abSettings.AxisSettingsList.ToArray();
+            var valueAxesBefore = settings.acSettings.AxisSettingsList.ToArray();
             foreach (Node selectedNode in propTree.SortedSelectedNodes)
             {
                 IViewPreferencesNode prefNode = selectedNode.Tag as IViewPreferencesNode;
@@ -1122,6 +1124,8 @@ namespace qualelia.View.Orbit.Dialogs
                     {
                         // The index is read first because the control is disposed next.
                         int removedIndex = controlBase.BaseAxisIndex; // save index before dispose is called
+                        if (removedIndex >= 0 && removedIndex < baseAxesBefore.Length)
+                            removedIndex = settings.abSettings.AxisSettingsList.IndexOf(baseAxesBefore[removedIndex]);
                         
                         controlBase.Dispose();
                         
@@ -1143,6 +1147,8 @@ namespace qualelia.View.Orbit.Dialogs
                         if (controlValue != null)
                         {
                             int removedIndex = controlValue.ValueAxisIndex; // save index before dispose is called
+                            if (removedIndex >= 0 && removedIndex < valueAxesBefore.Length)
+                                removedIndex = settings.acSettings.AxisSettingsList.IndexOf(valueAxesBefore[removedIndex]);
 
                             controlValue.Dispose();
 
@@ -1171,11 +1177,11 @@ namespace qualelia.View.Orbit.Dialogs
                             }
                         }
                     }
-                    // Refresh runs for each removed node, so the counts and the tree are current
-                    // for the next selected node.
-                    Refresh();
                 }
             }
+
+            // Refresh runs once after all removals, so the counts and the tree are current.
+            Refresh();
 
             bEnableSaveLastNode = true;
 
