@@ -139,9 +139,9 @@ namespace qualelia.View.Orbit
 			// convert angle to element of cycle
 			double attrpos = angle_fromYAxis * tmpdata.Length / (Math.PI * 2);
 
-			// Ceiling for next and floor for previous, so a cursor between two elements moves to
-			// the nearer element in that direction first; count then adds the remaining steps.
-			int nextpos = bNext ? (int)Math.Ceiling(attrpos) + count - 1 : (int)Math.Floor(attrpos) - count + 1;
+			// Floor for next and ceiling for previous, so a cursor between two elements moves to
+			// the nearer element in that direction first, and a cursor on an element moves on by count.
+			int nextpos = bNext ? (int)Math.Floor(attrpos) + count : (int)Math.Ceiling(attrpos) - count;
 
 			// Wraps the index around the cycle, so stepping back from element 0 reaches the last
 			// element.
