@@ -1035,13 +1035,13 @@ namespace qualelia.View.Orbit
             bool bValueNew;
             int valueAxisIndex;
             AxisValueSettings settingsValue = GetValueAxisSettingsOnDrop(newSettings, out bValueNew, out valueAxisIndex);
-            if (bValueNew)
+            if (bValueNew && !newSettings.acSettings.AxisSettingsList.Contains(settingsValue))
                 newSettings.acSettings.AxisSettingsList.Add(settingsValue);
 
             bool bBaseNew;
             int baseAxisIndex;
             AxisBaseSettings settingsBase = GetBaseAxisSettingsOnDrop(newSettings, out bBaseNew, out baseAxisIndex);
-            if (bValueNew)
+            if (bBaseNew && !newSettings.abSettings.AxisSettingsList.Contains(settingsBase))
                 newSettings.abSettings.AxisSettingsList.Add(settingsBase);
 
             //find curve
@@ -1064,9 +1064,8 @@ namespace qualelia.View.Orbit
 
         private AxisBaseSettings GetBaseAxisSettingsOnDrop(ManagerSettings managerSettings, out bool bNew, out int baseAxisIndex)
         {
-            // The loop bound is the value axis count, so this assumes the base and value axis
-            // lists have the same length.
-            for (int index = 0; index < managerSettings.acSettings.AxisSettingsList.Count; index++)
+            // The loop bound is the base axis count.
+            for (int index = 0; index < managerSettings.abSettings.AxisSettingsList.Count; index++)
             {
                 var axis = managerSettings.abSettings.AxisSettingsList[index];
                 if (axis.MainAxis)
