@@ -835,11 +835,11 @@ namespace qualelia.View.Orbit
                 // calculate for each curve a grip
                 foreach (ItemCurve curve in Manager.AcManager.Curves)
                 {
-                    // A null is added so that list indexes keep matching AcManager.Curves; only
-                    // markerValues2 gets one here, so the lists can get out of step, and
-                    // DrawMarkerValues walks only the shorter length.
+                    // A null is added to both lists so that list indexes keep matching
+                    // AcManager.Curves.
                     if (!(curve is ItemCircleCurve cCurve))
                     {
+                        markerValues1.Add(null);
                         markerValues2.Add(null);
                         continue;
                     }
