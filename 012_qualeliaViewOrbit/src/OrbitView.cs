@@ -399,8 +399,11 @@ namespace qualelia.View.Orbit
             // Resuming live display drops any zoom and recalculates the view.
             ZoomClear(true);
 
-            btnPlay.Enabled = false;
-            btnPause.Enabled = true;
+            if (btnPlay != null)
+                btnPlay.Enabled = false;
+
+            if (btnPause != null)
+                btnPause.Enabled = true;
         }
 
         private void PauseContinue(bool pause)
