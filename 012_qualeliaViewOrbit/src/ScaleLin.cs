@@ -308,12 +308,14 @@ namespace qualelia.View.Orbit
                 return ticklist;
 
             AxisValue av = axis as AxisValue;
+            double minCircleValue = av != null ? av.MinCircleValueToUse : 0;
+            double centerValue = av != null ? av.CenterValueToUse : 0;
             double max_value = GetTransformedValue(av, max);
             double min_value = GetTransformedValue(av, min);
             // Half-width of the band around zero that lies inside the minimum circle. Ticks are
             // not drawn inside it, so its overlap with the visible range is left out of the range
             // used to choose the step.
-            double center_min_value = Math.Abs(av.MinCircleValueToUse - av.CenterValueToUse);
+            double center_min_value = Math.Abs(minCircleValue - centerValue);
             double center_max_value = -center_min_value;
 
             double overlap = Math.Max(0, Math.Min(center_min_value, max) - Math.Max(min, center_max_value));
@@ -343,10 +345,10 @@ namespace qualelia.View.Orbit
             //find out which ticks are visible in the interval:
 
             //PlusValues:
-            double threshold = GetDetransformedValue(av, av.MinCircleValueToUse, true);
+            double threshold = GetDetransformedValue(av, minCircleValue, true);
             if (max > threshold)
             {
-                double low_v = av.MinCircleValueToUse;
+                double low_v = minCircleValue;
                 if (min > 0 && min_value > low_v)
                     low_v = min_value;
                 // The loop runs (int)mid times, so the tick that would land exactly on max_value
@@ -365,22 +367,22 @@ namespace qualelia.View.Orbit
             }
 
             //MinusValues:
-            threshold = GetDetransformedValue(av, av.MinCircleValueToUse, false);
+            threshold = -Math.Abs(GetDetransformedValue(av, minCircleValue, false));
             if (min < threshold)
             {
-                double low_v = av.MinCircleValueToUse;
-                if (max<0 && max_value > low_v)
-                    low_v = max_value;
-                double mid = (min_value - low_v) / step;
+                double low_v = minCircleValue;
+                if (max<0 && Math.Abs(max_value) > low_v)
+                    low_v = Math.Abs(max_value);
+                double mid = (Math.Abs(min_value) - low_v) / step;
                 for (int i = 0; i < (int)(mid); i++)
                 {
                     double val = low_v + (step * i);
-                    double detransformedValue = GetDetransformedValue(av, val, false);
+                    double detransformedValue = -Math.Abs(GetDetransformedValue(av, val, false));
 
                     DoubleTick tick = new DoubleTick(
                         TransformToPixel(detransformedValue),
                         detransformedValue,
-                        val.ToString());
+                        (av != null && av.EnableCenterValue ? val : detransformedValue).ToString());
                     ticklist.ticks.Add(tick);
                 }
             }

@@ -155,6 +155,8 @@ namespace qualelia.Tests.Orbit
                 Assert.Equal(0, orbit.CenterX, 1);
                 // the base axis marks the bearing clearance (4 mm) and its center
                 Assert.Equal(new[] { -2.0, 0, 2 }.Select(v => v.ToString()), view.Manager.AbManager.MainAxis.Layout.TickList.ticks.Select(t => t.FixedLabel));
+                // the value axis marks both sides of the center
+                Assert.Contains(view.Manager.AcManager.MainAxis.Layout.TickList.ticks, t => t.RelativePosition < 0);
             }
         }
 
