@@ -99,7 +99,6 @@ namespace qualelia.View.GraphMan.Traverse
             this.lastUsedPosTimestamp = range1.End;
 
             double lastPos = double.NaN;
-            double zoneIndexPos = double.NaN;
             int currentZoneIndex = 0;
 
             bool haveResetIter = resetIter != null;
@@ -132,10 +131,9 @@ namespace qualelia.View.GraphMan.Traverse
                     break;
 
                 // Samples before the window, repeated timestamps, or where the follower has no
-                // data yet are skipped but still update the last position.
+                // data yet are skipped.
                 if (leadIter.CurrentX < tsLowerBound || leadIter.CurrentX < range1.Begin || followIter.CurrentX < leadIter.CurrentX || leadIter.CurrentX == tmrPrevX) // skip sample at edge
                 {
-                    lastPos = posIter.CurrentDouble;
                     leadIter.Next();
                     followIter.NextX(leadIter.CurrentX);
                     continue;
@@ -178,9 +176,9 @@ namespace qualelia.View.GraphMan.Traverse
                 if (!this.inReset)
                 {
                     // Only calculate new zone index if there is really a new position
-                    if (posIter.CurrentDouble != zoneIndexPos) 
+                    if (posIter.CurrentDouble != lastPos) 
                     {
-                        zoneIndexPos = posIter.CurrentDouble;
+                        lastPos = posIter.CurrentDouble;
                         currentZoneIndex = this.GetZoneIndex(posIter.CurrentDouble);
                     }
 
@@ -193,7 +191,6 @@ namespace qualelia.View.GraphMan.Traverse
                     }
                 }
 
-                lastPos = posIter.CurrentDouble;
                 leadIter.Next();
                 followIter.NextX(leadIter.CurrentX);
             } // while

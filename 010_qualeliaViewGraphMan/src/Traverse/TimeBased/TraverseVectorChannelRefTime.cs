@@ -73,7 +73,6 @@ namespace qualelia.View.GraphMan.Traverse.TimeBased
 			lastUsedPosTimestamp = posDataRange.End;
 
 			double prevPos = double.NaN;
-			double zoneIndexPos = double.NaN;
 			int prevZoneIndex = 0;
 
 			bool hasResetChannel = resetIter != null;
@@ -101,11 +100,10 @@ namespace qualelia.View.GraphMan.Traverse.TimeBased
 
 			while (masterIter.CurrentX <= posDataRange.End && (!masterIter.IsEob() && !slaveIter.IsEob()))
 			{
-				// Points before the last processed time only prime prevPos; they are not averaged
-				// a second time.
+				// Points before the last processed time are skipped; they are not averaged a second
+				// time.
 				if (masterIter.CurrentX < prevPrevTimestamp || masterIter.CurrentX < posDataRange.Begin)
 				{
-					prevPos = posIter.CurrentDouble;
 					masterIter.Next();
 					slaveIter.NextX(masterIter.CurrentX);
 				}
@@ -142,9 +140,9 @@ namespace qualelia.View.GraphMan.Traverse.TimeBased
 					{
 						// Look up the zone only when the position changes; an unchanged position
 						// keeps the zone index from the previous sample.
-						if (posIter.CurrentDouble != zoneIndexPos)
+						if (posIter.CurrentDouble != prevPos)
 						{
-							zoneIndexPos = posIter.CurrentDouble;
+							prevPos = posIter.CurrentDouble;
 							prevZoneIndex = GetZoneIndex(posIter.CurrentDouble);
 						}
 						if (prevZoneIndex >= 0)
@@ -156,7 +154,6 @@ namespace qualelia.View.GraphMan.Traverse.TimeBased
 						}
 					}
 
-					prevPos = posIter.CurrentDouble;
 					masterIter.Next();
 					slaveIter.NextX(masterIter.CurrentX);
 				}
