@@ -1034,15 +1034,12 @@ namespace qualelia.View.Orbit
 
             bool bValueNew;
             int valueAxisIndex;
+            // A new main axis is added to its list by the lookup itself.
             AxisValueSettings settingsValue = GetValueAxisSettingsOnDrop(newSettings, out bValueNew, out valueAxisIndex);
-            if (bValueNew && !newSettings.acSettings.AxisSettingsList.Contains(settingsValue))
-                newSettings.acSettings.AxisSettingsList.Add(settingsValue);
 
             bool bBaseNew;
             int baseAxisIndex;
             AxisBaseSettings settingsBase = GetBaseAxisSettingsOnDrop(newSettings, out bBaseNew, out baseAxisIndex);
-            if (bBaseNew && !newSettings.abSettings.AxisSettingsList.Contains(settingsBase))
-                newSettings.abSettings.AxisSettingsList.Add(settingsBase);
 
             //find curve
             CurveSettings cs;
@@ -1076,7 +1073,7 @@ namespace qualelia.View.Orbit
                 }
             }
 
-            // A new base axis is added to the list here as well; the index returned is the value
+            // A new base axis is added to the list here; the index returned is the value
             // axis count minus one.
             var settings = new AxisBaseSettings(0, View.Mode, true);
             managerSettings.abSettings.AxisSettingsList.Add(settings);
