@@ -26,17 +26,27 @@ namespace qualelia.User
         /// closes, sends its unbind and closes its stream before it stops its reader thread, which then
         /// races it: a NullReferenceException out of Dispose or a finalizer, or an
         /// ObjectDisposedException on the reader thread, which ends the process. There the unbind is
-        /// left out, so the reader is stopped before the stream closes. .NET has no such connection.
+        /// left out, so the reader is stopped before the stream closes. That stop is an abort, which
+        /// now and then leaves the connection's message list locked; the finalizer of each of its
+        /// messages would wait for that lock for ever, and with it every finalizer of the process.
+        /// There a closed connection's list, which its close emptied, is left alone.
+        /// .NET has no such connection.
         /// </summary>
         static ADHelper()
         {
             Type connection = typeof(DirectoryEntry).GetField("_conn", BindingFlags.Instance | BindingFlags.NonPublic)?
                 .FieldType.Assembly.GetType("Novell.Directory.Ldap.Connection");
             if (connection != null)
-                new Harmony("qualelia.User").Patch(AccessTools.Method(connection, "shutdown"), new HarmonyMethod(typeof(ADHelper), nameof(WithoutUnbind)));
+            {
+                var harmony = new Harmony("qualelia.User");
+                harmony.Patch(AccessTools.Method(connection, "shutdown"), new HarmonyMethod(typeof(ADHelper), nameof(WithoutUnbind)));
+                harmony.Patch(AccessTools.Method(connection, "removeMessage"), new HarmonyMethod(typeof(ADHelper), nameof(WhileOpen)));
+            }
         }
 
         static void WithoutUnbind(object __instance) => Traverse.Create(__instance).Field("bindProperties").SetValue(null);
+
+        static bool WhileOpen(object __instance) => Traverse.Create(__instance).Field("clientActive").GetValue<bool>();
 
         public static string GetDomainController(IADConnectionConfig config)
         {
