@@ -79,6 +79,10 @@ namespace qualelia.Tests.TimePeriodsTables
             var menu = (ContextMenuStrip)typeof(TimePeriodsTable).GetField("contextMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table);
             var columns = (ToolStripMenuItem)menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Columns");
             columns.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Start Trigger").PerformClick();
+            // PerformClick leaves the menu open (its columns menu is meant to stay open for more clicks); the user
+            // closes it with Escape. Left open and disposed, it kept Mono's keyboard capture, and the key presses of
+            // later tests failed in their dialogs.
+            Call(menu, "ProcessDialogKey", Keys.Escape);
             var added = display.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Start Trigger");
             Assert.True(added.Width >= grid.Columns["StartTrigger"].MinWidth, added.Width.ToString());
         }
