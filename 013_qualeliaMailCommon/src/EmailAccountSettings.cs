@@ -231,18 +231,22 @@ namespace qualelia.Mail.Common
             Port = XmlHelperWithoutSignalId.LoadElementInt(pParent, "Port", this.port);
             {
                 // -999 marks "element absent", so only then is the legacy SSLRequired value used;
-                // a legacy -1 casts to an undefined enum value.
+                // a legacy -1 stands for TLS.
                 var iSecurity = XmlHelperWithoutSignalId.LoadElementInt(pParent, "SecurityMode", -999);
                 if (iSecurity == -999)
                     iSecurity = XmlHelperWithoutSignalId.LoadElementInt(pParent, "SSLRequired", (Int32)this.security);
+                if (iSecurity == -1)
+                    iSecurity = (Int32)EmailConnSecurity.TLS;
                 SecurityMode = (EmailConnSecurity)iSecurity;
             }
             {
                 // Same fallback as SecurityMode: AuthRequired is read only when
-                // AuthenticationMethod is absent.
+                // AuthenticationMethod is absent; a legacy -1 stands for Required.
                 var iAuthMethod = XmlHelperWithoutSignalId.LoadElementInt(pParent, "AuthenticationMethod", -999);
                 if (iAuthMethod == -999)
                     iAuthMethod = XmlHelperWithoutSignalId.LoadElementInt(pParent, "AuthRequired", (Int32)this.AuthenticationMethod);
+                if (iAuthMethod == -1)
+                    iAuthMethod = (Int32)EmailAuthMethod.Required;
                 AuthenticationMethod = (EmailAuthMethod)iAuthMethod;
             }
             Provider = XmlHelperWithoutSignalId.LoadElementEnum<EmailProvider>(pParent, "Provider", Provider);

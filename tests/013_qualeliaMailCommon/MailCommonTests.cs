@@ -74,5 +74,18 @@ namespace qualelia.Tests.MailCommon
             Assert.Equal(EmailConnSecurity.STARTTLS, loaded.SecurityMode);
             Assert.Equal(EmailAuthMethod.Auto, loaded.AuthenticationMethod);
         }
+
+        [Fact]
+        public void LegacyTlsAndRequiredAuthAreReadBack()
+        {
+            XmlElement node = NewNode();
+            new EmailAccountSettings("old") { SecurityMode = EmailConnSecurity.TLS, AuthenticationMethod = EmailAuthMethod.Required }.SaveToXml(node, new Encryptor());
+            node.RemoveChild(node["SecurityMode"]);
+            node.RemoveChild(node["AuthenticationMethod"]);
+            var loaded = new EmailAccountSettings("");
+            loaded.LoadFromXml(node, new Encryptor());
+            Assert.Equal(EmailConnSecurity.TLS, loaded.SecurityMode);
+            Assert.Equal(EmailAuthMethod.Required, loaded.AuthenticationMethod);
+        }
     }
 }
