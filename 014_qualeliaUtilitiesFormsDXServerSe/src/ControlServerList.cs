@@ -497,6 +497,7 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
 				DXMenuItem menuItemAdd = new DXMenuItem(Resources.AddServerToFavorites, this.AddToFavorites,
 				                                        Icons.Gui.All.Images.StarOrange(16));
 				menuItemAdd.Enabled = this.canAddToFavorites(serverInfo.Server, serverInfo.Port);
+				menuItemAdd.Tag = serverInfo;
 
 				e.Menu.Items.Add(menuItemAdd);
 				e.Menu.Show(e.Point);
@@ -506,8 +507,8 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
 
 	private void AddToFavorites(object sender, EventArgs e)
 	{
-		// Acts on the focused row, not on the row that was right-clicked.
-		ServerItemDiscovery item = this.gridView.GetRow(this.gridView.FocusedRowHandle) as ServerItemDiscovery;
+		// Acts on the row that was right-clicked, carried in the menu item's Tag.
+		ServerItemDiscovery item = (sender as DXMenuItem)?.Tag as ServerItemDiscovery;
 		if (item == null)
 		{
 			return;

@@ -447,9 +447,10 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
             SaveItemsToRegistry();
         }
 
-        private void RemoveFocusedRow(object sender, EventArgs e)
+        // Menu items act on the row that was right-clicked, whose handle is in their Tag.
+        private void RemoveMenuRow(object sender, EventArgs e)
         {
-            RemoveRow(gridView.FocusedRowHandle);
+            RemoveRow((int)((DXMenuItem)sender).Tag);
         }
 
         private void RemoveAllRecentServers(object sender, EventArgs e)
@@ -513,9 +514,9 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
             }
         }
 
-        private void SwitchFavoriteOfFocusedRow(object sender, EventArgs e)
+        private void SwitchFavoriteOfMenuRow(object sender, EventArgs e)
         {
-            SwitchFavoriteOfFocusedRow();
+            SwitchFavorite((int)((DXMenuItem)sender).Tag);
         }
 
         private void SwitchFavoriteOfFocusedRow()
@@ -643,15 +644,15 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
                 {
                     if (viewObject.Favorite)
                     {
-                        DXMenuItem favoriteMenuItem = new DXMenuItem(Resources.RemoveServerToFavorites, SwitchFavoriteOfFocusedRow, qualelia.Icons.Gui.All.Images.Symbol(16));
+                        DXMenuItem favoriteMenuItem = new DXMenuItem(Resources.RemoveServerToFavorites, SwitchFavoriteOfMenuRow, qualelia.Icons.Gui.All.Images.Symbol(16)) { Tag = hitInfo.RowHandle };
                         menu.Items.Add(favoriteMenuItem);
                     }
                     else
                     {
-                        DXMenuItem favoriteMenuItem = new DXMenuItem(Resources.AddServerToFavorites, SwitchFavoriteOfFocusedRow, qualelia.Icons.Gui.All.Images.StarOrange(16));
+                        DXMenuItem favoriteMenuItem = new DXMenuItem(Resources.AddServerToFavorites, SwitchFavoriteOfMenuRow, qualelia.Icons.Gui.All.Images.StarOrange(16)) { Tag = hitInfo.RowHandle };
                         menu.Items.Add(favoriteMenuItem);
 
-                        DXMenuItem removeMenuItem = new DXMenuItem(Resources.RemoveRecentServer, RemoveFocusedRow, qualelia.Icons.Gui.Standard.Images.Delete(16));
+                        DXMenuItem removeMenuItem = new DXMenuItem(Resources.RemoveRecentServer, RemoveMenuRow, qualelia.Icons.Gui.Standard.Images.Delete(16)) { Tag = hitInfo.RowHandle };
                         menu.Items.Add(removeMenuItem);
                         // Recent rows additionally get the bulk-remove item. A menu with no items
                         // is never shown.
