@@ -394,7 +394,7 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
                 ServerItemViewObject viewObject = gridView.GetRow(hitInfo.RowHandle) as ServerItemViewObject;
                 if (viewObject != null)
                 {
-                    SelectDoubleClick.Invoke(this, EventArgs.Empty);
+                    SelectDoubleClick?.Invoke(this, EventArgs.Empty);
                 }
             }
 
