@@ -70,10 +70,10 @@ namespace cytaRio.Shared
         /// </summary>
         public void AddValidation(Validation other, string title)
         {
-            if (other == null)
+            if (other == null || (other.Valid && other.validationMessages.Count == 0))
                 return;
-            // Calling AddErrorMessage here marks this instance invalid even when the other
-            // validation is valid.
+            // A valid other without messages adds nothing; otherwise AddErrorMessage marks
+            // this instance invalid.
             AddErrorMessage(title + ":");
             validationMessages.AddRange(other.validationMessages);
             Valid = Valid && other.Valid;
