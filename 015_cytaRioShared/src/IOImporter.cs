@@ -54,7 +54,7 @@ namespace cytaRio.Shared
                 if (ConversionTarget != ProtectionElementType._None_)
                 {
                     // A failed conversion aborts the whole import. The converted object replaces
-                    // the loaded element from here on.
+                    // the loaded element from here on, except for the scheme lookup.
                     if (!Convert(elementToCheckConflictsFor, ConversionTarget, out elementToCheckConflictsFor))
                         return false;
                 }
@@ -78,9 +78,9 @@ namespace cytaRio.Shared
                 }
 
                 CProtectionScheme elementScheme;
-                // The scheme is looked up on the converted object. A conversion that produced a
-                // new instance therefore finds no scheme and is imported without protection.
-                temporaryElementsManager.GetProtectedElements().TryGetValue(elementToCheckConflictsFor, out elementScheme);
+                // The scheme is looked up on the loaded element, because a conversion may have
+                // produced a new instance that the temporary manager does not know.
+                temporaryElementsManager.GetProtectedElements().TryGetValue(element.LoadedProfileFromTextFile.Element, out elementScheme);
 
                 if (resolution == ImportConflictResolution.None)
                 {

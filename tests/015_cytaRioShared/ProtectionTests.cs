@@ -72,5 +72,22 @@ namespace qualelia.Tests.CytaRioShared
             Assert.True(new IOImporter(target, loaded, null).Import(rows));
             Assert.Same(scheme, target.GetProtectionScheme(target.GetElement(ProtectionElementType._InspectraCycleProfile_, "secretProfile")));
         }
+
+        [Fact]
+        public void ConvertedElementIsImportedWithItsScheme()
+        {
+            var loaded = new Manager();
+            ProfileBase spectrum = ProfileBase.CreateProfile(true, ProfileBaseType.Spectrum);
+            spectrum.Name = "spectrum";
+            var scheme = new CProtectionScheme("scheme", Hash("pw"));
+            loaded.AddProtectedElement(spectrum, scheme);
+
+            var target = new Manager();
+            var importer = new IOImporter(target, loaded, null) { ConversionTarget = ProtectionElementType._SnapshotSpectrumProfile_ };
+            Assert.True(importer.Import(new List<ImportElementViewObject> { new ImportElementViewObject(new CLoadedElement { Element = spectrum }, scheme) }));
+            IProtectableElement snapshot = target.GetElement(ProtectionElementType._SnapshotSpectrumProfile_, "spectrum");
+            Assert.NotSame(spectrum, snapshot);
+            Assert.Same(scheme, target.GetProtectionScheme(snapshot));
+        }
     }
 }
