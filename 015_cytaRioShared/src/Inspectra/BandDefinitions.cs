@@ -6,8 +6,8 @@ using System.Linq;
 namespace cytaRio.Shared.Inspectra
 {
     /// <summary>
-    /// Serializable band settings. Events may be null after construction, which GetEventDefinition
-    /// allows for but EqualsNotOverride and Clone do not.
+    /// Serializable band settings. Events may be null after construction, which GetEventDefinition,
+    /// EqualsNotOverride and Clone allow for.
     /// </summary>
     [Serializable()]
     public class BandDefinition
@@ -109,10 +109,10 @@ namespace cytaRio.Shared.Inspectra
                 return false;
             }
 
-            if (this.Events.Count != other.Events.Count)
+            if ((this.Events == null) != (other.Events == null) || this.Events != null && this.Events.Count != other.Events.Count)
                 return false;
 
-            for (int i = 0; i < this.Events.Count; i++)
+            for (int i = 0; this.Events != null && i < this.Events.Count; i++)
             {
                 if (!this.Events[i].EqualsNotOverride(other.Events[i]))
                     return false;
@@ -144,8 +144,8 @@ namespace cytaRio.Shared.Inspectra
             // The functions are copied into a new list, while the values and events are cloned one
             // by one.
             b.ChosenFunctions.AddRange(this.ChosenFunctions);
-            b.Events = new List<EventDefinition>();
-            for (int i = 0; i < this.Events.Count; i++)
+            b.Events = this.Events == null ? null : new List<EventDefinition>();
+            for (int i = 0; this.Events != null && i < this.Events.Count; i++)
             {
                 b.Events.Add(this.Events[i].Clone());
             }

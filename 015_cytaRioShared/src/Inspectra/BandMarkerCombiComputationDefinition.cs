@@ -85,7 +85,7 @@ namespace cytaRio.Shared.Inspectra
 
         /// <summary>
         /// Events are compared by position, so the same events in a different order count as
-        /// unequal; Events must be non-null on both sides.
+        /// unequal; a null Events list equals only another null list.
         /// </summary>
         public bool EqualsNotOverride(CombinationDefinition other)
         {
@@ -94,11 +94,11 @@ namespace cytaRio.Shared.Inspectra
             {
                 return false;
             }
-            if ( Events.Count != other.Events.Count )
+            if ( ( Events == null ) != ( other.Events == null ) || Events != null && Events.Count != other.Events.Count )
             {
                 return false;
             }
-            for (int i = 0; i < Events.Count; i++)
+            for (int i = 0; Events != null && i < Events.Count; i++)
             {
                 if (!Events[i].EqualsNotOverride(other.Events[i]))
                 {
@@ -109,15 +109,15 @@ namespace cytaRio.Shared.Inspectra
         }
 
         /// <summary>
-        /// Events must be non-null here; each event is cloned, never shared.
+        /// A null Events list stays null; each event is cloned, never shared.
         /// </summary>
         public CombinationDefinition Clone()
         {
             CombinationDefinition res = new CombinationDefinition();
             res.CombinationNumber = CombinationNumber;
             res.CombinationName = CombinationName;
-            res.Events = new List<EventDefinition>();
-            for ( int i=0; i<Events.Count; i++ )
+            res.Events = Events == null ? null : new List<EventDefinition>();
+            for ( int i=0; Events != null && i<Events.Count; i++ )
             {
                 res.Events.Add(Events[i].Clone());
             }
