@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using cytaRio.Shared;
+using cytaRio.Shared.Inspectra;
 using qualelia.Expressions.Data;
 using Xunit;
 
@@ -80,6 +81,16 @@ namespace qualelia.Tests.CytaRioShared
             Assert.True(x.HasCircRef(path, config.CreateCircularCache(true)));
             Assert.Equal(new ISignal[] { y, z, y }, path.GetRange(path.Count - 3, 3));
             Assert.False(w.HasCircRef(new List<ISignal>(), config.CreateCircularCache(true)));
+        }
+
+        [Fact]
+        public void BandExpressionsMayUseStdDevInTime()
+        {
+            CExpressionCompilerBase compiler = new Config().CreateCompiler(true);
+            compiler.FilterFunctions = CBandsAndMarkersFunctions.Instance;
+            var band = new ExpressionInfo(null, "StdDevInTime([a], 1)");
+            compiler.CompileExpression(band, false, true);
+            Assert.True(band.Errorpos == -1, band.CompileError);
         }
     }
 }

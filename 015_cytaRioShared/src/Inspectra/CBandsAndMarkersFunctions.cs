@@ -62,7 +62,7 @@ namespace cytaRio.Shared.Inspectra
             Instance.AllowedFunctionNames.Add("MaxInTime");
             Instance.AllowedFunctionNames.Add("Min2");
             Instance.AllowedFunctionNames.Add("MinInTime");
-            Instance.AllowedFunctionNames.Add("StddevIntime");
+            Instance.AllowedFunctionNames.Add("StdDevInTime");
             Instance.AllowedFunctionNames.Add("TriggerChangeRate");
             Instance.AllowedFunctionNames.Add("TriggerConstant");
             Instance.AllowedFunctionNames.Add("TriggerEdge");
