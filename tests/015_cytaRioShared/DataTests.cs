@@ -30,6 +30,25 @@ namespace qualelia.Tests.CytaRioShared
         }
 
         [Fact]
+        public void SpectrumInputWithoutStoredPreprocessorsLoadsIntoItsSixSlots()
+        {
+            var saved = new InputSettingsSpectrum { MainId = "1:1" };
+            var text = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(text))
+                saved.SaveToXml(writer);
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml(text.ToString());
+            System.Xml.XmlElement node = doc.DocumentElement;
+            node.RemoveChild(node["Preprocessors"]);
+
+            var loaded = new InputSettingsSpectrum();
+            loaded.LoadFromXml(node);
+            Assert.Equal(6, loaded.Preprocessors.Length);
+            Assert.False(string.IsNullOrEmpty(loaded.AntialiasingPreprocessor));
+            Assert.True(loaded.Clone().EqualsNotOverride(loaded));
+        }
+
+        [Fact]
         public void DefaultUnitTableLoadsConvertsAndSaves()
         {
             UnitTable table = UnitTable.LoadDefaultUnitTable();

@@ -810,9 +810,17 @@ namespace cytaRio.Shared.Inspectra
             base.LoadFromXmlInternal(xmlIn);
             Speed = XmlHelper.LoadElementString(xmlIn, "Speed");
             NumberOfPreprocessingSteps = XmlHelper.LoadElementEnum(xmlIn, "NumberOfPreprocessingSteps", InspectraNumberOfSteps.None);
-            // The array length comes from the stored list, not from the fixed 6 slots, and it is
-            // assigned after the step count has already cleared its range.
-            Preprocessors = XmlHelperWithoutSignalId.LoadElementStringList(xmlIn, "Preprocessors", '\t').ToArray();
+            // The stored list is copied into the fixed 6 slots after the step count has already
+            // cleared its range. Missing steps become empty, and a missing antialiasing slot keeps
+            // its current id. Extra stored entries are ignored.
+            string[] loadedPreprocessors = XmlHelperWithoutSignalId.LoadElementStringList(xmlIn, "Preprocessors", '\t').ToArray();
+            for (int i = 0; i < Preprocessors.Length; i++)
+            {
+                if (i < loadedPreprocessors.Length)
+                    Preprocessors[i] = loadedPreprocessors[i];
+                else if (i < 5)
+                    Preprocessors[i] = string.Empty;
+            }
         }
         public override void ChangeInput(string input, string id)
         {
