@@ -25,17 +25,16 @@ namespace cytaRio.Shared.Inspectra.CurveData
                 var br = l[i];
                 if (br == null)
                     continue;
-                // The teach interface is required for both references, not only for EndOfTeach, so
-                // plain band results always yield 0.0.
+                // The teach interface is required only for EndOfTeach.
                 var btr = l[i] as ITeachBandresult;
-                if (btr == null)
+                if (btr == null && dc.Reference == DifferenceReference.EndOfTeach)
                     continue;
-                if (!Equals(btr.MonitoredFunction, bandCurveFunction))
+                if (btr != null && !Equals(btr.MonitoredFunction, bandCurveFunction))
                     continue;
 
 
                 // In-cycle bands are handled differently by the alarm-limit difference.
-                var inCycle = (btr is IncycleBandResult);
+                var inCycle = (br is IncycleBandResult);
                 double dValue;
                 // EndOfTeach compares against the taught reference. Every other reference compares
                 // the current value against the alarm limit of the monitored function.
@@ -55,8 +54,8 @@ namespace cytaRio.Shared.Inspectra.CurveData
                         eventMode,  dc.EnablePercentage, dc.OnlyExceededLimits);
                 }
 
-                // The absolute value is taken only when limit-only mode is also on. With
-                // EnableAbsoluteValues alone, negative differences stay signed.
+                // The absolute value is a sub-option of limit-only mode: the band settings page
+                // offers EnableAbsoluteValues only while OnlyExceededLimits is checked.
                 if (dc.EnableAbsoluteValues && dc.OnlyExceededLimits)
                     dValue = Math.Abs(dValue);
 
