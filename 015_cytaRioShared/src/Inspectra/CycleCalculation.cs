@@ -1240,10 +1240,11 @@ namespace cytaRio.Shared.Inspectra
                 else
                 {
                     r.ResultType = RepetitiveResultType.Progress;
-                    // Only the slots filled so far are copied. This counts from the start of the
-                    // array, not from the current raw cycle's offset.
-                    r.ResampledValues = new double[lengthProgressIndex];
-                    Array.Copy(resampledSignal, r.ResampledValues, lengthProgressIndex);
+                    // Only the slots filled so far are copied: the blocks of the earlier raw
+                    // cycles plus the filled slots of the current raw cycle.
+                    int filled = (rawCycles.Count - 1) * CycleSettings.NumberOfSamplesPerSubCycle + lengthProgressIndex;
+                    r.ResampledValues = new double[filled];
+                    Array.Copy(resampledSignal, r.ResampledValues, filled);
                     // NegativeInfinity marks statistics that are not available in a progress
                     // result.
                     r.Duration = double.NegativeInfinity;
