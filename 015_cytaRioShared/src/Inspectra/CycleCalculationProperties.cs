@@ -685,7 +685,7 @@ namespace cytaRio.Shared.Inspectra
 
             // An id that is missing or cannot be parsed is replaced by a new Guid, so every loaded
             // setting has an identifier.
-            if (!Guid.TryParse(XmlHelper.LoadElementString(profileNode, "InternalId", string.Empty), out internalId))
+            if (!Guid.TryParse(XmlHelper.LoadElementString(ReportsNode, "InternalId", string.Empty), out internalId))
             {
                 internalId = Guid.NewGuid();
             }

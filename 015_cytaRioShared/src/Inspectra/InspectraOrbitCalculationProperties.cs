@@ -94,10 +94,9 @@ namespace cytaRio.Shared.Inspectra
             ShaftHomePosition = (OrbitShaftPosition)calcPropNode.LoadElementInt("ShaftHomePosition", (int)OrbitShaftPosition.KeyPhasorPosition);
             AveragingType = (InspectraAveragingType)calcPropNode.LoadElementInt("AveragingType", (int)InspectraAveragingType.Custom);
             Name = calcPropNode.LoadElementString("Name", string.Empty);
-            // The Guid is read from profileNode, not from calcPropNode where SaveToXml writes it;
-            // when parsing fails a fresh Guid is generated, so the id is never empty after
-            // loading.
-            if(!Guid.TryParse(profileNode.LoadElementString("InternalId", string.Empty), out internalId))
+            // The Guid is read from calcPropNode, where SaveToXml writes it; when parsing fails a
+            // fresh Guid is generated, so the id is never empty after loading.
+            if(!Guid.TryParse(calcPropNode.LoadElementString("InternalId", string.Empty), out internalId))
             {
                 internalId = Guid.NewGuid();
             }
