@@ -83,9 +83,9 @@ namespace cytaRio.Shared.Inspectra
         }
 
         /// <summary>
-        /// This iterator steps in its own fixed base, separate from CDynamicConstant.Timebase.
+        /// This iterator steps in the same base as CDynamicConstant.Timebase.
         /// </summary>
-        public int xBase { get { return 1000000000; } }
+        public int xBase { get { return CDynamicConstant.Timebase; } }
         public long CurrentX { get { return currentX; } }
         public double CurrentDouble { get { return v; } }
         /// <summary>
