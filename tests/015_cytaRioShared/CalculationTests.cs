@@ -62,6 +62,15 @@ namespace qualelia.Tests.CytaRioShared
             Assert.Equal(1000 / lineWidth, peak, 0);
         }
     
+        [Fact]
+        public void RmsOfOneBinIsTheSameFromAmplitudeAndPowerSpectrum()
+        {
+            EasyCalculations.GetRMSVibrationOverall(new double[] { 0, 2, 0, 0 }, 1, 1, 1, false, false, 1, InspectraWindow.Rectangle, 0, out double fromAmplitude);
+            EasyCalculations.GetRMSVibrationOverall(new double[] { 0, 4, 0, 0 }, 1, 1, 1, true, false, 1, InspectraWindow.Rectangle, 0, out double fromPower);
+            Assert.Equal(Math.Sqrt(2), fromAmplitude, 9);
+            Assert.Equal(fromAmplitude, fromPower, 9);
+        }
+
         private static ProfileManagerBase Profiles(ProfileBaseType type, out ProfileBase profile)
         {
             profile = ProfileBase.CreateProfile(true, type);

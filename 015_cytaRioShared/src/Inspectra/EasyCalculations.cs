@@ -832,8 +832,8 @@ namespace cytaRio.Shared.Inspectra
                 }
                 else if (freqIndLow == freqIndHigh)
                 {
-                    // A single bin is used without squaring, even when inputIsPower is set.
-                    rms = values[freqIndLow] / Math.Sqrt(2 * equivalentNoiseWidth);
+                    // A single bin is used without squaring; a power bin gets its square root taken.
+                    rms = inputIsPower ? Math.Sqrt(values[freqIndLow] / (2 * equivalentNoiseWidth)) : values[freqIndLow] / Math.Sqrt(2 * equivalentNoiseWidth);
                 }
                 else
                 {
@@ -874,7 +874,8 @@ namespace cytaRio.Shared.Inspectra
                 }
                 else if (freqIndLow == freqIndHigh)
                 {
-                    rms = DiffOrInt(values[freqIndLow], freqIndLow * frequencyStep, integrDiffFactor) / Math.Sqrt(2 * equivalentNoiseWidth);
+                    double value = DiffOrInt(values[freqIndLow], freqIndLow * frequencyStep, integrDiffFactor);
+                    rms = inputIsPower ? Math.Sqrt(value / (2 * equivalentNoiseWidth)) : value / Math.Sqrt(2 * equivalentNoiseWidth);
                 }
                 else
                 {
