@@ -31,7 +31,7 @@ namespace cytaRio.Shared.Inspectra
             this.validMetadata = validMetadata;
 		}
 
-        public bool ValidMetadata { get { return validMetadata; } set { validMetadata = false; } }
+        public bool ValidMetadata { get { return validMetadata; } set { validMetadata = value; } }
 		#endregion
 
 		#region Properties
