@@ -64,7 +64,7 @@ namespace cytaRio.Shared.Inspectra
 
                 // inputData and fftResultsBuffer are sized once. Changing the number of averages
                 // later needs a new instance.
-                inputData = new CInputWithTimeParameters[properties.CalculationProperties.NumberOfAveragesToUse];
+                inputData = new CInputWithTimeParameters[Math.Max(1, properties.CalculationProperties.NumberOfAveragesToUse)];
                 samplesBuffer = null;
                 fftResultsBuffer = new RingBuffer<FFTResultWithPhase>(properties.CalculationProperties.NumberOfAveragesToUse);
                 bandDefinitions = properties.BandDefinitions;
@@ -276,6 +276,7 @@ namespace cytaRio.Shared.Inspectra
                 lock (calculationsBusy)
                 {
                     bandDefinitions = value;
+                    InitBandResults();
                 }
             }
         }
@@ -564,11 +565,10 @@ namespace cytaRio.Shared.Inspectra
                 // decide it.
                 bool hanning = calculationProperties.SpectrumMethod == InspectraSpectrumMethod.PowerCepstrum;
                 double faktor = calculationProperties.MultiplicationFactor;
-                // This reads numberOfTimesToIntegrateOrDifferentiate before it is updated at the
-                // end of this method. On first construction it is still 0, and the value from the
-                // previous properties is used otherwise.
+                // The integration count is taken from the new properties; the field itself is
+                // updated at the end of this method.
                 double frequencyStep = FrequencyStepForIntegrationAndDifferentiation;
-                int intdifffac = numberOfTimesToIntegrateOrDifferentiate;
+                int intdifffac = calculationProperties.SpectrumCalculationProperties.GetNumberOfTimesToIntegrateOrDifferentiate();
                 
                 if (cepstrumWrapper != null)
                 {
@@ -1221,8 +1221,8 @@ namespace cytaRio.Shared.Inspectra
         {
             for (int number = 0; number < bandResults.Count; ++number)
             {
-                // Band results and definitions are paired by index. Replacing BandDefinitions
-                // through the setter without rebuilding bandResults breaks this pairing.
+                // Band results and definitions are paired by index; the BandDefinitions setter
+                // rebuilds bandResults to keep this pairing.
                 BandDefinition bandDef = bandDefinitions[number];
                 InspectraBandResult bandRes = bandResults[number];
 
