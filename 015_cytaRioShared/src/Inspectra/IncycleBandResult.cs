@@ -334,10 +334,12 @@ namespace cytaRio.Shared.Inspectra
         {
             base.ResetResultValues();
 
-            // Positions are not zeroed, and their active flags are not cleared, unlike all other
+            // Positions are zeroed, and their active flags are cleared, like all other
             // values.
             min = 0.0;
             max = 0.0;
+            minPosition = 0.0;
+            maxPosition = 0.0;
             average = 0.0;
             rms = 0.0;
             std = 0.0;
@@ -345,6 +347,8 @@ namespace cytaRio.Shared.Inspectra
             minMaxRange = 0.0;
             minActive = false;
             maxActive = false;
+            minPositionActive = false;
+            maxPositionActive = false;
             averageActive = false;
             rmsActive = false;
             stdActive = false;
