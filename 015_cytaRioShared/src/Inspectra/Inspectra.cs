@@ -505,31 +505,27 @@ namespace cytaRio.Shared.Inspectra
 
         public void SaveToDisk(string fileName)
         {
-            // delete original file in any case
-            if (!string.IsNullOrEmpty(fileName) && File.Exists(fileName))
-            {
-                try
-                {
-                    File.Delete(fileName);
-                }
-                catch { }
-            }
-
             string file = CreateEnvelopeFile();
 
             try
             {
-                // Creates the target directory when needed. Write errors are logged and not
-                // rethrown, so callers are not told that the save failed.
+                // Creates the target directory when needed. Write errors are logged and then
+                // rethrown to the caller.
                 string dir = Path.GetDirectoryName(fileName);
                 if (!Directory.Exists(dir))
                     Directory.CreateDirectory(dir);
-                File.WriteAllText(fileName, file);
+                string tempFileName = fileName + ".tmp";
+                File.WriteAllText(tempFileName, file);
+                // replace original file once the new content is written
+                if (File.Exists(fileName))
+                    File.Delete(fileName);
+                File.Move(tempFileName, fileName);
                 qualelia.Logging.garroVik.DebugFormat("Learned reference curve was written to disk: " + fileName);
             }
             catch (Exception ex)
             {
                 qualelia.Logging.garroVik.Log("Error during saving reference curve to disk: " + fileName, ex);
+                throw;
             }
         }
 
@@ -569,7 +565,7 @@ namespace cytaRio.Shared.Inspectra
 
             sb.AppendLine();
 
-            sb.AppendLine("source" + "\t" + (int)Envelope.source);
+            sb.AppendLine("source" + "\t" + (int)Envelope.Source);
 
             sb.AppendLine("moduleNr" + "\t" + ModuleNr.ToString());
             // Ticks are converted back to seconds with the invariant culture, so the parser's
