@@ -421,9 +421,9 @@ namespace cytaRio.Shared.Inspectra
 
         public bool IsBandUsed(int bandNumber, int vectorSize)
         {
-            // This covers only the equidistant layout; logarithmic layouts fall through to the
-            // base lookup even in vector mode.
-            if (CycleMode == InCycleMode.Vector && BandConfigurationType == IncycleBandConfigurationType.Equidistant && UseVectorSizeForNumberOfBands)
+            // This covers the generated equidistant and logarithmic layouts; other layouts use the
+            // base lookup.
+            if (CycleMode == InCycleMode.Vector && (BandConfigurationType == IncycleBandConfigurationType.Equidistant || BandConfigurationType == IncycleBandConfigurationType.LogarithmicWidths) && UseVectorSizeForNumberOfBands)
             {
                 return bandNumber >= 0 && bandNumber < vectorSize;
             }
