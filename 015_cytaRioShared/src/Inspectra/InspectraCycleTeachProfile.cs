@@ -17,10 +17,9 @@ namespace cytaRio.Shared.Inspectra
         public const InspectraTeachMonitoringMode MonitoringModeDefault = InspectraTeachMonitoringMode.PeakOrMaximum;
 
         /// <summary>
-        /// Public field without an initializer, so it starts at the enum's zero value and not at
-        /// MonitoringModeDefault.
+        /// Public field initialized to MonitoringModeDefault.
         /// </summary>
-        public InspectraTeachMonitoringMode monitoringMode;
+        public InspectraTeachMonitoringMode monitoringMode = MonitoringModeDefault;
 
         public InspectraAveragingType LearningAveragingType = InspectraAveragingType.Linear;
 
