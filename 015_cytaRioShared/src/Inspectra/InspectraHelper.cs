@@ -75,11 +75,13 @@ namespace cytaRio.Shared.Inspectra
                         break;
 
                     c = stringWithPlaceholders[position];
-                    // For a doubled placeholder character, position is left on the second one, so
-                    // the next pass takes it up as a new start; "%%X" can therefore still yield an
-                    // instance for "%X".
+                    // For a doubled placeholder character, position is moved past the second one,
+                    // so "%%X" yields no instance for "%X".
                     if( c == placeholderChar )
+                    {
+                        position++;
                         continue;
+                    }
 
                     Placeholder currentPlaceholder = null;
                     int startOfAbbreviation,startOfPlaceholderInstance;
@@ -188,7 +190,7 @@ namespace cytaRio.Shared.Inspectra
                                     int pos1 = stringWithPlaceholders.IndexOf( "\t", startOfAbbreviation + lengthOfAbbreviation );
                                     int pos2 = stringWithPlaceholders.IndexOf( "\r", startOfAbbreviation + lengthOfAbbreviation );
                                     int pos3 = stringWithPlaceholders.IndexOf( " ", startOfAbbreviation + lengthOfAbbreviation );
-                                    int pos4 = stringWithPlaceholders.IndexOf( Placeholder.PlaceholderCharacter, startOfAbbreviation + lengthOfAbbreviation );
+                                    int pos4 = stringWithPlaceholders.IndexOf( placeholderChar, startOfAbbreviation + lengthOfAbbreviation );
 
                                     int endSearch = int.MaxValue;
                                     if( pos1 >= 0 )
