@@ -79,6 +79,13 @@ namespace cytaRio.Shared.Inspectra
         {
             // markerNumber is used as a list index; values outside 0..Count-1 throw
             // ArgumentOutOfRangeException from the list.
+            if (updatePlaceholders)
+            {
+                // Runs before the list changes, so references are matched by the old numbers.
+                // Renumbering starts at markerNumber + 1 because references to the removed marker
+                // itself are left unchanged; references to higher markers drop by one.
+                DecreaseMarkerNumberOfPlaceholders(config, markerNumber + 1, 1);
+            }
             profileMarkers.RemoveAt(markerNumber);
             if (markerNumber < profileMarkers.Count)
             {
@@ -88,13 +95,6 @@ namespace cytaRio.Shared.Inspectra
                 {
                     profileMarkers[i].MarkerNumber = i;
                 }
-            }
-
-            if (updatePlaceholders)
-            {
-                // Renumbering starts at markerNumber + 1 because references to the removed marker
-                // itself are left unchanged; references to higher markers drop by one.
-                DecreaseMarkerNumberOfPlaceholders(config, markerNumber + 1, 1);
             }
         }
 
@@ -132,11 +132,11 @@ namespace cytaRio.Shared.Inspectra
 
                     if (updatePlaceholders)
                     {
-                        // Starts at the new number + 1; placeholder references for numbers from
+                        // Starts at the new number; placeholder references for numbers from
                         // the new position onward are handled by ChangeMarkerNumberOfPlaceholders,
                         // which compares against MarkerNumber after the list was already
                         // renumbered.
-                        IncreaseMarkerNumberOfPlaceholders(config, newMarker.MarkerNumber + 1, 1);
+                        IncreaseMarkerNumberOfPlaceholders(config, newMarker.MarkerNumber, 1);
                     }
 
                     return true;
@@ -377,8 +377,11 @@ namespace cytaRio.Shared.Inspectra
 
         public override bool PlaceholderNameChangesRequired(Dictionary<string, string> placeholderNameChanges)
         {
-            // The base result is ignored; only markers decide whether changes are needed.
-            base.PlaceholderNameChangesRequired(placeholderNameChanges);
+            // The base result is checked first; then markers decide whether changes are needed.
+            if (base.PlaceholderNameChangesRequired(placeholderNameChanges))
+            {
+                return true;
+            }
 
             foreach (CInspectraMarker marker in profileMarkers)
             {
@@ -426,6 +429,7 @@ namespace cytaRio.Shared.Inspectra
                     HashSet<string> placeholders = new HashSet<string>();
                     expressionInfo.CompiledExpression.GetPlaceholders(placeholders);
                     bool bChanged = false;
+                    var replacements = new Dictionary<string, string>();
                     foreach (var placeholder in placeholders)
                     {
                         string replaced = null;
@@ -449,14 +453,15 @@ namespace cytaRio.Shared.Inspectra
                         {
                             string search = PlaceholderDefinition.GetPlaceholderStringWithBrackets(placeholder);
                             string with = PlaceholderDefinition.GetPlaceholderStringWithBrackets(replaced);
-                            // Plain string replacement of the bracketed placeholder, so every
-                            // occurrence in the expression is rewritten.
-                            expressionInfo.Expression = expressionInfo.Expression.Replace(search, with);
+                            // Every occurrence of the bracketed placeholder is rewritten, all
+                            // placeholders in one pass, so a rewritten one is not rewritten back.
+                            replacements[search] = with;
                             bChanged = true;
                         }
                     }
                     if (bChanged)
                     {
+                        expressionInfo.Expression = ReplacePlaceholdersAtOnce(expressionInfo.Expression, replacements);
                         // Recompiled only when the text changed, so untouched expressions keep
                         // their compiled form.
                         compiler.CompileExpression(expressionInfo, false, true);
@@ -504,6 +509,7 @@ namespace cytaRio.Shared.Inspectra
                     HashSet<string> placeholders = new HashSet<string>();
                     expressionInfo.CompiledExpression.GetPlaceholders(placeholders);
                     bool bChanged = false;
+                    var replacements = new Dictionary<string, string>();
                     foreach (var placeholder in placeholders)
                     {
                         string replaced = null;
@@ -529,17 +535,49 @@ namespace cytaRio.Shared.Inspectra
                         {
                             string search = PlaceholderDefinition.GetPlaceholderStringWithBrackets(placeholder);
                             string with = PlaceholderDefinition.GetPlaceholderStringWithBrackets(replaced);
-                            expressionInfo.Expression = expressionInfo.Expression.Replace(search, with);
+                            replacements[search] = with;
                             bChanged = true;
                         }
                     }
                     if (bChanged)
                     {
+                        expressionInfo.Expression = ReplacePlaceholdersAtOnce(expressionInfo.Expression, replacements);
                         compiler.CompileExpression(expressionInfo, false, true);
                     }
 
                 }
             }
+        }
+
+        /// <summary>
+        /// Replaces all given placeholders in one pass, so a replaced text is never replaced again.
+        /// </summary>
+        protected static string ReplacePlaceholdersAtOnce(string expression, Dictionary<string, string> replacements)
+        {
+            var result = new System.Text.StringBuilder();
+            int i = 0;
+            while (i < expression.Length)
+            {
+                string matched = null;
+                foreach (string placeholderOld in replacements.Keys)
+                {
+                    if (placeholderOld.Length > 0 && i + placeholderOld.Length <= expression.Length &&
+                        (matched == null || placeholderOld.Length > matched.Length) &&
+                        String.CompareOrdinal(expression, i, placeholderOld, 0, placeholderOld.Length) == 0)
+                        matched = placeholderOld;
+                }
+                if (matched != null)
+                {
+                    result.Append(replacements[matched]);
+                    i += matched.Length;
+                }
+                else
+                {
+                    result.Append(expression[i]);
+                    i++;
+                }
+            }
+            return result.ToString();
         }
 
         /// <summary>
