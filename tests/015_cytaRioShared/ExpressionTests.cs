@@ -92,5 +92,38 @@ namespace qualelia.Tests.CytaRioShared
             compiler.CompileExpression(band, false, true);
             Assert.True(band.Errorpos == -1, band.CompileError);
         }
+
+        /// <summary>A spectrum profile with bands 0..count-1 whose band 0 center is the given expression, compiled.</summary>
+        private static InspectraSpectrumProfile ProfileWithBands(Config config, int count, string expression)
+        {
+            var profile = (InspectraSpectrumProfile)ProfileBase.CreateProfile(true, ProfileBaseType.Spectrum);
+            for (int i = 1; i < count; i++)
+                profile.InsertBand(new CInspectraBand("", i, profile.EventMode), false, config);
+            ExpressionInfo center = profile.ProfileBands[0].CenterExpressionInfo;
+            center.Expression = expression;
+            CExpressionCompilerBase compiler = config.CreateCompiler(true);
+            compiler.Profile = profile;
+            compiler.CompileExpression(center, false, true);
+            Assert.True(center.Errorpos == -1, center.CompileError);
+            return profile;
+        }
+
+        [Fact]
+        public void SwitchedBandsKeepTheReferencesToBoth()
+        {
+            var config = new Config();
+            InspectraSpectrumProfile profile = ProfileWithBands(config, 3, "{rms:1} * 2 + {rms:2}");
+            profile.SwitchBands(config, 1, 2);
+            Assert.Equal("{rms:2} * 2 + {rms:1}", profile.ProfileBands[0].CenterExpressionInfo.Expression);
+        }
+
+        [Fact]
+        public void RemovingABandRenumbersTheReferencesToTheBandsAfterIt()
+        {
+            var config = new Config();
+            InspectraSpectrumProfile profile = ProfileWithBands(config, 4, "{rms:2} * 2 + {rms:3}");
+            profile.RemoveBand(1, true, config);
+            Assert.Equal("{rms:1} * 2 + {rms:2}", profile.ProfileBands[0].CenterExpressionInfo.Expression);
+        }
     }
 }

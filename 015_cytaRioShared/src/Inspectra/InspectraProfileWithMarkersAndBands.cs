@@ -321,6 +321,13 @@ namespace cytaRio.Shared.Inspectra
         {
             // Throws ArgumentOutOfRangeException for a number outside the list; nothing is
             // renumbered in that case.
+            // Placeholders are parsed before the list changes, so bands are matched by their old
+            // numbers.
+            if (updatePlaceholders)
+            {
+                // update placeholders in expressions, with decrement
+                DecreaseBandNumberOfPlaceholders(config, bandNumber + 1, 1);
+            }
             profileBands.RemoveAt(bandNumber);
             // update numbers of bands after removed band
             if (bandNumber < profileBands.Count)
@@ -329,14 +336,6 @@ namespace cytaRio.Shared.Inspectra
                 // bands 3 and 4 the numbers 2 and 3.
                 for (int i = bandNumber; i < profileBands.Count; i++)
                     profileBands[i].Number = i;
-            }
-
-            // The list is already renumbered when placeholders are parsed, so bands are matched by
-            // their new numbers.
-            if (updatePlaceholders)
-            {
-                // update placeholders in expressions, with decrement
-                DecreaseBandNumberOfPlaceholders(config, bandNumber + 1, 1);
             }
         }
 
@@ -358,18 +357,18 @@ namespace cytaRio.Shared.Inspectra
                 return false;
 
             // The new band keeps its own Number; only the bands after it are shifted up by one.
+            // Placeholders are shifted before the new band is inserted, so bands are matched by
+            // their old numbers and the new band's placeholders are left alone.
+            if (updatePlaceholders)
+            {
+                // update placeholders in expressions, with increment
+                IncreaseBandNumberOfPlaceholders(config, newBand.Number, 1);
+            }
+
             profileBands.Insert(newBand.Number, newBand);
             // update numbers of bands after inserted band
             for (int i = newBand.Number + 1; i < profileBands.Count; i++)
                 profileBands[i].Number += 1;
-
-            // Renumbering has already happened, so the shift starts above the new band's own
-            // number and leaves its placeholders alone.
-            if (updatePlaceholders)
-            {
-                // update placeholders in expressions, with increment
-                IncreaseBandNumberOfPlaceholders(config, newBand.Number + 1, 1);
-            }
 
             return true;
         }
@@ -427,11 +426,12 @@ namespace cytaRio.Shared.Inspectra
                     var placeHolders = new HashSet<string>();
                     expressionInfo.CompiledExpression.GetPlaceholders(placeHolders);
                     bool bReplaced = false;
+                    var replacements = new Dictionary<string, string>();
                     foreach (string placeholder in placeHolders)
                     {
                         string bandPlaceholderNew = null;
                         // Placeholders are resolved against the bands as they are now, so the
-                        // caller must renumber the list first.
+                        // caller must call this before renumbering the list.
                         ExpressionInfo eiFound = BandPlaceholderDefinition.ParseExpressionInfo(placeholder, this, out CInspectraBand bandForExpression, out SpecialPlaceholderType specialType, out bool bFlag);
                         // Needs a resolved band, and either an expression or a special type that
                         // needs none.
@@ -451,12 +451,14 @@ namespace cytaRio.Shared.Inspectra
                             // replace expression, as placeholder is used
                             string placeholderOld = PlaceholderDefinition.GetPlaceholderStringWithBrackets(placeholder);
                             string placeholderNew = PlaceholderDefinition.GetPlaceholderStringWithBrackets(bandPlaceholderNew);
-                            // Plain text replacement on the bracketed form replaces every
-                            // occurrence of that placeholder in the expression.
-                            expressionInfo.Expression = expressionInfo.Expression.Replace(placeholderOld, placeholderNew);
+                            // Every occurrence of the bracketed form is replaced, all
+                            // placeholders in one pass, so a shifted one is not shifted again.
+                            replacements[placeholderOld] = placeholderNew;
                             bReplaced = true;
                         }
                     }
+                    if (bReplaced)
+                        expressionInfo.Expression = ReplacePlaceholdersAtOnce(expressionInfo.Expression, replacements);
                     
                     // compile new expression if it was replaced somewhere
                     if (bReplaced)
@@ -626,6 +628,7 @@ namespace cytaRio.Shared.Inspectra
                     var placeHolders = new HashSet<string>();
                     expressionInfo.CompiledExpression.GetPlaceholders(placeHolders);
                     bool bReplaced = false;
+                    var replacements = new Dictionary<string, string>();
                     foreach (string placeholder in placeHolders)
                     {
                         string bandPlaceholderNew = null;
@@ -654,10 +657,12 @@ namespace cytaRio.Shared.Inspectra
                             // replace expression, as placeholder is used
                             string placeholderOld = PlaceholderDefinition.GetPlaceholderStringWithBrackets(placeholder);
                             string placeholderNew = PlaceholderDefinition.GetPlaceholderStringWithBrackets(bandPlaceholderNew);
-                            expressionInfo.Expression = expressionInfo.Expression.Replace(placeholderOld, placeholderNew);
+                            replacements[placeholderOld] = placeholderNew;
                             bReplaced = true;
                         }
                     }
+                    if (bReplaced)
+                        expressionInfo.Expression = ReplacePlaceholdersAtOnce(expressionInfo.Expression, replacements);
                     
                     // compile new expression if it was replaced somewhere
                     if (bReplaced)
