@@ -189,8 +189,9 @@ namespace cytaRio.Shared.Inspectra
                     return CenterX;
                 case InspectraAnalogSignalFunction.OrbitCenterY:
                     return CenterY;
-                // This case uses PeakToPeak, not an orbit-specific function.
+                // This case uses PeakToPeak as well as the orbit-specific function.
                 case InspectraAnalogSignalFunction.PeakToPeak:
+                case InspectraAnalogSignalFunction.OrbitPeakToPeakMax:
                     return PeakToPeak;
                 case InspectraAnalogSignalFunction.OrbitPeakToPeakMaxAngle:
                     return PeakToPeakAngle;
