@@ -330,6 +330,7 @@ namespace cytaRio.Shared.Inspectra
             {
                 if (SpectrumType == InspectraSpectrumType.Acceleration ||
                     SpectrumType == InspectraSpectrumType.Velocity ||
+                    SpectrumType == InspectraSpectrumType.Displacement ||
                     SpectrumType == InspectraSpectrumType.Off)
                 {
                     SpectrumType = InspectraSpectrumType.NoIntegration;
