@@ -514,13 +514,13 @@ namespace cytaRio.Shared.Inspectra
 
     public void UpdateOldestX(long prevOldestX)
     {
-      long candidate = prevOldestX;
+      long candidate = long.MaxValue;
       foreach (KeyValuePair<long, long> kvp in requiredStartRealStamps_syncKey)
       {
         candidate = Math.Min(candidate, kvp.Value);
       }
 
-      // An empty set combined with a previous long.MaxValue yields -1, meaning no sample needs to
+      // An empty set yields -1, meaning no sample needs to
       // be kept.
       oldestX = (candidate == long.MaxValue) ? -1 : candidate;
     }
