@@ -106,6 +106,30 @@ namespace qualelia.Tests.CytaRioShared
         }
 
         [Fact]
+        public void OrbitFollowsItsEnableSignal()
+        {
+            // calculations are enabled after the first second only
+            var profiles = Profiles(ProfileBaseType.Orbit, out ProfileBase p);
+            var profile = (InspectraOrbitProfile)p;
+            profile.ShaftHomePosition = OrbitShaftPosition.Center;
+            profile.AngleX = profile.AngleY = profile.OffsetX = profile.OffsetY = new EnumOrDouble<ConfigureFromOutsideEnum>(0.0);
+            var channels = new Channels().Add("x", 20000, t => 3 * Math.Cos(2 * Math.PI * 50 * t))
+                .Add("y", 20000, t => Math.Sin(2 * Math.PI * 50 * t))
+                .Add("k", 20000, t => (t * 50) % 1 < 0.02 ? 1 : 0)
+                .Add("e", 20000, t => t < 1 ? 0 : 1);
+            var calc = new OrbitCalculator(channels, profiles);
+            var ips = new InputSettingsOrbit { MainId = "x", X = "x", Y = "y", KeyPhasor = "k", EnableCalculations = "e" };
+            var v = calc.ApplyConfiguration(ips, new ProfileDefinitions(), "p");
+            Assert.True(v.Valid, v.GetAllMessages(true));
+            calc.Calculate(0, 20000L * Tb);
+
+            List<InspectraOrbitResult> orbits = calc.GetResults();
+            Assert.NotEmpty(orbits);
+            Assert.Equal(6, orbits[0].PeakToPeak, 1);
+            Assert.Equal(orbits[0].PeakToPeak, orbits[0].GetValue(InspectraAnalogSignalFunction.OrbitPeakToPeakMax));
+        }
+
+        [Fact]
         public void CycleResultsHoldTheSignalOfEachCycle()
         {
             // a cycle starts every 0.1 s; within it the signal is a 50 Hz sine of amplitude 2

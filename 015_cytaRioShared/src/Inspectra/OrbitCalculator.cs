@@ -153,9 +153,9 @@ namespace cytaRio.Shared.Inspectra
 
         if (itEnable != null)
         {
-          // Re-reads the enable signal at its own current position. It is not advanced in step
+          // Reads the enable signal at the current X timestamp, so it is advanced in step
           // with X here.
-          itEnable.GotoX(itEnable.CurrentX);
+          itEnable.GotoX(timestamp);
           if (!itEnable.CurrentBool)
           {
             bCalculationsEnabled = false;
