@@ -96,7 +96,7 @@ namespace cytaRio.Shared.Inspectra
     }
 
     protected IChannelDataIterator rawData;
-    protected long rawDataLastX;
+    protected long rawDataLastX = long.MinValue;
     protected double currentValue = double.NaN;
   }
 
