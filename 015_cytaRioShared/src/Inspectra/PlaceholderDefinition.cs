@@ -258,10 +258,16 @@ namespace cytaRio.Shared.Inspectra
 
             var expression = AddScalingFactorToPlaceholder(placeholderName, expressionInfo.Expression, scalingFactor);
 
-            // Without cloning, the computed expression is thrown away and the unchanged input is
-            // returned.
-            if (expressionInfo.Expression == expression || !bCloneExpressionInfo)
+            if (expressionInfo.Expression == expression)
                 return expressionInfo;
+
+            // Without cloning, the computed expression is written into the given instance, which is
+            // returned.
+            if (!bCloneExpressionInfo)
+            {
+                expressionInfo.Expression = expression;
+                return expressionInfo;
+            }
 
             var clonedInfo = expressionInfo.Clone();
             clonedInfo.Expression = expression;
