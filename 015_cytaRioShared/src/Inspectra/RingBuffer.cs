@@ -95,7 +95,11 @@ namespace cytaRio.Shared.Inspectra
         {
             // Advances the positions as if numberOfAdds values were written, without writing them;
             // the skipped slots keep their old contents.
-            oldestPosition = (oldestPosition + numberOfAdds) % Size;
+            if (oldestPosition == -1 && numberOfAdds > 0)
+            {
+                oldestPosition = 0;
+            }
+            oldestPosition = (oldestPosition + Math.Max(0, numberOfAdds - (Size - SizeFilled))) % Size;
             nextToAddPosition = (nextToAddPosition + numberOfAdds) % Size;
 
             highestIndexFilled += numberOfAdds;
@@ -331,7 +335,7 @@ namespace cytaRio.Shared.Inspectra
                 // old part 1 = from oldestPosition --> start of old - busy
                 int lengthOldPart2 = oldestPosition;
                 // old part 2 = 0 --> oldestPosition --> probably busy
-                int lengthOldPart1 = oldValues.Length - oldestPosition;
+                int lengthOldPart1 = Math.Min(oldValues.Length - oldestPosition, SizeFilled);
 
                 // start used
                 int lengthNewPart2 = Math.Min(lengthOldPart2, size);
