@@ -38,6 +38,8 @@ namespace cytaRio.Shared.Inspectra
 
       //split at 'e'
       int i = s.IndexOf('e');
+      if (i < 0)
+        return s;
       // Mantissa loses its trailing zeros, e.g. "1.50000e+003" becomes "1.5", and a bare separator
       // is dropped too, so "2.00000" becomes "2".
       string mantisse = s.Substring(0, i).TrimEnd('0');
