@@ -71,6 +71,13 @@ namespace qualelia.Tests.CytaRioShared
             Assert.Equal(fromAmplitude, fromPower, 9);
         }
 
+        [Fact]
+        public void AnAccelerationSensorIsIntegratedTwiceForADisplacementSpectrum()
+        {
+            Assert.Equal(2, SpectrumCalculationProperties.GetNumberOfTimesToIntegrateOrDifferentiate(InspectraSpectrumType.Displacement, InspectraSensorType.Acceleration));
+            Assert.Equal(0, SpectrumCalculationProperties.GetNumberOfTimesToIntegrateOrDifferentiate(InspectraSpectrumType.NoIntegration, InspectraSensorType.Acceleration));
+        }
+
         private static ProfileManagerBase Profiles(ProfileBaseType type, out ProfileBase profile)
         {
             profile = ProfileBase.CreateProfile(true, type);

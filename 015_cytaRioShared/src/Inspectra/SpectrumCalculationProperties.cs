@@ -1034,9 +1034,9 @@ namespace cytaRio.Shared.Inspectra
 			}
 			else // additional similar on spectrumtype displacement
 			{
-				// NoIntegration still converts acceleration or velocity sensors to displacement
-				// level (2 and 1); Other and unspecified sensors stay at 0.
-				if (spectrumType == InspectraSpectrumType.NoIntegration)
+				// Displacement converts acceleration or velocity sensors to displacement level
+				// (2 and 1); Other and unspecified sensors stay at 0.
+				if (spectrumType == InspectraSpectrumType.Displacement)
 				{
                     if (sensorType == InspectraSensorType.Acceleration)
 						return 2;
