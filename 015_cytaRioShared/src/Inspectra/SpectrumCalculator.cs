@@ -247,8 +247,6 @@ namespace cytaRio.Shared.Inspectra
             {
                 if (itAdvance != null)
                 {
-                    // Dictionary.Add throws when an id is used twice, for example when two bands
-                    // share the same variable signal.
                     v.IdsToValues.Add(inputSettings.Speed, GetValue(v, itAdvance, bAverage));
                 }
                 if (!String.IsNullOrEmpty(speedExpressionId))
@@ -260,24 +258,24 @@ namespace cytaRio.Shared.Inspectra
                 foreach (BandDefinition bd in bandDefinitions)
                 {
                     if (!bd.CenterFreq.IsStatic())
-                        v.IdsToValues.Add(bd.CenterFreq.IdAsString, this.GetValue(v, bd.CenterFreq.IdAsString, bAverage));
+                        v.IdsToValues[bd.CenterFreq.IdAsString] = this.GetValue(v, bd.CenterFreq.IdAsString, bAverage);
                     if (!bd.DeltaFreq.IsStatic())
-                        v.IdsToValues.Add(bd.DeltaFreq.IdAsString, this.GetValue(v, bd.DeltaFreq.IdAsString, bAverage));
+                        v.IdsToValues[bd.DeltaFreq.IdAsString] = this.GetValue(v, bd.DeltaFreq.IdAsString, bAverage);
                     foreach (EventDefinition ed in bd.Events)
                     {
                         if (!ed.Limit.IsStatic())
-                            v.IdsToValues.Add(ed.Limit.IdAsString, this.GetValue(v, ed.Limit.IdAsString, bAverage));
+                            v.IdsToValues[ed.Limit.IdAsString] = this.GetValue(v, ed.Limit.IdAsString, bAverage);
                         if (!ed.DeadBand.IsStatic())
-                            v.IdsToValues.Add(ed.DeadBand.IdAsString, this.GetValue(v, ed.DeadBand.IdAsString, bAverage));
+                            v.IdsToValues[ed.DeadBand.IdAsString] = this.GetValue(v, ed.DeadBand.IdAsString, bAverage);
                         if (!ed.Time.IsStatic())
-                            v.IdsToValues.Add(ed.Time.IdAsString, this.GetValue(v, ed.Time.IdAsString, bAverage));
+                            v.IdsToValues[ed.Time.IdAsString] = this.GetValue(v, ed.Time.IdAsString, bAverage);
                     }
                 }
                 // Marker properties
                 foreach (MarkerDefinition md in markerDefinitions)
                 {
                     if (!md.CenterFreq.IsStatic())
-                        v.IdsToValues.Add(md.CenterFreq.IdAsString, this.GetValue(v, md.CenterFreq.IdAsString, bAverage));
+                        v.IdsToValues[md.CenterFreq.IdAsString] = this.GetValue(v, md.CenterFreq.IdAsString, bAverage);
                 }
 
                 // Limits for combinations
@@ -286,11 +284,11 @@ namespace cytaRio.Shared.Inspectra
                     foreach (EventDefinition ed in cd.Events)
                     {
                         if (!ed.Limit.IsStatic())
-                            v.IdsToValues.Add(ed.Limit.IdAsString, this.GetValue(v, ed.Limit.IdAsString, bAverage));
+                            v.IdsToValues[ed.Limit.IdAsString] = this.GetValue(v, ed.Limit.IdAsString, bAverage);
                         if (!ed.DeadBand.IsStatic())
-                            v.IdsToValues.Add(ed.DeadBand.IdAsString, this.GetValue(v, ed.DeadBand.IdAsString, bAverage));
+                            v.IdsToValues[ed.DeadBand.IdAsString] = this.GetValue(v, ed.DeadBand.IdAsString, bAverage);
                         if (!ed.Time.IsStatic())
-                            v.IdsToValues.Add(ed.Time.IdAsString, this.GetValue(v, ed.Time.IdAsString, bAverage));
+                            v.IdsToValues[ed.Time.IdAsString] = this.GetValue(v, ed.Time.IdAsString, bAverage);
                     }
 
                 }
@@ -524,9 +522,8 @@ namespace cytaRio.Shared.Inspectra
         {
             get
             {
-                // Goes to Int32.MaxValue to find the last position, so data past that position is
-                // not reported.
-                sourceRawData.GotoX(Int32.MaxValue);
+                // Goes to Int64.MaxValue to find the last position.
+                sourceRawData.GotoX(Int64.MaxValue);
                 return sourceRawData.CurrentX;
             }
         }
@@ -565,7 +562,7 @@ namespace cytaRio.Shared.Inspectra
         {
             get
             {
-                itMain.GotoX(Int32.MaxValue);
+                itMain.GotoX(Int64.MaxValue);
                 return itMain.CurrentX;
             }
         }
