@@ -498,7 +498,9 @@ namespace cytaRio.Shared.Inspectra
         /// </summary>
         public CycleCalculationInformation Clone()
         {
-            var clone = new CycleCalculationInformation(moduleId, ModuleName, profileType);
+            CycleCalculationInformation clone = this is CycleTeachCalculationInformation teach
+                ? new CycleTeachCalculationInformation(moduleId, ModuleName, teach.EventMode, teach.ReferenceForLimits)
+                : new CycleCalculationInformation(moduleId, ModuleName, profileType);
             clone.info = info;
             clone.moduleId = moduleId;
             clone.ModuleName = moduleName;
