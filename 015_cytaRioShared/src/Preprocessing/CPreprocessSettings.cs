@@ -67,7 +67,7 @@ namespace cytaRio.Shared.Preprocessing
                     existingFilter.Selectivity = selectivity;
                 }
                 else
-                    result = new FilterConfiguration();
+                    result = new FilterConfiguration(specificPreprocessType);
             }
             return result;
         }
