@@ -49,5 +49,25 @@ namespace qualelia.Tests.CytaRioShared
             Assert.Equal(1, late.Average(), 1);
             Assert.Equal(1.5, late.Max(), 1);
         }
+
+        [Fact]
+        public void APreprocessorTakesNewDataWhenThePeriodIsNoWholeNumberOfSamples()
+        {
+            // 300 ticks a sample: a 10 ms period holds 333 1/3 samples. The second ApplyRawData
+            // sizes the input buffer to the 333 whole samples of the period known by then.
+            var data = new AnalogDataBuffer("in", 300);
+            data.Initialize(new TimeRange(0, (long)N * Tb));
+            for (int i = 0; i < N * Tb / 300; i++)
+                data.Add(Math.Sin(2 * Math.PI * 20 * i * 300 / 1e7));
+            var pre = new InspectraPreprocessor(() => 100000);
+            new InspectraFilterStep(pre, new InspectraConfiguredFilter(new FilterConfiguration(FilterSelectivity.LowPass, 4, 100)));
+            var output = new double[N * Tb / 300];
+            for (int block = 0; block < 2; block++)
+            {
+                pre.ApplyRawData(data.CreateIterator(data.AvailableTime));
+                pre.Advance(output, new TimeRange(0, (long)N * Tb));
+            }
+            Assert.Equal(Math.Sqrt(0.5), Rms(output), 1);
+        }
     }
 }

@@ -204,7 +204,7 @@ namespace cytaRio.Shared.Preprocessing
         {
             if (inputData != null)
             {
-                long num = NextX + preprocessPeriod;
+                long num = NextX + (long)InputSamplesPerPreprocessPeriod * inputData.xBase;
                 long num2 = NextX;
                 inputData.GotoX(num2);
                 int num3 = 0;
