@@ -166,9 +166,9 @@ namespace cytaRio.Shared
 		public List<ProfileBase> GetInspectraProfiles(ProfileBaseType profileType, bool bPublicProfilesOnly)
 		{
 			var profiles = new List<ProfileBase>();
-			// Starts from public profiles only, so bPublicProfilesOnly has no effect and private
-			// profiles never appear.
-			foreach (var p in this.PublicProfiles)
+			// Starts from all profiles; bPublicProfilesOnly decides whether private
+			// profiles appear.
+			foreach (var p in this.profiles)
 			{
 				if (p.ProfileType == profileType)
 				{
