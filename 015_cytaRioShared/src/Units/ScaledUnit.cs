@@ -25,7 +25,7 @@ namespace cytaRio.Shared.Units
 
         /// <summary>
         /// Copies the scaling and the id but attaches the given unit, which lets a cloned Unit own
-        /// its copies. The unit system is cloned and must be non-null.
+        /// its copies. The unit system is cloned when there is one.
         /// </summary>
         private ScaledUnit(ScaledUnit other, Unit unit)
         {
@@ -35,7 +35,7 @@ namespace cytaRio.Shared.Units
             }
 
             this.Unit = unit;
-            this.UnitSystem = other.UnitSystem.Clone();
+            this.UnitSystem = other.UnitSystem?.Clone();
 
             this.abbreviation = other.abbreviation;
             this.scalingFactor = other.scalingFactor;
@@ -111,7 +111,7 @@ namespace cytaRio.Shared.Units
                 return false;
             }
 
-            if (!UnitSystem.IsSame(other.UnitSystem))
+            if (this.UnitSystem == null ? other.UnitSystem != null : !this.UnitSystem.IsSame(other.UnitSystem))
             {
                 return false;
             }
@@ -144,7 +144,7 @@ namespace cytaRio.Shared.Units
             global::System.Xml.XmlElement self = xmlDocument.CreateElement("ScaledUnit");
             rootNode.AppendChild(self);
 
-            global::qualelia.Utility.XmlHelper.WriteAttribute(self, "UnitSystem", this.UnitSystem.Name);
+            global::qualelia.Utility.XmlHelper.WriteAttribute(self, "UnitSystem", this.UnitSystem == null ? string.Empty : this.UnitSystem.Name);
             global::qualelia.Utility.XmlHelper.AddElement(self, "Abbreviation", this.abbreviation);
 
             global::qualelia.Utility.XmlHelper.AddElement(self, "ScalingFactor", this.scalingFactor);
