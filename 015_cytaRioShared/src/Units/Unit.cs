@@ -31,7 +31,7 @@ namespace cytaRio.Shared.Units
                 return;
             }
 
-            this.UnitSystem = other.UnitSystem.Clone();
+            this.UnitSystem = other.UnitSystem?.Clone();
             this.name = other.name;
             this.abbreviation = other.abbreviation;
             this.UnitId = other.UnitId;
@@ -101,7 +101,7 @@ namespace cytaRio.Shared.Units
                 return false;
             }
 
-            if (!this.UnitSystem.IsSame(other.UnitSystem))
+            if (this.UnitSystem == null ? other.UnitSystem != null : !this.UnitSystem.IsSame(other.UnitSystem))
             {
                 return false;
             }
@@ -501,11 +501,16 @@ namespace cytaRio.Shared.Units
             else
             {
                 // Neither system is primary, so this composes source to primary with primary to
-                // target; both scaled units are dereferenced without a null check. Example with
+                // target; both scaled units must exist. Example with
                 // source f = 2, o = 1 and target f = 4, o = 3: factor = 2 and offset = -1 * 2 + 3
                 // = 1.
                 ScaledUnit sourceScaledUnit = this.GetScaledUnit(sourceUnitSystem);
                 ScaledUnit targetScaledUnit = this.GetScaledUnit(targetUnitSystem);
+                if (sourceScaledUnit == null || targetScaledUnit == null)
+                {
+                    return;
+                }
+
                 factor = targetScaledUnit.ScalingFactor / sourceScaledUnit.ScalingFactor;
                 offset = -1d * sourceScaledUnit.ScalingOffset * (targetScaledUnit.ScalingFactor / sourceScaledUnit.ScalingFactor) + targetScaledUnit.ScalingOffset;
             }
