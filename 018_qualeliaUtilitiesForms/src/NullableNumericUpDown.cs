@@ -29,7 +29,8 @@ namespace qualelia.Utilities.Forms
 					// The cast to decimal throws OverflowException for NaN, infinity or values
 					// outside the decimal range.
 					base.Value = (decimal)value.Value;
-					Text = Value.ToString(); 
+					if (!bTyping)
+						Text = Value.ToString(); 
 				}
 				else
 					Text = "";
@@ -68,9 +69,8 @@ namespace qualelia.Utilities.Forms
 			else
 			{
 				double val;
-				// A double outside the decimal range makes these casts throw; text outside Minimum
-				// and Maximum is ignored.
-				if (double.TryParse(s, out val) && (decimal)val >= Minimum && (decimal)val <= Maximum)
+				// Text outside Minimum and Maximum is ignored.
+				if (double.TryParse(s, out val) && val >= (double)Minimum && val <= (double)Maximum)
 				{
 					// bTyping keeps the Value setter from rewriting the text under the user's
 					// caret.
@@ -97,7 +97,8 @@ namespace qualelia.Utilities.Forms
 		/// <param name="e">an System.EventArgs that contains the event data.</param>
 		protected override void OnValidated(EventArgs e)
 		{
-			UpdateEditText();
+			if (_value.HasValue)
+				UpdateEditText();
 			base.OnValidated(e);
 		}
 	}

@@ -63,6 +63,19 @@ namespace qualelia.Tests.UtilitiesForms
         }
 
         [Fact]
+        public void NullableNumericUpDownKeepsTypedFractionsAndIgnoresHugeNumbers()
+        {
+            var nud = new NullableNumericUpDown { Maximum = 100, DecimalPlaces = 2 };
+            nud.Value = 12.0;
+            nud.Text = "1.";
+            Assert.Equal("1.", nud.Text);
+            nud.Text = "1.5";
+            Assert.Equal(1.5, nud.Value);
+            nud.Text = "99999999999999999999999999999999999";
+            Assert.Equal(1.5, nud.Value);
+        }
+
+        [Fact]
         public void NumericUpDownHelperClamps()
         {
             var nud = new NumericUpDown { Minimum = 1, Maximum = 10, DecimalPlaces = 1 };
