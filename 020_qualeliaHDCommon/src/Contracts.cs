@@ -99,8 +99,8 @@ namespace qualelia.HD.Common
     /// Contract for basic DB functionalities
     /// </summary>
     //-----------------------------------------------------------------------------
-    [ServiceContract(SessionMode = SessionMode.Required)]
-    public interface IHdDbContract
+    [ServiceContract(SessionMode = SessionMode.Required, CallbackContract = typeof(IHdSessionCallback))]
+    public interface IHdDbContract : IHdSessionContract
     {
         /// <summary>
         /// SessionMode.Required means this contract can only be exposed on a binding that supports
