@@ -78,20 +78,20 @@ namespace qualelia.HD.Common
         public DynEventWriterSignal()
             : this(string.Empty, null, string.Empty, string.Empty) { }
         /// <summary>
-        /// The copy keeps the given id. Empty and null entries are dropped from the field arrays,
-        /// so the copy can be shorter than the source and then compare unequal to it.
+        /// The copy keeps the given id. Empty and null text field names are dropped, so the copy
+        /// can be shorter than the source and then compare unequal to it.
         /// </summary>
         public DynEventWriterSignal(DynEventWriterSignal other, string id)
             : base(id)
         {
             Text = new HdSegmentText(other.Text);
+            SourceId = other.SourceId;
             Priority = other.Priority;
             Format = other.Format;
 
-            // FloatFields and FloatFormats are filtered separately, so dropping an empty name but
-            // not its format shifts the name-to-format pairing.
-            FloatFields = Array.FindAll(other.FloatFields, s => !string.IsNullOrEmpty(s));
-            FloatFormats = Array.FindAll(other.FloatFormats, s => !string.IsNullOrEmpty(s));
+            // FloatFields and FloatFormats are copied whole so they stay paired by index.
+            FloatFields = (string[])other.FloatFields.Clone();
+            FloatFormats = (string[])other.FloatFormats.Clone();
             TextFields = Array.FindAll(other.TextFields, s => !string.IsNullOrEmpty(s));
             // Graph signals are cloned one by one so that edits to the copy do not reach the
             // source list.
@@ -127,10 +127,9 @@ namespace qualelia.HD.Common
                 AddInfoField("TrendSignal", s.SignalId);
                 AddInfoField("TrendGraph", s.GraphIndex.ToString());
                 AddInfoField("TrendYAxis", s.YAxisIndex.ToString());
-                // A missing axis config adds no TrendYConfig entry, so later configs shift to
-                // lower indices and can attach to the wrong signal when read back.
-                if (s.YAxisConfig != null)
-                    AddInfoField("TrendYConfig", s.YAxisConfig.SaveToString());
+                // A missing axis config adds an empty TrendYConfig entry, so later configs keep
+                // their indices and attach to the right signal when read back.
+                AddInfoField("TrendYConfig", s.YAxisConfig != null ? s.YAxisConfig.SaveToString() : string.Empty);
             }
         }
 
@@ -594,8 +593,8 @@ namespace qualelia.HD.Common
                     s.SignalId = signals[i];
                     s.GraphIndex = int.Parse(graphIdxs[i]);
                     s.YAxisIndex = int.Parse(yAxisIdxs[i]);
-                    // A signal without a matching TrendYConfig entry gets a null axis config.
-                    s.YAxisConfig = (yAxisCfgs != null && i < yAxisCfgs.Count) ? GraphConfig.AxisY.LoadFromString(yAxisCfgs[i]) : null;
+                    // A signal without a matching or with an empty TrendYConfig entry gets a null axis config.
+                    s.YAxisConfig = (yAxisCfgs != null && i < yAxisCfgs.Count && !string.IsNullOrEmpty(yAxisCfgs[i])) ? GraphConfig.AxisY.LoadFromString(yAxisCfgs[i]) : null;
 
                     graphSignals.Add(s);
                 }
