@@ -66,7 +66,7 @@ namespace qualelia.HD.Common
 
         public override int GetHashCode()
         {
-            return ChannelId.GetHashCode() << 4 + DefaultValue.GetHashCode();
+            return IsStatic() ? DefaultValue.GetHashCode() : ChannelId.GetHashCode();
         }
 
         public override string? ToString()
