@@ -75,10 +75,10 @@ namespace qualelia.HD.Common
             Priority = other.Priority;
             Folders = new List<string>(other.Folders);
             Format = other.Format;
-            // Empty and null names are dropped, so the copy can be shorter than the source and
-            // FloatFields and FloatFormats can end up with different lengths.
-            FloatFields = Array.FindAll(other.FloatFields, s => !string.IsNullOrEmpty(s));
-            FloatFormats = Array.FindAll(other.FloatFormats, s => !string.IsNullOrEmpty(s)); ;
+            // Empty and null text and blob names are dropped; FloatFields and FloatFormats are
+            // copied whole so they stay paired by index.
+            FloatFields = (string[])other.FloatFields.Clone();
+            FloatFormats = (string[])other.FloatFormats.Clone();
             TextFields = Array.FindAll(other.TextFields, s => !string.IsNullOrEmpty(s));
             BlobFields = Array.FindAll(other.BlobFields, s => !string.IsNullOrEmpty(s)); ;
             // A source whose graph signals were never built leaves this copy unbuilt too, and it
@@ -116,11 +116,15 @@ namespace qualelia.HD.Common
                 AddInfoField("TrendSignal", signal.SignalId);
                 AddInfoField("TrendGraph", signal.GraphIndex.ToString());
                 AddInfoField("TrendYAxis", signal.YAxisIndex.ToString());
-                // Signals with no axis configuration add no "TrendYConfig" entry, so that list can
-                // be shorter and its index then stops matching the other three.
+                // Signals with no axis configuration add an empty "TrendYConfig" entry, so that
+                // list keeps its index matching the other three.
                 if (signal.YAxisConfig != null)
                 {
                     AddInfoField("TrendYConfig", signal.YAxisConfig.SaveToString());
+                }
+                else
+                {
+                    AddInfoField("TrendYConfig", string.Empty);
                 }
             }
         }
@@ -468,9 +472,9 @@ namespace qualelia.HD.Common
                     signal.SignalId = signals[i];
                     signal.GraphIndex = int.Parse(graphIndices[i]);
                     signal.YAxisIndex = int.Parse(axisIndices[i]);
-                    // A missing or short "TrendYConfig" list gives a null config for those
-                    // signals.
-                    signal.YAxisConfig = axisConfigs != null && (i < axisConfigs.Count) ? GraphConfig.AxisY.LoadFromString(axisConfigs[i]) : null;
+                    // A missing or short "TrendYConfig" list, or an empty entry, gives a null
+                    // config for those signals.
+                    signal.YAxisConfig = axisConfigs != null && (i < axisConfigs.Count) && !string.IsNullOrEmpty(axisConfigs[i]) ? GraphConfig.AxisY.LoadFromString(axisConfigs[i]) : null;
                     graphSignals.Add(signal);
                 }
                 return graphSignals;
@@ -590,8 +594,8 @@ namespace qualelia.HD.Common
 
         public override int GetHashCode()
         {
-            // Uses the FNV prime. Folders are hashed with their numeric prefixes, so two signals
-            // that Equals treats as equal can still get different hash codes.
+            // Uses the FNV prime. Folders are hashed without their numeric prefixes, matching
+            // Equals.
             return ((((((((((((
                 base.GetHashCode() * 16777619 ^ 
                 (Text?.GetHashCode() ?? 0)) * 16777619 ^
@@ -606,7 +610,7 @@ namespace qualelia.HD.Common
                 GetHashCode(FloatFields)) * 16777619 ^
                 GetHashCode(FloatFormats)) * 16777619 ^
                 GetHashCode(BlobFields)) * 16777619 ^
-                GetHashCode(Folders);
+                GetHashCode(Folders.Select(f => f == null ? null : f.Substring(FindFolderNameStartIndex(f))));
         }
         private static int GetHashCode(IEnumerable<string> values)
         {

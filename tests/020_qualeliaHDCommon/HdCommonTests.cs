@@ -88,5 +88,21 @@ namespace qualelia.Tests.HdCommon
             Assert.True(json.Text.Equals(eventsBack.Signals[0].Text));
             Assert.Equal("1", json.Priority);
         }
+
+        [Fact]
+        public void TrendAxisConfigsStayWithTheirSignalsAfterSerializing()
+        {
+            var signal = new EventWriterSignal("Ev1", new HdSegmentText("Overheat", "", "", ""), "1", "");
+            signal.GraphSignals.Add(new GraphSignal { SignalId = "[1:1]", YAxisConfig = null });
+            signal.GraphSignals.Add(new GraphSignal { SignalId = "[1:2]", YAxisConfig = new qualelia.HD.Common.GraphConfig.AxisY { ManualMax = 50 } });
+            var ser = new DataContractSerializer(typeof(EventWriterSignal));
+            var ms = new MemoryStream();
+            ser.WriteObject(ms, signal);
+            ms.Position = 0;
+            var back = ((EventWriterSignal)ser.ReadObject(ms)).GraphSignals;
+            Assert.Equal(2, back.Count);
+            Assert.Null(back[0].YAxisConfig);
+            Assert.Equal(50, back[1].YAxisConfig.ManualMax);
+        }
     }
 }
