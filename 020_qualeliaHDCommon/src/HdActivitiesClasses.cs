@@ -149,8 +149,7 @@ namespace qualelia.HD.Common
                 AddInfoField("TrendSignal", trendSignal.SignalId);
                 AddInfoField("TrendGraph", trendSignal.GraphIndex.ToString());
                 AddInfoField("TrendYAxis", trendSignal.YAxisIndex.ToString());
-                if (trendSignal.YAxisConfig != null)
-                    AddInfoField("TrendYConfig", trendSignal.YAxisConfig.SaveToString());
+                AddInfoField("TrendYConfig", trendSignal.YAxisConfig?.SaveToString() ?? "");
             }
         }
 
@@ -369,7 +368,7 @@ namespace qualelia.HD.Common
                             trendSignal.SignalId = trendSignals[i];
                             trendSignal.GraphIndex = int.Parse(trendGraphs[i]);
                             trendSignal.YAxisIndex = int.Parse(trendYAxes[i]);
-                            trendSignal.YAxisConfig = trendYConfigs != null && i < trendYConfigs.Count ?
+                            trendSignal.YAxisConfig = trendYConfigs != null && i < trendYConfigs.Count && !string.IsNullOrEmpty(trendYConfigs[i]) ?
                                 GraphConfig.AxisY.LoadFromString(trendYConfigs[i])
                                 : null;
                             graphSignals.Add(trendSignal);
