@@ -63,14 +63,13 @@ namespace qualelia.HD.Common
 		}
 
 		/// <summary>
-		/// Equality looks only at InfoValue and InfoGroup; Stores and Text are ignored. Casting
-		/// throws InvalidCastException for an object of another type and NullReferenceException for
-		/// null.
+		/// Equality looks only at InfoValue and InfoGroup; Stores and Text are ignored. Null or an
+		/// object of another type is not equal.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			var other = (InfoFieldFilter)obj;
-			return other.InfoValue == InfoValue
+			var other = obj as InfoFieldFilter;
+			return other != null && other.InfoValue == InfoValue
 				&& other.InfoGroup == InfoGroup;
 		}
 

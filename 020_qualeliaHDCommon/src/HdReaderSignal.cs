@@ -170,9 +170,8 @@ namespace qualelia.HD.Common
 
         public override bool Equals(object obj)
         {
-            // A direct cast: any object that is not an HdReaderSignal throws InvalidCastException
-            // instead of returning false.
-            var sig = (HdReaderSignal)obj;
+            // Any object that is not an HdReaderSignal yields null here, so the result is false.
+            var sig = obj as HdReaderSignal;
             if (sig == null)
                 return false;
             return id == sig.Id && Type == sig.Type
