@@ -424,7 +424,7 @@ namespace qualelia.HD.Common
                                             selector = selectorsplit[0] + ". ";
                                         }
                                         int indexPos = key3.IndexOf('}') + 1;
-                                        if (indexPos < key3.Length)
+                                        if (selector != null && indexPos < key3.Length)
                                             key3 = key3.Insert(indexPos, selector);
                                     }
                                     int pos = mod ? GetFolderPosFromName(subMod[iSub]) : GetFolderPosFromName(infoStrings[i]);

@@ -104,5 +104,17 @@ namespace qualelia.Tests.HdCommon
             Assert.Null(back[0].YAxisConfig);
             Assert.Equal(50, back[1].YAxisConfig.ManualMax);
         }
+
+        [Fact]
+        public void ModuleWithVectorSubmoduleAndNoDotBuildsItsTree()
+        {
+            var signal = new TimeReaderSignal("[1:1]", LogicalType.TimeAnalog, new HdSegmentText("Speed"), true, true, false, DataTypeX.EquiTime, DataTypeY.Float);
+            signal.AddInfo("MOD", "Motor");
+            signal.AddInfo("SUBMOD", "Axis");
+            signal.AddInfo("SUBMOD_T", "112");
+            var store = new TimeReaderStore(new HdStoreId("localhost", 9180, "Line1"), new System.Collections.Generic.List<TimeReaderSignal> { signal });
+            var module = Assert.Single(store.GetModules());
+            Assert.Equal("Axis", Assert.Single(module.SubFolders).FolderName);
+        }
     }
 }
