@@ -370,9 +370,10 @@ namespace qualelia.HD.Common
             // the time periods load.
             config.SaveToStorage();
 
-            // Replaces the temp storage object after UpdateStorages has run, so Storages[1] still
-            // points to the default instance rather than the loaded one.
+            // Replaces the temp storage object, then refreshes Storages so Storages[1] points to
+            // the loaded instance.
             config.tempStorage = StorageConfig.LoadFromXml(xmlIn["TempStorage"], false);
+            config.UpdateStorages();
 
 			var time_periods_node = xmlIn["TimePeriods"];
 

@@ -116,5 +116,13 @@ namespace qualelia.Tests.HdCommon
             var module = Assert.Single(store.GetModules());
             Assert.Equal("Axis", Assert.Single(module.SubFolders).FolderName);
         }
+
+        [Fact]
+        public void LoadedStoreConfigListsItsOwnTempStorage()
+        {
+            var store = new HdStoreConfig("Line1", HdStoreType.Time);
+            var loaded = HdStoreConfig.LoadFromXml(Read(Write(w => store.SaveToXml(w, true, true))), true, true);
+            Assert.Same(loaded.TempStorage, loaded.Storages[1]);
+        }
     }
 }
