@@ -3,12 +3,11 @@ using System.ServiceModel;
 namespace qualelia.HD.Common
 {
 	/// <summary>
-	/// No callback contract and no base session contract, so nothing here can push to the client.
-	/// All operations are non-initiating, so another contract on the same service must start the
-	/// session.
+	/// All operations are non-initiating; the session starts with Connect of the base session
+	/// contract.
 	/// </summary>
-	[ServiceContract(SessionMode = SessionMode.Required)]
-	public interface IHdSACContract
+	[ServiceContract(SessionMode = SessionMode.Required, CallbackContract = typeof(IHdSessionCallback))]
+	public interface IHdSACContract : IHdSessionContract
 	{
 		/// <summary>
 		/// Read-only; can be called without StartEditingSAC.
