@@ -5,8 +5,8 @@ using System.Runtime.Serialization;
 namespace qualelia.HD.Common
 {
     /// <summary>
-    /// Store of event signals. The folder tree is built once on first request; annotation signals
-    /// go to their own folder under the root.
+    /// Store of event signals. The folder tree is built on first request and again after signals
+    /// are added; annotation signals go to their own folder under the root.
     /// </summary>
     [DataContract]
     public class EventReaderStore: HdReaderStore
@@ -74,6 +74,8 @@ namespace qualelia.HD.Common
                 if (eventSig != null)
                     Signals.Add(eventSig);
             }
+            dictFolders = null;
+            rootFolder = null;
         }
 
         #region retrieve tree data

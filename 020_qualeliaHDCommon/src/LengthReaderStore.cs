@@ -37,8 +37,7 @@ namespace qualelia.HD.Common
         public override int SignalCount => Signals.Count;
 
         /// <summary>
-        /// Lazily built cache keyed by Location. Signals added later through AddSignals do not
-        /// reset it.
+        /// Lazily built cache keyed by Location. Signals added later through AddSignals reset it.
         /// </summary>
         Dictionary<string, MeasurementLocation> locations;
 
@@ -54,11 +53,12 @@ namespace qualelia.HD.Common
                 if (signal is LengthReaderSignal lSignal)
                     Signals.Add(lSignal);
             }
+            locations = null;
         }
 
         void CalcMeasurementLocations()
         {
-            // Built only once; later calls reuse the cached locations.
+            // Built once per set of signals; later calls reuse the cached locations.
             if (locations != null)
                 return;
 

@@ -6,8 +6,8 @@ using System.Runtime.Serialization;
 namespace qualelia.HD.Common
 {
     /// <summary>
-    /// Store of time signals. The module, group and vector trees are built once on first request
-    /// and cached, so signals added later do not appear in them.
+    /// Store of time signals. The module, group and vector trees are built on first request and
+    /// cached until signals are added.
     /// </summary>
     [DataContract]
     public class TimeReaderStore: HdReaderStore
@@ -79,6 +79,7 @@ namespace qualelia.HD.Common
                 if (timeSig != null)
                     Signals.Add(timeSig);
             }
+            modules = groups = vectors = null;
         }
 
         public void AddTimePeriods(List<TimeReaderPeriod> timePeriods)
