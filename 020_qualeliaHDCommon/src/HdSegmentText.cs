@@ -41,6 +41,10 @@ namespace qualelia.HD.Common
 
         public override bool Equals(object obj) => Equals(obj as HdSegmentText);
 
+        public static bool operator ==(HdSegmentText a, HdSegmentText b) => Equals(a, b);
+
+        public static bool operator !=(HdSegmentText a, HdSegmentText b) => !Equals(a, b);
+
         public override int GetHashCode() => (Name ?? "").GetHashCode() ^ (Unit ?? "").GetHashCode();
 
         public int CompareTo(HdSegmentText other)

@@ -504,7 +504,7 @@ namespace qualelia.HD.Common
         }
         /// <summary>
         /// Signals with a matching Id are replaced, never duplicated. Subfolders are merged by
-        /// folder equality, so an existing equal folder is kept and the new one is dropped.
+        /// folder equality, so an existing equal folder is updated with the new one's content.
         /// </summary>
         public void UpdateFolder(DynEventFolder newFolder)
         {
@@ -515,8 +515,14 @@ namespace qualelia.HD.Common
                 signals.RemoveWhere(signal => signal.Id == sig.Id);
                 signals.Add(sig);
             }
-            //then just readd all sub folders
-            subFolders.UnionWith(newFolder.SubFolders);
+            //then update existing and add new sub folders
+            foreach (var folder in newFolder.SubFolders)
+            {
+                if (subFolders.TryGetValue(folder, out var existing))
+                    existing.UpdateFolder(folder);
+                else
+                    subFolders.Add(folder);
+            }
             // The info fields are taken over by reference, replacing the old ones entirely.
             infoFields = newFolder.infoFields;
         }

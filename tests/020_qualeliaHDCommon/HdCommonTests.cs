@@ -124,5 +124,21 @@ namespace qualelia.Tests.HdCommon
             var loaded = HdStoreConfig.LoadFromXml(Read(Write(w => store.SaveToXml(w, true, true))), true, true);
             Assert.Same(loaded.TempStorage, loaded.Storages[1]);
         }
+
+        [Fact]
+        public void UpdatedSubfolderKeepsItsSignalsAndTakesTheNewOnes()
+        {
+            DynEventFolder Folder(string signalId)
+            {
+                var root = new DynEventFolder("1", "Line1", "0", "Line1");
+                var sub = new DynEventFolder("2", "Alarms", "1", "Line1/Alarms");
+                sub.Signals.Add(new DynEventReaderSignal(signalId, new HdSegmentText(signalId), DynEventType.Alarm, "1", "", new string[0], new string[0], new string[0], true, true, false));
+                root.SubFolders.Add(sub);
+                return root;
+            }
+            DynEventFolder folder = Folder("[9:1]");
+            folder.UpdateFolder(Folder("[9:2]"));
+            Assert.Equal(2, Assert.Single(folder.SubFolders).Signals.Count);
+        }
     }
 }
