@@ -147,7 +147,7 @@ namespace qualelia.HD.Common
             // Only direct EventQuery children are read. Their document order becomes list order,
             // which Equals depends on.
             var nodeList = xmlIn.SelectNodes("child::EventQuery");
-            Queries.Capacity = Math.Min(Queries.Count, nodeList.Count);
+            Queries.Capacity = Math.Max(Queries.Capacity, Queries.Count + nodeList.Count);
             // Loaded queries are appended, so anything already in Queries stays in front of them.
             foreach (XmlNode child in nodeList)
                 Queries.Add(EventQuery.LoadFromXml(child, false));
