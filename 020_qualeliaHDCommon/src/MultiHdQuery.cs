@@ -144,7 +144,7 @@ namespace qualelia.HD.Common
             // Only direct Query children are read, in document order, and they are appended after
             // any existing items.
             var nodeList = xmlIn.SelectNodes("child::Query");
-            Queries.Capacity = Math.Min(Queries.Count, nodeList.Count);
+            Queries.Capacity = Queries.Count + nodeList.Count;
             foreach (XmlNode child in nodeList)
                 Queries.Add(HdQuery.LoadFromXml(child, false));
         }
