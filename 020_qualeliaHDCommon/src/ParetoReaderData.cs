@@ -67,7 +67,7 @@ namespace qualelia.HD.Common
             if (r != 0)
                 return r;
 
-            return rawMessage.CompareTo(other.rawMessage);
+            return string.Compare(rawMessage, other.rawMessage);
         }
 
         public bool Equals(ParetoReaderData other)
