@@ -51,9 +51,13 @@ namespace qualelia.HD.Common
 
         public int Compare(HdReaderSignal x, HdReaderSignal y)
         {
-            if (x.Type == LogicalType.Event)
+            if (x.Type == LogicalType.Event || y.Type == LogicalType.Event)
             {
-                return x.Text?.Name.CompareTo(y.Text?.Name) ?? -1;
+                if ((x.Type == LogicalType.Event) != (y.Type == LogicalType.Event))
+                {
+                    return x.Type == LogicalType.Event ? -1 : 1;
+                }
+                return string.Compare(x.Text?.Name, y.Text?.Name);
             }
 
             if (SetIdNrs(x) && SetIdNrs(y))
@@ -92,7 +96,7 @@ namespace qualelia.HD.Common
 
             if (x.Type == LogicalType.Event)
             {
-                return x.Text.Name.CompareTo(y.Text.Name);
+                return string.Compare(x.Text?.Name, y.Text?.Name);
             }
 
             try
