@@ -188,9 +188,9 @@ namespace qualelia.HD.Common
         /// <returns>The registry object</returns>
         public object? ReadObject(string section, string entry, object? defaultVal)
         {
-            // The key is opened writable with create, so reading from a missing section creates it
+            // The key is opened read-only with create, so reading from a missing section creates it
             // empty.
-            RegistryKey? key = GetKey(section, true);
+            RegistryKey? key = GetKey(section, false);
             if (key == null)
                 return defaultVal;
             object? res = defaultVal;
