@@ -86,8 +86,8 @@ namespace qualelia.HD.Common
         }
 
         /// <summary>
-        /// A null copy yields a default period with a new Guid. The signal list is shared with the
-        /// source, not cloned, so changing one list changes both.
+        /// A null copy yields a default period with a new Guid. The signal list is cloned, so
+        /// changing one list does not change the other.
         /// </summary>
         public TimePeriodConfig(TimePeriodConfig copy) : this()
         {
@@ -106,7 +106,7 @@ namespace qualelia.HD.Common
                 TimeUnit = copy.TimeUnit;
                 CleanupEmpty = copy.CleanupEmpty;
                 SignalIdMode = copy.SignalIdMode;
-                signalIds = copy.SignalIds;
+                signalIds = copy.SignalIds == null ? null : new List<string>(copy.SignalIds);
             }
         }
 
