@@ -136,9 +136,9 @@ namespace qualelia.HD.Common
                 }
                 foreach (var folder in dictFolders.Values)
                 {
-                    // Sorting by subtraction can overflow when positions are int.MinValue.
-                    folder.Signals.Sort((sig1, sig2) => sig1.FolderPos - sig2.FolderPos);
-                    folder.SubFolders.Sort((f1, f2) => f1.Pos - f2.Pos);
+                    // CompareTo is used, as positions may be int.MinValue and a subtraction could overflow.
+                    folder.Signals.Sort((sig1, sig2) => sig1.FolderPos.CompareTo(sig2.FolderPos));
+                    folder.SubFolders.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos));
                 }
             }
 

@@ -106,13 +106,13 @@ namespace qualelia.HD.Common
                     foreach (var mf in ml.DictModules.Values)
                     {
                         mf.Signals.Sort(SignalComparer);
-                        mf.SubFolders.Sort((f1, f2)=>f1.Pos - f2.Pos); //sort lists
+                        mf.SubFolders.Sort((f1, f2)=>f1.Pos.CompareTo(f2.Pos)); //sort lists
                     }
                     
                     //insert vectors as last module
                     if (Vectors.SubFolders.Count > 0)
                     {
-                        Vectors.SubFolders.Sort((f1, f2) => f1.Pos - f2.Pos); //sort 2D signals
+                        Vectors.SubFolders.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos)); //sort 2D signals
                         ml.Modules.Add(Vectors);
                     }
                 }
@@ -168,10 +168,10 @@ namespace qualelia.HD.Common
                     foreach (var gf in ml.DictGroups.Values)
                     {
                         gf.Signals.Sort(SignalComparer);
-                        gf.SubFolders.Sort((f1, f2) => f1.Pos - f2.Pos); //sort lists
+                        gf.SubFolders.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos)); //sort lists
                     }
                     //sort whole tree
-                    ml.Groups.Sort((f1, f2) => f1.Pos - f2.Pos);
+                    ml.Groups.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos));
                 }
             }
         }
@@ -207,7 +207,7 @@ namespace qualelia.HD.Common
                     foreach (var gf in ml.DictVectors.Values)
                     {
                         gf.Signals.Sort(SignalComparer);
-                        gf.SubFolders.Sort((f1, f2) => f1.Pos - f2.Pos); //sort lists
+                        gf.SubFolders.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos)); //sort lists
                     }
                 }
             }

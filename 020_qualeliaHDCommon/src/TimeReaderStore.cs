@@ -154,7 +154,7 @@ namespace qualelia.HD.Common
                 modules = modules.OrderBy(f => f.Pos).ToList();
                 if (vectors.SubFolders.Count > 0)
                 {
-                    vectors.SubFolders.Sort((f1, f2) => f1.Pos - f2.Pos);
+                    vectors.SubFolders.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos));
                     modules.Add(vectors);
                 }
             }
@@ -186,13 +186,13 @@ namespace qualelia.HD.Common
 
                 foreach (var group in dictGroups.Values)
                 {
-                    group.SubFolders.Sort((f1, f2) => f1.Pos - f2.Pos);
+                    group.SubFolders.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos));
                 }
 
                 ungroupedNode.Signals.Sort(SignalComparer);
-                // Positions may be int.MinValue, so a subtraction compare can overflow and
-                // misorder.
-                groups.Sort((f1, f2) => f1.Pos - f2.Pos);
+                // Positions may be int.MinValue, so CompareTo is used instead of a subtraction,
+                // which could overflow and misorder.
+                groups.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos));
             }
             return groups;
         }
@@ -210,9 +210,9 @@ namespace qualelia.HD.Common
                 CollectGroupStructure(Signals, null, "2D", null, dictVectors, vectors);
                 foreach (var vector in dictVectors.Values)
                 {
-                    vector.SubFolders.Sort((f1, f2) => f1.Pos - f2.Pos);
+                    vector.SubFolders.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos));
                 }
-                vectors.Sort((f1, f2) => f1.Pos - f2.Pos);
+                vectors.Sort((f1, f2) => f1.Pos.CompareTo(f2.Pos));
             }
             return vectors;
         }
