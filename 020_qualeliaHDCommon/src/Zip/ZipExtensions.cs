@@ -88,19 +88,21 @@ namespace qualelia.HD.Common.Zip
        /// <summary>
        /// Copies the entry's bytes into the stream in 1 KB blocks, starting from the stream's
        /// start. The stream must be seekable. Bytes past the written length are kept, and the entry
-       /// stream is not disposed here.
+       /// stream is disposed once copied.
        /// </summary>
        public static void Extract(this System.IO.Compression.ZipArchiveEntry entry, Stream stream)
         {
-            Stream entryStream = entry.Open();
-            if (entryStream.CanSeek)
-                entryStream.Seek(0, SeekOrigin.Begin);
-            int read;
-            byte[] buffer = new byte[1024];
-            stream.Seek(0, SeekOrigin.Begin);
-            while ((read = entryStream.Read(buffer, 0, buffer.Length)) > 0)
+            using (Stream entryStream = entry.Open())
             {
-                stream.Write(buffer, 0, read);
+                if (entryStream.CanSeek)
+                    entryStream.Seek(0, SeekOrigin.Begin);
+                int read;
+                byte[] buffer = new byte[1024];
+                stream.Seek(0, SeekOrigin.Begin);
+                while ((read = entryStream.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    stream.Write(buffer, 0, read);
+                }
             }
         }
     }
