@@ -38,7 +38,7 @@ namespace qualelia.FFT.Managed
                 bool bAdd = false;
 
                 // Slices with too many replaced values are dropped whole.
-                if (slice.FctNan < fctToleratedLoss)
+                if (slice.FctNan <= fctToleratedLoss)
                 {
                     if (slices.Count == 0)
                         bAdd = (tPrev == -1 || tPrev < slice.TimeStamp);
@@ -106,7 +106,7 @@ namespace qualelia.FFT.Managed
                     {
                         data.Clear(true);
                         sliceStart = i;
-                        sampleCount = 0;
+                        sampleCount = slices[i].Count - startIndices[i];
                     }
 
                     nextTimeStamp = slices[i].TimeStamp + slices[i].Count * timebase;
