@@ -49,9 +49,9 @@ namespace qualelia.FFT.Managed
             // When the row count shrinks, the newest rows are kept; when it grows, the rows are
             // reordered oldest first so addIndex can continue appending.
             bool recalcNeeded = false;
+            count = Math.Max(1, Math.Min(MaxCount, count));
             if (count != this.AveragingCount)
             {
-                count = Math.Max(1, Math.Min(MaxCount, count));
                 double[][] newData = new double[count][];
 
                 if (rowsFull)
@@ -269,6 +269,8 @@ namespace qualelia.FFT.Managed
             double value;
             double sum;
             int rows = rowsFull ? AveragingCount : addIndex;
+            // Once the ring has wrapped, the oldest row sits at addIndex.
+            int start = rowsFull ? addIndex : 0;
             // With no rows the sum is set to 1 so the zero value is not divided by zero.
             sum = (rows == 0) ? 1 : 0;
             // The weight sum 1 + 1/2 + 1/4 ... is the same set of weights as in the value loop,
@@ -279,7 +281,7 @@ namespace qualelia.FFT.Managed
                 value = 0;
                 for (int row = 0; row < rows; row++)
                 {
-                    value += data[row][col] / (1 << (rows - 1 - row));
+                    value += data[(start + row) % data.Length][col] / (1 << (rows - 1 - row));
                 }
                 average[col] = value / sum;
             }

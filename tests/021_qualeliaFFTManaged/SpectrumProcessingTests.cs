@@ -24,6 +24,28 @@ namespace qualelia.Tests.FFTManaged
             Assert.Equal(3, r.TimeInformations.Length);
         }
 
+        // Four blocks with amplitudes 1, 2, 4, 8 fill a linear ring of three and wrap it; switched
+        // to exponential, the ring holds 2, 4, 8 oldest first: (2/4 + 4/2 + 8) / 1.75 = 6. A fifth,
+        // silent block then halves that.
+        [Fact]
+        public void SwitchToExponentialAfterTheRingWrappedWeighsTheNewestMost()
+        {
+            var s = new CalcSettings { TbData = Tb, ResData = 1024, AveragingCount = 3, AveragingType = AveragingType.Linear, DoNotSkipSamples = true };
+            double[] amp = { 1, 2, 4, 8 };
+            var r = Run(s, 5, c =>
+            {
+                c.AddTimeData(Slice(4096, Tb, t => amp[(int)(t * 1e7 / Tb + 0.5) / 1024] * Math.Sin(2 * Math.PI * 100 * Df * t)));
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => c.NrFFTsCalculated >= 4, 10000));
+                var exp = s.Clone();
+                exp.AveragingType = AveragingType.Exponential;
+                c.ApplySettings(exp, false);
+                var silent = new SignalSlice(1000000 + 4096L * Tb, 1024);
+                for (int i = 0; i < 1024; i++) silent.Add(0f);
+                c.AddTimeData(silent);
+            });
+            Assert.Equal(3.0, r.Data[100], 6);
+        }
+
         [Theory]
         [InlineData(1)]
         [InlineData(-1)]
