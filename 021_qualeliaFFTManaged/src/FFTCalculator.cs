@@ -621,6 +621,7 @@ namespace qualelia.FFT.Managed
             applyingSettings = false;
             continueThread = false;
             areStartPauze.Set();
+            areStopPauze.Set();
             areNewInput.Set();
             calcThread.Join();
         }
