@@ -54,7 +54,7 @@ namespace qualelia.FFT.Managed
                 {
                     // Drops leading slices whose last sample lies more than half a timebase before
                     // the last stamp used. The first slice still needed is kept.
-                    if (slices[i].TimeStamp + (slices[i].Count - 1) * timebase - tbDiv2 < tLast)
+                    if (slices[i].TimeStamp + (slices[i].Count - 1) * timebase + tbDiv2 < tLast)
                         iStart = i;
                     else break;
                 }
