@@ -84,6 +84,22 @@ namespace qualelia.Mail
             BodyBuilder builder = new BodyBuilder();
             if (currMsg.Attachments.Length > 0)
             {
+                // Files marked Attached on an earlier attempt are added again to this attempt's body.
+                foreach (MailAttachment att in currMsg.Attachments)
+                {
+                    if (att.Attached)
+                    {
+                        try
+                        {
+                            builder.Attachments.Add(att.Path.Trim());
+                        }
+                        catch (Exception)
+                        {
+                            att.Attached = false;
+                            bAttachOk = false;
+                        }
+                    }
+                }
                 // bAttachOk stays true once every file was attached, so later retries skip the
                 // file checks. A failure leaves it false, and the next attempt tries only the
                 // files not yet marked Attached.
@@ -137,8 +153,8 @@ namespace qualelia.Mail
                 }
             }
 
-            // A new BodyBuilder is used on every attempt, so only the files attached during this
-            // call end up in the body. Files marked Attached on an earlier call are left out.
+            // A new BodyBuilder is used on every attempt; it holds the files attached during this
+            // call and those marked Attached on an earlier call.
             builder.TextBody = currMsg.BodyText;
             mail.Body = builder.ToMessageBody();
 

@@ -65,6 +65,30 @@ namespace qualelia.Tests.MailSending
         }
 
         [Fact]
+        public void RetriedMailKeepsItsAttachment()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "report line");
+            using (var server = new SmtpResponder("mailer", "secret") { Refuse = 1 })
+            using (var manager = new FieldManager())
+            {
+                var account = Account(server.Port, "secret");
+                var settings = new EmailMessageSettings { AccountID = account.GUID, ToField = "ops@example.com", Subject = "Report", Body = "See attachment.",
+                    Attachment = file, RetryPeriod = TimeSpan.FromSeconds(1) };
+                var message = new EmailMessage("Report", settings, account, new List<EmailFieldConfig>(), null);
+                var sent = new ManualResetEvent(false);
+                message.EmailSent += (s, t) => sent.Set();
+
+                message.Enqueue(manager, DateTime.Now, 0, new Dictionary<string, string>());
+                manager.Initialize(new List<EmailAccountSettings> { account }, new List<EmailMessage> { message });
+
+                Assert.True(sent.WaitOne(30000));
+                Assert.Contains(Path.GetFileName(file), server.Mails.Single());
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
         public void TestMailIsSentWithProgressReports()
         {
             using (var server = new SmtpResponder("mailer", "secret"))

@@ -20,6 +20,8 @@ namespace qualelia.Tests.MailSending
         public readonly List<string> Recipients = new List<string>();
         public readonly List<string> Mails = new List<string>();
         public readonly AutoResetEvent Received = new AutoResetEvent(false);
+        /// <summary>The number of mails still to be refused with a temporary error after their data.</summary>
+        public int Refuse;
 
         public SmtpResponder(string user, string password)
         {
@@ -59,6 +61,7 @@ namespace qualelia.Tests.MailSending
                         var data = new StringBuilder();
                         while ((line = reader.ReadLine()) != null && line != ".")
                             data.Append(line).Append('\n');
+                        if (Refuse > 0) { Refuse--; writer.WriteLine("451 4.3.0 Try again later"); continue; }
                         lock (Mails) Mails.Add(data.ToString());
                         writer.WriteLine("250 OK queued");
                         Received.Set();
