@@ -273,7 +273,7 @@ namespace qualelia.View.EventTable.Dialogs
 			int focusedRowHandle = gridView.FocusedRowHandle;
 			if (focusedRowHandle >= 0 && focusedRowHandle < gridView.RowCount)
 			{
-				settings.CommandRules.RemoveAt(focusedRowHandle);
+				settings.CommandRules.RemoveAt(gridView.GetDataSourceRowIndex(focusedRowHandle));
 				gridView.RefreshData();
 				if (gridView.RowCount > 0)
 				{

@@ -401,7 +401,7 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
             int rowIndex = gridView.FocusedRowHandle;
             if (rowIndex >= 0 && rowIndex < gridView.RowCount)
             {
-                settings.CommandRules.RemoveAt(rowIndex);
+                settings.CommandRules.RemoveAt(gridView.GetDataSourceRowIndex(rowIndex));
                 gridView.RefreshData();
                 if (gridView.RowCount > 0)
                 {
@@ -502,7 +502,7 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
                 CommandRule cc = settings.CommandRules[srcIndex];
                 // Without a host-provided IViewCommander the cell text is empty. Callers get ""
                 // rather than an exception.
-                if (host.GetService(typeof(IViewCommander)) is not IViewCommander commander)
+                if (host?.GetService(typeof(IViewCommander)) is not IViewCommander commander)
                 {
                     return sb.ToString();
                 }
