@@ -324,8 +324,8 @@ namespace qualelia.View.TimePeriodsTable
 
 			var guids = new List<string>();
 			var usedIds = new HashSet<string>();
-			// Only the first rule that applies to the row sends a command; both exits below break.
-			// If every view of that rule was already used, nothing is sent.
+			// Each rule that applies to the row sends a command to its views not used by an earlier rule.
+			// If every view of a rule was already used, that rule sends nothing.
 			foreach (var rule in settings.CommandRules)
 			{
 				if (!rule.AppliesTo(data))
@@ -348,12 +348,11 @@ namespace qualelia.View.TimePeriodsTable
 
 				if (guids.Count <= 0)
 				{
-					break;
+					continue;
 				}
 
 				var command = CreateCommand(data);
 				commander.SendCommand(command, guids, ParentGUIDPrefix + rule.FocusViewId, null);
-				break;
 			}
 		}
 
