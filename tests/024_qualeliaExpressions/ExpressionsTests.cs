@@ -18,7 +18,8 @@ namespace qualelia.Tests.Expressions
             public IChannelData SearchChannel(string id) => Channels.TryGetValue(id, out var c) ? c : null;
             public IChannelData GetTimeChannel() => null;
             public IChannelData SearchTextChannel(string id) => SearchChannel(id);
-            public IChannelData SearchPlaceholder(string name) => null;
+            public IChannelData SearchPlaceholder(string name) => Placeholders ? new PlaceholderChannelData(name) : null;
+            public bool Placeholders;
         }
 
         // Channels "a" = 1,2,3,4 and "b" = 10,20,30,40, one sample every 10 ticks from 0.
@@ -30,18 +31,20 @@ namespace qualelia.Tests.Expressions
             return new ExpressionManager(store);
         }
 
-        private static AnalogDataBuffer Channel(string id, params double[] values)
+        private static AnalogDataBuffer Channel(string id, params double[] values) => Channel(id, 10, values);
+
+        private static AnalogDataBuffer Channel(string id, int xBase, double[] values)
         {
-            var buffer = new AnalogDataBuffer(id, 10);
+            var buffer = new AnalogDataBuffer(id, xBase);
             buffer.Initialize(new TimeRange(0, values.Length * 10));
             foreach (double v in values)
                 buffer.Add(v);
             return buffer;
         }
 
-        private static double[] Evaluate(IExpressionItem item, TimeRange range)
+        private static double[] Evaluate(IExpressionItem item, TimeRange range, int xBase = 10)
         {
-            var result = new AnalogDataBuffer("result", 10);
+            var result = new AnalogDataBuffer("result", xBase);
             result.Initialize(range);
             item.CreateRange(range, result);
             var values = new List<double>();
@@ -49,6 +52,16 @@ namespace qualelia.Tests.Expressions
             for (it.GotoX(range.Begin); !it.IsEob(); it.Next())
                 values.Add(it.CurrentDouble);
             return values.ToArray();
+        }
+
+        private static string EvaluateText(IExpressionItem item, TimeRange range, long x)
+        {
+            var result = new TextDataBuffer("result", 10);
+            result.Initialize(range);
+            item.CreateRange(range, result);
+            var it = (ITextChannelDataIterator)result.CreateIterator(range);
+            it.GotoX(x);
+            return it.CurrentString;
         }
 
         [Fact]
@@ -64,6 +77,17 @@ namespace qualelia.Tests.Expressions
             IExpressionItem cmp = Manager().Compile("[a] >= 3 AND NOT(1 = 2)", out error);
             Assert.Null(error);
             Assert.True(cmp.Digital);
+        }
+
+        [Fact]
+        public void PlaceholderAsTextGivesZero()
+        {
+            var store = new Store { Placeholders = true };
+            IExpressionItem item = new ExpressionManager(store).Compile("ConcatText({p}, \"!\")", out ExpressionException error);
+            Assert.Null(error);
+            string text = null;
+            Assert.True(System.Threading.Tasks.Task.Run(() => text = EvaluateText(item, new TimeRange(0, 40), 0)).Wait(10000));
+            Assert.Equal("0!", text);
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace cytaRio.Shared.Inspectra
     /// <summary>
     /// Channel data iterator, used for static constants.
     /// </summary>
-    public class DynamicConstantIterator : IChannelDataIterator
+    public class DynamicConstantIterator : IChannelDataIterator, IConstantChannelDataIterator
     {
         protected double v;
         protected long currentX;
@@ -109,5 +109,7 @@ namespace cytaRio.Shared.Inspectra
         public qualelia.Expressions.DataType NativeDataType => qualelia.Expressions.DataType.Float;
 
         public bool IsEob() { return false; }
+
+        public bool IsConstant { get { return true; } }
     }
 }

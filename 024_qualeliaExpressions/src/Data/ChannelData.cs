@@ -72,7 +72,7 @@ namespace qualelia.Expressions.Data
     /// Iterator with no data: position moves as asked, values are always 0 or false, and it never
     /// reaches end of buffer.
     /// </summary>
-    class PlaceholderDummyIterator : IChannelDataIterator
+    class PlaceholderDummyIterator : IChannelDataIterator, IConstantChannelDataIterator
     {
         private readonly PlaceholderChannelData buffer;
 
@@ -102,6 +102,12 @@ namespace qualelia.Expressions.Data
         public bool IsEob() { return false; }
 
         public DataType NativeDataType { get { return DataType.Float; }  }
+
+        #endregion
+
+        #region IConstantChannelDataIterator Members
+
+        public bool IsConstant { get { return true; } }
 
         #endregion
     }
