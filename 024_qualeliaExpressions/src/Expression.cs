@@ -738,9 +738,9 @@ namespace qualelia.Expressions
 				TimeRange availableTimeRange = channelData.AvailableTime;
 				TimeRange requestedTimeRange = range;
 				// TimeRange appears to be a value type, so Intersect changes only the copy; the
-				// buffer is reused only when it lies entirely inside the request.
+				// buffer is reused only when it covers the entire request.
 				requestedTimeRange.Intersect(availableTimeRange);
-				if (requestedTimeRange != availableTimeRange)
+				if (requestedTimeRange != range)
 				{
 					//we need to recalculate, as the available time range is not sufficient
                     ((DataBuffer)channelData).Initialize(range);

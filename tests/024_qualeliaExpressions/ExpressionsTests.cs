@@ -80,6 +80,15 @@ namespace qualelia.Tests.Expressions
         }
 
         [Fact]
+        public void SecondRunOverALargerRangeRecomputesNestedTerms()
+        {
+            IExpressionItem item = Manager().Compile("([a] + 1) * 2", out ExpressionException error);
+            Assert.Null(error);
+            Assert.Equal(new[] { 6.0, 8.0 }, Evaluate(item, new TimeRange(10, 30)));
+            Assert.Equal(new[] { 4.0, 6.0, 8.0, 10.0 }, Evaluate(item, new TimeRange(0, 40)));
+        }
+
+        [Fact]
         public void PlaceholderAsTextGivesZero()
         {
             var store = new Store { Placeholders = true };
