@@ -7,6 +7,7 @@ namespace qualelia.Expressions.Functions
     /// <summary>
     /// Names the function and the zero-based argument that was rejected.
     /// </summary>
+    [Serializable]
     public class ExpressionArgumentException : System.ApplicationException
     {
         public FunctionType Function;
