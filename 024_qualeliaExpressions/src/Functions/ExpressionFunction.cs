@@ -18,6 +18,7 @@ namespace qualelia.Expressions.Functions
 
 		protected bool bInitialized;
 		protected long snapshotEnd;
+		private long snapshotEndRaw = -1;
 
 		public ExpressionFunction(FunctionInfo info)
 		{
@@ -39,9 +40,9 @@ namespace qualelia.Expressions.Functions
 		{
 			// A set snapshot end is shifted down by one sample step, so it refers to the last full
 			// step rather than the end itself.
-			if (snapshotEnd != -1)
+			if (snapshotEndRaw != -1)
 			{
-				snapshotEnd -= inserter.xBase;
+				snapshotEnd = snapshotEndRaw - inserter.xBase;
 			}
 		}
 
@@ -128,6 +129,7 @@ namespace qualelia.Expressions.Functions
 		public void SetSnapshotEnd(long xEnd)
 		{
 			snapshotEnd = xEnd;
+			snapshotEndRaw = xEnd;
 		}
 
 		/// <summary>
@@ -179,6 +181,8 @@ namespace qualelia.Expressions.Functions
 				{
 					var sLeft = left.GetFullExpression(helper);
 					var sRight = right.GetFullExpression(helper);
+					if (string.IsNullOrEmpty(sLeft) || string.IsNullOrEmpty(sRight))
+						return string.Empty;
 
 					// Nested expressions are parenthesized so precedence survives the text round
 					// trip; plain channels and constants are not.
