@@ -89,6 +89,14 @@ namespace qualelia.Tests.Expressions
         }
 
         [Fact]
+        public void FindTextOfEmptyTextPastItsEndGivesMinusOne()
+        {
+            IExpressionItem item = Manager().Compile("FindText(\"ab\", \"\", 1, 5)", out ExpressionException error);
+            Assert.Null(error);
+            Assert.Equal(new[] { -1.0 }, Evaluate(item, new TimeRange(0, 10)));
+        }
+
+        [Fact]
         public void PlaceholderAsTextGivesZero()
         {
             var store = new Store { Placeholders = true };
@@ -97,6 +105,17 @@ namespace qualelia.Tests.Expressions
             string text = null;
             Assert.True(System.Threading.Tasks.Task.Run(() => text = EvaluateText(item, new TimeRange(0, 40), 0)).Wait(10000));
             Assert.Equal("0!", text);
+        }
+
+        [Fact]
+        public void KurtosisInTimeOverAFasterResetChannelRuns()
+        {
+            var store = new Store();
+            store.Channels["a"] = Channel("a", 1, 2, 3, 4);
+            store.Channels["r"] = Channel("r", 5, new double[8]);
+            IExpressionItem item = new ExpressionManager(store).Compile("KurtosisInTime([a], 0.000004, [r])", out ExpressionException error);
+            Assert.Null(error);
+            Assert.Equal(8, Evaluate(item, new TimeRange(0, 40), 5).Length);
         }
 
         [Fact]

@@ -106,8 +106,8 @@ namespace qualelia.Expressions.Functions
                 {
                     prevAvg = sum / count;            
                     // The closing sample starts the next window as its first element; if it is NaN
-                    // the next average is NaN.
-                    sum     = value;
+                    // it starts it with zero.
+                    sum     = Double.IsNaN(value) ? 0 : value;
                     count   = 1;
                     // The closing time moves by a fixed step, not from curX, so windows stay on a
                     // fixed grid even when samples are late.

@@ -312,7 +312,7 @@ namespace qualelia.Expressions.Functions
             interval = Math.Max(interval, inserter.xBase);
             // The window must hold at least RequiredSamples samples. If it would need 100000 or
             // more, initialisation fails rather than allocate the buffer.
-            if (!InitializeInterval(interval, arguments[0].xBase))
+            if (!InitializeInterval(interval, inserter.xBase))
                 throw new Exception(Localizer.Format("ErrIntervalTooLarge", Info.Name));
             count = 0;
             sum = 0.0;
@@ -1026,10 +1026,10 @@ namespace qualelia.Expressions.Functions
                     prevPeak = peak;
                     prevSum = sum;
                     prevCf = (sum == 0 || count == 0) ? 0 : peak / Math.Sqrt(sum / count);
-                    // The closing sample seeds the next window. A NaN sample at this point puts
-                    // NaN into the new window's sums.
-                    peak = Math.Abs(val);
-                    sum = val * val;
+                    // The closing sample seeds the next window. A NaN sample at this point seeds
+                    // it with zero.
+                    peak = double.IsNaN(val) ? 0 : Math.Abs(val);
+                    sum = double.IsNaN(val) ? 0 : val * val;
                     count = 1;
                     nextX += interval;
 
@@ -1127,7 +1127,7 @@ namespace qualelia.Expressions.Functions
                     //write output and get reset			
                     prevSum = sum;
                     prevEff = Math.Sqrt(sum / count);
-                    sum = val * val;
+                    sum = double.IsNaN(val) ? 0 : val * val;
                     count = 1;
                     nextX += interval;
 
@@ -1218,6 +1218,11 @@ namespace qualelia.Expressions.Functions
 				--index;
 				if (index <= 0)
 					break;
+				if (pos >= str1.Length)
+				{
+					pos = -1;
+					break;
+				}
 			}
 			ins.Add(pos);
 		}
