@@ -108,6 +108,16 @@ namespace qualelia.Tests.Expressions
         }
 
         [Fact]
+        public void LimitAlarmWithNegativeDeadbandHoldsUntilBelowTheBand()
+        {
+            var store = new Store();
+            store.Channels["x"] = Channel("x", 1, 3, 2, 1);
+            IExpressionItem item = new ExpressionManager(store).Compile("LimitAlarm([x], 2.5, -1, 0)", out ExpressionException error);
+            Assert.Null(error);
+            Assert.Equal(new[] { 0.0, 1.0, 1.0, 0.0 }, Evaluate(item, new TimeRange(0, 40)));
+        }
+
+        [Fact]
         public void KurtosisInTimeOverAFasterResetChannelRuns()
         {
             var store = new Store();

@@ -137,9 +137,9 @@ namespace qualelia.Expressions.Functions
                 limit = args[1].CurrentDouble; // get limit from stream
                 parametersChanged = true;
             }
-            if (deadband != args[2].CurrentDouble)
+            if (deadband != Math.Abs(args[2].CurrentDouble))
             {
-                deadband = args[2].CurrentDouble; // get deadband from stream
+                deadband = Math.Abs(args[2].CurrentDouble); // get deadband from stream
                 parametersChanged = true;
             }
             var time = args[3].CurrentDouble;
