@@ -96,7 +96,7 @@ namespace qualelia.Expressions.Functions
                 if (curX >= nextX || curX == snapshotEnd)//in next interval, store previous min and start new one:
                 {
                     prevMin = min;
-                    min = input;
+                    min = double.IsNaN(input) ? double.MaxValue : input;
                     nextX += interval;
                 }
             }
@@ -190,7 +190,7 @@ namespace qualelia.Expressions.Functions
                 if (curX >= nextX || curX == snapshotEnd)//in next interval, store previous max and start new one:
                 {
                     prevMax = max;
-                    max = input;
+                    max = double.IsNaN(input) ? 0.0 : input;
                     nextX += interval;
                 }
             }
