@@ -97,6 +97,14 @@ namespace qualelia.Tests.Expressions
         }
 
         [Fact]
+        public void VarDelayOfTextWithZeroMaximumDelayPassesTheText()
+        {
+            IExpressionItem item = Manager().Compile("VarDelay(ConcatText([a], \"x\"), 0, 0)", out ExpressionException error);
+            Assert.Null(error);
+            Assert.Equal("4x", EvaluateText(item, new TimeRange(0, 40), 30));
+        }
+
+        [Fact]
         public void PlaceholderAsTextGivesZero()
         {
             var store = new Store { Placeholders = true };

@@ -98,7 +98,7 @@ namespace qualelia.Expressions.Functions
             // about maxSamples.
             if (buffer[0].Count > 1)
                 buffer[0].Count -= 1;
-            else
+            else if (buffer.Count > 1)
                 buffer.RemoveAt(0);
         }
     }
