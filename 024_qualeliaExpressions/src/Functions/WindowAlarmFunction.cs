@@ -184,9 +184,9 @@ namespace qualelia.Expressions.Functions
                 limit1 = args[1].CurrentDouble; // get upper limit from stream
                 parametersChanged = true;
             }
-            if (deadband1 != args[2].CurrentDouble)
+            if (deadband1 != Math.Abs(args[2].CurrentDouble))
             {
-                deadband1 = args[2].CurrentDouble; // get upper deadband from stream
+                deadband1 = Math.Abs(args[2].CurrentDouble); // get upper deadband from stream
                 parametersChanged = true;
             }
             if (limit2 != args[3].CurrentDouble)
@@ -194,9 +194,9 @@ namespace qualelia.Expressions.Functions
                 limit2 = args[3].CurrentDouble; // get lower limit from stream
                 parametersChanged = true;
             }
-            if (deadband2 != args[4].CurrentDouble)
+            if (deadband2 != Math.Abs(args[4].CurrentDouble))
             {
-                deadband2 = args[4].CurrentDouble; // get lower deadband from stream
+                deadband2 = Math.Abs(args[4].CurrentDouble); // get lower deadband from stream
                 parametersChanged = true;
             }
             var time = args[5].CurrentDouble;
