@@ -126,7 +126,7 @@ namespace qualelia.Expressions.Plugin
 
                 //insert result
                 if (res != null)
-                    inserter.Add(res, x);
+                    inserter.Add(res, prevx);
             }
             return true;
 
