@@ -492,10 +492,10 @@ namespace qualelia
         }
 
         /// <summary>
-        /// The keys are the upper-case names that ConvertToString gives, so the two convert back
-        /// and forth; UInt20, sized strings and UIntX are parsed separately.
+        /// The keys are the names that ConvertToString gives, compared without case, so the two
+        /// convert back and forth; UInt20, sized strings and UIntX are parsed separately.
         /// </summary>
-        private static readonly Dictionary<string, DataType> typeStrings = new Dictionary<string, DataType>
+        private static readonly Dictionary<string, DataType> typeStrings = new Dictionary<string, DataType>(StringComparer.OrdinalIgnoreCase)
             {
                 {"BOOL", DataType.dtBool},
                 {"BYTE",DataType.dtByte},

@@ -82,6 +82,13 @@ namespace qualelia.Tests.Qualelia
         }
 
         [Fact]
+        public void DualIntegerTypeConvertsBack()
+        {
+            Assert.Equal(DataType.dtInt16Dual, DataTypeExt.ConvertFromString(DataTypeExt.ConvertToString(DataType.dtInt16Dual), out bool ok));
+            Assert.True(ok);
+        }
+
+        [Fact]
         public void ServerAccessControlFiltersAndPersists()
         {
             var sac = new SACConfig();
