@@ -481,7 +481,7 @@ namespace qualelia.IoConfiguration
             // The id is checked per broker address, which is why the broker is loaded first;
             // bIsArchiver selects the id namespace used for the check.
             if (!MqttIdDuplicatesChecker.Instance.IsValidId(BrokerIpAddress, ClientId, bIsArchiver))
-                MqttIdDuplicatesChecker.Instance.GetDefaultClientId(BrokerIpAddress, bIsArchiver);
+                ClientId = MqttIdDuplicatesChecker.Instance.GetDefaultClientId(BrokerIpAddress, bIsArchiver);
 
             UseSSL = XmlHelper.LoadElementBool(pNode, "UseSSL", UseSSL);
             Tls = XmlHelper.LoadElementEnum(pNode, "TlsVersion", Tls);
@@ -581,6 +581,7 @@ namespace qualelia.IoConfiguration
             this.LastWillMessage = copyNode.LastWillMessage;
             this.LastWillDelayInterval = copyNode.LastWillDelayInterval;
             this.LastWillExpiryInterval = copyNode.LastWillExpiryInterval;
+            this.ConnectMessageEnable = copyNode.ConnectMessageEnable;
             this.ConnectMessageConnect = copyNode.ConnectMessageConnect;
             this.ConnectMessageDisconnect = copyNode.ConnectMessageDisconnect;
             this.ConnectMessageTopic = copyNode.ConnectMessageTopic;

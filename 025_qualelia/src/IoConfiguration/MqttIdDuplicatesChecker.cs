@@ -71,6 +71,19 @@ namespace qualelia.IoConfiguration
         }
 
         /// <summary>
+        /// Frees one id of this address, e.g. a default id that a loaded one replaces.
+        /// </summary>
+        public void Release(string Ip, string ClientId)
+        {
+            lock (this)
+            {
+                Dictionary<string, bool> idList;
+                if (ClientId != null && currentIds.TryGetValue(Ip.ToLower(), out idList))
+                    idList.Remove(ClientId);
+            }
+        }
+
+        /// <summary>
         /// Frees only the ids of the given kind, archiver or realtime, on every address. The
         /// address entries themselves stay.
         /// </summary>

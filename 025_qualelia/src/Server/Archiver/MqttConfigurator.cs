@@ -495,7 +495,9 @@ namespace qualelia.Server.Archiver
 			if(settings != null)
 			{
 				// Settings are replaced by a new instance, not merged, so values missing from the
-				// XML fall back to defaults.
+				// XML fall back to defaults. The replaced client id is freed, so the loaded id is
+				// not taken for a duplicate of it.
+				MqttIdDuplicatesChecker.Instance.Release(Settings.BrokerIpAddress, Settings.ClientId);
 				Settings = new CMqttConnectorSettings(this);
 				Settings.LoadFromXml(settings, true, true);
 			}
