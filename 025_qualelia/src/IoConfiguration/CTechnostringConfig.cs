@@ -410,7 +410,7 @@ namespace qualelia.IoConfiguration
                 if (techno == null) return string.Empty;
                 // A string that ends before the start yields an empty string; a string that ends
                 // inside the section yields the available tail.
-                if (techno.Length <= startIndex) return string.Empty;
+                if (startIndex < 0 || techno.Length <= startIndex) return string.Empty;
                 // E.g. start 8, length 5 on a 10-character string takes 2 characters.
                 int length = Math.Min(Length, techno.Length - startIndex);
                 return techno.Substring(startIndex, length);
