@@ -673,9 +673,9 @@ namespace qualelia.Server.Archiver
             foreach (ArchiverLevelConfiguration level in Levels)
                 level.ConvertTechnostrings(convert);
 
-            // Only the first QDR level's technostrings are converted.
-            if (QdrLevels.Count > 0)
-                QdrLevels[0].ConvertTechnostrings(convert);
+            // Every QDR level's technostrings are converted.
+            foreach (QdrLevelConfiguration qdrLevel in QdrLevels)
+                qdrLevel.ConvertTechnostrings(convert);
 
             foreach (HDArchiverLevelConfiguration hdLevel in HDLevels)
                 hdLevel.ConvertTechnostrings(convert);
