@@ -234,6 +234,8 @@ namespace qualelia.Server.Archiver
                     : qualelia.SignalId.Parse(sigID);
 
                 Seconds = instance.ReadProfileDouble(section, "PreTriggerSeconds", Seconds);
+
+                UseSignal = SignalId != qualelia.SignalId.Unassigned;
             }
 
             /// <summary>
