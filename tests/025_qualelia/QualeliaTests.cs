@@ -89,6 +89,16 @@ namespace qualelia.Tests.Qualelia
         }
 
         [Fact]
+        public void ImageTriggerModuleWithoutAnalogsIsAddedAgain()
+        {
+            var triggers = new GlobalImageTriggerConfig();
+            var module = new CModule("Cam", 3, 0, 0, new CSignal[0], new CSignal[0]);
+            triggers.AddServer(module);
+            triggers.AddServer(module);
+            Assert.Equal(16, triggers.GetServer(3).CameraConfigs.Count);
+        }
+
+        [Fact]
         public void ServerAccessControlFiltersAndPersists()
         {
             var sac = new SACConfig();

@@ -481,9 +481,8 @@ namespace qualelia.Server.Archiver
         public void UpdateCameraConfigs(CModule module)
         {
             // The count uses the same rule as the constructor: at least 16, or the last analog
-            // SignalNr + 1. Unlike the constructor, there is no guard for a null module or an
-            // empty Analog array.
-            int count = Math.Max((int)module.Analog[module.Analog.Length - 1].Id.SignalNr + 1, 16);
+            // SignalNr + 1. Unlike the constructor, there is no guard for a null module.
+            int count = Math.Max(16, module.Analog.Length > 0 ? (int)module.Analog[module.Analog.Length - 1].Id.SignalNr + 1 : 16);
 
             // This only ever grows the list. Existing entries, with their user-edited directories
             // and quotas, are never renamed or removed.
