@@ -99,6 +99,22 @@ namespace qualelia.Tests.Qualelia
         }
 
         [Fact]
+        public void MqttTriggerTopicWithoutTriggerSavesAndLoadsBack()
+        {
+            var conf = new ArchiverConfiguration(null);
+            var mqtt = new MqttLevelConfiguration();
+            mqtt.Topics.Add(new MqttTopicConfiguration { SendMode = MqttSendMode.OnTriggerRising });
+            conf.MqttLevels.Add(mqtt);
+
+            string file = Path.GetTempFileName();
+            conf.SaveToXml(file, true);
+            var loaded = ArchiverConfiguration.LoadFromXml(file);
+            File.Delete(file);
+            Assert.True(mqtt.Topics[0].IsSame(loaded.MqttLevels[0].Topics[0]));
+            Assert.Equal(mqtt.Settings.ClientId, loaded.MqttLevels[0].Settings.ClientId);
+        }
+
+        [Fact]
         public void ServerAccessControlFiltersAndPersists()
         {
             var sac = new SACConfig();

@@ -59,9 +59,8 @@ namespace qualelia.Server.Archiver
 			XmlHelper.AddElement(xmlOut, "ExpiryInterval", (double)ExpiryInterval);
 			XmlHelper.AddElement(xmlOut, "LingerMs", LingerMs);
 
-			// The trigger is written only in the trigger send modes. In those modes TriggerSignal
-			// must not be null, or this throws.
-			if(SendMode == MqttSendMode.OnTriggerFalling || SendMode == MqttSendMode.OnTriggerRising)
+			// The trigger is written only in the trigger send modes, and only when a trigger is set.
+			if((SendMode == MqttSendMode.OnTriggerFalling || SendMode == MqttSendMode.OnTriggerRising) && TriggerSignal != null)
 			{
 				XmlHelper.AddElement(xmlOut, "TriggerId", TriggerSignal.SignalId.ToString());
 				XmlHelper.AddElement(xmlOut, "TriggerProfile", TriggerSignal.Profile.Name);
