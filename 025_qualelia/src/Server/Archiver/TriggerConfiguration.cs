@@ -93,6 +93,7 @@ namespace qualelia.Server.Archiver
             LevelTrigger = XmlHelper.LoadElementBool(triggerPoolNode, "LevelTrigger", LevelTrigger);
             AutoSelectNewGlobalTriggers = XmlHelper.LoadElementBool(triggerPoolNode, "AutoSelectNewGlobalTriggers", AutoSelectNewGlobalTriggers);
 
+            Signals.Clear();
             XmlElement signalsNode = triggerPoolNode["Signals"];
             if (signalsNode != null)
             {
@@ -109,8 +110,8 @@ namespace qualelia.Server.Archiver
             // order after a load.
             Signals.Sort();
 
-            // ExternalTriggers is cleared before reading, but Signals is not, so loading into a
-            // pool that already holds signals adds the parsed ids to the existing ones.
+            // ExternalTriggers is cleared before reading, as Signals is, so loading replaces the
+            // existing entries rather than adding to them.
             ExternalTriggers.Clear();
             XmlElement trigNode = triggerPoolNode["ExternalTriggers"];
             if (trigNode != null)
