@@ -20,7 +20,9 @@ namespace qualelia.Utility
         /// </returns>
         public static void PrintVars(params Expression<Func<object>>[] args)
         {
-            PrintVars(new StringBuilder(), args);
+            StringBuilder strb = new StringBuilder();
+            PrintVars(strb, args);
+            Debug.WriteLine(strb.ToString());
         }
 
         public static void PrintVars(Logger logger, params Expression<Func<object>>[] args)
