@@ -89,13 +89,12 @@ namespace qualelia.Tests.Qualelia
         }
 
         [Fact]
-        public void ImageTriggerModuleWithoutAnalogsIsAddedAgain()
+        public void LateDecemberDaysShareNextYearsWeekOne()
         {
-            var triggers = new GlobalImageTriggerConfig();
-            var module = new CModule("Cam", 3, 0, 0, new CSignal[0], new CSignal[0]);
-            triggers.AddServer(module);
-            triggers.AddServer(module);
-            Assert.Equal(16, triggers.GetServer(3).CameraConfigs.Count);
+            // 1 January 2023 is a Sunday: with weeks from Monday, week one of 2023 starts on 26 December 2022.
+            var calc = new qualelia.Utility.WeekCalculator(System.Globalization.CalendarWeekRule.FirstDay, System.DayOfWeek.Monday, System.TimeSpan.Zero);
+            Assert.Equal(202301, calc.GetWeek(new System.DateTime(2022, 12, 27, 12, 0, 0)));
+            Assert.Equal(202301, calc.GetWeek(new System.DateTime(2022, 12, 30, 12, 0, 0)));
         }
 
         [Fact]
@@ -112,6 +111,16 @@ namespace qualelia.Tests.Qualelia
             File.Delete(file);
             Assert.True(mqtt.Topics[0].IsSame(loaded.MqttLevels[0].Topics[0]));
             Assert.Equal(mqtt.Settings.ClientId, loaded.MqttLevels[0].Settings.ClientId);
+        }
+
+        [Fact]
+        public void ImageTriggerModuleWithoutAnalogsIsAddedAgain()
+        {
+            var triggers = new GlobalImageTriggerConfig();
+            var module = new CModule("Cam", 3, 0, 0, new CSignal[0], new CSignal[0]);
+            triggers.AddServer(module);
+            triggers.AddServer(module);
+            Assert.Equal(16, triggers.GetServer(3).CameraConfigs.Count);
         }
 
         [Fact]

@@ -923,9 +923,9 @@ namespace qualelia.Utility
             dt = dt.Date;
             DateTime firstDayOfWeekOne;
             int year = dt.Year;
-            // From 29 December on, a date may already lie in week one of the next year, so next
+            // From 26 December on, a date may already lie in week one of the next year, so next
             // year's start is checked first.
-            DateTime boundary = new DateTime(year, 12, 29);
+            DateTime boundary = new DateTime(year, 12, 26);
             if (dt >= boundary)
             {
                 // If the date is before next year's week one, it stays in this year. Otherwise it
