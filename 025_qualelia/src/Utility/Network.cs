@@ -814,7 +814,7 @@ namespace qualelia.Utility
 			int result = CreateIpNetEntry(ref entry);
 			// Creation fails when an entry for this address exists, so that entry is overwritten
 			// instead.
-			if (result == 0x5010) // ERROR_OBJECT_ALREADY_EXISTS
+			if (result == 5010) // ERROR_OBJECT_ALREADY_EXISTS
 			{
 				result = SetIpNetEntry(ref entry);
 			}
