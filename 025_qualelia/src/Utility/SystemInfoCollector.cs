@@ -72,8 +72,8 @@ namespace qualelia.Utility
         {
           if (null != lmKey)
           {
-            miniDumpDir = (string)lmKey.GetValue("MinidumpDir", "");
-            fullDumpFile = (string)lmKey.GetValue("DumpFile", "");
+            miniDumpDir = (string)lmKey.GetValue("MinidumpDir", "", RegistryValueOptions.DoNotExpandEnvironmentNames);
+            fullDumpFile = (string)lmKey.GetValue("DumpFile", "", RegistryValueOptions.DoNotExpandEnvironmentNames);
             // A missing value falls back to 0.
             mode = (CrashDumpMode)lmKey.GetValue("CrashDumpEnabled", 0);
           }
