@@ -32,12 +32,21 @@ namespace qualelia.Utility
     /// </summary>
     public static string ConvertToSearchString(string pattern)
     {
-      // Backslash must be escaped first, or the backslashes added for '(', ')' and '.' would be
-      // doubled. '.' must be escaped before '?' becomes ".?", or that dot would be escaped too.
+      // Backslash must be escaped first, or the backslashes added for the other special
+      // characters would be doubled. '.' must be escaped before '?' becomes ".?", or that dot
+      // would be escaped too.
       pattern = pattern.Replace(@"\", @"\\");
       pattern = pattern.Replace("(", @"\(");
       pattern = pattern.Replace(")", @"\)");
       pattern = pattern.Replace(".", @"\.");
+      pattern = pattern.Replace("[", @"\[");
+      pattern = pattern.Replace("]", @"\]");
+      pattern = pattern.Replace("{", @"\{");
+      pattern = pattern.Replace("}", @"\}");
+      pattern = pattern.Replace("+", @"\+");
+      pattern = pattern.Replace("^", @"\^");
+      pattern = pattern.Replace("$", @"\$");
+      pattern = pattern.Replace("|", @"\|");
       pattern = pattern.Replace("?", @".?");
       pattern = pattern.Replace("*", @"\w*");
 
