@@ -186,6 +186,18 @@ namespace qualelia
 				set { lock(m_root) m_collection.Capacity = value; }
 			}
 
+			public override object Clone()
+			{
+				lock (m_root)
+					return m_collection.Clone();
+			}
+
+			public override void RemoveRange(int index, int count)
+			{
+				lock (m_root)
+					m_collection.RemoveRange(index, count);
+			}
+
 			public override int AddRange(qualeliaEventCollection x)
 			{
 				lock (m_root)
@@ -220,6 +232,11 @@ namespace qualelia
 			public override void CopyTo(qualeliaEvent[] array, int start)
 			{
 				m_collection.CopyTo(array, start);
+			}
+
+			public override object Clone()
+			{
+				return m_collection.Clone();
 			}
 
 			public override int Count => m_collection.Count;
