@@ -125,6 +125,7 @@ public class ControlDatOptions : UserControl, Forms.General.IStepWizardItem, ICo
         viewInfoFields.RefreshData();
 
         m_bInit = false;
+        ValueChanged(cbInfoFields, EventArgs.Empty);
     }
 
     /// <summary>
