@@ -88,13 +88,7 @@ namespace qualelia.HD.Client.Files
         {
             get
             {
-                if (_type == HD.Common.DataTypeX.EquiTime)
-                    return (int)(_rangeStart * TimeSpan.FromSeconds(1).Ticks);
-
-                if (_type == HD.Common.DataTypeX.EquiLength)
-                    return (int)(_rangeStart * 1000); //from m to mm
-
-                return 0;
+                return _iBlobCount;
             }
         }
 
