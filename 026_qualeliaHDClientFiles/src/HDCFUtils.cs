@@ -319,13 +319,13 @@ namespace qualelia.HD.Client.Files
             if (!reader.Digital)                        // digital => Boolean has no visual range
             {
                 string val = reader.GetInfoField("visualmin");
-                // Unlike the scale fields, visualmin and visualmax are parsed with the current
+                // Like the scale fields, visualmin and visualmax are parsed with the invariant
                 // culture. If only one of them parses, the method returns false, although min may
                 // already hold a value.
-                if (!string.IsNullOrEmpty(val) && double.TryParse(val, out min))
+                if (!string.IsNullOrEmpty(val) && double.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out min))
                 {
                     val = reader.GetInfoField("visualmax");
-                    if (!string.IsNullOrEmpty(val) && double.TryParse(val, out max))
+                    if (!string.IsNullOrEmpty(val) && double.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out max))
                         return true;
                 }
             }
