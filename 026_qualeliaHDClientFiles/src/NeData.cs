@@ -68,10 +68,9 @@ namespace qualelia.HD.Client.Files
 
         /// <summary>
         /// Bits are packed differently here: bit 31 holds the value, bit 30 the validity flag.
-        /// Because bit 31 is still present after the shift, Valid is true only when the value bit
-        /// is clear.
+        /// Bit 31 is masked off after the shift, so Valid depends on bit 30 alone.
         /// </summary>
-        public bool Valid => (value >> 30) == 1;
+        public bool Valid => ((value >> 30) & 1) == 1;
 
         /// <summary>
         /// The offset is the low 30 bits, so its range is narrower than in the other sample types.
