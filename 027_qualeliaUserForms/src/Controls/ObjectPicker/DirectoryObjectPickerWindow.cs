@@ -470,10 +470,11 @@ namespace qualelia.User.Forms.Controls.ObjectPicker
                 {
                     GlobalUnlock(selectionListPointer);
                     // Under OLE rules a null pUnkForRelease means the caller owns the HGLOBAL.
-                    // ReleaseStgMedium is still called afterwards in the outer finally.
+                    // The handle is cleared, so ReleaseStgMedium in the outer finally frees it no second time.
                     if (medium.pUnkForRelease == null)
                     {
                         GlobalFree(medium.hGlobal);
+                        medium.hGlobal = IntPtr.Zero;
                     }
                 }
             }
