@@ -144,6 +144,7 @@ namespace qualelia.User.Forms.Controls
 				}
 				userProviderRef.AllowEditing = false;
 			}
+			this.FillTree();
 		}
 
 		private IUserPropertyPane CurrentPane
