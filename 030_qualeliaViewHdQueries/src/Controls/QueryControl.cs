@@ -912,7 +912,7 @@ namespace qualelia.View.HdQueries.Controls
 			// The offered fields are the ones common to every selected signal. The list for the
 			// first signal is reduced by each following one, walking backwards so RemoveAt does
 			// not skip entries.
-			if (hdIds.Count > 0)
+			if (null != hdIds && hdIds.Count > 0)
 			{
 				if (QueryType == QueryType.Events)
 				{
