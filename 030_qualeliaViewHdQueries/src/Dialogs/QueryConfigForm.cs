@@ -375,7 +375,10 @@ namespace qualelia.View.HdQueries.Dialogs
 			// Paste is handled before the root check, so pasting onto a root node still works.
 			if (e.KeyCode == Keys.V && e.Modifiers == Keys.Control)
 			{
-				PasteCopiedElements();
+				if (ctrlTree.SelectedNode != null && IsPasteAllowed())
+				{
+					PasteCopiedElements();
+				}
 				e.Handled = true;
 			}
 
@@ -788,7 +791,7 @@ namespace qualelia.View.HdQueries.Dialogs
 		private void CutSelectedElements()
 		{
 			// no write operation / no write right
-			if (!HasHdEditRight && ctrlTree.IsServerNode(ctrlTree.SortedSelectedNodes[0]))
+			if (!IsCutAllowed())
 			{
 				return;
 			}
