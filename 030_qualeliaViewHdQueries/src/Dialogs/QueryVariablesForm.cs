@@ -245,6 +245,8 @@ namespace qualelia.View.HdQueries.Dialogs
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
+
             //Load range
             SetRange(input.Range);
 
