@@ -87,17 +87,17 @@ namespace qualelia.View.HdQueries
         }
 
         /// <summary>
-        /// The first zero component picks the span: hour 0 means the whole day, minute 0 the hour,
-        /// second 0 the minute. Otherwise it is one second. For example, 14:00:00 spans to
-        /// 14:59:59.999 and 14:30:15 to 14:30:15.999.
+        /// The trailing zero components pick the span: hour, minute and second 0 mean the whole day,
+        /// minute and second 0 the hour, second 0 the minute. Otherwise it is one second. For
+        /// example, 14:00:00 spans to 14:59:59.999 and 14:30:15 to 14:30:15.999.
         /// </summary>
         private static DateTime CalculateEndDate(DateTime dateTime)
         {
-            if (dateTime.Hour == 0)
+            if (dateTime.Hour == 0 && dateTime.Minute == 0 && dateTime.Second == 0)
             {
                 return new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 23, 59, 59, 999);
             }
-            if (dateTime.Minute ==0)
+            if (dateTime.Minute ==0 && dateTime.Second == 0)
             {
                 return new DateTime(dateTime.Year, dateTime.Month, dateTime.Day,dateTime.Hour, 59, 59, 999);
             }

@@ -5,6 +5,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Grid;
 using qualelia.HD.Client.Forms.Reader;
 using qualelia.HD.Client.Interfaces;
 using qualelia.HD.Common;
@@ -59,6 +62,24 @@ namespace qualelia.Tests.HdQueries
                 var query = form.GetServerQueries().Single(q => q.Name == "High current");
                 Assert.Same(query, form.SelectedQuery);
                 return query;
+            }
+        }
+
+        public class Stamped { public DateTime Time { get; set; } }
+
+        // A date typed into the auto filter row of a date column: 00:30:00 stands for that minute, not the whole day.
+        [Fact]
+        public void ADateFilterHalfAnHourPastMidnightMatchesThatMinute()
+        {
+            using (var grid = new GridControlWithDateTimeFilter())
+            {
+                var day = new DateTime(2024, 3, 1);
+                grid.DataSource = new List<Stamped> { new Stamped { Time = day.AddMinutes(30) }, new Stamped { Time = day.AddMinutes(30).AddSeconds(20) }, new Stamped { Time = day.AddHours(5) } };
+                var view = (GridView)grid.MainView;
+                var column = view.Columns.ColumnByFieldName("Time") ?? view.Columns.AddVisible("Time");
+                column.ColumnEdit = new RepositoryItemDateEdit();
+                view.SetAutoFilterValue(column, day.AddMinutes(30), AutoFilterCondition.Default);
+                Assert.Equal(2, view.DataRowCount);
             }
         }
 
