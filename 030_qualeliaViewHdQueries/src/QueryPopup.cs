@@ -171,7 +171,8 @@ namespace qualelia.View.HdQueries
             base.OnResize(e);
             UpdateContainedControlsBounds();
             // Remembered so the next opening reuses the size the user dragged to.
-            resizedSize = ClientSize;
+            if (Visible)
+                resizedSize = Size;
         }
     }
 }
