@@ -56,6 +56,19 @@ namespace qualelia.Tests.TimePeriodsTables
         }
 
         [Fact]
+        public void AnInfoFieldConditionStaysAnInfoFieldConditionInTheConditionDialog()
+        {
+            var type = typeof(TimePeriodsTable).Assembly.GetType("qualelia.View.TimePeriodsTable.Dialogs.FormExpression");
+            var reader = (IHdReaderWF)form.Host.GetService(typeof(IHdReaderWF));
+            using (var dialog = (Form)System.Activator.CreateInstance(type, reader))
+            {
+                type.GetMethod("SetExpression").Invoke(dialog, new object[] { new RuleExpression(RuleField.InfoField, "Bread") { FieldName = "Product" } });
+                var edited = (RuleExpression)type.GetMethod("GetExpression").Invoke(dialog, null);
+                Assert.Equal((RuleField.InfoField, "Product", "Bread"), (edited.Field, edited.FieldName, edited.Value));
+            }
+        }
+
+        [Fact]
         public void TheQueryPopupClosesAfterEachChoice()
         {
             var combo = Find<QueryEdit>(table);

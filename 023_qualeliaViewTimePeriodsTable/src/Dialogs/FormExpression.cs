@@ -134,7 +134,8 @@ namespace qualelia.View.TimePeriodsTable.Dialogs
                 new Item(Properties.Resources.StartTime, RuleField.StartTime),
                 new Item(Properties.Resources.EndTime, RuleField.EndTime),
                 new Item(Properties.Resources.StartTrigger, RuleField.StartTrigger),
-                new Item(Properties.Resources.StopTrigger, RuleField.StopTrigger)
+                new Item(Properties.Resources.StopTrigger, RuleField.StopTrigger),
+                new Item(RuleField.InfoField.ToString(), RuleField.InfoField)
             });
 
             // Sorted by the localized display text, so the order follows the UI language.
