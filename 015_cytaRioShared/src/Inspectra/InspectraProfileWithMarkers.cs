@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml;
 
 using qualelia;
@@ -554,30 +556,9 @@ namespace cytaRio.Shared.Inspectra
         /// </summary>
         protected static string ReplacePlaceholdersAtOnce(string expression, Dictionary<string, string> replacements)
         {
-            var result = new System.Text.StringBuilder();
-            int i = 0;
-            while (i < expression.Length)
-            {
-                string matched = null;
-                foreach (string placeholderOld in replacements.Keys)
-                {
-                    if (placeholderOld.Length > 0 && i + placeholderOld.Length <= expression.Length &&
-                        (matched == null || placeholderOld.Length > matched.Length) &&
-                        String.CompareOrdinal(expression, i, placeholderOld, 0, placeholderOld.Length) == 0)
-                        matched = placeholderOld;
-                }
-                if (matched != null)
-                {
-                    result.Append(replacements[matched]);
-                    i += matched.Length;
-                }
-                else
-                {
-                    result.Append(expression[i]);
-                    i++;
-                }
-            }
-            return result.ToString();
+            // The longest placeholder that matches at a position wins.
+            string pattern = String.Join("|", replacements.Keys.OrderByDescending(p => p.Length).Select(Regex.Escape));
+            return Regex.Replace(expression, pattern, m => replacements[m.Value]);
         }
 
         /// <summary>

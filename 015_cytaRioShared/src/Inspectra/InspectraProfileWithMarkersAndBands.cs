@@ -457,12 +457,12 @@ namespace cytaRio.Shared.Inspectra
                             bReplaced = true;
                         }
                     }
-                    if (bReplaced)
-                        expressionInfo.Expression = ReplacePlaceholdersAtOnce(expressionInfo.Expression, replacements);
-                    
                     // compile new expression if it was replaced somewhere
                     if (bReplaced)
+                    {
+                        expressionInfo.Expression = ReplacePlaceholdersAtOnce(expressionInfo.Expression, replacements);
                         compiler.CompileExpression(expressionInfo, false, true);
+                    }
                 }
             }
         }
@@ -661,12 +661,12 @@ namespace cytaRio.Shared.Inspectra
                             bReplaced = true;
                         }
                     }
-                    if (bReplaced)
-                        expressionInfo.Expression = ReplacePlaceholdersAtOnce(expressionInfo.Expression, replacements);
-                    
                     // compile new expression if it was replaced somewhere
                     if (bReplaced)
+                    {
+                        expressionInfo.Expression = ReplacePlaceholdersAtOnce(expressionInfo.Expression, replacements);
                         compiler.CompileExpression(expressionInfo, false, true);
+                    }
                 }
             }
         }
