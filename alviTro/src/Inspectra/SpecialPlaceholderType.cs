@@ -30,7 +30,7 @@ public enum SpecialPlaceholderType
     BandMedianPlusExprPlaceholder = 15,
     CenterFreq = Center,
     Value = 16,
-    // The names 011's expression editor gives the same kinds (in the same order).
+    // The names cytaRio.QuadaRo's expression editor gives the same kinds (in the same order).
     Artile = Center,
     Avg = Delta,
     Result = Peak,
