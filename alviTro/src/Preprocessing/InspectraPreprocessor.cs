@@ -56,12 +56,12 @@ namespace cytaRio.Shared.Preprocessing
                     // so callers should check HasSteps.
                     return -1;
                 }
-                int num = 1;
+                int subSamplingFactor = 1;
                 foreach (InspectraFilterStep current in steps)
                 {
-                    num *= current.GetSubSamplingFactor();
+                    subSamplingFactor *= current.GetSubSamplingFactor();
                 }
-                return InputTimebase * num;
+                return InputTimebase * subSamplingFactor;
             }
         }
 
@@ -141,41 +141,41 @@ namespace cytaRio.Shared.Preprocessing
 
         public int GetInputSamplesPerPreprocessPeriod(InspectraFilterStep step)
         {
-            int num = steps.IndexOf(step);
-            if (num < 0)
+            int stepIndex = steps.IndexOf(step);
+            if (stepIndex < 0)
             {
                 return -1;
             }
-            if (num == 0)
+            if (stepIndex == 0)
             {
                 return InputSamplesPerPreprocessPeriod;
             }
-            return steps[num - 1].OutputSamplesPerPreprocessPeriod;
+            return steps[stepIndex - 1].OutputSamplesPerPreprocessPeriod;
         }
 
         public int GetInputTimebase(InspectraFilterStep step)
         {
-            int num = steps.IndexOf(step);
-            if (num < 0)
+            int stepIndex = steps.IndexOf(step);
+            if (stepIndex < 0)
             {
                 return -1;
             }
-            int num2 = InputTimebase;
-            for (int i = 0; i < num; i++)
+            int timebase = InputTimebase;
+            for (int i = 0; i < stepIndex; i++)
             {
-                num2 *= steps[i].GetSubSamplingFactor();
+                timebase *= steps[i].GetSubSamplingFactor();
             }
-            return num2;
+            return timebase;
         }
 
         public long GetTotalDelay()
         {
-            long num = 0L;
+            long totalDelay = 0L;
             foreach (InspectraFilterStep current in steps)
             {
-                num += current.GetDelay();
+                totalDelay += current.GetDelay();
             }
-            return num;
+            return totalDelay;
         }
 
         public double GetTotalDelaySeconds()
@@ -204,29 +204,29 @@ namespace cytaRio.Shared.Preprocessing
         {
             if (inputData != null)
             {
-                long num = NextX + (long)InputSamplesPerPreprocessPeriod * inputData.xBase;
-                long num2 = NextX;
-                inputData.GotoX(num2);
-                int num3 = 0;
+                long endX = NextX + (long)InputSamplesPerPreprocessPeriod * inputData.xBase;
+                long x = NextX;
+                inputData.GotoX(x);
+                int sampleIndex = 0;
                 // Reads exactly one period of samples, with NaN replaced by zero. It assumes the
                 // buffer holds at least InputSamplesPerPreprocessPeriod entries.
-                while (num2 < num)
+                while (x < endX)
                 {
                     double currentDouble = inputData.CurrentDouble;
                     if (double.IsNaN(currentDouble))
                     {
                         currentDouble = 0.0;
                     }
-                    inputBuffer[num3++] = currentDouble;
-                    num2 += inputData.xBase;
-                    inputData.NextX(num2);
+                    inputBuffer[sampleIndex++] = currentDouble;
+                    x += inputData.xBase;
+                    inputData.NextX(x);
                 }
-                double[] array = inputBuffer;
+                double[] stepInput = inputBuffer;
                 foreach (InspectraFilterStep current in steps)
                 {
                     // Each step takes the previous step's output as its input.
-                    current.AdvanceOnePreprocessingPeriod(array);
-                    array = current.Output;
+                    current.AdvanceOnePreprocessingPeriod(stepInput);
+                    stepInput = current.Output;
                 }
                 NextX += preprocessPeriod;
             }
@@ -282,10 +282,10 @@ namespace cytaRio.Shared.Preprocessing
             int outputSamplesPerPreprocessPeriod = OutputSamplesPerPreprocessPeriod;
             // Processes only whole periods that fit both the range and the output array; a partial
             // tail is left for the next call, with NextX marking where it resumes.
-            for (int num = 0; CanAdvanceOnePreprocessPeriod(range) && num + outputSamplesPerPreprocessPeriod <= output.Length; num += outputSamplesPerPreprocessPeriod)
+            for (int outputIndex = 0; CanAdvanceOnePreprocessPeriod(range) && outputIndex + outputSamplesPerPreprocessPeriod <= output.Length; outputIndex += outputSamplesPerPreprocessPeriod)
             {
                 AdvanceOnePreprocessPeriod(range);
-                Array.Copy(Output, 0, output, num, outputSamplesPerPreprocessPeriod);
+                Array.Copy(Output, 0, output, outputIndex, outputSamplesPerPreprocessPeriod);
             }
         }
     }
