@@ -1402,7 +1402,7 @@ namespace cytaRio.Shared.Preprocessing
         private static double Io(double value)
         {
             // This calculates zero-order Bessel function of the first kind
-            int flag = 0;
+            int converged = 0;
 
             double a = 1;
             double b = 1;
@@ -1415,14 +1415,14 @@ namespace cytaRio.Shared.Preprocessing
                 d = a + b*b;
                 if ((d - a) < ERR_SMALL)
                 {
-                    flag = 1;
+                    converged = 1;
                     break;
                 }
 
                 a = d;
             }
             // Returns 0 if the series did not converge within MAX_TERMS terms.
-            return flag == 0 ? 0 : d;
+            return converged == 0 ? 0 : d;
         }
 
         #endregion
