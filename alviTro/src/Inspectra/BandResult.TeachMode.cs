@@ -124,7 +124,7 @@ namespace cytaRio.Shared.Inspectra
             XmlHelper.AddElement(root, nameof(LearningAveragingType), (int)LearningAveragingType);
             // The written value is always 1, whatever LearningAveragingType holds. Readers that
             // only know this element still get a value here.
-            XmlHelper.AddElement(root, "LearningMode", (int)0x1);//learningmode determines the learning mode, qualelia version before cytaRio V8.11.1 only had one learningmode type, thus here you could also use a bool
+            XmlHelper.AddElement(root, "LearningMode", 0x1);//learningmode determines the learning mode, qualelia version before cytaRio V8.11.1 only had one learningmode type, thus here you could also use a bool
             XmlHelper.AddElement(root, nameof(FixedNrAverages), FixedNrAverages);
 
             //don't write exponential learning percentage if its the default to avoid unnecessary profile changes

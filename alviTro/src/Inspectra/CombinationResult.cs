@@ -76,7 +76,7 @@ namespace cytaRio.Shared.Inspectra
 
 		public void ResetResultValues()
 		{
-			this.val = (double)0;
+			this.val = 0;
 			foreach(EventResult er in eventResults)
 				er.ResetResultValues();
 		}

@@ -630,7 +630,7 @@ namespace cytaRio.Shared.Inspectra
             XmlElement placeholder = base.SaveToXml(pDoc);
 
             //this definition values
-            XmlHelper.AddElement(placeholder, "PlaceholderFunctionType", StartTrueStopFalse ? (int)0 : (int)1);
+            XmlHelper.AddElement(placeholder, "PlaceholderFunctionType", StartTrueStopFalse ? 0 : 1);
 
             return placeholder;
         }

@@ -50,7 +50,7 @@ namespace cytaRio.Shared.Inspectra
         public void ResetResultValues()
 		{
 			// Only the value is cleared; the frequency keeps its last value.
-			this.val = (double)0;
+			this.val = 0;
 		}
 
 		public MarkerResult Clone()
