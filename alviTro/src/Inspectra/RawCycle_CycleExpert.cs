@@ -17,7 +17,7 @@ namespace cytaRio.Shared.Inspectra
 
   public class LengthTriggerInfo
   {
-    private readonly double d;
+    private readonly double span;
 
     public LengthTriggerInfo(double start, double stop, double actualStart)
     {
@@ -26,7 +26,7 @@ namespace cytaRio.Shared.Inspectra
       ActualStart = actualStart;
       // The span is measured from the actual start, not the configured one. If Stop equals
       // ActualStart, the division in GetProgress produces infinity or NaN.
-      d = Math.Abs(Stop - ActualStart);
+      span = Math.Abs(Stop - ActualStart);
     }
 
     public double Start { get; }
@@ -42,9 +42,9 @@ namespace cytaRio.Shared.Inspectra
     public double GetProgress(double l)
     {
       if (ProgressIsRising)
-      { return Math.Max(0, (l - ActualStart) / (d)); }
+      { return Math.Max(0, (l - ActualStart) / (span)); }
       else
-      { return Math.Max(0, ((ActualStart - l) / (d))); }
+      { return Math.Max(0, ((ActualStart - l) / (span))); }
     }
 
     public bool IsBeforeStart(double l)
