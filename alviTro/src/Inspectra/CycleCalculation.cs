@@ -1070,7 +1070,7 @@ namespace cytaRio.Shared.Inspectra
                 // 99999 asks for the most recently finished band in live mode. If no band is
                 // finished yet, the number stays 99999 and the lookup below fails unless such a
                 // band is configured.
-                if (LiveUpdates && fn.Number == 99999)
+                if (LiveUpdates && fn.Number == InspectraCycleProfile.LastBandNumber)
                 {
                     int bandnr = ActualLastBandNumber;
                     if (bandnr >= 0)
@@ -1128,7 +1128,7 @@ namespace cytaRio.Shared.Inspectra
             {
                 // The same 99999 mapping as in CanGetValue. fn is changed only locally, so the
                 // caller's key keeps 99999.
-                if (LiveUpdates && fn.Number == 99999)
+                if (LiveUpdates && fn.Number == InspectraCycleProfile.LastBandNumber)
                 {
                     int bandnr = ActualLastBandNumber;
                     if (bandnr >= 0)

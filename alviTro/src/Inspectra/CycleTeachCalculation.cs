@@ -66,7 +66,7 @@ namespace cytaRio.Shared.Inspectra
     /// </summary>
     public override bool CanGetValue(FunctionAndNumber fn)
     {
-      if (fn.Number == 99999 && LiveUpdates)
+      if (fn.Number == InspectraCycleProfile.LastBandNumber && LiveUpdates)
       {
         if (fn.Function == InspectraAnalogSignalFunction.TeachPercentualDifference)
           return true;
@@ -83,7 +83,7 @@ namespace cytaRio.Shared.Inspectra
         if (eventNumber >= 0 && monitoredBandValues.ContainsKey(eventNumber))
           return true;
       }
-      if (((fn.Number == 99999) && LiveUpdates) || (fn.Number < 0))
+      if (((fn.Number == InspectraCycleProfile.LastBandNumber) && LiveUpdates) || (fn.Number < 0))
       {
         if (fn.Function == InspectraAnalogSignalFunction.TeachAbsoluteDelta)
           return true;
@@ -97,7 +97,7 @@ namespace cytaRio.Shared.Inspectra
     {
       // Redirects 99999 to the last finished band. For example, bandProgressIndex 3 reads band 2,
       // and 0 returns null because no band is finished yet.
-      bool bGetFromProgress = fn.Number == 99999 && LiveUpdates;
+      bool bGetFromProgress = fn.Number == InspectraCycleProfile.LastBandNumber && LiveUpdates;
       if (bGetFromProgress)
       {
         if (bandProgressIndex <= 0)
