@@ -511,13 +511,13 @@ namespace cytaRio.Shared.Inspectra
         {
             // EnableCalculations is listed, but unlike the base list MainId appears as X.
             // Placeholders are added only when they are bound to a signal.
-            var enumerable = new List<string> { X, Y, EnableCalculations, KeyPhasor};
+            var ids = new List<string> { X, Y, EnableCalculations, KeyPhasor};
             foreach (var pair in NamesToValues)
             {
                 if (!pair.Value.IsStatic())
-                    enumerable.Add(pair.Value.StringId);
+                    ids.Add(pair.Value.StringId);
             }
-            return enumerable;
+            return ids;
         }
         public string X
         {
@@ -625,20 +625,20 @@ namespace cytaRio.Shared.Inspectra
         public override IEnumerable<string> GetSignalInputIds()
         {
             // EnableCalculations is left out of the cycle signal list.
-            var enumerable = new List<string> { MainId, TriggerStart, TriggerStop, TriggerProgress, TriggerReset, SkipData };
+            var ids = new List<string> { MainId, TriggerStart, TriggerStop, TriggerProgress, TriggerReset, SkipData };
             foreach (var pair in NamesToValues)
             {
                 if (!pair.Value.IsStatic())
-                    enumerable.Add(pair.Value.StringId);
+                    ids.Add(pair.Value.StringId);
             }
-            return enumerable;
+            return ids;
         }
         public override IEnumerable<string> GetVectorInputIds()
         {
-            var enumerable = new List<string>(base.GetVectorInputIds());
+            var ids = new List<string>(base.GetVectorInputIds());
             if (!string.IsNullOrEmpty(InputVector))
-                enumerable.Add(InputVector);
-            return enumerable;
+                ids.Add(InputVector);
+            return ids;
         }
         public override bool EqualsNotOverride(InputSettings ips)
         {
@@ -774,11 +774,11 @@ namespace cytaRio.Shared.Inspectra
 
         public override IEnumerable<string> GetSignalInputIds()
         {
-            var enumerable = new List<string> { MainId, EnableCalculations, Speed };
+            var ids = new List<string> { MainId, EnableCalculations, Speed };
             foreach (var pair in NamesToValues)
                 if (!pair.Value.IsStatic())
-                    enumerable.Add(pair.Value.StringId);
-            return enumerable;
+                    ids.Add(pair.Value.StringId);
+            return ids;
         }
         public override bool EqualsNotOverride(InputSettings ips)
         {
@@ -879,13 +879,13 @@ namespace cytaRio.Shared.Inspectra
 
         public override IEnumerable<string> GetSignalInputIds()
         {
-            var enumerable = new List<string> { MainId, Latitude, Label };
+            var ids = new List<string> { MainId, Latitude, Label };
             foreach (var pair in NamesToValues)
             {
                 if (!pair.Value.IsStatic())
-                    enumerable.Add(pair.Value.StringId);
+                    ids.Add(pair.Value.StringId);
             }
-            return enumerable;
+            return ids;
         }
         public override bool EqualsNotOverride(InputSettings ips)
         {
