@@ -211,13 +211,13 @@ namespace cytaRio.Shared.Inspectra
                 }
 
                 startTime = startX;
-                tropt = (int)itPreprocessed.xBase;
+                tropt = itPreprocessed.xBase;
                 synchrTimestamps = new List<SynchrTimestamp>();
                 // Block spacing is the block length minus the overlap; for example, 1024 samples
                 // with 512 overlap at period 100 gives a 51,200-tick step, and each entry marks a
                 // block's last sample and its start.
-                long trgstp = (long)(nrSamples - numberOfOverlappingSampling) * (long)tropt;
-                long lst = startTime + (long)nrSamples * (long)tropt - tropt;
+                long trgstp = (long)(nrSamples - numberOfOverlappingSampling) * tropt;
+                long lst = startTime + (long)nrSamples * tropt - tropt;
                 long lt = startTime;
                 // Only blocks that end before endX are produced, so a partial last block is left
                 // out.
@@ -377,14 +377,14 @@ namespace cytaRio.Shared.Inspectra
                 }
                 else if (s.PreprocessType == PreprocessType.DownSample)
                 {
-                    InspectraDownSampling.AddFilterStepsForDownsampling(inspectraPreprocessor, s.DownSampleConfiguration, (int)localTimebase);
+                    InspectraDownSampling.AddFilterStepsForDownsampling(inspectraPreprocessor, s.DownSampleConfiguration, localTimebase);
                     // Later steps and the output buffer use the period after downsampling.
                     if (s.DownSampleConfiguration.TargetTimebase > 0)
                         localTimebase = s.DownSampleConfiguration.TargetTimebase;
                 }
                 else if (s.PreprocessType == PreprocessType.Envelope)
                 {
-                    InspectraEnveloping.AddFilterStepsForEnveloping(inspectraPreprocessor, s.EnvelopeConfiguration, (int)localTimebase, 1);
+                    InspectraEnveloping.AddFilterStepsForEnveloping(inspectraPreprocessor, s.EnvelopeConfiguration, localTimebase, 1);
                 }
             }
 
