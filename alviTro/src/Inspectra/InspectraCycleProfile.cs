@@ -449,7 +449,7 @@ namespace cytaRio.Shared.Inspectra
         public static int GetMaxNumberOfBands(int realNrSamplesPerCycle)
         {
             // Half the samples per cycle, rounded down, so 101 samples allow 50 bands.
-            return (int) Math.Floor(((double)realNrSamplesPerCycle) / 2.0);
+            return (int) Math.Floor(realNrSamplesPerCycle / 2.0);
         }
 
         public virtual int GetMaxNumberOfEquidistantBands()

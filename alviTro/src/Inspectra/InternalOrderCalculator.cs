@@ -460,7 +460,7 @@ namespace cytaRio.Shared.Inspectra
           // can be smaller due to limited amount of data used previously
           long realStartStamp = Math.Max(spArray[speedStamp], cycleStart);
 
-          long syncKey = lastStartSyncStamp + (long)(numberOfSamples - 1);
+          long syncKey = lastStartSyncStamp + (numberOfSamples - 1);
 
           // Dictionary.Add throws on a duplicate key, so each sync key must be produced only once.
           requiredStartRealStamps_syncKey.Add(syncKey, realStartStamp);

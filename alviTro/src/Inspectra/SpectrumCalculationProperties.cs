@@ -296,7 +296,7 @@ namespace cytaRio.Shared.Inspectra
 					// All-bins mode uses samples = 2 * lines, for example 512 lines give 1024
 					// samples. Otherwise the ratio is 2.56, for example 400 lines give 1024
 					// samples.
-					return (int)(numberOfLines * 2);
+					return numberOfLines * 2;
 				}
 				else
 				{

@@ -68,7 +68,7 @@ namespace cytaRio.Shared.PQU
 				// A custom frequency below 51 Hz is scaled against 50 Hz, otherwise against 60 Hz.
 				// Example: 55 Hz gives 60 / 55 * 200 = 218.2 ms; 45 Hz gives 50 / 45 * 200 = 222.2
 				// ms. A custom value of zero divides by zero and gives infinity.
-				FFTWindowTime = (double)((gridFreqCustomValue < 51.0f) ? 50 : 60) / (double)gridFreqCustomValue;
+				FFTWindowTime = ((gridFreqCustomValue < 51.0f) ? 50 : 60) / (double)gridFreqCustomValue;
 				FFTWindowTime *= 200.0;
 			}
 
