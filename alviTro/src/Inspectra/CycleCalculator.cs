@@ -885,14 +885,14 @@ namespace cytaRio.Shared.Inspectra
 
                 if (currentCalculation != null)
                 {
-                    bool b = bInCycle;
+                    bool bKeepSample = bInCycle;
                     // The skip signal only leaves samples out. The cycle stays open.
-                    if (b && itSkipDataSignal != null)
+                    if (bKeepSample && itSkipDataSignal != null)
                     {
                         itSkipDataSignal.GotoX(x);
-                        b = !itSkipDataSignal.CurrentBool;
+                        bKeepSample = !itSkipDataSignal.CurrentBool;
                     }
-                    if (b)
+                    if (bKeepSample)
                     {
                         var rawCycle = currentCalculation.CurrentRawCycle as RawCycle_CycleExpert;
                         if (rawCycle != null && !rawCycle.Invalid)
