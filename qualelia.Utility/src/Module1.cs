@@ -16,7 +16,7 @@ namespace qualelia.Utility
 	/// <summary>
 	/// The native helpers of the mixed-mode original: user32/gdi32 imports and the two drawing loops
 	/// of FastGDI. Off Windows there is no user32/gdi32: the calls that are made before an overlay
-	/// window exists answer "no window", so overlays stay on the managed path (OverlayWindowManager.2.cs),
+	/// window exists answer "no window", so overlays stay on the managed path (OverlayWindowManager.ManagedPath.cs),
 	/// and the drawing loops use GDI+ on the Graphics behind the HDC.
 	/// </summary>
 	internal static unsafe class Module1
