@@ -10,12 +10,12 @@ namespace qualelia.Utility
 	{
 		public static unsafe void Rectangles(IntPtr hdc, IntPtr rectsPinned, int rCount)
 		{
-			Module1.ej((HDC__*)(void*)hdc, (tagRECT*)(void*)rectsPinned, rCount);
+			Module1.DrawRectangles((HDC__*)(void*)hdc, (tagRECT*)(void*)rectsPinned, rCount);
 		}
 
 		public static unsafe void Polyline(IntPtr hdc, IntPtr pointsPinned, int iStart, int pCount)
 		{
-			Module1.ek((HDC__*)(void*)hdc, (tagPOINT*)(void*)pointsPinned, iStart, pCount);
+			Module1.DrawPolyline((HDC__*)(void*)hdc, (tagPOINT*)(void*)pointsPinned, iStart, pCount);
 		}
 	}
 }

@@ -53,7 +53,7 @@ namespace qualelia.Utility
 		[DllImport("gdi32")] static extern int Polyline(HDC__* hdc, tagPOINT* points, int count);
 
 		/// <summary>Draws each rectangle with the DC's pen and brush (off Windows: outlines in the default black pen).</summary>
-		internal static void ej(HDC__* hdc, tagRECT* rects, int count)
+		internal static void DrawRectangles(HDC__* hdc, tagRECT* rects, int count)
 		{
 			if (Windows)
 			{
@@ -67,7 +67,7 @@ namespace qualelia.Utility
 		}
 
 		/// <summary>Draws a polyline through count points from index start.</summary>
-		internal static void ek(HDC__* hdc, tagPOINT* points, int start, int count)
+		internal static void DrawPolyline(HDC__* hdc, tagPOINT* points, int start, int count)
 		{
 			if (Windows)
 			{
