@@ -10,12 +10,12 @@ namespace qualelia.Utility
 	{
 		public static unsafe void Rectangles(IntPtr hdc, IntPtr rectsPinned, int rCount)
 		{
-			Module1.DrawRectangles((HDC__*)(void*)hdc, (tagRECT*)(void*)rectsPinned, rCount);
+			NativeMethods.DrawRectangles((HDC__*)(void*)hdc, (tagRECT*)(void*)rectsPinned, rCount);
 		}
 
 		public static unsafe void Polyline(IntPtr hdc, IntPtr pointsPinned, int iStart, int pCount)
 		{
-			Module1.DrawPolyline((HDC__*)(void*)hdc, (tagPOINT*)(void*)pointsPinned, iStart, pCount);
+			NativeMethods.DrawPolyline((HDC__*)(void*)hdc, (tagPOINT*)(void*)pointsPinned, iStart, pCount);
 		}
 	}
 }

@@ -14,12 +14,12 @@ namespace qualelia.Utility
 		public unsafe void Invalidate(Rectangle rect)
 		{
 			manager.InvalidateOverlay(rect);
-			if (!bInitialized || Module1.IsWindow((HWND__*)(void*)Handle) == 0)
+			if (!bInitialized || NativeMethods.IsWindow((HWND__*)(void*)Handle) == 0)
 			{
 				return;
 			}
 			tagRECT r = new tagRECT { left = rect.Left - windowRect.X, top = rect.Top - windowRect.Y, right = rect.Right - windowRect.X, bottom = rect.Bottom - windowRect.Y };
-			Module1.InvalidateRect((HWND__*)(void*)Handle, &r, 1);
+			NativeMethods.InvalidateRect((HWND__*)(void*)Handle, &r, 1);
 			GC.KeepAlive(this);
 		}
 
@@ -32,7 +32,7 @@ namespace qualelia.Utility
 			}
 			tagPAINTSTRUCT ps;
 			HWND__* hwnd = (HWND__*)(void*)Handle;
-			HDC__* hdc = Module1.BeginPaint(hwnd, &ps);
+			HDC__* hdc = NativeMethods.BeginPaint(hwnd, &ps);
 			using (Graphics g = Graphics.FromHdc((IntPtr)hdc))
 			{
 				g.TranslateTransform(-windowRect.X, -windowRect.Y);
@@ -40,7 +40,7 @@ namespace qualelia.Utility
 				clip.Offset(windowRect.Location);
 				paintHandler(this, new PaintEventArgs(g, clip));
 			}
-			Module1.EndPaint(hwnd, &ps);
+			NativeMethods.EndPaint(hwnd, &ps);
 		}
 
 		/// <summary>Managed path: draws this overlay on the parent's Graphics, clipped to its bounds.</summary>

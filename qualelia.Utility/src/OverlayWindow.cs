@@ -135,13 +135,13 @@ namespace qualelia.Utility
 			{
 				return;
 			}
-			if (Module1.IsWindow((HWND__*)(void*)Handle) == 0)
+			if (NativeMethods.IsWindow((HWND__*)(void*)Handle) == 0)
 			{
 				GC.KeepAlive(this);
 			}
 			else
 			{
-				Module1.InvalidateRect((HWND__*)(void*)Handle, null, 1);
+				NativeMethods.InvalidateRect((HWND__*)(void*)Handle, null, 1);
 				GC.KeepAlive(this);
 			}
 		}
@@ -151,7 +151,7 @@ namespace qualelia.Utility
 			manager.UpdateOverlay();
 			if (bInitialized)
 			{
-				Module1.UpdateWindow((HWND__*)(void*)Handle);
+				NativeMethods.UpdateWindow((HWND__*)(void*)Handle);
 				GC.KeepAlive(this);
 			}
 		}
@@ -175,8 +175,8 @@ namespace qualelia.Utility
 			if (bInitialized)
 			{
 				bInitialized = false;
-				Module1.ShowWindow((HWND__*)(void*)Handle, 0);
-				Module1.DeleteObject(hBackBrush);
+				NativeMethods.ShowWindow((HWND__*)(void*)Handle, 0);
+				NativeMethods.DeleteObject(hBackBrush);
 				DestroyHandle();
 			}
 			if (bRemoveFromManager)
@@ -198,7 +198,7 @@ namespace qualelia.Utility
 			uint num = (uint)((int)TransparentColor.B << 8);
 			uint num2 = ((uint)TransparentColor.G | num) << 8;
 			uint num3 = (uint)TransparentColor.R | num2;
-			hBackBrush = Module1.CreateSolidBrush(num3);
+			hBackBrush = NativeMethods.CreateSolidBrush(num3);
 			CreateParams createParams = new CreateParams();
 			Point location = manager.ScreenLocation;
 			createParams.X = bounds.X + location.X;
@@ -216,14 +216,14 @@ namespace qualelia.Utility
 			// and shared afterwards.
 			if ((nint)hClassBackBrush == -1)
 			{
-				hClassBackBrush = Module1.CreateSolidBrush(num3);
-				Module1.SetClassLongW(value, -10, hClassBackBrush);
+				hClassBackBrush = NativeMethods.CreateSolidBrush(num3);
+				NativeMethods.SetClassLongW(value, -10, hClassBackBrush);
 			}
 			UpdateLayeredWindowAttributes(value);
 			// The mask clears bits 22 and 23 of the style.
-			int num4 = Module1.GetWindowLongW(value, -16) & -12582913;
-			Module1.SetWindowLongW(value, -16, num4);
-			Module1.SetWindowPos(value, null, 0, 0, 0, 0, 567u);
+			int num4 = NativeMethods.GetWindowLongW(value, -16) & -12582913;
+			NativeMethods.SetWindowLongW(value, -16, num4);
+			NativeMethods.SetWindowPos(value, null, 0, 0, 0, 0, 567u);
 			// Must be set before UpdatePosition, which does nothing while uninitialized.
 			bInitialized = true;
 			UpdatePosition(true);
@@ -245,13 +245,13 @@ namespace qualelia.Utility
 					Point location2 = manager.ScreenLocation;
 					int num = location.Y + windowRect.Y;
 					int num2 = location2.X + windowRect.X;
-					Module1.SetWindowPos((HWND__*)(void*)Handle, null, num2, num, windowRect.Width, windowRect.Height, 540u);
+					NativeMethods.SetWindowPos((HWND__*)(void*)Handle, null, num2, num, windowRect.Width, windowRect.Height, 540u);
 					Point location3 = manager.ScreenLocation;
 					Point location4 = manager.ScreenLocation;
 					int num3 = location3.Y + windowRect.Y;
 					int num4 = location4.X + windowRect.X;
 					// The second call passes handle 1 as the insert-after window.
-					Module1.SetWindowPos((HWND__*)(void*)Handle, (HWND__*)1, num4, num3, windowRect.Width, windowRect.Height, 596u);
+					NativeMethods.SetWindowPos((HWND__*)(void*)Handle, (HWND__*)1, num4, num3, windowRect.Width, windowRect.Height, 596u);
 					if (bRepaint)
 					{
 						Invalidate();
@@ -260,7 +260,7 @@ namespace qualelia.Utility
 				else
 				{
 					IntPtr obj = Handle;
-					Module1.ShowWindow((HWND__*)(void*)obj, 0);
+					NativeMethods.ShowWindow((HWND__*)(void*)obj, 0);
 				}
 				GC.KeepAlive(this);
 			}
@@ -269,7 +269,7 @@ namespace qualelia.Utility
 		internal unsafe void BringWindowToTop()
 		{
 			IntPtr obj = Handle;
-			Module1.SetWindowPos((HWND__*)(void*)obj, null, 0, 0, 0, 0, 19u);
+			NativeMethods.SetWindowPos((HWND__*)(void*)obj, null, 0, 0, 0, 0, 19u);
 			GC.KeepAlive(this);
 		}
 
@@ -283,7 +283,7 @@ namespace qualelia.Utility
 			// Flag 1 alone applies only the color key; at any alpha below 255, value 3 adds
 			// constant opacity.
 			uint num5 = ((num4 != 255) ? 3u : num3);
-			Module1.SetLayeredWindowAttributes(hwnd, colorKey, (byte)num4, num5);
+			NativeMethods.SetLayeredWindowAttributes(hwnd, colorKey, (byte)num4, num5);
 			GC.KeepAlive(this);
 		}
 

@@ -17,7 +17,7 @@ namespace qualelia.Utility
 		/// The parent's window. Off Windows it is null until the parent has one: asking for it would
 		/// create it before the parent's own parent has a window, and Mono then leaves it outside.
 		/// </summary>
-		unsafe HWND__* ParentHwnd => Module1.Windows || parent.IsHandleCreated ? (HWND__*)(void*)parent.Handle : null;
+		unsafe HWND__* ParentHwnd => NativeMethods.Windows || parent.IsHandleCreated ? (HWND__*)(void*)parent.Handle : null;
 
 		/// <summary>The parent's client area on screen, clipped by the client areas of its ancestors.</summary>
 		protected Rectangle GetVisibleRect()
@@ -30,7 +30,7 @@ namespace qualelia.Utility
 
 		void HookParent()
 		{
-			if (Module1.Windows)
+			if (NativeMethods.Windows)
 				return;
 			parentTarget = parent.WindowTarget;
 			parent.WindowTarget = this;

@@ -34,7 +34,7 @@ namespace qualelia.Utility
 			HookParent();
 			windows = new List<OverlayWindow>();
 			bVisible = true;
-			bParentVisible = Module1.IsWindowVisible(ParentHwnd) != 0;
+			bParentVisible = NativeMethods.IsWindowVisible(ParentHwnd) != 0;
 			visibleRect = Rectangle.Empty;
 			overlayRect = Rectangle.Empty;
 			topWnd = (void*)(nint)(-1);
@@ -125,7 +125,7 @@ namespace qualelia.Utility
 				InvalidateOverlay(parent.ClientRectangle);
 				// If the root ancestor changed while hidden, resetting topWnd makes the tick
 				// rebuild every handle under the new owner.
-				if (value && (nint)Module1.GetAncestor(ParentHwnd, 2u) != (nint)topWnd)
+				if (value && (nint)NativeMethods.GetAncestor(ParentHwnd, 2u) != (nint)topWnd)
 				{
 					topWnd = (void*)(nint)(-1);
 					OnTimerTick(null, null);
@@ -174,10 +174,10 @@ namespace qualelia.Utility
 			}
 			// A closed or destroyed owner is rebuilt here; the branch does nothing while the
 			// ancestor is missing or hidden.
-			if (Module1.IsWindow((HWND__*)topWnd) == 0)
+			if (NativeMethods.IsWindow((HWND__*)topWnd) == 0)
 			{
 				HWND__* ancestor;
-				if ((ancestor = Module1.GetAncestor(ParentHwnd, 2u)) != null && Module1.IsWindowVisible(ancestor) != 0)
+				if ((ancestor = NativeMethods.GetAncestor(ParentHwnd, 2u)) != null && NativeMethods.IsWindowVisible(ancestor) != 0)
 				{
 					topWnd = ancestor;
 					Rectangle rectangle = parent.ClientRectangle;
@@ -204,7 +204,7 @@ namespace qualelia.Utility
 			}
 			else if (IsVisible())
 			{
-				int num = Module1.IsWindowVisible(ParentHwnd);
+				int num = NativeMethods.IsWindowVisible(ParentHwnd);
 				bool flag = num != 0;
 				Rectangle rectangle4 = parent.ClientRectangle;
 				Rectangle rectangle5 = parent.RectangleToScreen(rectangle4);

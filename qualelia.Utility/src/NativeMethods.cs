@@ -19,7 +19,7 @@ namespace qualelia.Utility
 	/// window exists answer "no window", so overlays stay on the managed path (OverlayWindowManager.ManagedPath.cs),
 	/// and the drawing loops use GDI+ on the Graphics behind the HDC.
 	/// </summary>
-	internal static unsafe class Module1
+	internal static unsafe class NativeMethods
 	{
 		internal static readonly bool Windows = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
