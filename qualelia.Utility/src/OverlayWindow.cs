@@ -61,13 +61,13 @@ namespace qualelia.Utility
 				if (!(value == bounds))
 				{
 					// Only a size change forces a repaint; a pure move just repositions.
-					bool flag = bounds.Width != value.Width || bounds.Height != value.Height;
+					bool sizeChanged = bounds.Width != value.Width || bounds.Height != value.Height;
 					manager.InvalidateOverlay(bounds);
 					bounds = value;
 					manager.InvalidateOverlay(bounds);
 					if (bInitialized)
 					{
-						UpdatePosition(flag);
+						UpdatePosition(sizeChanged);
 					}
 				}
 			}
@@ -162,11 +162,9 @@ namespace qualelia.Utility
 			{
 				return 1;
 			}
-			int num = zLevel;
-			int num2 = other.zLevel;
 			// Subtraction gives an ascending zLevel order; values far apart, such as int.MaxValue
 			// and -1, overflow and reverse the order.
-			return num - num2;
+			return zLevel - other.zLevel;
 		}
 
 		internal unsafe void Close([MarshalAs(UnmanagedType.U1)] bool bRemoveFromManager)
@@ -195,35 +193,31 @@ namespace qualelia.Utility
 		internal unsafe void Initialize(void* owner)
 		{
 			// Packs the key color as 0x00BBGGRR, the byte order GDI expects.
-			uint num = (uint)((int)TransparentColor.B << 8);
-			uint num2 = ((uint)TransparentColor.G | num) << 8;
-			uint num3 = (uint)TransparentColor.R | num2;
-			hBackBrush = NativeMethods.CreateSolidBrush(num3);
+			uint blueGreen = ((uint)TransparentColor.G | (uint)(TransparentColor.B << 8)) << 8;
+			uint colorKey = (uint)TransparentColor.R | blueGreen;
+			hBackBrush = NativeMethods.CreateSolidBrush(colorKey);
 			CreateParams createParams = new CreateParams();
-			Point location = manager.ScreenLocation;
-			createParams.X = bounds.X + location.X;
-			Point location2 = manager.ScreenLocation;
-			createParams.Y = bounds.Y + location2.Y;
+			createParams.X = bounds.X + manager.ScreenLocation.X;
+			createParams.Y = bounds.Y + manager.ScreenLocation.Y;
 			createParams.Width = bounds.Width;
 			createParams.Height = bounds.Height;
-			IntPtr parent = new IntPtr(owner);
-			createParams.Parent = parent;
+			createParams.Parent = new IntPtr(owner);
 			createParams.Style = int.MinValue;
 			createParams.ExStyle = 134742048;
 			CreateHandle(createParams);
-			HWND__* value = (HWND__*)(void*)Handle;
+			HWND__* hwnd = (HWND__*)(void*)Handle;
 			// The class brush is created only once per process, by the first window initialized,
 			// and shared afterwards.
 			if ((nint)hClassBackBrush == -1)
 			{
-				hClassBackBrush = NativeMethods.CreateSolidBrush(num3);
-				NativeMethods.SetClassLongW(value, -10, hClassBackBrush);
+				hClassBackBrush = NativeMethods.CreateSolidBrush(colorKey);
+				NativeMethods.SetClassLongW(hwnd, -10, hClassBackBrush);
 			}
-			UpdateLayeredWindowAttributes(value);
+			UpdateLayeredWindowAttributes(hwnd);
 			// The mask clears bits 22 and 23 of the style.
-			int num4 = NativeMethods.GetWindowLongW(value, -16) & -12582913;
-			NativeMethods.SetWindowLongW(value, -16, num4);
-			NativeMethods.SetWindowPos(value, null, 0, 0, 0, 0, 567u);
+			int style = NativeMethods.GetWindowLongW(hwnd, -16) & -12582913;
+			NativeMethods.SetWindowLongW(hwnd, -16, style);
+			NativeMethods.SetWindowPos(hwnd, null, 0, 0, 0, 0, 567u);
 			// Must be set before UpdatePosition, which does nothing while uninitialized.
 			bInitialized = true;
 			UpdatePosition(true);
@@ -241,17 +235,9 @@ namespace qualelia.Utility
 				bool show = manager.Visible && bVisible && !windowRect.IsEmpty;
 				if (show)
 				{
-					Point location = manager.ScreenLocation;
-					Point location2 = manager.ScreenLocation;
-					int num = location.Y + windowRect.Y;
-					int num2 = location2.X + windowRect.X;
-					NativeMethods.SetWindowPos((HWND__*)(void*)Handle, null, num2, num, windowRect.Width, windowRect.Height, 540u);
-					Point location3 = manager.ScreenLocation;
-					Point location4 = manager.ScreenLocation;
-					int num3 = location3.Y + windowRect.Y;
-					int num4 = location4.X + windowRect.X;
+					NativeMethods.SetWindowPos((HWND__*)(void*)Handle, null, manager.ScreenLocation.X + windowRect.X, manager.ScreenLocation.Y + windowRect.Y, windowRect.Width, windowRect.Height, 540u);
 					// The second call passes handle 1 as the insert-after window.
-					NativeMethods.SetWindowPos((HWND__*)(void*)Handle, (HWND__*)1, num4, num3, windowRect.Width, windowRect.Height, 596u);
+					NativeMethods.SetWindowPos((HWND__*)(void*)Handle, (HWND__*)1, manager.ScreenLocation.X + windowRect.X, manager.ScreenLocation.Y + windowRect.Y, windowRect.Width, windowRect.Height, 596u);
 					if (bRepaint)
 					{
 						Invalidate();
@@ -259,8 +245,7 @@ namespace qualelia.Utility
 				}
 				else
 				{
-					IntPtr obj = Handle;
-					NativeMethods.ShowWindow((HWND__*)(void*)obj, 0);
+					NativeMethods.ShowWindow((HWND__*)(void*)Handle, 0);
 				}
 				GC.KeepAlive(this);
 			}
@@ -268,22 +253,18 @@ namespace qualelia.Utility
 
 		internal unsafe void BringWindowToTop()
 		{
-			IntPtr obj = Handle;
-			NativeMethods.SetWindowPos((HWND__*)(void*)obj, null, 0, 0, 0, 0, 19u);
+			NativeMethods.SetWindowPos((HWND__*)(void*)Handle, null, 0, 0, 0, 0, 19u);
 			GC.KeepAlive(this);
 		}
 
 		protected unsafe void UpdateLayeredWindowAttributes(HWND__* hwnd)
 		{
-			uint num = (uint)((int)TransparentColor.B << 8);
-			uint num2 = ((uint)TransparentColor.G | num) << 8;
-			uint colorKey = (uint)TransparentColor.R | num2;
-			uint num3 = 1u;
-			int num4 = alpha;
+			uint blueGreen = ((uint)TransparentColor.G | (uint)(TransparentColor.B << 8)) << 8;
+			uint colorKey = (uint)TransparentColor.R | blueGreen;
 			// Flag 1 alone applies only the color key; at any alpha below 255, value 3 adds
 			// constant opacity.
-			uint num5 = ((num4 != 255) ? 3u : num3);
-			NativeMethods.SetLayeredWindowAttributes(hwnd, colorKey, (byte)num4, num5);
+			uint flags = ((alpha != 255) ? 3u : 1u);
+			NativeMethods.SetLayeredWindowAttributes(hwnd, colorKey, (byte)alpha, flags);
 			GC.KeepAlive(this);
 		}
 
