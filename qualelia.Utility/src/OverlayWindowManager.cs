@@ -48,14 +48,12 @@ namespace qualelia.Utility
 
 		private void DisposeManaged()
 		{
-			Timer obj = timer;
-			if (!(obj == null))
+			if (timer != null)
 			{
-				obj.Stop();
-				Timer obj2 = timer;
-				if (obj2 != null)
+				timer.Stop();
+				if (timer != null)
 				{
-					obj2.Dispose();
+					timer.Dispose();
 				}
 				timer = null;
 			}
@@ -74,12 +72,12 @@ namespace qualelia.Utility
 		{
 			OverlayWindow overlayWindow = new OverlayWindow(this, bounds, paintHandler, zLevel);
 			windows.Add(overlayWindow);
-			void* value = topWnd;
+			void* owner = topWnd;
 			// Until an owner is known, the window stays uninitialized; the next tick that finds a
 			// visible ancestor initializes it.
-			if (value != (void*)(nint)(-1))
+			if (owner != (void*)(nint)(-1))
 			{
-				overlayWindow.Initialize(value);
+				overlayWindow.Initialize(owner);
 			}
 			// Sorting by zLevel and then raising each window in turn leaves the highest zLevel on
 			// top.
@@ -102,9 +100,7 @@ namespace qualelia.Utility
 
 		public void UpdatePosition()
 		{
-			Timer obj = timer;
-			EventArgs e = EventArgs.Empty;
-			OnTimerTick(obj, e);
+			OnTimerTick(timer, EventArgs.Empty);
 		}
 
 		public unsafe bool Visible
@@ -180,12 +176,8 @@ namespace qualelia.Utility
 				if ((ancestor = NativeMethods.GetAncestor(ParentHwnd, 2u)) != null && NativeMethods.IsWindowVisible(ancestor) != 0)
 				{
 					topWnd = ancestor;
-					Rectangle rectangle = parent.ClientRectangle;
-					Rectangle rectangle2 = parent.RectangleToScreen(rectangle);
-					overlayRect = rectangle2;
-					Rectangle visibleRect = GetVisibleRect();
-					Rectangle rectangle3 = parent.RectangleToClient(visibleRect);
-					this.visibleRect = rectangle3;
+					overlayRect = parent.RectangleToScreen(parent.ClientRectangle);
+					visibleRect = parent.RectangleToClient(GetVisibleRect());
 					using (List<OverlayWindow>.Enumerator enumerator = windows.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
@@ -204,19 +196,16 @@ namespace qualelia.Utility
 			}
 			else if (IsVisible())
 			{
-				int num = NativeMethods.IsWindowVisible(ParentHwnd);
-				bool flag = num != 0;
-				Rectangle rectangle4 = parent.ClientRectangle;
-				Rectangle rectangle5 = parent.RectangleToScreen(rectangle4);
-				Rectangle visibleRect2 = GetVisibleRect();
-				Rectangle rectangle6 = parent.RectangleToClient(visibleRect2);
+				bool parentVisible = NativeMethods.IsWindowVisible(ParentHwnd) != 0;
+				Rectangle screenRect = parent.RectangleToScreen(parent.ClientRectangle);
+				Rectangle clientVisibleRect = parent.RectangleToClient(GetVisibleRect());
 				// Windows are moved and repainted only when screen position, visible area or
 				// parent visibility changed.
-				if (!(rectangle5 == overlayRect) || !(rectangle6 == this.visibleRect) || flag != bParentVisible)
+				if (!(screenRect == overlayRect) || !(clientVisibleRect == visibleRect) || parentVisible != bParentVisible)
 				{
-					bParentVisible = flag;
-					overlayRect = rectangle5;
-					this.visibleRect = rectangle6;
+					bParentVisible = parentVisible;
+					overlayRect = screenRect;
+					visibleRect = clientVisibleRect;
 					using (List<OverlayWindow>.Enumerator enumerator = windows.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
