@@ -43,9 +43,8 @@ namespace qualelia.Utility
 			// Points passed to MoveTo are relative to the starting bounds; this offset turns them
 			// into overlay coordinates.
 			location = bounds.Location;
-			OverlayWindow overlayWindow = windowManager.CreateOverlayWindow(bounds, OnPaint, zLevel);
-			window = overlayWindow;
-			overlayWindow.Visible = true;
+			window = windowManager.CreateOverlayWindow(bounds, OnPaint, zLevel);
+			window.Visible = true;
 			GC.KeepAlive(this);
 		}
 
@@ -55,22 +54,19 @@ namespace qualelia.Utility
 			if (pen != null)
 			{
 				window.Close();
-				Pen obj = pen;
-				if (obj != null)
+				if (pen != null)
 				{
-					obj.Dispose();
+					pen.Dispose();
 				}
 				pen = null;
-				Font obj2 = textFont;
-				if (obj2 != null)
+				if (textFont != null)
 				{
-					obj2.Dispose();
+					textFont.Dispose();
 				}
 				textFont = null;
-				Pen obj3 = tooltipPen;
-				if (obj3 != null)
+				if (tooltipPen != null)
 				{
-					obj3.Dispose();
+					tooltipPen.Dispose();
 				}
 				tooltipPen = null;
 			}
@@ -85,29 +81,25 @@ namespace qualelia.Utility
 			Rectangle bounds = window.Bounds;
 			if (newRect.Left < bounds.Left + 1)
 			{
-				int num = 1 - newRect.Left;
-				int num2 = bounds.Left + num;
-				newRect.X += num2;
-				newRect.Width -= num2;
+				int overhang = bounds.Left + (1 - newRect.Left);
+				newRect.X += overhang;
+				newRect.Width -= overhang;
 			}
 			if (newRect.Top < bounds.Top + 1)
 			{
-				int num3 = 1 - newRect.Top;
-				int num4 = bounds.Top + num3;
-				newRect.Y += num4;
-				newRect.Height -= num4;
+				int overhang = bounds.Top + (1 - newRect.Top);
+				newRect.Y += overhang;
+				newRect.Height -= overhang;
 			}
 			if (newRect.Right > bounds.Right - 1)
 			{
-				int num5 = 1 - bounds.Right;
-				int num6 = newRect.Right + num5;
-				newRect.Width -= num6;
+				int overhang = newRect.Right + (1 - bounds.Right);
+				newRect.Width -= overhang;
 			}
 			if (newRect.Bottom > bounds.Bottom - 1)
 			{
-				int num7 = 1 - bounds.Bottom;
-				int num8 = newRect.Bottom + num7;
-				newRect.Height -= num8;
+				int overhang = newRect.Bottom + (1 - bounds.Bottom);
+				newRect.Height -= overhang;
 			}
 			if (currentRect == newRect)
 			{
@@ -117,13 +109,11 @@ namespace qualelia.Utility
 			// The old and new areas are widened by 3 pixels to cover the 2-pixel pen stroke.
 			if (currentRect.Width > 0 && currentRect.Height > 0)
 			{
-				Rectangle rectangle = Rectangle.Inflate(currentRect, 3, 3);
-				window.Invalidate(rectangle);
+				window.Invalidate(Rectangle.Inflate(currentRect, 3, 3));
 			}
 			if (newRect.Width > 0 && newRect.Height > 0)
 			{
-				Rectangle rectangle2 = Rectangle.Inflate(newRect, 3, 3);
-				window.Invalidate(rectangle2);
+				window.Invalidate(Rectangle.Inflate(newRect, 3, 3));
 			}
 			currentRect = newRect;
 			window.Invalidate();
@@ -135,8 +125,7 @@ namespace qualelia.Utility
 		{
 			// Normalizes the drag from origin, so dragging up or left still yields a positive-size
 			// rectangle.
-			Rectangle rectangle = Rectangle.FromLTRB(Math.Min(origin.X, newPos.X), Math.Min(origin.Y, newPos.Y), Math.Max(origin.X, newPos.X), Math.Max(origin.Y, newPos.Y));
-			MoveTo(rectangle);
+			MoveTo(Rectangle.FromLTRB(Math.Min(origin.X, newPos.X), Math.Min(origin.Y, newPos.Y), Math.Max(origin.X, newPos.X), Math.Max(origin.Y, newPos.Y)));
 			GC.KeepAlive(this);
 		}
 
@@ -153,12 +142,10 @@ namespace qualelia.Utility
 
 		public void SetFont(string font, float fontSize)
 		{
-			Font text = new Font(font, fontSize, FontStyle.Bold);
-			textFont = text;
+			textFont = new Font(font, fontSize, FontStyle.Bold);
 			// Label box size comes from measuring "0000", so longer text can spill past the gray
 			// background.
-			Size size = TextRenderer.MeasureText("0000", text);
-			textSize = size;
+			textSize = TextRenderer.MeasureText("0000", textFont);
 			GC.KeepAlive(this);
 		}
 
@@ -176,16 +163,13 @@ namespace qualelia.Utility
 			}
 			if (!currentRect.IsEmpty)
 			{
-				Graphics graphics = e.Graphics;
-				Pen obj = pen;
-				graphics.DrawRectangle(obj, currentRect);
+				e.Graphics.DrawRectangle(pen, currentRect);
 			}
 			if (showAdditionalValue)
 			{
 				if (tooltipPen == null)
 				{
-					Color color = Color.Gray;
-					tooltipPen = new Pen(color);
+					tooltipPen = new Pen(Color.Gray);
 				}
 				if (textFont == null)
 				{
@@ -194,26 +178,11 @@ namespace qualelia.Utility
 				}
 				if (textSize == Size.Empty)
 				{
-					Size size = TextRenderer.MeasureText("0000", textFont);
-					textSize = size;
+					textSize = TextRenderer.MeasureText("0000", textFont);
 				}
 				// The label sits at the rectangle's top-left corner plus the SetOffset shift.
-				int num = yOffset + currentRect.Y;
-				int num2 = xOffset + currentRect.X;
-				Graphics graphics2 = e.Graphics;
-				Pen obj2 = tooltipPen;
-				graphics2.FillRectangle(obj2.Brush, num2, num, textSize.Width, textSize.Height);
-				float num3 = yOffset;
-				float num4 = (float)currentRect.Y;
-				float num5 = num3 + num4;
-				float num6 = xOffset;
-				float num7 = (float)currentRect.X;
-				float x = num6 + num7;
-				Graphics graphics3 = e.Graphics;
-				string s = text;
-				Font font = textFont;
-				Pen obj3 = pen;
-				graphics3.DrawString(s, font, obj3.Brush, x, num5);
+				e.Graphics.FillRectangle(tooltipPen.Brush, xOffset + currentRect.X, yOffset + currentRect.Y, textSize.Width, textSize.Height);
+				e.Graphics.DrawString(text, textFont, pen.Brush, (float)xOffset + (float)currentRect.X, (float)yOffset + (float)currentRect.Y);
 			}
 			GC.KeepAlive(this);
 		}
