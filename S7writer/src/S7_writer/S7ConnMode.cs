@@ -1,5 +1,5 @@
 using System.Reflection;
-using b;
+using CrtImplementationDetails;
 using vc.cppcli.attributes.h;
 
 namespace S7_writer

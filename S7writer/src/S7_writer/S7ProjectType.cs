@@ -1,5 +1,5 @@
 using System.Reflection;
-using b;
+using CrtImplementationDetails;
 using vc.cppcli.attributes.i;
 
 namespace S7_writer

@@ -1,10 +1,10 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace b
+namespace CrtImplementationDetails
 {
 	[Serializable]
-	internal class OpenMPWithMultipleAppdomainsException : Exception
+	internal class OpenMPWithMultipleAppdomainsException : System.Exception
 	{
 		/// <summary>
 		/// Required so the [Serializable] exception can be rebuilt when it is deserialized, for
