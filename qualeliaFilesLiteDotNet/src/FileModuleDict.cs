@@ -31,7 +31,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         CQualeliaFile* file = m_file;
         int key1 = key;
         // A null result means there is no module with this number in the file.
-        CModule* cmodulePtr1 = Module1.adi(file, key1);
+        CModule* cmodulePtr1 = Module1.FindModule(file, key1);
         if ((IntPtr) cmodulePtr1 == IntPtr.Zero)
           throw new ArgumentException("The requested module was not found in this file.");
         CModule* cmodulePtr2 = cmodulePtr1;
@@ -81,7 +81,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         throw new ArgumentException("The file this module belongs to has been closed.");
       bool flag;
       // Unlike the indexer, a missing module gives false here instead of an exception.
-      if (Module1.adi(this.m_file, key) == null)
+      if (Module1.FindModule(this.m_file, key) == null)
         flag = false;
       else
         flag = true;

@@ -51,7 +51,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public virtual unsafe bool Contains(int key)
     {
       bool flag;
-      if (Module1.adi(this.m_reader.m_file, key) == null)
+      if (Module1.FindModule(this.m_reader.m_file, key) == null)
         flag = false;
       else
         flag = true;

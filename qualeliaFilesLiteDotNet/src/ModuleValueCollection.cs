@@ -52,7 +52,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public virtual unsafe bool Contains(QualeliaModuleReader other)
     {
       bool flag;
-      if (Module1.adi(this.m_reader.m_file, other.ModuleNumber) == null)
+      if (Module1.FindModule(this.m_reader.m_file, other.ModuleNumber) == null)
         flag = false;
       else
         flag = true;

@@ -73,7 +73,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         CQualeliaFile* cibaFilePtr1 = this.m_file;
         CQualeliaFile* file = this.m_file;
         int module = this.m_module;
-        CModule* cmodulePtr1 = Module1.adi(file, module);
+        CModule* cmodulePtr1 = Module1.FindModule(file, module);
         // The returned dictionary points into native memory, so it must not be used after the file
         // closes.
         InfoFieldDictionary qualeliaFieldDictionary = new InfoFieldDictionary(cibaFilePtr1, &cmodulePtr1->m_header);

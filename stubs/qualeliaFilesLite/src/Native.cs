@@ -140,7 +140,7 @@ namespace std
 public static unsafe class Module1
 {
     /// <summary>The module with this number, or null.</summary>
-    public static CModule* adi(CQualeliaFile* file, int moduleNr)
+    public static CModule* FindModule(CQualeliaFile* file, int moduleNr)
     {
         foreach (QdatSection s in file->Model.Modules)
             if (((CModule*)s.Native)->m_number == moduleNr)
