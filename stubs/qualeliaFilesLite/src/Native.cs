@@ -149,7 +149,7 @@ public static unsafe class Module1
     }
 
     /// <summary>Frees an ANSI string buffer (allocated with Marshal.StringToHGlobalAnsi).</summary>
-    public static void amv(void* p)
+    public static void FreeAnsiString(void* p)
     {
         if (p != null)
             Marshal.FreeHGlobal((IntPtr)p);

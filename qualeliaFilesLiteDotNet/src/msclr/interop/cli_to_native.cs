@@ -22,7 +22,7 @@ namespace msclr.interop
     /// </summary>
     private unsafe void FreeBuffer()
     {
-      Module1.amv((void*) this._ptr);
+      Module1.FreeAnsiString((void*) this._ptr);
       GC.KeepAlive((object) this);
     }
 
@@ -31,7 +31,7 @@ namespace msclr.interop
     {
       if (disposing)
       {
-        Module1.amv((void*) this._ptr);
+        Module1.FreeAnsiString((void*) this._ptr);
         GC.KeepAlive((object) this);
       }
       else
