@@ -11,12 +11,12 @@ namespace qualelia.qualeliaFilesLiteDotNet
     /// <summary>
     /// Native iterator. It stays null until enumeration starts and is freed in Dispose.
     /// </summary>
-    private unsafe dg* pIt;
+    private unsafe module_iterator* pIt;
     private QualeliaFileReader m_reader;
 
     internal unsafe ModuleEnumerator(QualeliaFileReader reader)
     {
-      this.pIt = (dg*) 0;
+      this.pIt = (module_iterator*) 0;
       this.m_reader = reader;
     }
 
@@ -31,12 +31,12 @@ namespace qualelia.qualeliaFilesLiteDotNet
     {
       if (disposing)
       {
-        dg* pIt = this.pIt;
+        module_iterator* pIt = this.pIt;
         // A null pointer means enumeration never started, so there is nothing to free.
         if (pIt != null)
         {
           Module1.delete((void*) pIt, 4U);
-          this.pIt = (dg*) 0;
+          this.pIt = (module_iterator*) 0;
         }
         GC.KeepAlive((object) this);
       }

@@ -23,19 +23,19 @@ namespace qualelia.qualeliaFilesLiteDotNet
     /// <summary>
     /// Steps a native module iterator (made on the first call) to the next module of the file.
     /// </summary>
-    internal static unsafe bool MoveNext(QualeliaFileReader reader, ref dg* it)
+    internal static unsafe bool MoveNext(QualeliaFileReader reader, ref module_iterator* it)
     {
       if (reader.m_bFileClosed.fileClosed)
         throw new InvalidOperationException("File not opened");
       if (it == null)
       {
-        it = (dg*) Marshal.AllocHGlobal(sizeof(dg));
+        it = (module_iterator*) Marshal.AllocHGlobal(sizeof(module_iterator));
         it->m_index = -1;
       }
       return ++it->m_index < *(int*) ((byte*) reader.m_file + 140);
     }
 
-    internal static unsafe QualeliaModuleReader Current(QualeliaFileReader reader, dg* it)
+    internal static unsafe QualeliaModuleReader Current(QualeliaFileReader reader, module_iterator* it)
     {
       if (reader.m_bFileClosed.fileClosed)
         throw new InvalidOperationException("File not opened");

@@ -131,7 +131,7 @@ public struct CChannelReader
 namespace std
 {
     /// <summary>Native module iterator: the index of the current module.</summary>
-    public struct dg
+    public struct module_iterator
     {
         public int m_index;
     }
