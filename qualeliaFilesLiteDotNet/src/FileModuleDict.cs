@@ -28,23 +28,17 @@ namespace qualelia.qualeliaFilesLiteDotNet
       {
         if (this.m_reader.m_bFileClosed.fileClosed)
           throw new ArgumentException("The file this module belongs to has been closed.");
-        CQualeliaFile* file = m_file;
-        int key1 = key;
         // A null result means there is no module with this number in the file.
-        CModule* cmodulePtr1 = Module1.FindModule(file, key1);
-        if ((IntPtr) cmodulePtr1 == IntPtr.Zero)
+        CModule* module = Module1.FindModule(m_file, key);
+        if ((IntPtr) module == IntPtr.Zero)
           throw new ArgumentException("The requested module was not found in this file.");
-        CModule* cmodulePtr2 = cmodulePtr1;
         // The new module reader takes the reader's current file pointer and closed flag, so it
         // sees when the file is closed.
-        CQualeliaFile* file1 = m_reader.m_file;
-        QualeliaReader reader = m_reader;
-        FileClosedSignaller closed = m_reader.m_bFileClosed;
-        QualeliaModuleReader qualeliaModuleReader = new QualeliaModuleReader(file1, reader, cmodulePtr2, closed);
+        QualeliaModuleReader moduleReader = new QualeliaModuleReader(m_reader.m_file, m_reader, module, m_reader.m_bFileClosed);
         // Keeps this object reachable until the native lookup and the wrapper creation have
         // finished.
         GC.KeepAlive((object) this);
-        return qualeliaModuleReader;
+        return moduleReader;
       }
     }
 

@@ -33,11 +33,8 @@ namespace qualelia.qualeliaFilesLiteDotNet
       // Keys are compared case-insensitively, so "ImageIndex" and "imageindex" find the same
       // entry.
       var d = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-      var key = "imageIndex";
-      var num = this.m_icon;
       // The icon is stored as text, for example 13 becomes "13".
-      string str = num.ToString();
-      d.Add(key, str);
+      d.Add("imageIndex", this.m_icon.ToString());
       d.Add("name", this.m_name);
       this.m_infofields = new ReadOnlyCaseInsensitiveStringDictionary<string>(d);
     }
@@ -70,15 +67,12 @@ namespace qualelia.qualeliaFilesLiteDotNet
         // file is open.
         if (this.m_bFileClosed.fileClosed)
           throw new InvalidOperationException("File not opened");
-        CQualeliaFile* cibaFilePtr1 = this.m_file;
-        CQualeliaFile* file = this.m_file;
-        int module = this.m_module;
-        CModule* cmodulePtr1 = Module1.FindModule(file, module);
+        CModule* module = Module1.FindModule(this.m_file, this.m_module);
         // The returned dictionary points into native memory, so it must not be used after the file
         // closes.
-        InfoFieldDictionary qualeliaFieldDictionary = new InfoFieldDictionary(cibaFilePtr1, &cmodulePtr1->m_header);
+        InfoFieldDictionary infoFields = new InfoFieldDictionary(this.m_file, &module->m_header);
         GC.KeepAlive((object) this);
-        return (IDictionary<string, string>) qualeliaFieldDictionary;
+        return (IDictionary<string, string>) infoFields;
       }
     }
 
@@ -91,9 +85,9 @@ namespace qualelia.qualeliaFilesLiteDotNet
         QualeliaFileReader reader = this.m_reader as QualeliaFileReader;
         if (reader != null)
         {
-          IList<QualeliaChannelReader> iblist = (IList<QualeliaChannelReader>) reader.ChannelsOnModule(this.m_module);
+          IList<QualeliaChannelReader> channels = (IList<QualeliaChannelReader>) reader.ChannelsOnModule(this.m_module);
           GC.KeepAlive((object) this);
-          return iblist;
+          return channels;
         }
         GC.KeepAlive((object) this);
         return (IList<QualeliaChannelReader>) null;
