@@ -73,14 +73,14 @@ namespace qualelia.qualeliaFilesLiteDotNet
     {
       if (this.m_reader.m_bFileClosed.fileClosed)
         throw new ArgumentException("The file this module belongs to has been closed.");
-      bool flag;
+      bool found;
       // Unlike the indexer, a missing module gives false here instead of an exception.
       if (Module1.FindModule(this.m_file, key) == null)
-        flag = false;
+        found = false;
       else
-        flag = true;
+        found = true;
       GC.KeepAlive((object) this);
-      return flag;
+      return found;
     }
 
     public virtual void Add(KeyValuePair<int, QualeliaModuleReader> kvp) => throw new ReadOnlyException();
@@ -99,19 +99,19 @@ namespace qualelia.qualeliaFilesLiteDotNet
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool Contains(KeyValuePair<int, QualeliaModuleReader> kvp)
     {
-      bool flag;
+      bool found;
       // This matches on the key only. The module reader in the pair is not compared by identity,
       // because the indexer always builds a fresh instance.
       if (this.TryGetValue(kvp.Key, out QualeliaModuleReader module) && 
           module != null && 
           module.ModuleNumber == kvp.Key)
       {
-        flag = true;
+        found = true;
       }
       else
-        flag = false;
+        found = false;
       GC.KeepAlive((object) this);
-      return flag;
+      return found;
     }
 
     public virtual void Clear() => throw new ReadOnlyException();

@@ -51,13 +51,13 @@ namespace qualelia.qualeliaFilesLiteDotNet
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual unsafe bool Contains(QualeliaModuleReader other)
     {
-      bool flag;
+      bool found;
       if (Module1.FindModule(this.m_reader.m_file, other.ModuleNumber) == null)
-        flag = false;
+        found = false;
       else
-        flag = true;
+        found = true;
       GC.KeepAlive((object) this);
-      return flag;
+      return found;
     }
 
     /// <summary>

@@ -31,17 +31,17 @@ namespace qualelia.qualeliaFilesLiteDotNet
     [return: MarshalAs(UnmanagedType.U1)]
     public override bool ContainsKey(string key)
     {
-      bool flag = this.m_data.ContainsKey(key.ToLower());
+      bool found = this.m_data.ContainsKey(key.ToLower());
       GC.KeepAlive((object) this);
-      return flag;
+      return found;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public override bool TryGetValue(string key, out ValueType value)
     {
-      bool flag = this.m_data.TryGetValue(key.ToLower(), out value);
+      bool found = this.m_data.TryGetValue(key.ToLower(), out value);
       GC.KeepAlive((object) this);
-      return flag;
+      return found;
     }
   }
 }

@@ -57,9 +57,9 @@ namespace qualelia.qualeliaFilesLiteDotNet
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool ContainsKey(KeyType key)
     {
-      bool flag = this.m_data.ContainsKey(key);
+      bool found = this.m_data.ContainsKey(key);
       GC.KeepAlive((object) this);
-      return flag;
+      return found;
     }
 
     /// <summary>
@@ -79,9 +79,9 @@ namespace qualelia.qualeliaFilesLiteDotNet
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool TryGetValue(KeyType key, out ValueType value)
     {
-      bool flag = this.m_data.TryGetValue(key, out value);
+      bool found = this.m_data.TryGetValue(key, out value);
       GC.KeepAlive((object) this);
-      return flag;
+      return found;
     }
 
     public virtual ICollection<ValueType> Values
@@ -111,9 +111,9 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public virtual bool Contains(KeyValuePair<KeyType, ValueType> keyval)
     {
       // Uses the wrapped dictionary's pair equality, which compares both the key and the value.
-      bool flag = this.m_data.Contains(keyval);
+      bool found = this.m_data.Contains(keyval);
       GC.KeepAlive((object) this);
-      return flag;
+      return found;
     }
 
     public virtual void Clear() => throw new ReadOnlyException();
