@@ -37,7 +37,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         QualeliaModuleReader moduleReader = new QualeliaModuleReader(m_reader.m_file, m_reader, module, m_reader.m_bFileClosed);
         // Keeps this object reachable until the native lookup and the wrapper creation have
         // finished.
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return moduleReader;
       }
     }
@@ -58,7 +58,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         // This reads the same native int at the same offset as ModuleKeyCollection.Count and
         // ModuleValueCollection.Count, so the three counts always agree.
         int count = *(int*) ((byte*) this.m_file + 140);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return count;
       }
     }
@@ -79,7 +79,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         found = false;
       else
         found = true;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
 
@@ -110,7 +110,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       }
       else
         found = false;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
 

@@ -29,7 +29,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       get
       {
         int count = *(int*) ((byte*) this.m_header + 8);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return count;
       }
     }
@@ -48,7 +48,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public virtual void Add(KeyValuePair<string, string> keyval)
     {
       this.Add(keyval.Key, keyval.Value);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -58,12 +58,12 @@ namespace qualelia.qualeliaFilesLiteDotNet
 
     public virtual unsafe IEnumerator<KeyValuePair<string, string>> GetEnumerator()
     {
-      return (IEnumerator<KeyValuePair<string, string>>) new InfoFieldEnumerator(this.m_header);
+      return new InfoFieldEnumerator(this.m_header);
     }
 
     public virtual unsafe IEnumerator NonGenericGetEnumerator()
     {
-      return (IEnumerator) new InfoFieldEnumerator(this.m_header);
+      return new InfoFieldEnumerator(this.m_header);
     }
 
     IEnumerator IEnumerable.GetEnumerator() => this.NonGenericGetEnumerator();
@@ -71,8 +71,8 @@ namespace qualelia.qualeliaFilesLiteDotNet
     /// <summary>
     /// Keys and Values are live views over the same native header, not copies.
     /// </summary>
-    public virtual unsafe ICollection<string> Keys => (ICollection<string>) new InfoFieldKeyOrValueCollection(this.m_header, true);
+    public virtual unsafe ICollection<string> Keys => new InfoFieldKeyOrValueCollection(this.m_header, true);
 
-    public virtual unsafe ICollection<string> Values => (ICollection<string>) new InfoFieldKeyOrValueCollection(this.m_header, false);
+    public virtual unsafe ICollection<string> Values => new InfoFieldKeyOrValueCollection(this.m_header, false);
   }
 }

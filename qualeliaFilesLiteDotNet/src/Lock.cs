@@ -18,7 +18,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       // The lock is taken in the constructor, so an exception after this point and before Dispose
       // leaves the monitor held.
       Monitor.Enter(this.m_pObject);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
@@ -26,15 +26,15 @@ namespace qualelia.qualeliaFilesLiteDotNet
       if (disposing)
       {
         Monitor.Exit(this.m_pObject);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
       }
     }
 
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 }

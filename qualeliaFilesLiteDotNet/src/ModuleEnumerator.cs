@@ -22,7 +22,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
 
     public virtual KeyValuePair<int, QualeliaModuleReader> Current => this.CurrentCommon();
 
-    object IEnumerator.Current => (object) this.CurrentCommon();
+    object IEnumerator.Current => this.CurrentCommon();
 
     /// <summary>
     /// The iterator is freed only when Dispose is called. A finalizer does not free it.
@@ -38,15 +38,15 @@ namespace qualelia.qualeliaFilesLiteDotNet
           Module1.delete((void*) pIt, 4U);
           this.pIt = (module_iterator*) 0;
         }
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
       }
     }
 
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 }

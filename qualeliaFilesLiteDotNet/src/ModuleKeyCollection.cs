@@ -39,7 +39,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       get
       {
         int count = *(int*) ((byte*) this.m_reader.m_file + 140);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return count;
       }
     }
@@ -55,16 +55,16 @@ namespace qualelia.qualeliaFilesLiteDotNet
         found = false;
       else
         found = true;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
 
     /// <summary>
     /// Each call returns a new enumerator that owns native state and must be disposed.
     /// </summary>
-    public virtual IEnumerator<int> GetEnumerator() => (IEnumerator<int>) new ModuleKeyEnumerator(this.m_reader);
+    public virtual IEnumerator<int> GetEnumerator() => new ModuleKeyEnumerator(this.m_reader);
 
-    public virtual IEnumerator EnumeratorNonGeneric() => (IEnumerator) new ModuleKeyEnumerator(this.m_reader);
+    public virtual IEnumerator EnumeratorNonGeneric() => new ModuleKeyEnumerator(this.m_reader);
 
     IEnumerator IEnumerable.GetEnumerator() => this.EnumeratorNonGeneric();
   }

@@ -33,15 +33,15 @@ namespace qualelia.qualeliaFilesLiteDotNet
           this.pIt = (module_iterator*) 0;
           Module1.delete((void*) pIt, 4U);
         }
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
       }
     }
 
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 }

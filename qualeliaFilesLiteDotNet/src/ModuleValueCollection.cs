@@ -39,7 +39,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       get
       {
         int count = *(int*) ((byte*) this.m_reader.m_file + 140);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return count;
       }
     }
@@ -56,7 +56,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         found = false;
       else
         found = true;
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
 
@@ -65,12 +65,12 @@ namespace qualelia.qualeliaFilesLiteDotNet
     /// </summary>
     public virtual IEnumerator<QualeliaModuleReader> GetEnumerator()
     {
-      return (IEnumerator<QualeliaModuleReader>) new ModuleValueEnumerator(this.m_reader);
+      return new ModuleValueEnumerator(this.m_reader);
     }
 
     public virtual IEnumerator EnumeratorNonGeneric()
     {
-      return (IEnumerator) new ModuleValueEnumerator(this.m_reader);
+      return new ModuleValueEnumerator(this.m_reader);
     }
 
     IEnumerator IEnumerable.GetEnumerator() => this.EnumeratorNonGeneric();

@@ -25,7 +25,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     /// </summary>
     public virtual QualeliaModuleReader Current => this.CurrentCommon();
 
-    object IEnumerator.Current => (object) this.CurrentCommon();
+    object IEnumerator.Current => this.CurrentCommon();
 
     /// <summary>
     /// The iterator is freed only through Dispose, so callers must dispose the enumerator, for
@@ -41,15 +41,15 @@ namespace qualelia.qualeliaFilesLiteDotNet
           Module1.delete((void*) pIt, 4U);
           this.pIt = (module_iterator*) 0;
         }
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
       }
     }
 
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 }

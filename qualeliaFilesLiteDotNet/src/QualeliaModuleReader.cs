@@ -71,8 +71,8 @@ namespace qualelia.qualeliaFilesLiteDotNet
         // The returned dictionary points into native memory, so it must not be used after the file
         // closes.
         InfoFieldDictionary infoFields = new InfoFieldDictionary(this.m_file, &module->m_header);
-        GC.KeepAlive((object) this);
-        return (IDictionary<string, string>) infoFields;
+        GC.KeepAlive(this);
+        return infoFields;
       }
     }
 
@@ -85,12 +85,12 @@ namespace qualelia.qualeliaFilesLiteDotNet
         QualeliaFileReader reader = this.m_reader as QualeliaFileReader;
         if (reader != null)
         {
-          IList<QualeliaChannelReader> channels = (IList<QualeliaChannelReader>) reader.ChannelsOnModule(this.m_module);
-          GC.KeepAlive((object) this);
+          IList<QualeliaChannelReader> channels = reader.ChannelsOnModule(this.m_module);
+          GC.KeepAlive(this);
           return channels;
         }
-        GC.KeepAlive((object) this);
-        return (IList<QualeliaChannelReader>) null;
+        GC.KeepAlive(this);
+        return null;
       }
     }
 

@@ -37,7 +37,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       this.name = name;
       SortedDictionary<int, QualeliaModuleReader> dictionary = new SortedDictionary<int, QualeliaModuleReader>();
       this.modules = dictionary;
-      this.roModules = (IDictionary<int, QualeliaModuleReader>) new ReadOnlyDictionary<int, QualeliaModuleReader>((IDictionary<int, QualeliaModuleReader>) dictionary);
+      this.roModules = new ReadOnlyDictionary<int, QualeliaModuleReader>(dictionary);
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     internal void AddModule(int modNr, QualeliaModuleReader mod)
     {
       this.modules.Add(modNr, mod);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
   }
 }

@@ -23,7 +23,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       this.m_channels = channels;
       // The read-only wrapper shares the list, so channels added later through AddChannel show up
       // in Channels.
-      this.m_roChannels = new ReadOnlyCollection<QualeliaChannelReader>((IList<QualeliaChannelReader>) channels);
+      this.m_roChannels = new ReadOnlyCollection<QualeliaChannelReader>(channels);
     }
 
     /// <summary>
@@ -35,10 +35,10 @@ namespace qualelia.qualeliaFilesLiteDotNet
     {
       List<QualeliaChannelReader> channels = new List<QualeliaChannelReader>();
       this.m_channels = channels;
-      this.m_roChannels = new ReadOnlyCollection<QualeliaChannelReader>((IList<QualeliaChannelReader>) channels);
+      this.m_roChannels = new ReadOnlyCollection<QualeliaChannelReader>(channels);
     }
 
-    public override IList<QualeliaChannelReader> Channels => (IList<QualeliaChannelReader>) this.m_roChannels;
+    public override IList<QualeliaChannelReader> Channels => this.m_roChannels;
 
     /// <summary>
     /// Appends the channel, with no duplicate check.
@@ -46,7 +46,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     internal void AddChannel(QualeliaChannelReader channel)
     {
       this.m_channels.Add(channel);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
   }
 }

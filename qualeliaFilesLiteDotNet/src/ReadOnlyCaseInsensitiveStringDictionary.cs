@@ -22,7 +22,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       {
         // A null key throws NullReferenceException from ToLower, not ArgumentNullException.
         ValueType valueType = this.m_data[key.ToLower()];
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return valueType;
       }
       set => throw new ReadOnlyException();
@@ -32,7 +32,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public override bool ContainsKey(string key)
     {
       bool found = this.m_data.ContainsKey(key.ToLower());
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
 
@@ -40,7 +40,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public override bool TryGetValue(string key, out ValueType value)
     {
       bool found = this.m_data.TryGetValue(key.ToLower(), out value);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
   }

@@ -23,14 +23,14 @@ namespace qualelia.qualeliaFilesLiteDotNet
     /// <summary>
     /// Starts with an empty dictionary that no outside code can reach, so this wrapper stays empty.
     /// </summary>
-    public ReadOnlyDictionary() => this.m_data = (IDictionary<KeyType, ValueType>) new Dictionary<KeyType, ValueType>();
+    public ReadOnlyDictionary() => this.m_data = new Dictionary<KeyType, ValueType>();
 
     public virtual int Count
     {
       get
       {
         int count = this.m_data.Count;
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return count;
       }
     }
@@ -48,7 +48,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       get
       {
         ValueType valueType = this.m_data[key];
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return valueType;
       }
       set => throw new ReadOnlyException();
@@ -58,7 +58,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public virtual bool ContainsKey(KeyType key)
     {
       bool found = this.m_data.ContainsKey(key);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
 
@@ -71,7 +71,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       get
       {
         ICollection<KeyType> keys = this.m_data.Keys;
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return keys;
       }
     }
@@ -80,7 +80,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public virtual bool TryGetValue(KeyType key, out ValueType value)
     {
       bool found = this.m_data.TryGetValue(key, out value);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
 
@@ -89,7 +89,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
       get
       {
         ICollection<ValueType> values = this.m_data.Values;
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
         return values;
       }
     }
@@ -112,7 +112,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     {
       // Uses the wrapped dictionary's pair equality, which compares both the key and the value.
       bool found = this.m_data.Contains(keyval);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return found;
     }
 
@@ -124,21 +124,21 @@ namespace qualelia.qualeliaFilesLiteDotNet
     public virtual void CopyTo(KeyValuePair<KeyType, ValueType>[] target, int index)
     {
       this.m_data.CopyTo(target, index);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     public virtual IEnumerator<KeyValuePair<KeyType, ValueType>> GetEnumerator()
     {
       IEnumerator<KeyValuePair<KeyType, ValueType>> enumerator = this.m_data.GetEnumerator();
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
       return enumerator;
     }
 
     public virtual IEnumerator NonGenericGetEnumerator()
     {
       IEnumerator<KeyValuePair<KeyType, ValueType>> enumerator = this.m_data.GetEnumerator();
-      GC.KeepAlive((object) this);
-      return (IEnumerator) enumerator;
+      GC.KeepAlive(this);
+      return enumerator;
     }
 
     IEnumerator IEnumerable.GetEnumerator() => this.NonGenericGetEnumerator();

@@ -23,7 +23,7 @@ namespace msclr.interop
     private unsafe void FreeBuffer()
     {
       Module1.FreeAnsiString((void*) this._ptr);
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     [HandleProcessCorruptedStateExceptions]
@@ -32,7 +32,7 @@ namespace msclr.interop
       if (disposing)
       {
         Module1.FreeAnsiString((void*) this._ptr);
-        GC.KeepAlive((object) this);
+        GC.KeepAlive(this);
       }
       else
       {
@@ -43,8 +43,8 @@ namespace msclr.interop
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 
@@ -61,7 +61,7 @@ namespace msclr.interop
       IntPtr _ip = Marshal.StringToHGlobalUni(_from_object);
       this._ip = _ip;
       *_to_object = (char*) this._ip.ToPointer();
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -74,7 +74,7 @@ namespace msclr.interop
       {
         Marshal.FreeHGlobal(this._ip);
       }
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     [HandleProcessCorruptedStateExceptions]
@@ -93,8 +93,8 @@ namespace msclr.interop
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
   }
 
@@ -123,7 +123,7 @@ namespace msclr.interop
         has_items_to_remove = enumerator.MoveNext();
       }
       this._clean_up_list.Clear();
-      GC.KeepAlive((object) this);
+      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -140,8 +140,8 @@ namespace msclr.interop
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
-      GC.KeepAlive((object) this);
+      GC.SuppressFinalize(this);
+      GC.KeepAlive(this);
     }
 
     public class StringConversion
