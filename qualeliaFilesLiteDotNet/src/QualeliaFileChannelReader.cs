@@ -252,7 +252,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         }
 
         /// <summary>
-        /// Starts a blob read (026's DatIncrementalBlobReader calls it by reflection). rangeStart and
+        /// Starts a blob read (qualelia.HD.Client.Files's DatIncrementalBlobReader calls it by reflection). rangeStart and
         /// rangeEnd are the x of the first sample and the x after the last one; returns the sample
         /// count (0: nothing to read).
         /// </summary>

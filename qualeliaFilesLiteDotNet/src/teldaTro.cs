@@ -20,7 +20,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
         FREQUENCY,
         INVLENGTH,
         DEFAULT,
-        // Names of the newer file API (026): aliases of the bases above, and the sample index.
+        // Names of the newer file API (qualelia.HD.Client.Files): aliases of the bases above, and the sample index.
         Time = TIME,
         Length = LENGTH,
         EquiTime = TIME,
