@@ -200,17 +200,15 @@ namespace qualelia.qualeliaFilesLiteDotNet
             }
             else
             {
-                int invalid2 = _invalidInt;
-                if (m_expressionNr != invalid2)
+                if (m_expressionNr != invalid)
                     return false;
 
             }
             if (m_isSubChannel == false)
             {
-                int invalid3 = _invalidInt;
                 if (m_digitalSort != m_digital)
                     return false;
-                if (m_subChannelNr != invalid3)
+                if (m_subChannelNr != invalid)
                     return false;
             }
             return true;
