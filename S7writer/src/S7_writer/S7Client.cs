@@ -45,12 +45,10 @@ namespace S7_writer
             // and operand lookup both depend on it.
             this.cpuType = cpuType;
             address = new int[2];
-            string text = GetInternalName(symbolName);
-            name = ParseName(text);
+            name = ParseName(GetInternalName(symbolName));
             // ParseName sets operandType. When no operand was found (-1), data type index 4 is
             // used.
-            int num = ((operandType >= 0) ? S7.OperandTypes[operandType].defaultDataType : 4);
-            SetDataType(num);
+            SetDataType((operandType >= 0) ? S7.OperandTypes[operandType].defaultDataType : 4);
         }
 
         public S7Operand(string symbolName, string datType)
@@ -64,8 +62,7 @@ namespace S7_writer
             int cpuTypeOut = ((symbolName != "OPT") ? 2 : 16);
             cpuType = (S7CPUType)cpuTypeOut;
             address = new int[2];
-            string text = GetInternalName(symbolName);
-            name = ParseName(text);
+            name = ParseName(GetInternalName(symbolName));
             // This runs after parsing, so the size check in SetDataTypeAsString sees the parsed
             // operand type.
             SetDataTypeAsString(datType);
@@ -79,8 +76,7 @@ namespace S7_writer
             bitNr = -1;
             this.cpuType = cpuType;
             address = new int[2];
-            string text = GetInternalName(symbolName);
-            name = ParseName(text);
+            name = ParseName(GetInternalName(symbolName));
             SetDataType(datType);
         }
 
@@ -92,8 +88,7 @@ namespace S7_writer
             bitNr = -1;
             cpuType = S7CPUType.S7_300_400;
             address = new int[2];
-            string text = GetInternalName(symbolName);
-            name = ParseName(text);
+            name = ParseName(GetInternalName(symbolName));
             SetDataType(datType);
         }
 
@@ -105,10 +100,8 @@ namespace S7_writer
             bitNr = -1;
             cpuType = S7CPUType.Any;
             address = new int[2];
-            string text = GetInternalName(symbolName);
-            name = ParseName(text);
-            int num = ((operandType >= 0) ? S7.OperandTypes[operandType].defaultDataType : 4);
-            SetDataType(num);
+            name = ParseName(GetInternalName(symbolName));
+            SetDataType((operandType >= 0) ? S7.OperandTypes[operandType].defaultDataType : 4);
         }
 
         /// <summary>
@@ -245,10 +238,9 @@ namespace S7_writer
 
         public void SetDataType(int value)
         {
-            int num = S7.DataTypes.Length - 1;
             // Clamped into -1..Length-1, so an index past the end becomes the last entry and any
             // negative value becomes -1.
-            dataType = Math.Min(Math.Max(-1, value), num);
+            dataType = Math.Min(Math.Max(-1, value), S7.DataTypes.Length - 1);
             GC.KeepAlive(this);
         }
 
@@ -301,8 +293,7 @@ namespace S7_writer
         {
             if (dataType >= 0)
             {
-                int num = S7.DataTypes.Length;
-                if (dataType < num)
+                if (dataType < S7.DataTypes.Length)
                 {
                     return S7.DataTypes[dataType].minScale;
                 }
@@ -315,8 +306,7 @@ namespace S7_writer
         {
             if (dataType >= 0)
             {
-                int num = S7.DataTypes.Length;
-                if (dataType < num)
+                if (dataType < S7.DataTypes.Length)
                 {
                     return S7.DataTypes[dataType].maxScale;
                 }
@@ -370,8 +360,7 @@ namespace S7_writer
 
         public void SetName(string newName)
         {
-            string text = GetInternalName(newName);
-            name = ParseName(text);
+            name = ParseName(GetInternalName(newName));
         }
 
         public void UpdateName()
@@ -794,21 +783,19 @@ namespace S7_writer
         [return: MarshalAs(UnmanagedType.U1)]
         protected bool FindOperand(string str, string parent)
         {
-            for (int num = 0; num < S7.OperandTypes.Length; num++)
+            for (int i = 0; i < S7.OperandTypes.Length; i++)
             {
-                S7CPUType sourceCpu = cpuType;
-                S7CPUType s7CPUType = S7.OperandTypes[num].cpuType;
                 // The CPU types are compared as bit flags, so Any matches every family. parent
                 // must be equal, which means null for top-level operands.
-                if ((sourceCpu & s7CPUType) != 0 && string.Compare(str, S7.OperandTypes[num].name, ignoreCase: true) == 0 && !(S7.OperandTypes[num].parent != parent))
+                if ((cpuType & S7.OperandTypes[i].cpuType) != 0 && string.Compare(str, S7.OperandTypes[i].name, ignoreCase: true) == 0 && S7.OperandTypes[i].parent == parent)
                 {
                     // dataType is reset to the operand default when it is unset, when its size no
                     // longer fits, for operands 30 and 31, or when it is entry 8 or 9.
-                    if (dataType < 0 || (S7.OperandTypes[num].size >= 0 && (S7.DataTypes[dataType].size != S7.OperandTypes[num].size || S7.OperandTypes[num].index == 30 || S7.OperandTypes[num].index == 31 || dataType == 8 || dataType == 9)))
+                    if (dataType < 0 || (S7.OperandTypes[i].size >= 0 && (S7.DataTypes[dataType].size != S7.OperandTypes[i].size || S7.OperandTypes[i].index == 30 || S7.OperandTypes[i].index == 31 || dataType == 8 || dataType == 9)))
                     {
-                        dataType = S7.OperandTypes[num].defaultDataType;
+                        dataType = S7.OperandTypes[i].defaultDataType;
                     }
-                    operandType = num;
+                    operandType = i;
                     return true;
                 }
             }
