@@ -57,10 +57,8 @@ namespace S7_writer
             operandType = -1;
             dataType = -1;
             bitNr = -1;
-            // The CPU type comes from a raw enum value picked by comparing the symbol name with
-            // "OPT".
-            int cpuTypeOut = ((symbolName != "OPT") ? 2 : 16);
-            cpuType = (S7CPUType)cpuTypeOut;
+            // The CPU type is picked by comparing the symbol name with "OPT".
+            cpuType = (symbolName != "OPT") ? S7CPUType.S7_300_400 : S7CPUType.S7_TIA;
             address = new int[2];
             name = ParseName(GetInternalName(symbolName));
             // This runs after parsing, so the size check in SetDataTypeAsString sees the parsed
