@@ -35,11 +35,9 @@ namespace CrtImplementationDetails
 
         protected ModuleLoadExceptionHandlerException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
-            System.Type typeFromHandle = typeof(System.Exception);
-            string name = "NestedException";
             // Reads the value under the same key that GetObjectData writes, so both must change
             // together.
-            NestedException = (System.Exception)info.GetValue(name, typeFromHandle);
+            NestedException = (System.Exception)info.GetValue("NestedException", typeof(System.Exception));
             GC.KeepAlive(this);
         }
 
@@ -62,61 +60,60 @@ namespace CrtImplementationDetails
 
         public override string ToString()
         {
-            string text;
-            string text2;
+            string nestedText;
+            string innerText;
             // Null parts become empty strings, so the format never prints "null" and never throws.
             if (InnerException != null)
             {
-                text2 = InnerException.ToString();
+                innerText = InnerException.ToString();
             }
             else
             {
-                text2 = string.Empty;
+                innerText = string.Empty;
             }
             if (NestedException != null)
             {
-                text = NestedException.ToString();
+                nestedText = NestedException.ToString();
             }
             else
             {
-                text = string.Empty;
+                nestedText = string.Empty;
             }
-            object[] obj = new object[4];
-            string text4;
-            string text3;
-            string str;
-            System.Type typeFromHandle = GetType();
-            obj[0] = typeFromHandle;
+            object[] args = new object[4];
+            string nestedArg;
+            string innerArg;
+            string messageArg;
+            args[0] = GetType();
             if (Message != null)
             {
-                str = Message;
+                messageArg = Message;
             }
             else
             {
-                str = string.Empty;
+                messageArg = string.Empty;
             }
-            obj[1] = str;
-            if (text2 != null)
+            args[1] = messageArg;
+            if (innerText != null)
             {
-                text3 = text2;
+                innerArg = innerText;
             }
             else
             {
-                text3 = string.Empty;
+                innerArg = string.Empty;
             }
-            obj[2] = text3;
-            if (text != null)
+            args[2] = innerArg;
+            if (nestedText != null)
             {
-                text4 = text;
+                nestedArg = nestedText;
             }
             else
             {
-                text4 = string.Empty;
+                nestedArg = string.Empty;
             }
-            obj[3] = text4;
+            args[3] = nestedArg;
             // The output shows the type, the message, the primary exception and then the nested
             // one, each between marker lines.
-            string result = string.Format(formatString, obj);
+            string result = string.Format(formatString, args);
             GC.KeepAlive(this);
             return result;
         }
@@ -125,12 +122,9 @@ namespace CrtImplementationDetails
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
-            System.Exception nestedException;
-            System.Type typeFromHandle = typeof(System.Exception);
-            nestedException = NestedException;
             // The base class data is written first, then the nested exception is stored under its
             // own key.
-            info.AddValue("NestedException", nestedException, typeFromHandle);
+            info.AddValue("NestedException", NestedException, typeof(System.Exception));
             GC.KeepAlive(this);
         }
     }
@@ -148,14 +142,14 @@ namespace CrtImplementationDetails
         [SecuritySafeCritical]
         internal void AddHandler(EventHandler handler)
         {
-            bool flag = false;
+            bool lockTaken = false;
             // The lock is taken inside a constrained region, and the flag records whether it was
             // acquired. The finally block therefore only releases a lock that is held.
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
                 RuntimeHelpers.PrepareConstrainedRegions();
-                Monitor.Enter(lockObject, ref flag);
+                Monitor.Enter(lockObject, ref lockTaken);
                 // The handler is prepared ahead of time, so it can run during unload without
                 // further preparation.
                 RuntimeHelpers.PrepareDelegate(handler);
@@ -163,7 +157,7 @@ namespace CrtImplementationDetails
             }
             finally
             {
-                if (flag)
+                if (lockTaken)
                 {
                     Monitor.Exit(lockObject);
                 }
@@ -193,12 +187,12 @@ namespace CrtImplementationDetails
         [PrePrepareMethod]
         private void SingletonDomainUnload(object source, EventArgs arguments)
         {
-            bool flag = false;
+            bool lockTaken = false;
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
                 RuntimeHelpers.PrepareConstrainedRegions();
-                Monitor.Enter(lockObject, ref flag);
+                Monitor.Enter(lockObject, ref lockTaken);
                 System.Collections.IEnumerator enumerator = GetEnumerator();
                 try
                 {
@@ -220,7 +214,7 @@ namespace CrtImplementationDetails
             }
             finally
             {
-                if (flag)
+                if (lockTaken)
                 {
                     Monitor.Exit(lockObject);
                 }
