@@ -57,7 +57,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
           throw new ArgumentException("The file this module belongs to has been closed.");
         // This reads the same native int at the same offset as ModuleKeyCollection.Count and
         // ModuleValueCollection.Count, so the three counts always agree.
-        int count = *(int*) ((byte*) this.m_file + 140);
+        int count = this.m_file->m_moduleCount;
         GC.KeepAlive(this);
         return count;
       }

@@ -28,7 +28,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     {
       get
       {
-        int count = *(int*) ((byte*) this.m_header + 8);
+        int count = this.m_header->InfoFieldCount;
         GC.KeepAlive(this);
         return count;
       }
@@ -39,7 +39,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     /// </summary>
     public virtual unsafe bool IsReadOnly
     {
-      [return: MarshalAs(UnmanagedType.U1)] get => *((byte*) this.m_file + 32972) == 0;
+      [return: MarshalAs(UnmanagedType.U1)] get => this.m_file->m_writable == 0;
     }
 
     /// <summary>

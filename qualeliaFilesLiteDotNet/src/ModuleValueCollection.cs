@@ -38,7 +38,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
     {
       get
       {
-        int count = *(int*) ((byte*) this.m_reader.m_file + 140);
+        int count = this.m_reader.m_file->m_moduleCount;
         GC.KeepAlive(this);
         return count;
       }

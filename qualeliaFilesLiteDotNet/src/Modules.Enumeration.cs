@@ -32,14 +32,14 @@ namespace qualelia.qualeliaFilesLiteDotNet
         it = (module_iterator*) Marshal.AllocHGlobal(sizeof(module_iterator));
         it->m_index = -1;
       }
-      return ++it->m_index < *(int*) ((byte*) reader.m_file + 140);
+      return ++it->m_index < reader.m_file->m_moduleCount;
     }
 
     internal static unsafe QualeliaModuleReader Current(QualeliaFileReader reader, module_iterator* it)
     {
       if (reader.m_bFileClosed.fileClosed)
         throw new InvalidOperationException("File not opened");
-      if (it == null || it->m_index < 0 || it->m_index >= *(int*) ((byte*) reader.m_file + 140))
+      if (it == null || it->m_index < 0 || it->m_index >= reader.m_file->m_moduleCount)
         throw new InvalidOperationException("The enumerator is not on a module.");
       return new QualeliaModuleReader(reader.m_file, reader, NativeFunctions.ModuleAt(reader.m_file, it->m_index), reader.m_bFileClosed);
     }

@@ -1,6 +1,6 @@
 // Stand-in for the native .dat file library's C++ structs and functions that qualeliaFilesLiteDotNet
 // calls: only the members it uses, over the plain text stand-in format (see QdatModel).
-// The structs live in unmanaged memory at the offsets the wrapper reads (module count at +140,
+// The structs live in unmanaged memory at the native offsets (module count at +140,
 // writable flag at +32972, info field count at header +8).
 using System;
 using System.Collections.Generic;
