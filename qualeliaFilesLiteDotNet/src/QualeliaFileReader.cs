@@ -47,8 +47,7 @@ namespace qualelia.qualeliaFilesLiteDotNet
             if ((mlIn < mls.Count) && (mls[mlIn].Id == mlIndex))
             {
                 GC.KeepAlive(this);
-                QualeliaQDRMeasuringLocation tmp = mls[mlIn];
-                return tmp;
+                return mls[mlIn];
             }
             foreach (QualeliaQDRMeasuringLocation ml in mls)
             {
