@@ -297,7 +297,7 @@ namespace qualelia.View.GraphMan
 
 			if (Manager.Realtime)
 			{
-                // qualelia-11156 : I don't get why, but when zooming while realtime
+                // I don't get why, but when zooming while realtime
                 //             was active, a lot of HD calls were requested...
                 //             So to prevent this, don't request any HD data
                 //             while zooming
