@@ -160,7 +160,7 @@ namespace qualelia.View.GraphMan
             ticksPerPixel = this.spanSoll.Ticks / pixelRange;
             spanIst = new TimeSpan(this.ticksPerPixel * pixelRange);
 
-            // qualeliaViewSA-450 exiting if ticksPerPixel==0
+            // exiting if ticksPerPixel==0
             if (this.ticksPerPixel == 0)
             {
                 iStart = 0;
@@ -238,14 +238,14 @@ namespace qualelia.View.GraphMan
         /// </summary>
         public long GetTicksInGap() { return SegmentGap * ticksPerPixel; }
 
-        // qualeliaViewSA-465 ignore queued new time due to invalid packages. If reference changed, this should be updated
+        // ignore queued new time due to invalid packages. If reference changed, this should be updated
         public int SetReference(long newRef)
         {
             SimpleRingBuffer<XSegment> xSegments;
             long num;
             if ((this.axis == null) || (this.axis.SegmentBuffer == null) || (this.axis.SegmentBuffer.Count == 0))
             {
-                // qualeliaViewSA-465 increase by timespan in ticks, which are multiple of the ticksPerPixel
+                // increase by timespan in ticks, which are multiple of the ticksPerPixel
                 num = ((newRef - this.reference) / this.ticksPerPixel);
                 this.reference += num * this.ticksPerPixel;
                 // if there is one xsegment added, the reference will be updated
@@ -255,7 +255,7 @@ namespace qualelia.View.GraphMan
             xSegments = this.axis.SegmentBuffer;
             int segmentIndex = GetSegmentIndex(newRef, xSegments, false);
 
-            // qualeliaViewSA-465 updated lastPos if there is a segment added (or the last segment is already finished)
+            // updated lastPos if there is a segment added (or the last segment is already finished)
             // note: update and recheck lastPos in this function
             // note: ensure newRef definetly after reference afterwards
             if (segmentIndex >= 0)
@@ -437,7 +437,7 @@ namespace qualelia.View.GraphMan
             return scaleSegments;
         }
 
-        // qualeliaViewSA-439: rewritten time string calculation to reduce step time
+        // rewritten time string calculation to reduce step time
         protected void CreateScaleSegments()
         {
             this.scaleSegments.Clear();
