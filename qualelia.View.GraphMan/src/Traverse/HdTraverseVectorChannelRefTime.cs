@@ -153,7 +153,6 @@ namespace qualelia.View.GraphMan.Traverse
                         {
                             this.inReset = true;
 
-                            // See bug #45122
                             if (avgLastZoneIndex != -1)
                             {
                                 // The running average is flushed before the reset so it is not
