@@ -810,7 +810,7 @@ namespace qualelia.View.Orbit
                                 {
                                     // Images and text are skipped when picking an axis colour; if
                                     // only those are on the axis, its colour index stays 0.
-                                    if (!(item is ItemImage) && !(item is ItemText))//bug 12040 or general rule: an image has no color, so we should not make it the color of the axis
+                                    if (!(item is ItemImage) && !(item is ItemText))//general rule: an image has no color, so we should not make it the color of the axis
                                     {
                                         vAxis.ColorIndex = item.ColorIndex;
                                         break;
