@@ -30,9 +30,9 @@ namespace qualelia.View.GraphMan
 
         public View.GraphMan.Common.IDragDropObject DragObject;
 
-        public GraphManDragObject(View.GraphMan.Common.IDragDropObject obj, IViewHost host)
+        public GraphManDragObject(View.GraphMan.Common.IDragDropObject dragObject, IViewHost host)
         {
-            this.DragObject = obj;
+            this.DragObject = dragObject;
         }
 
         /// <summary>

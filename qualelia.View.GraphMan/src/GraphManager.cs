@@ -1981,11 +1981,11 @@ namespace qualelia.View.GraphMan
             // Base handlers run first, then the drop is applied with layout suspended and ends in
             // one full layout.
             base.OnDragDrop(drgevent);
-            var obj = GraphManDragObject.ExtractDragObjectFromClipboard(drgevent.Data, ViewHost, ProviderId);
-            if (obj != null)
+            var drgObj = GraphManDragObject.ExtractDragObjectFromClipboard(drgevent.Data, ViewHost, ProviderId);
+            if (drgObj != null)
             {
                 SuspendLayout();
-                obj.DragObject.OnDrop(this, 0, new Point(drgevent.X, drgevent.Y));
+                drgObj.DragObject.OnDrop(this, 0, new Point(drgevent.X, drgevent.Y));
                 ResumeLayout(false);
                 DoLayout();
             }
