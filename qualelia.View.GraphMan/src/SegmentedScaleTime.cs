@@ -65,8 +65,8 @@ namespace qualelia.View.GraphMan
             }
             // Converts a pixel drag into ticks in proportion to the actual span. Dragging right
             // moves the reference back in time.
-            long num = (delta * this.spanIst.Ticks) / ((long) pixelRange);
-            this.SetReference(this.reference - num);
+            long deltaTicks = (delta * this.spanIst.Ticks) / ((long) pixelRange);
+            this.SetReference(this.reference - deltaTicks);
             return true;
         }
 
@@ -187,20 +187,20 @@ namespace qualelia.View.GraphMan
                 iStart = (int)(val.Ticks / tick.Ticks);
                 foreach (ScaleSegment segment in this.scaleSegments)
                 {
-                    long num = ScaleTime.ServerToLocal(axis.Manager, segment.xEnd);
-                    DateTime t2 = new DateTime(num);
+                    long localEnd = ScaleTime.ServerToLocal(axis.Manager, segment.xEnd);
+                    DateTime t2 = new DateTime(localEnd);
                     // Ticks are placed backward from each segment's end in local time, starting at
                     // the last multiple of the tick length, and stop at that segment's left edge.
-                    val = new DateTime((num / tick.Ticks) * tick.Ticks);
+                    val = new DateTime((localEnd / tick.Ticks) * tick.Ticks);
                     DateTime tEnd = t2 - System.TimeSpan.FromTicks(segment.xEnd - segment.xBegin);
                     while (val >= tEnd)
                     {
                         val = this.tickCalc.Round(val);
                         // This is the pixel distance from the segment's right edge. Labels are
                         // therefore placed within their own segment and never across a gap.
-                        long num1 = (t2 - val).Ticks / this.ticksPerPixel;
-                        double num3 = (int)(segment.pixelEnd - num1);
-                        int num2 = bReverse ? (int)(pixelRange - num3) : (int)num3;
+                        long pixelsFromEnd = (t2 - val).Ticks / this.ticksPerPixel;
+                        double pixelFromLeft = (int)(segment.pixelEnd - pixelsFromEnd);
+                        int pixel = bReverse ? (int)(pixelRange - pixelFromLeft) : (int)pixelFromLeft;
                         string text = val.ToString(this.tickCalc.TimeFormatStr);
                         if (this.tickCalc.AddDate)
                         {
@@ -210,7 +210,7 @@ namespace qualelia.View.GraphMan
                                         ? CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern.Replace("yyyy", "yy")
                                         : "d") + " " + text;
                         }
-                        list.Add(new Scale.Division(num2, text));
+                        list.Add(new Scale.Division(pixel, text));
                         val -= tick;
 
                     }
@@ -242,15 +242,15 @@ namespace qualelia.View.GraphMan
         public int SetReference(long newRef)
         {
             SimpleRingBuffer<XSegment> xSegments;
-            long num;
+            long pixelShift;
             if ((this.axis == null) || (this.axis.SegmentBuffer == null) || (this.axis.SegmentBuffer.Count == 0))
             {
                 // increase by timespan in ticks, which are multiple of the ticksPerPixel
-                num = ((newRef - this.reference) / this.ticksPerPixel);
-                this.reference += num * this.ticksPerPixel;
+                pixelShift = ((newRef - this.reference) / this.ticksPerPixel);
+                this.reference += pixelShift * this.ticksPerPixel;
                 // if there is one xsegment added, the reference will be updated
                 this.lastPos = newRef;
-                return (int)num;
+                return (int)pixelShift;
             }
             xSegments = this.axis.SegmentBuffer;
             int segmentIndex = GetSegmentIndex(newRef, xSegments, false);
@@ -266,11 +266,11 @@ namespace qualelia.View.GraphMan
                 if (seg.Contains(newRef) && seg.Contains(reference))
                 {
                     // make sure increase by timespan in ticks, which are multiple of the ticksPerPixel
-                    num = ((newRef - this.reference) / this.ticksPerPixel);
+                    pixelShift = ((newRef - this.reference) / this.ticksPerPixel);
                     // new reference time must be multiple of the ticksPerPixel
-                    this.reference += num * this.ticksPerPixel;
+                    this.reference += pixelShift * this.ticksPerPixel;
                     this.lastPos = newRef;
-                    return (int)num;
+                    return (int)pixelShift;
                 }
                 if (!seg.Contains(newRef))
                 {
@@ -291,10 +291,10 @@ namespace qualelia.View.GraphMan
                             if ((newRef > this.reference) && seg.Contains(reference))
                             {
                                 // make sure increase by timespan in ticks, which are multiple of the ticksPerPixel
-                                num = ((newRef - this.reference) / this.ticksPerPixel);
+                                pixelShift = ((newRef - this.reference) / this.ticksPerPixel);
                                 // new reference time must be multiple of the ticksPerPixel
-                                this.reference += num * this.ticksPerPixel;
-                                return (int)num;
+                                this.reference += pixelShift * this.ticksPerPixel;
+                                return (int)pixelShift;
                             }
                         }
                     }
@@ -443,24 +443,24 @@ namespace qualelia.View.GraphMan
             this.scaleSegments.Clear();
             SimpleRingBuffer<XSegment> xSegments = this.axis.SegmentBuffer;
 
-            int num = GetSegmentIndex(this.reference, xSegments, false);
+            int segmentIndex = GetSegmentIndex(this.reference, xSegments, false);
             // If there is no segment buffer or it is empty, a single span ending at the reference
             // covers the whole axis.
-            if (num < 0)
+            if (segmentIndex < 0)
             {
                 bool bFull;
                 this.scaleSegments.Add(CreateScaleSegment(this.reference, this.axis.PixelRange, null, out bFull));
                 return;
             }
-            XSegment segment = xSegments[num];
+            XSegment segment = xSegments[segmentIndex];
             bool isFirstSegmentEmpty;
             ScaleSegment item = CreateScaleSegment(this.reference, this.axis.PixelRange, segment, out isFirstSegmentEmpty);
             this.scaleSegments.Add(item);
             while (!isFirstSegmentEmpty)
             {
-                if (num > 0)
+                if (segmentIndex > 0)
                 {
-                    segment = xSegments[--num];
+                    segment = xSegments[--segmentIndex];
                     item = CreateScaleSegment(segment.End, item.pixelBegin - SegmentGap, segment, out isFirstSegmentEmpty);
                     this.scaleSegments.Add(item);
                 }
@@ -484,9 +484,7 @@ namespace qualelia.View.GraphMan
             time.bReverse = bReverse;
             if (this.axis != null)
             {
-                int num;
-                double num2;
-                time.CreateDivisions(this.axis, this.axis.PixelRange, out num, out num2);
+                time.CreateDivisions(this.axis, this.axis.PixelRange, out _, out _);
             }
             return time;
         }
@@ -500,20 +498,20 @@ namespace qualelia.View.GraphMan
                 // Widens the selection equally on both sides up to MinimumRange. For example, with
                 // spanSoll at 1,000,000 ticks, a selection of 1000 ticks is widened by 0.001 on
                 // each side to reach 3000.
-                double num = ((double) (MinimumRange.Ticks - span.Ticks)) / ((double) this.spanSoll.Ticks) /2.0;
+                double widening = ((double) (MinimumRange.Ticks - span.Ticks)) / ((double) this.spanSoll.Ticks) /2.0;
                 span = MinimumRange;
-                from -= num;
-                to += num;
+                from -= widening;
+                to += widening;
             }
             if (span == spanSoll && span == MinimumRange && Math.Abs(to - from) != 1) // issue: if at max zoom level, cannot zoom further.
             {
                 return this;
             }
             this.spanSoll = span;
-            double num3 = to * this.axis.PixelRange;
+            double toPixel = to * this.axis.PixelRange;
             // The right edge of the selection becomes the new reference, resolved through the
             // current segment layout.
-            this.reference = this.GetTimestampAtPixel(bReverse ? (int) (axis.PixelRange - num3) : (int)num3);
+            this.reference = this.GetTimestampAtPixel(bReverse ? (int) (axis.PixelRange - toPixel) : (int)toPixel);
             this.lastPos = this.reference;
             return this;
         }
