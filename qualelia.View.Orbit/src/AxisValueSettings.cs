@@ -107,11 +107,11 @@ namespace qualelia.View.Orbit
         {
             //create a unique name
             string s = string.Empty;
-            int num = axisValueSettings.Count + 1;
+            int number = axisValueSettings.Count + 1;
             while (String.IsNullOrEmpty(s) || (NameExists(axisValueSettings, s)))
             {
-                s = CreateName(num);
-                num++;
+                s = CreateName(number);
+                number++;
             }
             return s;
         }
