@@ -952,9 +952,9 @@ namespace qualelia.View.Orbit
         /// <summary>
         /// Event handler called when the scale changes.
         /// </summary>
-        /// <param name="obj"></param>
+        /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OnScaled(object obj, EventArgs e)
+        private void OnScaled(object sender, EventArgs e)
         {
             manager.View.UpdateBtnManualScale();
         }
