@@ -950,10 +950,10 @@ namespace qualelia.View.Orbit
             // The dialog edits propSettings in place, and OnApplyProperties applies that same
             // instance on Save.
             propSettings = Manager.CreateSettings();
-            object obj = GetPropCallerSettings(propSettings, propCaller);
+            object propCallerSettings = GetPropCallerSettings(propSettings, propCaller);
             prefs = new GenericViewProperties { DefaultHelpTopic = "iPDA_OrbitView" };
             prefs.Save += OnApplyProperties;
-            using (FDPropertiesForm frmProp = new FDPropertiesForm(this, obj, prefs, propSettings, Manager.AcManager, Host))
+            using (FDPropertiesForm frmProp = new FDPropertiesForm(this, propCallerSettings, prefs, propSettings, Manager.AcManager, Host))
                 frmProp.ShowDialog(parent);
             // The handler is detached so the preferences object keeps no reference to this view.
             prefs.Save -= OnApplyProperties;
