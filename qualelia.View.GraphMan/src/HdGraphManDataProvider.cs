@@ -61,8 +61,7 @@ namespace qualelia.View.GraphMan
             // This returns the same array typed as IChannelInfo, so it is null whenever
             // AddReferencesEx yields null.
             AddReferencesEx(ids, out IChannelInfo2[] infos);
-            IChannelInfo[] infos2 = infos;
-            return infos2;
+            return infos;
         }
 
         /// <summary>
