@@ -394,8 +394,7 @@ namespace qualelia.View.GraphMan.Traverse
             {
                 get
                 {
-                    IChannelInfo2[] si = this.parent.zones;
-                    return si;
+                    return this.parent.zones;
                 }
             }
 
