@@ -103,8 +103,7 @@ namespace qualelia.View.GraphMan
         public override string FormatValue(double value, int extraPrecision, int forcedPrecision = -1)
         {
             int prec = Math.Min(6, (forcedPrecision >= 0 ? forcedPrecision : this.tickCalc.BasePrecision + extraPrecision));
-            string s = value.ToString("f" + prec.ToString()) + "s";
-            return s;
+            return value.ToString("f" + prec.ToString()) + "s";
         }
 
         public DateTime GetReferenceLocalTime(GraphManager manager)
