@@ -122,8 +122,7 @@ namespace qualelia.View.GraphMan
         public override long PixelToTimestamp(double val)
         {
             double scalePos = (val - scaleOffset) / scaleGain;
-            long t = XTicks + (long)(scalePos * 10);
-            return t;
+            return XTicks + (long)(scalePos * 10);
         }
 
         public override double TimestampToPixel(long val)
