@@ -39,16 +39,14 @@ namespace qualelia.View.GraphMan
             interpolation = true;
             bool hasTraverseChannel = false;
             var g2d = graph as Graph2D;
-            // The object cast compares the reference only, so any overloaded equality operator on
-            // the graph type is not used.
-            if ((object)g2d != null)
+            if (g2d != null)
             {
                 hasTraverseChannel = g2d.HasTraverseChannel;
 
                 if (hasTraverseChannel)
                 {
                     var traverseVector = g2d.GetVectorChannel() as Traverse.ITraverseVectorChannelRef;
-                    if ((object)traverseVector != null)
+                    if (traverseVector != null)
                         interpolation = traverseVector.Config.Interpolation;
                 }
 
