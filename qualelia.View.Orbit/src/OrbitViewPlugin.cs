@@ -120,8 +120,7 @@ namespace qualelia.View.Orbit
 
 		public IViewPreferences GetPreferences(IViewHost host)
 		{
-			IViewPreferences pref = GetOrbitViewPreferences(host);
-			return pref;
+			return GetOrbitViewPreferences(host);
 		}
 
 		/// <summary>
