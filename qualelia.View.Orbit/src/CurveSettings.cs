@@ -112,14 +112,12 @@ namespace qualelia.View.Orbit
 
 		public static CurveSettings LoadFromRegistry(int colorIndex, int number, OrbitView.ViewMode mode)
 		{
-			CurveSettings cs = new CurveSettings(number, mode);
-			return cs;
+			return new CurveSettings(number, mode);
 		}
 
 		public static CurveSettings LoadFromRegistryWithAvailableName(int colorIndex, AcSettings acSettings, OrbitView.ViewMode mode)
 		{
-			CurveSettings cs = new CurveSettings(acSettings, mode);
-			return cs;
+			return new CurveSettings(acSettings, mode);
 		}
 
 		public void SaveToRegistry()
