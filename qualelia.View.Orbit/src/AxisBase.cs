@@ -53,8 +53,7 @@ namespace qualelia.View.Orbit
         {
             // A clone is returned so that editing the result (for example in a properties dialog)
             // cannot change this axis until it is applied.
-            AxisBaseSettings s = axisSettings.Clone();
-            return s;
+            return axisSettings.Clone();
         }
 
         public DoubleTickList GetCurrentTickList()
