@@ -28,8 +28,7 @@ namespace qualelia.View.Orbit
 
 		public static OrbitPaintInfo Create(CurveData cd, bool bImproveIsometricVisibility)
 		{
-			var paintInfo = new OrbitPaintInfo(cd, bImproveIsometricVisibility);
-			return paintInfo;
+			return new OrbitPaintInfo(cd, bImproveIsometricVisibility);
 		}
 
 		/// <summary>
