@@ -354,12 +354,12 @@ namespace qualelia.View.GraphMan
 
 			// Time axes become PLR axes in PLR mode, and PLR axes become time axes outside it, so
 			// the saved type follows the current mode; a provider of -2 counts as non-PLR.
-			if (manager.PlrMode && manager.ProviderId != -2)
+			if (manager.PlrMode && manager.ProviderId != GraphManager.HdProviderId)
 			{
 				if (eType == AxisType.Time || eType == AxisType.FixedTime)
 					eType = Preferences.PlrXAxis.Mode == PlrXAxisMode.Time ? AxisType.PlrTime : AxisType.PlrLength;
 			}
-			else if (!manager.PlrMode || manager.ProviderId == -2)
+			else if (!manager.PlrMode || manager.ProviderId == GraphManager.HdProviderId)
 			{
 				if (eType == AxisType.PlrLength || eType == AxisType.PlrTime)
 					eType = AxisType.Time;

@@ -214,7 +214,7 @@ namespace qualelia.View.GraphMan
             {
                 // Providers -2 and -3 are fixed once set by the constructor: later assignments are
                 // ignored, so those views never switch source.
-                if (graphManProvider == -2 || graphManProvider == -3) return;
+                if (graphManProvider == HdProviderId || graphManProvider == -3) return;
                 graphManProvider = value;
             }
         }

@@ -29,7 +29,7 @@ namespace qualelia.View.GraphMan
             // allows both.
             if (customLegendTextSignalTree.Tree is IChannelTree2 tree)
             {
-                if (providerId == -2)
+                if (providerId == GraphManager.HdProviderId)
                     tree.Providers = DataProviderType.HD;
                 else if (providerId == 0)
                     tree.Providers = DataProviderType.LocalFile;

@@ -316,7 +316,7 @@ namespace qualelia.View.GraphMan
             // preferences.
             if (bApplyToPreferences && !bPreferences && yAxis.Manager != null)
             {
-                if (yAxis.Manager.ProviderId == -2)
+                if (yAxis.Manager.ProviderId == GraphManager.HdProviderId)
                     Preferences.HdYAxis = prefAxis.Clone();
                 else if (yAxis.Manager.PlrMode)
                     Preferences.PlrYAxis = prefAxis.Clone();

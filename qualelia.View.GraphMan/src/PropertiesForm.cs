@@ -123,7 +123,7 @@ namespace qualelia.View.GraphMan
         {
             ViewPropertiesNode node;
 
-            bool bRec_HD = this.GraphMan.ProviderId == -2;
+            bool bRec_HD = this.GraphMan.ProviderId == GraphManager.HdProviderId;
             bool bIsAnalyzerMode = this.GraphMan.AnalyzerMode;
             // Offline trends use the parent host of the view host for their page. The HD and
             // standard variants use viewHost directly.

@@ -56,10 +56,10 @@ namespace qualelia.View.GraphMan
             {
                 // With provider -2 nothing is registered with the data provider; each vector id is
                 // dropped directly through a channel ref built for provider -2.
-                if (providerId == -2)
+                if (providerId == GraphManager.HdProviderId)
                 {
                     foreach (string id in vectorChannelIds)
-                        ChannelRef.CreateChannelRef(id, viewHost, -2).OnDrop(dropOver, position, dropPoint);
+                        ChannelRef.CreateChannelRef(id, viewHost, GraphManager.HdProviderId).OnDrop(dropOver, position, dropPoint);
                 }
                 else
                 {
@@ -75,7 +75,7 @@ namespace qualelia.View.GraphMan
             IChannelInfo2[] addedSignals;
             // For provider -2 the array is sized to match channelIds but holds only nulls, so
             // later lookups by index stay in range while no channel info is passed on.
-            if (providerId == -2)
+            if (providerId == GraphManager.HdProviderId)
             {
                 addedSignals = new IChannelInfo2[channelIds.Count];
             }

@@ -185,7 +185,7 @@ namespace qualelia.View.GraphMan
 		{
 			// Provider id -2 selects the HD axis preferences; every other provider uses the plain
 			// time axis preferences.
-			return this.Manager.ProviderId != -2 ? Preferences.TimeAxis : Preferences.HdAxis;
+			return this.Manager.ProviderId != GraphManager.HdProviderId ? Preferences.TimeAxis : Preferences.HdAxis;
 		}
 
 		/// <summary>

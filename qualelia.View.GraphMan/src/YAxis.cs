@@ -149,7 +149,7 @@ namespace qualelia.View.GraphMan
     {
       if (Manager == null)
         return Preferences.YAxis;
-      else if (Manager.ProviderId == -2)
+      else if (Manager.ProviderId == GraphManager.HdProviderId)
         return Preferences.HdYAxis;
       else if (Manager.PlrMode)
         return Preferences.PlrYAxis;

@@ -304,7 +304,7 @@ namespace qualelia.View
             var legend = OnProvidePreferencesNode("hd_legend",
                 new ViewPropertiesNode(Resources.Legend, Preferences.ImageList.Images[10],
                     bPlr ? Preferences.PlrHdGraphMan : Preferences.HdGraphMan,
-                    LegendPropertiesCtrl.HelpTopic, true, () => { return new LegendPropertiesCtrl(host, -2); }));
+                    LegendPropertiesCtrl.HelpTopic, true, () => { return new LegendPropertiesCtrl(host, GraphManager.HdProviderId); }));
             main.Nodes.Add(legend);
 
             // Uses the item name "markerGrid", the same as the standard tree, unlike the "hd_"
