@@ -72,7 +72,7 @@ namespace qualelia.View.GraphMan
                 // note that for online display also the PenWidth could be 1 even if the print mode is high quality.
                 // This is because PenWidth is always 1 if smoothingmode is not high quality
                 // But we want to use GDI rendering ONLY if the print mode is not high quality.
-                if (!((CustomPrintControlBase)gm).Printing && gm.SmoothingMode != PaintMode.HighQuality && channel.PenWidth <= 1)
+                if (!gm.Printing && gm.SmoothingMode != PaintMode.HighQuality && channel.PenWidth <= 1)
                     polyLine.UseGdi = true;
             }
             penChannel = gm.Gdi.penChannel[channel.ColorIndex];
@@ -156,7 +156,7 @@ namespace qualelia.View.GraphMan
                     {
                         int nTimeBase = hdDblData.GetLengthbaseMin(lengthXAxis.XLength, lengthXAxis.YLength);
                         //width of pbx content, normally per 20 pixels we draw a sample point
-                        iterator.DrawSingleSamples = (lengthXAxis.YLength - lengthXAxis.XLength)/ nTimeBase < ((CustomPrintControlBase)channel.yAxis.Graph.content).Width / 20;
+                        iterator.DrawSingleSamples = (lengthXAxis.YLength - lengthXAxis.XLength)/ nTimeBase < channel.yAxis.Graph.content.Width / 20;
                     }
                 }
                 // NORMAL RULER DATASET
@@ -173,7 +173,7 @@ namespace qualelia.View.GraphMan
                     if (hdData != null && hdData.IsNonEquidistant)
                         iterator.DrawSingleSamples = (hdData.Level == 0);
                     else
-                        iterator.DrawSingleSamples = (timeRange.Range.Ticks / nTimeBase) < ((CustomPrintControlBase)channel.yAxis.Graph.content).Width / 20;
+                        iterator.DrawSingleSamples = (timeRange.Range.Ticks / nTimeBase) < channel.yAxis.Graph.content.Width / 20;
                 }
             }
             // The sample brush serves both sample dots and text, so it is created only when one of
