@@ -95,7 +95,7 @@ namespace qualelia.View.GraphMan
 			if (channel.yAxis != null)
 			{
 				var graph = channel.yAxis.Graph as Graph2D;
-				IChannelData beginData = (graph != null && graph.BeginZone != null) ? ((IChannelInfo)graph.BeginZone).Data : null;
+				IChannelData beginData = (graph != null && graph.BeginZone != null) ? graph.BeginZone.Data : null;
 				if (beginData != null)
 				{
 					timeRange = new TimeRange(oldEnd, range.End);
@@ -103,7 +103,7 @@ namespace qualelia.View.GraphMan
 					if (timeRange.IsEmpty)
 						beginIter = null;
 				}
-				IChannelData endData = (graph != null && graph.EndZone != null) ? ((IChannelInfo)graph.EndZone).Data : null;
+				IChannelData endData = (graph != null && graph.EndZone != null) ? graph.EndZone.Data : null;
 				if (endData != null)
 				{
 					timeRange = new TimeRange(oldEnd, range.End);
