@@ -210,7 +210,7 @@ namespace qualelia.View.GraphMan
 			// Digital channels are not interpolated, because a value halfway between two states
 			// has no meaning.
 			if (type == HdChannelType.hdDIGITAL)
-				return GetDouble((long)timestamp);
+				return GetDouble(timestamp);
 
 			iterator.GotoX(timestamp);
 			if (!iterator.Y.Valid)
