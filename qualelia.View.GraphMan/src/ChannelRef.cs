@@ -1590,7 +1590,7 @@ namespace qualelia.View.GraphMan
             else
             {
                // A manual scale is kept as configured; otherwise the current zoom is copied.
-               newScale = oldYAxis.ScaleMode == ScaleModeEnum.Manual ? oldYAxis.ManualScale.Clone() : (Scale)oldYAxis.Zoomed.Clone();
+               newScale = oldYAxis.ScaleMode == ScaleModeEnum.Manual ? oldYAxis.ManualScale.Clone() : oldYAxis.Zoomed.Clone();
                oldYAxisConfig = oldYAxis.Config;
             }
             // This local hides the yAxis property within this block.
