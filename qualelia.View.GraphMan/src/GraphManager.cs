@@ -1429,9 +1429,9 @@ namespace qualelia.View.GraphMan
             {
                 PlrXAxis axis;
                 if (Preferences.PlrXAxis.Mode == PlrXAxisMode.Length)
-                    axis = new PlrLengthAxis(this, (Scale)new SegmentedScaleLength(Preferences.PlrXAxis.LengthRange.DefaultValue, this));
+                    axis = new PlrLengthAxis(this, new SegmentedScaleLength(Preferences.PlrXAxis.LengthRange.DefaultValue, this));
                 else
-                    axis = new PlrXAxis(this, (Scale)new SegmentedScaleTime(TimeSpan.FromSeconds(Preferences.PlrXAxis.TimeRange.DefaultValue), this));
+                    axis = new PlrXAxis(this, new SegmentedScaleTime(TimeSpan.FromSeconds(Preferences.PlrXAxis.TimeRange.DefaultValue), this));
                 axis.ApplyConfiguration(Preferences.PlrXAxis);
                 return axis;
             }
@@ -1821,7 +1821,7 @@ namespace qualelia.View.GraphMan
             dragImg = GraphManDragObject.GetDragImage(drgevent.Data, out nodeCount);
             if (dragImg == null) return;
             currentTarget = DropTarget.Default;
-            original = dragImg.CurrentImage as Bitmap;
+            original = dragImg.CurrentImage;
         }
         public void SetDragImage(DropTarget newTarget)
         {
@@ -2384,7 +2384,7 @@ namespace qualelia.View.GraphMan
 
         internal void OnProvideCustomPropertiesEvent(PropertiesForm form, object dataSource)
         {
-            PropertiesShown?.Invoke((IViewPreferencesNode)form.BaseNodes[0], this);
+            PropertiesShown?.Invoke(form.BaseNodes[0], this);
             ProvideCustomPropertiesEvent?.Invoke(form, dataSource);
         }
 
