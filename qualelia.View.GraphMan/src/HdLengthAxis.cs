@@ -713,7 +713,7 @@ namespace qualelia.View.GraphMan
 						PauseChannel = null;
 						return;
 					}
-					var paired = ChannelRef.RegisterData(value, (IDataProvider2)Manager.DataProvider);
+					var paired = ChannelRef.RegisterData(value, Manager.DataProvider);
 					PauseChannel = paired;
 				}
 			}
