@@ -176,7 +176,7 @@ namespace qualelia.View.GraphMan
                     if (pauseChannel != null)
                         ChannelRef.UnregisterData(pauseChannel.Id, Manager.DataProvider);
 
-                    pauseChannel = ChannelRef.RegisterData(config.PauseChannelId, (IDataProvider2)Manager.DataProvider);
+                    pauseChannel = ChannelRef.RegisterData(config.PauseChannelId, Manager.DataProvider);
 
                     // empty segement buffers in any case
                     segmentBuffer = new SimpleRingBuffer<XSegment>(50);
