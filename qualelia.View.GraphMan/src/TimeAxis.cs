@@ -329,7 +329,7 @@ namespace qualelia.View.GraphMan
 					else
 					{
 						// add new channel
-						this.PauseChannel = ChannelRef.RegisterData(value, (IDataProvider2)this.Manager.DataProvider);
+						this.PauseChannel = ChannelRef.RegisterData(value, this.Manager.DataProvider);
 					}
 				}
 			}
