@@ -41,8 +41,8 @@ namespace qualelia.View.GraphMan
 			this.AllowDrop = true;
 
 			this.manager = manager;
-			( (CustomPrintControlBase) manager ).Location = new System.Drawing.Point( 0, 0 );
-			( (CustomPrintControlBase) manager ).Size = this.Size;
+			manager.Location = new System.Drawing.Point( 0, 0 );
+			manager.Size = this.Size;
             SetStyle(ControlStyles.Selectable, true);
 			// The manager is added last so the scrollbars stay on top of it in the z-order.
 			this.Controls.AddRange( new Control[] { hScroll, vScroll, manager } );
@@ -91,11 +91,11 @@ namespace qualelia.View.GraphMan
 			if( manager.IsLayoutHorizontal )
 			{
 				this.hScroll.Visible = false;
-				( (CustomPrintControlBase) manager ).Left = 0;
+				manager.Left = 0;
 				if( containerSize.Height < graphSize.Height )
 				{
-					( (CustomPrintControlBase) manager ).Width = containerSize.Width - this.vScroll.Width;
-					( (CustomPrintControlBase) manager ).Height = graphSize.Height;
+					manager.Width = containerSize.Width - this.vScroll.Width;
+					manager.Height = graphSize.Height;
 					this.vScroll.Height = containerSize.Height;
 					this.vScroll.Left = containerSize.Width - ( this.vScroll.Width );
 					// Steps are set before Maximum so the clamp below uses the new LargeChange.
@@ -113,20 +113,20 @@ namespace qualelia.View.GraphMan
 				}
 				else
 				{
-					( (CustomPrintControlBase) manager ).Width = containerSize.Width;
-					( (CustomPrintControlBase) manager ).Height = containerSize.Height;
+					manager.Width = containerSize.Width;
+					manager.Height = containerSize.Height;
 					this.vScroll.Visible = false;
-					( (CustomPrintControlBase) manager ).Top = 0;
+					manager.Top = 0;
 				}
 			}
 			else
 			{
 				this.vScroll.Visible = false;
-				( (CustomPrintControlBase) manager ).Top = 0;
+				manager.Top = 0;
 				if( containerSize.Width < graphSize.Width )
 				{
-					( (CustomPrintControlBase) manager ).Width = graphSize.Width;
-					( (CustomPrintControlBase) manager ).Height = containerSize.Height - this.hScroll.Height;
+					manager.Width = graphSize.Width;
+					manager.Height = containerSize.Height - this.hScroll.Height;
 					this.hScroll.Width = containerSize.Width;
 					this.hScroll.Top = containerSize.Height - ( this.hScroll.Height );
 					ChangeScrollSteps( this.hScroll , containerSize , heightNonForcedGraph );
@@ -138,10 +138,10 @@ namespace qualelia.View.GraphMan
 				}
 				else
 				{
-					( (CustomPrintControlBase) manager ).Width = containerSize.Width;
-					( (CustomPrintControlBase) manager ).Height = containerSize.Height;
+					manager.Width = containerSize.Width;
+					manager.Height = containerSize.Height;
 					this.hScroll.Visible = false;
-					( (CustomPrintControlBase) manager ).Left = 0;
+					manager.Left = 0;
 				}
 			}
 		}
@@ -192,9 +192,9 @@ namespace qualelia.View.GraphMan
 				}
 			}
 			if( e.ScrollOrientation == ScrollOrientation.HorizontalScroll )
-				( (CustomPrintControlBase) manager ).Left = -e.NewValue;
+				manager.Left = -e.NewValue;
 			else
-				( (CustomPrintControlBase) manager ).Top = -e.NewValue;
+				manager.Top = -e.NewValue;
 			// Marks the scroll as running so a layout started from OnScroll returns early.
 			bScrolling = true;
 			manager.OnScroll();
@@ -207,8 +207,8 @@ namespace qualelia.View.GraphMan
 				return;
 			Rectangle ctrlBounds = control.Bounds;
 			// to manual scroll panel
-			ctrlBounds.X += ( (CustomPrintControlBase) manager ).Left;
-			ctrlBounds.Y += ( (CustomPrintControlBase) manager ).Top;
+			ctrlBounds.X += manager.Left;
+			ctrlBounds.Y += manager.Top;
 			// The 5 pixel margin keeps the control from ending up flush against the panel edge.
 			ctrlBounds.Inflate( 5 , 5 );
 			if( hScroll.Visible == true )
