@@ -226,7 +226,7 @@ namespace qualelia.View.GraphMan
         {
             if (layout == null)
                 return;
-            var gfx = ((Control)Manager).CreateGraphics();
+            var gfx = Manager.CreateGraphics();
             // Measuring needs a Graphics object, so a temporary one is taken from the manager
             // control and disposed straight after.
             int nSize = layout.OnLayout(gfx, ZoomedScale);
@@ -403,7 +403,7 @@ namespace qualelia.View.GraphMan
             divisions = scale.CreateDivisions(axis, pixelRange, out nRange, out mul);
             // The label column is at least two characters wide, and wider if any division text
             // needs it.
-            int size = (int)(sizeFont.Width * 2);
+            int size = sizeFont.Width * 2;
 
             //now check how many fit in the visible range
             foreach (Scale.Division division in divisions)
@@ -662,7 +662,7 @@ namespace qualelia.View.GraphMan
             colorBarHeight = sizeFont.Width * 3 / 2;
             // The height reserves 1.5 font heights for ticks and labels, plus the bar and the
             // margin.
-            return (int)(sizeFont.Height * 3 / 2 + colorBarHeight + barMargin);
+            return sizeFont.Height * 3 / 2 + colorBarHeight + barMargin;
         }
 
         private void DrawTicks(Graphics gfx, Rectangle rect)
