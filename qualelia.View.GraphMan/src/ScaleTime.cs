@@ -299,8 +299,8 @@ namespace qualelia.View.GraphMan
 				if (timesync != null)
 					return timesync.SampleToSystem(timestamp, manager.ProviderId);
 
-				if (((IViewHost)manager.ViewHost).TimeSynchronizer != null)
-					return ((IViewHost)manager.ViewHost).TimeSynchronizer.SampleToSystem(timestamp);
+				if (manager.ViewHost.TimeSynchronizer != null)
+					return manager.ViewHost.TimeSynchronizer.SampleToSystem(timestamp);
 			}
 
 			return timestamp;
@@ -320,8 +320,8 @@ namespace qualelia.View.GraphMan
 				if (timesync != null)
 					return timesync.SystemToSample(timestamp, manager.ProviderId);
 
-				if (((IViewHost)manager.ViewHost).TimeSynchronizer != null)
-					return ((IViewHost)manager.ViewHost).TimeSynchronizer.SystemToSample(timestamp);
+				if (manager.ViewHost.TimeSynchronizer != null)
+					return manager.ViewHost.TimeSynchronizer.SystemToSample(timestamp);
 			}
 
 			return timestamp;
