@@ -592,7 +592,7 @@ namespace qualelia.View.GraphMan
                     if (pixel <= segment.pixelBegin)
                     {
                         l = pixel < segment.pixelEnd ? segment.lengthEnd : segment.lengthBegin + ((segment.pixelBegin - pixel) * lengthPerPixel);
-                        x = segment.lengthSegment != null ? ((LengthScaleSegment)segment).lengthSegment.Begin : segment.xBegin;
+                        x = segment.lengthSegment != null ? segment.lengthSegment.Begin : segment.xBegin;
                         return true;
                     }
                 }
@@ -605,7 +605,7 @@ namespace qualelia.View.GraphMan
                     if (pixel >= segment.pixelBegin)
                     {
                         l = pixel > segment.pixelEnd ? segment.lengthEnd : segment.lengthBegin + ((pixel - segment.pixelBegin) * lengthPerPixel);
-                        x = segment.lengthSegment != null ? ((LengthScaleSegment)segment).lengthSegment.Begin : segment.xBegin;
+                        x = segment.lengthSegment != null ? segment.lengthSegment.Begin : segment.xBegin;
                         return true;
                     }
                 }
