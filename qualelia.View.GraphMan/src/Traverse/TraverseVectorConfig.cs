@@ -38,7 +38,7 @@ namespace qualelia.View.GraphMan.Traverse
 		{
 			get { return nrZones; }
 			// Clamped to 1..2000; 1 leads to a zero divisor in the zone width.
-			set { nrZones = Math.Max((int)1, Math.Min((int)2000, value)); }
+			set { nrZones = Math.Max(1, Math.Min(2000, value)); }
 		}
 
 		public double LengthResolution
