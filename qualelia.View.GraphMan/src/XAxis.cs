@@ -223,7 +223,7 @@ namespace qualelia.View.GraphMan
 			// Zoom buttons are placed against the first axis control; with no control there is
 			// nothing to attach them to.
 			if (this is IZoomButtonAxis && controls.Count > 0)
-				Manager.LayoutXAxisZoomButtons(((AxisControl)controls[0]).Bounds);
+				Manager.LayoutXAxisZoomButtons(controls[0].Bounds);
 			
 			this.Manager.ResumeLayout(false);
 
