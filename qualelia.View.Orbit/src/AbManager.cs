@@ -61,7 +61,7 @@ namespace qualelia.View.Orbit
                 for (int i = axes.Count - 1; i >= 0; i--)
                 {
                     if (layMgr.GetBasePos(axes[i].Layout.Position) == 0)
-                        tla.Add((Axis)axes[i]);
+                        tla.Add(axes[i]);
                 }
 
                 return tla;
@@ -79,7 +79,7 @@ namespace qualelia.View.Orbit
                 {
                     // Any base position other than 0 counts as bottom or right.
                     if (layMgr.GetBasePos(axes[i].Layout.Position) != 0)
-                        brAxes.Add((Axis)axes[i]);
+                        brAxes.Add(axes[i]);
                 }
 
                 return brAxes;
