@@ -31,8 +31,8 @@ namespace qualelia.View.Orbit
             // to before any settings are applied.
             defaultAxis = new AxisValue(manager, 0, 1, true);
             axisToItems.Add(defaultAxis, new List<IItem>());
-            ((Control)defaultAxis.Control).Visible = false;
-             ((Control)manager.View).Controls.Add((Control)defaultAxis.Control);
+            defaultAxis.Control.Visible = false;
+             manager.View.Controls.Add(defaultAxis.Control);
 
             axes.Add(defaultAxis);
             
@@ -402,7 +402,7 @@ namespace qualelia.View.Orbit
                 axes.Remove(vAxis);
                 axisToItems.Remove(vAxis);
 
-                ((Control)this.Manager.View).Controls.Remove((Control)vAxis.Control);
+                this.Manager.View.Controls.Remove(vAxis.Control);
                 vAxis.Control.Dispose();
 
                 // Removing an axis shifts the positions of the later axes, so every value-axis
@@ -497,9 +497,9 @@ namespace qualelia.View.Orbit
         {
             // Removed from the view only when it is present there, so axes that were never added
             // are simply disposed.
-            if (((Control)this.Manager.View).Controls.Contains(vAxis.Control))
-                ((Control)this.Manager.View).Controls.Remove(vAxis.Control);
-            ((Component)vAxis.Control).Dispose();
+            if (this.Manager.View.Controls.Contains(vAxis.Control))
+                this.Manager.View.Controls.Remove(vAxis.Control);
+            vAxis.Control.Dispose();
         }
 
         private void ClearSoft()
@@ -539,7 +539,7 @@ namespace qualelia.View.Orbit
                 itemToAxis[startItem] = vAxis;
                 axisToItems.Add(vAxis, new List<IItem>() { startItem });
 
-                ((Control)this.Manager.View).Controls.Add((Control)vAxis.Control);
+                this.Manager.View.Controls.Add(vAxis.Control);
             }
             else if (startItem != endItem)
             {
@@ -657,14 +657,14 @@ namespace qualelia.View.Orbit
                     // The new axis starts with colour index 0 and index 0; ApplySettings sets it
                     // up from aSettings.
                     axis = new AxisValue(this.Manager, 0, 0, aSettings.MainAxis);
-                    ((Control)this.Manager.View).Controls.Add(axis.Control);
+                    this.Manager.View.Controls.Add(axis.Control);
                 }
                 axes.Add(axis);
 
                 axisToItems.Add(axis, new List<IItem>());
                 if (axis.ApplySettings(aSettings, new SettingsActions(false)))
                     appliedAxes.Add(axis);
-                ((Control)axis.Control).Visible = aSettings.ShowAxis && bViewActive;
+                axis.Control.Visible = aSettings.ShowAxis && bViewActive;
             }
             for (int i = axisSettingsList.Count; i < oldAxes.Count; i++)
             {
@@ -868,8 +868,8 @@ namespace qualelia.View.Orbit
                 if (axes.Count == 0)
                 {
                     defaultAxis = new AxisValue(this.Manager, 0, 1, true);
-                    ((Control)defaultAxis.Control).Visible = false;
-                    ((Control)this.Manager.View).Controls.Add((Control)defaultAxis.Control);
+                    defaultAxis.Control.Visible = false;
+                    this.Manager.View.Controls.Add(defaultAxis.Control);
 
                     this.axes.Add(defaultAxis);
                     axisToItems.Add(defaultAxis, new List<IItem>());
@@ -882,8 +882,8 @@ namespace qualelia.View.Orbit
                     this.axes.Add(vAxis);
 
                     axisToItems.Add(vAxis, new List<IItem>());
-                    ((Control)vAxis.Control).Visible = true;
-                    ((Control)this.Manager.View).Controls.Add((Control)vAxis.Control);
+                    vAxis.Control.Visible = true;
+                    this.Manager.View.Controls.Add(vAxis.Control);
                     count++;
                 }
 
@@ -1184,7 +1184,7 @@ namespace qualelia.View.Orbit
                 // Layout runs only when the scale actually changed; the result is true whenever
                 // panning changed the scale.
                 changed = axisValue.Layout.DoLayout(gfx) || changed;
-                ((Control)axisValue.Control).Invalidate();
+                axisValue.Control.Invalidate();
             }
             return changed;
         }
@@ -1195,7 +1195,7 @@ namespace qualelia.View.Orbit
             if (changed)
             {
                 changed = axisValue.Layout.DoLayout(gfx) || changed;
-                ((Control)axisValue.Control).Invalidate();
+                axisValue.Control.Invalidate();
             }
             return changed;
         }
