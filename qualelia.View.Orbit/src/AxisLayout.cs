@@ -355,7 +355,7 @@ namespace qualelia.View.Orbit
                                 // rotated 270 degrees first and then moved. It reads bottom to
                                 // top, and its end, w pixels further along, lines up with the
                                 // clamped start.
-                                Matrix rotate = (Matrix)saveM.Clone();
+                                Matrix rotate = saveM.Clone();
                                 rotate.Translate(
                                     left + (int)(0.125 * f.Height),
                                     top + CalcTextPos(dt.pos, w) + w,
@@ -391,7 +391,7 @@ namespace qualelia.View.Orbit
                             {
                                 int w = (int)gfx.MeasureString(dt.FixedLabel, f).Width;
 
-                                Matrix rotate = (Matrix)saveM.Clone();
+                                Matrix rotate = saveM.Clone();
                                 rotate.Translate(
                                     left + (int)(0.125 * f.Height) + tickSize,
                                     top + CalcTextPos(dt.pos, w) + w,
