@@ -282,7 +282,7 @@ namespace qualelia.View.Orbit.Dialogs
 			}
 			// The text box is swapped for a channel tree combo that takes over its bounds, anchor
 			// and tab index, so the layout stays as designed.
-			comboCircle = new ChannelTreeCombobox((IViewHost2)info.Host);
+			comboCircle = new ChannelTreeCombobox(info.Host);
 			comboCircle.Tree.Filter = ChannelTreeFilter.Circle;
 			
 			comboCircle.Bounds = tbOrbitModule.Bounds;
