@@ -191,7 +191,7 @@ namespace qualelia.View.Orbit.Dialogs
             if (info.Preferences)
                 return;
 
-            comboOrbit = new qualelia.View.Utility.ChannelTreeCombobox((IViewHost2)info.Host);
+            comboOrbit = new qualelia.View.Utility.ChannelTreeCombobox(info.Host);
             comboOrbit.Tree.Filter = ChannelTreeFilter.OrbitSignals;
             comboOrbit.Bounds = tbOrbitModule.Bounds;
             comboOrbit.Anchor = tbOrbitModule.Anchor;
