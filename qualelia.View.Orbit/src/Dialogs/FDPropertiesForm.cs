@@ -468,7 +468,7 @@ namespace qualelia.View.Orbit.Dialogs
             }
 
             // The print settings node always goes last under the main node.
-            mainNode.Nodes.Add(new qualelia.View.Utility.PrintPropertiesNode((qualelia.View.Utility.PrintColorSettings)settings.printSettings));
+            mainNode.Nodes.Add(new qualelia.View.Utility.PrintPropertiesNode(settings.printSettings));
             // The removed item had no neighbour left, so the Items node itself is selected.
             if (bItemRemoved && itemToSelectAfterItemRemoval == null)
             {
