@@ -319,8 +319,8 @@ namespace qualelia.View.Orbit
                                 }
                                 if (bAdd)
                                 {
-                                    dataIteratorX.GotoX((long) nNext);
-                                    dataIteratorY.GotoX((long) nNext);
+                                    dataIteratorX.GotoX(nNext);
+                                    dataIteratorY.GotoX(nNext);
                                     float valueX = dataIteratorX.CurrentFloat;
                                     float valueY = dataIteratorY.CurrentFloat;
                                     // In trajectory mode a point after a disabled sample starts a
