@@ -881,11 +881,11 @@ namespace qualelia.View.Orbit
                         // A closed diamond 3 pixels around the point; the fifth point repeats the
                         // first to close the outline.
                         Point[] marker = new Point[5];
-                        marker[0] = new Point((int)(x_px1 - 3), (int)(y_px1));
-                        marker[1] = new Point((int)(x_px1), (int)(y_px1 + 3));
-                        marker[2] = new Point((int)(x_px1 + 3), (int)(y_px1));
-                        marker[3] = new Point((int)(x_px1), (int)(y_px1 - 3));
-                        marker[4] = new Point((int)(x_px1 - 3), (int)(y_px1));
+                        marker[0] = new Point(x_px1 - 3, y_px1);
+                        marker[1] = new Point(x_px1, y_px1 + 3);
+                        marker[2] = new Point(x_px1 + 3, y_px1);
+                        marker[3] = new Point(x_px1, y_px1 - 3);
+                        marker[4] = new Point(x_px1 - 3, y_px1);
 
                         GraphicsPath gp = new GraphicsPath();
                         gp.AddLines(marker);
@@ -904,11 +904,11 @@ namespace qualelia.View.Orbit
                         int y_px2 = yScale.TransformToPixel(y_val2);
 
                         Point[] marker = new Point[5];
-                        marker[0] = new Point((int)(x_px2 - 3), (int)(y_px2));
-                        marker[1] = new Point((int)(x_px2), (int)(y_px2 + 3));
-                        marker[2] = new Point((int)(x_px2 + 3), (int)(y_px2));
-                        marker[3] = new Point((int)(x_px2), (int)(y_px2 - 3));
-                        marker[4] = new Point((int)(x_px2 - 3), (int)(y_px2));
+                        marker[0] = new Point(x_px2 - 3, y_px2);
+                        marker[1] = new Point(x_px2, y_px2 + 3);
+                        marker[2] = new Point(x_px2 + 3, y_px2);
+                        marker[3] = new Point(x_px2, y_px2 - 3);
+                        marker[4] = new Point(x_px2 - 3, y_px2);
 
                         GraphicsPath gp = new GraphicsPath();
                         gp.AddLines(marker);
