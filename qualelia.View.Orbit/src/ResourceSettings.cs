@@ -145,7 +145,7 @@ namespace qualelia.View.Orbit
             // colour scheme.
             s.backColor = profiler.ReadProfileColor(s.section, "backColor", plrHost ? Color.Black : SystemColors.Control);
             s.foreColor = profiler.ReadProfileColor(s.section, "foreColor", plrHost ? Color.White : Color.Black);
-            s.chartColor = profiler.ReadProfileColor(s.section, "chartColor", plrHost ? Color.FromArgb((byte)38, (byte)38, (byte)38) : Color.White);
+            s.chartColor = profiler.ReadProfileColor(s.section, "chartColor", plrHost ? Color.FromArgb(38, 38, 38) : Color.White);
             s.gridColor = profiler.ReadProfileColor(s.section, "gridColor", plrHost ? Color.DarkGray : Color.LightGray);
             s.markerColor = profiler.ReadProfileColor(s.section, "markerColor", Color.FromArgb(235, 0, 0));
             s.scaledFontAxis.LoadFromRegistry(profiler, s.section, "font");
