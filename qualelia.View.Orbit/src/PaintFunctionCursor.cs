@@ -299,7 +299,7 @@ namespace qualelia.View.Orbit
                 s.ConnectionlineStyle = (DashStyleExtended)XmlHelper.LoadElementInt(node, "connlineStyle", 0);
                 // A stored 0 under "connlineStyle" becomes a solid style with the connecting line
                 // switched off.
-                if ((int)s.ConnectionlineStyle == 0)
+                if (s.ConnectionlineStyle == DashStyleExtended.None)
                 {
                     s.ConnectionlineStyle = DashStyleExtended.Solid;
                     s.ConnectCursor = false;
