@@ -353,13 +353,13 @@ namespace qualelia.View.GraphMan
                     case FieldType.Timebase:
                         // Timebase is taken as 1.0e7 units per second. For example, 5000 gives
                         // 0.0005 s. A negative timebase shows "-".
-                        double d2 = channel.Timebase / 1.0e7;
-                        if (d2 < 0)
+                        double timebaseSeconds = channel.Timebase / 1.0e7;
+                        if (timebaseSeconds < 0)
                             fieldTexts[i] = "-";
                         else if (field.Precision >= 0) 
-                            fieldTexts[i] = d2.ToString("f" + field.Precision) + " s";
+                            fieldTexts[i] = timebaseSeconds.ToString("f" + field.Precision) + " s";
                         else
-                            fieldTexts[i] = TextFormatter.AutoFormat(d2) + " s";
+                            fieldTexts[i] = TextFormatter.AutoFormat(timebaseSeconds) + " s";
                         fieldTexts[i] = ExtendToReachWidth(field, fieldTexts[i]);
                         break;
                 }
