@@ -10,8 +10,8 @@ internal sealed class RefSafetyRulesAttribute : Attribute
 {
     public readonly int Version;
 
-    public RefSafetyRulesAttribute(int a)
+    public RefSafetyRulesAttribute(int version)
     {
-        Version = a;
+        Version = version;
     }
 }
