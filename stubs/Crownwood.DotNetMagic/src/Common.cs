@@ -25,7 +25,7 @@ namespace Crownwood.DotNetMagic.Common
     }
 }
 
-// Crownwood's older Magic library: imported (unused) by part 010.
+// Crownwood's older Magic library: imported (unused) by qualelia.View.GraphMan.
 namespace Crownwood.Magic.Common
 {
     internal static class NamespaceMarker { }
