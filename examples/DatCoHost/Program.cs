@@ -1,4 +1,4 @@
-// Example: the DatCoordinator host's part for the HD import plugin (017). It loads the plugin from
+// Example: the DatCoordinator host's part for the HD import plugin (qualelia.HD.DatCo). It loads the plugin from
 // qualelia.HD.DatCo.dll, shows the task's ImportControl, and on "Run" imports the folder's .dat files
 // and each new one that appears there into the HD server stand-in. Run under Mono:
 //   mono bin/DatCoHost.exe <folder with .dat files> [HD data file, default examples/data/plant.hd.xml]

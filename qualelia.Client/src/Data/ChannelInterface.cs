@@ -49,7 +49,7 @@ namespace qualelia.Client.Data
         PA = 18,
         PV = 19,
         ZoneMeasurement = 20,
-        // The orbit and circle channels the orbit view (012) takes are inSpectra channels.
+        // The orbit and circle channels the orbit view (qualelia.View.Orbit) takes are inSpectra channels.
         OrbitSignal = Inspectra,
         Circle = Inspectra,
         ANALOG = Analog,

@@ -274,7 +274,7 @@ namespace qualelia.Client.View
     Numerical = Analog,
     Discrete = Digital,
     CalculationSignals = Analog,
-    // Names the orbit view (012) filters by.
+    // Names the orbit view (qualelia.View.Orbit) filters by.
     Visible = Analog | Digital,
     Numeric = Analog,
     All = Analog | Digital | Technostring,

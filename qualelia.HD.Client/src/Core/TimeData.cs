@@ -149,7 +149,7 @@ namespace qualelia.HD.Core
     }
 
     /// <summary>
-    /// The factory of length stores; 026 imports time stores only.
+    /// The factory of length stores; qualelia.HD.Client.Files imports time stores only.
     /// </summary>
     public class LengthDataFactory
     {

@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace qualelia.User.Forms.Controls
 {
     /// <summary>
-    /// 015's qualelia.Utility.WaitCursor, which 027 can't reference while 015 is out of the build:
-    /// shows the wait cursor until disposed. Once 015 builds, drop this file for a reference to it.
+    /// Like alviTro's qualelia.Utility.WaitCursor, which qualelia.User.Forms does not reference:
+    /// shows the wait cursor until disposed.
     /// </summary>
     internal class WaitCursor : IDisposable
     {

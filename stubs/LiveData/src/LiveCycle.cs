@@ -3,7 +3,7 @@
 //   <Inspectra id="{i:3}" kind="cycle" name="Sine cycles" input="0:1" trigger="0:2" cycles="1"/>
 // A cycle runs from one rising edge of the trigger (a value above 0) to the next; cycles is the number
 // of cycles averaged into one result (default 10, the profile's own). The results (the cycle's curve,
-// its maximum, minimum, RMS, duration and band values) are worked out by 015's CycleCalculator.
+// its maximum, minimum, RMS, duration and band values) are worked out by alviTro's CycleCalculator.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

@@ -1,7 +1,7 @@
 // Stand-in for the measurement device's inSpectra analysis modules (hardware): the inSpectra channels a
 // live data file declares, each an orbit module over live channels of the same file,
 //   <Inspectra id="{i:1}" name="Shaft orbit" x="0:1" y="0:2" keyphasor="0:3" clearance="4"/>
-// Its results are worked out by 015's OrbitCalculator from those channels as the clock runs (one orbit
+// Its results are worked out by alviTro's OrbitCalculator from those channels as the clock runs (one orbit
 // per revolution, from key phasor edge to edge) and read through IInspectraChannelData; its setup is
 // handed out by the provider's IInspectraInfoProvider / IModuleNumberProvider. clearance is the
 // bearing clearance diameter in the unit of X (default 1).

@@ -8,7 +8,7 @@
 // lines is the number of spectrum lines (samples per spectrum: 2.56 x lines, or 2 x lines for a power
 // of two); center and delta are in Hz; an event's type is a BandEventType name and it watches the
 // band's peak (ToMonitor, default Peak) against its limit. Each full block of samples gives one
-// spectrum with its band and event results, worked out by 015's SpectrumCalculator.
+// spectrum with its band and event results, worked out by alviTro's SpectrumCalculator.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
