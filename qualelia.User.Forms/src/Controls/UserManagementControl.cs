@@ -397,26 +397,26 @@ namespace qualelia.User.Forms.Controls
 		{
 			int imageIndex = user.IsGroup ? 7 : 4;
 			IADUser2 iaduser = user.IsGroup ? null : user as IADUser2;
-			string text = (iaduser != null && !string.IsNullOrEmpty(iaduser.DisplayName)) ? iaduser.DisplayName : null;
-			string text2;
+			string displayName = (iaduser != null && !string.IsNullOrEmpty(iaduser.DisplayName)) ? iaduser.DisplayName : null;
+			string nodeText;
 			switch (this.NameMode)
 			{
 			case ADUserNameMode.LoginName:
-				text2 = user.Name;
+				nodeText = user.Name;
 				break;
 			case ADUserNameMode.DisplayName:
-				text2 = (text ?? user.Name);
+				nodeText = (displayName ?? user.Name);
 				break;
 			case ADUserNameMode.Both:
-				text2 = ((text == null) ? user.Name : (user.Name + " (" + text + ")"));
+				nodeText = ((displayName == null) ? user.Name : (user.Name + " (" + displayName + ")"));
 				break;
 			default:
-				text2 = user.Name;
+				nodeText = user.Name;
 				break;
 			}
-			Node node = new Node(text2, imageIndex);
+			Node node = new Node(nodeText, imageIndex);
 			node.Tag = new TreeItemData(provider, user, UserContext.ADUser, "UserRights");
-			if (text != null)
+			if (displayName != null)
 			{
 				if (this.NameMode != ADUserNameMode.LoginName)
 				{
@@ -424,7 +424,7 @@ namespace qualelia.User.Forms.Controls
 				}
 				else
 				{
-					node.Tooltip = text;
+					node.Tooltip = displayName;
 				}
 			}
 			return node;
@@ -531,88 +531,85 @@ namespace qualelia.User.Forms.Controls
 		}
 
 		/// <summary>
-		/// Recomputes every button's state from the selected node and the logged-in user. Name
-		/// mapping: enabled is change password, enabled2 is add, enabled3 is load and save,
-		/// enabled4 is delete, enabled5 is login, enabled6 is logout, flag means a directory
-		/// context, and flag2 means the pane is read-only. Editing needs both AllowEditing from
-		/// StartEditing and a logged-in user.
+		/// Recomputes every button's state from the selected node and the logged-in user. Editing
+		/// needs both AllowEditing from StartEditing and a logged-in user.
 		/// </summary>
 		private void UpdateForCurrentUser()
 		{
-			bool enabled = false;
-			bool enabled2 = false;
-			bool enabled3 = false;
-			bool enabled4 = false;
-			bool enabled5 = false;
-			bool flag = false;
-			bool flag2 = true;
-			bool enabled6 = false;
+			bool changePasswordEnabled = false;
+			bool addEnabled = false;
+			bool loadSaveEnabled = false;
+			bool deleteEnabled = false;
+			bool loginEnabled = false;
+			bool isADContext = false;
+			bool readOnly = true;
+			bool logoutEnabled = false;
 			UserManagementControl.UserProviderRef currentProviderRef = this.CurrentProviderRef;
 			UserContext currentContext = this.CurrentContext;
-			flag = (currentContext == UserContext.ADUser);
-			string text = (currentProviderRef == null) ? null : currentProviderRef.Provider.Name;
+			isADContext = (currentContext == UserContext.ADUser);
+			string providerName = (currentProviderRef == null) ? null : currentProviderRef.Provider.Name;
 			ServerType serverType = ServerType.Unspecified;
 			if (currentProviderRef != null)
 			{
 				IUserProvider provider = currentProviderRef.Provider;
 				IUser loggedInUser = provider.GetLoggedInUser();
 				IUser currentUser = this.CurrentUser;
-				bool flag3 = provider.IsADSupported();
-				enabled6 = (loggedInUser != null && provider.IsConnected());
-				if (flag)
+				bool adSupported = provider.IsADSupported();
+				logoutEnabled = (loggedInUser != null && provider.IsConnected());
+				if (isADContext)
 				{
 					this.btLogin.Text = Resources.UM_LoginAsDomainUser;
-					enabled5 = (loggedInUser == null || flag3);
+					loginEnabled = (loggedInUser == null || adSupported);
 				}
 				else
 				{
 					// With nothing selected, the caption falls back to "admin".
 					string arg = (currentUser != null) ? currentUser.Name : "admin";
 					this.btLogin.Text = string.Format(Resources.UM_LoginAs, arg);
-					enabled5 = (loggedInUser == null || (currentUser != null && !currentUser.IsAnonymous));
+					loginEnabled = (loggedInUser == null || (currentUser != null && !currentUser.IsAnonymous));
 				}
 				if (currentProviderRef.AllowEditing && loggedInUser != null)
 				{
 					if (loggedInUser.HasUserAdministrationRight)
 					{
-						enabled = (!flag && currentUser != null && !currentUser.IsAnonymous);
-						enabled4 = (currentUser != null && !currentUser.IsAdmin && !currentUser.IsAnonymous);
+						changePasswordEnabled = (!isADContext && currentUser != null && !currentUser.IsAnonymous);
+						deleteEnabled = (currentUser != null && !currentUser.IsAdmin && !currentUser.IsAnonymous);
 						if (currentContext == UserContext.LocalUser)
 						{
-							enabled2 = true;
+							addEnabled = true;
 						}
 						else if (currentContext == UserContext.ADUser)
 						{
-							enabled2 = flag3;
+							addEnabled = adSupported;
 						}
 						// Load and save are enabled for any selected node whose context is above
 						// Unspecified, including provider roots.
-						enabled3 = (currentContext > UserContext.Unspecified);
-						flag2 = false;
+						loadSaveEnabled = (currentContext > UserContext.Unspecified);
+						readOnly = false;
 					}
 					else
 					{
 						// Without the administration right, users may change only their own
 						// password, and only outside the directory context.
-						enabled = (!flag && loggedInUser.Name == ((currentUser != null) ? currentUser.Name : null) && loggedInUser.HasChangePasswordRight);
+						changePasswordEnabled = (!isADContext && loggedInUser.Name == ((currentUser != null) ? currentUser.Name : null) && loggedInUser.HasChangePasswordRight);
 					}
 				}
 				serverType = provider.ServerType;
 			}
-			this.btAddUser.ImageIndex = (flag ? 5 : 1);
-			this.btDeleteUser.ImageIndex = (flag ? 6 : 2);
-			this.btAddUser.Enabled = enabled2;
-			this.btSave.Enabled = enabled3;
-			this.btLoad.Enabled = enabled3;
-			this.btLogin.Enabled = enabled5;
-			this.btChangePwd.Enabled = enabled;
-			this.btDeleteUser.Enabled = enabled4;
+			this.btAddUser.ImageIndex = (isADContext ? 5 : 1);
+			this.btDeleteUser.ImageIndex = (isADContext ? 6 : 2);
+			this.btAddUser.Enabled = addEnabled;
+			this.btSave.Enabled = loadSaveEnabled;
+			this.btLoad.Enabled = loadSaveEnabled;
+			this.btLogin.Enabled = loginEnabled;
+			this.btChangePwd.Enabled = changePasswordEnabled;
+			this.btDeleteUser.Enabled = deleteEnabled;
 			IUserPropertyPane currentPane = this.CurrentPane;
 			if (currentPane != null)
 			{
-				currentPane.SetReadOnly(flag2);
+				currentPane.SetReadOnly(readOnly);
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(providerName))
 			{
 				this.toolTip1.SetToolTip(this.btAddUser, "");
 				this.toolTip1.SetToolTip(this.btDeleteUser, "");
@@ -621,10 +618,10 @@ namespace qualelia.User.Forms.Controls
 			}
 			else
 			{
-				this.toolTip1.SetToolTip(this.btAddUser, string.Format(Resources.UM_Tooltip_AddUser, text));
-				this.toolTip1.SetToolTip(this.btDeleteUser, string.Format(Resources.UM_Tooltip_RemoveUser, text));
-				this.toolTip1.SetToolTip(this.btLoad, string.Format(Resources.UM_Tooltip_LoadUsers, text));
-				this.toolTip1.SetToolTip(this.btSave, string.Format(Resources.UM_Tooltip_SaveUsers, text));
+				this.toolTip1.SetToolTip(this.btAddUser, string.Format(Resources.UM_Tooltip_AddUser, providerName));
+				this.toolTip1.SetToolTip(this.btDeleteUser, string.Format(Resources.UM_Tooltip_RemoveUser, providerName));
+				this.toolTip1.SetToolTip(this.btLoad, string.Format(Resources.UM_Tooltip_LoadUsers, providerName));
+				this.toolTip1.SetToolTip(this.btSave, string.Format(Resources.UM_Tooltip_SaveUsers, providerName));
 			}
 			// A node with a provider but an Unspecified context offers logout from all servers,
 			// enabled if any connected provider has a logged-in user. The method returns early
@@ -643,7 +640,7 @@ namespace qualelia.User.Forms.Controls
 				}
 				return;
 			}
-			this.btLogout.Enabled = enabled6;
+			this.btLogout.Enabled = logoutEnabled;
 			// When the provider reports no type, the parent node's provider is used for selections
 			// without their own provider, such as the not-connected error node.
 			if (serverType == ServerType.Unspecified)
@@ -697,18 +694,18 @@ namespace qualelia.User.Forms.Controls
 
 		private void AddLocalUser(IUserProvider provider, Node providerNode)
 		{
-			string text;
-			string text2;
+			string userName;
+			string password;
 			using (AddUserForm addUserForm = new AddUserForm())
 			{
 				if (addUserForm.ShowDialog(this) != DialogResult.OK)
 				{
 					return;
 				}
-				text = addUserForm.UserName;
-				text2 = addUserForm.Password;
+				userName = addUserForm.UserName;
+				password = addUserForm.Password;
 			}
-			IUser user = provider.AddUser(text, text2);
+			IUser user = provider.AddUser(userName, password);
 			Node node = this.CreateLocalUserNode(user, provider);
 			// The local-user group is always the first child of a provider root, as
 			// CreateNodesForProvider adds it before the directory group.
@@ -760,18 +757,18 @@ namespace qualelia.User.Forms.Controls
 				{
 					// The second argument is the byte offset into the SID array.
 					SecurityIdentifier securityIdentifier = new SecurityIdentifier(adobject.SID, 0);
-					bool flag = adobject.Class.ToLower().Contains("group");
+					bool isGroup = adobject.Class.ToLower().Contains("group");
 					IADUser iaduser;
 					// Groups always go through the base AddADUser, so no display name is stored
 					// for them; the extended interface is used only for users.
-					IUserProvider2 userProvider2 = flag ? null : provider as IUserProvider2;
+					IUserProvider2 userProvider2 = isGroup ? null : provider as IUserProvider2;
 					if (userProvider2 != null)
 					{
-						iaduser = userProvider2.AddADUser(adobject.Domain, adobject.LogonName, securityIdentifier.ToString(), flag, adobject.Name);
+						iaduser = userProvider2.AddADUser(adobject.Domain, adobject.LogonName, securityIdentifier.ToString(), isGroup, adobject.Name);
 					}
 					else
 					{
-						iaduser = provider.AddADUser(adobject.Domain, adobject.LogonName, securityIdentifier.ToString(), flag);
+						iaduser = provider.AddADUser(adobject.Domain, adobject.LogonName, securityIdentifier.ToString(), isGroup);
 					}
 					node = this.CreateADUserNode(iaduser, provider);
 					this.InsertADUserNode(iaduser, node, provider, providerNode);
@@ -975,10 +972,10 @@ namespace qualelia.User.Forms.Controls
 			else
 			{
 				TreeItemData selectedData = (this.tree.SelectedNode == null) ? null : (this.tree.SelectedNode.Tag as TreeItemData);
-				string text2 = (selectedData == null) ? null : selectedData.DataSource as string;
-				if (text2 != null)
+				string domain = (selectedData == null) ? null : selectedData.DataSource as string;
+				if (domain != null)
 				{
-					text = text2 + "\\";
+					text = domain + "\\";
 				}
 			}
 			using (new WaitCursor())
