@@ -168,8 +168,8 @@ namespace qualelia.Utilities.Forms
 		{
 			// digits is a minimum width: 255 with 2 digits gives "0xFF", and with 4 digits
 			// "0x00FF". A negative value shows all eight hex digits.
-			string num = "0x" + newValue.ToString("X" + digits.ToString());
-			Update(tb, num);
+			string text = "0x" + newValue.ToString("X" + digits.ToString());
+			Update(tb, text);
 		}
 
 		/// <summary>
@@ -179,8 +179,8 @@ namespace qualelia.Utilities.Forms
 		/// <param name="newValue">value to write</param>
 		public static void UpdateHex(TextBox tb, byte newValue)
 		{
-			string num = "0x" + newValue.ToString("X2");
-			Update(tb, num);
+			string text = "0x" + newValue.ToString("X2");
+			Update(tb, text);
 		}
 		/// <summary>
 		/// converts newValue to a binary representation and writes it to text box if the value has changed
@@ -191,14 +191,14 @@ namespace qualelia.Utilities.Forms
 		{
 			// The cast to uint sign-extends, so a negative short gives a uint with its upper 16
 			// bits set.
-			string num = TextFormatting.FormatBinary((uint)newValue, 2);
-			Update(tb, num);
+			string text = TextFormatting.FormatBinary((uint)newValue, 2);
+			Update(tb, text);
 		}
 
 		public static void UpdateBytes(TextBox tb, ulong newValue)
 		{
-			string num = TextFormatting.FormatBytes(newValue, 0);
-			Update(tb, num);
+			string text = TextFormatting.FormatBytes(newValue, 0);
+			Update(tb, text);
 		}
 
 		/// <summary>
