@@ -217,11 +217,11 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
             // add found servers, but only once
             foreach (var item in items)
             {
-                ServerItemViewObject item1 = GetViewObject(item.Server, item.Port);
-                if (item1 == null)
+                ServerItemViewObject viewObject = GetViewObject(item.Server, item.Port);
+                if (viewObject == null)
                 {
-                    item1 = new ServerItemViewObject(item, IsDefault(item));
-                    datasource.Add(item1);
+                    viewObject = new ServerItemViewObject(item, IsDefault(item));
+                    datasource.Add(viewObject);
                 }
             }
 
@@ -237,13 +237,13 @@ namespace qualelia.Utilities.Forms.DX.ServerSelection
             foreach (var item in items)
             {
                 // match data item
-                ServerItemRegistry item1 = GetViewObject(item.Server)?.RegistryItem;
+                ServerItemRegistry registryItem = GetViewObject(item.Server)?.RegistryItem;
                 // Discovery results are matched by server name only, to the first row with that
                 // name. An entry is written back only when copying actually changed it.
-                if (item1!=null)
+                if (registryItem!=null)
                 {
-                    if(item.CopyToRegistryItem(item1))
-                        item1.SaveToRegistry(profiler, software, false);
+                    if(item.CopyToRegistryItem(registryItem))
+                        registryItem.SaveToRegistry(profiler, software, false);
                 }
             }
 
