@@ -327,45 +327,45 @@ namespace qualelia.User.Forms.Controls
 			{
 				node.Text = node.Text + " (" + Resources.UM_ReadOnly + ")";
 			}
-			Node node2 = new Node(Resources.Node_LocalUsers, 12);
-			node2.Tag = new TreeItemData(provider, null, UserContext.LocalUser, "LocalUserRoot");
-			node.Nodes.Add(node2);
+			Node localUsersNode = new Node(Resources.Node_LocalUsers, 12);
+			localUsersNode.Tag = new TreeItemData(provider, null, UserContext.LocalUser, "LocalUserRoot");
+			node.Nodes.Add(localUsersNode);
 			List<IUser> users = provider.GetUsers();
 			if (users != null)
 			{
 				foreach (IUser user in users)
 				{
-					node2.Nodes.Add(this.CreateLocalUserNode(user, provider));
+					localUsersNode.Nodes.Add(this.CreateLocalUserNode(user, provider));
 				}
 			}
 			IADConnectionConfig adconnectionConfig = provider.GetADConnectionConfig();
-			Node node3 = new Node(Resources.Node_ADUsers, 11);
-			node3.Tag = new TreeItemData(provider, adconnectionConfig, UserContext.ADUser, (adconnectionConfig != null) ? "ADConnection" : "ADNotSupported");
-			node.Nodes.Add(node3);
+			Node adUsersNode = new Node(Resources.Node_ADUsers, 11);
+			adUsersNode.Tag = new TreeItemData(provider, adconnectionConfig, UserContext.ADUser, (adconnectionConfig != null) ? "ADConnection" : "ADNotSupported");
+			node.Nodes.Add(adUsersNode);
 			List<IADUser> adusers = provider.GetADUsers();
 			if (adusers != null)
 			{
-				Node node4 = null;
-				string b = null;
+				Node domainNode = null;
+				string lastDomain = null;
 				foreach (IADUser iaduser in adusers)
 				{
 					// Directory users are grouped by domain, compared case-insensitively. The last
 					// domain is remembered so consecutive users of one domain skip the node
 					// lookup. Unsorted input still lands correctly, because an existing domain
 					// node is searched for before a new one is made.
-					if (string.Compare(iaduser.Domain, b, true) != 0)
+					if (string.Compare(iaduser.Domain, lastDomain, true) != 0)
 					{
-						b = iaduser.Domain;
+						lastDomain = iaduser.Domain;
 						// The lambda captures the loop variable; this works because C# 5 and later
 						// give each foreach iteration its own variable.
-						node4 = node3.Nodes.Cast<Node>().FirstOrDefault((Node n) => string.Compare(n.Text, iaduser.Domain, true) == 0);
-						if (node4 == null)
+						domainNode = adUsersNode.Nodes.Cast<Node>().FirstOrDefault((Node n) => string.Compare(n.Text, iaduser.Domain, true) == 0);
+						if (domainNode == null)
 						{
-							node4 = this.CreateDomainNode(iaduser.Domain, provider);
-							node3.Nodes.Add(node4);
+							domainNode = this.CreateDomainNode(iaduser.Domain, provider);
+							adUsersNode.Nodes.Add(domainNode);
 						}
 					}
-					node4.Nodes.Add(this.CreateADUserNode(iaduser, provider));
+					domainNode.Nodes.Add(this.CreateADUserNode(iaduser, provider));
 				}
 			}
 			return node;
@@ -709,14 +709,14 @@ namespace qualelia.User.Forms.Controls
 			Node node = this.CreateLocalUserNode(user, provider);
 			// The local-user group is always the first child of a provider root, as
 			// CreateNodesForProvider adds it before the directory group.
-			Node node2 = providerNode.Nodes[0];
+			Node localUsersNode = providerNode.Nodes[0];
 			// BinarySearch returns the bitwise complement of the insertion point when the user is
 			// absent; ~ turns it back into the index that keeps the local users sorted. If an
 			// equal user is already listed, the result is non-negative and ~ gives a negative
 			// index, so Insert throws. This relies on providers returning users in the order
 			// IUser's comparison uses.
-			int index = ~node2.Nodes.Cast<Node>().Select((Node n) => ((n.Tag as TreeItemData) == null) ? null : (n.Tag as TreeItemData).DataSource as IUser).ToList<IUser>().BinarySearch(user);
-			node2.Nodes.Insert(index, node);
+			int index = ~localUsersNode.Nodes.Cast<Node>().Select((Node n) => ((n.Tag as TreeItemData) == null) ? null : (n.Tag as TreeItemData).DataSource as IUser).ToList<IUser>().BinarySearch(user);
+			localUsersNode.Nodes.Insert(index, node);
 			this.tree.SelectedNode = node;
 		}
 
@@ -783,23 +783,23 @@ namespace qualelia.User.Forms.Controls
 		{
 			// The directory group is always the second child of a provider root. A disconnected
 			// provider's root has only the error node, so this index would be out of range there.
-			Node node = providerNode.Nodes[1];
-			Node node2 = node.Nodes.Cast<Node>().FirstOrDefault((Node n) => string.Compare(n.Text, newUser.Domain, true) == 0);
-			if (node2 != null)
+			Node adUsersNode = providerNode.Nodes[1];
+			Node domainNode = adUsersNode.Nodes.Cast<Node>().FirstOrDefault((Node n) => string.Compare(n.Text, newUser.Domain, true) == 0);
+			if (domainNode != null)
 			{
 				// Same complement rule as for local users: the new user goes to the sorted
 				// position among the members of its domain.
-				int index = ~node2.Nodes.Cast<Node>().Select((Node n) => ((n.Tag as TreeItemData) == null) ? null : (n.Tag as TreeItemData).DataSource as IUser).ToList<IUser>().BinarySearch(newUser);
-				node2.Nodes.Insert(index, userNode);
+				int index = ~domainNode.Nodes.Cast<Node>().Select((Node n) => ((n.Tag as TreeItemData) == null) ? null : (n.Tag as TreeItemData).DataSource as IUser).ToList<IUser>().BinarySearch(newUser);
+				domainNode.Nodes.Insert(index, userNode);
 				return;
 			}
-			node2 = this.CreateDomainNode(newUser.Domain, provider);
+			domainNode = this.CreateDomainNode(newUser.Domain, provider);
 			// Domain nodes are searched by text with ordinal ordering, while the lookup above
 			// matches domains case-insensitively; a new domain goes to its sorted place before its
 			// first user is added.
-			int index2 = ~node.Nodes.Cast<Node>().Select((Node n) => n.Text).ToList<string>().BinarySearch(newUser.Domain);
-			node.Nodes.Insert(index2, node2);
-			node2.Nodes.Add(userNode);
+			int domainIndex = ~adUsersNode.Nodes.Cast<Node>().Select((Node n) => n.Text).ToList<string>().BinarySearch(newUser.Domain);
+			adUsersNode.Nodes.Insert(domainIndex, domainNode);
+			domainNode.Nodes.Add(userNode);
 		}
 
 		private void btDeleteUser_Click(object sender, EventArgs e)
