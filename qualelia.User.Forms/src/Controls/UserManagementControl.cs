@@ -293,8 +293,8 @@ namespace qualelia.User.Forms.Controls
 			foreach (Node node in nodes)
 			{
 				TreeItemData treeItemData = node.Tag as TreeItemData;
-				IUser user2 = ((treeItemData == null) ? null : treeItemData.DataSource) as IUser;
-				if (user2 != null && user2.Name == user.Name)
+				IUser nodeUser = ((treeItemData == null) ? null : treeItemData.DataSource) as IUser;
+				if (nodeUser != null && nodeUser.Name == user.Name)
 				{
 					return node;
 				}
@@ -479,10 +479,10 @@ namespace qualelia.User.Forms.Controls
 					{
 						return node;
 					}
-					Node node2 = this.FindNodeWithText(parts, partIndex + 1, node.Nodes);
-					if (node2 != null)
+					Node match = this.FindNodeWithText(parts, partIndex + 1, node.Nodes);
+					if (match != null)
 					{
-						return node2;
+						return match;
 					}
 				}
 			}
