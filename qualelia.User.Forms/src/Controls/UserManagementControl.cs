@@ -452,9 +452,7 @@ namespace qualelia.User.Forms.Controls
 			{
 				this.tree.PathSeparator[0]
 			});
-			NodeCollection nodes = this.tree.Nodes;
-			int partIndex = 0;
-			Node node = this.FindNodeWithText(parts, partIndex, nodes);
+			Node node = this.FindNodeWithText(parts, 0, this.tree.Nodes);
 			// A hidden match is treated as not found, so the fallback selection still applies.
 			if (node == null || !node.Visible)
 			{
