@@ -100,19 +100,19 @@ namespace qualelia.Mail.Common
         /// </summary>
         public virtual void SaveToXml(XmlElement node, bool outerTag)
         {
-            var node2 = node;
+            var fieldNode = node;
             if (outerTag)
             {
-                node2 = node.OwnerDocument.CreateElement("Field");
-                node.AppendChild(node2);
+                fieldNode = node.OwnerDocument.CreateElement("Field");
+                node.AppendChild(fieldNode);
             }
             // Empty name and channel are not written, so loading keeps the current values for
             // them.
             if(!String.IsNullOrEmpty(name))
-                XmlHelperWithoutSignalId.AddElement(node2, "Name", name);
+                XmlHelperWithoutSignalId.AddElement(fieldNode, "Name", name);
             if(!String.IsNullOrEmpty(channel))
-                XmlHelperWithoutSignalId.AddElement(node2, "Channel", channel);
-            XmlHelperWithoutSignalId.AddElement(node2, "Active", active);
+                XmlHelperWithoutSignalId.AddElement(fieldNode, "Channel", channel);
+            XmlHelperWithoutSignalId.AddElement(fieldNode, "Active", active);
         }
 
         public virtual void LoadFromXml(XmlNode node)
