@@ -494,35 +494,35 @@ namespace qualelia.User.Forms.Controls
 		/// </summary>
 		private void tree_AfterSelect(TreeControl tc, NodeEventArgs e)
 		{
-			Control control = null;
+			Control oldControl = null;
 			if (this.splitContainer.Panel2.Controls.Count > 0)
 			{
-				control = this.splitContainer.Panel2.Controls[0];
+				oldControl = this.splitContainer.Panel2.Controls[0];
 			}
-			IUserPropertyPane userPropertyPane = control as IUserPropertyPane;
-			if (userPropertyPane != null)
+			IUserPropertyPane oldPane = oldControl as IUserPropertyPane;
+			if (oldPane != null)
 			{
-				userPropertyPane.SaveDataSource();
+				oldPane.SaveDataSource();
 			}
 			TreeItemData treeItemData = (e.Node == null) ? null : (e.Node.Tag as TreeItemData);
-			Control control2 = (treeItemData == null) ? null : treeItemData.CreateControl();
-			IUserPropertyPane userPropertyPane2 = control2 as IUserPropertyPane;
-			if (userPropertyPane2 != null)
+			Control newControl = (treeItemData == null) ? null : treeItemData.CreateControl();
+			IUserPropertyPane newPane = newControl as IUserPropertyPane;
+			if (newPane != null)
 			{
-				userPropertyPane2.LoadDataSource(treeItemData.DataSource);
+				newPane.LoadDataSource(treeItemData.DataSource);
 			}
 			// TreeItemData.CreateControl may return the same instance again; in that case the pane
 			// is left in place.
-			if (control2 != control)
+			if (newControl != oldControl)
 			{
-				if (control2 != null)
+				if (newControl != null)
 				{
-					control2.Dock = DockStyle.Fill;
-					this.splitContainer.Panel2.Controls.Add(control2);
+					newControl.Dock = DockStyle.Fill;
+					this.splitContainer.Panel2.Controls.Add(newControl);
 				}
-				if (control != null)
+				if (oldControl != null)
 				{
-					this.splitContainer.Panel2.Controls.Remove(control);
+					this.splitContainer.Panel2.Controls.Remove(oldControl);
 				}
 			}
 			this.UpdateForCurrentUser();
