@@ -75,7 +75,7 @@ namespace qualelia.Mail.Common
 
             enabled = true;
             timeOut = 10000;
-            port = 25; // SMTP default port
+            port = SmtpDefaultPort;
             security = EmailConnSecurity.None;
             authMethod = EmailAuthMethod.None;
             hostname = String.Empty;
