@@ -932,7 +932,7 @@ namespace qualelia.Mail.Forms
                 numServerPort.Enabled = false;
                 // Setting the port and security here also fires OnConnSecurityChanged unless
                 // ignoreChange is set.
-                numServerPort.Value = 587;
+                numServerPort.Value = EmailAccountSettings.SmtpStartTLSPort;
                 cbConnSecurity.Enabled = false;
                 cbConnSecurity.SelectedIndex = 1;
                 cbAuthMethod.Enabled = false;
@@ -965,13 +965,13 @@ namespace qualelia.Mail.Forms
             switch (prevSecurityMethod)
             {
                 case 0: //none
-                    bChange = this.numServerPort.Value == 25;
+                    bChange = this.numServerPort.Value == EmailAccountSettings.SmtpDefaultPort;
                     break;
                 case 1: //STARTTLS
-                    bChange = this.numServerPort.Value == 587;
+                    bChange = this.numServerPort.Value == EmailAccountSettings.SmtpStartTLSPort;
                     break;
                 case 2: //TLS
-                    bChange = this.numServerPort.Value == 465;
+                    bChange = this.numServerPort.Value == EmailAccountSettings.SmtpTLSPort;
                     break;
                 default:
                     break;
@@ -987,13 +987,13 @@ namespace qualelia.Mail.Forms
             switch (this.cbConnSecurity.SelectedIndex)
             {
                 case 0: //none
-                    this.numServerPort.Value = 25;
+                    this.numServerPort.Value = EmailAccountSettings.SmtpDefaultPort;
                     break;
                 case 1: //STARTTLS
-                    this.numServerPort.Value = 587;
+                    this.numServerPort.Value = EmailAccountSettings.SmtpStartTLSPort;
                     break;
                 case 2: //TLS
-                    this.numServerPort.Value = 465;
+                    this.numServerPort.Value = EmailAccountSettings.SmtpTLSPort;
                     break;
                 default:
                     break;
