@@ -234,10 +234,10 @@ namespace qualelia.User.Forms.Controls
 			{
 				beforeFillingTree(this, EventArgs.Empty);
 			}
-			foreach (UserManagementControl.UserProviderRef userProviderRef2 in this.userProviders)
+			foreach (UserManagementControl.UserProviderRef userProviderRef in this.userProviders)
 			{
-				userProviderRef2.RootNode = this.CreateNodesForProvider(userProviderRef2);
-				this.tree.Nodes.Add(userProviderRef2.RootNode);
+				userProviderRef.RootNode = this.CreateNodesForProvider(userProviderRef);
+				this.tree.Nodes.Add(userProviderRef.RootNode);
 			}
 			EventHandler afterFillingTree = this.AfterFillingTree;
 			if (afterFillingTree != null)
@@ -946,7 +946,7 @@ namespace qualelia.User.Forms.Controls
 			{
 				return;
 			}
-			string text = "";
+			string userName = "";
 			IUser currentUser = this.CurrentUser;
 			if (currentUser != null)
 			{
@@ -960,11 +960,11 @@ namespace qualelia.User.Forms.Controls
 					// For a group, the text is "DOMAIN\" with no name. The same form is used for a
 					// selected domain node below, so the login prompt can start with the domain
 					// filled in.
-					text = iaduser.Domain + "\\" + (iaduser.IsGroup ? "" : iaduser.Name);
+					userName = iaduser.Domain + "\\" + (iaduser.IsGroup ? "" : iaduser.Name);
 				}
 				else
 				{
-					text = currentUser.Name;
+					userName = currentUser.Name;
 				}
 			}
 			else
@@ -973,12 +973,12 @@ namespace qualelia.User.Forms.Controls
 				string domain = (selectedData == null) ? null : selectedData.DataSource as string;
 				if (domain != null)
 				{
-					text = domain + "\\";
+					userName = domain + "\\";
 				}
 			}
 			using (new WaitCursor())
 			{
-				if (currentProvider.LoginUser(this, text))
+				if (currentProvider.LoginUser(this, userName))
 				{
 					this.UpdateForCurrentUser();
 				}
@@ -993,13 +993,13 @@ namespace qualelia.User.Forms.Controls
 				{
 					return;
 				}
-				List<IUserProvider> list = this.userProviders.Select((UserManagementControl.UserProviderRef p) => p.Provider).ToList<IUserProvider>();
-				using (LogOutServerSelection logOutServerSelection = new LogOutServerSelection(list))
+				List<IUserProvider> providers = this.userProviders.Select((UserManagementControl.UserProviderRef p) => p.Provider).ToList<IUserProvider>();
+				using (LogOutServerSelection logOutServerSelection = new LogOutServerSelection(providers))
 				{
 					// With a single provider no dialog is shown, and the selection is taken from
 					// the dialog's default value. Selection 0 logs out servers, 1 logs out
 					// clients, 2 logs out all, and -1 cancels.
-					if (list.Count > 1 && logOutServerSelection.ShowDialog(this) != DialogResult.OK)
+					if (providers.Count > 1 && logOutServerSelection.ShowDialog(this) != DialogResult.OK)
 					{
 						return;
 					}
@@ -1021,20 +1021,20 @@ namespace qualelia.User.Forms.Controls
 					}
 					if (selection == 1)
 					{
-						foreach (UserManagementControl.UserProviderRef userProviderRef2 in this.userProviders)
+						foreach (UserManagementControl.UserProviderRef userProviderRef in this.userProviders)
 						{
-							if (userProviderRef2 != null && userProviderRef2.Provider.ServerType == ServerType.Client)
+							if (userProviderRef != null && userProviderRef.Provider.ServerType == ServerType.Client)
 							{
-								userProviderRef2?.Provider?.LogoutUser();
+								userProviderRef?.Provider?.LogoutUser();
 							}
 						}
 						return;
 					}
 					if (selection == 2)
 					{
-						foreach (UserManagementControl.UserProviderRef userProviderRef3 in this.userProviders)
+						foreach (UserManagementControl.UserProviderRef userProviderRef in this.userProviders)
 						{
-							userProviderRef3?.Provider?.LogoutUser();
+							userProviderRef?.Provider?.LogoutUser();
 						}
 					}
 					return;
