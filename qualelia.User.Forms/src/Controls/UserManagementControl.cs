@@ -630,8 +630,8 @@ namespace qualelia.User.Forms.Controls
 				this.btLogout.Enabled = false;
 				foreach (UserManagementControl.UserProviderRef userProviderRef in this.userProviders)
 				{
-					IUserProvider provider2 = userProviderRef.Provider;
-					if (provider2 != null && provider2.IsConnected() && provider2.GetLoggedInUser() != null)
+					IUserProvider provider = userProviderRef.Provider;
+					if (provider != null && provider.IsConnected() && provider.GetLoggedInUser() != null)
 					{
 						this.btLogout.Enabled = true;
 					}
