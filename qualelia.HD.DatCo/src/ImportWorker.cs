@@ -164,7 +164,7 @@ namespace qualelia.HD.DatCo
                     // prevRange so earlier checks find no match and leave the writer open.
                     ThreadPool.QueueUserWorkItem(obj =>
                     {
-                        var timeRange1 = (TimeRangeUtc)obj;
+                        var importedRange = (TimeRangeUtc)obj;
 
                         // close the import file after 5 seconds if no following file was imported meanwhile
                         for (int i = 0; i < 10; ++i)
@@ -174,7 +174,7 @@ namespace qualelia.HD.DatCo
                         {
                             // Equal ranges mean no file followed within the wait, so the import is
                             // ended.
-                            if (writer != null && prevRange.IsValid() && prevRange == timeRange1)
+                            if (writer != null && prevRange.IsValid() && prevRange == importedRange)
                             {
                                 garroVik.DebugFormat("writer close thread");
                                 try
