@@ -570,9 +570,9 @@ namespace qualelia.Mail
             //Abort any uncompleted messages
             foreach (var msg in this.GetPendingMessages())
             {
-                var ex = msg.Name + ": " + Resources.EmailCancelled;
-                this.emailLogger.LogError(null, ex);
-                garroVik.Log(Level.Exception, ex);
+                var exTxt = msg.Name + ": " + Resources.EmailCancelled;
+                this.emailLogger.LogError(null, exTxt);
+                garroVik.Log(Level.Exception, exTxt);
             }
         }
 
