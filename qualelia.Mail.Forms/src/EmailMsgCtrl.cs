@@ -133,12 +133,12 @@ namespace qualelia.Mail.Forms
         {
             this.fieldsTree = emailFieldsTree;
             emailFieldsTree.FieldDoubleClick += TreeDoubleClick;
-            var c = emailFieldsTree as Control;
+            var control = emailFieldsTree as Control;
             // A tree that is not a Control is still used for double-click and extra fields, but it
             // is not shown.
-            if (c == null) return;
-            c.Dock = DockStyle.Fill;
-            pnlFields.Controls.Add(c);
+            if (control == null) return;
+            control.Dock = DockStyle.Fill;
+            pnlFields.Controls.Add(control);
         }
         #endregion
 
@@ -228,14 +228,14 @@ namespace qualelia.Mail.Forms
             // stays disabled.
             if (accountList.Count > 0)
             {
-                var m = accountList.Find(set => set.GUID == messageSettings.AccountID);
-                if (m != null)
-                    cbAccount.SelectedItem = m;
+                var account = accountList.Find(set => set.GUID == messageSettings.AccountID);
+                if (account != null)
+                    cbAccount.SelectedItem = account;
                 else if (messageSettings.AccountID == Guid.Empty)
                 {
-                    m = accountList.Find(set => set.GUID == itf.DefaultAccount);
-                    if (m != null)
-                        cbAccount.SelectedItem = m;
+                    account = accountList.Find(set => set.GUID == itf.DefaultAccount);
+                    if (account != null)
+                        cbAccount.SelectedItem = account;
                 }
                 else
                 {
