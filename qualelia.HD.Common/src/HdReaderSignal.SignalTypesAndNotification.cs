@@ -392,7 +392,7 @@ namespace qualelia.HD.Common
         }
 
         [OnDeserialized]
-        void OnDeserialized(StreamingContext context) // CR #694
+        void OnDeserialized(StreamingContext context)
         {
             // Id numbers are not carried through serialization, so after deserialization they are
             // reset to -1.
