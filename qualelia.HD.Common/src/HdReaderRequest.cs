@@ -81,7 +81,7 @@ namespace qualelia.HD.Common
         /// Int64.MaxValue, meaning no limit, instead of 0.
         /// </summary>
         [OnDeserializing]
-        void OnDeserializing(StreamingContext context) // CR #708
+        void OnDeserializing(StreamingContext context)
         {
             //so chat old client's don't send MaxBytes
             MaxBytes = Int64.MaxValue;
