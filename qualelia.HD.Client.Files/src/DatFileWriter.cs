@@ -705,7 +705,7 @@ namespace qualelia.HD.Client.Files
       }
       catch
       {
-        // #5624 fail silently
+        // fail silently
       }
       return result;
     }
@@ -721,7 +721,7 @@ namespace qualelia.HD.Client.Files
       }
       catch
       {
-        // #5624 fail silently
+        // fail silently
       }
       return null;
     }
