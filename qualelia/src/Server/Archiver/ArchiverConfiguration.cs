@@ -855,14 +855,14 @@ namespace qualelia.Server.Archiver
 
             // The save baseline is 7.0.1. Profiles, MQTT, Influx, and having more than one QDR
             // level each raise it.
-            int num = VersionCompatibility.CreateNumber(7, 0, 1);
+            int verComp = VersionCompatibility.CreateNumber(7, 0, 1);
             foreach (Profile profile in Profiles)
-                num = Math.Max(num, profile.GetVersionCompatibilityNumberForSave());
+                verComp = Math.Max(verComp, profile.GetVersionCompatibilityNumberForSave());
 
-            if (MqttLevels.Count > 0) num = VersionCompatibility.UpdateNumber(num, 7, 1, 0);
-            if (InfluxLevels.Count > 0) num = VersionCompatibility.UpdateNumber(num, 8, 0, 0);
-            if (QdrLevels.Count > 1) num = VersionCompatibility.UpdateNumber(num, 8, 8, 0);
-            return num;
+            if (MqttLevels.Count > 0) verComp = VersionCompatibility.UpdateNumber(verComp, 7, 1, 0);
+            if (InfluxLevels.Count > 0) verComp = VersionCompatibility.UpdateNumber(verComp, 8, 0, 0);
+            if (QdrLevels.Count > 1) verComp = VersionCompatibility.UpdateNumber(verComp, 8, 8, 0);
+            return verComp;
         }
 
         public bool IsStopPreventionEnabled()
