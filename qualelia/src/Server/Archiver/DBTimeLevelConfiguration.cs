@@ -280,22 +280,22 @@ namespace qualelia.Server.Archiver
                 }
             }
 
-            int num = VersionCompatibility.CreateNumber(7, 0, 1);
+            int verComp = VersionCompatibility.CreateNumber(7, 0, 1);
             switch (DbType)
             {
                 case SqlDbType.OleDb: 
                 case SqlDbType.Odbc:
                 case SqlDbType.SqlClient:
                 case SqlDbType.PostgreSql:
-                    num = VersionCompatibility.CreateNumber(7, 2, 0);
+                    verComp = VersionCompatibility.CreateNumber(7, 2, 0);
                     break;
             }
 
             // Every non-Hana type, listed or not, is raised to at least 7.2.0 when saving.
             if (DbType != SqlDbType.Hana)
-                num = VersionCompatibility.UpdateNumber(num, 7, 2, 0);
+                verComp = VersionCompatibility.UpdateNumber(verComp, 7, 2, 0);
 
-            return num;
+            return verComp;
         }
     }
 }
