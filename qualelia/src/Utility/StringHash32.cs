@@ -11,19 +11,19 @@ namespace qualelia.Utility
       fixed (char* str = s.ToCharArray())
       {
         char* chPtr = str;
-        int num1 = 0x15051505;
-        int num2 = num1;
+        int hash1 = 0x15051505;
+        int hash2 = hash1;
         for (int index = s.Length; index > 0; index -= 4)
         {
-          num1 = (num1 << 5) + num1 + (num1 >> 27) ^ *((int*)chPtr);
+          hash1 = (hash1 << 5) + hash1 + (hash1 >> 27) ^ *((int*)chPtr);
           if (index > 2)
           {
-            num2 = (num2 << 5) + num2 + (num2 >> 27) ^ *((int*)(chPtr + 2));
+            hash2 = (hash2 << 5) + hash2 + (hash2 >> 27) ^ *((int*)(chPtr + 2));
           }
           else break;
           chPtr += 4;
         }
-        return (num1 + num2 * 1566083941);
+        return (hash1 + hash2 * 1566083941);
       }
     }
   }
