@@ -77,11 +77,11 @@ namespace qualelia.Utility
 
       for (int i = 0; i < numbers.Length; i++)
       {
-        UInt32 num;
-        if (!UInt32.TryParse(numbers[i], out num) || num > 255)
+        UInt32 octet;
+        if (!UInt32.TryParse(numbers[i], out octet) || octet > 255)
           return defaultValue;
 
-        res += (num << (i * 8));
+        res += (octet << (i * 8));
       }
 
       return res;
@@ -126,12 +126,12 @@ namespace qualelia.Utility
       StringBuilder sb = new StringBuilder();
       sb.Append('v');
 
-      int num;
+      int versionField;
 
       if (int.TryParse(ver.Substring(0, 2), NumberStyles.HexNumber, CultureInfo.CurrentCulture,
-        out num))
+        out versionField))
       {
-        sb.Append(num.ToString("00"));
+        sb.Append(versionField.ToString("00"));
       }
       else
         sb.Append("00");
@@ -139,9 +139,9 @@ namespace qualelia.Utility
       sb.Append('.');
 
       if (int.TryParse(ver.Substring(2, 2), NumberStyles.HexNumber, CultureInfo.CurrentCulture,
-        out num))
+        out versionField))
       {
-        sb.Append(num.ToString("00"));
+        sb.Append(versionField.ToString("00"));
       }
       else
         sb.Append("00");
@@ -149,9 +149,9 @@ namespace qualelia.Utility
       sb.Append('.');
 
       if (int.TryParse(ver.Substring(4, 4), NumberStyles.HexNumber, CultureInfo.CurrentCulture,
-        out num))
+        out versionField))
       {
-        sb.Append(num.ToString("0000"));
+        sb.Append(versionField.ToString("0000"));
       }
       else
         sb.Append("0000");
