@@ -485,16 +485,16 @@ namespace qualelia.Server.Archiver
         this.SignalsSubsetChanged = XmlHelper.LoadElementBool(levelNode, "SigSubsetChanged", this.SignalsSubsetChanged);
 
         this.SignalsSubsetMode = XmlHelper.LoadElementInt(levelNode, "SigSubsetMode", this.SignalsSubsetMode);
-        XmlNode node2 = levelNode["SigSubset"];
-        if (node2 != null)
+        XmlNode subsetNode = levelNode["SigSubset"];
+        if (subsetNode != null)
         {
           SignalsSubset = new List<string>();
-          XmlNodeList list2 = node2.SelectNodes("child::Id");
-          if (list2 != null)
+          XmlNodeList idNodes = subsetNode.SelectNodes("child::Id");
+          if (idNodes != null)
           {
-            foreach (XmlNode node3 in list2)
+            foreach (XmlNode idNode in idNodes)
             {
-              SignalsSubset.Add(node3.InnerText);
+              SignalsSubset.Add(idNode.InnerText);
             }
           }
         }
