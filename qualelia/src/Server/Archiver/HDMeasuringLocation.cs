@@ -87,9 +87,9 @@ namespace qualelia.Server.Archiver
         if (levelNode["WriteDig512SignalsAsBitDecodedValues"] == null) //do not load -> we decide by which signals are selected 
         {
           WriteDig512SignalsAsBitDecodedValues = true;
-          foreach (ArchiverSignal valord512 in Signals)
+          foreach (ArchiverSignal signal in Signals)
           {
-            if (valord512.SignalId.IsSubSignal)
+            if (signal.SignalId.IsSubSignal)
             {
               WriteDig512SignalsAsBitDecodedValues = false;
               break;
