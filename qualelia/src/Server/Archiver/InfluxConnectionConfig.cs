@@ -225,8 +225,7 @@ namespace qualelia.Server.Archiver
         /// </summary>
         internal static int GetVersionCompatibilityNumber(bool bLoading)
         {
-            int compat = VersionCompatibility.CreateNumber(8, 0, 0);
-            return compat;
+            return VersionCompatibility.CreateNumber(8, 0, 0);
         }
         
         /// <summary>
