@@ -35,8 +35,7 @@ namespace qualelia.Utility
 
         public static int Encode(byte[] src, int srcOffset, int srcLength, byte[] target, int targetOffset, int targetLength)
         {
-            int cmpLength = LZ4Codec.Encode(src, srcOffset, srcLength, target, targetOffset, targetLength, LZ4Level.L00_FAST);
-            return cmpLength;
+            return LZ4Codec.Encode(src, srcOffset, srcLength, target, targetOffset, targetLength, LZ4Level.L00_FAST);
         }
 
         public static byte[] Decode(byte[] compressed, int offset, int length, int uncompressedLength)
