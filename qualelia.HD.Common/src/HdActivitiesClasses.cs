@@ -474,8 +474,7 @@ namespace qualelia.HD.Common
         {
             System.Text.Json.JsonSerializerOptions options = new System.Text.Json.JsonSerializerOptions();
 
-            byte[] retVal = System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(input, input.GetType(), options);
-            return retVal;
+            return System.Text.Json.JsonSerializer.SerializeToUtf8Bytes(input, input.GetType(), options);
         }
 
         /// <summary>
