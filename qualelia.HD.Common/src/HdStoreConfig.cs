@@ -522,8 +522,7 @@ namespace qualelia.HD.Common
 				{
 					w.Formatting = Formatting.None;
 					SaveToXml(w, true, true);
-					string s = sw.ToString();
-					return s;
+					return sw.ToString();
 				}
 			}
 		}
@@ -537,8 +536,7 @@ namespace qualelia.HD.Common
 				d.Load(sr);
 				// FirstChild must be the StoreConfig element; a leading XML declaration or comment
 				// would be passed instead.
-				var result = LoadFromXml(d.FirstChild, true, false); 
-				return result;
+				return LoadFromXml(d.FirstChild, true, false);
 			}
 		}
 
