@@ -13,8 +13,7 @@ namespace qualelia.HD.Common.Collections
             if (comparison == null)
                 throw new ArgumentNullException(nameof(comparison));
 
-            IComparer<T> comparer = new ComparisonComparer<T>(comparison);
-            return comparer;
+            return new ComparisonComparer<T>(comparison);
         }
         
         /// <summary>
