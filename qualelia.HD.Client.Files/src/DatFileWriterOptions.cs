@@ -107,8 +107,7 @@ namespace qualelia.HD.Client.Files
         /// </summary>
         public DatFileInfoField Clone()
         {
-            var o = new DatFileInfoField(){Key = this.Key, ChannelNumber = this.ChannelNumber, ChannelName = this.ChannelName};
-            return o;
+            return new DatFileInfoField(){Key = this.Key, ChannelNumber = this.ChannelNumber, ChannelName = this.ChannelName};
         }
     }
 }
