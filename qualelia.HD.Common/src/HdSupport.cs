@@ -171,17 +171,17 @@ namespace qualelia.HD.Common
                 qr.FromTo = XmlHelper.LoadElementBool(xmlIn, "FromTo", false);
                 qr.Infinite = XmlHelper.LoadElementBool(xmlIn, "Infinite", false);
                 qr.Unit = (RangeUnit)XmlHelper.LoadElementInt(xmlIn, "Unit", 0);
-                long t1 = XmlHelper.LoadElementLong(xmlIn, "Start", 0);
-                long t2 = XmlHelper.LoadElementLong(xmlIn, "Stop", 0);
-                qr.Range = new TimeRangeUtc(t1, t2, true);
+                long start = XmlHelper.LoadElementLong(xmlIn, "Start", 0);
+                long stop = XmlHelper.LoadElementLong(xmlIn, "Stop", 0);
+                qr.Range = new TimeRangeUtc(start, stop, true);
                 // Read as a double with NaN as the default, so a missing Span element can be told
                 // apart from a stored span of zero.
-                double t3 = XmlHelper.LoadElementDouble(xmlIn, "Span", double.NaN);
+                double spanTicks = XmlHelper.LoadElementDouble(xmlIn, "Span", double.NaN);
                 // A missing Span element falls back to the span of the loaded Range.
-                if (Double.IsNaN(t3))
+                if (Double.IsNaN(spanTicks))
                     qr.Span = qr.Range.Span;
                 else
-                    qr.Span = new TimeSpan(Convert.ToInt64(t3));
+                    qr.Span = new TimeSpan(Convert.ToInt64(spanTicks));
             }
             return qr;
         }
