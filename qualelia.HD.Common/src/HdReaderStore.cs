@@ -407,7 +407,7 @@ namespace qualelia.HD.Common
                                 {
                                     int groupType;
                                     if (subModTypes == null || iSub >= subModTypes.Count)
-                                        groupType = -1;
+                                        groupType = GroupTypeInvalid;
                                     else
                                         groupType = subModTypes[iSub]; // inherit group type, is changed below if necessary
                                     string key3 = key2;
