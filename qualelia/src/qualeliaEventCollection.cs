@@ -630,7 +630,7 @@ namespace qualelia
 			// 0..Count-1.
 			var max = (allowEqualEnd) ? (m_count) : (m_count-1);
 			if (i < 0 || i > max)
-				throw new System.ArgumentOutOfRangeException("Index was out of range.  Must be non-negative and less than the size of the collection.", (object)i, "Specified argument was out of the range of valid values.");
+				throw new System.ArgumentOutOfRangeException("Index was out of range.  Must be non-negative and less than the size of the collection.", i, "Specified argument was out of the range of valid values.");
 		}
 
 		private void EnsureCapacity(int min)
