@@ -1151,7 +1151,7 @@ namespace qualelia.HD.Client.Files
           if (m_queueSize < MaxQueueSize)
           {
             pending.Remove(pending.Min);
-            long position = (long)cto.Reader.FilePosition;
+            long position = cto.Reader.FilePosition;
             // The whole read buffer is reloaded only when the next block would run past the part
             // already buffered and a full buffer still fits before the end of the file. This
             // appears to prime the OS cache for the channel readers, because the bytes themselves
