@@ -946,7 +946,7 @@ namespace qualelia.Utility
             }
             // With week one starting on 30 December and dt on 13 January, there are 14 days
             // between them, so 14 / 7 + 1 gives week 3.
-            return year * 100 + (int)(dt - firstDayOfWeekOne).Days / 7 + 1;
+            return year * 100 + (dt - firstDayOfWeekOne).Days / 7 + 1;
         }
 
         // This function calculates the day of the week in a year that is considered to be part of the first week of the year.
