@@ -29,7 +29,7 @@ namespace qualelia.HD.Common
         /// </summary>
         EventField = EventNumericField | EventTextField,
         TimePeriodStore = 0x00001000,
-        // Names the trend view (010) uses for the kinds above: its PDA names pick the channel class of an HD id.
+        // Names the trend view uses for the kinds above: its PDA names pick the channel class of an HD id.
         Analog = TimeAnalog,
         Digital = TimeDigital,
         Text = TimeText,
