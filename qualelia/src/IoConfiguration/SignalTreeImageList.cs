@@ -62,7 +62,7 @@ namespace qualelia.IoConfiguration
 		public static readonly int OverlayLockedIndex = 84;
 		public static readonly int OverlayLockedGreenIndex = 182;
 
-		/// <summary>Strip indexes of the element icons (011's import list), after the module icons.</summary>
+		/// <summary>Strip indexes of the element icons (QuadaRo's import list), after the module icons.</summary>
 		public enum Images
 		{
 			iconSymbol = 183, iconTwoDChart, iconTwoDTable, iconLegacyTable, iconMapping7_profile, iconPrtMap_profile, iconAlarmClass, iconColormap,
