@@ -560,14 +560,12 @@ namespace qualelia.Utility
 
         public static void WriteAttribute(this XmlWriter xmlOut, string name, Color val)
         {
-            int val2 = val.ToArgb();
-            xmlOut.WriteAttributeString(name, val2.ToString());
+            xmlOut.WriteAttributeString(name, val.ToArgb().ToString());
         }
 
         public static void WriteAttributeEnum<T>(this XmlWriter xmlOut, string name, T val) where T : Enum
         {
-            int val2 = val.GetHashCode();
-            xmlOut.WriteAttributeString(name, val2.ToString());
+            xmlOut.WriteAttributeString(name, val.GetHashCode().ToString());
 		}
 
         public static string LoadAttributeString(this XmlNode pParent, string name, string defaultValue)
