@@ -103,7 +103,7 @@ namespace qualelia.IoConfiguration
 			if (vec.Length == 0)
 				return null;
 			// heuristic performance improver
-			if ((uint)id.SignalNr < vec.Length)
+			if (id.SignalNr < vec.Length)
 			{
 				CSignal sig1 = vec[id.SignalNr];
 				if (sig1.Id == id)
