@@ -105,9 +105,9 @@ namespace qualelia.IoConfiguration
 			// heuristic performance improver
 			if (id.SignalNr < vec.Length)
 			{
-				CSignal sig1 = vec[id.SignalNr];
-				if (sig1.Id == id)
-					return sig1;
+				CSignal sig = vec[id.SignalNr];
+				if (sig.Id == id)
+					return sig;
 			}
 			// binary search
 			int first = 0;
