@@ -196,15 +196,15 @@ namespace qualelia.HD.Common
             }
             // Builds a format such as "0.##" for two decimals. Trailing zeros are dropped, and
             // decimals of zero or less give whole numbers.
-            string text = "0";
+            string format = "0";
             if (decimals > 0)
             {
-                text += ".";
+                format += ".";
             }
             decimals = Math.Min(decimals, 12);
             for (int i = 0; i < decimals; i++)
             {
-                text += "#";
+                format += "#";
             }
             // All but the last character are upper-cased, and the last keeps its case to tell bits
             // (b) from bytes (B). So "kib" becomes "KIb" and "mb" becomes "Mb".
@@ -215,76 +215,76 @@ namespace qualelia.HD.Common
             switch (unit)
             {
                 case "b":
-                    return this.bps.ToString(text, formatProvider) + " bps";
+                    return this.bps.ToString(format, formatProvider) + " bps";
                 case "Kb":
-                    return this.Kbps.ToString(text, formatProvider) + " Kbps";
+                    return this.Kbps.ToString(format, formatProvider) + " Kbps";
                 case "KIb":
                     // forceMetricUnit keeps the binary value but prints the metric label.
                     if (forceMetricUnit)
                     {
-                        return Kibps.ToString(text, formatProvider) + " Kbps";
+                        return Kibps.ToString(format, formatProvider) + " Kbps";
                     }
                     else
                     {
-                        return this.Kibps.ToString(text, formatProvider) + " Kibps";
+                        return this.Kibps.ToString(format, formatProvider) + " Kibps";
                     }
                 case "Mb":
-                    return this.Mbps.ToString(text, formatProvider) + " Mbps";
+                    return this.Mbps.ToString(format, formatProvider) + " Mbps";
                 case "MIb":
                     if (forceMetricUnit)
                     {
-                        return Mibps.ToString(text, formatProvider) + " Mbps";
+                        return Mibps.ToString(format, formatProvider) + " Mbps";
                     }
                     else
                     {
-                        return this.Mibps.ToString(text, formatProvider) + " Mibps";
+                        return this.Mibps.ToString(format, formatProvider) + " Mibps";
                     }
                 case "Gb":
-                    return this.Gbps.ToString(text, formatProvider) + " Gbps";
+                    return this.Gbps.ToString(format, formatProvider) + " Gbps";
                 case "GIb":
                     if (forceMetricUnit)
                     {
-                        return Gibps.ToString(text, formatProvider) + " Gbps";
+                        return Gibps.ToString(format, formatProvider) + " Gbps";
                     }
                     else
                     {
-                        return this.Gibps.ToString(text, formatProvider) + " Gibps";
+                        return this.Gibps.ToString(format, formatProvider) + " Gibps";
                     }
 
                 case "B":
-                    return this.Bps.ToString(text, formatProvider) + " B/s";
+                    return this.Bps.ToString(format, formatProvider) + " B/s";
                 case "KB":
-                    return this.KBps.ToString(text, formatProvider) + " KB/s";
+                    return this.KBps.ToString(format, formatProvider) + " KB/s";
                 case "KIB":
                     if (forceMetricUnit)
                     {
-                        return KiBps.ToString(text, formatProvider) + " KB/s";
+                        return KiBps.ToString(format, formatProvider) + " KB/s";
                     }
                     else
                     {
-                        return this.KiBps.ToString(text, formatProvider) + " KiB/s";
+                        return this.KiBps.ToString(format, formatProvider) + " KiB/s";
                     }
                 case "MB":
-                    return this.MBps.ToString(text, formatProvider) + " MB/s";
+                    return this.MBps.ToString(format, formatProvider) + " MB/s";
                 case "MIB":
                     if (forceMetricUnit)
                     {
-                        return MiBps.ToString(text, formatProvider) + " MB/s";
+                        return MiBps.ToString(format, formatProvider) + " MB/s";
                     }
                     else
                     {
-                        return this.MiBps.ToString(text, formatProvider) + " MiB/s";
+                        return this.MiBps.ToString(format, formatProvider) + " MiB/s";
                     }
                 case "GB":
-                    return this.GBps.ToString(text, formatProvider) + " GB/s";
+                    return this.GBps.ToString(format, formatProvider) + " GB/s";
                 case "GIB":
                     if (forceMetricUnit)
                     {
-                        return GiBps.ToString(text, formatProvider) + " GB/s";
+                        return GiBps.ToString(format, formatProvider) + " GB/s";
                     }
                     else
                     {
-                        return this.GiBps.ToString(text, formatProvider) + " GiB/s";
+                        return this.GiBps.ToString(format, formatProvider) + " GiB/s";
                     }
                 // Unknown units fall back to the automatic byte scale in the current culture,
                 // ignoring formatProvider and decimals.
