@@ -370,7 +370,7 @@ namespace qualelia.Utility
 		/// </summary>
 		public static List<SignalId> LoadElementSignalIdList(this XmlNode pParent, String name)
 		{
-			List<SignalId> texts = new List<SignalId>();
+			List<SignalId> ids = new List<SignalId>();
 			string str = "";
 			XmlNode node = pParent[name];
 			if (node != null)
@@ -387,11 +387,11 @@ namespace qualelia.Utility
 						bool parsed;
 						SignalId id = SignalId.Parse(txt, out parsed);
 						if (parsed)
-							texts.Add(id);
+							ids.Add(id);
 					}
 				}
 			}
-			return texts;
+			return ids;
 		}
 
 		public static Rectangle LoadElementRectangle(this XmlNode pParent, string name, Rectangle defaultVal)
@@ -657,7 +657,7 @@ namespace qualelia.Utility
 
         public static List<int> LoadAttributeIntList(this XmlNode pParent, string name)
         {
-            List<int> texts = new List<int>();
+            List<int> values = new List<int>();
             string str = string.Empty;
             XmlAttribute node = pParent.Attributes[name];
             if (node != null)
@@ -671,10 +671,10 @@ namespace qualelia.Utility
                 string[] parts = str.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string txt in parts)
                 {
-                    texts.Add(int.Parse(txt));
+                    values.Add(int.Parse(txt));
                 }
             }
-            return texts;
+            return values;
 
         }
 
