@@ -66,7 +66,7 @@ namespace qualelia.HD.Client.Files
     public  static readonly int BlobPoolSize            = 64 * 1024 * 1024;
     public  static readonly int MaxQueueSize            = 32 * 1024 * 1024;
 
-    private static readonly List<DataTypeY> s_types1 = new List<DataTypeY>()
+    private static readonly List<DataTypeY> s_runTypes = new List<DataTypeY>()
     {
       DataTypeY.Bool, DataTypeY.Int16, DataTypeY.RunFloat, DataTypeY.Int32, DataTypeY.Int64,
       DataTypeY.Float, DataTypeY.Double, DataTypeY.RunBool, DataTypeY.RunBool, DataTypeY.RunInt16,
@@ -75,7 +75,7 @@ namespace qualelia.HD.Client.Files
       DataTypeY.RunInt32, DataTypeY.RunFloat, DataTypeY.RunDouble
     };
 
-    private static readonly List<DataTypeY> s_types2 = new List<DataTypeY>()
+    private static readonly List<DataTypeY> s_rle3Types = new List<DataTypeY>()
     {
       DataTypeY.Rle3Bool, DataTypeY.Rle3Int16, DataTypeY.Rle3Float, DataTypeY.Rle3Int32, DataTypeY.Rle3Int64,
       DataTypeY.Rle3Float, DataTypeY.Rle3Double, DataTypeY.Rle3Bool, DataTypeY.Rle3Bool, DataTypeY.Rle3Int16,
@@ -248,11 +248,11 @@ namespace qualelia.HD.Client.Files
       // indexed by the numeric value of the format.
       if (mode < 3)
       {
-        if (i < s_types1.Count)
-          return s_types1[i];
+        if (i < s_runTypes.Count)
+          return s_runTypes[i];
       }
-      else if (i < s_types2.Count)
-        return s_types2[i];
+      else if (i < s_rle3Types.Count)
+        return s_rle3Types[i];
       return null;
     }
 
