@@ -310,60 +310,60 @@ namespace qualelia.HD.Client.Files
 
     private ChannelItem CreateChannelItem(QualeliaFileChannelReader ch)
     {
-      DataTypeX txi = null;
-      LogicalType hlt = null;
+      DataTypeX typeX = null;
+      LogicalType logicalType = null;
       if (m_storeConfig.Type == HdStoreType.Time)
       {
         if (ch.HasXBaseType(XBaseType.Time))
         {
           if (ch.Digital)
-            hlt = LogicalType.TimeDigital;
+            logicalType = LogicalType.TimeDigital;
           else if (ch.Analog)
-            hlt = LogicalType.TimeAnalog;
+            logicalType = LogicalType.TimeAnalog;
           else if (ch.Text)
-            hlt = LogicalType.TimeText;
+            logicalType = LogicalType.TimeText;
           if (ch.Text || ch.NonEquidistant)
-            txi = DataTypeX.NequiTime;
+            typeX = DataTypeX.NequiTime;
           else
-            txi = DataTypeX.EquiTime;
+            typeX = DataTypeX.EquiTime;
         }
       }
       else if (m_storeConfig.Type == HdStoreType.Length && ch.HasXBaseType(XBaseType.Length))
       {
         if (ch.Digital)
-          hlt = LogicalType.LengthDigital;
+          logicalType = LogicalType.LengthDigital;
         else if (ch.Analog)
-          hlt = LogicalType.LengthAnalog;
+          logicalType = LogicalType.LengthAnalog;
         else if (ch.Text)
-          hlt = LogicalType.LengthText;
+          logicalType = LogicalType.LengthText;
         if (ch.NonEquidistant)
-          txi = DataTypeX.NequiLength;
+          typeX = DataTypeX.NequiLength;
         else
-          txi = DataTypeX.EquiLength;
+          typeX = DataTypeX.EquiLength;
       }
-      if (hlt == null || txi == null)
+      if (logicalType == null || typeX == null)
         return null;
       // Length channels are mapped and then skipped, so only time channels get this far.
-      if (txi.IsLength())
+      if (typeX.IsLength())
         return null; // channel is length ==> skip
 
-      ChannelItem h = new ChannelItem(ch);
+      ChannelItem item = new ChannelItem(ch);
       ChannelID chId = ch.GetID();
       string s = GetChannelId(chId);
-      h.Format = DatFileHelper.GetChannelFormat(ch, m_fileVersion);
-      if (h.Format == DatDataFormat.FileDefault)
-        h.Format = m_fileFormat;
+      item.Format = DatFileHelper.GetChannelFormat(ch, m_fileVersion);
+      if (item.Format == DatDataFormat.FileDefault)
+        item.Format = m_fileFormat;
       if (DatFileHelper.HasChannelInfo(ch, "$PDA_Camera"))
       {
         // Camera channels are accepted only when they would otherwise be time-analog.
-        if (hlt != LogicalType.TimeAnalog)
+        if (logicalType != LogicalType.TimeAnalog)
           return null;
-        hlt = LogicalType.TimeCamera;
+        logicalType = LogicalType.TimeCamera;
       }
-      DataTypeY typy = GetDataTypeY(h.Format, (txi.IsEquidistant ? 1 : 3));
-      if (typy == null)
+      DataTypeY typeY = GetDataTypeY(item.Format, (typeX.IsEquidistant ? 1 : 3));
+      if (typeY == null)
         return null;
-      double xb = Math.Round(ch.GetXBase(txi.IsLength() ? XBaseType.Length : XBaseType.Time) * TimeSpan.TicksPerSecond);
+      double xb = Math.Round(ch.GetXBase(typeX.IsLength() ? XBaseType.Length : XBaseType.Time) * TimeSpan.TicksPerSecond);
       // The x base in ticks must fit in an int. An over-large base on a non-equidistant channel
       // falls back to 100000 ticks (10 ms), while on an equidistant channel it aborts that
       // channel.
@@ -375,44 +375,44 @@ namespace qualelia.HD.Client.Files
           throw new Exception(Resources.InvalidXBase);
       }
       int xbase = (int)xb;
-      HdSegmentText hst = DatFileHelper.GetSegmentText(ch, h.GetName());
+      HdSegmentText segmentText = DatFileHelper.GetSegmentText(ch, item.GetName());
       if (m_storeConfig.Type == HdStoreType.Time)
-        h.Signal = new TimeWriterSignal(s, HdWriterProfile.AutoProfile.Id, hlt, new DataType(txi, typy),
-                                        (txi == DataTypeX.NequiTime) ? 1250000 : xbase, hst);
+        item.Signal = new TimeWriterSignal(s, HdWriterProfile.AutoProfile.Id, logicalType, new DataType(typeX, typeY),
+                                        (typeX == DataTypeX.NequiTime) ? 1250000 : xbase, segmentText);
       else if (m_storeConfig.Type == HdStoreType.Length)
-        h.Signal = new LengthWriterSignal(s, hlt, new DataType(txi, typy), xbase, hst);
+        item.Signal = new LengthWriterSignal(s, logicalType, new DataType(typeX, typeY), xbase, segmentText);
       double pMin, pMax;
       string sCamera;
-      if (DatFileHelper.TryGetGainOffset(ch, h.Format, out pMin, out pMax))
+      if (DatFileHelper.TryGetGainOffset(ch, item.Format, out pMin, out pMax))
       {
-        h.Signal.Gain   = pMin;
-        h.Signal.Offset = pMax;
+        item.Signal.Gain   = pMin;
+        item.Signal.Offset = pMax;
       }
       else
       {
         double pMinNe, pMaxNe;
-        if (DatFileHelper.TryGetScaling(ch, h.Format, out pMin, out pMax, out pMinNe, out pMaxNe))
-          h.Scaling = new ChannelItem.ScalingRange(pMin, pMax, pMinNe, pMaxNe);
+        if (DatFileHelper.TryGetScaling(ch, item.Format, out pMin, out pMax, out pMinNe, out pMaxNe))
+          item.Scaling = new ChannelItem.ScalingRange(pMin, pMax, pMinNe, pMaxNe);
       }
 
       if (DatFileHelper.TryGetVisibleRange(ch, out pMin, out pMax))
       {
-        h.Signal.AddInfoField("VISMIN", pMin.ToString(CultureInfo.InvariantCulture));
-        h.Signal.AddInfoField("VISMAX", pMax.ToString(CultureInfo.InvariantCulture));
+        item.Signal.AddInfoField("VISMIN", pMin.ToString(CultureInfo.InvariantCulture));
+        item.Signal.AddInfoField("VISMAX", pMax.ToString(CultureInfo.InvariantCulture));
       }
       if (DatFileHelper.TryGetChannelInfo(ch, "$PDA_Camera", out sCamera))
       {
-        h.Signal.AddInfoField("Camera", sCamera);
+        item.Signal.AddInfoField("Camera", sCamera);
         // Videoserver is a module info field, so we can only guess...
         string sVS = null;
-        QualeliaModuleReader modr;
-        if (m_reader.Modules.TryGetValue(chId.ModuleNumber, out modr))
-          modr.InfoFields.TryGetValue("Capture.Videoserver", out sVS);
+        QualeliaModuleReader module;
+        if (m_reader.Modules.TryGetValue(chId.ModuleNumber, out module))
+          module.InfoFields.TryGetValue("Capture.Videoserver", out sVS);
         if (string.IsNullOrEmpty(sVS))
           sVS = DatFileHelper.GetInfoField(m_reader, string.Format("Module_{0}.CaptureCAM.Videoserver", chId.ModuleNumber));
-        h.Signal.AddInfoField("VideoServer", sVS);
+        item.Signal.AddInfoField("VideoServer", sVS);
       }
-      return h;
+      return item;
     }
 
     private TSignal[] CreateSignals<TSignal>()
