@@ -420,10 +420,10 @@ namespace qualelia.HD.Client.Files
     {
       ushort nr = 0;
       TSignal[] signals = new TSignal[m_channels.Count];
-      foreach (ChannelItem h in m_channels)
+      foreach (ChannelItem item in m_channels)
       {
-        h.Index = nr;
-        signals[nr++] = (TSignal)h.Signal;
+        item.Index = nr;
+        signals[nr++] = (TSignal)item.Signal;
       }
       return signals;
     }
