@@ -432,26 +432,26 @@ namespace qualelia.HD.Client.Files
     {
       if (conf == null)
         return;
-      string imagi = null;
+      string moduleImage = null;
       var allMods = new HashSet<int>();
       foreach (ChannelItem c in m_channels)
       {
         ChannelID chId = c.Channel.GetID();
-        int fi = GetModuleNumber(chId);
-        if (allMods.Add(fi))
+        int moduleNr = GetModuleNumber(chId);
+        if (allMods.Add(moduleNr))
         {
-          string mn = GetModuleName(chId); // module name
-          conf.AddInfoField("MOD", fi, mn);
-          imagi = GetModuleImage(chId);
+          string moduleName = GetModuleName(chId); // module name
+          conf.AddInfoField("MOD", moduleNr, moduleName);
+          moduleImage = GetModuleImage(chId);
         }
-        c.Signal.AddLinkedField("MOD", fi);
-        if (imagi != null)
-          c.Signal.AddInfoField("MOD_T", imagi);
+        c.Signal.AddLinkedField("MOD", moduleNr);
+        if (moduleImage != null)
+          c.Signal.AddInfoField("MOD_T", moduleImage);
         if (chId.IsSubChannel)
         {
           string subName = DatFileHelper.GetChannelInfo(c.Channel, "connectorname");
-          string fld = string.Format("{0}.{1} {2}", fi, chId.NumberInModule, subName);
-          c.Signal.AddInfoField("SUBMOD", fld);
+          string subModName = string.Format("{0}.{1} {2}", moduleNr, chId.NumberInModule, subName);
+          c.Signal.AddInfoField("SUBMOD", subModName);
           c.Signal.AddInfoField("SUBMOD_T", "50");
         }
       }
