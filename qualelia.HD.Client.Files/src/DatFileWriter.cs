@@ -475,50 +475,50 @@ namespace qualelia.HD.Client.Files
             string fldPos    = isGroup ? "GRPOS"       : "2DPOS";
             string fldName   = isGroup ? "group_name_" : "vector_name_";
             string fldImage  = "Group_imageIndex_";
-            GroupInfo ax;
-            int gr = -1, gp = -1;
+            GroupInfo group;
+            int groupNr = -1, groupPos = -1;
             string[] arr = kvp.Value.Split(new char[] { '.' });
             // A value of the form "group.position" uses the file's own group number and position.
             // The group's name and image are looked up once per number.
-            if (arr.Length == 2 && int.TryParse(arr[0], out gr) && int.TryParse(arr[1], out gp))
+            if (arr.Length == 2 && int.TryParse(arr[0], out groupNr) && int.TryParse(arr[1], out groupPos))
             {
-              if (!map.TryGetValue(gr, out ax))
+              if (!map.TryGetValue(groupNr, out group))
               {
-                string gn = DatFileHelper.GetInfoField(m_reader, fldName + gr.ToString());
-                conf.AddInfoField(fld, gr, gn);
+                string groupName = DatFileHelper.GetInfoField(m_reader, fldName + groupNr.ToString());
+                conf.AddInfoField(fld, groupNr, groupName);
                 int iImage = -1;
-                string sImage = DatFileHelper.GetInfoField(m_reader, fldImage + gr.ToString());
+                string sImage = DatFileHelper.GetInfoField(m_reader, fldImage + groupNr.ToString());
                 if (!string.IsNullOrEmpty(sImage))
                   int.TryParse(sImage, out iImage);
-                ax = new GroupInfo(gr, gn, iImage);
-                map[gr] = ax;
-                mapn[gn] = ax;
+                group = new GroupInfo(groupNr, groupName, iImage);
+                map[groupNr] = group;
+                mapn[groupName] = group;
               }
             }
             else
             {
-              string gn = kvp.Value;
-              if (!mapn.TryGetValue(gn, out ax))
+              string groupName = kvp.Value;
+              if (!mapn.TryGetValue(groupName, out group))
               {
                 // Groups named only by text get numbers in order of first appearance, and their
                 // fields are numbered by how many members came before.
-                gr = mapn.Count;
-                gp = 0;
-                conf.AddInfoField(fld, gr, gn);
-                ax = new GroupInfo(gr, gn, -1);
-                map[gr] = ax;
-                mapn[gn] = ax;
+                groupNr = mapn.Count;
+                groupPos = 0;
+                conf.AddInfoField(fld, groupNr, groupName);
+                group = new GroupInfo(groupNr, groupName, -1);
+                map[groupNr] = group;
+                mapn[groupName] = group;
               }
               else
               {
-                gr = ax.Nr;
-                gp = ax.FieldCount;
+                groupNr = group.Nr;
+                groupPos = group.FieldCount;
               }
             }
-            c.Signal.AddLinkedField(fld, gr);
-            c.Signal.AddInfoField(fldPos, gp.ToString());
-            c.Signal.AddInfoField("GRP_T", ax.Image.ToString());
-            ax.FieldCount++;
+            c.Signal.AddLinkedField(fld, groupNr);
+            c.Signal.AddInfoField(fldPos, groupPos.ToString());
+            c.Signal.AddInfoField("GRP_T", group.Image.ToString());
+            group.FieldCount++;
           }
         }
       return;
