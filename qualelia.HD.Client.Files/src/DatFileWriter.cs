@@ -531,48 +531,48 @@ namespace qualelia.HD.Client.Files
         return;
       if (m_storeConfig.Type != HdStoreType.Time)
         return;
-      TimeWriterConfig wst = conf as TimeWriterConfig;
-      if (wst == null)
+      TimeWriterConfig timeConfig = conf as TimeWriterConfig;
+      if (timeConfig == null)
         return;
 
       try
       {
-        wst.AddInfoField("MOD", m_options.FieldsModuleNumber, m_options.FieldsModuleName);
+        timeConfig.AddInfoField("MOD", m_options.FieldsModuleNumber, m_options.FieldsModuleName);
       }
       catch
       {
         m_summary.Errors.Add(new HdValidationMessage(HdValidationType.Error, Resources.FieldsModuleFailed));
       }
 
-      List<TimeWriterSignal> wsl = new List<TimeWriterSignal>(wst.Signals);
-      foreach (DatFileInfoField thd in m_options.Fields)
+      List<TimeWriterSignal> signals = new List<TimeWriterSignal>(timeConfig.Signals);
+      foreach (DatFileInfoField field in m_options.Fields)
       {
-        HdSegmentText dgn = new HdSegmentText(thd.ChannelName, string.Empty, string.Empty, string.Empty);
-        string hfn = string.Format("[{0}:{1}]", m_options.FieldsModuleNumber, thd.ChannelNumber);
+        HdSegmentText segmentText = new HdSegmentText(field.ChannelName, string.Empty, string.Empty, string.Empty);
+        string signalId = string.Format("[{0}:{1}]", m_options.FieldsModuleNumber, field.ChannelNumber);
         // A field signal whose id is already present is reported as an error, so ids stay unique.
-        if (wsl.Exists(dus => dus.Id == hfn)) // matches custom field name
+        if (signals.Exists(s => s.Id == signalId)) // matches custom field name
         {
           m_summary.Errors.Add(new HdValidationMessage(HdValidationType.Error, 
-                                    string.Format(Resources.DuplicateFieldSignal, hfn, thd.ChannelName)));
+                                    string.Format(Resources.DuplicateFieldSignal, signalId, field.ChannelName)));
         }
         else
         {
-          TimeWriterSignal wsg = new TimeWriterSignal(hfn, HdWriterProfile.AutoProfile.Id, LogicalType.TimeText, 
+          TimeWriterSignal signal = new TimeWriterSignal(signalId, HdWriterProfile.AutoProfile.Id, LogicalType.TimeText, 
                                   new DataType(DataTypeX.NequiTime, DataTypeY.String),
-                                  (int)TimeSpan.FromMilliseconds(125d).Ticks, dgn);
-          wsg.AddLinkedField("MOD", m_options.FieldsModuleNumber);
-          wsl.Add(wsg);
-          ChannelItem ach = new ChannelItem(null);
-          ach.Signal = wsg;
-          ach.InfoField = thd;
-          ach.Format = DatDataFormat.Text;
+                                  (int)TimeSpan.FromMilliseconds(125d).Ticks, segmentText);
+          signal.AddLinkedField("MOD", m_options.FieldsModuleNumber);
+          signals.Add(signal);
+          ChannelItem item = new ChannelItem(null);
+          item.Signal = signal;
+          item.InfoField = field;
+          item.Format = DatDataFormat.Text;
           // Info-field channels are indexed after the file's own signals, matching their position
           // in the signal array.
-          ach.Index = (ushort)(wsl.Count - 1);
-          m_infoChannels.Add(ach);
+          item.Index = (ushort)(signals.Count - 1);
+          m_infoChannels.Add(item);
         }
       }
-      wst.Signals = wsl;
+      timeConfig.Signals = signals;
     }
 
     private TimeRangeUtc GetTimeRange()
