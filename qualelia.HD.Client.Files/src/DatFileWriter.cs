@@ -593,28 +593,28 @@ namespace qualelia.HD.Client.Files
     {
       m_headerVersion = DatFileHelper.GetHeaderVersion(m_reader);
 
-      foreach (QualeliaChannelReader ic in m_reader.Channels)
+      foreach (QualeliaChannelReader channel in m_reader.Channels)
       {
-        QualeliaFileChannelReader icr = (QualeliaFileChannelReader)ic;
+        QualeliaFileChannelReader fileChannel = (QualeliaFileChannelReader)channel;
         try
         {
-          ChannelItem h = CreateChannelItem(icr);
-          if (h != null)
-            m_channels.Add(h);
+          ChannelItem item = CreateChannelItem(fileChannel);
+          if (item != null)
+            m_channels.Add(item);
         }
         catch (Exception ex)
         {
-          string cid = "?";
+          string channelId = "?";
           try 
           { 
-            cid = icr.GetID().ToString(); 
+            channelId = fileChannel.GetID().ToString(); 
           }
           catch
           {
             // ignore
           }
           m_summary.AddMessage(new HdValidationMessage(HdValidationType.Error, 
-                                    string.Format(Resources.ChannelReadFailed, cid, ex.Message)));
+                                    string.Format(Resources.ChannelReadFailed, channelId, ex.Message)));
         }
       }
       HdWriterConfig conf = null;
