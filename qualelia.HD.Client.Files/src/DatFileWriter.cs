@@ -832,18 +832,18 @@ namespace qualelia.HD.Client.Files
               validator = new HdValidatorMulti(HdValidationMessage.Ignore);
             m_summary = m_bucket.SetConfig(config, m_summary, validator) as HdWriterSummary;
 
-            int qq = 0;
+            int passes = 0;
             // Conflicts are settled by accepting every suggestion and validating again. The loop
             // ends when the result is clean, or when no conflicts are left after more than 4
             // passes.
             while (m_summary.Result == WriterConfigResult.Conflict ||
                     (m_summary.Result == WriterConfigResult.Warning && m_summary.HasInfoConflicts()))
             {
-              foreach (HdWriterConflict xg in m_summary.Conflicts)
-                xg.Solution = HdWriterSolution.AcceptSuggestion;
+              foreach (HdWriterConflict conflict in m_summary.Conflicts)
+                conflict.Solution = HdWriterSolution.AcceptSuggestion;
               m_summary = m_bucket.SetConfig(config, m_summary, validator) as HdWriterSummary;
-              qq++;
-              if (m_summary.Conflicts.Count == 0 && qq > 4)
+              passes++;
+              if (m_summary.Conflicts.Count == 0 && passes > 4)
                 break;
             }
             m_bucket.EndConfig();
@@ -851,7 +851,7 @@ namespace qualelia.HD.Client.Files
         }
       }
 
-      HdWriterReport hdr = m_summary.CreateReport();
+      HdWriterReport report = m_summary.CreateReport();
       if (m_summary.Result != WriterConfigResult.Successful)
       {
         // A failed Init releases the file and the config, so Write refuses to run until Init
@@ -859,7 +859,7 @@ namespace qualelia.HD.Client.Files
         CloseFile(true);
         ClearState(true);
       }
-      return hdr;
+      return report;
     }
 
     public bool IsWriting()
