@@ -952,17 +952,17 @@ namespace qualelia.HD.Client.Files
 //------------------------------------------------------------------------------
 // these are the reading and writing worker functions (run in dedicated threads)
 
-    private unsafe Blob CreateDummyBlob(DataType type, Blob blc)
+    private unsafe Blob CreateDummyBlob(DataType type, Blob blob)
     {
       // A negative count marks a dummy blob whose size is the negated count. It is refilled with
       // repeated NaN, false or 0 so that the gap still holds that many bytes.
-      blc.Count = -blc.Count;
-      if (blc.Count > blc.Bytes.Length)
+      blob.Count = -blob.Count;
+      if (blob.Count > blob.Bytes.Length)
       {
-        m_pool.Release(blc);
+        m_pool.Release(blob);
         // Growing the blob needs a fresh buffer from the pool. The old one is released first so
         // that the pool does not leak it.
-        blc = m_pool.Acquire(blc.Count, false);
+        blob = m_pool.Acquire(blob.Count, false);
       }
       byte[] dummy = null;
       if (type.Y == DataTypeY.Float)
@@ -979,18 +979,18 @@ namespace qualelia.HD.Client.Files
         dummy = BitConverter.GetBytes((long)0);
       // This assumes type.Y is one of the six listed types. For any other type dummy stays null,
       // and the copy loop below cannot advance.
-      fixed (byte* udu = dummy)
+      fixed (byte* pDummy = dummy)
       {
-        fixed (byte* pud = blc.Bytes)
+        fixed (byte* pBlob = blob.Bytes)
         {
-          byte* udc = pud;
-          byte* end = udc + blc.Count;
-          while (udc < end)
-            for (int ta = 0; ta < dummy.Length && udc < end; ++ta)
-              *udc++ = udu[ta];
+          byte* dst = pBlob;
+          byte* end = dst + blob.Count;
+          while (dst < end)
+            for (int i = 0; i < dummy.Length && dst < end; ++i)
+              *dst++ = pDummy[i];
         }
       }
-      return blc;
+      return blob;
     }
 
     private void ReadEquiBlock(ChannelItem item)
