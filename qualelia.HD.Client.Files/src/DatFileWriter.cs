@@ -1022,11 +1022,11 @@ namespace qualelia.HD.Client.Files
         m_pool.Release(bl);
         return; // should not happen...
       }
-      long nqo = m_startTicks + item.Reader.TimeOffset;
+      long time = m_startTicks + item.Reader.TimeOffset;
       lock (m_lock)
       {
         m_queueSize += bl.Bytes.Length;
-        m_queue.Enqueue(new NequiDataBlock(item, nqo, bl));
+        m_queue.Enqueue(new NequiDataBlock(item, time, bl));
       }
     }
 
