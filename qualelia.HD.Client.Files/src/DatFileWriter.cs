@@ -1130,28 +1130,28 @@ namespace qualelia.HD.Client.Files
         // defines, is always read next. A channel is re-added after each block while it still has
         // data.
         SortedSet<ChannelItem> pending = new SortedSet<ChannelItem>();
-        foreach (ChannelItem ipr in m_channels)
+        foreach (ChannelItem item in m_channels)
         {
-          ipr.Reader = new ChannelDataReader(ipr.Channel);
-          ipr.Reader.Init(ipr.Signal.TypeData.X);
-          if (ipr.Reader.HasData())
-            pending.Add(ipr);
+          item.Reader = new ChannelDataReader(item.Channel);
+          item.Reader.Init(item.Signal.TypeData.X);
+          if (item.Reader.HasData())
+            pending.Add(item);
         }
         m_startTicks = DatFileHelper.GetStartTime(m_reader).Ticks;
         long bufferEnd = 0;
-        ChannelItem cto = pending.Count == 0 ? null : pending.Min;
+        ChannelItem current = pending.Count == 0 ? null : pending.Min;
         // This relies on m_stream being open, which means OpenFile must have succeeded.
         long fileLength = m_stream.Length;
         long bufferLength = m_readBuffer.Length;
 
-        while (cto != null && !m_abort)
+        while (current != null && !m_abort)
         {
           // Back-pressure: reading pauses while the queued blob bytes reach MaxQueueSize, which is
           // 32 MiB, until the writer drains them.
           if (m_queueSize < MaxQueueSize)
           {
             pending.Remove(pending.Min);
-            long position = cto.Reader.FilePosition;
+            long position = current.Reader.FilePosition;
             // The whole read buffer is reloaded only when the next block would run past the part
             // already buffered and a full buffer still fits before the end of the file. This
             // appears to prime the OS cache for the channel readers, because the bytes themselves
@@ -1162,28 +1162,28 @@ namespace qualelia.HD.Client.Files
               m_stream.Read(m_readBuffer, 0, m_readBuffer.Length);
               bufferEnd = m_stream.Position;
             }
-            if (cto.Signal.TypeData.X == DataTypeX.EquiTime)
-              ReadEquiBlock(cto);
-            else if (cto.Signal.TypeData.X == DataTypeX.NequiTime)
+            if (current.Signal.TypeData.X == DataTypeX.EquiTime)
+              ReadEquiBlock(current);
+            else if (current.Signal.TypeData.X == DataTypeX.NequiTime)
             {
-              if (cto.Signal.TypeData.Y.IsString())
-                ReadTextBlock(cto);
+              if (current.Signal.TypeData.Y.IsString())
+                ReadTextBlock(current);
               else
-                ReadNequiBlock(cto);
+                ReadNequiBlock(current);
             }
-            if (cto.Reader.HasData())
-              pending.Add(cto);
+            if (current.Reader.HasData())
+              pending.Add(current);
             else
-              cto.Reader.Close();
-            cto = pending.Count == 0 ? null : pending.Min;
+              current.Reader.Close();
+            current = pending.Count == 0 ? null : pending.Min;
           }
           else
             Thread.Sleep(5);
         }
         if (m_infoChannels.Count > 0 && !m_abort)
         {
-          foreach (ChannelItem ifc in m_infoChannels)
-            ReadInfoFieldValue(ifc);
+          foreach (ChannelItem item in m_infoChannels)
+            ReadInfoFieldValue(item);
         }
       }
       catch (COMException)
