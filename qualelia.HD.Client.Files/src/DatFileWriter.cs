@@ -1205,26 +1205,26 @@ namespace qualelia.HD.Client.Files
       }
     }
 
-    private unsafe void DecodeDigitalRuns(DataBlock lop)
+    private unsafe void DecodeDigitalRuns(DataBlock block)
     {
       m_boolEncoder.Clear();
       int lim;
-      bool bSign;
+      bool value;
       Blob bl;
-      fixed (byte* pb = lop.Blob.Bytes)
+      fixed (byte* pb = block.Blob.Bytes)
       {
-        ushort* pu = (ushort*)(pb + lop.Blob.Offset);
-        ushort* ends = pu + lop.Blob.Count / 2;
+        ushort* pu = (ushort*)(pb + block.Blob.Offset);
+        ushort* ends = pu + block.Blob.Count / 2;
         for (; pu < ends; pu++)
         {
           // The low 14 bits hold the run length and the top two bits select the state. Runs longer
           // than RunBool.MaxRunCount are split, because one RunBool count cannot hold more.
           lim = *pu & 0x3FFF;
-          bSign = (*pu & 0xC000) == 0xC000;
+          value = (*pu & 0xC000) == 0xC000;
           for (; lim > RunBool.MaxRunCount; lim -= RunBool.MaxRunCount)
-            m_boolEncoder.Add(new RunBool(RunBool.MaxRunCount, bSign));
+            m_boolEncoder.Add(new RunBool(RunBool.MaxRunCount, value));
           if (lim > 0)
-            m_boolEncoder.Add(new RunBool((byte)lim, bSign));
+            m_boolEncoder.Add(new RunBool((byte)lim, value));
         }
       }
       bl = m_pool.Acquire(m_boolEncoder.ByteSize, false);
@@ -1234,52 +1234,52 @@ namespace qualelia.HD.Client.Files
         byte* pq = qb + bl.Offset;
         m_boolEncoder.Serialize(ref pq, ref overflow);
       }
-      m_pool.Release(lop.Blob);
-      lop.Blob = bl;
+      m_pool.Release(block.Blob);
+      block.Blob = bl;
     }
 
-    private unsafe void DecodeAnalog16(DataBlock lop)
+    private unsafe void DecodeAnalog16(DataBlock block)
     {
-      int qu;
-      float fa;
-      byte bke = 1;
-      DatDataFormat thz = lop.Item.Format;
-      ChannelItem.ScalingRange hip = lop.Item.Scaling;
+      int code;
+      float value;
+      byte count = 1;
+      DatDataFormat format = block.Item.Format;
+      ChannelItem.ScalingRange scaling = block.Item.Scaling;
       // The 16-bit codes map the 0..65535 range onto [Min, Max] in equal steps. An odd code
       // selects the second range [OddMin, OddMax]. For example, with Min 0 and Max 65535 the step
       // is 1, and code -32768 + 0x8000 = 0 gives 0.
-      double px = (hip.Max - hip.Min) / 65535d;
-      double qx = (hip.OddMax - hip.OddMin) / 65535d;
+      double step = (scaling.Max - scaling.Min) / 65535d;
+      double oddStep = (scaling.OddMax - scaling.OddMin) / 65535d;
       m_floatEncoder.Clear();
       Blob bl;
-      fixed (byte* pb = lop.Blob.Bytes)
+      fixed (byte* pb = block.Blob.Bytes)
       {
-        byte* pu = pb + lop.Blob.Offset;
-        byte* ends = pu + lop.Blob.Count;
+        byte* pu = pb + block.Blob.Offset;
+        byte* ends = pu + block.Blob.Count;
         // Analog16 samples are 2 bytes. The counted form adds a leading repeat byte, which makes
         // each sample 3 bytes, and that repeat byte becomes the run count. A trailing partial
         // sample is dropped.
-        while (ends - pu >= ((thz == DatDataFormat.Analog16) ? 2 : 3))
+        while (ends - pu >= ((format == DatDataFormat.Analog16) ? 2 : 3))
         {
-          if (thz == DatDataFormat.Analog16)
-            qu = *((short*)pu);
+          if (format == DatDataFormat.Analog16)
+            code = *((short*)pu);
           else
           {
-            bke = *pu;
-            qu = *((short*)(pu + 1));
+            count = *pu;
+            code = *((short*)(pu + 1));
           }
 
-          if ((qu & 0x0001) != 0)
+          if ((code & 0x0001) != 0)
           {
             // The low bit only marks which range applies. It is cleared before the value is
             // scaled.
-            qu ^= 0x0001;
-            fa = (float)(hip.OddMin + (qu + 0x00008000) * qx);
+            code ^= 0x0001;
+            value = (float)(scaling.OddMin + (code + 0x00008000) * oddStep);
           }
           else
-            fa = (float)(hip.Min + (qu + 0x00008000) * px);
-          m_floatEncoder.Add(new RunFloat(bke, fa));
-          pu += ((thz == DatDataFormat.Analog16) ? 2 : 3);
+            value = (float)(scaling.Min + (code + 0x00008000) * step);
+          m_floatEncoder.Add(new RunFloat(count, value));
+          pu += ((format == DatDataFormat.Analog16) ? 2 : 3);
         }
       }
       bl = m_pool.Acquire(m_floatEncoder.ByteSize, false);
@@ -1289,18 +1289,18 @@ namespace qualelia.HD.Client.Files
         byte* pq = qb + bl.Offset;
         m_floatEncoder.Serialize(ref pq, ref overflow);
       }
-      m_pool.Release(lop.Blob);
-      lop.Blob = bl;
+      m_pool.Release(block.Blob);
+      block.Blob = bl;
     }
 
-    private unsafe void ClearRunFlags(DataBlock lop)
+    private unsafe void ClearRunFlags(DataBlock block)
     {
-      fixed (byte* pb = lop.Blob.Bytes)
+      fixed (byte* pb = block.Blob.Bytes)
       {
-        byte* pu = pb + lop.Blob.Offset;
+        byte* pu = pb + block.Blob.Offset;
         // Each RunInt32 record is 5 bytes with the flag in the top bit of the first byte. Only
         // that bit is cleared, so the count stays in the low 7 bits.
-        for (byte* ends = pu + lop.Blob.Count; pu < ends; pu += 5)
+        for (byte* ends = pu + block.Blob.Count; pu < ends; pu += 5)
           *pu = (byte)(*pu & 0x7F);
       }
     }
@@ -1310,14 +1310,14 @@ namespace qualelia.HD.Client.Files
     /// size. Records with the high bit set carry (head &amp; 0x7F) values with an implied count of
     /// 1 each, so 3 such values of size 2 grow from 7 bytes to 9.
     /// </summary>
-    private unsafe void UnpackRuns(DataBlock lop, int size)
+    private unsafe void UnpackRuns(DataBlock block, int size)
     {
       int length = 0;
       bool packed = false;
-      fixed (byte* pb = lop.Blob.Bytes)
+      fixed (byte* pb = block.Blob.Bytes)
       {
-        byte* pu = pb + lop.Blob.Offset;
-        byte* ends = pu + lop.Blob.Count;
+        byte* pu = pb + block.Blob.Offset;
+        byte* ends = pu + block.Blob.Count;
         while (pu < ends)
         {
           byte head = *pu;
@@ -1366,7 +1366,7 @@ namespace qualelia.HD.Client.Files
         fixed (byte* qb = bl.Bytes)
         {
           byte* dst = qb + bl.Offset;
-          byte* src = pb + lop.Blob.Offset;
+          byte* src = pb + block.Blob.Offset;
           while (src < ends)
           {
             byte head = *src;
@@ -1428,23 +1428,23 @@ namespace qualelia.HD.Client.Files
             }
           }
         }
-        m_pool.Release(lop.Blob);
-        lop.Blob = bl;
+        m_pool.Release(block.Blob);
+        block.Blob = bl;
       }
     }
 
-    private unsafe void DecodeDigitalVectors(DataBlock lop)
+    private unsafe void DecodeDigitalVectors(DataBlock block)
     {
       m_boolEncoder.Clear();
       int lim;
-      bool lasso;
+      bool value;
       Blob bl;
-      ushort js;
-      RunBool kp;
-      fixed (byte* pb = lop.Blob.Bytes)
+      ushort mask;
+      RunBool run;
+      fixed (byte* pb = block.Blob.Bytes)
       {
-        ushort* pu = (ushort*)(pb + lop.Blob.Offset);
-        ushort* ends = pu + lop.Blob.Count / 2;
+        ushort* pu = (ushort*)(pb + block.Blob.Offset);
+        ushort* ends = pu + block.Blob.Count / 2;
         for (; pu < ends; pu++)
         {
           // If both top bits are set, the word is a vector: bits 10..13 give the number of valid
@@ -1456,32 +1456,32 @@ namespace qualelia.HD.Client.Files
             // This assumes lim is at least 1. With lim 0 the shift count is -1, which C# masks to
             // 31, and truncating to ushort then gives 0, so the loop below adds nothing past the
             // first bit.
-            js = (ushort)(1 << (lim - 1));
-            kp = new RunBool(1, (*pu & js) != 0);
-            js >>= 1;
-            for (; js != 0; js >>= 1)
+            mask = (ushort)(1 << (lim - 1));
+            run = new RunBool(1, (*pu & mask) != 0);
+            mask >>= 1;
+            for (; mask != 0; mask >>= 1)
             {
-              lasso = (*pu & js) != 0;
-              if (lasso == kp.Value)
-                kp.Count++;
+              value = (*pu & mask) != 0;
+              if (value == run.Value)
+                run.Count++;
               else
               {
-                m_boolEncoder.Add(kp);
-                kp = new RunBool(1, lasso);
+                m_boolEncoder.Add(run);
+                run = new RunBool(1, value);
               }
             }
-            m_boolEncoder.Add(kp);
+            m_boolEncoder.Add(run);
           }
           else
           {
             lim = *pu & 0x3FFF;
             // A non-vector word counts as true only when its top bits are 01. Compare
             // DecodeDigitalRuns, where only 11 means true.
-            lasso = (*pu & 0xC000) == 0x4000;
+            value = (*pu & 0xC000) == 0x4000;
             for (; lim > RunBool.MaxRunCount; lim -= RunBool.MaxRunCount)
-              m_boolEncoder.Add(new RunBool(RunBool.MaxRunCount, lasso));
+              m_boolEncoder.Add(new RunBool(RunBool.MaxRunCount, value));
             if (lim > 0)
-              m_boolEncoder.Add(new RunBool((byte)lim, lasso));
+              m_boolEncoder.Add(new RunBool((byte)lim, value));
           }
         }
       }
@@ -1492,8 +1492,8 @@ namespace qualelia.HD.Client.Files
         byte* pq = qb + bl.Offset;
         m_boolEncoder.Serialize(ref pq, ref overflow);
       }
-      m_pool.Release(lop.Blob);
-      lop.Blob = bl;
+      m_pool.Release(block.Blob);
+      block.Blob = bl;
     }
 
     private static uint MicrosecondsToTicks(uint value)
@@ -1503,7 +1503,7 @@ namespace qualelia.HD.Client.Files
       return value * 10u;
     }
 
-    private unsafe void EncodeRle3(NequiDataBlock lop)
+    private unsafe void EncodeRle3(NequiDataBlock block)
     {
       IRLEncoder encoder = null;
       uint last = 0;
@@ -1511,96 +1511,96 @@ namespace qualelia.HD.Client.Files
       Blob bl;
       bool overflow;
       int written;
-      fixed (byte* pb = lop.Blob.Bytes)
+      fixed (byte* pb = block.Blob.Bytes)
       {
-        DataTypeY typy = lop.Item.Signal.TypeData.Y;
-        if (typy.IsFloat())
+        DataTypeY typeY = block.Item.Signal.TypeData.Y;
+        if (typeY.IsFloat())
         {
           NeFloat* pu = (NeFloat*)pb;
-          Rle3Encoder_float rle = new Rle3Encoder_float(lop.Blob.Bytes.Length / sizeof(NeFloat));
+          Rle3Encoder_float rle = new Rle3Encoder_float(block.Blob.Bytes.Length / sizeof(NeFloat));
           encoder = rle;
           // Records are read only while a whole struct still fits within Count. Their microsecond
           // offsets turn into tick deltas, where one microsecond is 10 ticks, and a zero delta
           // adds no time entry.
-          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          for (; (byte*)(pu + 1) - pb <= block.Blob.Count; pu++)
           {
             delta = pu->Offset - last;
             if (delta > 0)
-              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+              block.Times.Offsets.Add(MicrosecondsToTicks(delta));
             last = pu->Offset;
             rle.Add(pu->Value);
           }
           // Changing the signal's type to its Rle3 form here means the factory call afterwards
           // uses the type that matches the re-encoded blob.
-          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Float);
+          block.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Float);
         }
-        else if (typy.IsDouble())
+        else if (typeY.IsDouble())
         {
           NeDouble* pu = (NeDouble*)pb;
-          Rle3Encoder_double rle = new Rle3Encoder_double(lop.Blob.Bytes.Length / sizeof(NeDouble));
+          Rle3Encoder_double rle = new Rle3Encoder_double(block.Blob.Bytes.Length / sizeof(NeDouble));
           encoder = rle;
-          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          for (; (byte*)(pu + 1) - pb <= block.Blob.Count; pu++)
           {
             delta = pu->Offset - last;
             if (delta > 0)
-              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+              block.Times.Offsets.Add(MicrosecondsToTicks(delta));
             last = pu->Offset;
             rle.Add(pu->Value);
           }
-          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Double);
+          block.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Double);
         }
-        else if (typy.IsInt16())
+        else if (typeY.IsInt16())
         {
           NeInt16* pu = (NeInt16*)pb;
-          Rle3Encoder_short rle = new Rle3Encoder_short(lop.Blob.Bytes.Length / sizeof(NeInt16));
+          Rle3Encoder_short rle = new Rle3Encoder_short(block.Blob.Bytes.Length / sizeof(NeInt16));
           encoder = rle;
-          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          for (; (byte*)(pu + 1) - pb <= block.Blob.Count; pu++)
           {
             delta = pu->Offset - last;
             if (delta > 0)
-              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+              block.Times.Offsets.Add(MicrosecondsToTicks(delta));
             last = pu->Offset;
             rle.Add(pu->Value);
           }
-          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Int16);
+          block.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Int16);
         }
-        else if (typy.IsInt32())
+        else if (typeY.IsInt32())
         {
           NeInt32* pu = (NeInt32*)pb;
-          Rle3Encoder_int rle = new Rle3Encoder_int(lop.Blob.Bytes.Length / sizeof(NeInt32));
+          Rle3Encoder_int rle = new Rle3Encoder_int(block.Blob.Bytes.Length / sizeof(NeInt32));
           encoder = rle;
-          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          for (; (byte*)(pu + 1) - pb <= block.Blob.Count; pu++)
           {
             delta = pu->Offset - last;
             if (delta > 0)
-              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+              block.Times.Offsets.Add(MicrosecondsToTicks(delta));
             last = pu->Offset;
             rle.Add(pu->Value);
           }
-          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Int32);
+          block.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Int32);
         }
-        else if (typy.IsBool())
+        else if (typeY.IsBool())
         {
           NeBool* pu = (NeBool*)pb;
-          Rle3Encoder_bool rle = new Rle3Encoder_bool(lop.Blob.Bytes.Length / sizeof(NeBool));
+          Rle3Encoder_bool rle = new Rle3Encoder_bool(block.Blob.Bytes.Length / sizeof(NeBool));
           encoder = rle;
-          for (; (byte*)(pu + 1) - pb <= lop.Blob.Count; pu++)
+          for (; (byte*)(pu + 1) - pb <= block.Blob.Count; pu++)
           {
             delta = pu->Offset - last;
             if (delta > 0)
-              lop.Times.Offsets.Add(MicrosecondsToTicks(delta));
+              block.Times.Offsets.Add(MicrosecondsToTicks(delta));
             last = pu->Offset;
             rle.Add(pu->Value);
           }
-          lop.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Bool);
+          block.Item.Signal.TypeData = new DataType(DataTypeX.NequiTime, DataTypeY.Rle3Bool);
         }
       }
       if (encoder == null)
         return;
       bl = m_pool.Acquire(encoder.ByteSize, false);
       encoder.Serialize(bl.Bytes, bl.Offset, out overflow, out written);
-      m_pool.Release(lop.Blob);
-      lop.Blob = bl;
+      m_pool.Release(block.Blob);
+      block.Blob = bl;
     }
 
     private void WriteThread()
