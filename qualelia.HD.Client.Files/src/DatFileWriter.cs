@@ -1626,10 +1626,10 @@ namespace qualelia.HD.Client.Files
         if (m_writer == null || m_writer.Status != HdWriterStatus.Running)
           throw new Exception("Failed to activate writer configuration");
         m_writer.AddMessage(new HdValidationMessage(HdValidationType.Information, string.Format("start import '{0}'", m_fileName)));
-        bool gt;
-        DataTypeX fr;
-        DatDataFormat thz;
-        DataBlock lor = null;
+        bool dequeued;
+        DataTypeX typeX;
+        DatDataFormat format;
+        DataBlock block = null;
 
         if (m_storeConfig.Type == HdStoreType.Time)
         {
@@ -1655,59 +1655,59 @@ namespace qualelia.HD.Client.Files
         // import is aborted.
         while (!m_abort && (m_readThread.IsAlive || m_queue.Count > 0))
         {
-          gt = false;
+          dequeued = false;
           lock (m_lock)
             if (m_queue.Count > 0)
             {
-              gt = true;
-              lor = m_queue.Dequeue();
+              dequeued = true;
+              block = m_queue.Dequeue();
               // The queue size is counted in buffer lengths, not data counts, to match the enqueue
               // side.
-              m_queueSize -= lor.Blob.Bytes.Length;
+              m_queueSize -= block.Blob.Bytes.Length;
             }
-          if (gt)
+          if (dequeued)
           {
             try
             {
-              ChannelItem wmt = lor.Item;
-              thz = wmt.Format;
-              fr = wmt.Signal.TypeData.X;
+              ChannelItem item = block.Item;
+              format = item.Format;
+              typeX = item.Signal.TypeData.X;
 
               // Progress is counted in raw file bytes before decoding.
-              m_writeBytes += lor.Blob.Count;
-              switch (thz)
+              m_writeBytes += block.Blob.Count;
+              switch (format)
               {
-              case DatDataFormat.DigitalRuns: DecodeDigitalRuns(lor); break;
+              case DatDataFormat.DigitalRuns: DecodeDigitalRuns(block); break;
               case DatDataFormat.Analog16:
-              case DatDataFormat.Analog16Counted: DecodeAnalog16(lor); break;
-              case DatDataFormat.RunInt32: ClearRunFlags(lor); break;
-              case DatDataFormat.DigitalVector: DecodeDigitalVectors(lor); break;
-              case DatDataFormat.PackedInt16: UnpackRuns(lor, 2); break;
+              case DatDataFormat.Analog16Counted: DecodeAnalog16(block); break;
+              case DatDataFormat.RunInt32: ClearRunFlags(block); break;
+              case DatDataFormat.DigitalVector: DecodeDigitalVectors(block); break;
+              case DatDataFormat.PackedInt16: UnpackRuns(block, 2); break;
               case DatDataFormat.PackedInt32:
-              case DatDataFormat.PackedFloat: UnpackRuns(lor, 4); break;
-              case DatDataFormat.PackedDouble: UnpackRuns(lor, 8); break;
-              case DatDataFormat.PackedAnalog16: UnpackRuns(lor, 2); DecodeAnalog16(lor); break;
+              case DatDataFormat.PackedFloat: UnpackRuns(block, 4); break;
+              case DatDataFormat.PackedDouble: UnpackRuns(block, 8); break;
+              case DatDataFormat.PackedAnalog16: UnpackRuns(block, 2); DecodeAnalog16(block); break;
               }
-              ArraySegment<byte> segment = new ArraySegment<byte>(lor.Blob.Bytes, lor.Blob.Offset, lor.Blob.Count);
-              if (fr == DataTypeX.EquiTime)
-                m_timeFactory.Add(wmt.Signal.TypeData, wmt.Index, (lor as EquiDataBlock).Time, segment);
-              else if (fr == DataTypeX.NequiTime)
+              ArraySegment<byte> segment = new ArraySegment<byte>(block.Blob.Bytes, block.Blob.Offset, block.Blob.Count);
+              if (typeX == DataTypeX.EquiTime)
+                m_timeFactory.Add(item.Signal.TypeData, item.Index, (block as EquiDataBlock).Time, segment);
+              else if (typeX == DataTypeX.NequiTime)
               {
-                if (!wmt.Signal.TypeData.Y.IsString())
+                if (!item.Signal.TypeData.Y.IsString())
                 {
-                  NequiDataBlock pbc = lor as NequiDataBlock;
-                  EncodeRle3(pbc);
-                  segment = new ArraySegment<byte>(lor.Blob.Bytes, lor.Blob.Offset, lor.Blob.Count);
+                  NequiDataBlock nequiBlock = block as NequiDataBlock;
+                  EncodeRle3(nequiBlock);
+                  segment = new ArraySegment<byte>(block.Blob.Bytes, block.Blob.Offset, block.Blob.Count);
                 }
-                m_timeFactory.Add(wmt.Signal.TypeData, wmt.Index, (lor as NequiDataBlock).Times, segment);
+                m_timeFactory.Add(item.Signal.TypeData, item.Index, (block as NequiDataBlock).Times, segment);
               }
-              if (fr.IsTime())
+              if (typeX.IsTime())
               {
                 // Data goes to the store in chunks once more than 64 KiB has built up. The
                 // remainder is flushed after the loop with final set to true.
                 if (m_timeFactory.CurDataSize() > 65536)
                 {
-                  TimeWriterData bb = m_timeFactory.GetData(false);
+                  TimeWriterData data = m_timeFactory.GetData(false);
                   try
                   {
                     if (m_options != null && m_options.DataCap.Bps > Bitrate.Zero.Bps)
@@ -1717,26 +1717,26 @@ namespace qualelia.HD.Client.Files
                       while (m_writer.Throughput.Bps > m_options.DataCap.Bps)
                         Thread.Sleep(50);
                     }
-                    m_bufferPct = m_writer.Write(bb);
+                    m_bufferPct = m_writer.Write(data);
                     if (m_writer.Status == HdWriterStatus.Error)
                       throw new Exception(m_writer.ErrorStatusMessage);
                     // When the writer's buffer is more than half full, writing backs off with
                     // growing sleeps until the buffer drops to 25% or below or 200 tries pass.
                     if (m_bufferPct > 50)
                     {
-                      int tik = 50;
+                      int sleepMs = 50;
                       Thread.Sleep(10);
                       m_bufferPct = m_writer.BufferPct;
-                      while (m_bufferPct > 25 && m_writer.Status == HdWriterStatus.Running && tik < 250)
+                      while (m_bufferPct > 25 && m_writer.Status == HdWriterStatus.Running && sleepMs < 250)
                       {
-                        Thread.Sleep(tik++);
+                        Thread.Sleep(sleepMs++);
                         m_bufferPct = m_writer.BufferPct;
                       }
                     }
                   }
                   finally
                   {
-                    m_timeFactory.Release(bb);
+                    m_timeFactory.Release(data);
                   }
                 }
               }
@@ -1745,7 +1745,7 @@ namespace qualelia.HD.Client.Files
             {
               // Every dequeued blob is released, including ones replaced during decoding, once it
               // has been handed to the factory.
-              m_pool.Release(lor.Blob);
+              m_pool.Release(block.Blob);
             }
             continue;
           }
@@ -1755,14 +1755,14 @@ namespace qualelia.HD.Client.Files
         {
           if ((m_timeFactory != null) && m_timeFactory.HasData())
           { 
-            TimeWriterData hfl = m_timeFactory.GetData(true);
+            TimeWriterData finalData = m_timeFactory.GetData(true);
             try
             {
-              m_bufferPct = m_writer.Write(hfl);
+              m_bufferPct = m_writer.Write(finalData);
             }
             finally
             {
-              m_timeFactory.Release(hfl);
+              m_timeFactory.Release(finalData);
             }
           }
           if (m_waitFlush)
