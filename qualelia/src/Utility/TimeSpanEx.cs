@@ -8,7 +8,7 @@ namespace qualelia.Utility
 		{
 			// 10,000,000 ticks per second, truncated toward zero. 1.5 s gives 15,000,000 ticks,
 			// with no rounding to whole milliseconds.
-			return new TimeSpan((long)(seconds * 10000000));
+			return new TimeSpan((long)(seconds * TimeSpan.TicksPerSecond));
 		}
 	}
 }
