@@ -300,11 +300,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       {
         if (e.Value is string newValueProposal && this.gridView.FocusedColumn == this.colName)
         {
-          string str = this.ValidateInternal((GridColumn) this.colName, this.gridView.FocusedRowHandle, newValueProposal);
-          if (!string.IsNullOrEmpty(str))
+          string errorText = this.ValidateInternal((GridColumn) this.colName, this.gridView.FocusedRowHandle, newValueProposal);
+          if (!string.IsNullOrEmpty(errorText))
           {
             e.Valid = false;
-            e.ErrorText = str;
+            e.ErrorText = errorText;
             return;
           }
         }
@@ -329,8 +329,8 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
           // the localized "or" before the last.
           for (int index = 0; index < (this.repositoryItemComboBox1.Items).Count; ++index)
           {
-            object obj = this.repositoryItemComboBox1.Items[index];
-            stringBuilder.Append(obj);
+            object item = this.repositoryItemComboBox1.Items[index];
+            stringBuilder.Append(item);
             if (index < (this.repositoryItemComboBox1.Items).Count - 2)
               stringBuilder.Append(", ");
             else if (index < (this.repositoryItemComboBox1.Items).Count - 1)
@@ -412,17 +412,17 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       {
         focusedRowHandle = this.gridView.FocusedRowHandle;
         selectedRows = this.gridView.GetSelectedRows();
-        bool flag = false;
+        bool focusedRowSelected = false;
         // If the focused row is not in the selection, only the focused row is acted on.
-        foreach (int num in selectedRows)
+        foreach (int rowHandle in selectedRows)
         {
-          if (num == this.gridView.FocusedRowHandle)
+          if (rowHandle == this.gridView.FocusedRowHandle)
           {
-            flag = true;
+            focusedRowSelected = true;
             break;
           }
         }
-        if (flag)
+        if (focusedRowSelected)
           return;
         selectedRows = new int[1]{ focusedRowHandle };
       }
@@ -523,56 +523,56 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
           Array.Reverse((Array) selectedRows);
         if (focusedRowHandle < 0 || !(this.gridView.GetRow(focusedRowHandle) is PlaceholderDefinitionViewObject))
           return;
-        int rowHandle1 = focusedRowHandle;
-        List<int> intList = new List<int>();
-        foreach (int rowHandle2 in selectedRows)
+        int newFocusedRowHandle = focusedRowHandle;
+        List<int> movedRowIndices = new List<int>();
+        foreach (int rowHandle in selectedRows)
         {
-          if (rowHandle2 < 0)
+          if (rowHandle < 0)
             return;
-          if (!(this.gridView.GetRow(rowHandle2) is PlaceholderDefinitionViewObject))
+          if (!(this.gridView.GetRow(rowHandle) is PlaceholderDefinitionViewObject))
             return;
           // The row handle is used directly as a list index. This relies on sorting, grouping and
           // filtering being disabled in InitializeComponent, so handles match list order.
-          int index1 = rowHandle2;
-          if (!moveDown && index1 > 0)
+          int index = rowHandle;
+          if (!moveDown && index > 0)
           {
-            int index2 = index1 - 1;
-            intList.Add(index2);
-            PlaceholderDefinitionViewObject viewObject = this.viewObjects[index1];
-            this.viewObjects[index1] = this.viewObjects[index2];
-            this.viewObjects[index2] = viewObject;
-            if (rowHandle2 == focusedRowHandle)
-              rowHandle1 = index2;
+            int targetIndex = index - 1;
+            movedRowIndices.Add(targetIndex);
+            PlaceholderDefinitionViewObject viewObject = this.viewObjects[index];
+            this.viewObjects[index] = this.viewObjects[targetIndex];
+            this.viewObjects[targetIndex] = viewObject;
+            if (rowHandle == focusedRowHandle)
+              newFocusedRowHandle = targetIndex;
           }
-          else if (moveDown && index1 <= this.viewObjects.Count - 1)
+          else if (moveDown && index <= this.viewObjects.Count - 1)
           {
-            int index3 = index1 + 1;
-            intList.Add(index3);
+            int targetIndex = index + 1;
+            movedRowIndices.Add(targetIndex);
             // Moving the last row down appends a fresh placeholder below it first, so the swap has
             // a target row.
-            if (index1 == this.viewObjects.Count - 1)
+            if (index == this.viewObjects.Count - 1)
             {
               PlaceholderDefinitionViewObject vo = new PlaceholderDefinitionViewObject();
               InspectraPlaceholderControl.InitNewPlaceholderDefinitionViewObject(vo);
               this.viewObjects.Add(vo);
             }
-            PlaceholderDefinitionViewObject viewObject = this.viewObjects[index1];
-            this.viewObjects[index1] = this.viewObjects[index3];
-            this.viewObjects[index3] = viewObject;
-            if (rowHandle2 == focusedRowHandle)
-              rowHandle1 = index3;
+            PlaceholderDefinitionViewObject viewObject = this.viewObjects[index];
+            this.viewObjects[index] = this.viewObjects[targetIndex];
+            this.viewObjects[targetIndex] = viewObject;
+            if (rowHandle == focusedRowHandle)
+              newFocusedRowHandle = targetIndex;
           }
           else
-            intList.Add(index1);
+            movedRowIndices.Add(index);
         }
         this.gridView.ClearSelection();
-        foreach (int rowHandles in intList)
-          this.gridView.SelectRow(this.gridView.GetRowHandle(rowHandles));
+        foreach (int rowIndex in movedRowIndices)
+          this.gridView.SelectRow(this.gridView.GetRowHandle(rowIndex));
         // Focus follows the focused row to its new index; other moved rows are only reselected.
-        this.gridView.FocusedRowHandle = this.gridView.GetRowHandle(rowHandle1);
+        this.gridView.FocusedRowHandle = this.gridView.GetRowHandle(newFocusedRowHandle);
         this.gridView.Focus();
-        if (intList.Count > 0)
-          this.gridView.MakeRowVisible(intList[0], false);
+        if (movedRowIndices.Count > 0)
+          this.gridView.MakeRowVisible(movedRowIndices[0], false);
         this.UpdateExternalButtons();
         this.FireChanged();
       }
@@ -714,46 +714,46 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         if (columnList.Count == 0)
           return;
         this.pastingOrDeleting = true;
-        GridColumn[] array = columnList.ToArray();
+        GridColumn[] pasteColumns = columnList.ToArray();
         view.InvalidValueException += new InvalidValueExceptionEventHandler(this.view_InvalidValueException);
         this.bPasteAbort = false;
         this.bPasteFirstError = true;
         this.gridView.BeginUpdate();
         // Pasting onto the new-item row appends rows. Once MoveNext no longer advances, or it
         // lands on the new-item row, each further line adds a new row.
-        bool flag1 = view.IsNewItemRow(focusedRowHandle);
-        bool flag2 = false;
-        string[] strArray;
+        bool addNewRow = view.IsNewItemRow(focusedRowHandle);
+        bool rowsAdded = false;
+        string[] fields;
         // Reading stops at the first empty line, so text after a blank line is not pasted.
-        for (string str1 = stringReader.ReadLine(); !string.IsNullOrEmpty(str1); str1 = stringReader.ReadLine())
+        for (string line = stringReader.ReadLine(); !string.IsNullOrEmpty(line); line = stringReader.ReadLine())
         {
-          if (flag1)
+          if (addNewRow)
           {
             view.AddNewRow();
-            flag2 = true;
+            rowsAdded = true;
           }
-          strArray = str1.Split('\t');
-          for (int index1 = 0; index1 < array.Length; ++index1)
+          fields = line.Split('\t');
+          for (int columnIndex = 0; columnIndex < pasteColumns.Length; ++columnIndex)
           {
-            if (!array[index1].ReadOnly)
+            if (!pasteColumns[columnIndex].ReadOnly)
             {
               // Field positions in a pasted line are relative to the starting column: the field at
               // index 0 goes to the start column.
-              int index2 = array[index1].VisibleIndex - startColumnVisibleIndex;
+              int fieldIndex = pasteColumns[columnIndex].VisibleIndex - startColumnVisibleIndex;
               // Lines with fewer fields than columns leave the remaining cells unchanged.
-              if (index2 < strArray.Length)
+              if (fieldIndex < fields.Length)
               {
                 try
                 {
                   this.pasteRow = focusedRowHandle;
-                  this.pasteColumn = array[index1];
+                  this.pasteColumn = pasteColumns[columnIndex];
                   // Name and type are checked against the same rules as interactive edits. Only
                   // the first invalid value shows a message; answering Yes stops the paste.
-                  string str2 = this.ValidateInternal(array[index1], focusedRowHandle, strArray[index2]);
-                  if (string.IsNullOrEmpty(str2))
-                    view.SetRowCellValue(focusedRowHandle, (DevExpress.XtraGrid.Columns.GridColumn) array[index1], (object) strArray[index2]);
+                  string errorText = this.ValidateInternal(pasteColumns[columnIndex], focusedRowHandle, fields[fieldIndex]);
+                  if (string.IsNullOrEmpty(errorText))
+                    view.SetRowCellValue(focusedRowHandle, (DevExpress.XtraGrid.Columns.GridColumn) pasteColumns[columnIndex], (object) fields[fieldIndex]);
                   else
-                    this.HandleInvalidValueDuringPasting(strArray[index2], str2);
+                    this.HandleInvalidValueDuringPasting(fields[fieldIndex], errorText);
                 }
                 catch (System.Exception)
                 {
@@ -771,17 +771,17 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
           }
           if (this.bPasteAbort)
             break;
-          int num1 = focusedRowHandle;
+          int previousRowHandle = focusedRowHandle;
           view.MoveNext();
           focusedRowHandle = view.FocusedRowHandle;
           // The row handle is unchanged after MoveNext when the last data row has been reached.
-          flag1 = num1 == focusedRowHandle || view.IsNewItemRow(focusedRowHandle);
+          addNewRow = previousRowHandle == focusedRowHandle || view.IsNewItemRow(focusedRowHandle);
           if (focusedRowHandle == int.MinValue)
             break;
         }
         view.InvalidValueException -= new InvalidValueExceptionEventHandler(this.view_InvalidValueException);
         this.pasteColumn = (GridColumn) null;
-        if (flag2)
+        if (rowsAdded)
         {
           // Stepping back and forth commits the last row added through AddNewRow.
           view.MovePrev();
@@ -814,12 +814,12 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         this.bPasteFirstError = false;
         if (this.pasteColumn == null)
           return;
-        string str = this.pasteRow < 0 ? Resources.NewRow : this.pasteRow.ToString();
+        string rowText = this.pasteRow < 0 ? Resources.NewRow : this.pasteRow.ToString();
         // The update lock is lifted while the message box is up, so the grid repaints behind the
         // dialog, and it is restored afterwards.
         this.gridView.EndUpdate();
         // A negative row handle means the row is still being added and is reported as a new row.
-        this.bPasteAbort = MessageBox.Show((IWin32Window) this, string.Format(Resources.SignalGridPasteError, (object) this.pasteColumn.Caption, (object) str, invalidValue?.ToString() ?? "NULL", (object) errorText), "", MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.Yes;
+        this.bPasteAbort = MessageBox.Show((IWin32Window) this, string.Format(Resources.SignalGridPasteError, (object) this.pasteColumn.Caption, (object) rowText, invalidValue?.ToString() ?? "NULL", (object) errorText), "", MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.Yes;
         this.gridView.BeginUpdate();
       }
 
@@ -887,30 +887,30 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         object sender,
         PopupMenuShowingEventArgs e)
       {
-        bool flag = e.MenuType == GridMenuType.Row;
+        bool isRowMenu = e.MenuType == GridMenuType.Row;
         if (e.MenuType == GridMenuType.User)
           e.Menu = new GridViewMenu(this.gridView);
-        DevExpress.Utils.Menu.DXMenuItem dxMenuItem1 = new DevExpress.Utils.Menu.DXMenuItem(Resources.MoveUp, new System.EventHandler(this.OnMovePlaceholdersUp), Images.ArrowUp(16));
-        e.Menu.Items.Add(dxMenuItem1);
-        dxMenuItem1.Enabled = this.CanMoveCurrentPlaceholders(false) & flag;
-        DevExpress.Utils.Menu.DXMenuItem dxMenuItem2 = new DevExpress.Utils.Menu.DXMenuItem(Resources.MoveDown, new System.EventHandler(this.OnMovePlaceholdersDown), Images.ArrowDown(16));
-        e.Menu.Items.Add(dxMenuItem2);
-        dxMenuItem2.Enabled = this.CanMoveCurrentPlaceholders(true) & flag;
-        DevExpress.Utils.Menu.DXMenuItem dxMenuItem3 = new DevExpress.Utils.Menu.DXMenuItem(Resources.Delete, new System.EventHandler(this.OnDeletePlaceholders), Images.Delete(16));
-        e.Menu.Items.Add(dxMenuItem3);
-        dxMenuItem3.Enabled = this.CanDeleteCurrentPlaceholders() & flag;
-        System.Drawing.Image image1 = (System.Drawing.Image) Resources.replace16;
-        System.Drawing.Image image2 = Images.Copy(16);
-        System.Drawing.Image image3 = Images.Paste(16);
-        DevExpress.Utils.Menu.DXMenuItem dxMenuItem4 = new DevExpress.Utils.Menu.DXMenuItem(Resources.GridFindReplace, new System.EventHandler(this.ReplacePopupHandler), image1);
-        dxMenuItem4.BeginGroup = true;
-        e.Menu.Items.Add(dxMenuItem4);
-        DevExpress.Utils.Menu.DXMenuItem dxMenuItem5 = new DevExpress.Utils.Menu.DXMenuItem("&" + Resources.CopyPlaceholders, new System.EventHandler(this.OnCopyRows), image2);
-        e.Menu.Items.Add(dxMenuItem5);
-        dxMenuItem5.Enabled = flag && this.CanCopy(false);
-        DevExpress.Utils.Menu.DXMenuItem dxMenuItem6 = new DevExpress.Utils.Menu.DXMenuItem("&" + Resources.Paste, new System.EventHandler(this.OnPasteRows), image3);
-        e.Menu.Items.Add(dxMenuItem6);
-        dxMenuItem6.Enabled = flag && this.CanPaste();
+        DevExpress.Utils.Menu.DXMenuItem moveUpItem = new DevExpress.Utils.Menu.DXMenuItem(Resources.MoveUp, new System.EventHandler(this.OnMovePlaceholdersUp), Images.ArrowUp(16));
+        e.Menu.Items.Add(moveUpItem);
+        moveUpItem.Enabled = this.CanMoveCurrentPlaceholders(false) & isRowMenu;
+        DevExpress.Utils.Menu.DXMenuItem moveDownItem = new DevExpress.Utils.Menu.DXMenuItem(Resources.MoveDown, new System.EventHandler(this.OnMovePlaceholdersDown), Images.ArrowDown(16));
+        e.Menu.Items.Add(moveDownItem);
+        moveDownItem.Enabled = this.CanMoveCurrentPlaceholders(true) & isRowMenu;
+        DevExpress.Utils.Menu.DXMenuItem deleteItem = new DevExpress.Utils.Menu.DXMenuItem(Resources.Delete, new System.EventHandler(this.OnDeletePlaceholders), Images.Delete(16));
+        e.Menu.Items.Add(deleteItem);
+        deleteItem.Enabled = this.CanDeleteCurrentPlaceholders() & isRowMenu;
+        System.Drawing.Image replaceImage = (System.Drawing.Image) Resources.replace16;
+        System.Drawing.Image copyImage = Images.Copy(16);
+        System.Drawing.Image pasteImage = Images.Paste(16);
+        DevExpress.Utils.Menu.DXMenuItem replaceItem = new DevExpress.Utils.Menu.DXMenuItem(Resources.GridFindReplace, new System.EventHandler(this.ReplacePopupHandler), replaceImage);
+        replaceItem.BeginGroup = true;
+        e.Menu.Items.Add(replaceItem);
+        DevExpress.Utils.Menu.DXMenuItem copyItem = new DevExpress.Utils.Menu.DXMenuItem("&" + Resources.CopyPlaceholders, new System.EventHandler(this.OnCopyRows), copyImage);
+        e.Menu.Items.Add(copyItem);
+        copyItem.Enabled = isRowMenu && this.CanCopy(false);
+        DevExpress.Utils.Menu.DXMenuItem pasteItem = new DevExpress.Utils.Menu.DXMenuItem("&" + Resources.Paste, new System.EventHandler(this.OnPasteRows), pasteImage);
+        e.Menu.Items.Add(pasteItem);
+        pasteItem.Enabled = isRowMenu && this.CanPaste();
       }
 
       private void OnCopyRows(object sender, System.EventArgs e)
