@@ -126,8 +126,8 @@ namespace cytaRio.QuadaRo.Units
             {
                 if (value is double)
                 {
-                    var num = (double)value;
-                    SetTestValues(unitSystem, num);
+                    var testValue = (double)value;
+                    SetTestValues(unitSystem, testValue);
                 }
                 return;
             }
@@ -145,12 +145,12 @@ namespace cytaRio.QuadaRo.Units
                 case ColumnType.ScalingFactor:
                     if (value is double)
                     {
-                        var num = (double)value;
+                        var scalingFactor = (double)value;
                         // A factor of zero would make the conversion back into this system a
                         // division by zero, so the edit is dropped.
-                        if (num != 0.0) // prevent division by zero
+                        if (scalingFactor != 0.0) // prevent division by zero
                         {
-                            unit.ScalingFactor = num;
+                            unit.ScalingFactor = scalingFactor;
                             // Recomputes the test values from the last edited system, so the other
                             // systems show the new conversion.
                             UpdateTestValues();
@@ -160,8 +160,8 @@ namespace cytaRio.QuadaRo.Units
                 case ColumnType.ScalingOffset:
                     if (value is double)
                     {
-                        var num = (double)value;
-                        unit.ScalingOffset = num;
+                        var scalingOffset = (double)value;
+                        unit.ScalingOffset = scalingOffset;
                         UpdateTestValues();
                     }
                     break;
