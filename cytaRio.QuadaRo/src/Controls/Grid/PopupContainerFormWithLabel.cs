@@ -353,9 +353,9 @@ namespace cytaRio.QuadaRo.Controls.Grid
 				// The text is drawn a second time with the same arguments, so it lands on the same
 				// pixels.
 				g.DrawString(text, font, brush, rect, format);
-				int num = (int)measures[0].GetBounds(g).Width;
-				rect.X += num;
-				rect.Width -= num;
+				int textWidth = (int)measures[0].GetBounds(g).Width;
+				rect.X += textWidth;
+				rect.Width -= textWidth;
 			}
 		}
 
