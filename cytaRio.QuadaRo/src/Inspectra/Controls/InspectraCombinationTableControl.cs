@@ -662,11 +662,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       // The top is shifted down 2 px and the width reduced by 4 px, so the right-aligned number
       // keeps a small margin from the indicator edge.
       var r = new RectangleF(e.Bounds.Left, e.Bounds.Top + 2, e.Bounds.Width - 4, e.Bounds.Height);
-      uint num = (uint)combi.CombinationNumber;
+      uint combinationNumber = (uint)combi.CombinationNumber;
 
       StringFormat format = new StringFormat();
       format.Alignment = StringAlignment.Far;
-      e.Graphics.DrawString(num.ToString(), e.Appearance.Font, e.Appearance.GetForeBrush(e.Cache), r, format);
+      e.Graphics.DrawString(combinationNumber.ToString(), e.Appearance.Font, e.Appearance.GetForeBrush(e.Cache), r, format);
       e.Handled = true;
     }
 
