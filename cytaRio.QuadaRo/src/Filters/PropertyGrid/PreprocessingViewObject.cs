@@ -106,7 +106,7 @@ namespace cytaRio.QuadaRo.Filters.PropertyGrid
 				// asked first.
 				if (value == PreprocessConfigurationType.Standard)
 				{
-					var flag = false;
+					var pointsDiffer = false;
 					if (settings.FilterConfiguration != null)
 					{
 						// The check runs on a clone, so the live configuration is not simplified
@@ -118,12 +118,12 @@ namespace cytaRio.QuadaRo.Filters.PropertyGrid
 							if (!clone.EqualFilterPoints(settings.FilterConfiguration,
 								settings.FilterConfiguration.Selectivity))
 							{
-								flag = true;
+								pointsDiffer = true;
 							}
 						}
 					}
 
-					if (flag)
+					if (pointsDiffer)
 					{
 						// OK keeps Standard. Cancel turns the request into UserDefined, which
 						// still differs from the current mode and is written below.
