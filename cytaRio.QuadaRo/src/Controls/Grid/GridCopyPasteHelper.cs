@@ -86,12 +86,12 @@ namespace cytaRio.QuadaRo.Controls.Grid
             try
             {
                 string data = sb.ToString();
-                var obj = new System.Windows.Forms.DataObject();
-                obj.SetText(data);
+                var dataObject = new System.Windows.Forms.DataObject();
+                dataObject.SetText(data);
                 // The grid name is stored beside the text so GetCopySource can tell which grid the
                 // content came from.
-                obj.SetData(CopySourceDataFormat, view.Name);
-                System.Windows.Forms.Clipboard.SetDataObject(obj);
+                dataObject.SetData(CopySourceDataFormat, view.Name);
+                System.Windows.Forms.Clipboard.SetDataObject(dataObject);
             }
             catch (Exception)
             {//swallow, clipboard error (win security setting scope)

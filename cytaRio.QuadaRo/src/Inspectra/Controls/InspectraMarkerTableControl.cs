@@ -795,9 +795,9 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             // reached.
             if (viewMarkers.IsNewItemRow(viewMarkers.FocusedRowHandle) && Markers.Count >= MaxMarkers)
                 return false;
-            IDataObject obj = Clipboard.GetDataObject();
-            if (obj == null) return false;
-            if (!obj.GetDataPresent(DataFormats.Text)) return false;
+            IDataObject dataObject = Clipboard.GetDataObject();
+            if (dataObject == null) return false;
+            if (!dataObject.GetDataPresent(DataFormats.Text)) return false;
 
             return true;
         }
@@ -821,12 +821,12 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
             if (Profile == null)
                 return;
-            IDataObject obj = Clipboard.GetDataObject();
-            if (obj == null)
+            IDataObject dataObject = Clipboard.GetDataObject();
+            if (dataObject == null)
                 return;
-            if (!obj.GetDataPresent(DataFormats.Text))
+            if (!dataObject.GetDataPresent(DataFormats.Text))
                 return;
-            StringReader sr = new StringReader(obj.GetData(DataFormats.Text) as string);
+            StringReader sr = new StringReader(dataObject.GetData(DataFormats.Text) as string);
             // int.MinValue means no row has focus; pasting then starts at the first row.
             if (view.FocusedRowHandle == int.MinValue)
                 view.MoveFirst();
