@@ -249,7 +249,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
 
         protected override void OnLeave(EventArgs e)
         {
-            // we have to remember the selection state when leaving the cell editor. For details see #94204
+            // we have to remember the selection state when leaving the cell editor.
             tempSelectionStart = SelectionStart;
             tempSelectionLength = SelectionLength;
             // The flag makes OnGotFocus restore this selection once.
@@ -271,7 +271,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
             var oldSelectionStart = SelectionStart;
             base.OnGotFocus(e);
 
-            // we have to restore the selection state when going back into the cell editor. For details see #94204
+            // we have to restore the selection state when going back into the cell editor.
             if (useTempSelectionParams)
             {
                 useTempSelectionParams = false;

@@ -537,7 +537,7 @@ namespace cytaRio.QuadaRo.Controls.Grid
                 // the popup.
                 if (suppress)
                 {
-                    //if user presses back to delete bracket, do not open popup (bug 4423)
+                    //if user presses back to delete bracket, do not open popup
                     //also for delete and keypress
                     return;
                 }

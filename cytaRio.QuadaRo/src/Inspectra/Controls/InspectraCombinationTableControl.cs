@@ -685,7 +685,6 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
     
     
     /// <summary>
-    /// Fixes bug DXI-46.
     /// There was a special handler for ctrl+v to paste via keyboard.
     /// When actually editing the combination name, paste is done twice because
     /// the handler is called from here when the editor is already shown, but also from the

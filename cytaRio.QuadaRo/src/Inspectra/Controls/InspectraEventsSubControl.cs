@@ -833,7 +833,6 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 			var expressionInfosToCompile = new List<ExpressionInfo>();
 
 			var profile = this.profile;
-			// CPD-874:
 			// for compilation all formula sections must be put inside BeginUpdate/EndUpdate.
 			// Because this is not possible it will be done only on 1 tab page
 			view.BeginUpdate();
@@ -857,7 +856,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 						expressionInfosToCompile.Add(bandEvent.DeadBandExpressionInfo);
 
 					//availablecol.VisibleIndex is the visible index in the table, colstart is the first colindex that will be pasted
-					int locCol = availableCol[colCounter].VisibleIndex - colStart;//CPD-1048
+					int locCol = availableCol[colCounter].VisibleIndex - colStart;
 					if (locCol >= values.Length) continue;//skip cols in clipbaord
 					try
 					{
