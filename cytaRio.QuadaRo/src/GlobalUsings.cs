@@ -1,2 +1,2 @@
-// The files use 015's cytaRio.Shared names without their using.
+// The files use alviTro's cytaRio.Shared names without their using.
 global using cytaRio.Shared;
