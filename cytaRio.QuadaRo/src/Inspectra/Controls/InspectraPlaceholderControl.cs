@@ -32,7 +32,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       IChanged,
       ICopyPasteHandler
     {
-      private InspectraProfileBase loadedProfile = (InspectraProfileBase) null;
+      private InspectraProfileBase loadedProfile = null;
       protected GridControl gridControl;
       protected DevExpress.XtraGrid.Views.Grid.GridView gridView;
       private GridColumn colName;
@@ -50,15 +50,15 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       };
       private readonly BindingList<PlaceholderDefinitionViewObject> viewObjects;
       private readonly Dictionary<PlaceholderDefinition, string> currentPlaceholderDefinitionsToNames = new Dictionary<PlaceholderDefinition, string>();
-      private ReplaceForm replaceForm = (ReplaceForm) null;
+      private ReplaceForm replaceForm = null;
       private readonly InspectraEditablePlaceholderTableControl editableTableControl;
       private bool pastingOrDeleting = false;
-      private GridColumn pasteColumn = (GridColumn) null;
+      private GridColumn pasteColumn = null;
       private int pasteRow;
       private bool bPasteFirstError = false;
       private bool bPasteAbort = false;
       private bool bPastedViaKeyboard = false;
-      private System.ComponentModel.IContainer components = (System.ComponentModel.IContainer) null;
+      private System.ComponentModel.IContainer components = null;
 
       public event System.EventHandler Changed;
 
@@ -73,7 +73,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         this.InitializeComponent();
         this.editableTableControl = editableTableControl;
         this.viewObjects = new BindingList<PlaceholderDefinitionViewObject>();
-        this.gridControl.DataSource = (object) this.viewObjects;
+        this.gridControl.DataSource = this.viewObjects;
         this.gridView.CustomDrawRowIndicator += new RowIndicatorCustomDrawEventHandler(this.gridView_CustomDrawRowIndicator);
         this.gridView.InitNewRow += new InitNewRowEventHandler(this.gridView_InitNewRow);
         this.gridView.MouseDown += new System.Windows.Forms.MouseEventHandler(this.gridView_MouseDown);
@@ -88,15 +88,15 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         this.gridView.CustomDrawCell += new RowCellCustomDrawEventHandler(this.GridView_CustomDrawCell);
         this.gridView.InvalidValueException += new InvalidValueExceptionEventHandler(this.GridView_InvalidValueException);
         // The type list defines which type strings ValidateInternal accepts.
-        this.repositoryItemComboBox1.Items.Add((object) EnumUtilityShared.GetStringByEnum((object) PlaceholderValueType.Integer));
-        this.repositoryItemComboBox1.Items.Add((object) EnumUtilityShared.GetStringByEnum((object) PlaceholderValueType.Boolean));
-        this.repositoryItemComboBox1.Items.Add((object) EnumUtilityShared.GetStringByEnum((object) PlaceholderValueType.String));
-        this.repositoryItemComboBox1.Items.Add((object) EnumUtilityShared.GetStringByEnum((object) PlaceholderValueType.Double));
-        this.repositoryItemComboBox1.Items.Add((object) EnumUtilityShared.GetStringByEnum((object) PlaceholderValueType.Password));
-        this.repositoryItemComboBox1.Items.Add((object) EnumUtilityShared.GetStringByEnum((object) PlaceholderValueType.SecuredString));
+        this.repositoryItemComboBox1.Items.Add(EnumUtilityShared.GetStringByEnum(PlaceholderValueType.Integer));
+        this.repositoryItemComboBox1.Items.Add(EnumUtilityShared.GetStringByEnum(PlaceholderValueType.Boolean));
+        this.repositoryItemComboBox1.Items.Add(EnumUtilityShared.GetStringByEnum(PlaceholderValueType.String));
+        this.repositoryItemComboBox1.Items.Add(EnumUtilityShared.GetStringByEnum(PlaceholderValueType.Double));
+        this.repositoryItemComboBox1.Items.Add(EnumUtilityShared.GetStringByEnum(PlaceholderValueType.Password));
+        this.repositoryItemComboBox1.Items.Add(EnumUtilityShared.GetStringByEnum(PlaceholderValueType.SecuredString));
         this.repositoryItemComboBox1.Closed += new ClosedEventHandler(this.RepositoryItemComboBox1_Closed);
-        this.repositoryItemComboBox2.Items.Add((object) true);
-        this.repositoryItemComboBox2.Items.Add((object) false);
+        this.repositoryItemComboBox2.Items.Add(true);
+        this.repositoryItemComboBox2.Items.Add(false);
         this.gridView.OptionsView.NewItemRowPosition = NewItemRowPosition.Bottom;
       }
 
@@ -114,7 +114,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         // GridView_ShowingEditor also blocks editing of it.
         if (e.Column != this.colUnit || this.DisplayUnitColumnForRow(e.RowHandle))
           return;
-        e.Graphics.FillRectangle((System.Drawing.Brush) new System.Drawing.SolidBrush(e.Appearance.BackColor), e.Bounds);
+        e.Graphics.FillRectangle(new System.Drawing.SolidBrush(e.Appearance.BackColor), e.Bounds);
         e.Handled = true;
       }
 
@@ -151,7 +151,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         }
         // With no profile the grid is read-only, which keeps edits from reaching CommitChanges
         // while loadedProfile is null.
-        this.gridView.OptionsBehavior.ReadOnly = this.loadedProfile == null || ((ProfileBase) this.loadedProfile).IsReadOnly;
+        this.gridView.OptionsBehavior.ReadOnly = this.loadedProfile == null || this.loadedProfile.IsReadOnly;
         this.gridView.RefreshData();
       }
 
@@ -197,9 +197,9 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         // Negative handles, such as the new-item row, get no number.
         if (e.RowHandle < 0 || !(sender is DevExpress.XtraGrid.Views.Grid.GridView grid))
           return;
-        e.Info.DisplayText = (string) null;
+        e.Info.DisplayText = null;
         e.Info.ImageIndex = -1;
-        e.Painter.DrawObject((ObjectInfoArgs) e.Info);
+        e.Painter.DrawObject(e.Info);
         if (grid.IsNewItemRow(e.RowHandle) || grid.GetRow(e.RowHandle) == null)
           return;
         // The text is inset 4 px from the right edge to keep it off the border, since the format
@@ -234,11 +234,11 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         // use a spin editor, and everything else is free text.
         StaticValueType staticValueType = ValueTypeConverter.GetStaticValueType(row.PlaceholderType);
         if (staticValueType == StaticValueType.Boolean)
-          e.RepositoryItem = (RepositoryItem) this.repositoryItemComboBox2;
+          e.RepositoryItem = this.repositoryItemComboBox2;
         else if (staticValueType == StaticValueType.Decimal)
-          e.RepositoryItem = (RepositoryItem) this.repositoryItemSpinEdit1;
+          e.RepositoryItem = this.repositoryItemSpinEdit1;
         else
-          e.RepositoryItem = (RepositoryItem) this.repositoryItemTextEdit1;
+          e.RepositoryItem = this.repositoryItemTextEdit1;
       }
 
       public void CloseEditor()
@@ -251,7 +251,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         // Committing first makes listeners see the profile with grid edits and renames already
         // applied.
         this.CommitChanges();
-        this.Changed?.Invoke((object) this, System.EventArgs.Empty);
+        this.Changed?.Invoke(this, System.EventArgs.Empty);
       }
 
       protected override void OnLostFocus(System.EventArgs e)
@@ -268,7 +268,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
           return;
         // The update is posted so that it runs after the grid has finished changing focus and the
         // selection is current.
-        this.BeginInvoke((System.Delegate) new InspectraPlaceholderControl.InvokeDelegate(this.UpdateExternalButtons));
+        this.BeginInvoke(new InspectraPlaceholderControl.InvokeDelegate(this.UpdateExternalButtons));
       }
 
       private void viewPlaceholders_SelectionChanged(
@@ -300,7 +300,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       {
         if (e.Value is string newValueProposal && this.gridView.FocusedColumn == this.colName)
         {
-          string errorText = this.ValidateInternal((GridColumn) this.colName, this.gridView.FocusedRowHandle, newValueProposal);
+          string errorText = this.ValidateInternal(this.colName, this.gridView.FocusedRowHandle, newValueProposal);
           if (!string.IsNullOrEmpty(errorText))
           {
             e.Valid = false;
@@ -322,7 +322,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
           if (!PlaceholderDefinition.IsValidPlaceholderName(newValueProposal, this.loadedProfile?.ProfileType ?? ProfileBaseType.Online))
             return Resources.NameCannotContainSeveralThings;
         }
-        else if (col == this.colType && !this.repositoryItemComboBox1.Items.Contains((object) newValueProposal))
+        else if (col == this.colType && !this.repositoryItemComboBox1.Items.Contains(newValueProposal))
         {
           StringBuilder stringBuilder = new StringBuilder();
           // The valid types are joined into a list like "A, B, C or D": commas between items, and
@@ -336,9 +336,9 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             else if (index < (this.repositoryItemComboBox1.Items).Count - 1)
               stringBuilder.Append(" " + Resources.OrSmallCapitals + " ");
           }
-          return string.Format(Resources.ValueTypeCannotContainSeveralThings, (object) stringBuilder);
+          return string.Format(Resources.ValueTypeCannotContainSeveralThings, stringBuilder);
         }
-        return (string) null;
+        return null;
       }
 
       public void CommitChanges()
@@ -429,7 +429,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
       public bool CanMoveCurrentPlaceholders(bool moveDown)
       {
-        if (this.loadedProfile == null || ((ProfileBase) this.loadedProfile).IsReadOnly)
+        if (this.loadedProfile == null || this.loadedProfile.IsReadOnly)
           return false;
         this.GetSelectedAndFocusedRows(out int _, out int[] selectedRows);
         if (selectedRows.Length == 0)
@@ -450,7 +450,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
       public bool CanDeleteCurrentPlaceholders()
       {
-        if (this.loadedProfile == null || ((ProfileBase) this.loadedProfile).IsReadOnly)
+        if (this.loadedProfile == null || this.loadedProfile.IsReadOnly)
           return false;
         this.GetSelectedAndFocusedRows(out int focusedRowHandle, out int[] selectedRows);
         if (selectedRows.Length == 0)
@@ -619,7 +619,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       {
         // With true, any existing row counts; with false, only selected rows that resolve to a
         // placeholder view object count.
-        int length = System.Array.FindAll<int>(this.gridView.GetSelectedRows(), (System.Predicate<int>) (x => this.gridView.GetRow(x) is PlaceholderDefinitionViewObject)).Length;
+        int length = System.Array.FindAll<int>(this.gridView.GetSelectedRows(), x => this.gridView.GetRow(x) is PlaceholderDefinitionViewObject).Length;
         return copyAllTrueSelectedRowsFalse ? this.viewObjects.Count > 0 : length > 0;
       }
 
@@ -636,7 +636,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         {
           GridColumn visibleColumn = view.GetVisibleColumn(visibleIndex);
           if (visibleColumn != null)
-            arrayList.Add((object) visibleColumn);
+            arrayList.Add(visibleColumn);
         }
         GridColumn[] columnArray = (GridColumn[]) arrayList.ToArray(typeof (GridColumn));
         System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
@@ -647,7 +647,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             for (int index = 0; index < columnArray.Length; ++index)
             {
               GridColumn column = columnArray[index];
-              object rowCellValue = view.GetRowCellValue(rowHandle, (DevExpress.XtraGrid.Columns.GridColumn) column);
+              object rowCellValue = view.GetRowCellValue(rowHandle, column);
               // Cells are tab-separated and rows end with CRLF, the format Paste splits on.
               if (index != 0)
                 stringBuilder.Append("\t" + rowCellValue?.ToString());
@@ -661,7 +661,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         {
           // Clipboard access can fail while another process holds it; the copy is then abandoned
           // without a message.
-          System.Windows.Forms.Clipboard.SetDataObject((object) new System.Windows.Forms.DataObject((object) stringBuilder.ToString()), true);
+          System.Windows.Forms.Clipboard.SetDataObject(new System.Windows.Forms.DataObject(stringBuilder.ToString()), true);
         }
         catch (System.Exception)
         {
@@ -675,7 +675,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
       public bool CanPaste()
       {
-        if (this.loadedProfile == null || ((ProfileBase) this.loadedProfile).IsReadOnly)
+        if (this.loadedProfile == null || this.loadedProfile.IsReadOnly)
           return false;
         IDataObject dataObject = Clipboard.GetDataObject();
         return dataObject != null ? dataObject.GetDataPresent(System.Windows.Forms.DataFormats.Text) : false;
@@ -751,7 +751,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                   // the first invalid value shows a message; answering Yes stops the paste.
                   string errorText = this.ValidateInternal(pasteColumns[columnIndex], focusedRowHandle, fields[fieldIndex]);
                   if (string.IsNullOrEmpty(errorText))
-                    view.SetRowCellValue(focusedRowHandle, (DevExpress.XtraGrid.Columns.GridColumn) pasteColumns[columnIndex], (object) fields[fieldIndex]);
+                    view.SetRowCellValue(focusedRowHandle, pasteColumns[columnIndex], fields[fieldIndex]);
                   else
                     this.HandleInvalidValueDuringPasting(fields[fieldIndex], errorText);
                 }
@@ -780,7 +780,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             break;
         }
         view.InvalidValueException -= new InvalidValueExceptionEventHandler(this.view_InvalidValueException);
-        this.pasteColumn = (GridColumn) null;
+        this.pasteColumn = null;
         if (rowsAdded)
         {
           // Stepping back and forth commits the last row added through AddNewRow.
@@ -819,7 +819,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         // dialog, and it is restored afterwards.
         this.gridView.EndUpdate();
         // A negative row handle means the row is still being added and is reported as a new row.
-        this.bPasteAbort = MessageBox.Show((IWin32Window) this, string.Format(Resources.SignalGridPasteError, (object) this.pasteColumn.Caption, (object) rowText, invalidValue?.ToString() ?? "NULL", (object) errorText), "", MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.Yes;
+        this.bPasteAbort = MessageBox.Show(this, string.Format(Resources.SignalGridPasteError, this.pasteColumn.Caption, rowText, invalidValue?.ToString() ?? "NULL", errorText), "", MessageBoxButtons.YesNo, MessageBoxIcon.Hand) == DialogResult.Yes;
         this.gridView.BeginUpdate();
       }
 
@@ -899,7 +899,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         DevExpress.Utils.Menu.DXMenuItem deleteItem = new DevExpress.Utils.Menu.DXMenuItem(Resources.Delete, new System.EventHandler(this.OnDeletePlaceholders), Images.Delete(16));
         e.Menu.Items.Add(deleteItem);
         deleteItem.Enabled = this.CanDeleteCurrentPlaceholders() & isRowMenu;
-        System.Drawing.Image replaceImage = (System.Drawing.Image) Resources.replace16;
+        System.Drawing.Image replaceImage = Resources.replace16;
         System.Drawing.Image copyImage = Images.Copy(16);
         System.Drawing.Image pasteImage = Images.Paste(16);
         DevExpress.Utils.Menu.DXMenuItem replaceItem = new DevExpress.Utils.Menu.DXMenuItem(Resources.GridFindReplace, new System.EventHandler(this.ReplacePopupHandler), replaceImage);
@@ -927,7 +927,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
       {
         this.replaceForm = new ReplaceForm(this.gridView, new ReplaceForm.CellValueValidator(this.ValidateInternal));
         this.replaceForm.FormClosing += new FormClosingEventHandler(this.OnReplaceFormClose);
-        this.ParentForm.AddOwnedForm((Form) this.replaceForm);
+        this.ParentForm.AddOwnedForm(this.replaceForm);
         System.Drawing.Point location = this.ParentForm.Location;
         System.Drawing.Size size = this.ParentForm.Size;
         // The replace dialog is centred on the parent form.
@@ -942,7 +942,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         this.ParentForm.RemoveOwnedForm(closingForm);
         closingForm.FormClosing -= new FormClosingEventHandler(this.OnReplaceFormClose);
         if (this.replaceForm == closingForm)
-          this.replaceForm = (ReplaceForm) null;
+          this.replaceForm = null;
         this.ParentForm.Activate();
       }
 
