@@ -191,10 +191,10 @@ namespace cytaRio.QuadaRo.Controls.Grid
             get { return profile; }
             set
             {
-                bool b = (profile == null) != (value == null);
+                bool profileSetOrCleared = (profile == null) != (value == null);
                 profile = value;
                 UpdatePlaceholders();
-                if (b)
+                if (profileSetOrCleared)
                 {
                     // The FilterFunctions have already been assigned before update profile.
                     // The HideDisabledFunctions is determined by the Preferences, which in turn is based on the current profile.
@@ -456,9 +456,9 @@ namespace cytaRio.QuadaRo.Controls.Grid
             {
                 if (expressionCompiler != value)
                 {
-                    bool b = (expressionCompiler == null) != (value == null);
+                    bool compilerSetOrCleared = (expressionCompiler == null) != (value == null);
                     expressionCompiler = value;
-                    if (b)
+                    if (compilerSetOrCleared)
                     {
                         // The ExpressionCompiler may no longer restrict the FilterFunctions, the value may need updating.
                         UpdateFilterFunctions();

@@ -448,7 +448,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 				this.colViewBandEvents.RefreshRow(e.RowHandle);
 			else if (e.Column == this.colEventName)
 			{
-				bool temp;
+				bool wasUsed;
 				//avoid reentrancy
 				if (this.colViewBandEvents.FocusedValue != null && this.colViewBandEvents.FocusedRowHandle == e.RowHandle)
 				{
@@ -460,12 +460,12 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 					if (source >= 0 && list.Count > source)
 					{
 						CBandEvent entry = list[source];
-						temp = entry.IsUsed;
+						wasUsed = entry.IsUsed;
 						if (!String.IsNullOrEmpty(e.Value as String))
 							entry.IsUsed = true;
 						else//empty name
 							entry.IsUsed = false;
-						if (temp != entry.IsUsed)//if it changed
+						if (wasUsed != entry.IsUsed)//if it changed
 						{
 							TextEdit edit = this.colViewBandEvents.ActiveEditor as TextEdit;
 							int start = edit.SelectionStart;
