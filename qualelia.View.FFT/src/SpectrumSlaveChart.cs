@@ -151,8 +151,8 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			double lower = first.BandInformation.Result.Lower;
 			double upper = first.BandInformation.Result.Upper;
-			int num = lower.CompareTo(upper);
-			if (num == 0)
+			int comparison = lower.CompareTo(upper);
+			if (comparison == 0)
 			{
 				if (first.BandInformation.Result.PeakActive && second.BandInformation.Result.PeakActive)
 				{
@@ -168,7 +168,7 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 				return 0;
 			}
-			return num;
+			return comparison;
 		}
 	}
 
@@ -232,14 +232,14 @@ public class SpectrumSlaveChart : SlaveChart
 			// is active, 0 for collapsed bands, and the scale maximum otherwise. A band that ends
 			// at Peak but has no active peak ends at 0.0.
 			double value = (double)((endsAt == BandEndsAt.Peak && bandInformation.Result.PeakActive && !showCollapsed) ? bandInformation.Result.Peak : ((endsAt == BandEndsAt.RMS && bandInformation.Result.RMSActive && !showCollapsed) ? bandInformation.Result.RMS : ((endsAt != 0 || showCollapsed) ? 0.0 : valueScale.Max)));
-			int num = valueScale.TransformToPixel(value) + offset.Height;
+			int top = valueScale.TransformToPixel(value) + offset.Height;
 			// The bottom is the scale minimum when bands start at the bottom, otherwise the pixel
 			// of value 0.
-			int num2 = offset.Height + (collapsedBandsEnabled ? valueScale.TransformToPixel(valueScale.Min) : valueScale.TransformToPixel(0.0));
-			int num3 = baseScale.TransformToPixel(bandInformation.Result.Lower) + offset.Width;
-			int num4 = baseScale.TransformToPixel(bandInformation.Result.Upper) + offset.Width - num3;
-			int num5 = num2 - num;
-			PixelRect = RectangleExt.Create(num3, num, num4, num5);
+			int bottom = offset.Height + (collapsedBandsEnabled ? valueScale.TransformToPixel(valueScale.Min) : valueScale.TransformToPixel(0.0));
+			int left = baseScale.TransformToPixel(bandInformation.Result.Lower) + offset.Width;
+			int width = baseScale.TransformToPixel(bandInformation.Result.Upper) + offset.Width - left;
+			int height = bottom - top;
+			PixelRect = RectangleExt.Create(left, top, width, height);
 		}
 
 		public int GetManhatDistanceTo(Point location)
@@ -249,12 +249,12 @@ public class SpectrumSlaveChart : SlaveChart
 
 		public static int CompareWithPixels(BandRectangle first, BandRectangle second)
 		{
-			int num = first.PixelRect.Left.CompareTo(second.PixelRect.Left);
-			if (num == 0)
+			int comparison = first.PixelRect.Left.CompareTo(second.PixelRect.Left);
+			if (comparison == 0)
 			{
-				num = first.PixelRect.Top.CompareTo(second.PixelRect.Top);
+				comparison = first.PixelRect.Top.CompareTo(second.PixelRect.Top);
 			}
-			return num;
+			return comparison;
 		}
 
 		public static int CompareWithPixelsHeightOnly(BandRectangle first, BandRectangle second)
@@ -306,10 +306,10 @@ public class SpectrumSlaveChart : SlaveChart
 
 		public int CompareWithDistanceToPointAndNbSpecificBands(BandMiniRectangle first, BandMiniRectangle second)
 		{
-			int num = first.SpecificBands.Count.CompareTo(second.SpecificBands.Count);
-			if (num != 0)
+			int comparison = first.SpecificBands.Count.CompareTo(second.SpecificBands.Count);
+			if (comparison != 0)
 			{
-				return num;
+				return comparison;
 			}
 			return first.GetManhatDistanceTo(Point).CompareTo(second.GetManhatDistanceTo(Point));
 		}
@@ -486,8 +486,8 @@ public class SpectrumSlaveChart : SlaveChart
 		base.AddOtherToContextMenuStrip();
 		if (slaveManager.View.CanDoMarkersInSidebands())
 		{
-			ToolStripMenuItem val = new ToolStripMenuItem(Resources.MarkersInSidebands, Icons.Gui.All.Images.Parallel(16), DoMarkersInSidebands);
-			menu.Items.Add(val);
+			ToolStripMenuItem menuItem = new ToolStripMenuItem(Resources.MarkersInSidebands, Icons.Gui.All.Images.Parallel(16), DoMarkersInSidebands);
+			menu.Items.Add(menuItem);
 			menu.Items.Add(new ToolStripSeparator());
 		}
 	}
@@ -499,10 +499,10 @@ public class SpectrumSlaveChart : SlaveChart
 
 	public void AddOrRemoveCurve(object sender, EventArgs args)
 	{
-		ToolStripMenuItem val = sender as ToolStripMenuItem;
-		if (val != null)
+		ToolStripMenuItem menuItem = sender as ToolStripMenuItem;
+		if (menuItem != null)
 		{
-			CurveMetadata curveMetadata = val.Tag as CurveMetadata;
+			CurveMetadata curveMetadata = menuItem.Tag as CurveMetadata;
 			if (curveMetadata != null)
 			{
 				if (slaveManager.AcManager.HasCurveWithCurveId(curveMetadata.CurveId))
@@ -574,15 +574,15 @@ public class SpectrumSlaveChart : SlaveChart
 		List<Guid> candidateChartBandMetadataCurveGuid = new List<Guid>();
 		List<SpecificBand> currentSpecificBands = new List<SpecificBand>();
 		DeterminedOrderedHighlightedBands(ref candidateChartBandMetadata, ref candidateChartBandMetadataCurveGuid, ref currentSpecificBands, allowEnableCollapsedToBeDisabled: true);
-		for (int num = currentSpecificBands.Count - 1; num >= 0; num--)
+		for (int i = currentSpecificBands.Count - 1; i >= 0; i--)
 		{
-			SpecificBand specificBand = currentSpecificBands[num];
-			int num2 = candidateChartBandMetadata.IndexOf(specificBand.ChartBandMetadata);
-			if (num2 < 0)
+			SpecificBand specificBand = currentSpecificBands[i];
+			int candidateIndex = candidateChartBandMetadata.IndexOf(specificBand.ChartBandMetadata);
+			if (candidateIndex < 0)
 			{
 				continue;
 			}
-			Guid guid = candidateChartBandMetadataCurveGuid[num2];
+			Guid guid = candidateChartBandMetadataCurveGuid[candidateIndex];
 			int bandNumber = specificBand.ChartBandMetadata.bandMetadata.BandNumber;
 			if (!(slaveManager.AcManager.GetCurveWithId(guid) is SpectrumSlaveCurve))
 			{
@@ -702,13 +702,13 @@ public class SpectrumSlaveChart : SlaveChart
 		bool settingChanged = slaveManager.Legend.MouseMove(e);
 		Point point = ((Control)this).PointToClient(Control.MousePosition);
 		// Tooltips are shown half a cursor height below the pointer, so they do not cover it.
-		Point point2 = new Point(point.X, (int)((double)point.Y + 0.5 * (double)((Control)this).Cursor.Size.Height));
+		Point tooltipLocation = new Point(point.X, (int)((double)point.Y + 0.5 * (double)((Control)this).Cursor.Size.Height));
 		base.OnMouseMove(e, ref newCursor);
 		if (slaveManager.View.IsDraggingDragLine())
 		{
 			return;
 		}
-		bool flag = newCursor == Cursors.SizeWE || newCursor == Cursors.SizeNS || newCursor == Cursors.VSplit || newCursor == Cursors.HSplit || settingChanged;
+		bool keepCursor = newCursor == Cursors.SizeWE || newCursor == Cursors.SizeNS || newCursor == Cursors.VSplit || newCursor == Cursors.HSplit || settingChanged;
 		if (e.Button == MouseButtons.None && newCursor != Cursors.SizeWE && newCursor != Cursors.SizeNS && (slaveManager.MarkerManager as SpectrumSlaveMarkerManager).MouseOverNonInteractiveMovableMarker(e, out movingMarker))
 		{
 			Marker currentMarkerWithId = slaveManager.AllSlavesManager.View.Manager.MarkerManager.GetCurrentMarkerWithId(movingMarker.Id);
@@ -733,7 +733,7 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 				if (slaveMarker != null && TooltipMarker != slaveMarker)
 				{
-					tooltip.Show(slaveManager.View.GetMarkerTooltip(slaveMarker.Id), this, point2);
+					tooltip.Show(slaveManager.View.GetMarkerTooltip(slaveMarker.Id), this, tooltipLocation);
 				}
 				TooltipMarker = slaveMarker;
 				return;
@@ -750,8 +750,8 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			return;
 		}
-		bool flag2 = false;
-		bool flag3 = false;
+		bool highlightChanged = false;
+		bool highlightOnHover = false;
 		bool hasHighlight = false;
 		ChartBandMetadata tooltipChartBandMetadata = TooltipChartBandMetadata;
 		TooltipChartBandMetadata = null;
@@ -797,31 +797,31 @@ public class SpectrumSlaveChart : SlaveChart
 					{
 						hasHighlight = true;
 						item.HighlightPeak = true;
-						flag3 |= highlightFeatureOnHover;
+						highlightOnHover |= highlightFeatureOnHover;
 					}
 					if (item.MouseRectanglePeakFreq.Contains(e.Location))
 					{
 						hasHighlight = true;
 						item.HighlightPeakFreq = true;
-						flag3 |= highlightFeatureOnHover;
+						highlightOnHover |= highlightFeatureOnHover;
 					}
 					if (item.MouseRectangleRMS.Contains(e.Location))
 					{
 						hasHighlight = true;
 						item.HighlightRMS = true;
-						flag3 |= highlightFeatureOnHover;
+						highlightOnHover |= highlightFeatureOnHover;
 					}
 					if (item.MouseRectangleLower.Contains(e.Location))
 					{
 						hasHighlight = true;
 						item.HighlightLower = true;
-						flag3 |= highlightFeatureOnHover;
+						highlightOnHover |= highlightFeatureOnHover;
 					}
 					if (item.MouseRectangleUpper.Contains(e.Location))
 					{
 						hasHighlight = true;
 						item.HighlightUpper = true;
-						flag3 |= highlightFeatureOnHover;
+						highlightOnHover |= highlightFeatureOnHover;
 					}
 					if (item.MouseRectangleRMSAlarm.Contains(e.Location))
 					{
@@ -829,7 +829,7 @@ public class SpectrumSlaveChart : SlaveChart
 						item.HighlightRMSAlarm = true;
 						if (item.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == 3) != null)
 						{
-							flag3 = flag3 || bandsAndEventsSettings.HighlightEventOnHover;
+							highlightOnHover = highlightOnHover || bandsAndEventsSettings.HighlightEventOnHover;
 						}
 					}
 					if (item.MouseRectangleRMSAlert.Contains(e.Location))
@@ -838,7 +838,7 @@ public class SpectrumSlaveChart : SlaveChart
 						item.HighlightRMSAlert = true;
 						if (item.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == 2) != null)
 						{
-							flag3 = flag3 || bandsAndEventsSettings.HighlightEventOnHover;
+							highlightOnHover = highlightOnHover || bandsAndEventsSettings.HighlightEventOnHover;
 						}
 					}
 					if (item.MouseRectanglePeakAlert.Contains(e.Location))
@@ -847,7 +847,7 @@ public class SpectrumSlaveChart : SlaveChart
 						item.HighlightPeakAlert = true;
 						if (item.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == 0) != null)
 						{
-							flag3 = flag3 || bandsAndEventsSettings.HighlightEventOnHover;
+							highlightOnHover = highlightOnHover || bandsAndEventsSettings.HighlightEventOnHover;
 						}
 					}
 					if (item.MouseRectanglePeakAlarm.Contains(e.Location))
@@ -856,14 +856,14 @@ public class SpectrumSlaveChart : SlaveChart
 						item.HighlightPeakAlarm = true;
 						if (item.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == 1) != null)
 						{
-							flag3 = flag3 || bandsAndEventsSettings.HighlightEventOnHover;
+							highlightOnHover = highlightOnHover || bandsAndEventsSettings.HighlightEventOnHover;
 						}
 					}
 					if (item.MouseRectangleBand.Contains(e.Location))
 					{
 						hasHighlight = true;
 						item.HighlightBand = true;
-						flag3 |= highlightBandOnHover;
+						highlightOnHover |= highlightBandOnHover;
 					}
 					// The rectangle check is cheap and comes first. Only the band triangle sets
 					// the band-name tooltip.
@@ -871,35 +871,35 @@ public class SpectrumSlaveChart : SlaveChart
 					{
 						hasHighlight = true;
 						item.HighlightBand = true;
-						flag3 |= highlightBandOnHover;
+						highlightOnHover |= highlightBandOnHover;
 						TooltipChartBandMetadata = item;
 						tooltipChartBandMetadataCurveGuid = key;
 					}
 				}
 				if (highlightCross != item.HighlightCross || highlightPeak != item.HighlightPeak || highlightPeakFreq != item.HighlightPeakFreq || highlightRMS != item.HighlightRMS || highlightLower != item.HighlightLower || highlightUpper != item.HighlightUpper || highlightPeakAlert != item.HighlightPeakAlert || highlightPeakAlarm != item.HighlightPeakAlarm || highlightRMSAlarm != item.HighlightRMSAlarm || highlightRMSAlert != item.HighlightRMSAlert || highlightBand != item.HighlightBand)
 				{
-					flag2 = true;
+					highlightChanged = true;
 				}
 			}
 		}
-		if (flag2)
+		if (highlightChanged)
 		{
 			((Control)this).Invalidate();
 		}
 		if (TooltipChartBandMetadata != null && tooltipChartBandMetadata != TooltipChartBandMetadata)
 		{
-			tooltip.Show(TooltipChartBandMetadata.bandMetadata.Name, this, point2);
+			tooltip.Show(TooltipChartBandMetadata.bandMetadata.Name, this, tooltipLocation);
 		}
 		SpectrumBandTableManager bandTableManager = (slaveManager as SpectrumManager).BandTableManager;
-		if (flag2 && bandTableManager != null)
+		if (highlightChanged && bandTableManager != null)
 		{
 			bandTableManager.EnableBandHighlighting(enable: true);
 		}
 		if (hasHighlight)
 		{
-			if (flag3)
+			if (highlightOnHover)
 			{
-				if (!flag)
+				if (!keepCursor)
 				{
 					newCursor = Cursors.Arrow;
 				}
@@ -958,7 +958,7 @@ public class SpectrumSlaveChart : SlaveChart
 		TooltipMarker = null;
 		tooltipForSidebandMarker.Hide(this);
 		movingMarker = null;
-		bool flag = false;
+		bool highlightChanged = false;
 		foreach (Guid key in BandMetadata.Keys)
 		{
 			foreach (ChartBandMetadata item in BandMetadata[key])
@@ -987,11 +987,11 @@ public class SpectrumSlaveChart : SlaveChart
 				item.HighlightBand = false;
 				if (highlightCross != item.HighlightCross || highlightPeak != item.HighlightPeak || highlightPeakFreq != item.HighlightPeakFreq || highlightRMS != item.HighlightRMS || highlightLower != item.HighlightLower || highlightUpper != item.HighlightUpper || highlightPeakAlert != item.HighlightPeakAlert || highlightPeakAlarm != item.HighlightPeakAlarm || highlightRMSAlarm != item.HighlightRMSAlarm || highlightRMSAlert != item.HighlightRMSAlert || highlightBand != item.HighlightBand)
 				{
-					flag = true;
+					highlightChanged = true;
 				}
 			}
 		}
-		if (flag)
+		if (highlightChanged)
 		{
 			((Control)this).Invalidate();
 		}
@@ -1041,7 +1041,7 @@ public class SpectrumSlaveChart : SlaveChart
 		}
 		else if (leftMouseMode == MouseOperation.Zooming && pMouseDown == e.Location)
 		{
-			bool flag = false;
+			bool markerCollapseChanged = false;
 			if (slaveManager.MarkerManager.EnableCollapsedMarkers)
 			{
 				List<Guid> list = new List<Guid>();
@@ -1049,22 +1049,22 @@ public class SpectrumSlaveChart : SlaveChart
 				if (list.Count > 0)
 				{
 					slaveManager.View.ChangeMarkerCollapsedState(list[list.Count - 1]);
-					flag = true;
+					markerCollapseChanged = true;
 				}
 			}
-			if (!flag)
+			if (!markerCollapseChanged)
 			{
 				List<ChartBandMetadata> candidateChartBandMetadata = new List<ChartBandMetadata>();
 				List<Guid> candidateChartBandMetadataCurveGuid = new List<Guid>();
 				List<SpecificBand> currentSpecificBands = new List<SpecificBand>();
 				DeterminedOrderedHighlightedBands(ref candidateChartBandMetadata, ref candidateChartBandMetadataCurveGuid, ref currentSpecificBands, allowEnableCollapsedToBeDisabled: false);
-				for (int num = currentSpecificBands.Count - 1; num >= 0; num--)
+				for (int i = currentSpecificBands.Count - 1; i >= 0; i--)
 				{
-					SpecificBand specificBand = currentSpecificBands[num];
-					int num2 = candidateChartBandMetadata.IndexOf(specificBand.ChartBandMetadata);
-					if (num2 >= 0 && PointIsInTriangle(candidateChartBandMetadata[num2], e.Location))
+					SpecificBand specificBand = currentSpecificBands[i];
+					int candidateIndex = candidateChartBandMetadata.IndexOf(specificBand.ChartBandMetadata);
+					if (candidateIndex >= 0 && PointIsInTriangle(candidateChartBandMetadata[candidateIndex], e.Location))
 					{
-						Guid guid = candidateChartBandMetadataCurveGuid[num2];
+						Guid guid = candidateChartBandMetadataCurveGuid[candidateIndex];
 						int bandNumber = specificBand.ChartBandMetadata.bandMetadata.BandNumber;
 						bool collapsed = slaveManager.View.BandIsCollapsed(guid, bandNumber);
 						slaveManager.View.CollapseBand(guid, !collapsed, bandNumber);
@@ -1264,10 +1264,10 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			weightFirstColor = 1.0;
 		}
-		int num = (int)((double)(int)c1.R * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.R);
-		int num2 = (int)((double)(int)c1.G * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.G);
-		int num3 = (int)((double)(int)c1.B * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.B);
-		return ControlPaint.Dark(Color.FromArgb((int)((double)(int)c1.A * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.A), num, num2, num3), 0.35f);
+		int red = (int)((double)(int)c1.R * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.R);
+		int green = (int)((double)(int)c1.G * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.G);
+		int blue = (int)((double)(int)c1.B * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.B);
+		return ControlPaint.Dark(Color.FromArgb((int)((double)(int)c1.A * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.A), red, green, blue), 0.35f);
 	}
 
 	/// <summary>
@@ -1321,7 +1321,7 @@ public class SpectrumSlaveChart : SlaveChart
 			return;
 		}
 		List<StartOrEndBandRectangle> list = new List<StartOrEndBandRectangle>();
-		int num = -1;
+		int previousKey = -1;
 		foreach (KeyValuePair<int, List<StartOrEndBandRectangle>> indexedBandRectangle in indexedBandRectangles)
 		{
 			List<SpecificBand> list2 = new List<SpecificBand>();
@@ -1332,7 +1332,7 @@ public class SpectrumSlaveChart : SlaveChart
 				// list2 grows as i goes down the stack, so each mini rectangle lists every band
 				// from the top down to this one.
 				list2.Add(startOrEndBandRectangle.BandRectangle.SpecificBands[0]);
-				Rectangle rectangle = new Rectangle(new Point(num, startOrEndBandRectangle.BandRectangle.PixelRect.Top), new Size(indexedBandRectangle.Key - num, ((i < list.Count - 1) ? list[i + 1].BandRectangle.PixelRect.Top : pixelRect.Bottom) - pixelRect.Top));
+				Rectangle rectangle = new Rectangle(new Point(previousKey, startOrEndBandRectangle.BandRectangle.PixelRect.Top), new Size(indexedBandRectangle.Key - previousKey, ((i < list.Count - 1) ? list[i + 1].BandRectangle.PixelRect.Top : pixelRect.Bottom) - pixelRect.Top));
 				rectangle.Intersect(ClientRectangle);
 				if (rectangle.Width > 0)
 				{
@@ -1343,11 +1343,11 @@ public class SpectrumSlaveChart : SlaveChart
 			// Bands whose right edge lies at or before this key have ended and are removed. This
 			// happens before the bands starting here are added, so a band never overlaps itself at
 			// its own edge.
-			for (int num2 = list.Count - 1; num2 >= 0; num2--)
+			for (int activeIndex = list.Count - 1; activeIndex >= 0; activeIndex--)
 			{
-				if (list[num2].BandRectangle.PixelRect.Right <= indexedBandRectangle.Key)
+				if (list[activeIndex].BandRectangle.PixelRect.Right <= indexedBandRectangle.Key)
 				{
-					list.RemoveAt(num2);
+					list.RemoveAt(activeIndex);
 				}
 			}
 			foreach (StartOrEndBandRectangle item2 in indexedBandRectangle.Value)
@@ -1358,7 +1358,7 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 			}
 			list.Sort(StartOrEndBandRectangle.CompareWithPixelsHeightOnlyInverse);
-			num = indexedBandRectangle.Key;
+			previousKey = indexedBandRectangle.Key;
 		}
 	}
 
@@ -1370,21 +1370,21 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	private bool ShowBandLabelSomewhere(List<BandMiniRectangle> bandMiniRectangleList, ChartBandMetadata chartBandMetadata, BandInformation bandInfo, string labelText, Point labelPointLocationProposal, bool notBehindMouseCursor, bool thisTakesTooLong, bool highlight, Guid curveId, Graphics gfx, Font fontLabel, bool topLimited, int lowFreqPixelX, int upperFreqPixelX, Rectangle improvedClientRectangle, bool onlyPeak = false, bool onlyCenter = false, int centerXPixel = 0, int centerBottom = 0, int centerTop = 0)
 	{
-		SizeF textSize2 = (Printing ? gfx.MeasureString(labelText, fontLabel) : ((SizeF)TextRenderer.MeasureText(labelText, fontLabel)));
-		bool flag = false;
-		Point point = Point.Empty;
-		Point point2 = Point.Empty;
-		double value = 96.0 / (double)gfx.DpiX;
-		int val = Math.Max(2, (int)Math.Round(value * 5.0));
+		SizeF textSize = (Printing ? gfx.MeasureString(labelText, fontLabel) : ((SizeF)TextRenderer.MeasureText(labelText, fontLabel)));
+		bool lineFound = false;
+		Point lineStart = Point.Empty;
+		Point lineEnd = Point.Empty;
+		double dpiScale = 96.0 / (double)gfx.DpiX;
+		int minimumLineLength = Math.Max(2, (int)Math.Round(dpiScale * 5.0));
 		// Center mode is used for line-mode bands. The vertical line must be longer than the
 		// DPI-scaled minimum (at least 2 px, 5 px at 96 dpi), otherwise no label is placed.
 		if (onlyCenter)
 		{
-			if (centerBottom - centerTop > val)
+			if (centerBottom - centerTop > minimumLineLength)
 			{
-				point = new Point(centerXPixel, centerTop);
-				point2 = new Point(centerXPixel, centerBottom);
-				flag = true;
+				lineStart = new Point(centerXPixel, centerTop);
+				lineEnd = new Point(centerXPixel, centerBottom);
+				lineFound = true;
 			}
 			else
 			{
@@ -1392,7 +1392,7 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 		}
 		List<BandMiniRectangle> list = new List<BandMiniRectangle>();
-		if (!flag)
+		if (!lineFound)
 		{
 			BandMiniRectangleSorter bandMiniRectangleSorter = new BandMiniRectangleSorter();
 			bandMiniRectangleSorter.Point = labelPointLocationProposal;
@@ -1418,7 +1418,7 @@ public class SpectrumSlaveChart : SlaveChart
 					if (item.SpecificBands.Count > 1)
 					{
 						List<SpecificBand> list2 = item.SpecificBands.FindAll((SpecificBand x) => x.BandInformation != bandInfo);
-						bool flag2 = true;
+						bool topLineUsable = true;
 						foreach (BandMiniRectangle bandMiniRectangle2 in bandMiniRectangleList)
 						{
 							if (bandMiniRectangle2 != item && bandMiniRectangle2.PixelRect.X == pixelRect.X)
@@ -1426,7 +1426,7 @@ public class SpectrumSlaveChart : SlaveChart
 								int top = bandMiniRectangle2.PixelRect.Top;
 								if (top < pixelRect.Top && bandMiniRectangle2.SpecificBands.Contains(specificBand))
 								{
-									flag2 = false;
+									topLineUsable = false;
 									break;
 								}
 								if (top < pixelRect.Top)
@@ -1435,7 +1435,7 @@ public class SpectrumSlaveChart : SlaveChart
 								}
 							}
 						}
-						if (!flag2)
+						if (!topLineUsable)
 						{
 							continue;
 						}
@@ -1443,26 +1443,26 @@ public class SpectrumSlaveChart : SlaveChart
 						{
 							if (item2.BandInformation.Result.Lower > specificBand.BandInformation.Result.Lower || item2.BandInformation.Result.Upper < specificBand.BandInformation.Result.Upper)
 							{
-								flag2 = false;
+								topLineUsable = false;
 								break;
 							}
 						}
-						if (!flag2)
+						if (!topLineUsable)
 						{
 							continue;
 						}
 					}
-					point = pixelRect.Location;
-					point2 = new Point(pixelRect.Right, pixelRect.Top);
-					flag = true;
+					lineStart = pixelRect.Location;
+					lineEnd = new Point(pixelRect.Right, pixelRect.Top);
+					lineFound = true;
 					break;
 				}
 			}
-			if (onlyPeak && !flag)
+			if (onlyPeak && !lineFound)
 			{
 				return false;
 			}
-			if (!flag)
+			if (!lineFound)
 			{
 				foreach (BandMiniRectangle item3 in list)
 				{
@@ -1471,10 +1471,10 @@ public class SpectrumSlaveChart : SlaveChart
 					{
 						continue;
 					}
-					int val2 = item3.PixelRect.Bottom;
-					int val3 = item3.PixelRect.Bottom;
+					int leftEdgeBottom = item3.PixelRect.Bottom;
+					int rightEdgeBottom = item3.PixelRect.Bottom;
 					SpecificBand specificBand2 = item3.SpecificBands.Find((SpecificBand x) => x.BandInformation == bandInfo);
-					bool flag3 = true;
+					bool edgeUsable = true;
 					if (pixelRect2.Left > improvedClientRectangle.Left && pixelRect2.Left < improvedClientRectangle.Right)
 					{
 						foreach (BandMiniRectangle bandMiniRectangle3 in bandMiniRectangleList)
@@ -1484,15 +1484,15 @@ public class SpectrumSlaveChart : SlaveChart
 							// side.
 							if (pixelRect2.Left == bandMiniRectangle3.PixelRect.Right && bandMiniRectangle3.SpecificBands.Contains(specificBand2))
 							{
-								flag3 = false;
+								edgeUsable = false;
 								break;
 							}
 						}
-						if (flag3)
+						if (edgeUsable)
 						{
-							point = pixelRect2.Location;
-							point2 = new Point(pixelRect2.Left, val2);
-							flag = true;
+							lineStart = pixelRect2.Location;
+							lineEnd = new Point(pixelRect2.Left, leftEdgeBottom);
+							lineFound = true;
 							break;
 						}
 					}
@@ -1500,50 +1500,50 @@ public class SpectrumSlaveChart : SlaveChart
 					{
 						continue;
 					}
-					flag3 = true;
+					edgeUsable = true;
 					foreach (BandMiniRectangle bandMiniRectangle4 in bandMiniRectangleList)
 					{
 						if (pixelRect2.Right == bandMiniRectangle4.PixelRect.Left && bandMiniRectangle4.SpecificBands.Contains(specificBand2))
 						{
-							flag3 = false;
+							edgeUsable = false;
 							break;
 						}
 					}
-					if (flag3)
+					if (edgeUsable)
 					{
-						point = new Point(pixelRect2.Right, pixelRect2.Top);
-						point2 = new Point(pixelRect2.Right, val3);
-						flag = true;
+						lineStart = new Point(pixelRect2.Right, pixelRect2.Top);
+						lineEnd = new Point(pixelRect2.Right, rightEdgeBottom);
+						lineFound = true;
 						break;
 					}
 				}
 			}
 		}
-		Rectangle empty = Rectangle.Empty;
-		Point point3 = labelPointLocationProposal;
-		bool flag4 = false;
+		Rectangle labelRect = Rectangle.Empty;
+		Point labelPoint = labelPointLocationProposal;
+		bool useLabelStartCircle = false;
 		int stupidMode = (highlight ? 1 : 0);
 		bool found;
 		Point correctLabelConnectionPoint;
-		if (flag)
+		if (lineFound)
 		{
-			Point point4 = point;
+			Point originalLineStart = lineStart;
 			// Shrinks the found segment by 20 % at each end, so the label connects away from the
 			// corners. Example: from x=0 to x=100, the segment becomes x=20 to x=80.
-			point = new Point((int)(0.8 * (double)point.X + 0.2 * (double)point2.X), (int)(0.8 * (double)point.Y + 0.2 * (double)point2.Y));
-			point2 = new Point((int)(0.8 * (double)point2.X + 0.2 * (double)point4.X), (int)(0.8 * (double)point2.Y + 0.2 * (double)point4.Y));
-			point3 = GetNearestPointOnLine(point3, point, point2);
-			FindFreeRectangle(ref empty, point3, ClientRectangle, Size.Ceiling(textSize2), out found, gfx, point, point2, out correctLabelConnectionPoint, out point3, notBehindMouseCursor, !thisTakesTooLong, stupidMode, -1);
+			lineStart = new Point((int)(0.8 * (double)lineStart.X + 0.2 * (double)lineEnd.X), (int)(0.8 * (double)lineStart.Y + 0.2 * (double)lineEnd.Y));
+			lineEnd = new Point((int)(0.8 * (double)lineEnd.X + 0.2 * (double)originalLineStart.X), (int)(0.8 * (double)lineEnd.Y + 0.2 * (double)originalLineStart.Y));
+			labelPoint = GetNearestPointOnLine(labelPoint, lineStart, lineEnd);
+			FindFreeRectangle(ref labelRect, labelPoint, ClientRectangle, Size.Ceiling(textSize), out found, gfx, lineStart, lineEnd, out correctLabelConnectionPoint, out labelPoint, notBehindMouseCursor, !thisTakesTooLong, stupidMode, -1);
 		}
 		else
 		{
-			point3 = FindFreeLabelLocation(gfx, list, chartBandMetadata, bandInfo, labelPointLocationProposal, !thisTakesTooLong, notBehindMouseCursor);
-			if (point3 != Point.Empty)
+			labelPoint = FindFreeLabelLocation(gfx, list, chartBandMetadata, bandInfo, labelPointLocationProposal, !thisTakesTooLong, notBehindMouseCursor);
+			if (labelPoint != Point.Empty)
 			{
 				// A free point inside the band gets a minimum label-line distance of 20 px and a
 				// start dot, so the label does not sit right on its anchor.
-				FindFreeRectangle(ref empty, point3, ClientRectangle, Size.Ceiling(textSize2), out found, gfx, Point.Empty, Point.Empty, out correctLabelConnectionPoint, out point3, notBehindMouseCursor, !thisTakesTooLong, stupidMode, 20);
-				flag4 = true;
+				FindFreeRectangle(ref labelRect, labelPoint, ClientRectangle, Size.Ceiling(textSize), out found, gfx, Point.Empty, Point.Empty, out correctLabelConnectionPoint, out labelPoint, notBehindMouseCursor, !thisTakesTooLong, stupidMode, 20);
+				useLabelStartCircle = true;
 			}
 			else
 			{
@@ -1556,7 +1556,7 @@ public class SpectrumSlaveChart : SlaveChart
 			return false;
 		}
 		LabelLine labelLine = new LabelLine();
-		labelLine.StartPoint = point3;
+		labelLine.StartPoint = labelPoint;
 		labelLine.EndPoint = correctLabelConnectionPoint;
 		BandLabel bandLabel = new BandLabel();
 		bandLabel.Line = labelLine;
@@ -1564,12 +1564,12 @@ public class SpectrumSlaveChart : SlaveChart
 		bandLabel.BandNumbers.Add(bandInfo.Result.BandNumber);
 		bandLabel.BandParameters = new List<BandPar>();
 		bandLabel.CurveId = curveId;
-		bandLabel.Rect = empty;
+		bandLabel.Rect = labelRect;
 		bandLabel.Texts = new List<string>();
 		bandLabel.Texts.Add(labelText);
 		bandLabel.Highlight = highlight;
 		bandLabel.BandColor = chartBandMetadata.bandMetadata.Color;
-		bandLabel.UseLabelStartCircle = flag4;
+		bandLabel.UseLabelStartCircle = useLabelStartCircle;
 		labels.Add(bandLabel);
 		return true;
 	}
@@ -1587,31 +1587,31 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			doNotLimitTime = true;
 		}
-		double value = 96.0 / (double)gfx.DpiX;
-		int num = Math.Max(2, (int)Math.Round(value * 6.0));
-		int num2 = Math.Max(2, (int)Math.Round(value * 3.0));
-		Size size = new Size(num, num);
+		double dpiScale = 96.0 / (double)gfx.DpiX;
+		int dotSize = Math.Max(2, (int)Math.Round(dpiScale * 6.0));
+		int dotRadius = Math.Max(2, (int)Math.Round(dpiScale * 3.0));
+		Size size = new Size(dotSize, dotSize);
 		for (int i = 0; i < bandMiniRectangleList.Count; i++)
 		{
 			Rectangle pixelRect = bandMiniRectangleList[i].PixelRect;
 			pixelRect = Rectangle.Intersect(ClientRectangle, pixelRect);
 			pixelRect.Inflate(-pixelRect.Width / 7, -pixelRect.Height / 7);
 			Point nearestPointOnRectangle = GetNearestPointOnRectangle(pixelRect, labelPointLocationProposal);
-			int num3 = (int)Math.Sqrt(Math.Pow(Math.Max(Math.Abs(nearestPointOnRectangle.X - pixelRect.Left), Math.Abs(nearestPointOnRectangle.X - pixelRect.Right)), 2.0) + Math.Pow(Math.Max(Math.Abs(nearestPointOnRectangle.Y - pixelRect.Top), Math.Abs(nearestPointOnRectangle.Y - pixelRect.Bottom)), 2.0));
-			int num4 = (Printing ? 3 : 15);
-			int num5 = (Printing ? 3 : 15);
-			int num6 = (doNotLimitTime ? (Printing ? 3 : 10) : ((!Printing) ? 30 : 3));
-			// The ring count solves step·n² + base·n ≈ reach, because the step grows by num6 on
+			int reach = (int)Math.Sqrt(Math.Pow(Math.Max(Math.Abs(nearestPointOnRectangle.X - pixelRect.Left), Math.Abs(nearestPointOnRectangle.X - pixelRect.Right)), 2.0) + Math.Pow(Math.Max(Math.Abs(nearestPointOnRectangle.Y - pixelRect.Top), Math.Abs(nearestPointOnRectangle.Y - pixelRect.Bottom)), 2.0));
+			int stepX = (Printing ? 3 : 15);
+			int stepY = (Printing ? 3 : 15);
+			int stepGrowth = (doNotLimitTime ? (Printing ? 3 : 10) : ((!Printing) ? 30 : 3));
+			// The ring count solves step·n² + base·n ≈ reach, because the step grows by stepGrowth on
 			// each ring. Rings are capped at 7.
-			int num7 = (int)Math.Ceiling(((double)(-num4) + Math.Sqrt(num4 * num4 + 4 * num6 * num3)) / (double)(2 * num6));
-			for (int j = 1; j < Math.Min(num7, 7); j++)
+			int ringCount = (int)Math.Ceiling(((double)(-stepX) + Math.Sqrt(stepX * stepX + 4 * stepGrowth * reach)) / (double)(2 * stepGrowth));
+			for (int j = 1; j < Math.Min(ringCount, 7); j++)
 			{
-				int num8 = (int)Math.Round(value * (double)Math.Max(2, 16 - j));
-				num4 += num6;
-				num5 += num6;
+				int minimumLineDistance = (int)Math.Round(dpiScale * (double)Math.Max(2, 16 - j));
+				stepX += stepGrowth;
+				stepY += stepGrowth;
 				for (int k = -j; k <= j; k++)
 				{
-					if (nearestPointOnRectangle.Y + num5 * k < pixelRect.Y)
+					if (nearestPointOnRectangle.Y + stepY * k < pixelRect.Y)
 					{
 						continue;
 					}
@@ -1623,49 +1623,49 @@ public class SpectrumSlaveChart : SlaveChart
 					}
 					for (int l = -j; l <= j; l++)
 					{
-						Point point = new Point(nearestPointOnRectangle.X + num4 * l, nearestPointOnRectangle.Y + num5 * k);
+						Point point = new Point(nearestPointOnRectangle.X + stepX * l, nearestPointOnRectangle.Y + stepY * k);
 						if (!pixelRect.Contains(point))
 						{
 							continue;
 						}
-						bool flag = false;
+						bool occupied = false;
 						foreach (BandLabel label in labels)
 						{
 							if (label.Rect.Contains(point))
 							{
-								flag = true;
+								occupied = true;
 								break;
 							}
 							Point startPoint = label.Line.StartPoint;
-							startPoint.Offset(-num2, -num2);
+							startPoint.Offset(-dotRadius, -dotRadius);
 							if (new Rectangle(startPoint, size).Contains(point))
 							{
-								flag = true;
+								occupied = true;
 								break;
 							}
 							Point nearestPointOnLine = GetNearestPointOnLine(point, label.Line.StartPoint, label.Line.EndPoint);
-							if (Math.Abs(nearestPointOnLine.X - point.X) + Math.Abs(nearestPointOnLine.Y - point.Y) < num8)
+							if (Math.Abs(nearestPointOnLine.X - point.X) + Math.Abs(nearestPointOnLine.Y - point.Y) < minimumLineDistance)
 							{
-								flag = true;
+								occupied = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!occupied)
 						{
 							foreach (Rectangle forbiddenRectangle in forbiddenRectangles)
 							{
 								if (forbiddenRectangle.Contains(point))
 								{
-									flag = true;
+									occupied = true;
 									break;
 								}
 							}
 						}
-						if (!flag && notBehindMouseCursor && !MousePointerRectangleWhenHover.IsEmpty && !HoverPoint.IsEmpty && MousePointerRectangleWhenHover.Contains(point))
+						if (!occupied && notBehindMouseCursor && !MousePointerRectangleWhenHover.IsEmpty && !HoverPoint.IsEmpty && MousePointerRectangleWhenHover.Contains(point))
 						{
-							flag = true;
+							occupied = true;
 						}
-						if (!flag)
+						if (!occupied)
 						{
 							return point;
 						}
@@ -1680,10 +1680,10 @@ public class SpectrumSlaveChart : SlaveChart
 	{
 		Stopwatch stopwatch = new Stopwatch();
 		stopwatch.Start();
-		double num = 96.0 / (double)gfx.DpiX;
-		int num2 = Math.Max(1, (int)Math.Round(3.0 * num));
-		int num3 = 2 * num2;
-		int factor = Math.Max(3, (int)Math.Round(5.0 * num));
+		double dpiScale = 96.0 / (double)gfx.DpiX;
+		int forbiddenMargin = Math.Max(1, (int)Math.Round(3.0 * dpiScale));
+		int forbiddenWidth = 2 * forbiddenMargin;
+		int factor = Math.Max(3, (int)Math.Round(5.0 * dpiScale));
 		// Labels, label lines and forbidden areas are rebuilt from scratch on every paint. The
 		// legend is always forbidden for labels.
 		labels.Clear();
@@ -1696,23 +1696,23 @@ public class SpectrumSlaveChart : SlaveChart
 		UpdateBandMetadata();
 		Brush background = slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.chartColor, false);
 		Font fontLabel = slaveManager.ResourceSettings.scaledFontLabel.ActualFont;
-		List<SpectrumSlaveCurve> list = new List<SpectrumSlaveCurve>();
+		List<SpectrumSlaveCurve> curves = new List<SpectrumSlaveCurve>();
 		foreach (SlaveCurve curf in slaveManager.AcManager.Curves)
 		{
-			list.Add(curf as SpectrumSlaveCurve);
+			curves.Add(curf as SpectrumSlaveCurve);
 		}
 		// Holding Ctrl shows hover labels even when their settings are off. This never applies
 		// when printing.
-		bool flag = !Printing && (Control.ModifierKeys & Keys.Control) == Keys.Control;
-		bool flag2 = false;
-		bool flag3 = slaveManager.AbManager.TickAxis.Layout.Position == Position.TopLeft;
-		List<BandRectangle> list2 = new List<BandRectangle>();
-		List<BandMiniRectangle> list3 = new List<BandMiniRectangle>();
+		bool ctrlPressed = !Printing && (Control.ModifierKeys & Keys.Control) == Keys.Control;
+		bool featureLabelPlaced = false;
+		bool tickAxisAtTop = slaveManager.AbManager.TickAxis.Layout.Position == Position.TopLeft;
+		List<BandRectangle> bandRectangles = new List<BandRectangle>();
+		List<BandMiniRectangle> bandMiniRectangles = new List<BandMiniRectangle>();
 		indexedBandsByLeftBound = new SortedDictionary<double, List<SpecificBand>>();
-		List<BandInformation> list4 = new List<BandInformation>();
+		List<BandInformation> hiddenBands = new List<BandInformation>();
 		BandTriangleStackLayer bandStackLayer = (slaveManager.AcManager as SpectrumSlaveAcManager).BandStackLayer;
-		ScaleDouble currentScale = slaveManager.AbManager.BaseAxis.CurrentScale;
-		ScaleDouble currentScale2 = slaveManager.AcManager.GetFirstValueAxis().CurrentScale;
+		ScaleDouble baseScale = slaveManager.AbManager.BaseAxis.CurrentScale;
+		ScaleDouble valueScale = slaveManager.AcManager.GetFirstValueAxis().CurrentScale;
 		int left = ClientRectangle.Left;
 		int top = ClientRectangle.Top;
 		Size offset = new Size(left, top);
@@ -1728,13 +1728,13 @@ public class SpectrumSlaveChart : SlaveChart
 			// and before pass 1 places labels inside them.
 			if (i == 1)
 			{
-				list2.Sort(BandRectangle.CompareWithPixels);
-				indexedRectangles = GetIndexedBandRectangles(list2);
-				FillBandMiniRectangles(list3, indexedRectangles);
+				bandRectangles.Sort(BandRectangle.CompareWithPixels);
+				indexedRectangles = GetIndexedBandRectangles(bandRectangles);
+				FillBandMiniRectangles(bandMiniRectangles, indexedRectangles);
 			}
-			foreach (SpectrumSlaveCurve item in list)
+			foreach (SpectrumSlaveCurve curve in curves)
 			{
-				if (!item.ShowBands || !(item.PaintData is SpectrumSlaveCurveData spectrumSlaveCurveData))
+				if (!curve.ShowBands || !(curve.PaintData is SpectrumSlaveCurveData spectrumSlaveCurveData))
 				{
 					continue;
 				}
@@ -1747,316 +1747,316 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					bandsInformations.Sort();
 				}
-				Color color = slaveManager.ResourceSettings.colorPool[item.ColorIndex];
+				Color color = slaveManager.ResourceSettings.colorPool[curve.ColorIndex];
 				slaveManager.ResourceManager.ManagedSpecialPen(color, 2, false);
-				string text = ((slaveManager.AllSlavesManager.View.GetInputMode() != 0) ? Resources.Order : ((!(slaveManager.AllSlavesManager.View.GetCurveSettings(item.GetCurveId()) is FFTCurveSettings fFTCurveSettings) || !fFTCurveSettings.FrequencyUnitInCPM) ? Resources.Hz : "CPM"));
-				int max = currentScale2.TransformToPixel(currentScale2.Max) + top;
-				int min = currentScale2.TransformToPixel(currentScale2.Min) + top;
-				int val2 = (int)((double)min - wideBandsCollapsedVisualFraction * (double)(min - max));
-				int val3 = currentScale2.TransformToPixel(0.0) + top;
-				if (currentScale2.Max < 0.0)
+				string frequencyUnit = ((slaveManager.AllSlavesManager.View.GetInputMode() != 0) ? Resources.Order : ((!(slaveManager.AllSlavesManager.View.GetCurveSettings(curve.GetCurveId()) is FFTCurveSettings fFTCurveSettings) || !fFTCurveSettings.FrequencyUnitInCPM) ? Resources.Hz : "CPM"));
+				int max = valueScale.TransformToPixel(valueScale.Max) + top;
+				int min = valueScale.TransformToPixel(valueScale.Min) + top;
+				int collapsedTop = (int)((double)min - wideBandsCollapsedVisualFraction * (double)(min - max));
+				int zeroLine = valueScale.TransformToPixel(0.0) + top;
+				if (valueScale.Max < 0.0)
 				{
-					val3 = currentScale2.TransformToPixel(currentScale2.Max) + top;
+					zeroLine = valueScale.TransformToPixel(valueScale.Max) + top;
 				}
-				else if (currentScale2.Min > 0.0)
+				else if (valueScale.Min > 0.0)
 				{
-					val3 = currentScale2.TransformToPixel(currentScale2.Min) + top;
+					zeroLine = valueScale.TransformToPixel(valueScale.Min) + top;
 				}
-				var fFTSettings = item.FFTSettings;
+				var fFTSettings = curve.FFTSettings;
 				if (fFTSettings != null && fFTSettings.CalculationSettings.Component == FFTComponent.PolarMagnitude)
 				{
-					val3 = currentScale2.TransformToPixel(currentScale2.Min) + top;
+					zeroLine = valueScale.TransformToPixel(valueScale.Min) + top;
 				}
-				int num4 = Math.Max(0, currentScale.TransformToPixel(currentScale.Min) + left);
-				int num5 = currentScale.TransformToPixel(Math.Min(currentScale.Max, item.GetRealMaxBase())) + left;
-				int val4 = currentScale2.TransformToPixel(currentScale2.Min) + top;
-				int num6 = Math.Max(0, currentScale2.TransformToPixel(currentScale2.Max)) + top;
-				Rectangle val5 = RectangleExt.Create(num4, num6, num5 - num4, val4 - num6);
-				bool lineBandMode = item.LineBandMode;
-				bool hideBands = item.HideBands;
-				bool collapsedBandSupported = item.CollapsedBandSupported;
-				List<ChartBandMetadata> list5 = BandMetadata[item.GetCurveId()];
+				int plotLeft = Math.Max(0, baseScale.TransformToPixel(baseScale.Min) + left);
+				int plotRight = baseScale.TransformToPixel(Math.Min(baseScale.Max, curve.GetRealMaxBase())) + left;
+				int plotBottom = valueScale.TransformToPixel(valueScale.Min) + top;
+				int plotTop = Math.Max(0, valueScale.TransformToPixel(valueScale.Max)) + top;
+				Rectangle plotRect = RectangleExt.Create(plotLeft, plotTop, plotRight - plotLeft, plotBottom - plotTop);
+				bool lineBandMode = curve.LineBandMode;
+				bool hideBands = curve.HideBands;
+				bool collapsedBandSupported = curve.CollapsedBandSupported;
+				List<ChartBandMetadata> curveBandMetadata = BandMetadata[curve.GetCurveId()];
 				Dictionary<int, ChartBandMetadata> dictionary = new Dictionary<int, ChartBandMetadata>();
-				foreach (ChartBandMetadata item2 in list5)
+				foreach (ChartBandMetadata item2 in curveBandMetadata)
 				{
 					dictionary[item2.bandMetadata.BandNumber] = item2;
 				}
-				foreach (BandInformation item3 in bandsInformations)
+				foreach (BandInformation bandInfo in bandsInformations)
 				{
-					// list4 holds bands that pass 0 found to have nothing visible (see the end of
+					// hiddenBands holds bands that pass 0 found to have nothing visible (see the end of
 					// the loop). They are skipped in passes 1 and 2.
-					if (item3.NoResultAndNotHoldingValues || list4.Contains(item3))
+					if (bandInfo.NoResultAndNotHoldingValues || hiddenBands.Contains(bandInfo))
 					{
 						continue;
 					}
-					bool flag4 = false;
-					bool flag5 = false;
-					bool flag6 = false;
-					bool flag7 = false;
-					if (!dictionary.TryGetValue(item3.Result.BandNumber, out var value))
+					bool rmsVisible = false;
+					bool shadingVisible = false;
+					bool edgeVisible = false;
+					bool limitVisible = false;
+					if (!dictionary.TryGetValue(bandInfo.Result.BandNumber, out var chartBandMetadata))
 					{
 						continue;
 					}
-					if (i == 2 && !value.HighlightAnything)
+					if (i == 2 && !chartBandMetadata.HighlightAnything)
 					{
 						continue;
 					}
 					if (i == 0)
 					{
-						value.MouseRectanglePeak = Rectangle.Empty;
-						value.MouseRectanglePeakFreq = Rectangle.Empty;
-						value.MouseRectangleRMS = Rectangle.Empty;
-						value.MouseRectangleCross = Rectangle.Empty;
-						value.MouseRectangleLower = Rectangle.Empty;
-						value.MouseRectangleUpper = Rectangle.Empty;
-						value.MouseRectangleBand = Rectangle.Empty;
-						value.MouseRectangleTriangle = Rectangle.Empty;
+						chartBandMetadata.MouseRectanglePeak = Rectangle.Empty;
+						chartBandMetadata.MouseRectanglePeakFreq = Rectangle.Empty;
+						chartBandMetadata.MouseRectangleRMS = Rectangle.Empty;
+						chartBandMetadata.MouseRectangleCross = Rectangle.Empty;
+						chartBandMetadata.MouseRectangleLower = Rectangle.Empty;
+						chartBandMetadata.MouseRectangleUpper = Rectangle.Empty;
+						chartBandMetadata.MouseRectangleBand = Rectangle.Empty;
+						chartBandMetadata.MouseRectangleTriangle = Rectangle.Empty;
 					}
-					ViewBandMetadata bandMetadata = value.bandMetadata;
+					ViewBandMetadata bandMetadata = chartBandMetadata.bandMetadata;
 					if (bandMetadata == null || !bandMetadata.ShowBand)
 					{
 						continue;
 					}
-					bool visualizeBandBetter = value.VisualizeBandBetter;
-					bool flag8 = lineBandMode && (!collapsedBandSupported || !visualizeBandBetter);
+					bool visualizeBandBetter = chartBandMetadata.VisualizeBandBetter;
+					bool drawAsLine = lineBandMode && (!collapsedBandSupported || !visualizeBandBetter);
 					if (i == 0)
 					{
-						if (!flag8)
+						if (!drawAsLine)
 						{
-							BandRectangle bandRectangle = new BandRectangle(value, item3, item, currentScale, currentScale2, bandsAndEventsSettings.BandEndsAt, bandsAndEventsSettings.BandStartsAtBottom, offset);
+							BandRectangle bandRectangle = new BandRectangle(chartBandMetadata, bandInfo, curve, baseScale, valueScale, bandsAndEventsSettings.BandEndsAt, bandsAndEventsSettings.BandStartsAtBottom, offset);
 							if (ClientRectangle.IntersectsWith(bandRectangle.PixelRect))
 							{
-								list2.Add(bandRectangle);
+								bandRectangles.Add(bandRectangle);
 							}
 						}
 						// Line-mode bands are indexed by center, the others by lower bound.
-						double key = (flag8 ? item3.Result.Center : item3.Result.Lower);
-						if (!indexedBandsByLeftBound.TryGetValue(key, out var value3))
+						double key = (drawAsLine ? bandInfo.Result.Center : bandInfo.Result.Lower);
+						if (!indexedBandsByLeftBound.TryGetValue(key, out var bandsAtKey))
 						{
-							value3 = new List<SpecificBand>();
-							indexedBandsByLeftBound.Add(key, value3);
+							bandsAtKey = new List<SpecificBand>();
+							indexedBandsByLeftBound.Add(key, bandsAtKey);
 						}
-						value3.Add(new SpecificBand(value, item3, item));
+						bandsAtKey.Add(new SpecificBand(chartBandMetadata, bandInfo, curve));
 					}
-					Color color2 = value.bandMetadata.Color;
-					double center = item3.Result.Center;
-					bool flag9 = value.bandMetadata.ShowCollapsed && collapsedBandSupported;
-					if (flag8)
+					Color bandColor = chartBandMetadata.bandMetadata.Color;
+					double center = bandInfo.Result.Center;
+					bool showCollapsed = chartBandMetadata.bandMetadata.ShowCollapsed && collapsedBandSupported;
+					if (drawAsLine)
 					{
-						if (center > currentScale.Max || center < currentScale.Min)
+						if (center > baseScale.Max || center < baseScale.Min)
 						{
 							continue;
 						}
 					}
-					else if (item3.Result.Lower > currentScale.Max || item3.Result.Upper < currentScale.Min)
+					else if (bandInfo.Result.Lower > baseScale.Max || bandInfo.Result.Upper < baseScale.Min)
 					{
 						continue;
 					}
-					int num7 = currentScale.TransformToPixel(item3.Result.Lower) + left;
-					int num8 = currentScale.TransformToPixel(item3.Result.Upper) + left;
-					int num9 = currentScale.TransformToPixel(item3.Result.Center) + left;
-					int num10 = currentScale2.TransformToPixel(item3.Result.Peak) + top;
-					int num11 = currentScale2.TransformToPixel(item3.Result.RMS) + top;
-					int num12 = currentScale.TransformToPixel(item3.Result.PeakPosition) + top;
-					slaveManager.ResourceManager.ManagedBrush(color2, true);
-					Pen val6 = slaveManager.ResourceManager.ManagedSpecialPen(color2, 1, false);
-					Pen val7 = slaveManager.ResourceManager.ManagedSpecialPen(color2, 2, false);
-					int num13 = -1;
-					int num14 = -1;
-					if (!flag8)
+					int lowerX = baseScale.TransformToPixel(bandInfo.Result.Lower) + left;
+					int upperX = baseScale.TransformToPixel(bandInfo.Result.Upper) + left;
+					int centerX = baseScale.TransformToPixel(bandInfo.Result.Center) + left;
+					int peakY = valueScale.TransformToPixel(bandInfo.Result.Peak) + top;
+					int rmsY = valueScale.TransformToPixel(bandInfo.Result.RMS) + top;
+					int peakFreqX = baseScale.TransformToPixel(bandInfo.Result.PeakPosition) + top;
+					slaveManager.ResourceManager.ManagedBrush(bandColor, true);
+					Pen thinPen = slaveManager.ResourceManager.ManagedSpecialPen(bandColor, 1, false);
+					Pen thickPen = slaveManager.ResourceManager.ManagedSpecialPen(bandColor, 2, false);
+					int bandTop = -1;
+					int bandHeight = -1;
+					if (!drawAsLine)
 					{
-						Rectangle val8 = Rectangle.Empty;
-						if (flag9)
+						Rectangle bandRect = Rectangle.Empty;
+						if (showCollapsed)
 						{
 							if (visualizeBandBetter)
 							{
-								num13 = val2;
-								num14 = min - val2;
-								val8 = RectangleExt.Create(num7, num13, num8 - num7, num14);
+								bandTop = collapsedTop;
+								bandHeight = min - collapsedTop;
+								bandRect = RectangleExt.Create(lowerX, bandTop, upperX - lowerX, bandHeight);
 							}
 						}
 						else
 						{
-							int num15 = (bandsAndEventsSettings.BandStartsAtBottom ? min : val3);
-							if (item3.Result.PeakActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak)
+							int bandBottom = (bandsAndEventsSettings.BandStartsAtBottom ? min : zeroLine);
+							if (bandInfo.Result.PeakActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak)
 							{
-								num13 = num10;
-								num14 = num15 - num10;
-								val8 = RectangleExt.Create(num7, num13, num8 - num7, num14);
+								bandTop = peakY;
+								bandHeight = bandBottom - peakY;
+								bandRect = RectangleExt.Create(lowerX, bandTop, upperX - lowerX, bandHeight);
 							}
-							else if (item3.Result.RMSActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS)
+							else if (bandInfo.Result.RMSActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS)
 							{
-								num13 = num11;
-								num14 = num15 - num11;
-								val8 = RectangleExt.Create(num7, num13, num8 - num7, num14);
+								bandTop = rmsY;
+								bandHeight = bandBottom - rmsY;
+								bandRect = RectangleExt.Create(lowerX, bandTop, upperX - lowerX, bandHeight);
 							}
 							else
 							{
-								num13 = max;
-								num14 = num15 - max;
-								val8 = RectangleExt.Create(num7, num13, num8 - num7, num14);
+								bandTop = max;
+								bandHeight = bandBottom - max;
+								bandRect = RectangleExt.Create(lowerX, bandTop, upperX - lowerX, bandHeight);
 							}
 						}
 						if (i == 0)
 						{
-							if (val8 != Rectangle.Empty && val8.IntersectsWith(val5))
+							if (bandRect != Rectangle.Empty && bandRect.IntersectsWith(plotRect))
 							{
-								flag5 = true;
+								shadingVisible = true;
 							}
 							// Counts as visible if either edge lies inside the scale. Used to
 							// decide whether the band is kept for later passes.
-							if (!flag9 && ((item3.Result.Lower >= currentScale.Min && item3.Result.Lower < currentScale.Max) || (item3.Result.Upper >= currentScale.Min && item3.Result.Upper < currentScale.Max)))
+							if (!showCollapsed && ((bandInfo.Result.Lower >= baseScale.Min && bandInfo.Result.Lower < baseScale.Max) || (bandInfo.Result.Upper >= baseScale.Min && bandInfo.Result.Upper < baseScale.Max)))
 							{
-								flag6 = true;
+								edgeVisible = true;
 							}
-							if (bandsAndEventsSettings.ShowBandShading && (!flag9 || visualizeBandBetter))
+							if (bandsAndEventsSettings.ShowBandShading && (!showCollapsed || visualizeBandBetter))
 							{
-								Color color3 = (value.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover) ? GetHighlightedColor(color2) : color2;
-								Brush val9 = slaveManager.ResourceManager.ManagedBrush(color3, true);
-								slaveManager.ResourceManager.ManagedBrush(color3, false);
-								if (val8.Width < 0)
+								Color shadingColor = (chartBandMetadata.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover) ? GetHighlightedColor(bandColor) : bandColor;
+								Brush shadingBrush = slaveManager.ResourceManager.ManagedBrush(shadingColor, true);
+								slaveManager.ResourceManager.ManagedBrush(shadingColor, false);
+								if (bandRect.Width < 0)
 								{
-									int num16 = val8.Left + val8.Width;
-									int num17 = -val8.Width;
-									val8 = RectangleExt.Create(num16, val8.Top, num17, val8.Height);
+									int shadingLeft = bandRect.Left + bandRect.Width;
+									int shadingWidth = -bandRect.Width;
+									bandRect = RectangleExt.Create(shadingLeft, bandRect.Top, shadingWidth, bandRect.Height);
 								}
-								gfx.FillRectangle(val9, val8);
+								gfx.FillRectangle(shadingBrush, bandRect);
 							}
 						}
 					}
 					else
 					{
-						if (!flag9)
+						if (!showCollapsed)
 						{
-							int num18 = (bandsAndEventsSettings.BandStartsAtBottom ? min : val3);
-							if (item3.Result.PeakActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak)
+							int bandBottom = (bandsAndEventsSettings.BandStartsAtBottom ? min : zeroLine);
+							if (bandInfo.Result.PeakActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak)
 							{
-								num13 = num10;
-								num14 = num18 - num10;
+								bandTop = peakY;
+								bandHeight = bandBottom - peakY;
 							}
-							else if (item3.Result.RMSActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS)
+							else if (bandInfo.Result.RMSActive && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS)
 							{
-								num13 = num11;
-								num14 = num18 - num11;
+								bandTop = rmsY;
+								bandHeight = bandBottom - rmsY;
 							}
 							else
 							{
-								num13 = max;
-								num14 = num18 - max;
+								bandTop = max;
+								bandHeight = bandBottom - max;
 							}
 						}
 						if (i == 0)
 						{
-							flag5 = num13 < val5.Bottom && num13 + num14 >= val5.Top;
-							Pen val10 = ((!value.HighlightBand || !bandsAndEventsSettings.HighlightBandOnHover) ? val6 : val7);
-							if (!flag9)
+							shadingVisible = bandTop < plotRect.Bottom && bandTop + bandHeight >= plotRect.Top;
+							Pen linePen = ((!chartBandMetadata.HighlightBand || !bandsAndEventsSettings.HighlightBandOnHover) ? thinPen : thickPen);
+							if (!showCollapsed)
 							{
-								Point start = new Point(num9, num13);
-								Point end = new Point(num9, num13 + num14);
+								Point start = new Point(centerX, bandTop);
+								Point end = new Point(centerX, bandTop + bandHeight);
 								// The stack layer may adjust the line ends of stacked line bands.
-								bandStackLayer.GetLineBandsPoints(item3.Result.BandNumber, item, ref end, ref start);
-								gfx.DrawLine(val10, end, start);
+								bandStackLayer.GetLineBandsPoints(bandInfo.Result.BandNumber, curve, ref end, ref start);
+								gfx.DrawLine(linePen, end, start);
 							}
 						}
 					}
 					// When the band ends at an active peak or RMS, dashed lines continue up to the
-					// top of the scale. Their hit area (num19/num20) covers that extension too.
-					bool flag10 = ((bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak && item3.Result.PeakActive) || (bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS && item3.Result.RMSActive)) && !flag9;
-					int num19 = (flag10 ? max : num13);
-					int num20 = num14 + ((flag10 && num13 - max > 0) ? (num13 - max) : 0);
+					// top of the scale. Their hit area (hitTop/hitHeight) covers that extension too.
+					bool extendDashed = ((bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak && bandInfo.Result.PeakActive) || (bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS && bandInfo.Result.RMSActive)) && !showCollapsed;
+					int hitTop = (extendDashed ? max : bandTop);
+					int hitHeight = bandHeight + ((extendDashed && bandTop - max > 0) ? (bandTop - max) : 0);
 					if (i == 0)
 					{
-						if (flag8)
+						if (drawAsLine)
 						{
-							forbiddenRectangles.Add(new Rectangle(num9 - num2, num13 - num2, num3, num14 + num3));
+							forbiddenRectangles.Add(new Rectangle(centerX - forbiddenMargin, bandTop - forbiddenMargin, forbiddenWidth, bandHeight + forbiddenWidth));
 						}
 						else
 						{
-							forbiddenRectangles.Add(new Rectangle(num7 - num2, num13 - num2, num3, num14 + num3));
-							forbiddenRectangles.Add(new Rectangle(num8 - num2, num13 - num2, num3, num14 + num3));
+							forbiddenRectangles.Add(new Rectangle(lowerX - forbiddenMargin, bandTop - forbiddenMargin, forbiddenWidth, bandHeight + forbiddenWidth));
+							forbiddenRectangles.Add(new Rectangle(upperX - forbiddenMargin, bandTop - forbiddenMargin, forbiddenWidth, bandHeight + forbiddenWidth));
 						}
 					}
-					else if (i == 1 && !flag8 && !hideBands)
+					else if (i == 1 && !drawAsLine && !hideBands)
 					{
-						Point point = new Point(num7, num13);
-						Point point2 = new Point(num8, num13);
-						Point point3 = new Point(num7, num13 + num14);
-						Point point4 = new Point(num8, num13 + num14);
-						Pen val12 = ((!value.HighlightLower || !bandsAndEventsSettings.HighlightFeatureOnHover) ? val6 : val7);
-						Pen val14 = ((!value.HighlightUpper || !bandsAndEventsSettings.HighlightFeatureOnHover) ? val6 : val7);
-						gfx.DrawLine(val12, point, point3);
-						gfx.DrawLine(val14, point2, point4);
-						if (flag10)
+						Point lowerTop = new Point(lowerX, bandTop);
+						Point upperTop = new Point(upperX, bandTop);
+						Point lowerBottom = new Point(lowerX, bandTop + bandHeight);
+						Point upperBottom = new Point(upperX, bandTop + bandHeight);
+						Pen lowerPen = ((!chartBandMetadata.HighlightLower || !bandsAndEventsSettings.HighlightFeatureOnHover) ? thinPen : thickPen);
+						Pen upperPen = ((!chartBandMetadata.HighlightUpper || !bandsAndEventsSettings.HighlightFeatureOnHover) ? thinPen : thickPen);
+						gfx.DrawLine(lowerPen, lowerTop, lowerBottom);
+						gfx.DrawLine(upperPen, upperTop, upperBottom);
+						if (extendDashed)
 						{
-							Point point5 = new Point(num7, max);
-							Point point6 = new Point(num8, max);
-							DashStyle dashStyle = val12.DashStyle;
-							DashStyle dashStyle2 = val14.DashStyle;
-							val12.DashStyle = DashStyle.Dash;
-							val14.DashStyle = DashStyle.Dash;
-							gfx.DrawLine(val12, point, point5);
-							gfx.DrawLine(val14, point2, point6);
-							val12.DashStyle = dashStyle;
-							val14.DashStyle = dashStyle2;
+							Point lowerScaleTop = new Point(lowerX, max);
+							Point upperScaleTop = new Point(upperX, max);
+							DashStyle lowerDashStyle = lowerPen.DashStyle;
+							DashStyle upperDashStyle = upperPen.DashStyle;
+							lowerPen.DashStyle = DashStyle.Dash;
+							upperPen.DashStyle = DashStyle.Dash;
+							gfx.DrawLine(lowerPen, lowerTop, lowerScaleTop);
+							gfx.DrawLine(upperPen, upperTop, upperScaleTop);
+							lowerPen.DashStyle = lowerDashStyle;
+							upperPen.DashStyle = upperDashStyle;
 						}
-						value.MouseRectangleLower = new Rectangle(num7 - 2, num19 - 1, 4, num20 + 2);
-						value.MouseRectangleUpper = new Rectangle(num8 - 2, num19 - 1, 4, num20 + 2);
+						chartBandMetadata.MouseRectangleLower = new Rectangle(lowerX - 2, hitTop - 1, 4, hitHeight + 2);
+						chartBandMetadata.MouseRectangleUpper = new Rectangle(upperX - 2, hitTop - 1, 4, hitHeight + 2);
 					}
-					if (!flag8 && !flag9 && item3.Result.RMSActive && bandsAndEventsSettings.ShowRMS)
+					if (!drawAsLine && !showCollapsed && bandInfo.Result.RMSActive && bandsAndEventsSettings.ShowRMS)
 					{
 						if (i == 0)
 						{
-							forbiddenRectangles.Add(RectangleExt.CreateWithInflate(num7, num11, num8 - num7, 0, num2, num2));
-							value.MouseRectangleRMS = RectangleExt.CreateWithInflate(num7, num11, num8 - num7, 0, 1, 2);
-							flag4 = num11 >= 0 && num11 < min;
+							forbiddenRectangles.Add(RectangleExt.CreateWithInflate(lowerX, rmsY, upperX - lowerX, 0, forbiddenMargin, forbiddenMargin));
+							chartBandMetadata.MouseRectangleRMS = RectangleExt.CreateWithInflate(lowerX, rmsY, upperX - lowerX, 0, 1, 2);
+							rmsVisible = rmsY >= 0 && rmsY < min;
 						}
 						else if (i == 1)
 						{
-							Point point7 = new Point(num7, num11);
-							Point point8 = new Point(num8, num11);
-							Pen val15 = ((!value.HighlightRMS || !bandsAndEventsSettings.HighlightFeatureOnHover) ? val6 : val7);
-							DashStyle dashStyle3 = val15.DashStyle;
-							val15.DashStyle = DashStyle.Dash;
-							gfx.DrawLine(val15, point7, point8);
-							val15.DashStyle = dashStyle3;
+							Point rmsStart = new Point(lowerX, rmsY);
+							Point rmsEnd = new Point(upperX, rmsY);
+							Pen rmsPen = ((!chartBandMetadata.HighlightRMS || !bandsAndEventsSettings.HighlightFeatureOnHover) ? thinPen : thickPen);
+							DashStyle rmsDashStyle = rmsPen.DashStyle;
+							rmsPen.DashStyle = DashStyle.Dash;
+							gfx.DrawLine(rmsPen, rmsStart, rmsEnd);
+							rmsPen.DashStyle = rmsDashStyle;
 						}
 					}
 					if (i == 1)
 					{
-						if (!flag8)
+						if (!drawAsLine)
 						{
-							value.MouseRectangleBand = RectangleExt.CreateWithInflate(num7, num13, num8 - num7, num14, 1, 2);
+							chartBandMetadata.MouseRectangleBand = RectangleExt.CreateWithInflate(lowerX, bandTop, upperX - lowerX, bandHeight, 1, 2);
 						}
-						else if (!flag9)
+						else if (!showCollapsed)
 						{
-							value.MouseRectangleBand = new Rectangle(num9 - 2, num13 - 1, 4, num14 + 2);
+							chartBandMetadata.MouseRectangleBand = new Rectangle(centerX - 2, bandTop - 1, 4, bandHeight + 2);
 						}
 						if (collapsedBandSupported)
 						{
-							value.MouseRectangleTriangle = bandStackLayer.GetMouseRectangleTriangle(item3.Result.BandNumber, item, min, max);
+							chartBandMetadata.MouseRectangleTriangle = bandStackLayer.GetMouseRectangleTriangle(bandInfo.Result.BandNumber, curve, min, max);
 						}
 					}
 					if (i == 0 && collapsedBandSupported)
 					{
-						if (flag3)
+						if (tickAxisAtTop)
 						{
-							forbiddenRectangles.Add(new Rectangle(num9 - TrianglePizelSize / 2, max, TrianglePizelSize, TrianglePixelHeight));
+							forbiddenRectangles.Add(new Rectangle(centerX - TrianglePizelSize / 2, max, TrianglePizelSize, TrianglePixelHeight));
 						}
 						else
 						{
-							forbiddenRectangles.Add(new Rectangle(num9 - TrianglePizelSize / 2, min - TrianglePixelHeight, TrianglePizelSize, TrianglePixelHeight));
+							forbiddenRectangles.Add(new Rectangle(centerX - TrianglePizelSize / 2, min - TrianglePixelHeight, TrianglePizelSize, TrianglePixelHeight));
 						}
 					}
-					bool flag11 = item3.Result.PeakActive && bandsAndEventsSettings.ShowPeak && !flag9;
-					bool flag12 = item3.Result.RMSActive && bandsAndEventsSettings.ShowRMS && !flag9;
-					if (!flag9 && (i == 1 || i == 2) && (bandsAndEventsSettings.ShowBandLabels || (value.HighlightPeak && flag11) || (value.HighlightRMS && flag12) || value.HighlightLower || value.HighlightUpper || value.HighlightBand || value.HighlightPeakFreq))
+					bool peakShown = bandInfo.Result.PeakActive && bandsAndEventsSettings.ShowPeak && !showCollapsed;
+					bool rmsShown = bandInfo.Result.RMSActive && bandsAndEventsSettings.ShowRMS && !showCollapsed;
+					if (!showCollapsed && (i == 1 || i == 2) && (bandsAndEventsSettings.ShowBandLabels || (chartBandMetadata.HighlightPeak && peakShown) || (chartBandMetadata.HighlightRMS && rmsShown) || chartBandMetadata.HighlightLower || chartBandMetadata.HighlightUpper || chartBandMetadata.HighlightBand || chartBandMetadata.HighlightPeakFreq))
 					{
-						string text2 = string.Empty;
-						SizeF val16 = (Printing ? gfx.MeasureString(text2, fontLabel) : ((SizeF)TextRenderer.MeasureText(text2, fontLabel)));
+						string labelText = string.Empty;
+						SizeF labelSize = (Printing ? gfx.MeasureString(labelText, fontLabel) : ((SizeF)TextRenderer.MeasureText(labelText, fontLabel)));
 						Point centerOfBandLabelPointLocationProposal;
 						if (HoverPoint == Point.Empty)
 						{
-							centerOfBandLabelPointLocationProposal = GetCenterOfBandLabelPointLocationProposal(value, item3.Result.PeakActive, num10, max, num14 + num13, num8, num7);
+							centerOfBandLabelPointLocationProposal = GetCenterOfBandLabelPointLocationProposal(chartBandMetadata, bandInfo.Result.PeakActive, peakY, max, bandHeight + bandTop, upperX, lowerX);
 						}
 						else
 						{
@@ -2064,191 +2064,191 @@ public class SpectrumSlaveChart : SlaveChart
 						}
 						Point lowFreqPixelDotScale = Point.Empty;
 						Point upperFreqPixelDotScale = Point.Empty;
-						bool flag13 = false;
+						bool bandLabelPlaced = false;
 						// Feature label priority: lower, upper, peak, peak frequency, RMS. Only
 						// the first highlighted feature gets a label.
-						if (bandsAndEventsSettings.HighlightFeatureOnHover && (bandsAndEventsSettings.ShowFeatureLabels | flag) && i == 2 && (value.HighlightLower || value.HighlightUpper || value.HighlightPeakFreq || (value.HighlightPeak && flag11) || (value.HighlightRMS && flag12)))
+						if (bandsAndEventsSettings.HighlightFeatureOnHover && (bandsAndEventsSettings.ShowFeatureLabels | ctrlPressed) && i == 2 && (chartBandMetadata.HighlightLower || chartBandMetadata.HighlightUpper || chartBandMetadata.HighlightPeakFreq || (chartBandMetadata.HighlightPeak && peakShown) || (chartBandMetadata.HighlightRMS && rmsShown)))
 						{
 							BandPar f = BandPar.Lower;
-							bool flag14 = false;
-							if (value.HighlightLower)
+							bool noFeature = false;
+							if (chartBandMetadata.HighlightLower)
 							{
 								f = BandPar.Lower;
-								lowFreqPixelDotScale = new Point(num7, num19 + num20);
-								upperFreqPixelDotScale = new Point(num7, num19);
+								lowFreqPixelDotScale = new Point(lowerX, hitTop + hitHeight);
+								upperFreqPixelDotScale = new Point(lowerX, hitTop);
 							}
-							else if (value.HighlightUpper)
+							else if (chartBandMetadata.HighlightUpper)
 							{
 								f = BandPar.Upper;
-								lowFreqPixelDotScale = new Point(num8, num19 + num20);
-								upperFreqPixelDotScale = new Point(num8, num19);
+								lowFreqPixelDotScale = new Point(upperX, hitTop + hitHeight);
+								upperFreqPixelDotScale = new Point(upperX, hitTop);
 							}
-							else if (value.HighlightPeak && flag11 && !flag9)
+							else if (chartBandMetadata.HighlightPeak && peakShown && !showCollapsed)
 							{
 								f = BandPar.Peak;
-								lowFreqPixelDotScale = new Point(num7, num10);
-								upperFreqPixelDotScale = new Point(num8, num10);
+								lowFreqPixelDotScale = new Point(lowerX, peakY);
+								upperFreqPixelDotScale = new Point(upperX, peakY);
 							}
-							else if (value.HighlightPeakFreq && !flag9)
+							else if (chartBandMetadata.HighlightPeakFreq && !showCollapsed)
 							{
 								f = BandPar.PeakFreq;
-								lowFreqPixelDotScale = new Point(num12, num13 + num14);
-								upperFreqPixelDotScale = new Point(num12, num13);
+								lowFreqPixelDotScale = new Point(peakFreqX, bandTop + bandHeight);
+								upperFreqPixelDotScale = new Point(peakFreqX, bandTop);
 							}
-							else if (value.HighlightRMS && flag12 && !flag9)
+							else if (chartBandMetadata.HighlightRMS && rmsShown && !showCollapsed)
 							{
 								f = BandPar.RMS;
-								lowFreqPixelDotScale = new Point(num7, num11);
-								upperFreqPixelDotScale = new Point(num8, num11);
+								lowFreqPixelDotScale = new Point(lowerX, rmsY);
+								upperFreqPixelDotScale = new Point(upperX, rmsY);
 							}
 							else
 							{
-								flag14 = true;
+								noFeature = true;
 							}
-							if (!flag14)
+							if (!noFeature)
 							{
 								if (bandsAndEventsSettings.FeatureLabelIsBandLabel)
 								{
-									text2 = GetBandLabel(value, item3);
-									flag13 = true;
+									labelText = GetBandLabel(chartBandMetadata, bandInfo);
+									bandLabelPlaced = true;
 								}
 								else
 								{
-									text2 = GetFeatureLabel(value, item3, f, text);
-									flag2 = true;
+									labelText = GetFeatureLabel(chartBandMetadata, bandInfo, f, frequencyUnit);
+									featureLabelPlaced = true;
 								}
-								if (!string.IsNullOrEmpty(text2))
+								if (!string.IsNullOrEmpty(labelText))
 								{
-									val16 = (Printing ? gfx.MeasureString(text2, fontLabel) : ((SizeF)TextRenderer.MeasureText(text2, fontLabel)));
-									bool flag15 = false;
-									bool flag16 = value.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover;
+									labelSize = (Printing ? gfx.MeasureString(labelText, fontLabel) : ((SizeF)TextRenderer.MeasureText(labelText, fontLabel)));
+									bool labelPlaced = false;
+									bool highlightFeatureLabel = chartBandMetadata.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover;
 									if (f == BandPar.Peak)
 									{
-										bool topLimited = flag11 && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak;
-										flag15 = ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, flag16, item.GetCurveId(), gfx, fontLabel, topLimited, num7, num8, val5, onlyPeak: true);
+										bool topLimited = peakShown && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak;
+										labelPlaced = ShowBandLabelSomewhere(bandMiniRectangles, chartBandMetadata, bandInfo, labelText, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, highlightFeatureLabel, curve.GetCurveId(), gfx, fontLabel, topLimited, lowerX, upperX, plotRect, onlyPeak: true);
 									}
 									else if (f == BandPar.RMS)
 									{
-										bool topLimited = flag12 && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS;
-										flag15 = ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, flag16, item.GetCurveId(), gfx, fontLabel, topLimited, num7, num8, val5, onlyPeak: true);
+										bool topLimited = rmsShown && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS;
+										labelPlaced = ShowBandLabelSomewhere(bandMiniRectangles, chartBandMetadata, bandInfo, labelText, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, highlightFeatureLabel, curve.GetCurveId(), gfx, fontLabel, topLimited, lowerX, upperX, plotRect, onlyPeak: true);
 									}
-									if (!flag15)
+									if (!labelPlaced)
 									{
-										CalculateAndAddLabel(centerOfBandLabelPointLocationProposal, val16, gfx, lowFreqPixelDotScale, upperFreqPixelDotScale, taskExecutionTimeOver, item3, item, text2, value, f, flag16);
+										CalculateAndAddLabel(centerOfBandLabelPointLocationProposal, labelSize, gfx, lowFreqPixelDotScale, upperFreqPixelDotScale, taskExecutionTimeOver, bandInfo, curve, labelText, chartBandMetadata, f, highlightFeatureLabel);
 									}
 								}
 							}
 						}
-						if (!flag13)
+						if (!bandLabelPlaced)
 						{
-							bool flag17 = value.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover;
+							bool highlightBandLabel = chartBandMetadata.HighlightBand && bandsAndEventsSettings.HighlightBandOnHover;
 							// Band label on hover in pass 2. Either labels appear only on hover,
 							// or Ctrl is held with no feature label placed and the band is
 							// collapsed or labels are off.
-							if (i == 2 && value.HighlightBand && ((bandsAndEventsSettings.ShowBandLabelsOnHover && !bandsAndEventsSettings.ShowBandLabels) || (flag && !flag2 && (flag9 || !bandsAndEventsSettings.ShowBandLabels))))
+							if (i == 2 && chartBandMetadata.HighlightBand && ((bandsAndEventsSettings.ShowBandLabelsOnHover && !bandsAndEventsSettings.ShowBandLabels) || (ctrlPressed && !featureLabelPlaced && (showCollapsed || !bandsAndEventsSettings.ShowBandLabels))))
 							{
-								text2 = GetBandLabel(value, item3);
-								if (!string.IsNullOrEmpty(text2))
+								labelText = GetBandLabel(chartBandMetadata, bandInfo);
+								if (!string.IsNullOrEmpty(labelText))
 								{
-									bool topLimited = (flag11 && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak) || (flag12 && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS);
-									if (!flag8)
+									bool topLimited = (peakShown && bandsAndEventsSettings.BandEndsAt == BandEndsAt.Peak) || (rmsShown && bandsAndEventsSettings.BandEndsAt == BandEndsAt.RMS);
+									if (!drawAsLine)
 									{
-										ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, flag17, item.GetCurveId(), gfx, fontLabel, topLimited, num7, num8, val5);
+										ShowBandLabelSomewhere(bandMiniRectangles, chartBandMetadata, bandInfo, labelText, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, highlightBandLabel, curve.GetCurveId(), gfx, fontLabel, topLimited, lowerX, upperX, plotRect);
 									}
 									else
 									{
-										int centerPixel = currentScale.TransformToPixel(center) + left;
-										int val17 = num13;
-										int bottom2 = num13 + num14;
-										ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, flag17, item.GetCurveId(), gfx, fontLabel, topLimited, num7, num8, val5, false, true, centerPixel, bottom2, val17);
+										int centerPixel = baseScale.TransformToPixel(center) + left;
+										int centerTop = bandTop;
+										int centerBottom = bandTop + bandHeight;
+										ShowBandLabelSomewhere(bandMiniRectangles, chartBandMetadata, bandInfo, labelText, centerOfBandLabelPointLocationProposal, true, taskExecutionTimeOver, highlightBandLabel, curve.GetCurveId(), gfx, fontLabel, topLimited, lowerX, upperX, plotRect, false, true, centerPixel, centerBottom, centerTop);
 									}
 								}
 							}
-							else if (i == 1 && bandsAndEventsSettings.ShowBandLabels && !flag9)
+							else if (i == 1 && bandsAndEventsSettings.ShowBandLabels && !showCollapsed)
 							{
 								if (HoverPoint != Point.Empty)
 								{
-									centerOfBandLabelPointLocationProposal = GetCenterOfBandLabelPointLocationProposal(value, item3.Result.PeakActive, num10, max, num14 + num13, num8, num7);
+									centerOfBandLabelPointLocationProposal = GetCenterOfBandLabelPointLocationProposal(chartBandMetadata, bandInfo.Result.PeakActive, peakY, max, bandHeight + bandTop, upperX, lowerX);
 								}
-								text2 = GetBandLabel(value, item3);
-								if (!string.IsNullOrEmpty(text2))
+								labelText = GetBandLabel(chartBandMetadata, bandInfo);
+								if (!string.IsNullOrEmpty(labelText))
 								{
-									if (!flag8)
+									if (!drawAsLine)
 									{
 										if (!hideBands)
 										{
-											ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, false, taskExecutionTimeOver, flag17, item.GetCurveId(), gfx, fontLabel, flag11, num7, num8, val5);
+											ShowBandLabelSomewhere(bandMiniRectangles, chartBandMetadata, bandInfo, labelText, centerOfBandLabelPointLocationProposal, false, taskExecutionTimeOver, highlightBandLabel, curve.GetCurveId(), gfx, fontLabel, peakShown, lowerX, upperX, plotRect);
 										}
 									}
 									else
 									{
-										int centerPixel2 = currentScale.TransformToPixel(center) + left;
-										int val18 = num13;
-										int bottom3 = num13 + num14;
-										ShowBandLabelSomewhere(list3, value, item3, text2, centerOfBandLabelPointLocationProposal, false, taskExecutionTimeOver, flag17, item.GetCurveId(), gfx, fontLabel, flag11, num7, num8, val5, false, true, centerPixel2, bottom3, val18);
+										int centerPixel = baseScale.TransformToPixel(center) + left;
+										int centerTop = bandTop;
+										int centerBottom = bandTop + bandHeight;
+										ShowBandLabelSomewhere(bandMiniRectangles, chartBandMetadata, bandInfo, labelText, centerOfBandLabelPointLocationProposal, false, taskExecutionTimeOver, highlightBandLabel, curve.GetCurveId(), gfx, fontLabel, peakShown, lowerX, upperX, plotRect, false, true, centerPixel, centerBottom, centerTop);
 									}
 								}
 							}
 						}
 					}
-					if (!flag8 && !flag9 && (item3.Result.PeakPositionActive || item3.Result.PeakActive))
+					if (!drawAsLine && !showCollapsed && (bandInfo.Result.PeakPositionActive || bandInfo.Result.PeakActive))
 					{
-						if (item3.Result.PeakActive && bandsAndEventsSettings.ShowPeak)
+						if (bandInfo.Result.PeakActive && bandsAndEventsSettings.ShowPeak)
 						{
 							if (i == 0)
 							{
-								value.MouseRectanglePeak = RectangleExt.CreateWithInflate(num7, num10, num8 - num7, 0, 1, 2);
-								forbiddenRectangles.Add(RectangleExt.CreateWithInflate(num7, num10, num8 - num7, 0, num2, num2));
+								chartBandMetadata.MouseRectanglePeak = RectangleExt.CreateWithInflate(lowerX, peakY, upperX - lowerX, 0, 1, 2);
+								forbiddenRectangles.Add(RectangleExt.CreateWithInflate(lowerX, peakY, upperX - lowerX, 0, forbiddenMargin, forbiddenMargin));
 							}
 							else if (i == 1)
 							{
-								Point point9 = new Point(num7, num10);
-								Point point10 = new Point(num8, num10);
-								Pen val19 = ((!value.HighlightPeak || !bandsAndEventsSettings.HighlightFeatureOnHover) ? val6 : val7);
-								gfx.DrawLine(val19, point9, point10);
+								Point peakStart = new Point(lowerX, peakY);
+								Point peakEnd = new Point(upperX, peakY);
+								Pen peakPen = ((!chartBandMetadata.HighlightPeak || !bandsAndEventsSettings.HighlightFeatureOnHover) ? thinPen : thickPen);
+								gfx.DrawLine(peakPen, peakStart, peakEnd);
 							}
 						}
-						if (item3.Result.PeakPositionActive && bandsAndEventsSettings.ShowPeakFreq)
+						if (bandInfo.Result.PeakPositionActive && bandsAndEventsSettings.ShowPeakFreq)
 						{
 							if (i == 0)
 							{
-								if (item3.Result.PeakActive && bandsAndEventsSettings.ShowPeak)
+								if (bandInfo.Result.PeakActive && bandsAndEventsSettings.ShowPeak)
 								{
 									// The peak-frequency hit area runs from the peak down to the
 									// band base, or from the top of the scale if no peak is shown.
-									value.MouseRectanglePeakFreq = new Rectangle(num12 - 2, num10 - 1, 4, val3 - num10 + 2);
-									forbiddenRectangles.Add(new Rectangle(num12 - num2, num10 - num2, num3, val3 - num10 + num3));
+									chartBandMetadata.MouseRectanglePeakFreq = new Rectangle(peakFreqX - 2, peakY - 1, 4, zeroLine - peakY + 2);
+									forbiddenRectangles.Add(new Rectangle(peakFreqX - forbiddenMargin, peakY - forbiddenMargin, forbiddenWidth, zeroLine - peakY + forbiddenWidth));
 								}
 								else
 								{
-									value.MouseRectanglePeakFreq = new Rectangle(num12 - 2, max, 4, val3 - max + 1);
-									forbiddenRectangles.Add(new Rectangle(num12 - num2, max, num3, val3 - max + num2));
+									chartBandMetadata.MouseRectanglePeakFreq = new Rectangle(peakFreqX - 2, max, 4, zeroLine - max + 1);
+									forbiddenRectangles.Add(new Rectangle(peakFreqX - forbiddenMargin, max, forbiddenWidth, zeroLine - max + forbiddenMargin));
 								}
 							}
 							else if (i == 1)
 							{
-								Point point11 = new Point(num12, item3.Result.PeakActive ? num10 : max);
-								Point point12 = new Point(num12, val3);
-								Pen val21 = ((!value.HighlightPeakFreq || !bandsAndEventsSettings.HighlightFeatureOnHover) ? ((Pen)val6.Clone()) : ((Pen)val7.Clone()));
-								val21.DashStyle = DashStyle.Dot;
+								Point peakFreqTop = new Point(peakFreqX, bandInfo.Result.PeakActive ? peakY : max);
+								Point peakFreqBottom = new Point(peakFreqX, zeroLine);
+								Pen peakFreqPen = ((!chartBandMetadata.HighlightPeakFreq || !bandsAndEventsSettings.HighlightFeatureOnHover) ? ((Pen)thinPen.Clone()) : ((Pen)thickPen.Clone()));
+								peakFreqPen.DashStyle = DashStyle.Dot;
 								// The arrow head is only drawn when the line is longer than 25 px
 								// at 96 dpi. On shorter lines it would cover the line.
-								if ((double)(val3 - num10) > 25.0 * num && item3.Result.PeakActive)
+								if ((double)(zeroLine - peakY) > 25.0 * dpiScale && bandInfo.Result.PeakActive)
 								{
-									val21.CustomEndCap = new AdjustableArrowCap((float)factor, (float)factor);
+									peakFreqPen.CustomEndCap = new AdjustableArrowCap((float)factor, (float)factor);
 								}
-								gfx.DrawLine(val21, point12, point11);
-								val21.Dispose();
+								gfx.DrawLine(peakFreqPen, peakFreqBottom, peakFreqTop);
+								peakFreqPen.Dispose();
 							}
 						}
 					}
-					if (!flag8 && !flag9 && i <= 2)
+					if (!drawAsLine && !showCollapsed && i <= 2)
 					{
-						foreach (EventResult eventResult in item3.Result.EventResults)
+						foreach (EventResult eventResult in bandInfo.Result.EventResults)
 						{
 							int eventNumber = eventResult.EventNumber;
 							ViewBandEventMetadata viewBandEventMetadata = null;
-							foreach (ViewBandEventMetadata bandEventMetadatum in value.bandMetadata.BandEventMetadata)
+							foreach (ViewBandEventMetadata bandEventMetadatum in chartBandMetadata.bandMetadata.BandEventMetadata)
 							{
 								if (bandEventMetadatum.EventNumber == eventNumber)
 								{
@@ -2260,102 +2260,102 @@ public class SpectrumSlaveChart : SlaveChart
 								continue;
 							}
 							double limit = eventResult.Limit;
-							int num21 = currentScale2.TransformToPixel(limit) + top;
+							int limitY = valueScale.TransformToPixel(limit) + top;
 							// Negative limits and limits outside the scale are not drawn.
-							if (limit < 0.0 || limit > currentScale2.Max || limit < currentScale2.Min)
+							if (limit < 0.0 || limit > valueScale.Max || limit < valueScale.Min)
 							{
 								continue;
 							}
-							flag7 = true;
-							Point point13 = new Point(num7, num21);
-							Point point14 = new Point(num8, num21);
+							limitVisible = true;
+							Point limitStart = new Point(lowerX, limitY);
+							Point limitEnd = new Point(upperX, limitY);
 							if (i == 0)
 							{
-								forbiddenRectangles.Add(RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, num2, num2));
+								forbiddenRectangles.Add(RectangleExt.CreateWithInflate(lowerX, limitY, upperX - lowerX, 0, forbiddenMargin, forbiddenMargin));
 							}
-							bool flag18;
-							bool flag23;
+							bool highlightEvent;
+							bool eventLabelWanted;
 							BandPar bandPar;
 							if (viewBandEventMetadata.ToMonitor == InspectraToMonitor.Max)
 							{
 								if (viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper)
 								{
-									flag18 = value.HighlightPeakAlarm && bandsAndEventsSettings.HighlightEventOnHover;
-									flag23 = bandsAndEventsSettings.ShowAlarmsOrUpperLabels || (value.HighlightPeakAlarm && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlarmsOrUpperOnHover | flag));
+									highlightEvent = chartBandMetadata.HighlightPeakAlarm && bandsAndEventsSettings.HighlightEventOnHover;
+									eventLabelWanted = bandsAndEventsSettings.ShowAlarmsOrUpperLabels || (chartBandMetadata.HighlightPeakAlarm && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlarmsOrUpperOnHover | ctrlPressed));
 									bandPar = BandPar.PeakAlarm;
 									if (i == 1)
 									{
-										value.MouseRectanglePeakAlarm = RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, 2, 2);
+										chartBandMetadata.MouseRectanglePeakAlarm = RectangleExt.CreateWithInflate(lowerX, limitY, upperX - lowerX, 0, 2, 2);
 									}
 								}
 								else
 								{
-									flag18 = value.HighlightPeakAlert && bandsAndEventsSettings.HighlightEventOnHover;
-									flag23 = bandsAndEventsSettings.ShowAlertsOrLowerLabels || (value.HighlightPeakAlert && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlertsOrLowerOnHover | flag));
+									highlightEvent = chartBandMetadata.HighlightPeakAlert && bandsAndEventsSettings.HighlightEventOnHover;
+									eventLabelWanted = bandsAndEventsSettings.ShowAlertsOrLowerLabels || (chartBandMetadata.HighlightPeakAlert && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlertsOrLowerOnHover | ctrlPressed));
 									bandPar = BandPar.PeakAlert;
 									if (i == 1)
 									{
-										value.MouseRectanglePeakAlert = RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, 2, 2);
+										chartBandMetadata.MouseRectanglePeakAlert = RectangleExt.CreateWithInflate(lowerX, limitY, upperX - lowerX, 0, 2, 2);
 									}
 								}
 							}
 							else if (viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper)
 							{
-								flag18 = value.HighlightRMSAlarm && bandsAndEventsSettings.HighlightEventOnHover;
-								flag23 = bandsAndEventsSettings.ShowAlarmsOrUpperLabels || (value.HighlightRMSAlarm && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlarmsOrUpperOnHover | flag));
+								highlightEvent = chartBandMetadata.HighlightRMSAlarm && bandsAndEventsSettings.HighlightEventOnHover;
+								eventLabelWanted = bandsAndEventsSettings.ShowAlarmsOrUpperLabels || (chartBandMetadata.HighlightRMSAlarm && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlarmsOrUpperOnHover | ctrlPressed));
 								bandPar = BandPar.RMSAlarm;
 								if (i == 1)
 								{
-									value.MouseRectangleRMSAlarm = RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, 2, 2);
+									chartBandMetadata.MouseRectangleRMSAlarm = RectangleExt.CreateWithInflate(lowerX, limitY, upperX - lowerX, 0, 2, 2);
 								}
 							}
 							else
 							{
-								flag18 = value.HighlightRMSAlert && bandsAndEventsSettings.HighlightEventOnHover;
-								flag23 = bandsAndEventsSettings.ShowAlertsOrLowerLabels || (value.HighlightRMSAlert && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlertsOrLowerOnHover | flag));
+								highlightEvent = chartBandMetadata.HighlightRMSAlert && bandsAndEventsSettings.HighlightEventOnHover;
+								eventLabelWanted = bandsAndEventsSettings.ShowAlertsOrLowerLabels || (chartBandMetadata.HighlightRMSAlert && bandsAndEventsSettings.HighlightEventOnHover && (bandsAndEventsSettings.ShowAlertsOrLowerOnHover | ctrlPressed));
 								bandPar = BandPar.RMSAlert;
 								if (i == 1)
 								{
-									value.MouseRectangleRMSAlert = RectangleExt.CreateWithInflate(num7, num21, num8 - num7, 0, 2, 2);
+									chartBandMetadata.MouseRectangleRMSAlert = RectangleExt.CreateWithInflate(lowerX, limitY, upperX - lowerX, 0, 2, 2);
 								}
 							}
-							if (flag18 && flag && flag23)
+							if (highlightEvent && ctrlPressed && eventLabelWanted)
 							{
-								flag2 = true;
+								featureLabelPlaced = true;
 							}
 							if (i == 1)
 							{
-								Pen val22 = slaveManager.ResourceManager.ManagedSpecialPen(GetColor(viewBandEventMetadata.Type), flag18 ? 3 : 2, false);
-								gfx.DrawLine(val22, point13, point14);
+								Pen eventPen = slaveManager.ResourceManager.ManagedSpecialPen(GetColor(viewBandEventMetadata.Type), highlightEvent ? 3 : 2, false);
+								gfx.DrawLine(eventPen, limitStart, limitEnd);
 							}
-							bool flag19 = ((viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper) ? bandsAndEventsSettings.ShowAlarmsOrUpperLabels : bandsAndEventsSettings.ShowAlertsOrLowerLabels);
+							bool permanentEventLabel = ((viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper) ? bandsAndEventsSettings.ShowAlarmsOrUpperLabels : bandsAndEventsSettings.ShowAlertsOrLowerLabels);
 							// Permanent event labels are placed in pass 1. Hover-only labels are
 							// placed in pass 2, and only if they are not already shown
 							// permanently.
-							bool flag20 = i == 1 && flag19;
-							bool flag21 = i == 2 && flag23 && !flag19;
-							if (!flag20 && !flag21)
+							bool placePermanentLabel = i == 1 && permanentEventLabel;
+							bool placeHoverLabel = i == 2 && eventLabelWanted && !permanentEventLabel;
+							if (!placePermanentLabel && !placeHoverLabel)
 							{
 								continue;
 							}
-							string text3 = GetEventLabel(value, item3, eventNumber);
-							if (string.IsNullOrEmpty(text3))
+							string eventLabel = GetEventLabel(chartBandMetadata, bandInfo, eventNumber);
+							if (string.IsNullOrEmpty(eventLabel))
 							{
 								continue;
 							}
-							SizeF textSize = (Printing ? gfx.MeasureString(text3, fontLabel) : ((SizeF)TextRenderer.MeasureText(text3, fontLabel)));
+							SizeF textSize = (Printing ? gfx.MeasureString(eventLabel, fontLabel) : ((SizeF)TextRenderer.MeasureText(eventLabel, fontLabel)));
 							Point lineConnectionPoint;
-							if (HoverPoint != Point.Empty && !flag20)
+							if (HoverPoint != Point.Empty && !placePermanentLabel)
 							{
-								lineConnectionPoint = GetNearestPointOnLine(HoverPoint, point13, point14);
+								lineConnectionPoint = GetNearestPointOnLine(HoverPoint, limitStart, limitEnd);
 							}
 							else
 							{
-								lineConnectionPoint = new Point(num9, num21);
+								lineConnectionPoint = new Point(centerX, limitY);
 							}
-							int stupidMode = (flag18 ? 1 : 0);
-							Rectangle empty = Rectangle.Empty;
-							FindFreeRectangle(ref empty, lineConnectionPoint, ClientRectangle, Size.Ceiling(textSize), out var found, gfx, point13, point14, out var correctLabelConnectionPoint, out var correctLabelPoint, flag21, !taskExecutionTimeOver, stupidMode);
+							int stupidMode = (highlightEvent ? 1 : 0);
+							Rectangle labelRect = Rectangle.Empty;
+							FindFreeRectangle(ref labelRect, lineConnectionPoint, ClientRectangle, Size.Ceiling(textSize), out var found, gfx, limitStart, limitEnd, out var correctLabelConnectionPoint, out var correctLabelPoint, placeHoverLabel, !taskExecutionTimeOver, stupidMode);
 							if (found)
 							{
 								LabelLine labelLine = new LabelLine();
@@ -2364,16 +2364,16 @@ public class SpectrumSlaveChart : SlaveChart
 								BandLabel bandLabel = new BandLabel();
 								bandLabel.Line = labelLine;
 								bandLabel.BandNumbers = new List<int>();
-								bandLabel.BandNumbers.Add(item3.Result.BandNumber);
+								bandLabel.BandNumbers.Add(bandInfo.Result.BandNumber);
 								bandLabel.BandParameters = new List<BandPar>();
-								bandLabel.CurveId = item.GetCurveId();
-								bandLabel.Rect = empty;
+								bandLabel.CurveId = curve.GetCurveId();
+								bandLabel.Rect = labelRect;
 								bandLabel.Texts = new List<string>();
-								bandLabel.Texts.Add(text3);
+								bandLabel.Texts.Add(eventLabel);
 								bandLabel.BandParameters.Add(bandPar);
-								bandLabel.Highlight = flag18;
+								bandLabel.Highlight = highlightEvent;
 								bandLabel.Y = eventResult.Limit;
-								bandLabel.BandColor = value.bandMetadata.Color;
+								bandLabel.BandColor = chartBandMetadata.bandMetadata.Color;
 								labels.Add(bandLabel);
 							}
 						}
@@ -2393,20 +2393,20 @@ public class SpectrumSlaveChart : SlaveChart
 					{
 						continue;
 					}
-					bool flag22;
+					bool leaveOut;
 					// A band is left out of later passes when it is unfinished, or when it is
 					// finished but has no shading, RMS line, visible edge or limit line in view.
-					if (item3.Result.Finished)
+					if (bandInfo.Result.Finished)
 					{
-						flag22 = !flag5 && !flag4 && !flag6 && !flag7 && !flag8 && !flag9;
+						leaveOut = !shadingVisible && !rmsVisible && !edgeVisible && !limitVisible && !drawAsLine && !showCollapsed;
 					}
 					else
 					{
-						flag22 = true;
+						leaveOut = true;
 					}
-					if (flag22)
+					if (leaveOut)
 					{
-						list4.Add(item3);
+						hiddenBands.Add(bandInfo);
 					}
 				}
 			}
@@ -2417,53 +2417,53 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			if (label.Line.StartPoint.X != 0 || label.Line.StartPoint.Y != 0)
 			{
-				Color val23 = label.BandColor;
-				MakeColorDarkEnough(ref val23);
-				Pen val24 = slaveManager.ResourceManager.ManagedSpecialPen(val23, 1, false);
-				DashStyle dashStyle4 = val24.DashStyle;
-				val24.DashStyle = DashStyle.Solid;
-				gfx.DrawLine(val24, label.Line.StartPoint, label.Line.EndPoint);
+				Color lineColor = label.BandColor;
+				MakeColorDarkEnough(ref lineColor);
+				Pen labelLinePen = slaveManager.ResourceManager.ManagedSpecialPen(lineColor, 1, false);
+				DashStyle labelLineDashStyle = labelLinePen.DashStyle;
+				labelLinePen.DashStyle = DashStyle.Solid;
+				gfx.DrawLine(labelLinePen, label.Line.StartPoint, label.Line.EndPoint);
 				if (label.UseLabelStartCircle)
 				{
-					Brush val25 = slaveManager.ResourceManager.ManagedBrush(val23, false);
-					Rectangle val26 = new Rectangle(label.Line.StartPoint.X - 3, label.Line.StartPoint.Y - 3, 6, 6);
-					gfx.FillEllipse(val25, val26);
+					Brush circleBrush = slaveManager.ResourceManager.ManagedBrush(lineColor, false);
+					Rectangle circleRect = new Rectangle(label.Line.StartPoint.X - 3, label.Line.StartPoint.Y - 3, 6, 6);
+					gfx.FillEllipse(circleBrush, circleRect);
 				}
-				val24.DashStyle = dashStyle4;
+				labelLinePen.DashStyle = labelLineDashStyle;
 			}
 		}
-		StringFormat val27 = null;
+		StringFormat stringFormat = null;
 		if (Printing)
 		{
-			val27 = new StringFormat();
-			val27.LineAlignment = StringAlignment.Center;
-			val27.Alignment = StringAlignment.Center;
+			stringFormat = new StringFormat();
+			stringFormat.LineAlignment = StringAlignment.Center;
+			stringFormat.Alignment = StringAlignment.Center;
 		}
 		foreach (BandLabel label2 in labels)
 		{
 			// The box is filled with the chart background so that curves behind it do not show
 			// through the text.
 			gfx.FillRectangle(background, label2.Rect);
-			Color val28 = (label2.Highlight ? GetHighlightedColor(label2.BandColor) : label2.BandColor);
-			MakeColorDarkEnough(ref val28);
-			slaveManager.ResourceManager.ManagedBrush(val28, false);
-			Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(val28, 1, false);
-			string text4 = "";
+			Color labelColor = (label2.Highlight ? GetHighlightedColor(label2.BandColor) : label2.BandColor);
+			MakeColorDarkEnough(ref labelColor);
+			slaveManager.ResourceManager.ManagedBrush(labelColor, false);
+			Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(labelColor, 1, false);
+			string boxText = "";
 			for (int j = 0; j < label2.Texts.Count; j++)
 			{
 				if (j != 0)
 				{
-					text4 += "\n";
+					boxText += "\n";
 				}
-				text4 += label2.Texts[j];
+				boxText += label2.Texts[j];
 			}
 			if (!Printing)
 			{
-				TextRenderer.DrawText(gfx, text4, fontLabel, label2.Rect, val28, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+				TextRenderer.DrawText(gfx, boxText, fontLabel, label2.Rect, labelColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
 			}
 			else
 			{
-				gfx.DrawString(text4, fontLabel, slaveManager.ResourceManager.ManagedBrush(val28, false), (RectangleF)label2.Rect, val27);
+				gfx.DrawString(boxText, fontLabel, slaveManager.ResourceManager.ManagedBrush(labelColor, false), (RectangleF)label2.Rect, stringFormat);
 			}
 			gfx.DrawRectangle(actPen, label2.Rect);
 			if (label2.DiamondLocation != Point.Empty)
@@ -2478,10 +2478,10 @@ public class SpectrumSlaveChart : SlaveChart
 		if (!Printing && CallOnMouseMoveAfterPaint)
 		{
 			CallOnMouseMoveAfterPaint = false;
-			Point point15 = ((Control)this).PointToClient(Cursor.Position);
-			if (ClientRectangle.Contains(point15))
+			Point cursorLocation = ((Control)this).PointToClient(Cursor.Position);
+			if (ClientRectangle.Contains(cursorLocation))
 			{
-				MouseEventArgs e = new MouseEventArgs(Control.MouseButtons, 0, point15.X, point15.Y, 0);
+				MouseEventArgs e = new MouseEventArgs(Control.MouseButtons, 0, cursorLocation.X, cursorLocation.Y, 0);
 				ForceOnMouseMove(e);
 			}
 		}
@@ -2511,8 +2511,8 @@ public class SpectrumSlaveChart : SlaveChart
 		double w3CBrightness = GetW3CBrightness(color);
 		if (w3CBrightness > 220.0)
 		{
-			double num = w3CBrightness / 220.0;
-			color = Color.FromArgb(byte.MaxValue, (int)((double)(int)color.R / num), (int)((double)(int)color.G / num), (int)((double)(int)color.B / num));
+			double factor = w3CBrightness / 220.0;
+			color = Color.FromArgb(byte.MaxValue, (int)((double)(int)color.R / factor), (int)((double)(int)color.G / factor), (int)((double)(int)color.B / factor));
 		}
 	}
 
@@ -2526,8 +2526,8 @@ public class SpectrumSlaveChart : SlaveChart
 		try
 		{
 			bool bandSpectrum = (slaveManager as SpectrumManager).BandSpectrum;
-			ScaleDouble currentScale = slaveManager.AbManager.BaseAxis.CurrentScale;
-			ScaleDouble currentScale2 = slaveManager.AcManager.GetFirstValueAxis().CurrentScale;
+			ScaleDouble baseScale = slaveManager.AbManager.BaseAxis.CurrentScale;
+			ScaleDouble valueScale = slaveManager.AcManager.GetFirstValueAxis().CurrentScale;
 			int left = ClientRectangle.Left;
 			int top = ClientRectangle.Top;
 			foreach (SpectrumSlaveCurve curve in slaveManager.AcManager.Curves)
@@ -2544,24 +2544,24 @@ public class SpectrumSlaveChart : SlaveChart
 					continue;
 				}
 				bandsInformations.Sort(BandInformation.CompareByCenter);
-				int num = -1;
-				int num2 = -1;
+				int firstIndex = -1;
+				int lastIndex = -1;
 				for (int i = 0; i < bandsInformations.Count; i++)
 				{
-					double num3 = (bandSpectrum ? ((double)i) : bandsInformations[i].Result.Center);
-					if (num < 0 && num3 >= currentScale.Min)
+					double position = (bandSpectrum ? ((double)i) : bandsInformations[i].Result.Center);
+					if (firstIndex < 0 && position >= baseScale.Min)
 					{
-						num = i;
+						firstIndex = i;
 					}
-					if (num3 <= currentScale.Max)
+					if (position <= baseScale.Max)
 					{
-						num2 = i;
+						lastIndex = i;
 					}
 				}
 				// One band before the first visible one is included, so the line enters from the
 				// left edge. If there are fewer than two points in range, nothing is drawn.
-				num = Math.Max(0, num - 1);
-				if (num >= num2)
+				firstIndex = Math.Max(0, firstIndex - 1);
+				if (firstIndex >= lastIndex)
 				{
 					continue;
 				}
@@ -2573,14 +2573,14 @@ public class SpectrumSlaveChart : SlaveChart
 					{
 						// In difference mode, lower/upper events and alarm events in pair mode
 						// have no own curve. Alarms are the reference of their alert.
-						bool flag = item >= lowerUpperEventNumberOffset;
-						if (bandFunctionDifferenceConfig.Enable && (flag || (bandFunctionDifferenceConfig.Reference == DifferenceReference.AlertAlarmPairs && TeachEventNumbers.GetEventType(cycle, item) == BandEventType.Alarm)))
+						bool lowerUpperEvent = item >= lowerUpperEventNumberOffset;
+						if (bandFunctionDifferenceConfig.Enable && (lowerUpperEvent || (bandFunctionDifferenceConfig.Reference == DifferenceReference.AlertAlarmPairs && TeachEventNumbers.GetEventType(cycle, item) == BandEventType.Alarm)))
 						{
 							continue;
 						}
 					}
-					List<Point> list = new List<Point>();
-					for (int j = num; j <= num2; j++)
+					List<Point> points = new List<Point>();
+					for (int j = firstIndex; j <= lastIndex; j++)
 					{
 						BandInformation bandInformation = bandsInformations[j];
 						if (bandInformation.NoResultAndNotHoldingValues)
@@ -2592,19 +2592,19 @@ public class SpectrumSlaveChart : SlaveChart
 						{
 							continue;
 						}
-						double num4 = eventResult.Limit;
+						double limit = eventResult.Limit;
 						if (bandSpectrum && bandFunctionDifferenceConfig.Enable)
 						{
 							if (bandFunctionDifferenceConfig.Reference == DifferenceReference.AlertAlarmPairs)
 							{
 								// The paired event is the next number (alert n, alarm n+1). Bands
 								// without it are left out of the line.
-								EventResult eventResult2 = bandInformation.Result.GetEventResult(item + 1);
-								if (eventResult2 == null)
+								EventResult pairedEventResult = bandInformation.Result.GetEventResult(item + 1);
+								if (pairedEventResult == null)
 								{
 									continue;
 								}
-								num4 -= eventResult2.Limit;
+								limit -= pairedEventResult.Limit;
 							}
 							else if (bandFunctionDifferenceConfig.Reference == DifferenceReference.First)
 							{
@@ -2616,26 +2616,26 @@ public class SpectrumSlaveChart : SlaveChart
 									{
 										if (teachBandresult != null && teachBandresult.ReferenceMaxActive)
 										{
-											num4 -= teachBandresult.ReferenceMax;
+											limit -= teachBandresult.ReferenceMax;
 										}
 									}
 									else if (teachCalculationInformation.ReferenceForLimits == InspectraTeachReferenceForLimits.RMS && teachBandresult != null && teachBandresult.ReferenceAvgActive)
 									{
-										num4 -= teachBandresult.ReferenceAvg;
+										limit -= teachBandresult.ReferenceAvg;
 									}
 								}
 							}
 						}
-						double num5 = (bandSpectrum ? ((double)j) : bandInformation.Result.Center);
-						list.Add(new Point(currentScale.TransformToPixel(num5) + left, currentScale2.TransformToPixel(num4) + top));
+						double xPosition = (bandSpectrum ? ((double)j) : bandInformation.Result.Center);
+						points.Add(new Point(baseScale.TransformToPixel(xPosition) + left, valueScale.TransformToPixel(limit) + top));
 					}
-					if (list.Count <= 1)
+					if (points.Count <= 1)
 					{
 						continue;
 					}
 					Color eventNumberColor = GetEventNumberColor(item);
 					Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(eventNumberColor, 3, false);
-					gfx.DrawLines(actPen, list.ToArray());
+					gfx.DrawLines(actPen, points.ToArray());
 				}
 			}
 		}
@@ -2691,27 +2691,27 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	public static bool PointIsInTriangle(Point mouseLocation, Point triangleLocation, int direction)
 	{
-		Point point = new Point(mouseLocation.X - triangleLocation.X, mouseLocation.Y - triangleLocation.Y);
-		Point point2 = point;
+		Point offset = new Point(mouseLocation.X - triangleLocation.X, mouseLocation.Y - triangleLocation.Y);
+		Point rotated = offset;
 		switch (direction)
 		{
 		case 1:
-			point2.Y = point.X;
-			point2.X = -point.Y;
+			rotated.Y = offset.X;
+			rotated.X = -offset.Y;
 			break;
 		case 2:
-			point2.Y = -point.Y;
+			rotated.Y = -offset.Y;
 			break;
 		case 3:
-			point2.Y = -point.X;
-			point2.X = point.Y;
+			rotated.Y = -offset.X;
+			rotated.X = offset.Y;
 			break;
 		}
-		if (point2.Y < -TrianglePixelHeight || point2.Y > 0)
+		if (rotated.Y < -TrianglePixelHeight || rotated.Y > 0)
 		{
 			return false;
 		}
-		if (point2.X < -TrianglePizelSize / 2 || point2.X > TrianglePizelSize / 2)
+		if (rotated.X < -TrianglePizelSize / 2 || rotated.X > TrianglePizelSize / 2)
 		{
 			return false;
 		}
@@ -2725,12 +2725,12 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	public bool PointIsInTriangle(ChartBandMetadata cbm, Point mouseLocation)
 	{
-		bool flag = slaveManager.AbManager.TickAxis.Layout.Position == Position.TopLeft;
-		int num = (flag ? 0 : 2);
-		int num2 = (flag ? cbm.MouseRectangleTriangle.Top : cbm.MouseRectangleTriangle.Bottom);
-		int num3 = ((num == 0) ? TrianglePixelHeight : (-TrianglePixelHeight));
-		Point triangleLocation = new Point(cbm.MouseRectangleTriangle.X + cbm.MouseRectangleTriangle.Width / 2, num2 + num3);
-		return PointIsInTriangle(mouseLocation, triangleLocation, num);
+		bool tickAxisAtTop = slaveManager.AbManager.TickAxis.Layout.Position == Position.TopLeft;
+		int direction = (tickAxisAtTop ? 0 : 2);
+		int baseY = (tickAxisAtTop ? cbm.MouseRectangleTriangle.Top : cbm.MouseRectangleTriangle.Bottom);
+		int heightOffset = ((direction == 0) ? TrianglePixelHeight : (-TrianglePixelHeight));
+		Point triangleLocation = new Point(cbm.MouseRectangleTriangle.X + cbm.MouseRectangleTriangle.Width / 2, baseY + heightOffset);
+		return PointIsInTriangle(mouseLocation, triangleLocation, direction);
 	}
 
 	public static void PaintMarkerTriangle(Graphics gfx, int trianglePixelSize, Color color, ResourceManager resourceManager, bool flipVertical, bool horizontalOrientation, bool tickaxisOnOtherSide, bool showPlanes, Point markerPoint1, Point markerPoint2, int heightLevel)
@@ -2752,8 +2752,8 @@ public class SpectrumSlaveChart : SlaveChart
 	public static void PaintTriangle(Graphics gfx, Color color, ResourceManager resourceManager, Point triangleLocation, int direction, bool addOffset = false)
 	{
 		Brush background = resourceManager.ManagedBrush(color, false);
-		GraphicsState val = gfx.Save();
-		int num = direction * 90;
+		GraphicsState state = gfx.Save();
+		int angle = direction * 90;
 		gfx.TranslateTransform((float)triangleLocation.X, (float)triangleLocation.Y);
 		if (addOffset)
 		{
@@ -2766,12 +2766,12 @@ public class SpectrumSlaveChart : SlaveChart
 				gfx.TranslateTransform(0f, 0f - (float)TrianglePixelHeight);
 			}
 		}
-		if (num > 0)
+		if (angle > 0)
 		{
-			gfx.RotateTransform((float)(-num));
+			gfx.RotateTransform((float)(-angle));
 		}
 		gfx.FillPath(background, triangleGraphicsPathUp);
-		gfx.Restore(val);
+		gfx.Restore(state);
 	}
 
 	/// <summary>
@@ -2781,27 +2781,27 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	private Point GetCenterOfBandLabelPointLocationProposal(ChartBandMetadata chartBandMetadata, bool bPeakActive, int peakPixelValue, int valuePixelMax, int valuePixelZeroAdapted, int upperFreqPixelX, int lowFreqPixelX)
 	{
-		int num = (bPeakActive ? peakPixelValue : valuePixelMax);
-		int num2 = valuePixelZeroAdapted;
-		int num3 = upperFreqPixelX;
-		int num4 = lowFreqPixelX;
-		if (num4 < ClientRectangle.Left)
+		int top = (bPeakActive ? peakPixelValue : valuePixelMax);
+		int bottom = valuePixelZeroAdapted;
+		int right = upperFreqPixelX;
+		int left = lowFreqPixelX;
+		if (left < ClientRectangle.Left)
 		{
-			num4 = ClientRectangle.Left;
+			left = ClientRectangle.Left;
 		}
-		if (num3 > ClientRectangle.Right)
+		if (right > ClientRectangle.Right)
 		{
-			num3 = ClientRectangle.Right;
+			right = ClientRectangle.Right;
 		}
-		if (num < ClientRectangle.Top)
+		if (top < ClientRectangle.Top)
 		{
-			num = ClientRectangle.Top;
+			top = ClientRectangle.Top;
 		}
-		else if (num2 > ClientRectangle.Bottom)
+		else if (bottom > ClientRectangle.Bottom)
 		{
-			num2 = ClientRectangle.Bottom;
+			bottom = ClientRectangle.Bottom;
 		}
-		return new Point((num4 + num3) / 2, (num + num2) / 2);
+		return new Point((left + right) / 2, (top + bottom) / 2);
 	}
 
 	/// <summary>
@@ -2867,12 +2867,12 @@ public class SpectrumSlaveChart : SlaveChart
 		// The triangle is square: height equals width (10 px). Its base runs from -5 to +5 on y=0
 		// and its tip is at y=-10.
 		TrianglePixelHeight = TrianglePizelSize;
-		Point point = new Point(-(TrianglePizelSize / 2), 0);
-		Point point2 = new Point(TrianglePizelSize / 2, 0);
-		Point point3 = new Point(0, -TrianglePixelHeight);
-		triangleGraphicsPathUp.AddLine(point, point2);
-		triangleGraphicsPathUp.AddLine(point2, point3);
-		triangleGraphicsPathUp.AddLine(point3, point);
+		Point baseLeft = new Point(-(TrianglePizelSize / 2), 0);
+		Point baseRight = new Point(TrianglePizelSize / 2, 0);
+		Point tip = new Point(0, -TrianglePixelHeight);
+		triangleGraphicsPathUp.AddLine(baseLeft, baseRight);
+		triangleGraphicsPathUp.AddLine(baseRight, tip);
+		triangleGraphicsPathUp.AddLine(tip, baseLeft);
 	}
 
 	private string GetBandLabel(ChartBandMetadata chartBandMetadata, BandInformation bandInformation)
@@ -2896,9 +2896,9 @@ public class SpectrumSlaveChart : SlaveChart
 	public string GetSomeLabelHelp(ChartBandMetadata chartBandMetadata, BandInformation bandInformation, int eventNumber, IGraphManager manager, string label, List<PlaceholderInstance> placeholderInstances, bool useNotAvailableString)
 	{
 		string text = label;
-		for (int num = placeholderInstances.Count - 1; num >= 0; num--)
+		for (int i = placeholderInstances.Count - 1; i >= 0; i--)
 		{
-			PlaceholderInstance placeholderInstance = placeholderInstances[num];
+			PlaceholderInstance placeholderInstance = placeholderInstances[i];
 			ICurve curve = null;
 			if (placeholderInstance is qualelia.View.FFT.Placeholders.FFTViewPlaceholderInstance fFTViewPlaceholderInstance)
 			{
@@ -2909,7 +2909,7 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 			}
 			text = text.Remove(placeholderInstance.StartIndex, placeholderInstance.Length);
-			string text2 = (useNotAvailableString ? "?" : null);
+			string replacement = (useNotAvailableString ? "?" : null);
 			cytaRio.Shared.Inspectra.Placeholder placeholder = placeholderInstance.Placeholder;
 			int precision = placeholderInstance.Precision;
 			int width = placeholderInstance.Width;
@@ -2918,55 +2918,55 @@ public class SpectrumSlaveChart : SlaveChart
 			case 0:
 				if (chartBandMetadata != null)
 				{
-					text2 = chartBandMetadata.bandMetadata.Name;
+					replacement = chartBandMetadata.bandMetadata.Name;
 				}
 				break;
 			case 1:
 				if (chartBandMetadata != null)
 				{
-					text2 = chartBandMetadata.bandMetadata.BandNumber.ToString();
+					replacement = chartBandMetadata.bandMetadata.BandNumber.ToString();
 				}
 				break;
 			case 2:
 				if (bandInformation != null)
 				{
-					text2 = (bandInformation.Result.RMSActive ? FormatDouble(bandInformation.Result.RMS, width, precision) : null);
+					replacement = (bandInformation.Result.RMSActive ? FormatDouble(bandInformation.Result.RMS, width, precision) : null);
 				}
 				break;
 			case 3:
 				if (bandInformation != null)
 				{
-					text2 = (bandInformation.Result.PeakActive ? FormatDouble(bandInformation.Result.Peak, width, precision) : null);
+					replacement = (bandInformation.Result.PeakActive ? FormatDouble(bandInformation.Result.Peak, width, precision) : null);
 				}
 				break;
 			case 4:
 				if (bandInformation != null)
 				{
-					text2 = (bandInformation.Result.PeakPositionActive ? FormatDouble(bandInformation.Result.PeakPosition, width, precision) : null);
+					replacement = (bandInformation.Result.PeakPositionActive ? FormatDouble(bandInformation.Result.PeakPosition, width, precision) : null);
 				}
 				break;
 			case 5:
 				if (bandInformation != null)
 				{
-					text2 = FormatDouble(bandInformation.Result.Center, width, precision);
+					replacement = FormatDouble(bandInformation.Result.Center, width, precision);
 				}
 				break;
 			case 6:
 				if (bandInformation != null)
 				{
-					text2 = FormatDouble(bandInformation.Result.Delta, width, precision);
+					replacement = FormatDouble(bandInformation.Result.Delta, width, precision);
 				}
 				break;
 			case 7:
 				if (bandInformation != null)
 				{
-					text2 = FormatDouble(bandInformation.Result.Lower, width, precision);
+					replacement = FormatDouble(bandInformation.Result.Lower, width, precision);
 				}
 				break;
 			case 8:
 				if (bandInformation != null)
 				{
-					text2 = FormatDouble(bandInformation.Result.Upper, width, precision);
+					replacement = FormatDouble(bandInformation.Result.Upper, width, precision);
 				}
 				break;
 			case 9:
@@ -2974,75 +2974,75 @@ public class SpectrumSlaveChart : SlaveChart
 				// 2 RMS alert, 3 RMS alarm.
 				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
 				{
-					text2 = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, "?", out var _);
+					replacement = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, "?", out var _);
 				}
 				break;
 			case 10:
 				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
 				{
-					text2 = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, "?", out var _);
+					replacement = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, "?", out var _);
 				}
 				break;
 			case 11:
 				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
 				{
-					text2 = GetAlertAndAlarmStatusString(bandInformation, "?");
+					replacement = GetAlertAndAlarmStatusString(bandInformation, "?");
 				}
 				break;
 			case 12:
 				if (bandInformation != null)
 				{
 					EventResult eventResult9 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 2);
-					text2 = ((eventResult9 != null) ? FormatDouble(eventResult9.Limit, width, precision) : null);
+					replacement = ((eventResult9 != null) ? FormatDouble(eventResult9.Limit, width, precision) : null);
 				}
 				break;
 			case 13:
 				if (bandInformation != null)
 				{
 					EventResult eventResult8 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
-					text2 = ((eventResult8 != null) ? FormatDouble(eventResult8.Limit, width, precision) : null);
+					replacement = ((eventResult8 != null) ? FormatDouble(eventResult8.Limit, width, precision) : null);
 				}
 				break;
 			case 14:
 				if (bandInformation != null)
 				{
 					EventResult eventResult5 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 3);
-					text2 = ((eventResult5 != null) ? FormatDouble(eventResult5.Limit, width, precision) : null);
+					replacement = ((eventResult5 != null) ? FormatDouble(eventResult5.Limit, width, precision) : null);
 				}
 				break;
 			case 15:
 				if (bandInformation != null)
 				{
 					EventResult eventResult2 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 1);
-					text2 = ((eventResult2 != null) ? FormatDouble(eventResult2.Limit, width, precision) : null);
+					replacement = ((eventResult2 != null) ? FormatDouble(eventResult2.Limit, width, precision) : null);
 				}
 				break;
 			case 16:
 				if (bandInformation != null)
 				{
 					EventResult eventResult4 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 2);
-					text2 = ((bandInformation.Result.RMSActive && eventResult4 != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult4.Limit, width, precision) : null);
+					replacement = ((bandInformation.Result.RMSActive && eventResult4 != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult4.Limit, width, precision) : null);
 				}
 				break;
 			case 17:
 				if (bandInformation != null)
 				{
 					EventResult eventResult6 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
-					text2 = ((bandInformation.Result.PeakActive && eventResult6 != null) ? FormatDouble(100.0 * bandInformation.Result.Peak / eventResult6.Limit, width, precision) : null);
+					replacement = ((bandInformation.Result.PeakActive && eventResult6 != null) ? FormatDouble(100.0 * bandInformation.Result.Peak / eventResult6.Limit, width, precision) : null);
 				}
 				break;
 			case 18:
 				if (bandInformation != null)
 				{
 					EventResult eventResult3 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 3);
-					text2 = ((bandInformation.Result.RMSActive && eventResult3 != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult3.Limit, width, precision) : null);
+					replacement = ((bandInformation.Result.RMSActive && eventResult3 != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult3.Limit, width, precision) : null);
 				}
 				break;
 			case 19:
 				if (bandInformation != null)
 				{
 					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 1);
-					text2 = ((bandInformation.Result.PeakActive && eventResult != null) ? FormatDouble(100.0 * bandInformation.Result.Peak / eventResult.Limit, width, precision) : null);
+					replacement = ((bandInformation.Result.PeakActive && eventResult != null) ? FormatDouble(100.0 * bandInformation.Result.Peak / eventResult.Limit, width, precision) : null);
 				}
 				break;
 			case 20:
@@ -3050,22 +3050,22 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					if (eventNumber < 2 && eventNumber >= 0)
 					{
-						text2 = FormatDouble(bandInformation.Result.Peak, width, precision);
+						replacement = FormatDouble(bandInformation.Result.Peak, width, precision);
 					}
 					else if (eventNumber >= 0)
 					{
-						text2 = FormatDouble(bandInformation.Result.RMS, width, precision);
+						replacement = FormatDouble(bandInformation.Result.RMS, width, precision);
 					}
 				}
 				break;
 			case 21:
 				if (eventNumber >= 0 && eventNumber < 2)
 				{
-					text2 = Resources.Peak;
+					replacement = Resources.Peak;
 				}
 				else if (eventNumber >= 0 && eventNumber < 4)
 				{
-					text2 = Resources.RMS;
+					replacement = Resources.RMS;
 				}
 				break;
 			case 22:
@@ -3075,20 +3075,20 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					if (eventNumber % 2 == 0)
 					{
-						text2 = Resources.Lower;
+						replacement = Resources.Lower;
 					}
 					else
 					{
-						text2 = Resources.Upper;
+						replacement = Resources.Upper;
 					}
 				}
 				else if (eventNumber % 2 == 0)
 				{
-					text2 = Resources.Alert;
+					replacement = Resources.Alert;
 				}
 				else
 				{
-					text2 = Resources.Alarm;
+					replacement = Resources.Alarm;
 				}
 				break;
 			}
@@ -3097,7 +3097,7 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					bool alertTrueAlarmFalse = eventNumber % 2 == 0;
 					bool peakTrueRMSFalse = eventNumber < 2;
-					text2 = GetSpecificEventStatusString(bandInformation, alertTrueAlarmFalse, peakTrueRMSFalse, "?", precision, width, out var _);
+					replacement = GetSpecificEventStatusString(bandInformation, alertTrueAlarmFalse, peakTrueRMSFalse, "?", precision, width, out var _);
 				}
 				break;
 			case 24:
@@ -3109,11 +3109,11 @@ public class SpectrumSlaveChart : SlaveChart
 				EventResult eventResult10 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == eventNumber);
 				if (eventResult10 != null)
 				{
-					text2 = FormatDouble(eventResult10.Limit, width, precision);
+					replacement = FormatDouble(eventResult10.Limit, width, precision);
 				}
 				else
 				{
-					text2 = null;
+					replacement = null;
 				}
 				break;
 			}
@@ -3126,14 +3126,14 @@ public class SpectrumSlaveChart : SlaveChart
 				EventResult eventResult7 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == eventNumber);
 				if (eventResult7 != null)
 				{
-					double num2 = ((eventNumber < 2) ? bandInformation.Result.Peak : bandInformation.Result.RMS);
+					double monitoredValue = ((eventNumber < 2) ? bandInformation.Result.Peak : bandInformation.Result.RMS);
 					// Percentage of limit. Events below 2 use the peak, others the RMS. Example:
 					// peak 3, limit 4 gives 75.
-					text2 = FormatDouble(num2 / eventResult7.Limit * 100.0, width, precision);
+					replacement = FormatDouble(monitoredValue / eventResult7.Limit * 100.0, width, precision);
 				}
 				else
 				{
-					text2 = null;
+					replacement = null;
 				}
 				break;
 			}
@@ -3145,7 +3145,7 @@ public class SpectrumSlaveChart : SlaveChart
 					CurveMetadata curveMetadata5 = curvesMetadata5.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
 					if (curveMetadata5 != null)
 					{
-						text2 = curveMetadata5.SignalName;
+						replacement = curveMetadata5.SignalName;
 					}
 				}
 				break;
@@ -3158,7 +3158,7 @@ public class SpectrumSlaveChart : SlaveChart
 					CurveMetadata curveMetadata4 = curvesMetadata4.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
 					if (curveMetadata4 != null)
 					{
-						text2 = curveMetadata4.InputUnit;
+						replacement = curveMetadata4.InputUnit;
 					}
 				}
 				break;
@@ -3168,7 +3168,7 @@ public class SpectrumSlaveChart : SlaveChart
 				List<CurveMetadata> curvesMetadata3 = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
-					text2 = curvesMetadata3.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).SpectrumUnit;
+					replacement = curvesMetadata3.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).SpectrumUnit;
 				}
 				break;
 			}
@@ -3177,7 +3177,7 @@ public class SpectrumSlaveChart : SlaveChart
 				List<CurveMetadata> curvesMetadata2 = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
-					text2 = curvesMetadata2.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).Comment1;
+					replacement = curvesMetadata2.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).Comment1;
 				}
 				break;
 			}
@@ -3186,7 +3186,7 @@ public class SpectrumSlaveChart : SlaveChart
 				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
-					text2 = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).Comment2;
+					replacement = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).Comment2;
 				}
 				break;
 			}
@@ -3197,7 +3197,7 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					// TimeBaseData is divided by 1e7, that is, read as 100 ns ticks turned into
 					// seconds.
-					text2 = (curvesMetadata6.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).TimeBaseData / 1E+07).ToString() + " " + Resources.SecondsAbbreviation;
+					replacement = (curvesMetadata6.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).TimeBaseData / 1E+07).ToString() + " " + Resources.SecondsAbbreviation;
 				}
 				break;
 			}
@@ -3209,7 +3209,7 @@ public class SpectrumSlaveChart : SlaveChart
 					curvesMetadata7.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
 					if (manager.GetInteractiveMarkerX(out var x))
 					{
-						text2 = FormatDouble(x, width, precision);
+						replacement = FormatDouble(x, width, precision);
 					}
 				}
 				break;
@@ -3222,7 +3222,7 @@ public class SpectrumSlaveChart : SlaveChart
 					curvesMetadata16.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
 					if (manager.GetInteractiveMarkerY(curve.GetCurveId(), out var y))
 					{
-						text2 = FormatDouble(y, width, precision);
+						replacement = FormatDouble(y, width, precision);
 					}
 				}
 				break;
@@ -3239,7 +3239,7 @@ public class SpectrumSlaveChart : SlaveChart
 						TimeInformation item = fFTInformation.TimeInformations[fFTInformation.TimeInformations.Count - 1];
 						if (item != null && item.minActive)
 						{
-							text2 = FormatDouble(item.min, width, precision);
+							replacement = FormatDouble(item.min, width, precision);
 						}
 					}
 				}
@@ -3256,7 +3256,7 @@ public class SpectrumSlaveChart : SlaveChart
 						TimeInformation item3 = fFTInformation6.TimeInformations[fFTInformation6.TimeInformations.Count - 1];
 						if (item3 != null && item3.maxActive)
 						{
-							text2 = FormatDouble(item3.max, width, precision);
+							replacement = FormatDouble(item3.max, width, precision);
 						}
 					}
 				}
@@ -3273,7 +3273,7 @@ public class SpectrumSlaveChart : SlaveChart
 						TimeInformation item2 = fFTInformation5.TimeInformations[fFTInformation5.TimeInformations.Count - 1];
 						if (item2 != null && item2.averageActive)
 						{
-							text2 = FormatDouble(item2.average, width, precision);
+							replacement = FormatDouble(item2.average, width, precision);
 						}
 					}
 				}
@@ -3290,7 +3290,7 @@ public class SpectrumSlaveChart : SlaveChart
 						TimeInformation item4 = fFTInformation7.TimeInformations[fFTInformation7.TimeInformations.Count - 1];
 						if (item4 != null && item4.rmsActive)
 						{
-							text2 = FormatDouble(item4.rms, width, precision);
+							replacement = FormatDouble(item4.rms, width, precision);
 						}
 					}
 				}
@@ -3307,7 +3307,7 @@ public class SpectrumSlaveChart : SlaveChart
 						TimeInformation item = fFTInformation3.TimeInformations[fFTInformation3.TimeInformations.Count - 1];
 						if (item != null && item.crestActive)
 						{
-							text2 = FormatDouble(item.crest, width, precision);
+							replacement = FormatDouble(item.crest, width, precision);
 						}
 					}
 				}
@@ -3318,7 +3318,7 @@ public class SpectrumSlaveChart : SlaveChart
 				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
-					text2 = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).InSpectraModuleName;
+					replacement = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).InSpectraModuleName;
 				}
 				break;
 			}
@@ -3327,7 +3327,7 @@ public class SpectrumSlaveChart : SlaveChart
 				double xMouse = manager.GetXMouse();
 				if (!DoubleEx.IsNaNOrInfinity(xMouse))
 				{
-					text2 = FormatDouble(xMouse, width, precision);
+					replacement = FormatDouble(xMouse, width, precision);
 				}
 				break;
 			}
@@ -3336,7 +3336,7 @@ public class SpectrumSlaveChart : SlaveChart
 				double yMouse = manager.GetYMouse();
 				if (!DoubleEx.IsNaNOrInfinity(yMouse))
 				{
-					text2 = FormatDouble(yMouse, width, precision);
+					replacement = FormatDouble(yMouse, width, precision);
 				}
 				break;
 			}
@@ -3345,7 +3345,7 @@ public class SpectrumSlaveChart : SlaveChart
 				long tMouse = manager.GetTMouse();
 				if (tMouse != long.MinValue)
 				{
-					text2 = WaterfallAxisManager.ConvertToTime(((qualelia.Client.View.IViewHost)manager.GetView().ViewHost3).TimeSynchronizer, tMouse);
+					replacement = WaterfallAxisManager.ConvertToTime(((qualelia.Client.View.IViewHost)manager.GetView().ViewHost3).TimeSynchronizer, tMouse);
 				}
 				break;
 			}
@@ -3354,7 +3354,7 @@ public class SpectrumSlaveChart : SlaveChart
 				double xMarkerValue = manager.GetXMarkerValue();
 				if (!DoubleEx.IsNaNOrInfinity(xMarkerValue))
 				{
-					text2 = FormatDouble(xMarkerValue, width, precision);
+					replacement = FormatDouble(xMarkerValue, width, precision);
 				}
 				break;
 			}
@@ -3363,7 +3363,7 @@ public class SpectrumSlaveChart : SlaveChart
 				double yMarkerValue = manager.GetYMarkerValue();
 				if (!DoubleEx.IsNaNOrInfinity(yMarkerValue))
 				{
-					text2 = FormatDouble(yMarkerValue, width, precision);
+					replacement = FormatDouble(yMarkerValue, width, precision);
 				}
 				break;
 			}
@@ -3372,7 +3372,7 @@ public class SpectrumSlaveChart : SlaveChart
 				long tMarkerValue = manager.GetTMarkerValue();
 				if (tMarkerValue != long.MinValue)
 				{
-					text2 = WaterfallAxisManager.ConvertToTime(((qualelia.Client.View.IViewHost)manager.GetView().ViewHost3).TimeSynchronizer, tMarkerValue);
+					replacement = WaterfallAxisManager.ConvertToTime(((qualelia.Client.View.IViewHost)manager.GetView().ViewHost3).TimeSynchronizer, tMarkerValue);
 				}
 				break;
 			}
@@ -3381,20 +3381,20 @@ public class SpectrumSlaveChart : SlaveChart
 				string markerDescriptionOfMarkerValue = manager.GetMarkerDescriptionOfMarkerValue();
 				if (!string.IsNullOrEmpty(markerDescriptionOfMarkerValue))
 				{
-					text2 = markerDescriptionOfMarkerValue;
+					replacement = markerDescriptionOfMarkerValue;
 				}
 				break;
 			}
 			}
-			if (useNotAvailableString && text2 == null)
+			if (useNotAvailableString && replacement == null)
 			{
-				text2 = "?";
+				replacement = "?";
 			}
-			else if (text2 == null)
+			else if (replacement == null)
 			{
-				text2 = string.Empty;
+				replacement = string.Empty;
 			}
-			text = text.Insert(placeholderInstance.StartIndex, text2);
+			text = text.Insert(placeholderInstance.StartIndex, replacement);
 		}
 		return text;
 	}
@@ -3621,7 +3621,7 @@ public class SpectrumSlaveChart : SlaveChart
 	public double GetMaximumEventValue()
 	{
 		UpdateBandMetadata();
-		double num = double.MinValue;
+		double maximum = double.MinValue;
 		foreach (SpectrumSlaveCurve curve in slaveManager.AcManager.Curves)
 		{
 			DifferenceConfig bandFunctionDifferenceConfig = curve.BandFunctionDifferenceConfig;
@@ -3652,7 +3652,7 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					if (candidateEventNumbersForShowingLimits.Contains(evInfo.EventNumber) && (!bandFunctionDifferenceConfig.Enable || evInfo.EventNumber < lowerUpperEventNumberOffset) && chartBandMetadata.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == evInfo.EventNumber) != null)
 					{
-						double num2 = evInfo.Limit;
+						double limit = evInfo.Limit;
 						if (bandFunctionDifferenceConfig.Enable)
 						{
 							EventResult evInfo2 = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
@@ -3660,17 +3660,17 @@ public class SpectrumSlaveChart : SlaveChart
 							{
 								continue;
 							}
-							num2 -= evInfo2.Limit;
+							limit -= evInfo2.Limit;
 						}
-						if (num2 > num)
+						if (limit > maximum)
 						{
-							num = num2;
+							maximum = limit;
 						}
 					}
 				}
 			}
 		}
-		return num;
+		return maximum;
 	}
 
 	/// <summary>
@@ -3679,7 +3679,7 @@ public class SpectrumSlaveChart : SlaveChart
 	public double GetMinimumEventValue()
 	{
 		UpdateBandMetadata();
-		double num = double.MaxValue;
+		double minimum = double.MaxValue;
 		foreach (SpectrumSlaveCurve curve in slaveManager.AcManager.Curves)
 		{
 			DifferenceConfig bandFunctionDifferenceConfig = curve.BandFunctionDifferenceConfig;
@@ -3710,7 +3710,7 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					if (candidateEventNumbersForShowingLimits.Contains(evInfo.EventNumber) && (!bandFunctionDifferenceConfig.Enable || evInfo.EventNumber < lowerUpperEventNumberOffset) && chartBandMetadata.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == evInfo.EventNumber) != null)
 					{
-						double num2 = evInfo.Limit;
+						double limit = evInfo.Limit;
 						if (bandFunctionDifferenceConfig.Enable)
 						{
 							EventResult evInfo2 = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
@@ -3718,17 +3718,17 @@ public class SpectrumSlaveChart : SlaveChart
 							{
 								continue;
 							}
-							num2 -= evInfo2.Limit;
+							limit -= evInfo2.Limit;
 						}
-						if (num2 < num)
+						if (limit < minimum)
 						{
-							num = num2;
+							minimum = limit;
 						}
 					}
 				}
 			}
 		}
-		return num;
+		return minimum;
 	}
 
 	private static Point GetNearestPointOnRectangle(Rectangle rectangle, Point point)
@@ -3845,14 +3845,14 @@ public class SpectrumSlaveChart : SlaveChart
 		Point nearestPointOnLine = GetNearestPointOnLine(somePoint, linePoint1, linePoint2);
 		if (attemptNumber > 0)
 		{
-			double num = (double)r.Next(0, 100) * (double)(attemptNumber + 1) / 500.0;
+			double factor = (double)r.Next(0, 100) * (double)(attemptNumber + 1) / 500.0;
 			if (r.Next(0, 2) == 1)
 			{
-				nearestPointOnLine = new Point((int)(num * (double)nearestPointOnLine.X + (double)linePoint1.X), (int)(num * (double)nearestPointOnLine.Y + (double)linePoint1.Y));
+				nearestPointOnLine = new Point((int)(factor * (double)nearestPointOnLine.X + (double)linePoint1.X), (int)(factor * (double)nearestPointOnLine.Y + (double)linePoint1.Y));
 			}
 			else
 			{
-				nearestPointOnLine = new Point((int)(num * (double)nearestPointOnLine.X + (double)linePoint2.X), (int)(num * (double)nearestPointOnLine.Y + (double)linePoint2.Y));
+				nearestPointOnLine = new Point((int)(factor * (double)nearestPointOnLine.X + (double)linePoint2.X), (int)(factor * (double)nearestPointOnLine.Y + (double)linePoint2.Y));
 			}
 		}
 		return nearestPointOnLine;
@@ -3948,8 +3948,8 @@ public class SpectrumSlaveChart : SlaveChart
 	protected void FindFreeRectangle(ref Rectangle result, Point labelPointLocation, Rectangle containingRect, Size textSize, out bool found, Graphics gfx, Point linePoint1, Point linePoint2, out Point correctLabelConnectionPoint, out Point correctLabelPoint, bool notBehindMouseCursor, bool doNotLimitTime, int stupidMode, int minimumLabelLineDistance = -1)
 	{
 		found = false;
-		bool flag = stupidMode == 2;
-		if (flag)
+		bool ignoreOthers = stupidMode == 2;
+		if (ignoreOthers)
 		{
 			doNotLimitTime = false;
 		}
@@ -3957,19 +3957,19 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			doNotLimitTime = true;
 		}
-		double value = 96.0 / (double)gfx.DpiX;
-		int num = Math.Max(2, (int)Math.Round(value * 3.0));
-		int num2 = num * 2;
-		int num3 = Math.Max(2, (int)Math.Round(value * 4.0));
+		double dpiScale = 96.0 / (double)gfx.DpiX;
+		int dotRadius = Math.Max(2, (int)Math.Round(dpiScale * 3.0));
+		int dotSize = dotRadius * 2;
+		int padding = Math.Max(2, (int)Math.Round(dpiScale * 4.0));
 		correctLabelConnectionPoint = Point.Empty;
 		correctLabelPoint = Point.Empty;
-		int num4 = 2 * num3;
-		// Padding of 2·num3 on each axis (8 px at 96 dpi) reserves a margin. It is taken off again
+		int paddingTotal = 2 * padding;
+		// Padding of 2·padding on each axis (8 px at 96 dpi) reserves a margin. It is taken off again
 		// once a rectangle is chosen.
-		textSize.Height += num4;
-		textSize.Width += num4;
-		Point point = new Point(labelPointLocation.X - textSize.Width / 2, labelPointLocation.Y - textSize.Height / 2);
-		List<List<ClipperLib.IntPoint>> list = new List<List<ClipperLib.IntPoint>>();
+		textSize.Height += paddingTotal;
+		textSize.Width += paddingTotal;
+		Point origin = new Point(labelPointLocation.X - textSize.Width / 2, labelPointLocation.Y - textSize.Height / 2);
+		List<List<ClipperLib.IntPoint>> otherLinePolygons = new List<List<ClipperLib.IntPoint>>();
 		if (doNotLimitTime)
 		{
 			foreach (BandLabel label in labels)
@@ -3979,114 +3979,114 @@ public class SpectrumSlaveChart : SlaveChart
 					List<ClipperLib.IntPoint> polygonOfLabelLine = GetPolygonOfLabelLine(label.Line.StartPoint, label.Line.EndPoint);
 					label.PolygonOfLabelLine = polygonOfLabelLine;
 				}
-				list.Add(label.PolygonOfLabelLine);
+				otherLinePolygons.Add(label.PolygonOfLabelLine);
 			}
 		}
-		int val = (Printing ? 1 : ((int)((double)textSize.Width / 2.5)));
-		int val2 = (Printing ? 1 : ((int)((double)textSize.Height / 2.5)));
-		int num5 = ((!doNotLimitTime) ? (Printing ? 1 : 6) : (Printing ? 1 : 2));
-		int num6 = (int)Math.Sqrt(Math.Pow(Math.Max(Math.Abs(point.X - ClientRectangle.Left), Math.Abs(point.X - ClientRectangle.Right)), 2.0) + Math.Pow(Math.Max(Math.Abs(point.Y - ClientRectangle.Top), Math.Abs(point.Y - ClientRectangle.Bottom)), 2.0));
+		int stepX = (Printing ? 1 : ((int)((double)textSize.Width / 2.5)));
+		int stepY = (Printing ? 1 : ((int)((double)textSize.Height / 2.5)));
+		int stepGrowth = ((!doNotLimitTime) ? (Printing ? 1 : 6) : (Printing ? 1 : 2));
+		int reach = (int)Math.Sqrt(Math.Pow(Math.Max(Math.Abs(origin.X - ClientRectangle.Left), Math.Abs(origin.X - ClientRectangle.Right)), 2.0) + Math.Pow(Math.Max(Math.Abs(origin.Y - ClientRectangle.Top), Math.Abs(origin.Y - ClientRectangle.Bottom)), 2.0));
 		// The ring count solves step·n² + base·n ≈ distance to the far client corner, because the
-		// step widens by num5 per ring. It is capped at 10 rings, or 40 when printing.
-		int num7 = (int)Math.Ceiling(((double)(-val) + Math.Sqrt(val * val + 4 * num5 * num6)) / (double)(2 * num5));
-		int num8 = (Printing ? 40 : 10);
-		Size val3 = new Size(num2, num2);
-		for (int i = 1; i < Math.Min(num7, num8); i++)
+		// step widens by stepGrowth per ring. It is capped at 10 rings, or 40 when printing.
+		int ringCount = (int)Math.Ceiling(((double)(-stepX) + Math.Sqrt(stepX * stepX + 4 * stepGrowth * reach)) / (double)(2 * stepGrowth));
+		int maxRings = (Printing ? 40 : 10);
+		Size dotArea = new Size(dotSize, dotSize);
+		for (int i = 1; i < Math.Min(ringCount, maxRings); i++)
 		{
-			int val4 = (int)Math.Max(2.0, value * (double)Math.Max(2, num8 + 6 - i));
-			val += num5;
-			val2 += num5;
-			List<RectWithMetadata> list2 = new List<RectWithMetadata>();
+			int minimumLineDistance = (int)Math.Max(2.0, dpiScale * (double)Math.Max(2, maxRings + 6 - i));
+			stepX += stepGrowth;
+			stepY += stepGrowth;
+			List<RectWithMetadata> candidates = new List<RectWithMetadata>();
 			for (int j = -i; j <= i; j++)
 			{
-				if (point.Y + val2 * j < containingRect.Y)
+				if (origin.Y + stepY * j < containingRect.Y)
 				{
 					continue;
 				}
-				if (point.Y + val2 * j + textSize.Height > containingRect.Bottom)
+				if (origin.Y + stepY * j + textSize.Height > containingRect.Bottom)
 				{
 					break;
 				}
 				for (int k = -i; k <= i; k++)
 				{
-					Point point2 = new Point(point.X + val * k, point.Y + val2 * j);
-					Rectangle val5 = new Rectangle(point2, new Size(textSize.Width, textSize.Height));
-					if (!containingRect.Contains(val5))
+					Point candidateLocation = new Point(origin.X + stepX * k, origin.Y + stepY * j);
+					Rectangle candidate = new Rectangle(candidateLocation, new Size(textSize.Width, textSize.Height));
+					if (!containingRect.Contains(candidate))
 					{
 						continue;
 					}
 					if (minimumLabelLineDistance >= 0)
 					{
-						Point nearestPointOnRectangle = GetNearestPointOnRectangle(val5, labelPointLocation);
+						Point nearestPointOnRectangle = GetNearestPointOnRectangle(candidate, labelPointLocation);
 						if (minimumLabelLineDistance > Math.Abs(nearestPointOnRectangle.X - labelPointLocation.X) + Math.Abs(nearestPointOnRectangle.Y - labelPointLocation.Y))
 						{
 							continue;
 						}
 					}
-					bool flag2 = false;
-					if (!flag)
+					bool occupied = false;
+					if (!ignoreOthers)
 					{
 						foreach (BandLabel label2 in labels)
 						{
-							if (label2.Rect.IntersectsWith(val5))
+							if (label2.Rect.IntersectsWith(candidate))
 							{
-								flag2 = true;
+								occupied = true;
 								break;
 							}
 						}
-						if (flag2)
+						if (occupied)
 						{
 							continue;
 						}
 						foreach (Rectangle forbiddenRectangle in forbiddenRectangles)
 						{
-							if (forbiddenRectangle.IntersectsWith(val5))
+							if (forbiddenRectangle.IntersectsWith(candidate))
 							{
-								flag2 = true;
+								occupied = true;
 								break;
 							}
 						}
-						if (flag2)
+						if (occupied)
 						{
 							continue;
 						}
 					}
-					if (notBehindMouseCursor && !MousePointerRectangleWhenHover.IsEmpty && !HoverPoint.IsEmpty && MousePointerRectangleWhenHover.IntersectsWith(val5))
+					if (notBehindMouseCursor && !MousePointerRectangleWhenHover.IsEmpty && !HoverPoint.IsEmpty && MousePointerRectangleWhenHover.IntersectsWith(candidate))
 					{
 						continue;
 					}
-					if (!flag)
+					if (!ignoreOthers)
 					{
 						foreach (BandLabel label3 in labels)
 						{
 							Point startPoint = label3.Line.StartPoint;
-							startPoint.Offset(-num, -num);
-							if (val5.IntersectsWith(new Rectangle(startPoint, val3)))
+							startPoint.Offset(-dotRadius, -dotRadius);
+							if (candidate.IntersectsWith(new Rectangle(startPoint, dotArea)))
 							{
-								flag2 = true;
+								occupied = true;
 							}
 						}
 					}
-					if (!flag2)
+					if (!occupied)
 					{
 						RectWithMetadata rectWithMetadata = new RectWithMetadata();
-						rectWithMetadata.Distance = Math.Pow(val5.X - point.X, 2.0) + Math.Pow(val5.Y - point.Y, 2.0);
-						rectWithMetadata.Rect = val5;
-						list2.Add(rectWithMetadata);
+						rectWithMetadata.Distance = Math.Pow(candidate.X - origin.X, 2.0) + Math.Pow(candidate.Y - origin.Y, 2.0);
+						rectWithMetadata.Rect = candidate;
+						candidates.Add(rectWithMetadata);
 					}
 				}
 			}
-			if (list2.Count <= 0)
+			if (candidates.Count <= 0)
 			{
 				continue;
 			}
-			list2.Sort();
-			for (int l = 0; l < list2.Count; l++)
+			candidates.Sort();
+			for (int l = 0; l < candidates.Count; l++)
 			{
-				Rectangle rect = list2[l].Rect;
-				rect.Offset(num3, num3);
-				rect.Width -= num3 * 2;
-				rect.Height -= num3 * 2;
+				Rectangle rect = candidates[l].Rect;
+				rect.Offset(padding, padding);
+				rect.Width -= padding * 2;
+				rect.Height -= padding * 2;
 				Point nearestPointOnLine;
 				if (!linePoint1.IsEmpty && !linePoint2.IsEmpty)
 				{
@@ -4096,13 +4096,13 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					nearestPointOnLine = labelPointLocation;
 				}
-				Point point3 = GetBestPlaceForConnectionLine(rect, nearestPointOnLine);
-				double num11 = Math.Sqrt(Math.Pow(nearestPointOnLine.X - point3.X, 2.0) + Math.Pow(nearestPointOnLine.Y - point3.Y, 2.0));
+				Point connectionPoint = GetBestPlaceForConnectionLine(rect, nearestPointOnLine);
+				double lineLength = Math.Sqrt(Math.Pow(nearestPointOnLine.X - connectionPoint.X, 2.0) + Math.Pow(nearestPointOnLine.Y - connectionPoint.Y, 2.0));
 				Rectangle clientRectangle = ClientRectangle;
 				// One extra pixel of height lets connection points lie on the bottom edge.
 				// Contains() excludes the bottom edge.
 				clientRectangle.Height = clientRectangle.Height + 1;
-				if (!clientRectangle.Contains(nearestPointOnLine) || !clientRectangle.Contains(point3))
+				if (!clientRectangle.Contains(nearestPointOnLine) || !clientRectangle.Contains(connectionPoint))
 				{
 					continue;
 				}
@@ -4110,42 +4110,42 @@ public class SpectrumSlaveChart : SlaveChart
 				if (doNotLimitTime)
 				{
 					int k2 = 0;
-					bool flag3 = true;
+					bool retry = true;
 					// Up to 5 tries. Each try after the first moves the comparison point along the
 					// other label line by a random amount, so a near miss is not always judged the
 					// same way.
-					while (k2 < 5 && flag3)
+					while (k2 < 5 && retry)
 					{
 						closeEnoughToLabel = true;
 						foreach (BandLabel label4 in labels)
 						{
 							LabelLine line = label4.Line;
 							Point nearestPointOnLine2 = GetNearestPointOnLine(nearestPointOnLine, line.StartPoint, line.EndPoint, k2);
-							if (Math.Abs(nearestPointOnLine2.X - nearestPointOnLine.X) + Math.Abs(nearestPointOnLine2.Y - nearestPointOnLine.Y) < val4)
+							if (Math.Abs(nearestPointOnLine2.X - nearestPointOnLine.X) + Math.Abs(nearestPointOnLine2.Y - nearestPointOnLine.Y) < minimumLineDistance)
 							{
 								closeEnoughToLabel = false;
 								break;
 							}
 						}
 						k2++;
-						flag3 = !closeEnoughToLabel;
+						retry = !closeEnoughToLabel;
 					}
 					if (closeEnoughToLabel)
 					{
-						List<ClipperLib.IntPoint> polygonOfLabelLine2 = GetPolygonOfLabelLine(nearestPointOnLine, point3);
-						List<List<ClipperLib.IntPoint>> list3 = new List<List<ClipperLib.IntPoint>>();
-						list3.Add(polygonOfLabelLine2);
+						List<ClipperLib.IntPoint> newLinePolygon = GetPolygonOfLabelLine(nearestPointOnLine, connectionPoint);
+						List<List<ClipperLib.IntPoint>> newLinePolygons = new List<List<ClipperLib.IntPoint>>();
+						newLinePolygons.Add(newLinePolygon);
 						ClipperLib.Clipper clipper = new ClipperLib.Clipper();
-						clipper.AddPolygons(list, ClipperLib.PolyType.ptSubject);
-						clipper.AddPolygons(list3, ClipperLib.PolyType.ptClip);
-						List<List<ClipperLib.IntPoint>> list4 = new List<List<ClipperLib.IntPoint>>();
-						clipper.Execute(ClipperLib.ClipType.ctIntersection, list4);
+						clipper.AddPolygons(otherLinePolygons, ClipperLib.PolyType.ptSubject);
+						clipper.AddPolygons(newLinePolygons, ClipperLib.PolyType.ptClip);
+						List<List<ClipperLib.IntPoint>> overlaps = new List<List<ClipperLib.IntPoint>>();
+						clipper.Execute(ClipperLib.ClipType.ctIntersection, overlaps);
 						// Allowed overlap area grows with DPI², the ring number and the square
 						// root of the line length. Short lines (< 10 px) use the fixed factor 3.5.
-						double num12 = 2.0 * Math.Pow(value, 2.0) * (double)i * ((num11 < 10.0) ? 3.5 : Math.Sqrt(num11));
-						foreach (List<ClipperLib.IntPoint> item in list4)
+						double maxOverlapArea = 2.0 * Math.Pow(dpiScale, 2.0) * (double)i * ((lineLength < 10.0) ? 3.5 : Math.Sqrt(lineLength));
+						foreach (List<ClipperLib.IntPoint> item in overlaps)
 						{
-							if (ClipperLib.Clipper.Area(item) > num12)
+							if (ClipperLib.Clipper.Area(item) > maxOverlapArea)
 							{
 								closeEnoughToLabel = false;
 								testcounter++;
@@ -4160,7 +4160,7 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 				found = true;
 				result = rect;
-				correctLabelConnectionPoint = point3;
+				correctLabelConnectionPoint = connectionPoint;
 				correctLabelPoint = nearestPointOnLine;
 				break;
 			}
@@ -4173,8 +4173,8 @@ public class SpectrumSlaveChart : SlaveChart
 		// space remains in the client area.
 		if (!found && stupidMode == 1)
 		{
-			textSize.Height -= num4;
-			textSize.Width -= num4;
+			textSize.Height -= paddingTotal;
+			textSize.Width -= paddingTotal;
 			FindFreeRectangle(ref result, labelPointLocation, containingRect, textSize, out found, gfx, linePoint1, linePoint2, out correctLabelConnectionPoint, out correctLabelPoint, notBehindMouseCursor, doNotLimitTime: false, 2, minimumLabelLineDistance);
 		}
 	}
@@ -4199,8 +4199,8 @@ public class SpectrumSlaveChart : SlaveChart
 	{
 		// Highlight lightens a color halfway towards white in HSL lightness, and keeps hue,
 		// saturation and alpha. Example: L 0.4 becomes 0.7.
-		double num = (1f + color.GetBrightness()) / 2f;
-		return FromHSLA(color.GetHue() / 360f, color.GetSaturation(), num, color.A / 255.0);
+		double lightness = (1f + color.GetBrightness()) / 2f;
+		return FromHSLA(color.GetHue() / 360f, color.GetSaturation(), lightness, color.A / 255.0);
 	}
 
 	/// <summary>
@@ -4213,55 +4213,55 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			A = 1.0;
 		}
-		double num = L;
+		double r = L;
 		double g = L;
 		double b = L;
-		double num2 = ((L <= 0.5) ? (L * (1.0 + S)) : (L + S - L * S));
-		if (num2 > 0.0)
+		double v = ((L <= 0.5) ? (L * (1.0 + S)) : (L + S - L * S));
+		if (v > 0.0)
 		{
-			double value = L + L - num2;
-			double value2 = (num2 - value) / num2;
+			double m = L + L - v;
+			double sv = (v - m) / v;
 			H *= 6.0;
-			int num3 = (int)H;
-			double num4 = H - (double)num3;
-			double value3 = num2 * value2 * num4;
-			double num5 = value + value3;
-			double value4 = num2 - value3;
-			switch (num3)
+			int sextant = (int)H;
+			double fract = H - (double)sextant;
+			double vsf = v * sv * fract;
+			double mid1 = m + vsf;
+			double mid2 = v - vsf;
+			switch (sextant)
 			{
 			case 0:
-				num = num2;
-				g = num5;
-				b = value;
+				r = v;
+				g = mid1;
+				b = m;
 				break;
 			case 1:
-				num = value4;
-				g = num2;
-				b = value;
+				r = mid2;
+				g = v;
+				b = m;
 				break;
 			case 2:
-				num = value;
-				g = num2;
-				b = num5;
+				r = m;
+				g = v;
+				b = mid1;
 				break;
 			case 3:
-				num = value;
-				g = value4;
-				b = num2;
+				r = m;
+				g = mid2;
+				b = v;
 				break;
 			case 4:
-				num = num5;
-				g = value;
-				b = num2;
+				r = mid1;
+				g = m;
+				b = v;
 				break;
 			case 5:
-				num = num2;
-				g = value;
-				b = value4;
+				r = v;
+				g = m;
+				b = mid2;
 				break;
 			}
 		}
-		return Color.FromArgb((int)(A * 255.0), (int)(num * 255.0), (int)(g * 255.0), (int)(b * 255.0));
+		return Color.FromArgb((int)(A * 255.0), (int)(r * 255.0), (int)(g * 255.0), (int)(b * 255.0));
 	}
 
 	public Color GetColorVariation(Color color, double percentageLighter)
@@ -4286,8 +4286,8 @@ public class SpectrumSlaveChart : SlaveChart
 		}
 		if (text.Length < minWidth)
 		{
-			int num = minWidth - text.Length;
-			text = new string(' ', num) + text;
+			int padding = minWidth - text.Length;
+			text = new string(' ', padding) + text;
 		}
 		return text;
 	}
@@ -4303,7 +4303,7 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			return "0";
 		}
-		int val;
+		int digits;
 		if (!highPrecision)
 		{
 			if (Math.Abs(d) < 0.01)
@@ -4314,8 +4314,8 @@ public class SpectrumSlaveChart : SlaveChart
 			{
 				return ScaleDouble.FormatScientific(d, 2);
 			}
-			val = Math.Max(0, (int)Math.Ceiling(Math.Log10(Math.Abs(d))));
-			return ScaleDouble.FormatStandard(d, 4 - val);
+			digits = Math.Max(0, (int)Math.Ceiling(Math.Log10(Math.Abs(d))));
+			return ScaleDouble.FormatStandard(d, 4 - digits);
 		}
 		if (Math.Abs(d) < 0.0001)
 		{
@@ -4325,8 +4325,8 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			return ScaleDouble.FormatScientific(d, 4);
 		}
-		val = Math.Max(0, (int)Math.Ceiling(Math.Log10(Math.Abs(d))));
-		return ScaleDouble.FormatStandard(d, 6 - val);
+		digits = Math.Max(0, (int)Math.Ceiling(Math.Log10(Math.Abs(d))));
+		return ScaleDouble.FormatStandard(d, 6 - digits);
 	}
 
 	/// <summary>
@@ -4340,31 +4340,31 @@ public class SpectrumSlaveChart : SlaveChart
 			oldTransform.Invert();
 			diamond.Transform(oldTransform);
 		}
-		Matrix val = new Matrix();
-		val.Translate((float)p.X, (float)p.Y);
-		oldTransform = val;
-		diamond.Transform(val);
+		Matrix translation = new Matrix();
+		translation.Translate((float)p.X, (float)p.Y);
+		oldTransform = translation;
+		diamond.Transform(translation);
 	}
 
 	public List<BandAndGuid> GetHighlightedBands()
 	{
-		List<BandAndGuid> list = new List<BandAndGuid>();
+		List<BandAndGuid> highlightedBands = new List<BandAndGuid>();
 		foreach (KeyValuePair<Guid, List<ChartBandMetadata>> item in BandMetadata)
 		{
 			foreach (ChartBandMetadata item2 in item.Value)
 			{
 				if (item2.HighlightAnything)
 				{
-					list.Add(new BandAndGuid(item.Key, item2.bandMetadata.BandNumber));
+					highlightedBands.Add(new BandAndGuid(item.Key, item2.bandMetadata.BandNumber));
 				}
 			}
 		}
-		return list;
+		return highlightedBands;
 	}
 
 	public void ResetVisualizingBandsBetter()
 	{
-		bool flag = false;
+		bool changed = false;
 		foreach (Guid key in BandMetadata.Keys)
 		{
 			if (!(slaveManager.AcManager.GetCurveWithId(key) is SpectrumSlaveCurve))
@@ -4376,11 +4376,11 @@ public class SpectrumSlaveChart : SlaveChart
 				if (item.VisualizeBandBetter)
 				{
 					item.VisualizeBandBetter = false;
-					flag = true;
+					changed = true;
 				}
 			}
 		}
-		if (flag)
+		if (changed)
 		{
 			((Control)this).Invalidate();
 		}
