@@ -507,7 +507,6 @@ namespace qualelia.View.FFT
 		{
 			double inputMin = min;
 
-				//fixes #17540:
 				double diff = Math.Abs(max - min);
 				max = max + (ActualAddAutoScalePerc/ 2.0) * diff;
 				// On decibel and logarithmic scales only the top is extended. The bottom stays at
@@ -517,7 +516,7 @@ namespace qualelia.View.FFT
 					min = inputMin;
 				}
 				else
-				{	//fixes #17506 : extend down automatic scaling
+				{	//extend down automatic scaling
 					min = min - ((ActualAddAutoScalePerc / 2.0) * diff);
 					if ((min < 0) && this.AvoidNegativeValues())
 					{
@@ -542,7 +541,6 @@ namespace qualelia.View.FFT
 			{
 				min = tempLowerY;
 			}
-			//fixes #17201 
 			double minForResultingMinMax = LOWER_RANGE;
 			double centerMinMax = (min + max) / 2.0;
 			// A zero-width range gets a width of at least 1, or 1% of the center's magnitude. For
@@ -553,7 +551,7 @@ namespace qualelia.View.FFT
 			}
 			else
 			{
-				//fix #20555 : same as fix #17540 : if LOWER_RANGE >= limit, we never enter the loop, but we could still have a difference < Double.Epsilon...
+				//if LOWER_RANGE >= limit, we never enter the loop, but we could still have a difference < Double.Epsilon...
 				//=> this gives us a ratio pixelMax/ratio > 100 which raises an exception in ScaleDouble.UpdatePixel.
 				minForResultingMinMax = Math.Max(minForResultingMinMax, Math.Abs(centerMinMax) < 1E-30 ? 1E-30 : Math.Abs(centerMinMax) / 100000.0);
 			}
@@ -899,7 +897,7 @@ namespace qualelia.View.FFT
 			}
 			else if (mode == ScalingMode.DynAuto)
 			{
-				//fixes #13503 : first autoscaling was slower than the others : timerInterval = rand(1000)
+				//first autoscaling was slower than the others : timerInterval = rand(1000)
 				slider.Add(visY1, visY2, localTimeRef);
 				scale.SetRange(slider.MinMin, slider.MaxMax);
 			}
