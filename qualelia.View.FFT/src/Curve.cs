@@ -677,7 +677,6 @@ namespace qualelia.View.FFT
             ITeachProperties teachCalcProp = CycleCalculationInfo?.CalculationProperties as ITeachProperties ??
                 SpectrumCalculationInfo?.CalculationProperties as ITeachProperties;
 
-            // CF RUP-5735
             if (teachCalcProp != null)
                 return GetEventNumbersForShowingLimitCurvesInternal(bandFunction, teachCalcProp);
 
@@ -1893,7 +1892,7 @@ namespace qualelia.View.FFT
             TimeInformation[] timeInfo;
             if (inputWithTimePar != null && inputWithTimePar.Length > 0)
                 timeInfo = GetTimeInformations(inputWithTimePar);
-            else //Time info comes from inspectra, but we can't have it, so we make some up, CF ticket PDA-819
+            else //Time info comes from inspectra, but we can't have it, so we make some up
             {
                 // Without input data from the server, one placeholder per average is built, with
                 // zero input and all statistics off. Averaging count 4 and ResData 1024 gives four
@@ -2637,7 +2636,7 @@ namespace qualelia.View.FFT
                 return false;
             }
 
-            // RUP-6184: magnitude spectrum type with different spectrum components.
+            // Magnitude spectrum type with different spectrum components.
             // This reuses code between analyzer and view to avoid author bugs.
             bool power = FFTSettings.CalcSettings.Component == FFTComponent.Spectrum || FFTSettings.CalcSettings.Component == FFTComponent.PowerSpectrum;
             bool cross = FFTSettings.CalcSettings.Component == FFTComponent.CPSD || FFTSettings.CalcSettings.Component == FFTComponent.PowerSpectrum;
