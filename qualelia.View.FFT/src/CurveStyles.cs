@@ -95,7 +95,6 @@ namespace qualelia.View.FFT
                 //yes, don't know why, too
 
                 List<BarBin> visibleBars = CalcVisibleBars(binMinPixels, iMin, iMax, GetData(curveData), deltaFreq, baseAxis, valueAxis);
-                //csr issue 61288
                 colRectSet = new ColorRectSet(visibleBars.Count/4, manager.GetBaseAlign());
 
                 // Only when neither kind of zone exists are bars drawn in a single colour.
@@ -643,7 +642,6 @@ namespace qualelia.View.FFT
                 //yes, don't know why, too
                 List<PointBin> visibleLines = CalcVisibleLines(binMinPixels, iMin, iMax, GetData(curveData), deltaFreq, baseAxis, valueAxis);
 
-                //csr issue 61288
                 colRectSet = new ColorRectSet(visibleLines.Count / 4, manager.GetBaseAlign());
 
                 if (visibleZoneDataSegmentsY.Count == 0 && visibleZonesX.Count == 0)
