@@ -282,7 +282,7 @@ namespace qualelia.View.FFT.Dialogs
             }
         }
 
-        // SW-1652: in case live update have been enabled, update the controls that are not available in live update
+        // In case live update have been enabled, update the controls that are not available in live update
         private void UpdateAmplitudeScalingVisibility()
         {
             if (LiveUpdates)
@@ -721,7 +721,7 @@ namespace qualelia.View.FFT.Dialogs
 		#endregion
 
 
-        // SW-1652: in case live update have been enabled, update the controls that are not available in live update
+        // In case live update have been enabled, update the controls that are not available in live update
         private void comboAmplitudeScaling_SelectedIndexChanged(object sender, EventArgs e)
         {
             UpdateAmplitudeScalingVisibility();
