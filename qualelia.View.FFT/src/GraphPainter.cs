@@ -288,7 +288,7 @@ namespace qualelia.View.FFT
                 // fraction/2, for example 0.5 becomes 0.75.
                 double fraction = manager.GetPlaneOffsetFraction(originalzIndex);
                 double change;
-                if (fraction == 1.0) //FFT_EDGE 99844
+                if (fraction == 1.0)
                     change = 0;
                 else
                     change = 1.0 - (fraction / 2.0);
