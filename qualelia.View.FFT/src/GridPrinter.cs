@@ -32,7 +32,7 @@ namespace qualelia.View.FFT
         public void PrintHelp(Graphics printGfx, Rectangle printRect, SlaveManagerBase slaveManager)
         {
             // An empty print rectangle would give a degenerate layout scale, so nothing is drawn.
-            if (printRect.Width <= 0 || printRect.Height <= 0) //fix #54273
+            if (printRect.Width <= 0 || printRect.Height <= 0)
             {
                 return;
             }
