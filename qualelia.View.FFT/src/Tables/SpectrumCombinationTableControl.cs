@@ -546,7 +546,7 @@ namespace qualelia.View.FFT.Tables
 
                 Sort(tableSettings, false);
 
-                // PDA-7768 make sure table repaints.
+                // Make sure the table repaints.
                 gridView1.Invalidate();
 
                 // Expansion is restored last, after sorting has regrouped the rows. Groups not in
@@ -811,7 +811,7 @@ namespace qualelia.View.FFT.Tables
             // are measured again.
             gridView1.LayoutChanged();
             gridControl1.RefreshDataSource();
-            // PDA-7768 Sometimes the table is not updated for unknown reasons: Forcing the table to repaint.
+            // Sometimes the table is not updated for unknown reasons: Forcing the table to repaint.
             gridView1.Invalidate();
         }
 
