@@ -122,7 +122,7 @@ namespace qualelia.View.FFT
                 }
                 if (spectrumGuidOfInterest == Guid.Empty)
                 {
-                    return; // for the printing for now: no printing of slaves  #issue6114
+                    return; // for the printing for now: no printing of slaves
                 }
             }
 
