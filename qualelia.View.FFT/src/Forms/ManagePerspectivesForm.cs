@@ -306,8 +306,8 @@ namespace qualelia.View.FFT.Forms
 
       if (overwritingCount > 0)
       {
-        string text2 = string.Format(Resources.PastePerspectivesHeaderOverwriteProblemText, overwritingCount);
-        if (MessageBox.Show(this, text2,
+        string message = string.Format(Resources.PastePerspectivesHeaderOverwriteProblemText, overwritingCount);
+        if (MessageBox.Show(this, message,
           Resources.PastePerspectivesHeaderOverwriteProblemCaption,
           MessageBoxButtons.YesNo) != DialogResult.Yes)
         {
