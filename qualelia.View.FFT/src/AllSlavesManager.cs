@@ -1356,7 +1356,7 @@ namespace qualelia.View.FFT
                 ScrollPanel.DoLayout();
 
                 // set the bounds fo the slaves
-                int num = GetNumberOfActiveSlaves();
+                int activeSlaveCount = GetNumberOfActiveSlaves();
                 int yTop = value.Y;
                 int width = value.Width;
                 if (ScrollPanel.VerticalScrollBarVisble)
@@ -1375,7 +1375,7 @@ namespace qualelia.View.FFT
 
 
 
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < activeSlaveCount; i++)
                 {
                     SlaveManagerBase slvm = ActiveSlaves[i];
 
