@@ -299,9 +299,9 @@ namespace qualelia.View.FFT
             // Aims for about 8 intervals. The step starts at 20 dB and is halved until it fits,
             // giving 20, 10, 5, 2.5 and so on. Example: 60 dB gives a target of 7.5, so the step
             // is 5.
-            int num = 8;
+            int intervalCount = 8;
 
-            double dist = newRange / num;
+            double dist = newRange / intervalCount;
             double factorMajor = 20;
             if (newRange < 0)
                 return list;
