@@ -204,11 +204,11 @@ namespace qualelia.View.FFT
             int oldHarmonic;
             int newHarmonic = -1;
 
-            object obj = (sender as ToolStripMenuItem).Tag;
+            object tag = (sender as ToolStripMenuItem).Tag;
             // Anything but an int Tag is ignored.
-            if (obj is int)
+            if (tag is int)
             {
-                newHarmonic = (int)obj;
+                newHarmonic = (int)tag;
             }
             else
                 return;
