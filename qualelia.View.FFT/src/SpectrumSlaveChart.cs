@@ -527,7 +527,7 @@ public class SpectrumSlaveChart : SlaveChart
 		markersUpdateTimer.Stop();
 		if (leftMouseMode == MouseOperation.DragNonInteractiveMarker)
 		{
-			Point updatedMarkerLocation = ((Control)this).PointToClient(Cursor.Position);
+			Point updatedMarkerLocation = PointToClient(Cursor.Position);
 			if (movingMarker != null)
 			{
 				if ((slaveManager.MarkerManager as SpectrumSlaveMarkerManager).MoveNonInteractiveMarker(updatedMarkerLocation, ref movingMarker, out var frequency) && !double.IsNaN(frequency))
@@ -645,7 +645,7 @@ public class SpectrumSlaveChart : SlaveChart
 							chartBandMetadata.HighlightRMSAlert = highlightBand;
 						}
 					}
-					((Control)this).Invalidate();
+					Invalidate();
 					break;
 				}
 			}
@@ -686,7 +686,7 @@ public class SpectrumSlaveChart : SlaveChart
 				item.HighlightBand = false;
 				if (highlightCross != item.HighlightCross || highlightPeak != item.HighlightPeak || highlightPeakFreq != item.HighlightPeakFreq || highlightRMS != item.HighlightRMS || highlightLower != item.HighlightLower || highlightUpper != item.HighlightUpper || highlightPeakAlert != item.HighlightPeakAlert || highlightPeakAlarm != item.HighlightPeakAlarm || highlightRMSAlarm != item.HighlightRMSAlarm || highlightRMSAlert != item.HighlightRMSAlert || highlightBand != item.HighlightBand)
 				{
-					((Control)this).Invalidate();
+					Invalidate();
 				}
 			}
 		}
@@ -700,9 +700,9 @@ public class SpectrumSlaveChart : SlaveChart
 	protected override void OnMouseMove(MouseEventArgs e, ref Cursor newCursor)
 	{
 		bool settingChanged = slaveManager.Legend.MouseMove(e);
-		Point point = ((Control)this).PointToClient(Control.MousePosition);
+		Point point = PointToClient(Control.MousePosition);
 		// Tooltips are shown half a cursor height below the pointer, so they do not cover it.
-		Point tooltipLocation = new Point(point.X, (int)((double)point.Y + 0.5 * (double)((Control)this).Cursor.Size.Height));
+		Point tooltipLocation = new Point(point.X, (int)((double)point.Y + 0.5 * (double)Cursor.Size.Height));
 		base.OnMouseMove(e, ref newCursor);
 		if (slaveManager.View.IsDraggingDragLine())
 		{
@@ -884,7 +884,7 @@ public class SpectrumSlaveChart : SlaveChart
 		}
 		if (highlightChanged)
 		{
-			((Control)this).Invalidate();
+			Invalidate();
 		}
 		if (TooltipChartBandMetadata != null && tooltipChartBandMetadata != TooltipChartBandMetadata)
 		{
@@ -908,7 +908,7 @@ public class SpectrumSlaveChart : SlaveChart
 				if (e.Location != Point.Empty)
 				{
 					HoverPoint = e.Location;
-					MousePointerRectangleWhenHover = new Rectangle(e.Location, ((Control)this).Cursor.Size);
+					MousePointerRectangleWhenHover = new Rectangle(e.Location, Cursor.Size);
 				}
 			}
 		}
@@ -937,7 +937,7 @@ public class SpectrumSlaveChart : SlaveChart
 			tooltipForSidebandMarker.Hide(this);
 			return;
 		}
-		Point point = new Point(location.X, (int)((double)location.Y + 0.5 * (double)((Control)this).Cursor.Size.Height));
+		Point point = new Point(location.X, (int)((double)location.Y + 0.5 * (double)Cursor.Size.Height));
 		string sidebandTooltip = (slaveManager.MarkerManager as SpectrumSlaveMarkerManager).GetSidebandTooltip(movingMarker, movingMarker.SidebandMultiplier);
 		if (!(tooltipForSidebandMarkerLocation != point) && !(sidebandTooltip != tooltipForSidebandMarkerText))
 		{
@@ -993,7 +993,7 @@ public class SpectrumSlaveChart : SlaveChart
 		}
 		if (highlightChanged)
 		{
-			((Control)this).Invalidate();
+			Invalidate();
 		}
 		HoverPoint = Point.Empty;
 		(slaveManager as SpectrumManager).BandTableManager?.EnableBandHighlighting(enable: false);
@@ -1007,11 +1007,11 @@ public class SpectrumSlaveChart : SlaveChart
 	protected override void OnMouseDown(MouseEventArgs e)
 	{
 		base.OnMouseDown(e);
-		if (((Control)this).Cursor == Cursors.SizeNS || ((Control)this).Cursor == Cursors.SizeWE)
+		if (Cursor == Cursors.SizeNS || Cursor == Cursors.SizeWE)
 		{
 			leftMouseMode = ((movingMarker != null) ? MouseOperation.DragMarkerExact : MouseOperation.DragBand);
 		}
-		if (((Control)this).Cursor == Cursors.HSplit || ((Control)this).Cursor == Cursors.VSplit)
+		if (Cursor == Cursors.HSplit || Cursor == Cursors.VSplit)
 		{
 			leftMouseMode = MouseOperation.DragNonInteractiveMarker;
 		}
@@ -2478,7 +2478,7 @@ public class SpectrumSlaveChart : SlaveChart
 		if (!Printing && CallOnMouseMoveAfterPaint)
 		{
 			CallOnMouseMoveAfterPaint = false;
-			Point cursorLocation = ((Control)this).PointToClient(Cursor.Position);
+			Point cursorLocation = PointToClient(Cursor.Position);
 			if (ClientRectangle.Contains(cursorLocation))
 			{
 				MouseEventArgs e = new MouseEventArgs(Control.MouseButtons, 0, cursorLocation.X, cursorLocation.Y, 0);
@@ -2741,7 +2741,7 @@ public class SpectrumSlaveChart : SlaveChart
 
 	public static void PaintBandTriangle(Graphics gfx, int centerPixelFreq, SlaveChart slaveChart, Color color, ResourceManager resourceManager, bool tickaxisOnOtherSide, int heightOffset)
 	{
-		Point triangleLocation = new Point(centerPixelFreq, tickaxisOnOtherSide ? (((CustomPrintControlBase)slaveChart).ClientRectangle.Top + heightOffset) : (((CustomPrintControlBase)slaveChart).ClientRectangle.Bottom - heightOffset));
+		Point triangleLocation = new Point(centerPixelFreq, tickaxisOnOtherSide ? (slaveChart.ClientRectangle.Top + heightOffset) : (slaveChart.ClientRectangle.Bottom - heightOffset));
 		PaintTriangle(gfx, color, resourceManager, triangleLocation, tickaxisOnOtherSide ? 0 : 2, addOffset: true);
 	}
 
@@ -4382,7 +4382,7 @@ public class SpectrumSlaveChart : SlaveChart
 		}
 		if (changed)
 		{
-			((Control)this).Invalidate();
+			Invalidate();
 		}
 	}
 
@@ -4399,7 +4399,7 @@ public class SpectrumSlaveChart : SlaveChart
 				break;
 			}
 		}
-		((Control)this).Invalidate();
+		Invalidate();
 	}
 
 	public void VisualizeBandBetter(Guid curveGuid, int bandNumber)
@@ -4419,6 +4419,6 @@ public class SpectrumSlaveChart : SlaveChart
 				break;
 			}
 		}
-		((Control)this).Invalidate();
+		Invalidate();
 	}
 }
