@@ -381,7 +381,7 @@ public class SpectrumSlaveChart : SlaveChart
 
 	public bool CallOnMouseMoveAfterPaint;
 
-	private readonly Random r = new Random();
+	private readonly Random random = new Random();
 
 	public static int peakFreqRoundingNumber;
 
@@ -3845,8 +3845,8 @@ public class SpectrumSlaveChart : SlaveChart
 		Point nearestPointOnLine = GetNearestPointOnLine(somePoint, linePoint1, linePoint2);
 		if (attemptNumber > 0)
 		{
-			double factor = (double)r.Next(0, 100) * (double)(attemptNumber + 1) / 500.0;
-			if (r.Next(0, 2) == 1)
+			double factor = (double)random.Next(0, 100) * (double)(attemptNumber + 1) / 500.0;
+			if (random.Next(0, 2) == 1)
 			{
 				nearestPointOnLine = new Point((int)(factor * (double)nearestPointOnLine.X + (double)linePoint1.X), (int)(factor * (double)nearestPointOnLine.Y + (double)linePoint1.Y));
 			}
