@@ -1084,9 +1084,9 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	private void DeterminedOrderedHighlightedBands(ref List<ChartBandMetadata> candidateChartBandMetadata, ref List<Guid> candidateChartBandMetadataCurveGuid, ref List<SpecificBand> currentSpecificBands, bool allowEnableCollapsedToBeDisabled)
 	{
-		foreach (KeyValuePair<Guid, List<ChartBandMetadata>> item in BandMetadata)
+		foreach (KeyValuePair<Guid, List<ChartBandMetadata>> curveEntry in BandMetadata)
 		{
-			if (!(slaveManager.AcManager.GetCurveWithId(item.Key) is SpectrumSlaveCurve spectrumSlaveCurve) || (!allowEnableCollapsedToBeDisabled && !spectrumSlaveCurve.CollapsedBandSupported))
+			if (!(slaveManager.AcManager.GetCurveWithId(curveEntry.Key) is SpectrumSlaveCurve spectrumSlaveCurve) || (!allowEnableCollapsedToBeDisabled && !spectrumSlaveCurve.CollapsedBandSupported))
 			{
 				continue;
 			}
@@ -1096,20 +1096,20 @@ public class SpectrumSlaveChart : SlaveChart
 			{
 				continue;
 			}
-			foreach (ChartBandMetadata item2 in item.Value)
+			foreach (ChartBandMetadata chartBandMetadata in curveEntry.Value)
 			{
-				if ((highlightBandOnHover && item2.HighlightBand) || (highlightFeatureOnHover && (item2.HighlightLower || item2.HighlightUpper || item2.HighlightPeak)))
+				if ((highlightBandOnHover && chartBandMetadata.HighlightBand) || (highlightFeatureOnHover && (chartBandMetadata.HighlightLower || chartBandMetadata.HighlightUpper || chartBandMetadata.HighlightPeak)))
 				{
-					candidateChartBandMetadata.Add(item2);
-					candidateChartBandMetadataCurveGuid.Add(item.Key);
+					candidateChartBandMetadata.Add(chartBandMetadata);
+					candidateChartBandMetadataCurveGuid.Add(curveEntry.Key);
 				}
 			}
 		}
 		if (indexedBandsByLeftBound != null)
 		{
-			foreach (KeyValuePair<double, List<SpecificBand>> item3 in indexedBandsByLeftBound)
+			foreach (KeyValuePair<double, List<SpecificBand>> bandsAtKey in indexedBandsByLeftBound)
 			{
-				currentSpecificBands.AddRange(item3.Value);
+				currentSpecificBands.AddRange(bandsAtKey.Value);
 			}
 		}
 	}
@@ -1169,32 +1169,32 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	protected void UpdateBandMetadata()
 	{
-		List<Guid> list = new List<Guid>();
+		List<Guid> removedCurveIds = new List<Guid>();
 		foreach (Guid key in BandMetadata.Keys)
 		{
 			if (!slaveManager.AcManager.HasCurveWithCurveId(key))
 			{
-				list.Add(key);
+				removedCurveIds.Add(key);
 			}
 		}
-		foreach (Guid item in list)
+		foreach (Guid item in removedCurveIds)
 		{
 			BandMetadata.Remove(item);
 		}
 		foreach (SlaveCurve curve in slaveManager.AcManager.Curves)
 		{
-			List<ChartBandMetadata> value;
+			List<ChartBandMetadata> curveBandMetadata;
 			if (!BandMetadata.ContainsKey(curve.GetCurveId()))
 			{
-				value = new List<ChartBandMetadata>();
-				BandMetadata.Add(curve.GetCurveId(), value);
+				curveBandMetadata = new List<ChartBandMetadata>();
+				BandMetadata.Add(curve.GetCurveId(), curveBandMetadata);
 			}
 			else
 			{
-				value = BandMetadata[curve.GetCurveId()];
+				curveBandMetadata = BandMetadata[curve.GetCurveId()];
 			}
 			Dictionary<int, ChartBandMetadata> dictionary = new Dictionary<int, ChartBandMetadata>();
-			foreach (ChartBandMetadata item2 in value)
+			foreach (ChartBandMetadata item2 in curveBandMetadata)
 			{
 				dictionary[item2.bandMetadata.BandNumber] = item2;
 			}
@@ -1203,32 +1203,32 @@ public class SpectrumSlaveChart : SlaveChart
 			{
 				continue;
 			}
-			List<int> list2 = new List<int>();
+			List<int> configuredBandNumbers = new List<int>();
 			foreach (ViewBandMetadata bandMetadatum in curveSettings.BandMetadata)
 			{
-				if (dictionary.TryGetValue(bandMetadatum.BandNumber, out var value2))
+				if (dictionary.TryGetValue(bandMetadatum.BandNumber, out var existingMetadata))
 				{
-					value2.bandMetadata = bandMetadatum;
+					existingMetadata.bandMetadata = bandMetadatum;
 				}
 				else
 				{
 					ChartBandMetadata chartBandMetadata = new ChartBandMetadata();
 					chartBandMetadata.bandMetadata = bandMetadatum;
-					value.Add(chartBandMetadata);
+					curveBandMetadata.Add(chartBandMetadata);
 				}
-				list2.Add(bandMetadatum.BandNumber);
+				configuredBandNumbers.Add(bandMetadatum.BandNumber);
 			}
-			List<ChartBandMetadata> list3 = new List<ChartBandMetadata>();
-			foreach (ChartBandMetadata item3 in value)
+			List<ChartBandMetadata> obsoleteMetadata = new List<ChartBandMetadata>();
+			foreach (ChartBandMetadata item3 in curveBandMetadata)
 			{
-				if (!list2.Contains(item3.bandMetadata.BandNumber))
+				if (!configuredBandNumbers.Contains(item3.bandMetadata.BandNumber))
 				{
-					list3.Add(item3);
+					obsoleteMetadata.Add(item3);
 				}
 			}
-			foreach (ChartBandMetadata item4 in list3)
+			foreach (ChartBandMetadata item4 in obsoleteMetadata)
 			{
-				value.Remove(item4);
+				curveBandMetadata.Remove(item4);
 			}
 		}
 	}
@@ -1276,7 +1276,7 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	private static SortedDictionary<int, List<StartOrEndBandRectangle>> GetIndexedBandRectangles(List<BandRectangle> bandRectangleList)
 	{
-		SortedDictionary<int, List<StartOrEndBandRectangle>> sortedDictionary = new SortedDictionary<int, List<StartOrEndBandRectangle>>();
+		SortedDictionary<int, List<StartOrEndBandRectangle>> indexedBandRectangles = new SortedDictionary<int, List<StartOrEndBandRectangle>>();
 		foreach (BandRectangle bandRectangle in bandRectangleList)
 		{
 			int left = bandRectangle.PixelRect.Left;
@@ -1285,26 +1285,26 @@ public class SpectrumSlaveChart : SlaveChart
 			{
 				continue;
 			}
-			if (sortedDictionary.TryGetValue(left, out var value))
+			if (indexedBandRectangles.TryGetValue(left, out var startsAtLeft))
 			{
-				value.Add(new StartOrEndBandRectangle(startTrueEndFalse: true, bandRectangle));
+				startsAtLeft.Add(new StartOrEndBandRectangle(startTrueEndFalse: true, bandRectangle));
 			}
 			else
 			{
-				List<StartOrEndBandRectangle> list = new List<StartOrEndBandRectangle>();
-				list.Add(new StartOrEndBandRectangle(startTrueEndFalse: true, bandRectangle));
-				sortedDictionary.Add(left, list);
+				List<StartOrEndBandRectangle> newStartsAtLeft = new List<StartOrEndBandRectangle>();
+				newStartsAtLeft.Add(new StartOrEndBandRectangle(startTrueEndFalse: true, bandRectangle));
+				indexedBandRectangles.Add(left, newStartsAtLeft);
 			}
-			if (sortedDictionary.TryGetValue(right, out var value2))
+			if (indexedBandRectangles.TryGetValue(right, out var endsAtRight))
 			{
-				value2.Add(new StartOrEndBandRectangle(startTrueEndFalse: false, bandRectangle));
+				endsAtRight.Add(new StartOrEndBandRectangle(startTrueEndFalse: false, bandRectangle));
 				continue;
 			}
-			List<StartOrEndBandRectangle> list2 = new List<StartOrEndBandRectangle>();
-			list2.Add(new StartOrEndBandRectangle(startTrueEndFalse: false, bandRectangle));
-			sortedDictionary.Add(right, list2);
+			List<StartOrEndBandRectangle> newEndsAtRight = new List<StartOrEndBandRectangle>();
+			newEndsAtRight.Add(new StartOrEndBandRectangle(startTrueEndFalse: false, bandRectangle));
+			indexedBandRectangles.Add(right, newEndsAtRight);
 		}
-		return sortedDictionary;
+		return indexedBandRectangles;
 	}
 
 	/// <summary>
@@ -1320,44 +1320,44 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			return;
 		}
-		List<StartOrEndBandRectangle> list = new List<StartOrEndBandRectangle>();
+		List<StartOrEndBandRectangle> activeBands = new List<StartOrEndBandRectangle>();
 		int previousKey = -1;
 		foreach (KeyValuePair<int, List<StartOrEndBandRectangle>> indexedBandRectangle in indexedBandRectangles)
 		{
-			List<SpecificBand> list2 = new List<SpecificBand>();
-			for (int i = 0; i < list.Count; i++)
+			List<SpecificBand> stackedBands = new List<SpecificBand>();
+			for (int i = 0; i < activeBands.Count; i++)
 			{
-				StartOrEndBandRectangle startOrEndBandRectangle = list[i];
+				StartOrEndBandRectangle startOrEndBandRectangle = activeBands[i];
 				Rectangle pixelRect = startOrEndBandRectangle.BandRectangle.PixelRect;
-				// list2 grows as i goes down the stack, so each mini rectangle lists every band
+				// stackedBands grows as i goes down the stack, so each mini rectangle lists every band
 				// from the top down to this one.
-				list2.Add(startOrEndBandRectangle.BandRectangle.SpecificBands[0]);
-				Rectangle rectangle = new Rectangle(new Point(previousKey, startOrEndBandRectangle.BandRectangle.PixelRect.Top), new Size(indexedBandRectangle.Key - previousKey, ((i < list.Count - 1) ? list[i + 1].BandRectangle.PixelRect.Top : pixelRect.Bottom) - pixelRect.Top));
+				stackedBands.Add(startOrEndBandRectangle.BandRectangle.SpecificBands[0]);
+				Rectangle rectangle = new Rectangle(new Point(previousKey, startOrEndBandRectangle.BandRectangle.PixelRect.Top), new Size(indexedBandRectangle.Key - previousKey, ((i < activeBands.Count - 1) ? activeBands[i + 1].BandRectangle.PixelRect.Top : pixelRect.Bottom) - pixelRect.Top));
 				rectangle.Intersect(ClientRectangle);
 				if (rectangle.Width > 0)
 				{
-					BandMiniRectangle item = new BandMiniRectangle(new List<SpecificBand>(list2), rectangle);
-					bandMiniRectangleList.Add(item);
+					BandMiniRectangle miniRectangle = new BandMiniRectangle(new List<SpecificBand>(stackedBands), rectangle);
+					bandMiniRectangleList.Add(miniRectangle);
 				}
 			}
 			// Bands whose right edge lies at or before this key have ended and are removed. This
 			// happens before the bands starting here are added, so a band never overlaps itself at
 			// its own edge.
-			for (int activeIndex = list.Count - 1; activeIndex >= 0; activeIndex--)
+			for (int activeIndex = activeBands.Count - 1; activeIndex >= 0; activeIndex--)
 			{
-				if (list[activeIndex].BandRectangle.PixelRect.Right <= indexedBandRectangle.Key)
+				if (activeBands[activeIndex].BandRectangle.PixelRect.Right <= indexedBandRectangle.Key)
 				{
-					list.RemoveAt(activeIndex);
+					activeBands.RemoveAt(activeIndex);
 				}
 			}
-			foreach (StartOrEndBandRectangle item2 in indexedBandRectangle.Value)
+			foreach (StartOrEndBandRectangle edge in indexedBandRectangle.Value)
 			{
-				if (item2.StartTrueEndFalse)
+				if (edge.StartTrueEndFalse)
 				{
-					list.Add(item2);
+					activeBands.Add(edge);
 				}
 			}
-			list.Sort(StartOrEndBandRectangle.CompareWithPixelsHeightOnlyInverse);
+			activeBands.Sort(StartOrEndBandRectangle.CompareWithPixelsHeightOnlyInverse);
 			previousKey = indexedBandRectangle.Key;
 		}
 	}
@@ -1391,47 +1391,47 @@ public class SpectrumSlaveChart : SlaveChart
 				return false;
 			}
 		}
-		List<BandMiniRectangle> list = new List<BandMiniRectangle>();
+		List<BandMiniRectangle> ownMiniRectangles = new List<BandMiniRectangle>();
 		if (!lineFound)
 		{
 			BandMiniRectangleSorter bandMiniRectangleSorter = new BandMiniRectangleSorter();
 			bandMiniRectangleSorter.Point = labelPointLocationProposal;
-			list = new List<BandMiniRectangle>(bandMiniRectangleList);
-			list.RemoveAll((BandMiniRectangle x) => x.SpecificBands.Find((SpecificBand y) => y.BandInformation == bandInfo) == null);
+			ownMiniRectangles = new List<BandMiniRectangle>(bandMiniRectangleList);
+			ownMiniRectangles.RemoveAll((BandMiniRectangle x) => x.SpecificBands.Find((SpecificBand y) => y.BandInformation == bandInfo) == null);
 			// Candidates are sorted by how many bands they stack (fewest first), then by Manhattan
 			// distance to the proposed point.
-			list.Sort(bandMiniRectangleSorter.CompareWithDistanceToPointAndNbSpecificBands);
+			ownMiniRectangles.Sort(bandMiniRectangleSorter.CompareWithDistanceToPointAndNbSpecificBands);
 			if (topLimited || chartBandMetadata.bandMetadata.ShowCollapsed)
 			{
-				foreach (BandMiniRectangle item in list)
+				foreach (BandMiniRectangle miniRectangle in ownMiniRectangles)
 				{
-					Rectangle pixelRect = item.PixelRect;
+					Rectangle pixelRect = miniRectangle.PixelRect;
 					if (pixelRect.Top <= improvedClientRectangle.Top || pixelRect.Top >= improvedClientRectangle.Bottom)
 					{
 						continue;
 					}
-					SpecificBand specificBand = item.SpecificBands.Find((SpecificBand x) => x.BandInformation == bandInfo);
+					SpecificBand specificBand = miniRectangle.SpecificBands.Find((SpecificBand x) => x.BandInformation == bandInfo);
 					// A top line shared with other bands is only accepted if no higher mini
 					// rectangle at the same X already belongs to this band. The remaining other
 					// bands must also fully contain this band's frequency range, so the line
 					// cannot be mistaken for theirs.
-					if (item.SpecificBands.Count > 1)
+					if (miniRectangle.SpecificBands.Count > 1)
 					{
-						List<SpecificBand> list2 = item.SpecificBands.FindAll((SpecificBand x) => x.BandInformation != bandInfo);
+						List<SpecificBand> otherBands = miniRectangle.SpecificBands.FindAll((SpecificBand x) => x.BandInformation != bandInfo);
 						bool topLineUsable = true;
-						foreach (BandMiniRectangle bandMiniRectangle2 in bandMiniRectangleList)
+						foreach (BandMiniRectangle higherMiniRectangle in bandMiniRectangleList)
 						{
-							if (bandMiniRectangle2 != item && bandMiniRectangle2.PixelRect.X == pixelRect.X)
+							if (higherMiniRectangle != miniRectangle && higherMiniRectangle.PixelRect.X == pixelRect.X)
 							{
-								int top = bandMiniRectangle2.PixelRect.Top;
-								if (top < pixelRect.Top && bandMiniRectangle2.SpecificBands.Contains(specificBand))
+								int top = higherMiniRectangle.PixelRect.Top;
+								if (top < pixelRect.Top && higherMiniRectangle.SpecificBands.Contains(specificBand))
 								{
 									topLineUsable = false;
 									break;
 								}
 								if (top < pixelRect.Top)
 								{
-									list2.RemoveAll((SpecificBand x) => bandMiniRectangle2.SpecificBands.Contains(x));
+									otherBands.RemoveAll((SpecificBand x) => higherMiniRectangle.SpecificBands.Contains(x));
 								}
 							}
 						}
@@ -1439,9 +1439,9 @@ public class SpectrumSlaveChart : SlaveChart
 						{
 							continue;
 						}
-						foreach (SpecificBand item2 in list2)
+						foreach (SpecificBand otherBand in otherBands)
 						{
-							if (item2.BandInformation.Result.Lower > specificBand.BandInformation.Result.Lower || item2.BandInformation.Result.Upper < specificBand.BandInformation.Result.Upper)
+							if (otherBand.BandInformation.Result.Lower > specificBand.BandInformation.Result.Lower || otherBand.BandInformation.Result.Upper < specificBand.BandInformation.Result.Upper)
 							{
 								topLineUsable = false;
 								break;
@@ -1464,25 +1464,25 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			if (!lineFound)
 			{
-				foreach (BandMiniRectangle item3 in list)
+				foreach (BandMiniRectangle miniRectangle in ownMiniRectangles)
 				{
-					Rectangle pixelRect2 = item3.PixelRect;
-					if (pixelRect2.Height == 0)
+					Rectangle pixelRect = miniRectangle.PixelRect;
+					if (pixelRect.Height == 0)
 					{
 						continue;
 					}
-					int leftEdgeBottom = item3.PixelRect.Bottom;
-					int rightEdgeBottom = item3.PixelRect.Bottom;
-					SpecificBand specificBand2 = item3.SpecificBands.Find((SpecificBand x) => x.BandInformation == bandInfo);
+					int leftEdgeBottom = miniRectangle.PixelRect.Bottom;
+					int rightEdgeBottom = miniRectangle.PixelRect.Bottom;
+					SpecificBand specificBand = miniRectangle.SpecificBands.Find((SpecificBand x) => x.BandInformation == bandInfo);
 					bool edgeUsable = true;
-					if (pixelRect2.Left > improvedClientRectangle.Left && pixelRect2.Left < improvedClientRectangle.Right)
+					if (pixelRect.Left > improvedClientRectangle.Left && pixelRect.Left < improvedClientRectangle.Right)
 					{
-						foreach (BandMiniRectangle bandMiniRectangle3 in bandMiniRectangleList)
+						foreach (BandMiniRectangle leftNeighbour in bandMiniRectangleList)
 						{
 							// An edge is only used if it is a real band edge, that is, no
 							// neighbouring mini rectangle of the same band continues on the other
 							// side.
-							if (pixelRect2.Left == bandMiniRectangle3.PixelRect.Right && bandMiniRectangle3.SpecificBands.Contains(specificBand2))
+							if (pixelRect.Left == leftNeighbour.PixelRect.Right && leftNeighbour.SpecificBands.Contains(specificBand))
 							{
 								edgeUsable = false;
 								break;
@@ -1490,20 +1490,20 @@ public class SpectrumSlaveChart : SlaveChart
 						}
 						if (edgeUsable)
 						{
-							lineStart = pixelRect2.Location;
-							lineEnd = new Point(pixelRect2.Left, leftEdgeBottom);
+							lineStart = pixelRect.Location;
+							lineEnd = new Point(pixelRect.Left, leftEdgeBottom);
 							lineFound = true;
 							break;
 						}
 					}
-					if (pixelRect2.Right >= improvedClientRectangle.Right || pixelRect2.Right <= improvedClientRectangle.Left)
+					if (pixelRect.Right >= improvedClientRectangle.Right || pixelRect.Right <= improvedClientRectangle.Left)
 					{
 						continue;
 					}
 					edgeUsable = true;
-					foreach (BandMiniRectangle bandMiniRectangle4 in bandMiniRectangleList)
+					foreach (BandMiniRectangle rightNeighbour in bandMiniRectangleList)
 					{
-						if (pixelRect2.Right == bandMiniRectangle4.PixelRect.Left && bandMiniRectangle4.SpecificBands.Contains(specificBand2))
+						if (pixelRect.Right == rightNeighbour.PixelRect.Left && rightNeighbour.SpecificBands.Contains(specificBand))
 						{
 							edgeUsable = false;
 							break;
@@ -1511,8 +1511,8 @@ public class SpectrumSlaveChart : SlaveChart
 					}
 					if (edgeUsable)
 					{
-						lineStart = new Point(pixelRect2.Right, pixelRect2.Top);
-						lineEnd = new Point(pixelRect2.Right, rightEdgeBottom);
+						lineStart = new Point(pixelRect.Right, pixelRect.Top);
+						lineEnd = new Point(pixelRect.Right, rightEdgeBottom);
 						lineFound = true;
 						break;
 					}
@@ -1537,7 +1537,7 @@ public class SpectrumSlaveChart : SlaveChart
 		}
 		else
 		{
-			labelPoint = FindFreeLabelLocation(gfx, list, chartBandMetadata, bandInfo, labelPointLocationProposal, !thisTakesTooLong, notBehindMouseCursor);
+			labelPoint = FindFreeLabelLocation(gfx, ownMiniRectangles, chartBandMetadata, bandInfo, labelPointLocationProposal, !thisTakesTooLong, notBehindMouseCursor);
 			if (labelPoint != Point.Empty)
 			{
 				// A free point inside the band gets a minimum label-line distance of 20 px and a
