@@ -590,7 +590,7 @@ namespace qualelia.View.FFT
 			return retval;
 		}
 
-		double GetOffsetForTicketValues()
+		double GetOffsetForTickValues()
 		{
 			return parent.Offset;
 		}
@@ -600,7 +600,7 @@ namespace qualelia.View.FFT
 			DoubleTickList tl;
 
 			double factor = GetFactorForTickValues();
-			double offset = GetOffsetForTicketValues();
+			double offset = GetOffsetForTickValues();
 
 			// A zero factor gives an empty tick list instead of dividing by zero.
 			if (factor == 0)
