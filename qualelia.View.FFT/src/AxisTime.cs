@@ -564,7 +564,7 @@ namespace qualelia.View.FFT
             // milliseconds.
             if (this.Manager.GetView().Manager.LayoutManager.OldestPlaneInFront)
             {
-                long delta = (long)axisValueMs * 10000;
+                long delta = (long)axisValueMs * TimeSpan.TicksPerMillisecond;
                 return frontCenterTime + delta;
             }
             else
@@ -572,8 +572,8 @@ namespace qualelia.View.FFT
                 // With the newest plane in front, axis value 0 lies one manual range before the
                 // front centre time. With a 1000 ms range, axis 250 gives front - 10,000,000 +
                 // 2,500,000 ticks.
-                long manualRange = (long)this.ManualTimeRangeMs * 10000;
-                long rightDelta = (long)axisValueMs * 10000;
+                long manualRange = (long)this.ManualTimeRangeMs * TimeSpan.TicksPerMillisecond;
+                long rightDelta = (long)axisValueMs * TimeSpan.TicksPerMillisecond;
                 long leftDelta = frontCenterTime - (manualRange) + rightDelta;
                 return leftDelta;
             }
@@ -681,17 +681,17 @@ namespace qualelia.View.FFT
 
             if (atManager.Manager.LayoutManager.OldestPlaneInFront)
             {
-                return (realTime - frontCenterTime) / 10000;
+                return (realTime - frontCenterTime) / TimeSpan.TicksPerMillisecond;
             }
             else
             {
                 // With the newest plane in front, axis time counts from the left edge of the
                 // manual range. With a 2000 ms range, a plane 500 ms before the front centre maps
                 // to 2000 - 500 = 1500.
-                long manualRange = manualTimeRangeMs * 10000L;
+                long manualRange = manualTimeRangeMs * TimeSpan.TicksPerMillisecond;
                 long midDelta = frontCenterTime - realTime;
                 long leftDelta = (manualRange) - midDelta;
-                return leftDelta / 10000;
+                return leftDelta / TimeSpan.TicksPerMillisecond;
             }
         }
     }
