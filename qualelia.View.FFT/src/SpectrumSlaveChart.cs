@@ -231,7 +231,7 @@ public class SpectrumSlaveChart : SlaveChart
 			// Top value of the band: the peak or the RMS when the band ends there and that value
 			// is active, 0 for collapsed bands, and the scale maximum otherwise. A band that ends
 			// at Peak but has no active peak ends at 0.0.
-			double value = (double)((endsAt == BandEndsAt.Peak && bandInformation.Result.PeakActive && !showCollapsed) ? bandInformation.Result.Peak : ((endsAt == BandEndsAt.RMS && bandInformation.Result.RMSActive && !showCollapsed) ? bandInformation.Result.RMS : ((endsAt != 0 || showCollapsed) ? 0.0 : valueScale.Max)));
+			double value = (double)((endsAt == BandEndsAt.Peak && bandInformation.Result.PeakActive && !showCollapsed) ? bandInformation.Result.Peak : ((endsAt == BandEndsAt.RMS && bandInformation.Result.RMSActive && !showCollapsed) ? bandInformation.Result.RMS : ((endsAt != BandEndsAt.TopOfGraph || showCollapsed) ? 0.0 : valueScale.Max)));
 			int top = valueScale.TransformToPixel(value) + offset.Height;
 			// The bottom is the scale minimum when bands start at the bottom, otherwise the pixel
 			// of value 0.
@@ -1749,7 +1749,7 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 				Color color = slaveManager.ResourceSettings.colorPool[curve.ColorIndex];
 				slaveManager.ResourceManager.ManagedSpecialPen(color, 2, false);
-				string frequencyUnit = ((slaveManager.AllSlavesManager.View.GetInputMode() != 0) ? Resources.Order : ((!(slaveManager.AllSlavesManager.View.GetCurveSettings(curve.GetCurveId()) is FFTCurveSettings fFTCurveSettings) || !fFTCurveSettings.FrequencyUnitInCPM) ? Resources.Hz : "CPM"));
+				string frequencyUnit = ((slaveManager.AllSlavesManager.View.GetInputMode() != FFTInputMode.Time) ? Resources.Order : ((!(slaveManager.AllSlavesManager.View.GetCurveSettings(curve.GetCurveId()) is FFTCurveSettings fFTCurveSettings) || !fFTCurveSettings.FrequencyUnitInCPM) ? Resources.Hz : "CPM"));
 				int max = valueScale.TransformToPixel(valueScale.Max) + top;
 				int min = valueScale.TransformToPixel(valueScale.Min) + top;
 				int collapsedTop = (int)((double)min - wideBandsCollapsedVisualFraction * (double)(min - max));
