@@ -1153,12 +1153,12 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			gfx.Restore(gfxState);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			// Any paint error is logged and rethrown with the stack text. An overflow while
 			// painting bands or markers is only logged.
-			garroVik.DebugFormat("Exception in paint of this spectrum chart " + ex2.Message + "  Stack trace = " + Environment.StackTrace);
-			throw new Exception("Exception in paint of this spectrum chart " + ex2.Message + "  Stack trace = " + Environment.StackTrace);
+			garroVik.DebugFormat("Exception in paint of this spectrum chart " + ex.Message + "  Stack trace = " + Environment.StackTrace);
+			throw new Exception("Exception in paint of this spectrum chart " + ex.Message + "  Stack trace = " + Environment.StackTrace);
 		}
 	}
 
@@ -1226,9 +1226,9 @@ public class SpectrumSlaveChart : SlaveChart
 					obsoleteMetadata.Add(item3);
 				}
 			}
-			foreach (ChartBandMetadata item4 in obsoleteMetadata)
+			foreach (ChartBandMetadata obsolete in obsoleteMetadata)
 			{
-				curveBandMetadata.Remove(item4);
+				curveBandMetadata.Remove(obsolete);
 			}
 		}
 	}
@@ -2439,37 +2439,37 @@ public class SpectrumSlaveChart : SlaveChart
 			stringFormat.LineAlignment = StringAlignment.Center;
 			stringFormat.Alignment = StringAlignment.Center;
 		}
-		foreach (BandLabel label2 in labels)
+		foreach (BandLabel label in labels)
 		{
 			// The box is filled with the chart background so that curves behind it do not show
 			// through the text.
-			gfx.FillRectangle(background, label2.Rect);
-			Color labelColor = (label2.Highlight ? GetHighlightedColor(label2.BandColor) : label2.BandColor);
+			gfx.FillRectangle(background, label.Rect);
+			Color labelColor = (label.Highlight ? GetHighlightedColor(label.BandColor) : label.BandColor);
 			MakeColorDarkEnough(ref labelColor);
 			slaveManager.ResourceManager.ManagedBrush(labelColor, false);
 			Pen actPen = slaveManager.ResourceManager.ManagedSpecialPen(labelColor, 1, false);
 			string boxText = "";
-			for (int j = 0; j < label2.Texts.Count; j++)
+			for (int j = 0; j < label.Texts.Count; j++)
 			{
 				if (j != 0)
 				{
 					boxText += "\n";
 				}
-				boxText += label2.Texts[j];
+				boxText += label.Texts[j];
 			}
 			if (!Printing)
 			{
-				TextRenderer.DrawText(gfx, boxText, fontLabel, label2.Rect, labelColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
+				TextRenderer.DrawText(gfx, boxText, fontLabel, label.Rect, labelColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
 			}
 			else
 			{
-				gfx.DrawString(boxText, fontLabel, slaveManager.ResourceManager.ManagedBrush(labelColor, false), (RectangleF)label2.Rect, stringFormat);
+				gfx.DrawString(boxText, fontLabel, slaveManager.ResourceManager.ManagedBrush(labelColor, false), (RectangleF)label.Rect, stringFormat);
 			}
-			gfx.DrawRectangle(actPen, label2.Rect);
-			if (label2.DiamondLocation != Point.Empty)
+			gfx.DrawRectangle(actPen, label.Rect);
+			if (label.DiamondLocation != Point.Empty)
 			{
-				MoveDiamondTo(label2.DiamondLocation);
-				gfx.FillPath(slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.colorPool[label2.CurveColorIndex], false), diamond);
+				MoveDiamondTo(label.DiamondLocation);
+				gfx.FillPath(slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.colorPool[label.CurveColorIndex], false), diamond);
 				gfx.DrawPath(actPen, diamond);
 			}
 		}
@@ -2751,7 +2751,7 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	public static void PaintTriangle(Graphics gfx, Color color, ResourceManager resourceManager, Point triangleLocation, int direction, bool addOffset = false)
 	{
-		Brush background = resourceManager.ManagedBrush(color, false);
+		Brush brush = resourceManager.ManagedBrush(color, false);
 		GraphicsState state = gfx.Save();
 		int angle = direction * 90;
 		gfx.TranslateTransform((float)triangleLocation.X, (float)triangleLocation.Y);
@@ -2770,7 +2770,7 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			gfx.RotateTransform((float)(-angle));
 		}
-		gfx.FillPath(background, triangleGraphicsPathUp);
+		gfx.FillPath(brush, triangleGraphicsPathUp);
 		gfx.Restore(state);
 	}
 
@@ -3454,19 +3454,19 @@ public class SpectrumSlaveChart : SlaveChart
 	private string GetAlertAndAlarmStatusString(BandInformation bandInformation, string notAvailableString)
 	{
 		string text = string.Empty;
-		GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, notAvailableString, out var status);
-		GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, notAvailableString, out var status2);
-		if (status == 0 && status2 == 0)
+		GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, notAvailableString, out var alertStatus);
+		GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, notAvailableString, out var alarmStatus);
+		if (alertStatus == 0 && alarmStatus == 0)
 		{
 			return notAvailableString;
 		}
-		if (status <= 1 && status2 <= 1)
+		if (alertStatus <= 1 && alarmStatus <= 1)
 		{
 			return Resources.AlertsAndAlarmsOk;
 		}
-		if (status == 2 || status == 4)
+		if (alertStatus == 2 || alertStatus == 4)
 		{
-			if (status2 == 2 || status2 == 4)
+			if (alarmStatus == 2 || alarmStatus == 4)
 			{
 				if (!string.IsNullOrEmpty(text))
 				{
@@ -3491,9 +3491,9 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 			}
 		}
-		if (status == 3 || status == 4)
+		if (alertStatus == 3 || alertStatus == 4)
 		{
-			if (status2 == 3 || status2 == 4)
+			if (alarmStatus == 3 || alarmStatus == 4)
 			{
 				if (!string.IsNullOrEmpty(text))
 				{
@@ -4026,9 +4026,9 @@ public class SpectrumSlaveChart : SlaveChart
 					bool occupied = false;
 					if (!ignoreOthers)
 					{
-						foreach (BandLabel label2 in labels)
+						foreach (BandLabel label in labels)
 						{
-							if (label2.Rect.IntersectsWith(candidate))
+							if (label.Rect.IntersectsWith(candidate))
 							{
 								occupied = true;
 								break;
@@ -4057,9 +4057,9 @@ public class SpectrumSlaveChart : SlaveChart
 					}
 					if (!ignoreOthers)
 					{
-						foreach (BandLabel label3 in labels)
+						foreach (BandLabel label in labels)
 						{
-							Point startPoint = label3.Line.StartPoint;
+							Point startPoint = label.Line.StartPoint;
 							startPoint.Offset(-dotRadius, -dotRadius);
 							if (candidate.IntersectsWith(new Rectangle(startPoint, dotArea)))
 							{
@@ -4109,25 +4109,25 @@ public class SpectrumSlaveChart : SlaveChart
 				bool closeEnoughToLabel = true;
 				if (doNotLimitTime)
 				{
-					int k2 = 0;
+					int attempt = 0;
 					bool retry = true;
 					// Up to 5 tries. Each try after the first moves the comparison point along the
 					// other label line by a random amount, so a near miss is not always judged the
 					// same way.
-					while (k2 < 5 && retry)
+					while (attempt < 5 && retry)
 					{
 						closeEnoughToLabel = true;
-						foreach (BandLabel label4 in labels)
+						foreach (BandLabel label in labels)
 						{
-							LabelLine line = label4.Line;
-							Point nearestPointOnLine2 = GetNearestPointOnLine(nearestPointOnLine, line.StartPoint, line.EndPoint, k2);
-							if (Math.Abs(nearestPointOnLine2.X - nearestPointOnLine.X) + Math.Abs(nearestPointOnLine2.Y - nearestPointOnLine.Y) < minimumLineDistance)
+							LabelLine line = label.Line;
+							Point otherLinePoint = GetNearestPointOnLine(nearestPointOnLine, line.StartPoint, line.EndPoint, attempt);
+							if (Math.Abs(otherLinePoint.X - nearestPointOnLine.X) + Math.Abs(otherLinePoint.Y - nearestPointOnLine.Y) < minimumLineDistance)
 							{
 								closeEnoughToLabel = false;
 								break;
 							}
 						}
-						k2++;
+						attempt++;
 						retry = !closeEnoughToLabel;
 					}
 					if (closeEnoughToLabel)
