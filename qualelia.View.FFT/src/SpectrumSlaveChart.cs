@@ -1204,19 +1204,19 @@ public class SpectrumSlaveChart : SlaveChart
 				continue;
 			}
 			List<int> configuredBandNumbers = new List<int>();
-			foreach (ViewBandMetadata bandMetadatum in curveSettings.BandMetadata)
+			foreach (ViewBandMetadata viewBandMetadata in curveSettings.BandMetadata)
 			{
-				if (dictionary.TryGetValue(bandMetadatum.BandNumber, out var existingMetadata))
+				if (dictionary.TryGetValue(viewBandMetadata.BandNumber, out var existingMetadata))
 				{
-					existingMetadata.bandMetadata = bandMetadatum;
+					existingMetadata.bandMetadata = viewBandMetadata;
 				}
 				else
 				{
 					ChartBandMetadata chartBandMetadata = new ChartBandMetadata();
-					chartBandMetadata.bandMetadata = bandMetadatum;
+					chartBandMetadata.bandMetadata = viewBandMetadata;
 					curveBandMetadata.Add(chartBandMetadata);
 				}
-				configuredBandNumbers.Add(bandMetadatum.BandNumber);
+				configuredBandNumbers.Add(viewBandMetadata.BandNumber);
 			}
 			List<ChartBandMetadata> obsoleteMetadata = new List<ChartBandMetadata>();
 			foreach (ChartBandMetadata item3 in curveBandMetadata)
@@ -1241,11 +1241,11 @@ public class SpectrumSlaveChart : SlaveChart
 
 	protected ChartBandMetadata GetChartBandMetadataWithBandNumber(int bandNumber, List<ChartBandMetadata> bandMetadataList)
 	{
-		foreach (ChartBandMetadata bandMetadatum in bandMetadataList)
+		foreach (ChartBandMetadata candidate in bandMetadataList)
 		{
-			if (bandMetadatum.bandMetadata.BandNumber == bandNumber)
+			if (candidate.bandMetadata.BandNumber == bandNumber)
 			{
-				return bandMetadatum;
+				return candidate;
 			}
 		}
 		return null;
@@ -1697,9 +1697,9 @@ public class SpectrumSlaveChart : SlaveChart
 		Brush background = slaveManager.ResourceManager.ManagedBrush(slaveManager.ResourceSettings.chartColor, false);
 		Font fontLabel = slaveManager.ResourceSettings.scaledFontLabel.ActualFont;
 		List<SpectrumSlaveCurve> curves = new List<SpectrumSlaveCurve>();
-		foreach (SlaveCurve curf in slaveManager.AcManager.Curves)
+		foreach (SlaveCurve slaveCurve in slaveManager.AcManager.Curves)
 		{
-			curves.Add(curf as SpectrumSlaveCurve);
+			curves.Add(slaveCurve as SpectrumSlaveCurve);
 		}
 		// Holding Ctrl shows hover labels even when their settings are off. This never applies
 		// when printing.
@@ -2248,11 +2248,11 @@ public class SpectrumSlaveChart : SlaveChart
 						{
 							int eventNumber = eventResult.EventNumber;
 							ViewBandEventMetadata viewBandEventMetadata = null;
-							foreach (ViewBandEventMetadata bandEventMetadatum in chartBandMetadata.bandMetadata.BandEventMetadata)
+							foreach (ViewBandEventMetadata eventMetadata in chartBandMetadata.bandMetadata.BandEventMetadata)
 							{
-								if (bandEventMetadatum.EventNumber == eventNumber)
+								if (eventMetadata.EventNumber == eventNumber)
 								{
-									viewBandEventMetadata = bandEventMetadatum;
+									viewBandEventMetadata = eventMetadata;
 								}
 							}
 							if (viewBandEventMetadata == null || ((viewBandEventMetadata.Type == BandEventType.Alert || viewBandEventMetadata.Type == BandEventType.Lower) && !bandsAndEventsSettings.ShowAlertsOrLower) || ((viewBandEventMetadata.Type == BandEventType.Alarm || viewBandEventMetadata.Type == BandEventType.Upper) && !bandsAndEventsSettings.ShowAlarmsOrUpper))
