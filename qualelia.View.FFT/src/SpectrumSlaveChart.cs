@@ -2992,50 +2992,50 @@ public class SpectrumSlaveChart : SlaveChart
 			case 12:
 				if (bandInformation != null)
 				{
-					EventResult eventResult9 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 2);
-					replacement = ((eventResult9 != null) ? FormatDouble(eventResult9.Limit, width, precision) : null);
+					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 2);
+					replacement = ((eventResult != null) ? FormatDouble(eventResult.Limit, width, precision) : null);
 				}
 				break;
 			case 13:
 				if (bandInformation != null)
 				{
-					EventResult eventResult8 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
-					replacement = ((eventResult8 != null) ? FormatDouble(eventResult8.Limit, width, precision) : null);
+					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
+					replacement = ((eventResult != null) ? FormatDouble(eventResult.Limit, width, precision) : null);
 				}
 				break;
 			case 14:
 				if (bandInformation != null)
 				{
-					EventResult eventResult5 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 3);
-					replacement = ((eventResult5 != null) ? FormatDouble(eventResult5.Limit, width, precision) : null);
+					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 3);
+					replacement = ((eventResult != null) ? FormatDouble(eventResult.Limit, width, precision) : null);
 				}
 				break;
 			case 15:
 				if (bandInformation != null)
 				{
-					EventResult eventResult2 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 1);
-					replacement = ((eventResult2 != null) ? FormatDouble(eventResult2.Limit, width, precision) : null);
+					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 1);
+					replacement = ((eventResult != null) ? FormatDouble(eventResult.Limit, width, precision) : null);
 				}
 				break;
 			case 16:
 				if (bandInformation != null)
 				{
-					EventResult eventResult4 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 2);
-					replacement = ((bandInformation.Result.RMSActive && eventResult4 != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult4.Limit, width, precision) : null);
+					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 2);
+					replacement = ((bandInformation.Result.RMSActive && eventResult != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult.Limit, width, precision) : null);
 				}
 				break;
 			case 17:
 				if (bandInformation != null)
 				{
-					EventResult eventResult6 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
-					replacement = ((bandInformation.Result.PeakActive && eventResult6 != null) ? FormatDouble(100.0 * bandInformation.Result.Peak / eventResult6.Limit, width, precision) : null);
+					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
+					replacement = ((bandInformation.Result.PeakActive && eventResult != null) ? FormatDouble(100.0 * bandInformation.Result.Peak / eventResult.Limit, width, precision) : null);
 				}
 				break;
 			case 18:
 				if (bandInformation != null)
 				{
-					EventResult eventResult3 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 3);
-					replacement = ((bandInformation.Result.RMSActive && eventResult3 != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult3.Limit, width, precision) : null);
+					EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 3);
+					replacement = ((bandInformation.Result.RMSActive && eventResult != null) ? FormatDouble(100.0 * bandInformation.Result.RMS / eventResult.Limit, width, precision) : null);
 				}
 				break;
 			case 19:
@@ -3106,10 +3106,10 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					break;
 				}
-				EventResult eventResult10 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == eventNumber);
-				if (eventResult10 != null)
+				EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == eventNumber);
+				if (eventResult != null)
 				{
-					replacement = FormatDouble(eventResult10.Limit, width, precision);
+					replacement = FormatDouble(eventResult.Limit, width, precision);
 				}
 				else
 				{
@@ -3123,13 +3123,13 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					break;
 				}
-				EventResult eventResult7 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == eventNumber);
-				if (eventResult7 != null)
+				EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == eventNumber);
+				if (eventResult != null)
 				{
 					double monitoredValue = ((eventNumber < 2) ? bandInformation.Result.Peak : bandInformation.Result.RMS);
 					// Percentage of limit. Events below 2 use the peak, others the RMS. Example:
 					// peak 3, limit 4 gives 75.
-					replacement = FormatDouble(monitoredValue / eventResult7.Limit * 100.0, width, precision);
+					replacement = FormatDouble(monitoredValue / eventResult.Limit * 100.0, width, precision);
 				}
 				else
 				{
@@ -3139,45 +3139,45 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			case 26:
 			{
-				List<CurveMetadata> curvesMetadata5 = slaveManager.View.GetCurvesMetadata();
-				if (curvesMetadata5 != null && curve != null)
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
+				if (curvesMetadata != null && curve != null)
 				{
-					CurveMetadata curveMetadata5 = curvesMetadata5.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
-					if (curveMetadata5 != null)
+					CurveMetadata curveMetadata = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
+					if (curveMetadata != null)
 					{
-						replacement = curveMetadata5.SignalName;
+						replacement = curveMetadata.SignalName;
 					}
 				}
 				break;
 			}
 			case 27:
 			{
-				List<CurveMetadata> curvesMetadata4 = slaveManager.View.GetCurvesMetadata();
-				if (curvesMetadata4 != null && curve != null)
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
+				if (curvesMetadata != null && curve != null)
 				{
-					CurveMetadata curveMetadata4 = curvesMetadata4.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
-					if (curveMetadata4 != null)
+					CurveMetadata curveMetadata = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
+					if (curveMetadata != null)
 					{
-						replacement = curveMetadata4.InputUnit;
+						replacement = curveMetadata.InputUnit;
 					}
 				}
 				break;
 			}
 			case 28:
 			{
-				List<CurveMetadata> curvesMetadata3 = slaveManager.View.GetCurvesMetadata();
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
-					replacement = curvesMetadata3.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).SpectrumUnit;
+					replacement = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).SpectrumUnit;
 				}
 				break;
 			}
 			case 29:
 			{
-				List<CurveMetadata> curvesMetadata2 = slaveManager.View.GetCurvesMetadata();
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
-					replacement = curvesMetadata2.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).Comment1;
+					replacement = curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).Comment1;
 				}
 				break;
 			}
@@ -3192,21 +3192,21 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			case 31:
 			{
-				List<CurveMetadata> curvesMetadata6 = slaveManager.View.GetCurvesMetadata();
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
 					// TimeBaseData is divided by 1e7, that is, read as 100 ns ticks turned into
 					// seconds.
-					replacement = (curvesMetadata6.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).TimeBaseData / 1E+07).ToString() + " " + Resources.SecondsAbbreviation;
+					replacement = (curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId())).TimeBaseData / 1E+07).ToString() + " " + Resources.SecondsAbbreviation;
 				}
 				break;
 			}
 			case 32:
 			{
-				List<CurveMetadata> curvesMetadata7 = slaveManager.View.GetCurvesMetadata();
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
-					curvesMetadata7.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
+					curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
 					if (manager.GetInteractiveMarkerX(out var x))
 					{
 						replacement = FormatDouble(x, width, precision);
@@ -3216,10 +3216,10 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			case 33:
 			{
-				List<CurveMetadata> curvesMetadata16 = slaveManager.View.GetCurvesMetadata();
+				List<CurveMetadata> curvesMetadata = slaveManager.View.GetCurvesMetadata();
 				if (curve != null)
 				{
-					curvesMetadata16.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
+					curvesMetadata.Find((CurveMetadata cmd) => cmd.CurveId.Equals(curve.GetCurveId()));
 					if (manager.GetInteractiveMarkerY(curve.GetCurveId(), out var y))
 					{
 						replacement = FormatDouble(y, width, precision);
@@ -3229,17 +3229,17 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			case 34:
 			{
-				int selectedRecord2 = slaveManager.View.GetSelectedRecord();
+				int selectedRecord = slaveManager.View.GetSelectedRecord();
 				if (curve != null)
 				{
-					ResultInformation fFTInformation = slaveManager.View.GetFFTInformation(selectedRecord2, curve.GetCurveId(), curve.BandCurveFunction);
-					if (fFTInformation != null && fFTInformation.TimeInformations.Count > 0)
+					ResultInformation resultInformation = slaveManager.View.GetFFTInformation(selectedRecord, curve.GetCurveId(), curve.BandCurveFunction);
+					if (resultInformation != null && resultInformation.TimeInformations.Count > 0)
 					{
 						// Takes the last time information of the selected record.
-						TimeInformation item = fFTInformation.TimeInformations[fFTInformation.TimeInformations.Count - 1];
-						if (item != null && item.minActive)
+						TimeInformation timeInformation = resultInformation.TimeInformations[resultInformation.TimeInformations.Count - 1];
+						if (timeInformation != null && timeInformation.minActive)
 						{
-							replacement = FormatDouble(item.min, width, precision);
+							replacement = FormatDouble(timeInformation.min, width, precision);
 						}
 					}
 				}
@@ -3247,16 +3247,16 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			case 35:
 			{
-				int selectedRecord7 = slaveManager.View.GetSelectedRecord();
+				int selectedRecord = slaveManager.View.GetSelectedRecord();
 				if (curve != null)
 				{
-					ResultInformation fFTInformation6 = slaveManager.View.GetFFTInformation(selectedRecord7, curve.GetCurveId(), curve.BandCurveFunction);
-					if (fFTInformation6 != null && fFTInformation6.TimeInformations.Count > 0)
+					ResultInformation resultInformation = slaveManager.View.GetFFTInformation(selectedRecord, curve.GetCurveId(), curve.BandCurveFunction);
+					if (resultInformation != null && resultInformation.TimeInformations.Count > 0)
 					{
-						TimeInformation item3 = fFTInformation6.TimeInformations[fFTInformation6.TimeInformations.Count - 1];
-						if (item3 != null && item3.maxActive)
+						TimeInformation timeInformation = resultInformation.TimeInformations[resultInformation.TimeInformations.Count - 1];
+						if (timeInformation != null && timeInformation.maxActive)
 						{
-							replacement = FormatDouble(item3.max, width, precision);
+							replacement = FormatDouble(timeInformation.max, width, precision);
 						}
 					}
 				}
@@ -3264,16 +3264,16 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			case 36:
 			{
-				int selectedRecord6 = slaveManager.View.GetSelectedRecord();
+				int selectedRecord = slaveManager.View.GetSelectedRecord();
 				if (curve != null)
 				{
-					ResultInformation fFTInformation5 = slaveManager.View.GetFFTInformation(selectedRecord6, curve.GetCurveId(), curve.BandCurveFunction);
-					if (fFTInformation5 != null && fFTInformation5.TimeInformations.Count > 0)
+					ResultInformation resultInformation = slaveManager.View.GetFFTInformation(selectedRecord, curve.GetCurveId(), curve.BandCurveFunction);
+					if (resultInformation != null && resultInformation.TimeInformations.Count > 0)
 					{
-						TimeInformation item2 = fFTInformation5.TimeInformations[fFTInformation5.TimeInformations.Count - 1];
-						if (item2 != null && item2.averageActive)
+						TimeInformation timeInformation = resultInformation.TimeInformations[resultInformation.TimeInformations.Count - 1];
+						if (timeInformation != null && timeInformation.averageActive)
 						{
-							replacement = FormatDouble(item2.average, width, precision);
+							replacement = FormatDouble(timeInformation.average, width, precision);
 						}
 					}
 				}
@@ -3281,16 +3281,16 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			case 37:
 			{
-				int selectedRecord8 = slaveManager.View.GetSelectedRecord();
+				int selectedRecord = slaveManager.View.GetSelectedRecord();
 				if (curve != null)
 				{
-					ResultInformation fFTInformation7 = slaveManager.View.GetFFTInformation(selectedRecord8, curve.GetCurveId(), curve.BandCurveFunction);
-					if (fFTInformation7 != null && fFTInformation7.TimeInformations.Count > 0)
+					ResultInformation resultInformation = slaveManager.View.GetFFTInformation(selectedRecord, curve.GetCurveId(), curve.BandCurveFunction);
+					if (resultInformation != null && resultInformation.TimeInformations.Count > 0)
 					{
-						TimeInformation item4 = fFTInformation7.TimeInformations[fFTInformation7.TimeInformations.Count - 1];
-						if (item4 != null && item4.rmsActive)
+						TimeInformation timeInformation = resultInformation.TimeInformations[resultInformation.TimeInformations.Count - 1];
+						if (timeInformation != null && timeInformation.rmsActive)
 						{
-							replacement = FormatDouble(item4.rms, width, precision);
+							replacement = FormatDouble(timeInformation.rms, width, precision);
 						}
 					}
 				}
@@ -3298,16 +3298,16 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			case 38:
 			{
-				int selectedRecord5 = slaveManager.View.GetSelectedRecord();
+				int selectedRecord = slaveManager.View.GetSelectedRecord();
 				if (curve != null)
 				{
-					ResultInformation fFTInformation3 = slaveManager.View.GetFFTInformation(selectedRecord5, curve.GetCurveId(), curve.BandCurveFunction);
-					if (fFTInformation3 != null && fFTInformation3.TimeInformations.Count > 0)
+					ResultInformation resultInformation = slaveManager.View.GetFFTInformation(selectedRecord, curve.GetCurveId(), curve.BandCurveFunction);
+					if (resultInformation != null && resultInformation.TimeInformations.Count > 0)
 					{
-						TimeInformation item = fFTInformation3.TimeInformations[fFTInformation3.TimeInformations.Count - 1];
-						if (item != null && item.crestActive)
+						TimeInformation timeInformation = resultInformation.TimeInformations[resultInformation.TimeInformations.Count - 1];
+						if (timeInformation != null && timeInformation.crestActive)
 						{
-							replacement = FormatDouble(item.crest, width, precision);
+							replacement = FormatDouble(timeInformation.crest, width, precision);
 						}
 					}
 				}
