@@ -1194,9 +1194,9 @@ public class SpectrumSlaveChart : SlaveChart
 				curveBandMetadata = BandMetadata[curve.GetCurveId()];
 			}
 			Dictionary<int, ChartBandMetadata> dictionary = new Dictionary<int, ChartBandMetadata>();
-			foreach (ChartBandMetadata item2 in curveBandMetadata)
+			foreach (ChartBandMetadata metadata in curveBandMetadata)
 			{
-				dictionary[item2.bandMetadata.BandNumber] = item2;
+				dictionary[metadata.bandMetadata.BandNumber] = metadata;
 			}
 			CurveSettings curveSettings = slaveManager.View.GetCurveSettings(curve.GetCurveId());
 			if (curveSettings == null)
@@ -1219,11 +1219,11 @@ public class SpectrumSlaveChart : SlaveChart
 				configuredBandNumbers.Add(viewBandMetadata.BandNumber);
 			}
 			List<ChartBandMetadata> obsoleteMetadata = new List<ChartBandMetadata>();
-			foreach (ChartBandMetadata item3 in curveBandMetadata)
+			foreach (ChartBandMetadata metadata in curveBandMetadata)
 			{
-				if (!configuredBandNumbers.Contains(item3.bandMetadata.BandNumber))
+				if (!configuredBandNumbers.Contains(metadata.bandMetadata.BandNumber))
 				{
-					obsoleteMetadata.Add(item3);
+					obsoleteMetadata.Add(metadata);
 				}
 			}
 			foreach (ChartBandMetadata obsolete in obsoleteMetadata)
@@ -1749,7 +1749,7 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 				Color color = slaveManager.ResourceSettings.colorPool[curve.ColorIndex];
 				slaveManager.ResourceManager.ManagedSpecialPen(color, 2, false);
-				string frequencyUnit = ((slaveManager.AllSlavesManager.View.GetInputMode() != FFTInputMode.Time) ? Resources.Order : ((!(slaveManager.AllSlavesManager.View.GetCurveSettings(curve.GetCurveId()) is FFTCurveSettings fFTCurveSettings) || !fFTCurveSettings.FrequencyUnitInCPM) ? Resources.Hz : "CPM"));
+				string frequencyUnit = ((slaveManager.AllSlavesManager.View.GetInputMode() != FFTInputMode.Time) ? Resources.Order : ((!(slaveManager.AllSlavesManager.View.GetCurveSettings(curve.GetCurveId()) is FFTCurveSettings fftCurveSettings) || !fftCurveSettings.FrequencyUnitInCPM) ? Resources.Hz : "CPM"));
 				int max = valueScale.TransformToPixel(valueScale.Max) + top;
 				int min = valueScale.TransformToPixel(valueScale.Min) + top;
 				int collapsedTop = (int)((double)min - wideBandsCollapsedVisualFraction * (double)(min - max));
@@ -1762,8 +1762,8 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					zeroLine = valueScale.TransformToPixel(valueScale.Min) + top;
 				}
-				var fFTSettings = curve.FFTSettings;
-				if (fFTSettings != null && fFTSettings.CalculationSettings.Component == FFTComponent.PolarMagnitude)
+				var fftSettings = curve.FFTSettings;
+				if (fftSettings != null && fftSettings.CalculationSettings.Component == FFTComponent.PolarMagnitude)
 				{
 					zeroLine = valueScale.TransformToPixel(valueScale.Min) + top;
 				}
@@ -1777,9 +1777,9 @@ public class SpectrumSlaveChart : SlaveChart
 				bool collapsedBandSupported = curve.CollapsedBandSupported;
 				List<ChartBandMetadata> curveBandMetadata = BandMetadata[curve.GetCurveId()];
 				Dictionary<int, ChartBandMetadata> dictionary = new Dictionary<int, ChartBandMetadata>();
-				foreach (ChartBandMetadata item2 in curveBandMetadata)
+				foreach (ChartBandMetadata metadata in curveBandMetadata)
 				{
-					dictionary[item2.bandMetadata.BandNumber] = item2;
+					dictionary[metadata.bandMetadata.BandNumber] = metadata;
 				}
 				foreach (BandInformation bandInfo in bandsInformations)
 				{
@@ -2900,9 +2900,9 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			PlaceholderInstance placeholderInstance = placeholderInstances[i];
 			ICurve curve = null;
-			if (placeholderInstance is qualelia.View.FFT.Placeholders.FFTViewPlaceholderInstance fFTViewPlaceholderInstance)
+			if (placeholderInstance is qualelia.View.FFT.Placeholders.FFTViewPlaceholderInstance fftViewPlaceholderInstance)
 			{
-				fFTViewPlaceholderInstance.GetAdditionalInformation(manager, out curve, out bandInformation, out chartBandMetadata, out eventNumber);
+				fftViewPlaceholderInstance.GetAdditionalInformation(manager, out curve, out bandInformation, out chartBandMetadata, out eventNumber);
 				if (curve == null)
 				{
 					continue;
@@ -3409,32 +3409,32 @@ public class SpectrumSlaveChart : SlaveChart
 		status = -1;
 		int peakEventNumber = (alertTrueAlarmFalse ? 0 : 1);
 		int rmsNumber = (alertTrueAlarmFalse ? 2 : 3);
-		EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == peakEventNumber);
-		EventResult eventResult2 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == rmsNumber);
-		if (eventResult == null && eventResult2 == null)
+		EventResult peakEventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == peakEventNumber);
+		EventResult rmsEventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == rmsNumber);
+		if (peakEventResult == null && rmsEventResult == null)
 		{
 			text = notAvailableString;
 			status = 0;
 			return text;
 		}
-		if ((eventResult == null || !eventResult.Value) && (eventResult2 == null || !eventResult2.Value))
+		if ((peakEventResult == null || !peakEventResult.Value) && (rmsEventResult == null || !rmsEventResult.Value))
 		{
 			text = (alertTrueAlarmFalse ? Resources.AlertsOk : Resources.AlarmsOk);
 			status = 1;
 			return text;
 		}
-		if (eventResult != null && eventResult.Value)
+		if (peakEventResult != null && peakEventResult.Value)
 		{
-			text = (alertTrueAlarmFalse ? Resources.PeakAlert : Resources.PeakAlarm) + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false) + " > " + FormatDouble(eventResult.Limit, highPrecision: false);
+			text = (alertTrueAlarmFalse ? Resources.PeakAlert : Resources.PeakAlarm) + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false) + " > " + FormatDouble(peakEventResult.Limit, highPrecision: false);
 			status = 2;
 		}
-		if (eventResult2 != null && eventResult2.Value)
+		if (rmsEventResult != null && rmsEventResult.Value)
 		{
 			if (!string.IsNullOrEmpty(text))
 			{
 				text += ", ";
 			}
-			text = text + (alertTrueAlarmFalse ? Resources.RMSAlert : Resources.RMSAlarm) + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(eventResult2.Limit, highPrecision: false);
+			text = text + (alertTrueAlarmFalse ? Resources.RMSAlert : Resources.RMSAlarm) + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(rmsEventResult.Limit, highPrecision: false);
 			if (status == 2)
 			{
 				status = 4;
@@ -3484,10 +3484,10 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					text += ", ";
 				}
-				EventResult eventResult2 = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
-				if (eventResult2 != null)
+				EventResult eventResult = bandInformation.Result.EventResults.Find((EventResult x) => x.EventNumber == 0);
+				if (eventResult != null)
 				{
-					text = text + Resources.PeakAlert + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false) + " > " + FormatDouble(eventResult2.Limit, highPrecision: false);
+					text = text + Resources.PeakAlert + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false) + " > " + FormatDouble(eventResult.Limit, highPrecision: false);
 				}
 			}
 		}
@@ -3499,8 +3499,8 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					text += ", ";
 				}
-				EventResult eventResult3 = bandInformation.Result.GetEventResult(3);
-				text = text + Resources.RMSAlarm + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(eventResult3.Limit, highPrecision: false);
+				EventResult eventResult = bandInformation.Result.GetEventResult(3);
+				text = text + Resources.RMSAlarm + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(eventResult.Limit, highPrecision: false);
 			}
 			else
 			{
@@ -3508,8 +3508,8 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					text += ", ";
 				}
-				EventResult eventResult4 = bandInformation.Result.GetEventResult(2);
-				text = text + Resources.RMSAlert + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(eventResult4.Limit, highPrecision: false);
+				EventResult eventResult = bandInformation.Result.GetEventResult(2);
+				text = text + Resources.RMSAlert + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(eventResult.Limit, highPrecision: false);
 			}
 		}
 		return text;
@@ -3655,12 +3655,12 @@ public class SpectrumSlaveChart : SlaveChart
 						double limit = evInfo.Limit;
 						if (bandFunctionDifferenceConfig.Enable)
 						{
-							EventResult evInfo2 = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
-							if (evInfo2 == null)
+							EventResult pairedEvent = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
+							if (pairedEvent == null)
 							{
 								continue;
 							}
-							limit -= evInfo2.Limit;
+							limit -= pairedEvent.Limit;
 						}
 						if (limit > maximum)
 						{
@@ -3713,12 +3713,12 @@ public class SpectrumSlaveChart : SlaveChart
 						double limit = evInfo.Limit;
 						if (bandFunctionDifferenceConfig.Enable)
 						{
-							EventResult evInfo2 = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
-							if (evInfo2 == null)
+							EventResult pairedEvent = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
+							if (pairedEvent == null)
 							{
 								continue;
 							}
-							limit -= evInfo2.Limit;
+							limit -= pairedEvent.Limit;
 						}
 						if (limit < minimum)
 						{
@@ -4185,14 +4185,14 @@ public class SpectrumSlaveChart : SlaveChart
 	/// </summary>
 	private static List<ClipperLib.IntPoint> GetPolygonOfLabelLine(Point p1, Point p2)
 	{
-		List<ClipperLib.IntPoint> list = new List<ClipperLib.IntPoint>();
-		list.Add(new ClipperLib.IntPoint((long)p1.X, (long)p1.Y));
-		list.Add(new ClipperLib.IntPoint((long)p2.X, (long)p2.Y));
-		List<List<ClipperLib.IntPoint>> list2 = ClipperLib.Clipper.OffsetPolygons(new List<List<ClipperLib.IntPoint>>
+		List<ClipperLib.IntPoint> linePolygon = new List<ClipperLib.IntPoint>();
+		linePolygon.Add(new ClipperLib.IntPoint((long)p1.X, (long)p1.Y));
+		linePolygon.Add(new ClipperLib.IntPoint((long)p2.X, (long)p2.Y));
+		List<List<ClipperLib.IntPoint>> offsetPolygons = ClipperLib.Clipper.OffsetPolygons(new List<List<ClipperLib.IntPoint>>
 		{
-			list
+			linePolygon
 		}, 4.0);
-		return list2[0];
+		return offsetPolygons[0];
 	}
 
 	public Color GetHighlightedColor(Color color)
@@ -4349,13 +4349,13 @@ public class SpectrumSlaveChart : SlaveChart
 	public List<BandAndGuid> GetHighlightedBands()
 	{
 		List<BandAndGuid> highlightedBands = new List<BandAndGuid>();
-		foreach (KeyValuePair<Guid, List<ChartBandMetadata>> item in BandMetadata)
+		foreach (KeyValuePair<Guid, List<ChartBandMetadata>> curveEntry in BandMetadata)
 		{
-			foreach (ChartBandMetadata item2 in item.Value)
+			foreach (ChartBandMetadata chartBandMetadata in curveEntry.Value)
 			{
-				if (item2.HighlightAnything)
+				if (chartBandMetadata.HighlightAnything)
 				{
-					highlightedBands.Add(new BandAndGuid(item.Key, item2.bandMetadata.BandNumber));
+					highlightedBands.Add(new BandAndGuid(curveEntry.Key, chartBandMetadata.bandMetadata.BandNumber));
 				}
 			}
 		}
