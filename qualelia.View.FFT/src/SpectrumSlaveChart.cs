@@ -1264,10 +1264,10 @@ public class SpectrumSlaveChart : SlaveChart
 		{
 			weightFirstColor = 1.0;
 		}
-		int red = (int)((double)(int)c1.R * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.R);
-		int green = (int)((double)(int)c1.G * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.G);
-		int blue = (int)((double)(int)c1.B * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.B);
-		return ControlPaint.Dark(Color.FromArgb((int)((double)(int)c1.A * weightFirstColor + (1.0 - weightFirstColor) * (double)(int)c2.A), red, green, blue), 0.35f);
+		int red = (int)(c1.R * weightFirstColor + (1.0 - weightFirstColor) * c2.R);
+		int green = (int)(c1.G * weightFirstColor + (1.0 - weightFirstColor) * c2.G);
+		int blue = (int)(c1.B * weightFirstColor + (1.0 - weightFirstColor) * c2.B);
+		return ControlPaint.Dark(Color.FromArgb((int)(c1.A * weightFirstColor + (1.0 - weightFirstColor) * c2.A), red, green, blue), 0.35f);
 	}
 
 	/// <summary>
@@ -2512,7 +2512,7 @@ public class SpectrumSlaveChart : SlaveChart
 		if (w3CBrightness > 220.0)
 		{
 			double factor = w3CBrightness / 220.0;
-			color = Color.FromArgb(byte.MaxValue, (int)((double)(int)color.R / factor), (int)((double)(int)color.G / factor), (int)((double)(int)color.B / factor));
+			color = Color.FromArgb(byte.MaxValue, (int)(color.R / factor), (int)(color.G / factor), (int)(color.B / factor));
 		}
 	}
 
