@@ -452,11 +452,11 @@ public class SpectrumSlaveChart : SlaveChart
 		Point point = new Point(0, 0);
 		Point[] points = new Point[5]
 		{
-			new Point(point.X - 4, point.Y),
-			new Point(point.X, point.Y + 4),
-			new Point(point.X + 4, point.Y),
-			new Point(point.X, point.Y - 4),
-			new Point(point.X - 4, point.Y)
+			new Point(point.X - diamondSize, point.Y),
+			new Point(point.X, point.Y + diamondSize),
+			new Point(point.X + diamondSize, point.Y),
+			new Point(point.X, point.Y - diamondSize),
+			new Point(point.X - diamondSize, point.Y)
 		};
 		diamond = new GraphicsPath();
 		diamond.AddLines(points);
@@ -2509,9 +2509,9 @@ public class SpectrumSlaveChart : SlaveChart
 	private void MakeColorDarkEnough(ref Color color)
 	{
 		double w3CBrightness = GetW3CBrightness(color);
-		if (w3CBrightness > 220.0)
+		if (w3CBrightness > maxBrightnessOfLabels)
 		{
-			double factor = w3CBrightness / 220.0;
+			double factor = w3CBrightness / maxBrightnessOfLabels;
 			color = Color.FromArgb(byte.MaxValue, (int)(color.R / factor), (int)(color.G / factor), (int)(color.B / factor));
 		}
 	}
@@ -2909,7 +2909,7 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 			}
 			text = text.Remove(placeholderInstance.StartIndex, placeholderInstance.Length);
-			string replacement = (useNotAvailableString ? "?" : null);
+			string replacement = (useNotAvailableString ? notAvailableString : null);
 			cytaRio.Shared.Inspectra.Placeholder placeholder = placeholderInstance.Placeholder;
 			int precision = placeholderInstance.Precision;
 			int width = placeholderInstance.Width;
@@ -2974,19 +2974,19 @@ public class SpectrumSlaveChart : SlaveChart
 				// 2 RMS alert, 3 RMS alarm.
 				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
 				{
-					replacement = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, "?", out var _);
+					replacement = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, notAvailableString, out var _);
 				}
 				break;
 			case 10:
 				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
 				{
-					replacement = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, "?", out var _);
+					replacement = GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, notAvailableString, out var _);
 				}
 				break;
 			case 11:
 				if (bandInformation != null && eventNumber >= 0 && eventNumber < 4)
 				{
-					replacement = GetAlertAndAlarmStatusString(bandInformation, "?");
+					replacement = GetAlertAndAlarmStatusString(bandInformation, notAvailableString);
 				}
 				break;
 			case 12:
@@ -3097,7 +3097,7 @@ public class SpectrumSlaveChart : SlaveChart
 				{
 					bool alertTrueAlarmFalse = eventNumber % 2 == 0;
 					bool peakTrueRMSFalse = eventNumber < 2;
-					replacement = GetSpecificEventStatusString(bandInformation, alertTrueAlarmFalse, peakTrueRMSFalse, "?", precision, width, out var _);
+					replacement = GetSpecificEventStatusString(bandInformation, alertTrueAlarmFalse, peakTrueRMSFalse, notAvailableString, precision, width, out var _);
 				}
 				break;
 			case 24:
@@ -3388,7 +3388,7 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			if (useNotAvailableString && replacement == null)
 			{
-				replacement = "?";
+				replacement = notAvailableString;
 			}
 			else if (replacement == null)
 			{
@@ -3414,19 +3414,19 @@ public class SpectrumSlaveChart : SlaveChart
 		if (peakEventResult == null && rmsEventResult == null)
 		{
 			text = notAvailableString;
-			status = 0;
+			status = AlertOrAlarmStatusStringStatusNotDefined;
 			return text;
 		}
 		if ((peakEventResult == null || !peakEventResult.Value) && (rmsEventResult == null || !rmsEventResult.Value))
 		{
 			text = (alertTrueAlarmFalse ? Resources.AlertsOk : Resources.AlarmsOk);
-			status = 1;
+			status = AlertOrAlarmStatusStringStatusOk;
 			return text;
 		}
 		if (peakEventResult != null && peakEventResult.Value)
 		{
 			text = (alertTrueAlarmFalse ? Resources.PeakAlert : Resources.PeakAlarm) + ": " + FormatDouble(bandInformation.Result.Peak, highPrecision: false) + " > " + FormatDouble(peakEventResult.Limit, highPrecision: false);
-			status = 2;
+			status = AlertOrAlarmStatusStringStatusNotOkPeak;
 		}
 		if (rmsEventResult != null && rmsEventResult.Value)
 		{
@@ -3435,13 +3435,13 @@ public class SpectrumSlaveChart : SlaveChart
 				text += ", ";
 			}
 			text = text + (alertTrueAlarmFalse ? Resources.RMSAlert : Resources.RMSAlarm) + ": " + FormatDouble(bandInformation.Result.RMS, highPrecision: false) + " > " + FormatDouble(rmsEventResult.Limit, highPrecision: false);
-			if (status == 2)
+			if (status == AlertOrAlarmStatusStringStatusNotOkPeak)
 			{
-				status = 4;
+				status = AlertOrAlarmStatusStringStatusNotOkBoth;
 			}
 			else
 			{
-				status = 3;
+				status = AlertOrAlarmStatusStringStatusNotOkRMS;
 			}
 		}
 		return text;
@@ -3456,17 +3456,17 @@ public class SpectrumSlaveChart : SlaveChart
 		string text = string.Empty;
 		GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: true, notAvailableString, out var alertStatus);
 		GetAlertOrAlarmStatusString(bandInformation, alertTrueAlarmFalse: false, notAvailableString, out var alarmStatus);
-		if (alertStatus == 0 && alarmStatus == 0)
+		if (alertStatus == AlertOrAlarmStatusStringStatusNotDefined && alarmStatus == AlertOrAlarmStatusStringStatusNotDefined)
 		{
 			return notAvailableString;
 		}
-		if (alertStatus <= 1 && alarmStatus <= 1)
+		if (alertStatus <= AlertOrAlarmStatusStringStatusOk && alarmStatus <= AlertOrAlarmStatusStringStatusOk)
 		{
 			return Resources.AlertsAndAlarmsOk;
 		}
-		if (alertStatus == 2 || alertStatus == 4)
+		if (alertStatus == AlertOrAlarmStatusStringStatusNotOkPeak || alertStatus == AlertOrAlarmStatusStringStatusNotOkBoth)
 		{
-			if (alarmStatus == 2 || alarmStatus == 4)
+			if (alarmStatus == AlertOrAlarmStatusStringStatusNotOkPeak || alarmStatus == AlertOrAlarmStatusStringStatusNotOkBoth)
 			{
 				if (!string.IsNullOrEmpty(text))
 				{
@@ -3491,9 +3491,9 @@ public class SpectrumSlaveChart : SlaveChart
 				}
 			}
 		}
-		if (alertStatus == 3 || alertStatus == 4)
+		if (alertStatus == AlertOrAlarmStatusStringStatusNotOkRMS || alertStatus == AlertOrAlarmStatusStringStatusNotOkBoth)
 		{
-			if (alarmStatus == 3 || alarmStatus == 4)
+			if (alarmStatus == AlertOrAlarmStatusStringStatusNotOkRMS || alarmStatus == AlertOrAlarmStatusStringStatusNotOkBoth)
 			{
 				if (!string.IsNullOrEmpty(text))
 				{
@@ -3558,12 +3558,12 @@ public class SpectrumSlaveChart : SlaveChart
 		if (eventResult == null)
 		{
 			result = notAvailableString;
-			status = 0;
+			status = AlertOrAlarmStatusStringStatusNotDefined;
 		}
 		else if (!eventResult.Value)
 		{
 			result = (alertTrueAlarmFalse ? (peakTrueRMSFalse ? Resources.PeakAlertOk : Resources.RMSAlertOk) : (peakTrueRMSFalse ? Resources.PeakAlarmOk : Resources.RMSAlarmOk));
-			status = 1;
+			status = AlertOrAlarmStatusStringStatusOk;
 		}
 		else
 		{
@@ -3573,13 +3573,13 @@ public class SpectrumSlaveChart : SlaveChart
 			{
 				text = (alertTrueAlarmFalse ? Resources.PeakAlert : Resources.PeakAlarm);
 				value = bandInformation.Result.Peak;
-				status = 2;
+				status = AlertOrAlarmStatusStringStatusNotOkPeak;
 			}
 			else
 			{
 				text = (alertTrueAlarmFalse ? Resources.RMSAlert : Resources.RMSAlarm);
 				value = bandInformation.Result.RMS;
-				status = 3;
+				status = AlertOrAlarmStatusStringStatusNotOkRMS;
 			}
 			result = text + ": " + FormatDouble(value, highPrecision: false) + " > " + FormatDouble(eventResult.Limit, highPrecision: false);
 		}
@@ -4114,7 +4114,7 @@ public class SpectrumSlaveChart : SlaveChart
 					// Up to 5 tries. Each try after the first moves the comparison point along the
 					// other label line by a random amount, so a near miss is not always judged the
 					// same way.
-					while (attempt < 5 && retry)
+					while (attempt < nbAttempts && retry)
 					{
 						closeEnoughToLabel = true;
 						foreach (BandLabel label in labels)
@@ -4142,7 +4142,7 @@ public class SpectrumSlaveChart : SlaveChart
 						clipper.Execute(ClipperLib.ClipType.ctIntersection, overlaps);
 						// Allowed overlap area grows with DPI², the ring number and the square
 						// root of the line length. Short lines (< 10 px) use the fixed factor 3.5.
-						double maxOverlapArea = 2.0 * Math.Pow(dpiScale, 2.0) * (double)i * ((lineLength < 10.0) ? 3.5 : Math.Sqrt(lineLength));
+						double maxOverlapArea = areaRelatedMaxAllowed * Math.Pow(dpiScale, 2.0) * (double)i * ((lineLength < 10.0) ? 3.5 : Math.Sqrt(lineLength));
 						foreach (List<ClipperLib.IntPoint> item in overlaps)
 						{
 							if (ClipperLib.Clipper.Area(item) > maxOverlapArea)
@@ -4191,7 +4191,7 @@ public class SpectrumSlaveChart : SlaveChart
 		List<List<ClipperLib.IntPoint>> offsetPolygons = ClipperLib.Clipper.OffsetPolygons(new List<List<ClipperLib.IntPoint>>
 		{
 			linePolygon
-		}, 4.0);
+		}, labelLineProximDelta);
 		return offsetPolygons[0];
 	}
 
