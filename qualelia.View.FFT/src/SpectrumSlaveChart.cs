@@ -449,14 +449,14 @@ public class SpectrumSlaveChart : SlaveChart
 	public SpectrumSlaveChart(SlaveGraphManager slaveManager)
 		: base(slaveManager)
 	{
-		Point point = new Point(0, 0);
+		Point center = new Point(0, 0);
 		Point[] points = new Point[5]
 		{
-			new Point(point.X - diamondSize, point.Y),
-			new Point(point.X, point.Y + diamondSize),
-			new Point(point.X + diamondSize, point.Y),
-			new Point(point.X, point.Y - diamondSize),
-			new Point(point.X - diamondSize, point.Y)
+			new Point(center.X - diamondSize, center.Y),
+			new Point(center.X, center.Y + diamondSize),
+			new Point(center.X + diamondSize, center.Y),
+			new Point(center.X, center.Y - diamondSize),
+			new Point(center.X - diamondSize, center.Y)
 		};
 		diamond = new GraphicsPath();
 		diamond.AddLines(points);
@@ -700,9 +700,9 @@ public class SpectrumSlaveChart : SlaveChart
 	protected override void OnMouseMove(MouseEventArgs e, ref Cursor newCursor)
 	{
 		bool settingChanged = slaveManager.Legend.MouseMove(e);
-		Point point = PointToClient(Control.MousePosition);
+		Point cursorLocation = PointToClient(Control.MousePosition);
 		// Tooltips are shown half a cursor height below the pointer, so they do not cover it.
-		Point tooltipLocation = new Point(point.X, (int)((double)point.Y + 0.5 * (double)Cursor.Size.Height));
+		Point tooltipLocation = new Point(cursorLocation.X, (int)((double)cursorLocation.Y + 0.5 * (double)Cursor.Size.Height));
 		base.OnMouseMove(e, ref newCursor);
 		if (slaveManager.View.IsDraggingDragLine())
 		{
@@ -937,15 +937,15 @@ public class SpectrumSlaveChart : SlaveChart
 			tooltipForSidebandMarker.Hide(this);
 			return;
 		}
-		Point point = new Point(location.X, (int)((double)location.Y + 0.5 * (double)Cursor.Size.Height));
+		Point tooltipLocation = new Point(location.X, (int)((double)location.Y + 0.5 * (double)Cursor.Size.Height));
 		string sidebandTooltip = (slaveManager.MarkerManager as SpectrumSlaveMarkerManager).GetSidebandTooltip(movingMarker, movingMarker.SidebandMultiplier);
-		if (!(tooltipForSidebandMarkerLocation != point) && !(sidebandTooltip != tooltipForSidebandMarkerText))
+		if (!(tooltipForSidebandMarkerLocation != tooltipLocation) && !(sidebandTooltip != tooltipForSidebandMarkerText))
 		{
 			return;
 		}
 		tooltipForSidebandMarker.Hide(this);
-		tooltipForSidebandMarker.Show(sidebandTooltip, this, point);
-		tooltipForSidebandMarkerLocation = point;
+		tooltipForSidebandMarker.Show(sidebandTooltip, this, tooltipLocation);
+		tooltipForSidebandMarkerLocation = tooltipLocation;
 		tooltipForSidebandMarkerText = sidebandTooltip;
 	}
 
@@ -1332,11 +1332,11 @@ public class SpectrumSlaveChart : SlaveChart
 				// stackedBands grows as i goes down the stack, so each mini rectangle lists every band
 				// from the top down to this one.
 				stackedBands.Add(startOrEndBandRectangle.BandRectangle.SpecificBands[0]);
-				Rectangle rectangle = new Rectangle(new Point(previousKey, startOrEndBandRectangle.BandRectangle.PixelRect.Top), new Size(indexedBandRectangle.Key - previousKey, ((i < activeBands.Count - 1) ? activeBands[i + 1].BandRectangle.PixelRect.Top : pixelRect.Bottom) - pixelRect.Top));
-				rectangle.Intersect(ClientRectangle);
-				if (rectangle.Width > 0)
+				Rectangle miniRect = new Rectangle(new Point(previousKey, startOrEndBandRectangle.BandRectangle.PixelRect.Top), new Size(indexedBandRectangle.Key - previousKey, ((i < activeBands.Count - 1) ? activeBands[i + 1].BandRectangle.PixelRect.Top : pixelRect.Bottom) - pixelRect.Top));
+				miniRect.Intersect(ClientRectangle);
+				if (miniRect.Width > 0)
 				{
-					BandMiniRectangle miniRectangle = new BandMiniRectangle(new List<SpecificBand>(stackedBands), rectangle);
+					BandMiniRectangle miniRectangle = new BandMiniRectangle(new List<SpecificBand>(stackedBands), miniRect);
 					bandMiniRectangleList.Add(miniRectangle);
 				}
 			}
@@ -1590,7 +1590,7 @@ public class SpectrumSlaveChart : SlaveChart
 		double dpiScale = 96.0 / (double)gfx.DpiX;
 		int dotSize = Math.Max(2, (int)Math.Round(dpiScale * 6.0));
 		int dotRadius = Math.Max(2, (int)Math.Round(dpiScale * 3.0));
-		Size size = new Size(dotSize, dotSize);
+		Size dotArea = new Size(dotSize, dotSize);
 		for (int i = 0; i < bandMiniRectangleList.Count; i++)
 		{
 			Rectangle pixelRect = bandMiniRectangleList[i].PixelRect;
@@ -1623,28 +1623,28 @@ public class SpectrumSlaveChart : SlaveChart
 					}
 					for (int l = -j; l <= j; l++)
 					{
-						Point point = new Point(nearestPointOnRectangle.X + stepX * l, nearestPointOnRectangle.Y + stepY * k);
-						if (!pixelRect.Contains(point))
+						Point candidate = new Point(nearestPointOnRectangle.X + stepX * l, nearestPointOnRectangle.Y + stepY * k);
+						if (!pixelRect.Contains(candidate))
 						{
 							continue;
 						}
 						bool occupied = false;
 						foreach (BandLabel label in labels)
 						{
-							if (label.Rect.Contains(point))
+							if (label.Rect.Contains(candidate))
 							{
 								occupied = true;
 								break;
 							}
 							Point startPoint = label.Line.StartPoint;
 							startPoint.Offset(-dotRadius, -dotRadius);
-							if (new Rectangle(startPoint, size).Contains(point))
+							if (new Rectangle(startPoint, dotArea).Contains(candidate))
 							{
 								occupied = true;
 								break;
 							}
-							Point nearestPointOnLine = GetNearestPointOnLine(point, label.Line.StartPoint, label.Line.EndPoint);
-							if (Math.Abs(nearestPointOnLine.X - point.X) + Math.Abs(nearestPointOnLine.Y - point.Y) < minimumLineDistance)
+							Point nearestPointOnLine = GetNearestPointOnLine(candidate, label.Line.StartPoint, label.Line.EndPoint);
+							if (Math.Abs(nearestPointOnLine.X - candidate.X) + Math.Abs(nearestPointOnLine.Y - candidate.Y) < minimumLineDistance)
 							{
 								occupied = true;
 								break;
@@ -1654,20 +1654,20 @@ public class SpectrumSlaveChart : SlaveChart
 						{
 							foreach (Rectangle forbiddenRectangle in forbiddenRectangles)
 							{
-								if (forbiddenRectangle.Contains(point))
+								if (forbiddenRectangle.Contains(candidate))
 								{
 									occupied = true;
 									break;
 								}
 							}
 						}
-						if (!occupied && notBehindMouseCursor && !MousePointerRectangleWhenHover.IsEmpty && !HoverPoint.IsEmpty && MousePointerRectangleWhenHover.Contains(point))
+						if (!occupied && notBehindMouseCursor && !MousePointerRectangleWhenHover.IsEmpty && !HoverPoint.IsEmpty && MousePointerRectangleWhenHover.Contains(candidate))
 						{
 							occupied = true;
 						}
 						if (!occupied)
 						{
-							return point;
+							return candidate;
 						}
 					}
 				}
@@ -3589,8 +3589,8 @@ public class SpectrumSlaveChart : SlaveChart
 	private void CalculateAndAddLabel(Point labelPointLocationProposal, SizeF textSize, Graphics gfx, Point mainRight1, Point mainRight2, bool thisTakesTooLong, BandInformation bandInfo, SpectrumSlaveCurve c, string labelBand, ChartBandMetadata chartBandMetadata, BandPar feature, bool highlightBand)
 	{
 		int stupidMode = (highlightBand ? 1 : 0);
-		Rectangle empty = Rectangle.Empty;
-		FindFreeRectangle(ref empty, labelPointLocationProposal, ClientRectangle, Size.Ceiling(textSize), out var found, gfx, mainRight1, mainRight2, out var correctLabelConnectionPoint, out var correctLabelPoint, true, true, stupidMode, -1);
+		Rectangle labelRect = Rectangle.Empty;
+		FindFreeRectangle(ref labelRect, labelPointLocationProposal, ClientRectangle, Size.Ceiling(textSize), out var found, gfx, mainRight1, mainRight2, out var correctLabelConnectionPoint, out var correctLabelPoint, true, true, stupidMode, -1);
 		if (found)
 		{
 			LabelLine labelLine = new LabelLine();
@@ -3602,7 +3602,7 @@ public class SpectrumSlaveChart : SlaveChart
 			bandLabel.BandNumbers.Add(bandInfo.Result.BandNumber);
 			bandLabel.BandParameters = new List<BandPar>();
 			bandLabel.CurveId = c.GetCurveId();
-			bandLabel.Rect = empty;
+			bandLabel.Rect = labelRect;
 			bandLabel.Texts = new List<string>();
 			bandLabel.Texts.Add(labelBand);
 			bandLabel.BandParameters.Add(feature);
