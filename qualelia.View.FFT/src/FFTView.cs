@@ -623,7 +623,7 @@ namespace qualelia.View.FFT
             Rectangle iconBounds = new Rectangle(new Point(left, top), new Size(iconSize, iconSize - 1));
             ToolStripMenuItem mc = (iconBounds.Contains(e.Location)) ? menuItem : null;
             // Repaints only when the highlighted item changes, not on every mouse move.
-            if ((object)mc != deletableMenuItem)
+            if (mc != deletableMenuItem)
             {
                 deletableMenuItem = mc;
                 menuItem.Invalidate();
@@ -648,7 +648,7 @@ namespace qualelia.View.FFT
             int left = e.ClipRectangle.Right - iconSize - 3;
             int top = e.ClipRectangle.Top + 1;
             Rectangle iconBounds = new Rectangle(new Point(left, top), new Size(iconSize, iconSize - 1));
-            if ((object)deletableMenuItem == menuItem)
+            if (deletableMenuItem == menuItem)
             {
                 Color myColor = Color.FromArgb(196, 225, 255);
                 Brush b = new SolidBrush(myColor);
