@@ -460,7 +460,7 @@ public class SpectrumSlaveChart : SlaveChart
 		};
 		diamond = new GraphicsPath();
 		diamond.AddLines(points);
-		markersUpdateTimer.Tick += markersUpdateTimer_Tick2;
+		markersUpdateTimer.Tick += markersUpdateTimer_TickNonInteractive;
 	}
 
 	protected override void Dispose(bool disposing)
@@ -522,7 +522,7 @@ public class SpectrumSlaveChart : SlaveChart
 	/// Polls the cursor while a marker is dragged. The timer is stopped during the work so ticks
 	/// cannot overlap.
 	/// </summary>
-	private void markersUpdateTimer_Tick2(object sender, EventArgs e)
+	private void markersUpdateTimer_TickNonInteractive(object sender, EventArgs e)
 	{
 		markersUpdateTimer.Stop();
 		if (leftMouseMode == MouseOperation.DragNonInteractiveMarker)
@@ -746,7 +746,7 @@ public class SpectrumSlaveChart : SlaveChart
 			{
 				UpdateMarkerUpdateTimerInterval(-1);
 				markersUpdateTimer.Start();
-				markersUpdateTimer_Tick2(null, null);
+				markersUpdateTimer_TickNonInteractive(null, null);
 			}
 			return;
 		}
