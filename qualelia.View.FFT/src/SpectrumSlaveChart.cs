@@ -437,12 +437,12 @@ public class SpectrumSlaveChart : SlaveChart
 	{
 		get
 		{
-			List<Rectangle> list = new List<Rectangle>();
+			List<Rectangle> rectangles = new List<Rectangle>();
 			foreach (BandLabel label in labels)
 			{
-				list.Add(label.Rect);
+				rectangles.Add(label.Rect);
 			}
-			return list;
+			return rectangles;
 		}
 	}
 
@@ -1044,11 +1044,11 @@ public class SpectrumSlaveChart : SlaveChart
 			bool markerCollapseChanged = false;
 			if (slaveManager.MarkerManager.EnableCollapsedMarkers)
 			{
-				List<Guid> list = new List<Guid>();
-				slaveManager.MarkerManager.GetHoveredMarkers(e.Location, list, true, true);
-				if (list.Count > 0)
+				List<Guid> hoveredMarkers = new List<Guid>();
+				slaveManager.MarkerManager.GetHoveredMarkers(e.Location, hoveredMarkers, true, true);
+				if (hoveredMarkers.Count > 0)
 				{
-					slaveManager.View.ChangeMarkerCollapsedState(list[list.Count - 1]);
+					slaveManager.View.ChangeMarkerCollapsedState(hoveredMarkers[hoveredMarkers.Count - 1]);
 					markerCollapseChanged = true;
 				}
 			}
@@ -1193,10 +1193,10 @@ public class SpectrumSlaveChart : SlaveChart
 			{
 				curveBandMetadata = BandMetadata[curve.GetCurveId()];
 			}
-			Dictionary<int, ChartBandMetadata> dictionary = new Dictionary<int, ChartBandMetadata>();
+			Dictionary<int, ChartBandMetadata> metadataByBandNumber = new Dictionary<int, ChartBandMetadata>();
 			foreach (ChartBandMetadata metadata in curveBandMetadata)
 			{
-				dictionary[metadata.bandMetadata.BandNumber] = metadata;
+				metadataByBandNumber[metadata.bandMetadata.BandNumber] = metadata;
 			}
 			CurveSettings curveSettings = slaveManager.View.GetCurveSettings(curve.GetCurveId());
 			if (curveSettings == null)
@@ -1206,7 +1206,7 @@ public class SpectrumSlaveChart : SlaveChart
 			List<int> configuredBandNumbers = new List<int>();
 			foreach (ViewBandMetadata viewBandMetadata in curveSettings.BandMetadata)
 			{
-				if (dictionary.TryGetValue(viewBandMetadata.BandNumber, out var existingMetadata))
+				if (metadataByBandNumber.TryGetValue(viewBandMetadata.BandNumber, out var existingMetadata))
 				{
 					existingMetadata.bandMetadata = viewBandMetadata;
 				}
@@ -1235,8 +1235,8 @@ public class SpectrumSlaveChart : SlaveChart
 
 	public ChartBandMetadata GetChartBandMetadata(Guid curveGuid, int bandNumber)
 	{
-		BandMetadata.TryGetValue(curveGuid, out var value);
-		return value?.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == bandNumber);
+		BandMetadata.TryGetValue(curveGuid, out var curveBandMetadata);
+		return curveBandMetadata?.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == bandNumber);
 	}
 
 	protected ChartBandMetadata GetChartBandMetadataWithBandNumber(int bandNumber, List<ChartBandMetadata> bandMetadataList)
@@ -1776,10 +1776,10 @@ public class SpectrumSlaveChart : SlaveChart
 				bool hideBands = curve.HideBands;
 				bool collapsedBandSupported = curve.CollapsedBandSupported;
 				List<ChartBandMetadata> curveBandMetadata = BandMetadata[curve.GetCurveId()];
-				Dictionary<int, ChartBandMetadata> dictionary = new Dictionary<int, ChartBandMetadata>();
+				Dictionary<int, ChartBandMetadata> metadataByBandNumber = new Dictionary<int, ChartBandMetadata>();
 				foreach (ChartBandMetadata metadata in curveBandMetadata)
 				{
-					dictionary[metadata.bandMetadata.BandNumber] = metadata;
+					metadataByBandNumber[metadata.bandMetadata.BandNumber] = metadata;
 				}
 				foreach (BandInformation bandInfo in bandsInformations)
 				{
@@ -1793,7 +1793,7 @@ public class SpectrumSlaveChart : SlaveChart
 					bool shadingVisible = false;
 					bool edgeVisible = false;
 					bool limitVisible = false;
-					if (!dictionary.TryGetValue(bandInfo.Result.BandNumber, out var chartBandMetadata))
+					if (!metadataByBandNumber.TryGetValue(bandInfo.Result.BandNumber, out var chartBandMetadata))
 					{
 						continue;
 					}
@@ -3636,26 +3636,26 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			int lowerUpperEventNumberOffset = TeachEventNumbers.GetLowerUpperEventNumberOffset(curve.CycleSettings != null);
 			List<int> candidateEventNumbersForShowingLimits = slaveManager.View.GetCandidateEventNumbersForShowingLimits(curve.GetCurveId(), curve.RealBandCurveFunction);
-			List<ChartBandMetadata> list = BandMetadata[curve.GetCurveId()];
-			foreach (BandInformation item in bandsInformations)
+			List<ChartBandMetadata> curveBandMetadata = BandMetadata[curve.GetCurveId()];
+			foreach (BandInformation bandInfo in bandsInformations)
 			{
-				if (item.NoResultAndNotHoldingValues)
+				if (bandInfo.NoResultAndNotHoldingValues)
 				{
 					continue;
 				}
-				ChartBandMetadata chartBandMetadata = list.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == item.Result.BandNumber);
+				ChartBandMetadata chartBandMetadata = curveBandMetadata.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == bandInfo.Result.BandNumber);
 				if (chartBandMetadata == null)
 				{
 					continue;
 				}
-				foreach (EventResult evInfo in item.Result.EventResults)
+				foreach (EventResult evInfo in bandInfo.Result.EventResults)
 				{
 					if (candidateEventNumbersForShowingLimits.Contains(evInfo.EventNumber) && (!bandFunctionDifferenceConfig.Enable || evInfo.EventNumber < lowerUpperEventNumberOffset) && chartBandMetadata.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == evInfo.EventNumber) != null)
 					{
 						double limit = evInfo.Limit;
 						if (bandFunctionDifferenceConfig.Enable)
 						{
-							EventResult pairedEvent = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
+							EventResult pairedEvent = ((evInfo.EventNumber % 2 == 1) ? evInfo : bandInfo.Result.GetEventResult(evInfo.EventNumber + 1));
 							if (pairedEvent == null)
 							{
 								continue;
@@ -3694,26 +3694,26 @@ public class SpectrumSlaveChart : SlaveChart
 			}
 			int lowerUpperEventNumberOffset = TeachEventNumbers.GetLowerUpperEventNumberOffset(curve.CycleSettings != null);
 			List<int> candidateEventNumbersForShowingLimits = slaveManager.View.GetCandidateEventNumbersForShowingLimits(curve.GetCurveId(), curve.RealBandCurveFunction);
-			List<ChartBandMetadata> list = BandMetadata[curve.GetCurveId()];
-			foreach (BandInformation item in bandsInformations)
+			List<ChartBandMetadata> curveBandMetadata = BandMetadata[curve.GetCurveId()];
+			foreach (BandInformation bandInfo in bandsInformations)
 			{
-				if (item.NoResultAndNotHoldingValues)
+				if (bandInfo.NoResultAndNotHoldingValues)
 				{
 					continue;
 				}
-				ChartBandMetadata chartBandMetadata = list.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == item.Result.BandNumber);
+				ChartBandMetadata chartBandMetadata = curveBandMetadata.Find((ChartBandMetadata x) => x.bandMetadata.BandNumber == bandInfo.Result.BandNumber);
 				if (chartBandMetadata == null)
 				{
 					continue;
 				}
-				foreach (EventResult evInfo in item.Result.EventResults)
+				foreach (EventResult evInfo in bandInfo.Result.EventResults)
 				{
 					if (candidateEventNumbersForShowingLimits.Contains(evInfo.EventNumber) && (!bandFunctionDifferenceConfig.Enable || evInfo.EventNumber < lowerUpperEventNumberOffset) && chartBandMetadata.bandMetadata.BandEventMetadata.Find((ViewBandEventMetadata x) => x.EventNumber == evInfo.EventNumber) != null)
 					{
 						double limit = evInfo.Limit;
 						if (bandFunctionDifferenceConfig.Enable)
 						{
-							EventResult pairedEvent = ((evInfo.EventNumber % 2 == 1) ? evInfo : item.Result.GetEventResult(evInfo.EventNumber + 1));
+							EventResult pairedEvent = ((evInfo.EventNumber % 2 == 1) ? evInfo : bandInfo.Result.GetEventResult(evInfo.EventNumber + 1));
 							if (pairedEvent == null)
 							{
 								continue;
