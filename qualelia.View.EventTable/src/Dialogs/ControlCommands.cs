@@ -212,28 +212,28 @@ namespace qualelia.View.EventTable.Dialogs
 
 		private string GetNextCommandRuleName()
 		{
-			int num = 1;
-			string text;
-			bool flag;
+			int ruleNumber = 1;
+			string ruleName;
+			bool nameTaken;
 			do
 			{
-				flag = false;
-				text = string.Format(Resources.NewCommandRuleBaseName, num);
+				nameTaken = false;
+				ruleName = string.Format(Resources.NewCommandRuleBaseName, ruleNumber);
 				foreach (CommandRule commandRule in settings.CommandRules)
 				{
-					if (string.Equals(commandRule.Name, text, StringComparison.CurrentCultureIgnoreCase))
+					if (string.Equals(commandRule.Name, ruleName, StringComparison.CurrentCultureIgnoreCase))
 					{
-						flag = true;
+						nameTaken = true;
 						break;
 					}
 				}
 				// The number is raised after each try, so the loop ends on the first free name.
 				// For example, if "Rule 1" and "rule 2" exist, the comparison ignores case and the
 				// result uses 3.
-				num++;
+				ruleNumber++;
 			}
-			while (flag);
-			return text;
+			while (nameTaken);
+			return ruleName;
 		}
 
 		private void btnEdit_ButtonPressed(object sender, ButtonPressedEventArgs e)
@@ -325,16 +325,16 @@ namespace qualelia.View.EventTable.Dialogs
 				{
 					return stringBuilder.ToString();
 				}
-				List<string> list;
+				List<string> viewIds;
 				if (focus)
 				{
-					list = new List<string> { commandRule.FocusViewId };
+					viewIds = new List<string> { commandRule.FocusViewId };
 				}
 				else
 				{
-					list = commandRule.ViewIds;
+					viewIds = commandRule.ViewIds;
 				}
-				string[] names = viewCommander.GetNames(list).ToArray();
+				string[] names = viewCommander.GetNames(viewIds).ToArray();
 				foreach (string value in names)
 				{
 					// Ids the commander cannot name, including an empty focus id, give empty
