@@ -457,9 +457,9 @@ namespace qualelia.View.EventTable
                     var selected = new List<EventReaderData>();
                     foreach (var rowHandle in selectedRows)
                     {
-                        if (gridView.GetRow(rowHandle) is EventReaderData event2)
+                        if (gridView.GetRow(rowHandle) is EventReaderData selectedData)
                         {
-                            selected.Add(event2);
+                            selected.Add(selectedData);
                         }
                     }
 
