@@ -69,13 +69,13 @@ namespace velbeVio
             fs.WriteLine(@"comment=" + fileContent.Comment);
 
           const long ticksTo1ms = 10000L; // Ticks to 1 ms: 10,000;
-          const long ticksTo1us = 1000L * ticksTo1ms; // 10,000,000;
+          const long ticksTo1s = 1000L * ticksTo1ms; // 10,000,000;
                                                               
           // Candidate bases from 1 ms up to one day, in ticks; the first one keeping the scaled
           // span under one billion wins.
           long[] timebases = new long[] { ticksTo1ms, 10 * ticksTo1ms, 100 * ticksTo1ms,
-            ticksTo1us, 60 * ticksTo1us,
-            3600L * ticksTo1us, 86400L * ticksTo1us };
+            ticksTo1s, 60 * ticksTo1s,
+            3600L * ticksTo1s, 86400L * ticksTo1s };
           long deltaTicks = fileContent.StopTime.Ticks - fileContent.StartTime.Ticks;
           // Used when even a one-day base is too fine for the span.
           TimeSpan timeBase = TimeSpan.FromDays(1);
