@@ -428,16 +428,16 @@ namespace qualelia.View.HdQueries.Dialogs
 
 			// The icons are taken by fixed index from the tree control's image list. These indices
 			// must match its contents.
-			miExpandAll = new ToolStripMenuItem(Resources.ExpandAll, ctrlTree.ImageList.Images[4], OnExpandAll);
-			miCollapseAll = new ToolStripMenuItem(Resources.CollapseAll, ctrlTree.ImageList.Images[5], OnCollapseAll);
-			miCopySelectedElements = new ToolStripMenuItem(Resources.CopySelectedElements, ctrlTree.ImageList.Images[6], OnCopySelectedElements);
-			miPasteCopiedElements = new ToolStripMenuItem(Resources.PasteSelectedElements, ctrlTree.ImageList.Images[7], OnPasteCopiedElements);
-			miCutSelectedElements = new ToolStripMenuItem(Resources.CutSelectedElements, ctrlTree.ImageList.Images[8], OnCutSelectedElements);
-			miDeleteSelectedElements = new ToolStripMenuItem(Resources.DeleteSelectedElements, ctrlTree.ImageList.Images[9], OnDeleteSelectedElements);
-			miDeleteAllElements = new ToolStripMenuItem(Resources.DeleteAllElements, ctrlTree.ImageList.Images[10], OnDeleteAllElements);
-			miRenameElement = new ToolStripMenuItem(Resources.RenameElement, ctrlTree.ImageList.Images[11], OnRenameElement);
-			miAddFolder = new ToolStripMenuItem(Resources.AddFolder, ctrlTree.ImageList.Images[14], OnAddFolder);
-			miAddQuery = new ToolStripMenuItem(Resources.AddQuery, ctrlTree.ImageList.Images[15], OnAddQuery);
+			miExpandAll = new ToolStripMenuItem(Resources.ExpandAll, ctrlTree.ImageList.Images[TreeImageList.ExpandAll], OnExpandAll);
+			miCollapseAll = new ToolStripMenuItem(Resources.CollapseAll, ctrlTree.ImageList.Images[TreeImageList.CollapseAll], OnCollapseAll);
+			miCopySelectedElements = new ToolStripMenuItem(Resources.CopySelectedElements, ctrlTree.ImageList.Images[TreeImageList.CopySelectedElements], OnCopySelectedElements);
+			miPasteCopiedElements = new ToolStripMenuItem(Resources.PasteSelectedElements, ctrlTree.ImageList.Images[TreeImageList.PasteSelectedElements], OnPasteCopiedElements);
+			miCutSelectedElements = new ToolStripMenuItem(Resources.CutSelectedElements, ctrlTree.ImageList.Images[TreeImageList.CutSelectedElements], OnCutSelectedElements);
+			miDeleteSelectedElements = new ToolStripMenuItem(Resources.DeleteSelectedElements, ctrlTree.ImageList.Images[TreeImageList.DeleteSelectedElements], OnDeleteSelectedElements);
+			miDeleteAllElements = new ToolStripMenuItem(Resources.DeleteAllElements, ctrlTree.ImageList.Images[TreeImageList.DeleteAllElements], OnDeleteAllElements);
+			miRenameElement = new ToolStripMenuItem(Resources.RenameElement, ctrlTree.ImageList.Images[TreeImageList.RenameElement], OnRenameElement);
+			miAddFolder = new ToolStripMenuItem(Resources.AddFolder, ctrlTree.ImageList.Images[TreeImageList.AddFolder], OnAddFolder);
+			miAddQuery = new ToolStripMenuItem(Resources.AddQuery, ctrlTree.ImageList.Images[TreeImageList.AddQuery], OnAddQuery);
 		}
 
 		private void AddTreePopupMenuItems(Point mousePosition)
