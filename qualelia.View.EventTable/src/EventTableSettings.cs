@@ -393,8 +393,8 @@ namespace qualelia.View.EventTable
             // The UseColumnFields flag is read after the id list. When it is false, the ids just
             // loaded are discarded, so ColumnFieldIds ends up empty.
             if (!XmlHelper.LoadElementBool(xmlIn, "UseColumnFields", true)) ColumnFieldIds.Clear();
-            LocalAck = (bool)XmlHelper.LoadElementBool(xmlIn, "AlarmLocalAck", LocalAck);
-            AutoAck = (bool)XmlHelper.LoadElementBool(xmlIn, "AlarmAutoAck", AutoAck);
+            LocalAck = XmlHelper.LoadElementBool(xmlIn, "AlarmLocalAck", LocalAck);
+            AutoAck = XmlHelper.LoadElementBool(xmlIn, "AlarmAutoAck", AutoAck);
             SetAlarmOutgoingStyle(XmlHelper.LoadElementBool(xmlIn, "AlarmUseOutStyle", UseAlarmOutStyle));
             UserInteractionSettings.LoadFromXml(xmlIn);
 
