@@ -95,7 +95,7 @@ namespace qualelia.View.EventTable
                 // GetBlob writes the file data into the stream. A missing reader or event manager
                 // gives false, so the error message is shown. The using block closes the file
                 // before Explorer is asked to show it.
-                result = (bool) (hdReader?.EventManager?.GetBlob(item, "FileData", "FileName", fs) ?? false);
+                result = hdReader?.EventManager?.GetBlob(item, "FileData", "FileName", fs) ?? false;
             }
             if (result)
             {
