@@ -690,7 +690,7 @@ namespace qualelia.View.TimePeriodsTable
                     return;
                 }
 
-                LiveRequestData requestParams = requestManager.GetLiveRequestData((int)response.RequestId);
+                LiveRequestData requestParams = requestManager.GetLiveRequestData(response.RequestId);
                 if (requestParams == null)
                 {
                     SetStatus(response.Error, "");
