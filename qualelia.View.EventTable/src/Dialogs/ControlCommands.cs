@@ -291,9 +291,9 @@ namespace qualelia.View.EventTable.Dialogs
 			// Row 0 cannot move up. The upper bound guards against a stale handle.
 			if (focusedRowHandle > 0 && focusedRowHandle < commandRules.Count)
 			{
-				CommandRule value = commandRules[focusedRowHandle - 1];
+				CommandRule ruleAbove = commandRules[focusedRowHandle - 1];
 				commandRules[focusedRowHandle - 1] = commandRules[focusedRowHandle];
-				commandRules[focusedRowHandle] = value;
+				commandRules[focusedRowHandle] = ruleAbove;
 				gridView.RefreshData();
 				// Focus follows the moved rule so repeated clicks keep moving it.
 				gridView.FocusedRowHandle = focusedRowHandle - 1;
@@ -307,9 +307,9 @@ namespace qualelia.View.EventTable.Dialogs
 			// The last rule cannot move down, hence Count - 1.
 			if (focusedRowHandle >= 0 && focusedRowHandle < commandRules.Count - 1)
 			{
-				CommandRule value = commandRules[focusedRowHandle + 1];
+				CommandRule ruleBelow = commandRules[focusedRowHandle + 1];
 				commandRules[focusedRowHandle + 1] = commandRules[focusedRowHandle];
-				commandRules[focusedRowHandle] = value;
+				commandRules[focusedRowHandle] = ruleBelow;
 				gridView.RefreshData();
 				gridView.FocusedRowHandle = focusedRowHandle + 1;
 			}
@@ -335,13 +335,13 @@ namespace qualelia.View.EventTable.Dialogs
 					viewIds = commandRule.ViewIds;
 				}
 				string[] names = viewCommander.GetNames(viewIds).ToArray();
-				foreach (string value in names)
+				foreach (string name in names)
 				{
 					// Ids the commander cannot name, including an empty focus id, give empty
 					// strings and are skipped rather than shown as blank entries.
-					if (!string.IsNullOrEmpty(value))
+					if (!string.IsNullOrEmpty(name))
 					{
-						stringBuilder.Append(value);
+						stringBuilder.Append(name);
 						stringBuilder.Append(", ");
 					}
 				}
