@@ -339,13 +339,13 @@ namespace qualelia.View.EventTable
 			// The two lists are paired by index; extra entries in the longer list are ignored.
 			for (int i = 0 ; i < storeNames.Count && i < stamps.Count ; i++)
 			{
-				if (liveData.TryGetValue(storeNames[i], out LiveStoreData value))
+				if (liveData.TryGetValue(storeNames[i], out LiveStoreData storeData))
 				{
-					value.AdvanceTime = stamps[i];
+					storeData.AdvanceTime = stamps[i];
 				}
-				if (alarmData.TryGetValue(storeNames[i], out value))
+				if (alarmData.TryGetValue(storeNames[i], out storeData))
 				{
-					value.AdvanceTime = stamps[i];
+					storeData.AdvanceTime = stamps[i];
 				}
 			}
 		}
