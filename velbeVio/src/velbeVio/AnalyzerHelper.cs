@@ -81,10 +81,10 @@ namespace velbeVio
           TimeSpan timeBase = TimeSpan.FromDays(1);
           foreach (long timebase in timebases)
           {
-            double distance = (double)deltaTicks / (double)timebase;
+            double distance = (double)deltaTicks / timebase;
             // Example: a one-hour span is 36,000,000,000 ticks, so 3,600,000 intervals at 1 ms,
             // times sqrt(40) is about 22,800,000, so 1 ms is chosen and timebase=0.001.
-            if (distance * Math.Sqrt(40) < (double)1000000000)
+            if (distance * Math.Sqrt(40) < 1000000000)
             {
               timeBase = TimeSpan.FromTicks(timebase);
               break;
