@@ -58,7 +58,7 @@ namespace qualelia.View.EventTable
                 dataToAdd = null;
                 dataToRemove = null;
             }
-            ((GridControl)gridControl).DataSource = queryDataList;
+            gridControl.DataSource = queryDataList;
             InitStatus();
             pauseDataSet = null;
             pauseDataList = null;
@@ -225,9 +225,9 @@ namespace qualelia.View.EventTable
                     }
                 }
             }
-            ((GridView)gridView).ClearSelection();
-            ((GridView)gridView).OptionsSelection.MultiSelect = true;
-            ((GridView)gridView).FocusedRowHandle = (settings.UseGrouping) ? -1 : 0;
+            gridView.ClearSelection();
+            gridView.OptionsSelection.MultiSelect = true;
+            gridView.FocusedRowHandle = (settings.UseGrouping) ? -1 : 0;
             UpdateToolbar();
             AddLiveColumns();
             UpdateColumnAutoWidth();
@@ -324,15 +324,15 @@ namespace qualelia.View.EventTable
                 // mode, because the Pareto columns differ.
                 if (settings.AutoClearFilter || oldMode != PlayMode.AlarmPareto)
                     ((ColumnView)gridView).ClearColumnsFilter();
-                ((GridControl)gridControl).DataSource = paretoDataList;
+                gridControl.DataSource = paretoDataList;
                 // Earlier Pareto requests and subsets are released before new store data is built.
                 AbortParetoQuery();
                 InitStatus();
-                ((GridView)gridView).ClearSelection();
-                ((GridView)gridView).OptionsSelection.MultiSelect = true;
-                ((GridView)gridView).FocusedRowHandle = (settings.UseGrouping) ? -1 : 0;
+                gridView.ClearSelection();
+                gridView.OptionsSelection.MultiSelect = true;
+                gridView.FocusedRowHandle = (settings.UseGrouping) ? -1 : 0;
                 UpdateToolbar();
-                ((GridView)gridView).ClearGrouping();
+                gridView.ClearGrouping();
                 AddParetoColumns();
                 ShowSignalTree(false);
 
@@ -524,7 +524,7 @@ namespace qualelia.View.EventTable
             ExecuteOfflineQuery();
             settings.Mode = PlayMode.Offline;
 
-            ((GridView)gridView).OptionsSelection.MultiSelect = true;
+            gridView.OptionsSelection.MultiSelect = true;
 
             UpdateToolbar();
 
@@ -665,7 +665,7 @@ namespace qualelia.View.EventTable
 
         private void gridView_MouseDown(object? sender, MouseEventArgs e)
         {
-            GridHitInfo ghi = ((GridView)gridView).CalcHitInfo(e.Location);
+            GridHitInfo ghi = gridView.CalcHitInfo(e.Location);
             if (ghi.InRowCell && ghi.Column == colAck)
             {
                 // On the auto filter row or an already selected row, the click is marked handled
@@ -729,18 +729,18 @@ namespace qualelia.View.EventTable
             lastButtonUp = e.Button;
             if (e.Button == MouseButtons.Left && (ModifierKeys & Keys.Alt) != 0)
             {
-                GridHitInfo ghi = ((GridView)gridView).CalcHitInfo(gridControl.PointToClient(Cursor.Position));
+                GridHitInfo ghi = gridView.CalcHitInfo(gridControl.PointToClient(Cursor.Position));
                 if (ghi.InRow && ghi.RowHandle >= 0)
                 {
                     // Alt + left click opens the row's link.
-                    if (((GridView)gridView).DataSource is IList<EventReaderData?> ds)
+                    if (gridView.DataSource is IList<EventReaderData?> ds)
                     {
                         EventReaderData? dr;
                         lock (dataLock)
                         {
                             // The row is read under the lock because the list can be changed by
                             // query responses.
-                            dr = ds[((GridView)gridView).GetDataSourceRowIndex(ghi.RowHandle)];
+                            dr = ds[gridView.GetDataSourceRowIndex(ghi.RowHandle)];
                         }
                         string error = string.Empty;
                         if (dr is not null && !string.IsNullOrEmpty(dr.Uri))
@@ -769,7 +769,7 @@ namespace qualelia.View.EventTable
             }
 
             columnSortedByMouse = false;
-            if (e.Button == MouseButtons.Left && ((GridView)gridView).CalcHitInfo(e.Location).InColumnPanel)
+            if (e.Button == MouseButtons.Left && gridView.CalcHitInfo(e.Location).InColumnPanel)
             {
                 columnSortedByMouse = true;
             }
@@ -838,12 +838,12 @@ namespace qualelia.View.EventTable
             {
                 contextMenu.Items.Add(new ToolStripSeparator());
                 mi = new ToolStripMenuItem(Properties.Resources.ExpandAll, Icons.Gui.All.Images.ExpandAll(16),//expand menu
-                    (obj, arg) => ((GridView)gridView).ExpandAllGroups());
+                    (obj, arg) => gridView.ExpandAllGroups());
                 mi.Enabled = AllowInteraction;
                 contextMenu.Items.Add(mi);
 
                 mi = new ToolStripMenuItem(Properties.Resources.CollapseAll, Icons.Gui.All.Images.CollapseAll(16),//collapse menu
-                    (obj, arg) => ((GridView)gridView).CollapseAllGroups());
+                    (obj, arg) => gridView.CollapseAllGroups());
                 mi.Enabled = AllowInteraction;
                 contextMenu.Items.Add(mi);
                 contextMenu.Items.Add(new ToolStripSeparator());
