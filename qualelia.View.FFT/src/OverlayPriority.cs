@@ -1,7 +1,7 @@
 namespace qualelia.View.FFT
 {
     /// <summary>
-    /// The z-level of an overlay window (003's CreateOverlayWindow): a higher level lies on top; the
+    /// The z-level of an overlay window (qualelia.Utility's CreateOverlayWindow): a higher level lies on top; the
     /// zoom rubber band uses 2.
     /// </summary>
     public enum OverlayPriority

@@ -9,7 +9,7 @@ namespace qualelia.View.HdQueries
         Event,
         TimePeriod,
         Events = Event,
-        // The event table (002) opens the query dialogs with this name for its event queries.
+        // The event table opens the query dialogs with this name for its event queries.
         Value = Event
     }
 }
