@@ -51,10 +51,7 @@ namespace qualelia.Utility
 			if (timer != null)
 			{
 				timer.Stop();
-				if (timer != null)
-				{
-					timer.Dispose();
-				}
+				timer.Dispose();
 				timer = null;
 			}
 			// Close(false) keeps the list intact while it is being enumerated.
