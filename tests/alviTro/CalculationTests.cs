@@ -177,5 +177,17 @@ namespace qualelia.Tests.CytaRioShared
             // one sample every OrderResolution revolutions: a line is 1 / (N * resolution) orders wide
             Assert.Equal(3 * profile.CalculationProperties.NumberOfSamples * profile.OrderResolution, peak, 0);
         }
+
+        [Fact]
+        public void AModelFileThatCannotBeReadIsReportedAsNotRead()
+        {
+            string missing = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".onnx");
+            Assert.Null(AIModel.Read(missing));
+            var model = new AIModelWithMetadata();
+            bool changed = false;
+            model.ModelChanged += (s, e) => changed = true;
+            Assert.False(model.Read(missing));
+            Assert.False(changed);
+        }
     }
 }

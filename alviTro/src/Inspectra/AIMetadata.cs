@@ -89,8 +89,7 @@ namespace cytaRio.Shared.Inspectra
         }
 
         /// <summary>
-        /// AIModel.Read never returns null, so a failed file read still ends up here with an empty
-        /// model and reports true.
+        /// A failed file read leaves an empty model, reports false and raises no ModelChanged.
         /// </summary>
         public bool Read(string fullFileName_OnnxFile)
         {

@@ -63,8 +63,7 @@ namespace cytaRio.Shared.Inspectra
         }
 
         /// <summary>
-        /// Any read failure returns the new model in its reset state, never null; the file name may
-        /// already be set by then.
+        /// Any read failure returns null.
         /// </summary>
         public static AIModel Read(string fullFileName_OnnxFile)
         {
@@ -81,7 +80,7 @@ namespace cytaRio.Shared.Inspectra
             }
             catch (Exception)
             {
-
+                model = null;
             }
 
             return model;
