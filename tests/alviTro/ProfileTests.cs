@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Xml;
 using cytaRio.Shared;
+using cytaRio.Shared.PQU;
 using Xunit;
 
 namespace qualelia.Tests.CytaRioShared
@@ -31,6 +33,21 @@ namespace qualelia.Tests.CytaRioShared
                 Assert.True(clone.EqualsNotOverride(profile), type + " clone");
                 Assert.Equal(profile.GetHashValue(), clone.GetHashValue());
             }
+        }
+
+        [Fact]
+        public void HarmonicInfosOfTheModulesOwnKindComeFirst()
+        {
+            var grid = new PQUGridInfo(new PQUDeviceInfo("d", 1, PQUGridFrequency.Net_50Hz, 50), "g", 2);
+            var absoluteModule = new PQUSpectrumRelatedModuleInfo(grid, "abs", 3, false);
+            new PQUFunctionHarmonicInfo(absoluteModule, PQUInput.PhasePower1) { IsRelative = true };
+            new PQUFunctionHarmonicInfo(absoluteModule, PQUInput.PhasePower1) { IsRelative = false };
+            Assert.Equal(new[] { false, true }, absoluteModule.GetHarmonicInfos(PQUInput.NotSpecified).Select(x => x.IsRelative));
+
+            var relativeModule = new PQUSpectrumRelatedModuleInfo(grid, "rel", 4, true);
+            new PQUFunctionHarmonicInfo(relativeModule, PQUInput.PhasePower1) { IsRelative = false };
+            new PQUFunctionHarmonicInfo(relativeModule, PQUInput.PhasePower1) { IsRelative = true };
+            Assert.Equal(new[] { true, false }, relativeModule.GetHarmonicInfos(PQUInput.NotSpecified).Select(x => x.IsRelative));
         }
     }
 }

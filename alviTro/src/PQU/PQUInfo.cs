@@ -616,7 +616,7 @@ namespace cytaRio.Shared.PQU
 			}
 			else
 			{
-				if (info2.IsRelative)
+				if (info1.IsRelative)
 					return 1;
 				return -1;
 			}
