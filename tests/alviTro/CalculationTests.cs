@@ -179,6 +179,16 @@ namespace qualelia.Tests.CytaRioShared
         }
 
         [Fact]
+        public void AnInvalidCycleBandValueFiresItsLowAndHighEvents()
+        {
+            var values = new CycleBandValues { Value = double.NaN, Limit1 = 1, Limit2 = 2 };
+            TeachEventNumbers numbers = CycleTeachEventNumbers.Instance;
+            Assert.True(values.GetEventValue(numbers.GetEventNumber(InspectraEventMode.LowerUpper, InspectraTeachMonitoringMode.PeakOrMaximum, false)));
+            Assert.True(values.GetEventValue(numbers.GetEventNumber(InspectraEventMode.LowerUpper, InspectraTeachMonitoringMode.PeakOrMaximum, true)));
+            Assert.True(values.GetEventValue(numbers.GetEventNumber(InspectraEventMode.AlertAlarm, InspectraTeachMonitoringMode.PeakOrMaximum, true)));
+        }
+
+        [Fact]
         public void AModelFileThatCannotBeReadIsReportedAsNotRead()
         {
             string missing = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".onnx");

@@ -36,7 +36,7 @@ namespace cytaRio.Shared.Inspectra
         }
 
         /// <summary>
-        /// A NaN value is mapped so that the event always fires: MaxValue for a low event, MinValue
+        /// A NaN value is mapped so that the event always fires: MinValue for a low event, MaxValue
         /// for a high one.
         /// </summary>
         private double GetValidatedValue(int eventNumber, bool bLower)
@@ -46,9 +46,9 @@ namespace cytaRio.Shared.Inspectra
 
             // NaN is invalid so behave as if the value is either above upper limit or lower than low limit
             if (bLower)
-                return double.MaxValue;
+                return double.MinValue;
 
-            return double.MinValue;
+            return double.MaxValue;
         }
 
         /// <summary>
