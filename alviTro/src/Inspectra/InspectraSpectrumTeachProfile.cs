@@ -207,8 +207,7 @@ namespace cytaRio.Shared.Inspectra
         }
 
         /// <summary>
-        /// Example: band 4 gives "e_tr_4". Lower and Upper below build the same string, so the
-        /// three kinds share one name per band.
+        /// Example: band 4 gives "e_tr_4"; Lower and Upper below give "e_trl_4" and "e_tru_4".
         /// </summary>
         public static string GetTeachReferencePlaceholder_Avg(int bandNumber)
         {
@@ -217,12 +216,12 @@ namespace cytaRio.Shared.Inspectra
 
         public static string GetTeachReferencePlaceholder_Lower(int bandNumber)
         {
-            return "e_" + PlaceholderTeachReference + "_" + bandNumber;
+            return "e_" + PlaceholderTeachReference + "l_" + bandNumber;
         }
 
         public static string GetTeachReferencePlaceholder_Upper(int bandNumber)
         {
-            return "e_" + PlaceholderTeachReference + "_" + bandNumber;
+            return "e_" + PlaceholderTeachReference + "u_" + bandNumber;
         }
         #endregion
     }
