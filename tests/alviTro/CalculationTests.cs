@@ -37,7 +37,7 @@ namespace qualelia.Tests.CytaRioShared
 
             public string GetUnit(string id) { return ""; }
 
-            public List<VectorSignal> SearchVector(string vectorId) { return new List<VectorSignal>(); }
+            public List<VectorSignal> SearchVector(string vectorId) { return vectorId.Split(',').Select(id => new VectorSignal { Id = id, Unit = "", Iterator = Search(id) }).ToList(); }
         }
 
         [Fact]
@@ -186,6 +186,28 @@ namespace qualelia.Tests.CytaRioShared
             Assert.True(values.GetEventValue(numbers.GetEventNumber(InspectraEventMode.LowerUpper, InspectraTeachMonitoringMode.PeakOrMaximum, false)));
             Assert.True(values.GetEventValue(numbers.GetEventNumber(InspectraEventMode.LowerUpper, InspectraTeachMonitoringMode.PeakOrMaximum, true)));
             Assert.True(values.GetEventValue(numbers.GetEventNumber(InspectraEventMode.AlertAlarm, InspectraTeachMonitoringMode.PeakOrMaximum, true)));
+        }
+
+        [Fact]
+        public void AveragedVectorCyclesHoldTheMeanOfTheVectorsOfEachCycle()
+        {
+            // both vector elements ramp from 0 to 1 within 0.1 s; a trigger ends every ramp
+            var profiles = Profiles(ProfileBaseType.Cycle, out ProfileBase p);
+            var profile = (InspectraCycleProfile)p;
+            profile.CycleMode = InCycleMode.Vector;
+            profile.TriggerMode = InspectraTriggerMode.SingleTrigger;
+            profile.SamplingMethodForVectors = InCycleSamplingMethod.Average;
+            var channels = new Channels().Add("a", 20000, t => (t * 10) % 1).Add("b", 20000, t => (t * 10) % 1)
+                .Add("t", 20000, t => (t * 10) % 1 < 0.01 ? 1 : 0);
+            var calc = new CycleCalculator(channels, profiles);
+            var ips = new InputSettingsCycle { MainId = "a", InputVector = "a,b", TriggerStart = "t", EnableCalculations = SpecialSignalValues.AlwaysId.ToString() };
+            var v = calc.ApplyConfiguration(ips, new ProfileDefinitions(), "p");
+            Assert.True(v.Valid, v.GetAllMessages(true));
+            calc.Calculate(0, 20000L * Tb);
+
+            InspectraCycleResult cycle = calc.GetResults().Last();
+            Assert.Equal(0.5, cycle.Maximum, 1);
+            Assert.Equal(0.5, cycle.Minimum, 1);
         }
 
         [Fact]

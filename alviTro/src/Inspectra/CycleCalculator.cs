@@ -444,8 +444,8 @@ namespace cytaRio.Shared.Inspectra
             }
 
             // In Averaging mode a new raw cycle opens at every step where none is open, so data
-            // accumulates continuously before triggers.
-            if (CycleProfile.SamplingMethodForVectors != InCycleSamplingMethod.Average && bNoDataBeforeFirstTrigger == false &&
+            // accumulates continuously before triggers. The other methods do so after the first trigger.
+            if ((CycleProfile.SamplingMethodForVectors == InCycleSamplingMethod.Average || bNoDataBeforeFirstTrigger == false) &&
                 (currentCalculation?.CurrentRawCycle == null || currentCalculation.CurrentRawCycle.IsFinished == true))
             {
                 if (currentCalculation == null)
