@@ -211,6 +211,19 @@ namespace qualelia.Tests.CytaRioShared
         }
 
         [Fact]
+        public void ASpectrumTeachBandInLowerUpperModeKeepsItsMonitoringModeAndLimits()
+        {
+            TeachEventNumbers numbers = TeachEventNumbers.GetInstance(false);
+            var band = new InspectraTeachBandResult(0);
+            band.AddEventResult(new EventResult(numbers.GetEventNumber(InspectraEventMode.LowerUpper, InspectraTeachMonitoringMode.RMS, false)) { Limit = 1 });
+            band.AddEventResult(new EventResult(numbers.GetEventNumber(InspectraEventMode.LowerUpper, InspectraTeachMonitoringMode.RMS, true)) { Limit = 3 });
+            Assert.Equal(InspectraTeachMonitoringMode.RMS, band.MonitoringMode);
+            Assert.Equal(InspectraAnalogSignalFunction.RMSFreq, band.MonitoredFunction);
+            Assert.Equal(1, band.GetLowerAlarmLimit(InspectraEventMode.LowerUpper));
+            Assert.Equal(3, band.GetUpperAlarmLimit(InspectraEventMode.LowerUpper));
+        }
+
+        [Fact]
         public void AModelFileThatCannotBeReadIsReportedAsNotRead()
         {
             string missing = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".onnx");

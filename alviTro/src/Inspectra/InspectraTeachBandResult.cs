@@ -31,9 +31,9 @@ namespace cytaRio.Shared.Inspectra
             {
                 if (eventResults.Count > 0)
                 {
-                    // The mode is taken from the first event result only, through the cycle event
-                    // number table, even though the limits below use SpectrumTeachEventNumbers.
-                    return CycleTeachEventNumbers.Instance.GetTeachMonitoringMode(eventResults[0].EventNumber);
+                    // The mode is taken from the first event result only, through the spectrum
+                    // event number table that the limits below use as well.
+                    return SpectrumTeachEventNumbers.Instance.GetTeachMonitoringMode(eventResults[0].EventNumber);
                 }
                 // With no event results the mode falls back to PeakOrMaximum.
                 return InspectraTeachMonitoringMode.PeakOrMaximum;
