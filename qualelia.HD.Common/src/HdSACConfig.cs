@@ -95,9 +95,9 @@ namespace qualelia.HD.Common
         /// <returns></returns>
         public bool ClientIsAllowed(IPAddress client, string fullClientName)
         {
-            // always allow connections from the status program
+            // always allow connections from the status program on this computer
             string program = fullClientName.Split('/').Last();
-            if (program.Equals("qualeliaHdStatus"))
+            if (program.Equals("qualeliaHdStatus") && IPAddress.IsLoopback(client))
                 return true;
 
             // otherwise accept filters in sequence

@@ -140,5 +140,15 @@ namespace qualelia.Tests.HdCommon
             folder.UpdateFolder(Folder("[9:2]"));
             Assert.Equal(2, Assert.Single(folder.SubFolders).Signals.Count);
         }
+
+        [Fact]
+        public void DenyFilterBlocksARemoteClientNamedAsTheStatusProgram()
+        {
+            var config = new HdSACConfig();
+            config.Filters.Add(new SACFilter { Type = SACFilterType.Deny, From = System.Net.IPAddress.Parse("192.168.0.1"), To = System.Net.IPAddress.Parse("192.168.0.100") });
+            Assert.False(config.ClientIsAllowed(System.Net.IPAddress.Parse("192.168.0.20"), "pc1/qualeliaHdStatus"));
+            Assert.False(config.ClientIsAllowed(System.Net.IPAddress.Parse("192.168.0.20"), "pc1/access"));
+            Assert.True(config.ClientIsAllowed(System.Net.IPAddress.Loopback, "pc1/qualeliaHdStatus"));
+        }
     }
 }
