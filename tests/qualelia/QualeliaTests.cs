@@ -145,5 +145,22 @@ namespace qualelia.Tests.Qualelia
                 Assert.False(c.IsClientAllowed(IPAddress.Parse("10.0.1.7"), "OP-3"));
             }
         }
+
+        [Fact]
+        public void InspectionLineWithTwoCoilersSyncsTheirSettings()
+        {
+            var level = new QdrInspectionLineLevelConfiguration();
+            var coiler = (MLInspectionLineCoilerConfiguration)level.MLs[1];
+            var second = new MLInspectionLineCoilerConfiguration(2, level);
+            level.MLs.Add(second);
+
+            coiler.LBase = 5f;
+            second.ML_Speed = new SignalId(1, 7, false);
+            foreach (MLPreWelderConfiguration ml in level.MLs)
+            {
+                Assert.Equal(5f, ml.LBase);
+                Assert.Equal(new SignalId(1, 7, false), ml.ML_Speed);
+            }
+        }
     }
 }

@@ -94,15 +94,21 @@ namespace qualelia.Server.Archiver
 
 
         /// <summary>
-        /// Skips this instance to avoid setting itself twice; the copies go through base setters of
-        /// the targets, and targets of this type would forward again.
+        /// Skips this instance to avoid setting itself twice. Targets of this type forward again,
+        /// so a copy that comes back while this instance is still copying goes no further.
         /// </summary>
         private void ApplyToAllMLs(Action<MLPreWelderConfiguration> applicator)
         {
+            if (applying)
+                return;
+            applying = true;
             foreach (MLPreWelderConfiguration m in QdrLevel.MLs.OfType<MLPreWelderConfiguration>())
                 if ((object)m != this)
                     applicator(m);
+            applying = false;
         }
+
+        private bool applying;
 
         public override MLType MLType => MLType.InspectionLineCoiler;
 
