@@ -834,8 +834,8 @@ namespace qualelia.HD.Client.Files
 
             int passes = 0;
             // Conflicts are settled by accepting every suggestion and validating again. The loop
-            // ends when the result is clean, or when no conflicts are left after more than 4
-            // passes.
+            // ends when the result is clean, or after more than 4 passes with conflicts still
+            // left.
             while (m_summary.Result == WriterConfigResult.Conflict ||
                     (m_summary.Result == WriterConfigResult.Warning && m_summary.HasInfoConflicts()))
             {
@@ -843,7 +843,7 @@ namespace qualelia.HD.Client.Files
                 conflict.Solution = HdWriterSolution.AcceptSuggestion;
               m_summary = m_bucket.SetConfig(config, m_summary, validator) as HdWriterSummary;
               passes++;
-              if (m_summary.Conflicts.Count == 0 && passes > 4)
+              if (m_summary.Conflicts.Count == 0 || passes > 4)
                 break;
             }
             m_bucket.EndConfig();

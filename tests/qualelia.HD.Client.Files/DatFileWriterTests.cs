@@ -69,6 +69,42 @@ namespace qualelia.Tests.HdClientFiles
             }
         }
 
+        // An HD server whose store keeps a signal the import cannot take: accepting its suggestion leaves the conflict.
+        private class ConflictingServer : qualelia.HD.Client.IHdServerEndpoint, qualelia.HD.Client.Interfaces.IHdWriterManager
+        {
+            public HdStoreConfig[] GetStoreConfigs() => new[] { new HdStoreConfig("Line1", HdStoreType.Time) };
+            public qualelia.HD.Client.Interfaces.IHdWriterManager CreateWriterManager() => this;
+            public void StartConfig() { }
+            public void ForceReconnect(Guid originId) { }
+            public qualelia.HD.Client.Interfaces.IHdWriterSummary SetConfig(HdWriterConfig config, qualelia.HD.Client.Interfaces.IHdWriterSummary summary, HdValidatorMulti listener)
+            {
+                summary.Conflicts.Clear();
+                summary.Conflicts.Add(new HdWriterConflict("[1:1]", "Speed is stored with another type", HdWriterSolution.AcceptSuggestion));
+                return summary;
+            }
+            public qualelia.HD.Client.Interfaces.IHdWriterSummary[] EndConfig() => new qualelia.HD.Client.Interfaces.IHdWriterSummary[0];
+            public void StartCreate() { }
+            public qualelia.HD.Client.Interfaces.IHdWriter CreateWriter(qualelia.HD.Client.Interfaces.IHdWriterSummary summary, bool activate, HdValidatorMulti listener) => null;
+            public void EndCreate() { }
+            public void AbortCreate() { }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void ImportWhoseConflictsStayEndsInitWithTheConflict()
+        {
+            qualelia.HD.Client.HdServerConnection.Register("localhost", 9305, new ConflictingServer());
+            string dir = WriteDat(Path.Combine(Path.GetTempPath(), "dat026"), "d.dat", "2024-01-01T10:00:00");
+            using (var writer = new DatFileWriter(new HdWriterOrigin(Guid.NewGuid(), "test")))
+            {
+                var init = System.Threading.Tasks.Task.Run(() => writer.Init(new UncPath(dir), "d.dat", "", new HdStoreId("localhost", 9305, "Line1"), "", "",
+                                                                             new DatFileWriterOptions(), false, true, false));
+                Assert.True(init.Wait(TimeSpan.FromSeconds(30)), "Init did not return");
+                Assert.Equal("[1:1]", Assert.Single(init.Result.Conflicts).SignalId);
+                Assert.Throws<InvalidOperationException>(() => writer.Write());
+            }
+        }
+
         // Without a UTC offset in the file the machine's offset applies (run under e.g. TZ=Europe/Berlin to see its sign).
         [Fact]
         public void TimeRangeFromHeaderIsUtc()
