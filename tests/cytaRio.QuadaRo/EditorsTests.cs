@@ -114,6 +114,33 @@ namespace qualelia.Tests.CytaRioQuadaRo
             return form;
         }
 
+        /// <summary>A left click on the header of a grid's column, as the grid's own mouse-up sees it.</summary>
+        private static void ClickHeader(Control grid, DevExpress.XtraGrid.Columns.GridColumn column)
+        {
+            var display = Find<DataGridView>(grid);
+            int index = display.Columns.Cast<DataGridViewColumn>().First(c => c.Tag == column).Index;
+            System.Drawing.Rectangle header = display.GetCellDisplayRectangle(index, -1, false);
+            var at = new System.Drawing.Point(header.X + header.Width / 2, header.Y + header.Height / 2);
+            Cursor.Position = display.PointToScreen(at);
+            typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(display, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
+        }
+
+        [Fact]
+        public void NameHeaderClickCountsOnFromALongSerial()
+        {
+            var signals = new List<MappingSignal> { new MappingSignal { Nr = 1, Name = "serial12345678901" }, new MappingSignal { Nr = 2, Name = "" }, new MappingSignal { Nr = 3, Name = "" } };
+            var mapper = new SignalMapperProfileTableControl();
+            using (Host(mapper))
+            {
+                mapper.LoadProfile(new SignalMapperProfile(), signals);
+                var view = F<DevExpress.XtraGrid.Views.Grid.GridView>(mapper.SignalMapperGrid, "view");
+                view.FocusedRowHandle = 0;
+                ClickHeader(mapper.SignalMapperGrid, view.Columns["Name"]);
+                Assert.Equal(new[] { "serial12345678901", "serial12345678902", "serial12345678903" }, signals.Select(s => s.Name));
+            }
+        }
+
         [Fact]
         public void EditorsEditTheirObjects()
         {

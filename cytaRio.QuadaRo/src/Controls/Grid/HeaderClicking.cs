@@ -5,6 +5,7 @@ using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using System;
 using System.Drawing;
+using System.Numerics;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
@@ -146,8 +147,8 @@ namespace cytaRio.QuadaRo.Controls.Grid
             }
 
             cell = match.Groups[1].Value;
-            // int.Parse throws if the trailing digits go past the range of int.
-            int number = int.Parse(match.Groups[2].Value) + 1;
+            // BigInteger takes a digit run of any length, such as a long serial number.
+            BigInteger number = BigInteger.Parse(match.Groups[2].Value) + 1;
             view.BeginUpdate();
             // The number also counts up on skipped new-item rows, so the numbering follows the row
             // handles.
