@@ -142,6 +142,28 @@ namespace qualelia.Tests.CytaRioQuadaRo
         }
 
         [Fact]
+        public void ProcessConditionHeaderClickFillsTheFocusedValueDown()
+        {
+            var profile = new InspectraProcessConditionProfile();
+            for (int i = 0; i < 3; i++)
+                profile.Parameters.Add(new ConditionParameter { InputIndex = i, Name = "in" + i, Min = i + 1 });
+            // the last input takes its range from its own zone borders, so the fill passes it by
+            profile.Parameters[2].UpdateForEditor(new[] { 5.0, 6.0, 7.0 }, false);
+            profile.Parameters[2].EnableCustomZoneBorders = true;
+            var editor = new InspectraEditableProcessConditionTableControl();
+            using (Host(editor))
+            {
+                var table = editor.ProcessConditionControl;
+                table.LoadInputs(profile);
+                var view = F<DevExpress.XtraGrid.Views.Grid.GridView>(table, "viewInputs");
+                view.FocusedRowHandle = 0;
+                view.FocusedColumn = view.Columns["Min"];
+                ClickHeader(table, view.Columns["Min"]);
+                Assert.Equal(new[] { 1.0, 1.0, 5.0 }, profile.Parameters.Select(p => p.Min));
+            }
+        }
+
+        [Fact]
         public void EditorsEditTheirObjects()
         {
             var profile = (InspectraSpectrumProfile)ProfileBase.CreateProfile(true, ProfileBaseType.Spectrum);

@@ -110,9 +110,10 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
                 {
                     while (param != null)
                     {
-                        object value = viewInputs.GetRowCellValue(row, hi.Column);
+                        object value = viewInputs.GetFocusedRowCellValue(hi.Column);
 
-                        viewInputs.SetFocusedRowCellValue(hi.Column.FieldName, value);
+                        if (!EditingForbidden(row, hi.Column))
+                            viewInputs.SetRowCellValue(row, hi.Column, value);
 
                         row++;
 
