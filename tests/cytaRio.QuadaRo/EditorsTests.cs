@@ -160,6 +160,11 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 view.FocusedColumn = view.Columns["Min"];
                 ClickHeader(table, view.Columns["Min"]);
                 Assert.Equal(new[] { 1.0, 1.0, 5.0 }, profile.Parameters.Select(p => p.Min));
+
+                // with a name cell focused, the zone count is not filled into the locked row either
+                view.FocusedColumn = view.Columns["Name"];
+                ClickHeader(table, view.Columns["NrZones"]);
+                Assert.Equal(new[] { 5.0, 6.0, 7.0 }, profile.Parameters[2].CustomZoneBorders);
             }
         }
 

@@ -323,8 +323,8 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
         }
 
         /// <summary>
-        /// Returns true when the row has custom zone borders enabled and the focused column is Min,
-        /// Max or NrZones. Those values then come from the zones dialog.
+        /// Returns true when the row has custom zone borders enabled and the column is Min, Max or
+        /// NrZones. Those values then come from the zones dialog.
         /// </summary>
         private bool EditingForbidden(int rowHandle, GridColumn c)
         {
@@ -336,7 +336,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
             if (parameter.EnableCustomZoneBorders)
             {
-                if (viewInputs.FocusedColumn == colMax || viewInputs.FocusedColumn == colMin || viewInputs.FocusedColumn == colNrZones)
+                if (c == colMax || c == colMin || c == colNrZones)
                 {
                     return true;
                 }
