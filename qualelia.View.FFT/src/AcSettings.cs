@@ -63,9 +63,8 @@ namespace qualelia.View.FFT
             acSettings.order = new List<int>[1];
             acSettings.order[0] = new List<int>() { 0 };
 
-            // No curve has this id, because the only curve gets a fresh Guid, so MainCurveSettings
-            // returns null until an id is assigned.
-            acSettings.SynchronizationCurveId = Guid.Empty;
+            // The only curve is the synchronization curve, so MainCurveSettings returns it.
+            acSettings.SynchronizationCurveId = acSettings.curveSettingsList[0].CurveId;
 
             return acSettings;
         }

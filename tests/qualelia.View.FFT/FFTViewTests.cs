@@ -510,6 +510,16 @@ namespace qualelia.Tests.FFT
             }
         }
 
+        [Fact]
+        public void DefaultSettingsOfEitherModeNameTheirCurveAsTheMainCurve()
+        {
+            foreach (var mode in new[] { FFTView.ViewMode.FFT, FFTView.ViewMode.Cycle })
+            {
+                var acSettings = qualelia.View.FFT.ManagerSettings.LoadFromRegistry(false, mode).acSettings;
+                Assert.Same(acSettings.curveSettingsList.Single(), acSettings.MainCurveSettings);
+            }
+        }
+
         /// <summary>Sets the planes and the mode on the general page (the first page) of a dialog.</summary>
         static void SetGeneralPage(Control dialog, int planes, LayoutMode mode)
         {
