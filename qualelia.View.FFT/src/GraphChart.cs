@@ -1038,6 +1038,9 @@ namespace qualelia.View.FFT
 				else if (this.Cursor == Cursors.HSplit || this.Cursor == Cursors.VSplit)
 				{
 					this.leftMouseMode = MouseOperation.DragNonInteractiveMarker;
+					// The pause state is saved before the drag pauses the view, so mouse-up
+					// resumes only if the view was running when the drag began.
+					this.bWasPausedBeforeDragging = manager.Paused;
 				}
 				else
 				{
@@ -1303,10 +1306,6 @@ namespace qualelia.View.FFT
 						this.UpdateMarkerUpdateTimerInterval(-1);
 						this.markersUpdateTimer.Start();
 					}
-
-					// The pause state is saved before pausing, so mouse-up resumes only if the
-					// view was running when the drag began.
-					this.bWasPausedBeforeDragging = manager.Paused;
 
 					manager.Pause();
 					manager.Legend.StallVisualUpdates(true);

@@ -520,6 +520,39 @@ namespace qualelia.Tests.FFT
             }
         }
 
+        static void Mouse(Control chart, string handler, MouseButtons button, int x, int y) =>
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
+
+        [Fact]
+        public void DraggingASidebandMarkerOfARunningViewLeavesItRunning()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                Pump(3);
+                var manager = view.Manager;
+                var settings = manager.CreateSettings();
+                settings.markerSettings.StaticMarkerDefinitions.Add(new qualelia.View.FFT.MarkerDefinition { Name = "M1", Active = true, Factor = 1, Freq = new qualelia.View.Utility.DynValueSettings(250), SidebandCount = 1, SidebandOffset = new qualelia.View.Utility.DynValueSettings(100) });
+                manager.ApplySettings(settings);
+                view.Toolbar.Items.OfType<ToolStripSplitButton>().Single().PerformClick(); // markers on
+                Pump(2);
+                // the pointer rests on a sideband line of the marker (its split cursor), then drags it over several moves
+                Control chart = manager.Chart;
+                int y = manager.LayoutManager.FrontPlaneBounds.Top + manager.LayoutManager.FrontPlaneBounds.Height / 2;
+                int x = Enumerable.Range(0, chart.Width).First(i =>
+                {
+                    Mouse(chart, "OnMouseMove", MouseButtons.None, i, y);
+                    return chart.Cursor == Cursors.VSplit || chart.Cursor == Cursors.HSplit;
+                });
+                Mouse(chart, "OnMouseDown", MouseButtons.Left, x, y);
+                for (int i = 1; i <= 3; i++)
+                    Mouse(chart, "OnMouseMove", MouseButtons.Left, x + 5 * i, y);
+                Assert.True(manager.Paused, "view paused while dragging");
+                Mouse(chart, "OnMouseUp", MouseButtons.Left, x + 15, y);
+                Assert.False(manager.Paused, "view left paused");
+            }
+        }
+
         /// <summary>Sets the planes and the mode on the general page (the first page) of a dialog.</summary>
         static void SetGeneralPage(Control dialog, int planes, LayoutMode mode)
         {
