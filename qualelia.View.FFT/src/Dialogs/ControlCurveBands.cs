@@ -163,10 +163,6 @@ namespace qualelia.View.FFT.Dialogs
 			// visibility update and teach function selection run once at the end.
 			bLoading = true;
 
-			// This runs before ChannelId is set from curveSettings below, so calculation
-			// information is looked up for the channel the combo holds at this moment.
-			LoadCalculationInformation();
-
 			if (!string.IsNullOrEmpty(curveSettings.InspectraId))
 			{
 				comboData.ChannelId = curveSettings.InspectraId;
@@ -175,6 +171,10 @@ namespace qualelia.View.FFT.Dialogs
 			{
 				comboData.ChannelId = string.Empty;
 			}
+
+			// This runs after ChannelId is set from curveSettings above, so calculation
+			// information is looked up for the stored channel.
+			LoadCalculationInformation();
 
 			// This runs after the function list is rebuilt. A stored function missing from the
 			// list is appended, so a saved choice is never dropped on load.
