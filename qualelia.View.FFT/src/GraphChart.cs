@@ -1455,6 +1455,7 @@ namespace qualelia.View.FFT
 					if (!this.bWasPausedBeforeDragging)
 					{
 						manager.UnPause(false);
+						manager.Legend.StallVisualUpdates(false);
 					}
 				}
 				else if (leftMouseMode == MouseOperation.ChangingPerspective)

@@ -550,6 +550,7 @@ namespace qualelia.Tests.FFT
                 Assert.True(manager.Paused, "view paused while dragging");
                 Mouse(chart, "OnMouseUp", MouseButtons.Left, x + 15, y);
                 Assert.False(manager.Paused, "view left paused");
+                Assert.False((bool)typeof(qualelia.View.FFT.Legend).GetField("stallVisualUpdates", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.Legend), "legend left without repaints");
             }
         }
 
