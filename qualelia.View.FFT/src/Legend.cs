@@ -201,14 +201,12 @@ namespace qualelia.View.FFT
         }
 
         /// <summary>
-        /// Mouse positions arrive in outer-bounds coordinates, while the column rectangles are laid
-        /// out in inner coordinates. For example, y = 20 in contour mode maps to 16.
+        /// Mouse positions arrive in chart coordinates, the same as the column rectangles, which
+        /// are laid out inside the contour frame already; so y needs no shift for the frame.
         /// </summary>
         public int ConvertYPixelToInnerBounds(int y)
         {
-            return PaintRectangle
-                ? y - InnerOuterDistance
-                : y;
+            return y;
         }
 
         /// <summary>
@@ -852,13 +850,13 @@ namespace qualelia.View.FFT
 
         /// <summary>
         /// Stores the clicked row in iCurve, which the menu handlers then use. The row comes from
-        /// the whole bounds, so clicks in any column count.
+        /// the bounds inside the frame, so clicks in any column count.
         /// </summary>
         public void AddProperties(ContextMenuStrip menu, MouseEventArgs e)
         {
             if (olwLegend.Visible)
             {
-                if (olwLegend.Bounds.Contains(e.Location))
+                if (InnerBounds.Contains(e.Location))
                 {
                     iCurve = (ConvertYPixelToInnerBounds(e.Y) - rText.Y)/rowHeight;
                     Curve c = manager.AcManager.Curves[iCurve];

@@ -566,6 +566,30 @@ namespace qualelia.Tests.FFT
         }
 
         internal static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        [Fact]
+        public void AClickOnTheTopOfAContourLegendRowTakesThatRow()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                view.AddChannel("0:7");
+                Pump(2);
+                view.ChangeIsometry(LayoutMode.Contour);
+                Pump(1);
+                var legend = view.Manager.Legend;
+                T Field<T>(string name) => (T)typeof(qualelia.View.FFT.Legend).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(legend);
+                Rectangle text = Field<Rectangle>("rText");
+                int rowHeight = Field<int>("rowHeight");
+                MouseEventArgs At(int y) => new MouseEventArgs(MouseButtons.Right, 1, text.X + 2, y, 0);
+                // the second row's topmost pixel belongs to the second row
+                Assert.Equal(1, legend.RightMouseUp(At(text.Y + rowHeight + 1)));
+                // the frame below the last row is no row: its menu offers no signal entries
+                var menu = new ContextMenuStrip();
+                legend.AddProperties(menu, At(text.Bottom + 2));
+                Assert.Empty(menu.Items);
+            }
+        }
     }
 }
 
