@@ -206,14 +206,15 @@ namespace qualelia.View.FFT
                         timebase = timebase * numberToAverage;
                     }
                 }
-                // No level reaches back to low. The loop counts down and keeps overwriting, so the
-                // choice ends on the finest non-empty level, and the range is taken from that
+                // No level reaches back to low. The loop counts down and overwrites the choice
+                // with each level whose first entry is as old or older, so the choice ends on the
+                // finest of the levels reaching furthest back, and the range is taken from that
                 // level's first entry up to high.
                 if (!ok)
                 {
                     for (int i = speedBuffers.Count - 1; i >= 0; i--)
                     {
-                        if (timeStampBuffers[i].GetMostRecentIndex() >= 0)
+                        if (timeStampBuffers[i].GetMostRecentIndex() >= 0 && (!ok || timeStampBuffers[i].Get(0) <= timeStampBuffers[chosenBufferIndex].Get(0)))
                         {
                             long firstInBuffer = timeStampBuffers[i].Get(0);
                             timeStampBuffers[i].GetAverageIndices(0, firstInBuffer, high, out lowOutputIndex, out highOutputIndex);

@@ -590,6 +590,17 @@ namespace qualelia.Tests.FFT
                 Assert.Empty(menu.Items);
             }
         }
+
+        [Fact]
+        public void ASpeedAverageReachingBeforeTheKeptHistoryAveragesAllOfIt()
+        {
+            // 500 samples, one per time unit, whose value is their time: the raw level keeps the last 100, the first averaged level all 500.
+            var speed = new qualelia.View.FFT.OnlineDataRetriever(null);
+            for (int t = 0; t < 500; t++)
+                speed.Add(t, t);
+            Assert.Equal(249.5, speed.GetAverage(-100, 499, out bool ok), 6);
+            Assert.True(ok);
+        }
     }
 }
 
