@@ -147,8 +147,8 @@ namespace qualelia.View.FFT
             {
                 Point mouse = e.Location;
 
-                // The first curve with a label under the mouse wins and the method returns; each
-                // curve without a hit clears the highlight.
+                // The first curve with a label under the mouse wins and the method returns; only
+                // when no curve has a hit is the highlight cleared.
                 foreach (Guid guid in dictionaryWithParametersValues.Keys)
                 {
                     List<TimeParameterWithValue> list = dictionaryWithParametersValues[guid];
@@ -175,12 +175,12 @@ namespace qualelia.View.FFT
                         }
                         return;
                     }
-                    if (tpwvToHighLight != null)
-                    {
-                        Invalidate();
-                    }
-                    tpwvToHighLight = null;
                 }
+                if (tpwvToHighLight != null)
+                {
+                    Invalidate();
+                }
+                tpwvToHighLight = null;
             }
         }
 

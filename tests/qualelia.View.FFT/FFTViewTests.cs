@@ -567,6 +567,12 @@ namespace qualelia.Tests.FFT
 
         internal static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
+        static void Mouse(Control chart, string handler, MouseButtons button, Point p)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(MouseEventArgs) }, null)
+                .Invoke(chart, new object[] { new MouseEventArgs(button, button == MouseButtons.None ? 0 : 1, p.X, p.Y, 0) });
+        }
+
         [Fact]
         public void AClickOnTheTopOfAContourLegendRowTakesThatRow()
         {
@@ -600,6 +606,26 @@ namespace qualelia.Tests.FFT
                 speed.Add(t, t);
             Assert.Equal(249.5, speed.GetAverage(-100, 499, out bool ok), 6);
             Assert.True(ok);
+        }
+
+        [Fact]
+        public void TheMouseRestingOnALabelOfTheSecondCurveRepaintsTheTimePaneOnce()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                Pump(1);
+                var chart = view.AllSlavesManager.TimeManager.Chart;
+                // the Max labels of two curves as the time pane's paint leaves them, side by side
+                var labels = (System.Collections.IDictionary)chart.GetType().GetField("dictionaryWithParametersValues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chart);
+                for (int i = 0; i < 2; i++)
+                    labels.Add(Guid.NewGuid(), new List<qualelia.View.FFT.TimeParameterWithValue> { new qualelia.View.FFT.TimeParameterWithValue(qualelia.View.FFT.TimeParameter.Max, 1, Guid.Empty) { TextRectangle = new Rectangle(100 + 100 * i, 20, 80, 14), Text = "Max = 1", Drawn = true } });
+                var p = new Point(240, 27);
+                Mouse(chart, "OnMouseMove", MouseButtons.None, p);
+                int repaints = 0;
+                chart.Invalidated += (s, e) => repaints++;
+                Mouse(chart, "OnMouseMove", MouseButtons.None, p);
+                Assert.Equal(0, repaints);
+            }
         }
     }
 }
