@@ -162,9 +162,9 @@ namespace qualelia.View.FFT
                 else if (Cursor == Cursors.SizeNS || Cursor == Cursors.SizeWE)
                 {
                     // A size cursor with movingMarker set means the hover test found a
-                    // non-interactive marker, which is dragged as a sideband marker; without it
-                    // the cursor came from an interactive marker.
-                    leftMouseMode = (movingMarker != null ? MouseOperation.DragSidebandMarker : MouseOperation.DragInteractiveMarker);
+                    // non-interactive marker, which is dragged like the split-cursor markers below;
+                    // without it the cursor came from an interactive marker.
+                    leftMouseMode = (movingMarker != null ? MouseOperation.DragNonInteractiveMarker : MouseOperation.DragInteractiveMarker);
                 }
                 else if (Cursor == Cursors.HSplit || Cursor == Cursors.VSplit)
                 {

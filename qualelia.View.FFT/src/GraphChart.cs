@@ -1029,11 +1029,11 @@ namespace qualelia.View.FFT
 				else if (this.Cursor == Cursors.SizeNS || this.Cursor == Cursors.SizeWE)
 				{
 					// movingMarker is set only by hovering a non-interactive marker, so a non-null
-					// value here routes the resize cursor to the sideband drag.
+					// value here routes the resize cursor to the non-interactive marker drag.
 					if (this.movingMarker == null)
 						this.leftMouseMode = MouseOperation.DragInteractiveMarker;
 					else
-						this.leftMouseMode = MouseOperation.DragSidebandMarker;
+						this.leftMouseMode = MouseOperation.DragNonInteractiveMarker;
 				}
 				else if (this.Cursor == Cursors.HSplit || this.Cursor == Cursors.VSplit)
 				{

@@ -627,6 +627,42 @@ namespace qualelia.Tests.FFT
                 Assert.Equal(0, repaints);
             }
         }
+
+        [Fact]
+        public void AHarmonicOfTheMarkerIsDraggedInSpectrumAndContour()
+        {
+            using (OpenSpectrum(out FFTView view, out _))
+            {
+                view.AddChannel("0:7");
+                Pump(3);
+                var manager = view.Manager;
+                var settings = manager.CreateSettings();
+                settings.markerSettings.InteractiveMarkerDefinition.HarmonicAbove = 2;
+                manager.ApplySettings(settings);
+                view.Toolbar.Items.OfType<ToolStripSplitButton>().Single().PerformClick(); // markers on
+                foreach (LayoutMode mode in new[] { LayoutMode.SingleSpectrum, LayoutMode.Contour })
+                {
+                    view.ChangeIsometry(mode);
+                    manager.MarkerManager.BringInteractiveMarkerTo(50, out bool ok);
+                    Pump(1);
+                    var markers = (List<qualelia.View.FFT.Marker>)typeof(qualelia.View.FFT.MarkerManager).GetField("markers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.MarkerManager);
+                    var harmonic = markers.First(m => m.IsHarmonic && m.HarmonicMultiplier > 1);
+                    // press on the line of the first harmonic above, near its end, and drag it to where the harmonic of 60 Hz lies
+                    Point from = harmonic.p1 + (Size)manager.LayoutManager.FrontPlaneOffset;
+                    from.Y += Math.Sign(harmonic.p2.Y - harmonic.p1.Y) * 2;
+                    var scale = manager.AbManager.TickAxis.CurrentScale;
+                    Point to = new Point(from.X + scale.TransformToPixel(60 * harmonic.HarmonicMultiplier) - scale.TransformToPixel(50 * harmonic.HarmonicMultiplier), from.Y);
+                    Mouse(manager.Chart, "OnMouseMove", MouseButtons.None, from);
+                    Mouse(manager.Chart, "OnMouseDown", MouseButtons.Left, from);
+                    Mouse(manager.Chart, "OnMouseMove", MouseButtons.Left, to);
+                    Mouse(manager.Chart, "OnMouseUp", MouseButtons.Left, to);
+                    Pump(1);
+                    // the fundamental follows to 60 Hz
+                    Assert.True(manager.GetInteractiveMarkerX(out double x), mode + ": no marker");
+                    Assert.InRange(x, 55, 65);
+                }
+            }
+        }
     }
 }
 
