@@ -165,10 +165,13 @@ namespace qualelia.View.FFT
                     // non-interactive marker, which is dragged like the split-cursor markers below;
                     // without it the cursor came from an interactive marker.
                     leftMouseMode = (movingMarker != null ? MouseOperation.DragNonInteractiveMarker : MouseOperation.DragInteractiveMarker);
+                    bWasPausedBeforeDragging = manager.Paused;
                 }
                 else if (Cursor == Cursors.HSplit || Cursor == Cursors.VSplit)
                 {
                     leftMouseMode = MouseOperation.DragNonInteractiveMarker;
+                    // Mouse-up resumes the view only if it was running when the drag began.
+                    bWasPausedBeforeDragging = manager.Paused;
                 }
                 else
                 {

@@ -1034,6 +1034,7 @@ namespace qualelia.View.FFT
 						this.leftMouseMode = MouseOperation.DragInteractiveMarker;
 					else
 						this.leftMouseMode = MouseOperation.DragNonInteractiveMarker;
+					this.bWasPausedBeforeDragging = manager.Paused;
 				}
 				else if (this.Cursor == Cursors.HSplit || this.Cursor == Cursors.VSplit)
 				{

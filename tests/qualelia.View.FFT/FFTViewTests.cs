@@ -520,9 +520,6 @@ namespace qualelia.Tests.FFT
             }
         }
 
-        static void Mouse(Control chart, string handler, MouseButtons button, int x, int y) =>
-            typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
-
         [Fact]
         public void DraggingASidebandMarkerOfARunningViewLeavesItRunning()
         {
@@ -541,14 +538,14 @@ namespace qualelia.Tests.FFT
                 int y = manager.LayoutManager.FrontPlaneBounds.Top + manager.LayoutManager.FrontPlaneBounds.Height / 2;
                 int x = Enumerable.Range(0, chart.Width).First(i =>
                 {
-                    Mouse(chart, "OnMouseMove", MouseButtons.None, i, y);
+                    Mouse(chart, "OnMouseMove", MouseButtons.None, new Point(i, y));
                     return chart.Cursor == Cursors.VSplit || chart.Cursor == Cursors.HSplit;
                 });
-                Mouse(chart, "OnMouseDown", MouseButtons.Left, x, y);
+                Mouse(chart, "OnMouseDown", MouseButtons.Left, new Point(x, y));
                 for (int i = 1; i <= 3; i++)
-                    Mouse(chart, "OnMouseMove", MouseButtons.Left, x + 5 * i, y);
+                    Mouse(chart, "OnMouseMove", MouseButtons.Left, new Point(x + 5 * i, y));
                 Assert.True(manager.Paused, "view paused while dragging");
-                Mouse(chart, "OnMouseUp", MouseButtons.Left, x + 15, y);
+                Mouse(chart, "OnMouseUp", MouseButtons.Left, new Point(x + 15, y));
                 Assert.False(manager.Paused, "view left paused");
                 Assert.False((bool)typeof(qualelia.View.FFT.Legend).GetField("stallVisualUpdates", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.Legend), "legend left without repaints");
             }
@@ -640,6 +637,7 @@ namespace qualelia.Tests.FFT
                 settings.markerSettings.InteractiveMarkerDefinition.HarmonicAbove = 2;
                 manager.ApplySettings(settings);
                 view.Toolbar.Items.OfType<ToolStripSplitButton>().Single().PerformClick(); // markers on
+                view.Pause();
                 foreach (LayoutMode mode in new[] { LayoutMode.SingleSpectrum, LayoutMode.Contour })
                 {
                     view.ChangeIsometry(mode);
@@ -660,6 +658,8 @@ namespace qualelia.Tests.FFT
                     // the fundamental follows to 60 Hz
                     Assert.True(manager.GetInteractiveMarkerX(out double x), mode + ": no marker");
                     Assert.InRange(x, 55, 65);
+                    // the view the user paused stays paused
+                    Assert.True(manager.Paused, mode + ": view resumed");
                 }
             }
         }
