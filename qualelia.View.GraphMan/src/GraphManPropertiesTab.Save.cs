@@ -18,7 +18,10 @@ namespace qualelia.View.GraphMan
             if (comboOrientation == null)
             {
                 if (cbOrientation.SelectedIndex >= 0)
+                {
                     config.LayoutType = (LayoutType)cbOrientation.SelectedIndex;
+                    config.LayoutMode = new PrefDynamicValue((int)config.LayoutType);
+                }
             }
             else
             {

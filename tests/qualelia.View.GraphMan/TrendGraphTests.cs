@@ -221,6 +221,31 @@ namespace qualelia.Tests.GraphMan
             }
         }
 
+        // Tools > Preferences > Trend graph: the orientation picked there is that of new trend graphs after the next start.
+        [Fact]
+        public void OrientationPickedInThePreferencesOutlastsARestart()
+        {
+            using (var form = StartClient(Hd, null))
+            {
+                var prefs = ((IViewPlugin2)PluginCatalog.Load(Path.GetDirectoryName(typeof(GraphManager).Assembly.Location)).FindPlugin("TrendGraph")).GetPreferences(form.Host);
+                prefs.LoadPreferences();
+                var orientation = (ComboBox)prefs.Nodes[0].PreferencesControl.Controls.Find("cbOrientation", true).Single();
+                try
+                {
+                    orientation.SelectedIndex = (int)LayoutType.TopToBottom;
+                    prefs.SavePreferences();
+                    // The next start reads the preferences back from the profile.
+                    Preferences.LoadFromRegistry();
+                    Assert.Equal(LayoutType.TopToBottom, AddView<GraphManager>(form, "TrendGraph").LayoutType);
+                }
+                finally
+                {
+                    orientation.SelectedIndex = (int)LayoutType.RightToLeft;
+                    prefs.SavePreferences();
+                }
+            }
+        }
+
         [Fact]
         public void MarkerGridShowsTheValuesAtTheMarkerTimes()
         {
