@@ -558,6 +558,42 @@ namespace qualelia.Tests.GraphMan
             }
         }
 
+        // A PLR HD trend graph: two signals of one graph turned into a traversing vector, whose curve is then
+        // copied (Ctrl+drag); the copy reads the same HD signals as the curve.
+        [Fact]
+        public void CopyOfAnHdTraversingVectorIsOneToo()
+        {
+            var plugin = new qualelia.View.GraphManViewPlugin("PLR");
+            string hd = Hd.Replace("</Store>", "<Signal id=\"[1:2]\" name=\"Width\" unit=\"mm\"><Samples start=\"-600\" step=\"10\">1 2 3 4 5 6 7 8 9 10</Samples></Signal></Store>");
+            using (var form = StartClient(hd, null))
+            {
+                var view = (HdGraphManager)form.AddView(plugin, "HdTrendGraph");
+                view.AddChannel(SpeedId);
+                view.AddChannel(qualelia.HD.Common.HdId.GetId("localhost", "Line1", qualelia.HD.Common.HdChannelType.TimeAnalog, "[1:2]"), false, false);
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var dialog in Application.OpenForms.OfType<PropertiesForm>().ToList())
+                    {
+                        timer.Stop();
+                        ((Button)dialog.Controls.Find("btOk", true).Single()).PerformClick();
+                    }
+                };
+                timer.Start();
+                // The graph's context menu item "Convert to traversing vector".
+                var item = new ToolStripMenuItem { Tag = view.Graphs[0] };
+                typeof(GraphManager).GetMethod("OnConvertToTraversingVector", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { item, EventArgs.Empty });
+                Pump(500);
+                var curve = view.Graphs[0].yAxises[0].channelRefs[0];
+                Assert.True(curve.Valid);
+                using (var copy = curve.Clone())
+                {
+                    Assert.IsType(curve.GetType(), copy);
+                    Assert.True(copy.Valid);
+                }
+            }
+        }
+
         [Fact]
         public void PlrHostGivesPlrTrendGraphs()
         {

@@ -302,7 +302,7 @@ namespace qualelia.View.GraphMan.Traverse
 
         public override ChannelRef Clone()
         {
-            var ch = new TraverseVectorChannelRefTime(this.Id, this.host);
+            var ch = new HdTraverseVectorChannelRefTime(this.Id, this.host);
             ch.ApplyConfiguration(this.Config.Clone());
             return ch;
         }
