@@ -345,7 +345,7 @@ namespace qualelia.View.EventTable.Dialogs
 				foreach (var filter in settings.InfoFieldFilters)
 				{
 					// A saved filter that is not offered by any connected store is still added,
-					// but it is added unchecked.
+					// checked, so the next save keeps it.
 					int index = cbFilters.IndexOf(filter);
 					if (index >= 0)
 					{
@@ -353,7 +353,7 @@ namespace qualelia.View.EventTable.Dialogs
 					}
 					else
 					{
-						cbFilters.Add(filter, false);
+						cbFilters.Add(filter, true);
 					}
 				}
 			}
