@@ -8,9 +8,9 @@ runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2
 export MONO_IOMAP=all
 run() { if [ -z "$DISPLAY" ]; then xvfb-run -a -s "-screen 0 1280x1024x24" "$@"; else "$@"; fi; }
 set +e
-run mono "$runner" bin/tests/qualelia.Tests.dll -parallel none -noshadow -xml bin/test-results.xml "$@" > bin/test-output.txt 2>&1
-rc=$?
-cat bin/test-output.txt
+# The output is shown as it comes; a run that hangs is stopped after 40 minutes.
+{ run timeout -k 30 2400 mono "$runner" bin/tests/qualelia.Tests.dll -parallel none -noshadow -xml bin/test-results.xml "$@" 2>&1; echo $? > bin/test-rc; } | tee bin/test-output.txt
+rc=$(cat bin/test-rc)
 python3 - <<'PY'
 import xml.etree.ElementTree as ET
 try:
