@@ -462,8 +462,10 @@ namespace qualelia.HD.Client.Files
     {
       if (conf == null)
         return;
-      var map = new Dictionary<int, GroupInfo>();
-      var mapn = new Dictionary<string, GroupInfo>();
+      var groupMap = new Dictionary<int, GroupInfo>();
+      var groupMapn = new Dictionary<string, GroupInfo>();
+      var vectorMap = new Dictionary<int, GroupInfo>();
+      var vectorMapn = new Dictionary<string, GroupInfo>();
       foreach (ChannelItem c in m_channels)
         foreach (var kvp in c.Channel.InfoFields)
         {
@@ -475,6 +477,9 @@ namespace qualelia.HD.Client.Files
             string fldPos    = isGroup ? "GRPOS"       : "2DPOS";
             string fldName   = isGroup ? "group_name_" : "vector_name_";
             string fldImage  = "Group_imageIndex_";
+            // Groups and vectors are numbered apart, so each kind has its own maps.
+            var map  = isGroup ? groupMap  : vectorMap;
+            var mapn = isGroup ? groupMapn : vectorMapn;
             GroupInfo group;
             int groupNr = -1, groupPos = -1;
             string[] arr = kvp.Value.Split(new char[] { '.' });
@@ -1496,11 +1501,11 @@ namespace qualelia.HD.Client.Files
       block.Blob = bl;
     }
 
-    private static uint MicrosecondsToTicks(uint value)
+    private static long MicrosecondsToTicks(uint value)
     {
-      // This works in uint, so deltas above about 429 s (uint.MaxValue / 10 microseconds) wrap
-      // around.
-      return value * 10u;
+      // This works in long, so deltas above about 429 s (uint.MaxValue / 10 microseconds) do not
+      // wrap around.
+      return value * 10L;
     }
 
     private unsafe void EncodeRle3(NequiDataBlock block)

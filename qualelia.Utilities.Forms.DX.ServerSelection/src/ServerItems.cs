@@ -777,9 +777,8 @@ public class ServerRegistryList
     /// <param name="bUpdateLastConnectionTime">Update the last connection time?</param>
     public static void UpdateRegistry(IProfiler profiler, qualeliaSoftware software, string address, SystemMetaData SystemMetaData, int port, bool bUpdateLastConnectionTime)
     {
-        // When the time is not updated, an empty string is passed. That is not null, so -1 is
-        // written as LastTime.
-        string lastTime = bUpdateLastConnectionTime ? DateTime.UtcNow.Ticks.ToString() : string.Empty;
+        // When the time is not updated, null is passed, so the stored LastTime is kept.
+        string lastTime = bUpdateLastConnectionTime ? DateTime.UtcNow.Ticks.ToString() : null;
         // The cap is enforced only when the update created a new entry, since only then can the
         // history count grow.
         if (ServerItemRegistry.UpdateRegistry(profiler, software, address, SystemMetaData, port, lastTime))

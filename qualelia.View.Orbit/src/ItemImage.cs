@@ -77,8 +77,7 @@ namespace qualelia.View.Orbit
 		#region Update Image Position
 		private void UpdateImagePosition(Graphics gfx)
         {
-	        // Enlarge leaves imagePosition unchanged, so a stretched image uses whatever position
-	        // was set before, (0,0) if none.
+	        // Enlarge takes the whole clip area, origin included, in UpdateImageRectangle.
 	        if (settings.SizeMode == View.Orbit.SizeMode.Enlarge)
 				return;
 
@@ -95,9 +94,8 @@ namespace qualelia.View.Orbit
         {
 	        if (settings.SizeMode == View.Orbit.SizeMode.Enlarge)
 	        {
-				// The clip width and height are used as the size, but the origin is imagePosition,
-				// not the clip origin.
-				imageRectangle = new Rectangle(imagePosition.X, imagePosition.Y, (int)gfx.Clip.GetBounds(gfx).Width, (int)gfx.Clip.GetBounds(gfx).Height);
+				// The stretched image covers the clip area from its origin.
+				imageRectangle = new Rectangle((int)gfx.Clip.GetBounds(gfx).X, (int)gfx.Clip.GetBounds(gfx).Y, (int)gfx.Clip.GetBounds(gfx).Width, (int)gfx.Clip.GetBounds(gfx).Height);
 				return;
 	        }
 

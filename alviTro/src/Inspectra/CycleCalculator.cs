@@ -705,7 +705,7 @@ namespace cytaRio.Shared.Inspectra
                             {
                                 triggerNow = true;
                             }
-                            else if (startValue < stopValue && progress < stopValue)
+                            else if (startValue < stopValue && progress > startValue && progress < stopValue)
                             {
                                 // did the lengthsignal pass the startValue going forward?
                                 if (previousLengthTriggerValue < startValue)
@@ -713,7 +713,7 @@ namespace cytaRio.Shared.Inspectra
                                     triggerNow = true;
                                 }
                             }
-                            else if (stopValue < startValue && progress > stopValue)
+                            else if (stopValue < startValue && progress < startValue && progress > stopValue)
                             {
                                 // did the lengthsignal pass the startValue going backward?
                                 if (previousLengthTriggerValue > startValue)

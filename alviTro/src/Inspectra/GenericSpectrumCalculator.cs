@@ -1358,10 +1358,9 @@ namespace cytaRio.Shared.Inspectra
                 }
                 else if (eventDef.ToMonitor == InspectraToMonitor.RMS)
                     analogValue = bandResult.RMS;
-                // Time is converted before the comparison with X values. Only the whole part is
-                // kept, because the cast happens before the multiplication (1.7 becomes 10000, not
-                // 17000).
-                long time = (long)eventRes.Time * 10000;
+                // Time is converted before the comparison with X values, fraction included (1.7
+                // becomes 17000).
+                long time = (long)(eventRes.Time * 10000);
                 CalculateDigitalValue(realX, analogValue, oldDigitalValue, oldAboveLimitX, time, eventRes.DeadBand, eventRes.Limit, eventDef.EventType == BandEventType.LOW, out var newDigVal, out var newAboveLimitX);
                 eventRes.Value = newDigVal;
                 eventRes.AboveLimitX = newAboveLimitX;
@@ -1378,7 +1377,7 @@ namespace cytaRio.Shared.Inspectra
                 bool oldDigitalValue = eventRes.Value;
                 long oldAboveLimitX = eventRes.AboveLimitX;
                 double analogValue = cr.Value;
-                long time = (long)eventRes.Time * 10000;
+                long time = (long)(eventRes.Time * 10000);
                 CalculateDigitalValue(realX, analogValue, oldDigitalValue, oldAboveLimitX, time, eventRes.DeadBand, eventRes.Limit, eventDef.EventType == BandEventType.LOW, out var newDigVal, out var newAboveLimitX);
                 eventRes.Value = newDigVal;
                 eventRes.AboveLimitX = newAboveLimitX;

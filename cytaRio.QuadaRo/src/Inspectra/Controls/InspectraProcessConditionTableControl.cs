@@ -636,6 +636,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             viewInputs.BeginUpdate();
 
             bool bNewRowAdded = false;
+            bool bLastRowPasted = false;
 
             // Clipboard lines map to grid rows starting at the focused row. Reading stops at the
             // first empty line, which also drops the trailing "\r\n" that Copy writes.
@@ -645,8 +646,9 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
             {
                 // Reaching the new-item row appends a parameter while fewer than four exist. At
                 // four, the user is told and the remaining lines are dropped. EndUpdate is called
-                // before the message box so the grid can repaint behind it.
-                if (view.IsNewItemRow(startRow))
+                // before the message box so the grid can repaint behind it. At four the new-item row
+                // is hidden, so MoveNext stays on the last row, which then counts the same.
+                if (view.IsNewItemRow(startRow) || bLastRowPasted)
                 {
                     if (Parameters.Count < 4)
                     {
@@ -749,6 +751,7 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
                 view.MoveNext();
 
+                bLastRowPasted = view.FocusedRowHandle == startRow;
                 startRow = view.FocusedRowHandle;
 
                 // Int32.MinValue is the invalid row handle, meaning MoveNext left no row to paste
@@ -1336,10 +1339,12 @@ namespace cytaRio.QuadaRo.Inspectra.Controls
 
                 dialog.ShowDialog(this);
 
-                // The row is repainted only when the zones dialog is confirmed with OK.
+                // The row is repainted and the change reported only when the zones dialog is
+                // confirmed with OK.
                 if (dialog.DialogResult == DialogResult.OK)
                 {
                     viewInputs.RefreshRow(viewInputs.FocusedRowHandle);
+                    FireChanged();
                 }
             }
         }
