@@ -101,6 +101,18 @@ namespace qualelia.Tests.ServerSelection
         }
 
         [Fact]
+        public void UpdateWithoutConnectionTimeKeepsTheLastConnectionTime()
+        {
+            string key = Guid.NewGuid().ToString("N");
+            ServerRegistryList.UpdateRegistry(NewProfiler(key), qualeliaSoftware.HD, "srv", new SystemMetaData(), 9180, true);
+            long time = ServerRegistryList.Load(NewProfiler(key), qualeliaSoftware.HD, 9180).Single().LastUTCTime;
+            ServerRegistryList.UpdateRegistry(NewProfiler(key), qualeliaSoftware.HD, "srv", new SystemMetaData { Alias = "Line 1" }, 9180, false);
+            var item = ServerRegistryList.Load(NewProfiler(key), qualeliaSoftware.HD, 9180).Single();
+            Assert.Equal("Line 1 " + time, item.Alias + " " + item.LastUTCTime);
+            NewProfiler(key).Delete("");
+        }
+
+        [Fact]
         public void SaveKeepsTheTenNewestRecentServers()
         {
             string key = Guid.NewGuid().ToString("N");
