@@ -155,6 +155,54 @@ namespace qualelia.Tests.CytaRioShared
             Assert.Equal(Math.Sqrt(2), cycle.RMS, 1);
         }
 
+        /// <summary>A length-triggered cycle starts only once the progress signal reaches the start value, not while it is still below it.</summary>
+        [Fact]
+        public void ALengthTriggeredCycleStartsOnlyWhenProgressReachesTheStartValue()
+        {
+            // progress rises from 0 to 20 in 2 s; the cycle runs from 5 to 15
+            var profiles = Profiles(ProfileBaseType.Cycle, out ProfileBase p);
+            var profile = (InspectraCycleProfile)p;
+            profile.TriggerMode = InspectraTriggerMode.LengthTrigger;
+            profile.NrCyclesPerCalculation = 1;
+            profile.LengthTriggerStartValue = new EnumOrDouble<ConfigureFromOutsideEnum>(5.0);
+            profile.LengthTriggerStopValue = new EnumOrDouble<ConfigureFromOutsideEnum>(15.0);
+            var channels = new Channels().Add("l", 20000, t => 10 * t);
+            var calc = new CycleCalculator(channels, profiles);
+            var ips = new InputSettingsCycle { MainId = "l", TriggerProgress = "l", EnableCalculations = SpecialSignalValues.AlwaysId.ToString() };
+            var v = calc.ApplyConfiguration(ips, new ProfileDefinitions(), "p");
+            Assert.True(v.Valid, v.GetAllMessages(true));
+            calc.Calculate(0, 20000L * Tb);
+
+            InspectraCycleResult cycle = Assert.Single(calc.GetResults());
+            Assert.Equal(1, cycle.Counter);
+            Assert.Equal(5, cycle.Minimum, 2);
+        }
+
+        /// <summary>A band event with a delay below one millisecond waits for that delay instead of firing on the first spectrum past its limit.</summary>
+        [Fact]
+        public void ASpectrumBandEventWaitsForAFractionalDelayBeforeFiring()
+        {
+            var profiles = Profiles(ProfileBaseType.Spectrum, out ProfileBase p);
+            int n = ((InspectraSpectrumProfile)p).CalculationProperties.NumberOfSamples * 4;
+            var channels = new Channels().Add("1:1", n, t => 2 * Math.Sin(2 * Math.PI * 1000 * t));
+            // a high event on the peak of a band around the sine, limit well below it, delay 0.5 ms
+            var high = new EventDefinition { EventNumber = 0, EventType = BandEventType.UPP, ToMonitor = InspectraToMonitor.Peak,
+                Limit = new StaticOrStringValue(0.1), Time = new StaticOrStringValue(0.5), DeadBand = new StaticOrStringValue(0.0) };
+            var band = new BandDefinition { BandNumber = 0, CenterFreq = new StaticOrStringValue(1000.0), DeltaFreq = new StaticOrStringValue(200.0),
+                Events = new List<EventDefinition> { high } };
+            band.ChosenFunctions.Add(InspectraAnalogSignalFunction.Peak);
+            var definitions = new ProfileDefinitions();
+            definitions.BandDefinitions.Add(band);
+            var calc = new SpectrumCalculator(channels, profiles, new PreprocessManager(null));
+            var ips = new InputSettingsSpectrum { MainId = "1:1", EnableCalculations = SpecialSignalValues.AlwaysId.ToString() };
+            Assert.True(calc.ApplyConfiguration(ips, definitions, "p").Valid);
+            calc.Calculate(0, (long)n * Tb, null);
+
+            var results = calc.GetResults().OfType<InspectraNormalSpectrumResult>().ToList();
+            Assert.False(results[0].FeatureResults.BandResults[0].GetEventResult(0).Value);
+            Assert.True(results[1].FeatureResults.BandResults[0].GetEventResult(0).Value);
+        }
+
         [Fact]
         public void OrderSpectrumHasItsPeakAtTheOrderOfTheSine()
         {
