@@ -105,6 +105,48 @@ namespace qualelia.Tests.HdClientFiles
             }
         }
 
+        /// <summary>A group and a vector with the same number each get their own info field, and the vector channel its vector link and position.</summary>
+        [Fact]
+        public void ReadConfigNumbersGroupsAndVectorsApart()
+        {
+            string dir = WriteDat(Path.Combine(Path.GetTempPath(), "dat026"), "e.dat", "2024-01-01T10:00:00");
+            // Peak, the file's last channel, joins group 3; a new channel Width is at position 1 of vector 3.
+            File.AppendAllText(Path.Combine(dir, "e.dat"), string.Join("\n", "", "group=3.0",
+                "[channel 1:4]", "name=Width", "type=Real", "timebase=1", "values=5;6;7;8", "vector=3.1"));
+            using (var writer = new DatFileWriter(new HdWriterOrigin(Guid.NewGuid(), "test")))
+            {
+                writer.BeginRead(new UncPath(dir), "e.dat", "", new HdStoreId("localhost", 9307, "Line1"), HdStoreType.Time, false);
+                var config = (TimeWriterConfig)writer.ReadConfig();
+                writer.EndRead();
+                Assert.True(config.GetInfoFields("GRP").ContainsKey(3));
+                Assert.True(config.GetInfoFields("2D")?.ContainsKey(3), "no 2D info field for vector 3");
+                var width = config.Signals.Find(s => s.Id == "[1:4]");
+                Assert.Equal(new List<int> { 3 }, width.GetLinkedField("2D"));
+                Assert.Equal(new List<string> { "1" }, width.GetInfoFields("2DPOS"));
+            }
+        }
+
+        /// <summary>A non-equidistant sample more than seven minutes after the one before keeps its full time gap.</summary>
+        [Fact]
+        public void ImportKeepsALongGapBetweenNonEquidistantSamples()
+        {
+            var server = Server(9309);
+            string dir = WriteDat(Path.Combine(Path.GetTempPath(), "dat026"), "f.dat", "2024-01-01T10:00:00");
+            File.AppendAllText(Path.Combine(dir, "f.dat"), string.Join("\n", "",
+                "[channel 1:4]", "name=Late", "type=NE_Real", "times=0.5;500.5", "values=5;6"));
+            using (var writer = new DatFileWriter(new HdWriterOrigin(Guid.NewGuid(), "test")))
+            {
+                var report = writer.Init(new UncPath(dir), "f.dat", "", new HdStoreId("localhost", 9309, "Line1"), "", "",
+                                         new DatFileWriterOptions(), false, true, false);
+                Assert.True(report.Activatable, string.Join("; ", Array.ConvertAll(report.Errors, e => e.Text)));
+                writer.Write();
+            }
+            long t0 = new DateTime(2024, 1, 1, 9, 0, 0, DateTimeKind.Utc).Ticks, s = TimeSpan.TicksPerSecond;
+            var late = server.GetStore("Line1").Samples["[1:4]"];
+            Assert.Equal(new long[] { t0 + s / 2, t0 + 500 * s + s / 2 }, late.X);
+            Assert.Equal(new double[] { 5, 6 }, late.Y);
+        }
+
         // Without a UTC offset in the file the machine's offset applies (run under e.g. TZ=Europe/Berlin to see its sign).
         [Fact]
         public void TimeRangeFromHeaderIsUtc()
