@@ -126,6 +126,27 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 .Invoke(display, new object[] { new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y, 0) });
         }
 
+        /// <summary>Runs the action and answers the first modal window it opens (a timer ticks inside the modal loop); gives that window's caption, or null when none came.</summary>
+        private static string AnswerDialog(Action<Form> answer, Action action)
+        {
+            string caption = null;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    caption = dialog.Text;
+                    answer(dialog);
+                };
+                timer.Start();
+                action();
+            }
+            return caption;
+        }
+
         [Fact]
         public void NameHeaderClickCountsOnFromALongSerial()
         {
@@ -165,6 +186,55 @@ namespace qualelia.Tests.CytaRioQuadaRo
                 view.FocusedColumn = view.Columns["Name"];
                 ClickHeader(table, view.Columns["NrZones"]);
                 Assert.Equal(new[] { 5.0, 6.0, 7.0 }, profile.Parameters[2].CustomZoneBorders);
+            }
+        }
+
+        /// <summary>Pasting more lines than a full grid of four inputs has rows for fills the rows from the focused one, then tells the user the limit and drops the rest.</summary>
+        [Fact]
+        public void ProcessConditionPasteStopsAtTheFourthInput()
+        {
+            var profile = new InspectraProcessConditionProfile();
+            for (int i = 0; i < 4; i++)
+                profile.Parameters.Add(new ConditionParameter { InputIndex = i, Name = "in" + i });
+            var editor = new InspectraEditableProcessConditionTableControl();
+            using (Host(editor))
+            {
+                var table = editor.ProcessConditionControl;
+                table.LoadInputs(profile);
+                var view = F<DevExpress.XtraGrid.Views.Grid.GridView>(table, "viewInputs");
+                view.FocusedRowHandle = 2;
+                view.FocusedColumn = view.Columns["Name"];
+                Clipboard.SetText("a\r\nb\r\nc\r\n");
+                string caption = AnswerDialog(dialog => dialog.Close(), table.Paste);
+                Assert.Equal(new[] { "in0", "in1", "a", "b" }, profile.Parameters.Select(p => p.Name));
+                Assert.Equal("Reached maximum nb inputs", caption);
+            }
+        }
+
+        /// <summary>Zones edited through a row's zones button and confirmed with OK reach the input and report the table changed.</summary>
+        [Fact]
+        public void ProcessConditionZonesDialogOkReportsTheChange()
+        {
+            var profile = new InspectraProcessConditionProfile();
+            profile.Parameters.Add(new ConditionParameter { InputIndex = 0, Name = "in0" });
+            var editor = new InspectraEditableProcessConditionTableControl();
+            using (Host(editor))
+            {
+                var table = editor.ProcessConditionControl;
+                table.LoadInputs(profile);
+                int changed = 0;
+                table.Changed += (s, e) => changed++;
+                var view = F<DevExpress.XtraGrid.Views.Grid.GridView>(table, "viewInputs");
+                view.FocusedRowHandle = 0;
+                view.FocusedColumn = view.Columns["ZonesString"];
+                view.ShowEditor();
+                AnswerDialog(dialog =>
+                {
+                    Find<CheckBox>(dialog).Checked = true; // the first box: lower zone
+                    ((Button)dialog.AcceptButton).PerformClick();
+                }, () => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view.ActiveEditor, new object[] { EventArgs.Empty }));
+                Assert.True(profile.Parameters[0].EnableLowerZone);
+                Assert.Equal(1, changed);
             }
         }
 
