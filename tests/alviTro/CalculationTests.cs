@@ -155,7 +155,6 @@ namespace qualelia.Tests.CytaRioShared
             Assert.Equal(Math.Sqrt(2), cycle.RMS, 1);
         }
 
-        /// <summary>A length-triggered cycle starts only once the progress signal reaches the start value, not while it is still below it.</summary>
         [Fact]
         public void ALengthTriggeredCycleStartsOnlyWhenProgressReachesTheStartValue()
         {
@@ -178,7 +177,6 @@ namespace qualelia.Tests.CytaRioShared
             Assert.Equal(5, cycle.Minimum, 2);
         }
 
-        /// <summary>A band event with a delay below one millisecond waits for that delay instead of firing on the first spectrum past its limit.</summary>
         [Fact]
         public void ASpectrumBandEventWaitsForAFractionalDelayBeforeFiring()
         {

@@ -189,7 +189,6 @@ namespace qualelia.Tests.CytaRioQuadaRo
             }
         }
 
-        /// <summary>Pasting more lines than a full grid of four inputs has rows for fills the rows from the focused one, then tells the user the limit and drops the rest.</summary>
         [Fact]
         public void ProcessConditionPasteStopsAtTheFourthInput()
         {
@@ -211,7 +210,6 @@ namespace qualelia.Tests.CytaRioQuadaRo
             }
         }
 
-        /// <summary>Zones edited through a row's zones button and confirmed with OK reach the input and report the table changed.</summary>
         [Fact]
         public void ProcessConditionZonesDialogOkReportsTheChange()
         {

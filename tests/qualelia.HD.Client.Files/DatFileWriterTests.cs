@@ -105,7 +105,6 @@ namespace qualelia.Tests.HdClientFiles
             }
         }
 
-        /// <summary>A group and a vector with the same number each get their own info field, and the vector channel its vector link and position.</summary>
         [Fact]
         public void ReadConfigNumbersGroupsAndVectorsApart()
         {
@@ -126,7 +125,6 @@ namespace qualelia.Tests.HdClientFiles
             }
         }
 
-        /// <summary>A non-equidistant sample more than seven minutes after the one before keeps its full time gap.</summary>
         [Fact]
         public void ImportKeepsALongGapBetweenNonEquidistantSamples()
         {
