@@ -95,7 +95,7 @@ namespace qualelia.View.Orbit
 	        if (settings.SizeMode == View.Orbit.SizeMode.Enlarge)
 	        {
 				// The stretched image covers the clip area from its origin.
-				imageRectangle = new Rectangle((int)gfx.Clip.GetBounds(gfx).X, (int)gfx.Clip.GetBounds(gfx).Y, (int)gfx.Clip.GetBounds(gfx).Width, (int)gfx.Clip.GetBounds(gfx).Height);
+				imageRectangle = Rectangle.Truncate(gfx.Clip.GetBounds(gfx));
 				return;
 	        }
 
